@@ -1,0 +1,70 @@
+/// <summary>
+/// Popup whose texts and buttons come from a PopupModel assigned before Start.
+/// </summary>
+public class BasePopup : PopupObjects
+{
+
+    public UnityEngine.UI.Text positiveLabel;
+    public UnityEngine.UI.Text negativeLabel;
+
+    protected PopupModel model;
+
+    public void Awake()
+    {
+        base.transform.localPosition = UnityEngine.Vector3.zero;
+    }
+
+    private void Start()
+    {
+        // titleText is not null-checked, unlike the other labels.
+        titleText.text = model.title;
+        if ( detailText != null )
+        {
+            detailText.text = this.model.detail;
+        }
+        if ( positiveLabel != null )
+        {
+            this.positiveLabel.text = this.model.positiveLabel;
+        }
+        if ( negativeLabel != null )
+        {
+            this.negativeLabel.text = this.model.negativeLabel;
+        }
+    }
+
+    public void OnPositiveButton()
+    {
+        if ( model == null )
+        {
+            return;
+        }
+
+        if ( this.model.positiveAction != null )
+        {
+            this.model.positiveAction();
+        }
+    }
+
+    public void OnNegativeButton()
+    {
+        if ( model == null )
+        {
+            return;
+        }
+
+        if ( this.model.negativeAction != null )
+        {
+            this.model.negativeAction();
+        }
+    }
+
+    public static UnityEngine.GameObject ResourcesLoad( string resourcePath, PopupModel model )
+    {
+        // Sets the model on the loaded prefab asset itself, not on a scene instance.
+        UnityEngine.GameObject obj = UnityEngine.Resources.Load<UnityEngine.GameObject>( resourcePath );
+        BasePopup popup = obj.GetComponent<BasePopup>();
+        popup.model = model;
+
+        return obj;
+    }
+}

@@ -1,0 +1,9 @@
+namespace Battle
+{
+    /// <summary>
+    /// Data-only buff; a lower value counts as stronger when overwriting.
+    /// </summary>
+    public class CastBoost : BaseStatusChange
+    {
+    }
+}

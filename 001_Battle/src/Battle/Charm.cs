@@ -1,0 +1,23 @@
+using UnityEngine;
+using Judge;
+using ZalviNix;
+
+namespace Battle
+{
+	/// <summary>
+	/// 魅了
+	/// </summary>
+	public class Charm : BaseStatusAilment
+	{
+		/// <summary>
+		/// Charm sets no type, so it keeps the base None type and zero duration.
+		/// </summary>
+		void Start()
+		{
+		}
+
+		void Update()
+		{
+		}
+	}
+}

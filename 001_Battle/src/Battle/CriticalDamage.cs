@@ -1,0 +1,11 @@
+using LitJson;
+
+namespace Battle
+{
+    /// <summary>
+    /// Adds no members to BaseStatusChange; it exists as a distinct type.
+    /// </summary>
+    public class CriticalDamage : BaseStatusChange
+    {
+    }
+}

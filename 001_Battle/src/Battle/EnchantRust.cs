@@ -1,0 +1,9 @@
+namespace Battle
+{
+    /// <summary>
+    /// Data-only buff; all behaviour comes from the base class.
+    /// </summary>
+    public class EnchantRust : BaseStatusChange
+    {
+    }
+}

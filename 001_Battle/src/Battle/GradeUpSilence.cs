@@ -1,0 +1,16 @@
+namespace Battle
+{
+    /// <summary>
+    /// Shell with no behaviour of its own; everything comes from the base class.
+    /// </summary>
+    public class GradeUpSilence : BaseStatusAilment
+    {
+        private void Start()
+        {
+        }
+
+        private void Update()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Battle
+{
+    /// <summary>
+    /// Inherits Berserk's knockback reset on clear.
+    /// </summary>
+    public class NewBerserk : Berserk
+    {
+    }
+}

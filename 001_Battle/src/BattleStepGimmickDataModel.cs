@@ -1,0 +1,6 @@
+/// <summary>
+/// All fields come from BaseQuestGimmickDataModel.
+/// </summary>
+public class BattleStepGimmickDataModel : BaseQuestGimmickDataModel
+{
+}

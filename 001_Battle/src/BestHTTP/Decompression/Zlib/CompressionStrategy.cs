@@ -1,0 +1,12 @@
+namespace BestHTTP.Decompression.Zlib
+{
+	/// <summary>
+	/// Default is 0.
+	/// </summary>
+	public enum CompressionStrategy
+	{
+		Default,
+		Filtered,
+		HuffmanOnly
+	}
+}

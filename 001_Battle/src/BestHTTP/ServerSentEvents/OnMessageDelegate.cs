@@ -1,0 +1,4 @@
+namespace BestHTTP.ServerSentEvents
+{
+	public delegate void OnMessageDelegate(EventSource eventSource, Message message);
+}

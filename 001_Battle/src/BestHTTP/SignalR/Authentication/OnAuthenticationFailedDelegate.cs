@@ -1,0 +1,4 @@
+namespace BestHTTP.SignalR.Authentication
+{
+	public delegate void OnAuthenticationFailedDelegate(IAuthenticationProvider provider, string reason);
+}

@@ -1,0 +1,4 @@
+namespace BestHTTP.SignalR.Authentication
+{
+	public delegate void OnAuthenticationSuccededDelegate(IAuthenticationProvider provider);
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace BestHTTP.SignalR.JsonEncoders
+{
+    /// <summary>
+    /// Encode/Decode SignalR json data with LitJson library.
+    /// </summary>
+    public sealed class LitJsonEncoder : IJsonEncoder
+    {
+        public LitJsonEncoder() { }
+
+        public string Encode(object obj)
+        {
+            var writer = new BestHTTPLitJson.JsonWriter();
+            BestHTTPLitJson.JsonMapper.ToJson(obj, writer);
+            return writer.ToString();
+        }
+
+        public IDictionary<string, object> DecodeMessage(string json)
+        {
+            BestHTTPLitJson.JsonReader reader = new BestHTTPLitJson.JsonReader(json);
+
+            // The text must be a JSON object at top level, because it is mapped onto a dictionary
+            // keyed by string; each call uses a fresh reader.
+            return BestHTTPLitJson.JsonMapper.ToObject<Dictionary<string, object>>(reader);
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace BestHTTP.SignalR.Messages
+{
+	public interface IServerMessage
+	{
+		MessageTypes Type { get; }
+
+		void Parse(object data);
+	}
+}

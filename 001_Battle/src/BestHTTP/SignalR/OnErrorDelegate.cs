@@ -1,0 +1,4 @@
+namespace BestHTTP.SignalR
+{
+	public delegate void OnErrorDelegate(Connection connection, string error);
+}

@@ -1,0 +1,4 @@
+namespace BestHTTP.SignalR
+{
+	public delegate void OnNonHubMessageDelegate(Connection connection, object data);
+}

@@ -1,0 +1,4 @@
+namespace BestHTTP.SocketIO.Events
+{
+	public delegate void SocketIOCallback(Socket socket, Packet packet, params object[] args);
+}

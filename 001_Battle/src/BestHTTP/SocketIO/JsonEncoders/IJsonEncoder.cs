@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace BestHTTP.SocketIO.JsonEncoders
+{
+	public interface IJsonEncoder
+	{
+		List<object> Decode(string json);
+
+		string Encode(List<object> obj);
+	}
+}

@@ -1,0 +1,4 @@
+namespace BestHTTP.WebSocket
+{
+	public delegate void OnWebSocketBinaryDelegate(WebSocket webSocket, byte[] data);
+}

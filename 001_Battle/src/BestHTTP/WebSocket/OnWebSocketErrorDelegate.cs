@@ -1,0 +1,6 @@
+using System;
+
+namespace BestHTTP.WebSocket
+{
+	public delegate void OnWebSocketErrorDelegate(WebSocket webSocket, Exception ex);
+}

@@ -1,0 +1,4 @@
+namespace BestHTTP.WebSocket
+{
+	public delegate void OnWebSocketErrorDescriptionDelegate(WebSocket webSocket, string reason);
+}

@@ -1,0 +1,6 @@
+using BestHTTP.WebSocket.Frames;
+
+namespace BestHTTP.WebSocket
+{
+	public delegate void OnWebSocketIncompleteFrameDelegate(WebSocket webSocket, WebSocketFrameReader frame);
+}

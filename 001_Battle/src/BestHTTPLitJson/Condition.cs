@@ -1,0 +1,14 @@
+namespace BestHTTPLitJson
+{
+	/// <summary>
+	/// InArray is 0.
+	/// </summary>
+	internal enum Condition
+	{
+		InArray,
+		InObject,
+		NotAProperty,
+		Property,
+		Value
+	}
+}

@@ -1,0 +1,4 @@
+namespace BestHTTPLitJson
+{
+	internal delegate void ExporterFunc(object obj, JsonWriter writer);
+}

@@ -1,0 +1,4 @@
+namespace BestHTTPLitJson
+{
+	public delegate void ExporterFunc<T>(T obj, JsonWriter writer);
+}

@@ -1,0 +1,4 @@
+namespace BestHTTPLitJson
+{
+	internal delegate object ImporterFunc(object input);
+}

@@ -1,0 +1,4 @@
+namespace BestHTTPLitJson
+{
+	public delegate TValue ImporterFunc<TJson, TValue>(TJson input);
+}

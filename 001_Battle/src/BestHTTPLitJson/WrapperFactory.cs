@@ -1,0 +1,4 @@
+namespace BestHTTPLitJson
+{
+	public delegate IJsonWrapper WrapperFactory();
+}

@@ -1,0 +1,5 @@
+public class BgLocationDataModel
+{
+    public int id;
+    public string name;
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// 再生中の音を管理するクラス
+/// </summary>
+public class CriSoundController : MonoBehaviourCustom {
+}

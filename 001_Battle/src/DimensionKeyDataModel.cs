@@ -1,0 +1,6 @@
+public class DimensionKeyDataModel
+{
+    public int id;
+    public string name;
+    public string comment;
+}

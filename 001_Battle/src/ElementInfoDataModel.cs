@@ -1,0 +1,7 @@
+public class ElementInfoDataModel
+{
+    public int id;
+    public int category;
+    public int index;
+    public string commnet;
+}

@@ -1,0 +1,5 @@
+public class EventItemDataModel
+{
+    public int id;
+    public string name;
+}

@@ -1,0 +1,5 @@
+public class EventLevelDataModel
+{
+    public int id;
+    public string name;
+}

@@ -1,0 +1,5 @@
+public class FailMasterDataModel
+{
+    public int id;
+    public int multi_limit;
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using System.Linq.Expressions;
+using DG.Tweening;
+using DG.Tweening.Core;
+using AppConst;
+using AppConst.Scene;
+
+/// <summary>
+/// Holds references to two text objects and nothing more.
+/// </summary>
+public class GuildChangeNameController : MonoBehaviourCustom
+{
+	public GameObject TextObj_1;
+	public GameObject TextObj_2;
+}

@@ -1,0 +1,8 @@
+public class GuildPolicyDataModel
+{
+    public int id;
+    public string name;
+    public int r;
+    public int g;
+    public int b;
+}

@@ -1,0 +1,7 @@
+public class IconsDataModel
+{
+    public int id;
+    public int priority;
+    public string name;
+    public string comment;
+}

@@ -1,0 +1,5 @@
+public class JobCategoryLevelDataModel
+{
+    public int level;
+    public int exp;
+}

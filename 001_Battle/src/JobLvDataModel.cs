@@ -1,0 +1,6 @@
+public class JobLvDataModel
+{
+    public int id;
+    public int lv;
+    public int exp;
+}

@@ -1,0 +1,7 @@
+public class LimitBreakDataModel
+{
+    public int id;
+    public int rarety;
+    public int index;
+    public int tears;
+}

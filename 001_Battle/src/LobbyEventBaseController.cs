@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// イベント関連ベースのコントローラー
+/// </summary>
+public class LobbyEventBaseController : MonoBehaviourCustom
+{
+}

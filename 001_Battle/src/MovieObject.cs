@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MovieObject : Singleton<MovieObject> {
+
+	public GameObject MovieMainPre;
+}

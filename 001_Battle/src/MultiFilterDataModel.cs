@@ -1,0 +1,6 @@
+public class MultiFilterDataModel
+{
+    public int id;
+    public int min;
+    public int max;
+}

@@ -1,0 +1,152 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+public class OpMoviePlayer : MonoBehaviour
+{
+	public static string OpMovieFileName = "op0001_cpk.cpk";
+
+	public CriManaPlayer moviePlayer;
+
+	public RawImage TargetTexture;
+
+	private uint bindId;
+
+	private BindManager bindManager;
+
+	public UnityAction EndCallback;
+
+	public bool isSkip;
+
+	public GameObject SceneFade;
+
+	public Button SkipTapArea;
+
+	public Animator SkipAnimator;
+
+	public bool enableTapEffect;
+
+	private void Awake()
+	{
+		bindManager = Singleton<BindManager>.Instance;
+	}
+
+	private void OnApplicationPause(bool pauseStatus)
+	{
+		if (!(moviePlayer == null))
+		{
+			if (pauseStatus)
+			{
+				moviePlayer.Pause(true);
+			}
+			else
+			{
+				moviePlayer.Pause(false);
+			}
+		}
+	}
+
+	public IEnumerator Load(UnityAction<uint> callback)
+	{
+		// The movie archive is read from the persistent data path, not from the build.
+		string filePath = Singleton<GameDataManager>.Instance.GetPersistentDataPath() + "/Movie/" + OpMovieFileName;
+		bool isLoad = true;
+		Singleton<CriBindQueue>.Instance.Enqueue(new CriBindQueue.Request(filePath, delegate(CriBindQueue.Response response)
+		{
+			isLoad = false;
+			bindId = response.bindResponse.BindId;
+		}));
+		// Waits for the bind queue to answer; the bind id is then released in OnDestroy.
+		while (isLoad)
+		{
+			yield return null;
+		}
+		moviePlayer.SetFile(Singleton<BindManager>.Instance.Binder, "op0001_usm.usm", CriManaPlayer.SetMode.New);
+		// A copy of the material is used so that destroying it in Close leaves the shared asset
+		// untouched.
+		moviePlayer.movieMaterial = new Material(moviePlayer.movieMaterial);
+		((Graphic)TargetTexture).material = moviePlayer.movieMaterial;
+		moviePlayer.Prepare();
+		while (status != CriManaPlayer.Status.Ready)
+		{
+			yield return null;
+		}
+	}
+
+	public void InitRectTransform()
+	{
+		RectTransform component = GetComponent<RectTransform>();
+		component.anchoredPosition = Vector2.zero;
+		((Transform)component).localScale = new Vector3(1f, -1f, 1f);
+		component.sizeDelta = Vector2.zero;
+	}
+
+	public CriManaPlayer.Status status
+	{
+		get
+		{
+			// A missing player reads as Error, so wait loops on status do not stop on a null
+			// player.
+			return (!(moviePlayer != null)) ? CriManaPlayer.Status.Error : moviePlayer.GetStatus();
+		}
+	}
+
+	public IEnumerator Play()
+	{
+		if (moviePlayer != null)
+		{
+			moviePlayer.Play();
+		}
+		// Ends only on PlayEnd; the Playing test adds nothing.
+		while (status == CriManaPlayer.Status.Playing || status != CriManaPlayer.Status.PlayEnd)
+		{
+			yield return null;
+		}
+		StartCoroutine(Close());
+	}
+
+	public void Skip()
+	{
+		StartCoroutine(skip());
+	}
+
+	public IEnumerator skip()
+	{
+		GameObject obj = Object.Instantiate(SceneFade);
+		obj.transform.SetParent(((Component)this).transform);
+		obj.transform.SetAsLastSibling();
+		Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
+		obj.GetComponent<Animator>().SetBool("SceneAnimFlag", false);
+		// Waits 0.35 s for the fade; if playback ended meanwhile, Play has already started Close.
+		yield return new WaitForSeconds(0.35f);
+		if (status != CriManaPlayer.Status.PlayEnd)
+		{
+			StartCoroutine(Close());
+		}
+	}
+
+	public IEnumerator Close()
+	{
+		if (EndCallback != null)
+		{
+			EndCallback();
+		}
+		// Destruction waits one frame after EndCallback.
+		yield return null;
+		if (((Graphic)TargetTexture).material != null)
+		{
+			Object.Destroy(((Graphic)TargetTexture).material);
+		}
+		Object.Destroy(((Component)this).gameObject);
+	}
+
+	private void OnDestroy()
+	{
+		// A bind id of 0 means no bind was made.
+		if (bindId > 0 && bindManager != null)
+		{
+			bindManager.UnBind(bindId);
+		}
+	}
+}

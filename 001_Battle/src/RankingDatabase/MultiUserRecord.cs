@@ -1,0 +1,58 @@
+namespace RankingDatabase
+{
+    using System;
+
+    public class MultiUserRecord : MultiRankingUser
+    {
+        public long user_id;
+        public string user_name;
+        public int ranking;
+
+        public MultiUserRecord()
+        {
+        }
+
+        /// <summary>
+        /// Builds a record from one ranking JSON entry; any key that is absent leaves its field at
+        /// the default (null, 0 or a zero TimeSpan). Numbers are read through their string form, so
+        /// a value that does not parse throws FormatException.
+        /// </summary>
+        public static MultiUserRecord DeSerialize(LitJson.JsonData json)
+        {
+            MultiUserRecord record1 = new MultiUserRecord();
+            if (json.KeyExists("room_name"))
+            {
+                record1.room_name = json["room_name"].ToString();
+            }
+            if (json.KeyExists("user_icon"))
+            {
+                record1.user_icon = Convert.ToInt32(json["user_icon"].ToString());
+            }
+            if (json.KeyExists("user_name"))
+            {
+                record1.user_name = json["user_name"].ToString();
+            }
+            if (json.KeyExists("user_id"))
+            {
+                record1.user_id = Convert.ToInt64(json["user_id"].ToString());
+            }
+            // The same key is read twice; the second read writes the same value again.
+            if (json.KeyExists("user_icon"))
+            {
+                record1.user_icon = Convert.ToInt32(json["user_icon"].ToString());
+            }
+            if (json.KeyExists("ranking"))
+            {
+                record1.ranking = Convert.ToInt32(json["ranking"].ToString());
+            }
+            if (json.KeyExists("clear_time"))
+            {
+                // clear_time is in seconds and may be fractional, for example 95.5 becomes 1
+                // minute 35.5 seconds.
+                double num = Convert.ToDouble(json["clear_time"].ToString());
+                record1.clear_time = TimeSpan.FromSeconds(num);
+            }
+            return record1;
+        }
+    }
+}

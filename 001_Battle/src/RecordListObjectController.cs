@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using XInputDotNetPure;
+using Sphere;
+using PhotonServer;
+
+//--------------------------------------------------
+//録画シーンのログス
+//--------------------------------------------------
+public class RecordListObjectController :MonoBehaviourCustom
+{
+
+	// Use this for initialization
+	void Start () {
+
+	}
+
+	// Update is called once per frame
+	void Update () {
+
+    }
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ResultStackPop : MonoBehaviour
+{
+    public GameObject StackImgBase;
+    public GameObject StackIconPre;
+    public Text NameText;
+    public Text StackText;
+    public GameObject StackIconObj;
+
+    public void SetText(string name, string value, GameObject Image)
+    {
+        // Old icons are cleared first so repeated calls show only one icon.
+        if (StackImgBase.transform.childCount != 0)
+        {
+            foreach (Transform n in StackImgBase.transform)
+            {
+                Destroy(n.gameObject);
+            }
+        }
+        NameText.text = name;
+        StackText.text = "+" + value;
+        StackIconObj = GameObject.Instantiate(Image) as GameObject;
+        StackIconObj.transform.SetParent(StackImgBase.transform);
+        // The x matches the base's own local x, so the icon moves with wherever the base sits in
+        // its parent.
+        StackIconObj.transform.localPosition = new Vector3(StackImgBase.transform.localPosition.x,0f,0f);
+        StackIconObj.transform.localScale = new Vector3(1.5f,1.5f,1f);
+    }
+}

@@ -1,0 +1,5 @@
+public class RuneCategoryDataModel
+{
+    public int id;
+    public string name;
+}

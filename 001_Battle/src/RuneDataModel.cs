@@ -1,0 +1,7 @@
+public class RuneDataModel
+{
+    public int id;
+    public int category_id;
+    public string name;
+    public string tips;
+}

@@ -1,0 +1,6 @@
+public class SoulDataModel
+{
+    public int id;
+    public string name;
+    public int value;
+}

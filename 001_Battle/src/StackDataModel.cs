@@ -1,0 +1,5 @@
+public class StackDataModel
+{
+    public int id;
+    public string stack_name;
+}

@@ -1,0 +1,36 @@
+public class TrainingZoneDataModel
+{
+    public int id;
+    public int quest_id;
+    public int difficulty;
+    public int Recom_lv;
+    public int bg_id;
+    public int exp;
+    public int job_exp;
+    public int crystal;
+    public int timelimit;
+    public int zako_hp;
+    public int zako_atk;
+    public int mid_hp;
+    public int mid_atk;
+    public int mid_break;
+    public int boss_hp;
+    public int boss_atk;
+    public int boss_break;
+    public int stamina;
+    public int zako01_id;
+    public int zako02_id;
+    public int zako03_id;
+    public int zako04_id;
+    public int zako05_id;
+    public int mid01_id;
+    public int mid02_id;
+    public int mid03_id;
+    public int mid04_id;
+    public int boss01_id;
+    public int boss02_id;
+    public int rareenemy_id;
+    public int mission_bonus_type;
+    public int mission_bonus_id;
+    public int mission_bonus_value;
+}

@@ -1,0 +1,36 @@
+public class TrainingZoneWaveDataModel
+{
+    public int id;
+    public int zone_id;
+    public int wave;
+    public int zako1;
+    public int zako2;
+    public int zako3;
+    public int zako4;
+    public int zako5;
+    public int zako6;
+    public int zako7;
+    public int zako8;
+    public int zako9;
+    public int zako10;
+    public int midboss1;
+    public int midboss2;
+    public int midboss3;
+    public int boss1;
+    public int boss2;
+    public int zako1_pos;
+    public int zako2_pos;
+    public int zako3_pos;
+    public int zako4_pos;
+    public int zako5_pos;
+    public int zako6_pos;
+    public int zako7_pos;
+    public int zako8_pos;
+    public int zako9_pos;
+    public int zako10_pos;
+    public int midboss1_pos;
+    public int midboss2_pos;
+    public int midboss3_pos;
+    public int boss1_pos;
+    public int boss2_pos;
+}

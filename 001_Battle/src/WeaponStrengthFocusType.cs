@@ -1,0 +1,8 @@
+/// <summary>
+/// Base is 0 and Material is 1.
+/// </summary>
+public enum WeaponStrengthFocusType
+{
+	Base,
+	Material
+}
