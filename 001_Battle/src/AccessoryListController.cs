@@ -1,4 +1,3 @@
-using CharaConnect.UserData;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

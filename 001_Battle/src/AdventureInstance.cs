@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using LitJson;
 using Adventure;
-using BattleSave;
 
 /// <summary>
 /// Creates the pieces of a story scene from prefabs and loaded assets. Some are recorded in

@@ -6,6 +6,8 @@ using LitJson;
 using UnityEngine;
 using Adventure;
 using Battle;
+using AnimationEventController = Adventure.AnimationEventController;
+using FireballMovement = Adventure.FireballMovement;
 
 public class AdventureMiniCharaController : MonoBehaviourCustom 
 {

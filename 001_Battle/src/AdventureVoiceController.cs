@@ -1,4 +1,3 @@
-using AssetBundles;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using LibCommon;
 
 /// <summary>
 /// Chapter picker for the replay screen; rebuilds its button list whenever the player switches

@@ -5,7 +5,6 @@ using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using LibCommon;
 
 /// <summary>
 /// Scene list for one chapter or event; unlocked scenes are playable and locked main-story scenes

@@ -5,8 +5,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
-using AssetUtil;
-using Heart;
 using UniRx;
 
 /// <summary>

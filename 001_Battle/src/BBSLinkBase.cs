@@ -1,6 +1,5 @@
 using System;
 using BBS;
-using BBS.QuestList;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using System;
-using Save;
 using System.Collections.Generic;
 using UnityEngine.UI;
 

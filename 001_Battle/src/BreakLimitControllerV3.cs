@@ -1,12 +1,9 @@
-using LandeLor.Game.Common;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
 using UniRx;
-using SkillEditor;
-using LanbeTix;
 using UnityEngine.Events;
 
 /// <summary>

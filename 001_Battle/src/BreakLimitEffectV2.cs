@@ -1,4 +1,3 @@
-using LandeLor.Game.Common;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

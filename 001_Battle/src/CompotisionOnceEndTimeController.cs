@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Save;
 
 /// <summary>
 /// Shows the time left until a campaign ends and refreshes the draw list once the end time passes.

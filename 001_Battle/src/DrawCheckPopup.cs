@@ -1,9 +1,6 @@
 using UnityEngine;
 using System;
-using Master.Cache;
 using System.Linq;
-using Master.DataModel;
-using Master.Manager;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UniRx;

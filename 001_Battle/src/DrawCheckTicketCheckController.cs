@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Master.Cache;
 
 /// <summary>
 /// Shows the selected ticket's name, a use count of 1 and its icon for the ticket draw prompt.

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
-using Master;
 using System.Collections.Generic;
-using Save;
 
 public class DrawCheckTicketSelectController : MonoBehaviourCustom {
 

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Master.Manager;
-using Master.DataModel;
 using UniRx;
 using System.Linq;
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using Principal;
 
 public class GachaPickupView : MonoBehaviour
 {

@@ -6,7 +6,6 @@ using BestHTTP.SocketIO;
 using BestHTTP.SocketIO.Events;
 
 using UniRx;
-using Constant;
 using GuildChat;
 
 public class GameChatManager : Singleton<GameChatManager> {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using MasterData;
 
 public class GimmickController : MonoBehaviour
 {

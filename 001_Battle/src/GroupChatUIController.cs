@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
-using TogglePopup;
+using static TogglePopup;
 using System;
 using System.Text.RegularExpressions;
 

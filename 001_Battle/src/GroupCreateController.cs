@@ -1,5 +1,3 @@
-using Sylerix.DM.Message;
-using SylerixUniRX;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
@@ -7,12 +5,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
-using ChatSystem;
-using ClanSystem;
-using SylerixPlatform;
-using SylerixUtils;
-using ZalviNixExtensionMethods;
-using ZalviNixFrameworkUtils;
 
 
 /// <summary>

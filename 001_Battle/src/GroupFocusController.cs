@@ -1,8 +1,5 @@
-using Sylerix.DM.Message;
 using UnityEngine;
 
-using ChatSystem;
-using ClanSystem;
 
 
 

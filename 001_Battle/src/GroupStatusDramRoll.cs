@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using Cute;
 
 public class GroupStatusDramRoll : MonoBehaviourCustom
 {

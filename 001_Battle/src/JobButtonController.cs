@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using Network;
 using UniRx;
 using System;
 using System.Linq;
-using GMSystem;
 
 /// <summary>
 /// Button for one job category on the skill board, showing its level, job points and experience

@@ -1,13 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using Network;
 using UniRx;
 using UniRx.Triggers;
-using GMSystem;
 using System;
-using AppUtility;
-using Extensions;
 
 /// <summary>
 /// Start-up loading screen: downloads master data and assets, shows progress and browsable tips,

@@ -4,9 +4,6 @@ using System.Linq;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UniRx;
-using GameMaster;
-using Store;
-using GameMaster.EventHappen;
 
 public partial class LobbyQuestDetailController : MonoBehaviourCustom
 {

@@ -1,13 +1,4 @@
-using Taldalio.BTBase;
-using Taldalio.CommonClasses;
-using Taldalio.Extensions;
-using Taldalio.System.Colors;
-using Taldalio.UI;
 using DG.Tweening;
-using Game.Save;
-using Lib.AccessoryExtension;
-using Lib.RuneExtension;
-using MagicOnion;
 using System;
 using System.Collections.Generic;
 using System.Linq;

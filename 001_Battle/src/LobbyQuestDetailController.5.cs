@@ -1,12 +1,10 @@
 using System;
-using UL;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UI.Common;
 using UniRx;
 
 public partial class LobbyQuestDetailController : MonoBehaviourCustom

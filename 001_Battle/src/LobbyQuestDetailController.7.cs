@@ -1,6 +1,3 @@
-using DicPopup;
-using EventTime;
-using MultiPopup;
 using System;
 using UniRx;
 using UnityEngine;

@@ -1,8 +1,6 @@
-using MarchingBytes;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using SkillStatusParameter;
 
 public partial class LobbyQuestDetailController : MonoBehaviourCustom {
 	public Button OrderBtn;

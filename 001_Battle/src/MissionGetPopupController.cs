@@ -9,7 +9,6 @@ using UniRx.Triggers;
 using Message;
 using System.Linq;
 using Object = UnityEngine.Object;
-using ServerDataDefine;
 using Guild;
 
 /// <summary>

@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameDataEnum;
-using InfoPopupDataEnum;
-using SoundDataEnum;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using LibCommon;
 
 /// <summary>
 /// Builds the unlock data for main and event stories and owns the chapter and scene list windows.

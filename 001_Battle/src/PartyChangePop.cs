@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using WebAPIRequest;
-using UserInfo;
 using UnityEngine.UI;
-using WebAPIResponce;
 
 /// <summary>
 /// Pop-up to swap or remove a party member. privdata is the selected slot and changedata is the

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UniRx;
-using LibCommon;
 
 
 public class PastStoryButtonController : MonoBehaviourCustom

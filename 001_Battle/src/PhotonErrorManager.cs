@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using CustomData;
 
 public class PhotonErrorManager : MonoBehaviourCustom {
 	#region Connection Error

@@ -2,12 +2,10 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using ValriNor.Common;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using UniRx;
 using UnityEngine.Events;
-using Pvp;
 
 /// <summary>
 /// PopUpコントローラ

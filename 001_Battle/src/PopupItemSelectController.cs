@@ -1,4 +1,3 @@
-using Cute;
 using System;
 using System.Collections;
 using System.Collections.Generic;

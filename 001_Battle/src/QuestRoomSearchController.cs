@@ -1,4 +1,3 @@
-using ZalviNix;
 using System.Collections;
 using System.Collections.Generic;
 using System;

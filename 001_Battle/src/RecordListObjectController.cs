@@ -1,9 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using XInputDotNetPure;
-using Sphere;
-using PhotonServer;
 
 //--------------------------------------------------
 //録画シーンのログス

@@ -1,6 +1,3 @@
-using Constant;
-using User;
-using Model;
 
 /// <summary>
 /// リタイアボタン

@@ -3,10 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using gs.data.master;
-using gs.services;
-using gs.services.defines;
-using gs.services.storage;
 
 /// <summary>
 /// Builds the reward mission list from master data and player progress, and records which mission

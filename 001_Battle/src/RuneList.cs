@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ZalbetixSDK.Scroll;
 
 /// <summary>
 /// Opens rune detail popups and holds the model for a rune that an upgrade needs.

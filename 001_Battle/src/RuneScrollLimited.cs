@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using ZalbetixSDK.Scroll;
 using UnityEngine;
-using UniLinq;
 
 
 

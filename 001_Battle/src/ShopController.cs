@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using LitJson;
 using System.IO;
 using UniRx;
-using Notifications;
 
 
 /// <summary>

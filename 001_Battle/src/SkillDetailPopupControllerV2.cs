@@ -5,9 +5,7 @@ using UnityEngine.UI;
 using UniRx;
 
 using UnitDetail;
-using Coffee.UIExtensions;
 
-using Monaca;
 
 /// <summary>
 /// Help popup that lists special effects in one scroll area and attack types, elements, debuffs and

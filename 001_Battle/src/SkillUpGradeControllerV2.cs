@@ -6,8 +6,6 @@ using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
 using System.Text;
-using SimpleJson;
-using ZalviNix;
 using Battle;
 
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Battle;
-using GraphAPI;
 
 /// <summary>
 /// SkillUpGradeDataV3 : 非アニメーションで動作するスキル強化ソースコード

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UniRx;
-using ZalviNix;
 
 /// <summary>
 /// Compares a skill's current rank effects with the next rank and shows the runes the next rank

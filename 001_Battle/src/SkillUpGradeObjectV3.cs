@@ -1,12 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SkillTreeEnums;
 using UnityEngine.UI;
-using static GachaSkillTest.UpDownUtils;
-using MasterData_UserData_ForSaving.User.BinaryData;
-using MasterData.User.BinaryData;
-using MasterData.User.BinaryData.Extension.Game;
-using MasterData.User.BinaryData.Extension.Player;
 using UnityEngine.SceneManagement;
 
 /// <summary>

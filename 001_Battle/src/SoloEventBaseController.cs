@@ -8,7 +8,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
-using Cute;
 using Solo;
 
 /**

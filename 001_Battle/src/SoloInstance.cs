@@ -3,15 +3,10 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.Events;
-using UnityModule;
 using DG.Tweening;
 using System.Linq;
-using PartyQuest;
-using MasterData;
-using ZalviNix;
 using System;
 using Solo;
-using RUNE;
 using UniRx;
 
 // 実体生成用

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Improbable.Restricted;
 using Solo;
-using Solo.MOC;
 
 /// <summary>
 /// A map button that registers with ctrlButton as an event, an exp, or a facility button, checked

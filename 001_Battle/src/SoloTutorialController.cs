@@ -1,5 +1,4 @@
 using UnityEngine;
-using Improbable.Restricted;
 
 public class SoloTutorialController : Singleton<SoloTutorialController>
 {

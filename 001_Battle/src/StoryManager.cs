@@ -1,5 +1,4 @@
 using UnityEngine;
-using Master;
 
 /// <summary>
 /// Instantiates the GameManager before starting the scene transition animation, since the animation

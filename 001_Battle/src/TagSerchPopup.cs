@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 using UniRx;
-using ZalviNix.Extensions;
 
 /// <summary>
 /// Popup that lists every group tag as a toggle and, on search, passes the ids of the checked tags

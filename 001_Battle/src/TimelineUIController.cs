@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
-using ZalviNix.Extensions;
 
 /// <summary>
 /// Timeline feed. It shows at most timeLineDataMax entries from ChatDataBase.timeLineData, keyed by

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.Events;
 using UniRx;
-using Bridavo;
 using System.Linq;
 
 public class TogglePopup : MonoBehaviourCustom

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using ZalviNix.Extensions;
 
 // 共通で使っている関数を管理しています
 public class UIControllerBase : MonoBehaviourCustom

@@ -3,13 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
-using GeneralTable;
 using Unit;
-using GachaProbability;
-using WeaponStatus;
 using UniRx;
 using UnityEngine.Events;
-using ZalviNix;
 
 public class UnitAwakeMainController : MonoBehaviourCustom
 {

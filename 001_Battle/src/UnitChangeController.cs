@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnitDetail;
-using UnitPartymember;
 using UnityEngine.SceneManagement;
 
 using UniRx;

@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using Battle;
 using UnityEngine.UI;
 using System.Linq;
-using DALVELIA.Battle;
 
 /// <summary>
 /// Singleton that holds the unit shown on the detail screen, its equipment and flags, plus the

@@ -8,8 +8,6 @@ using BestHTTP;
 using LitJson;
 using UniRx;
 using UniRx.Triggers;
-using SFDParseMaster;
-using Devise;
 
 /// <summary>
 /// ユニット詳細シーンのメインコントローラー

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using ZalviNix.Extensions;
 
 /// <summary>
 /// Profile panel for a player's featured unit, showing name, level, stats, awakening, icons and a

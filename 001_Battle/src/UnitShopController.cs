@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UniRx;
-using Extensions;
 
 /// <summary>
 /// Shop screen with a character tab and a skin tab; row objects are pooled in instanceList and

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Extensions;
 
 /// <summary>
 /// Holds one row layout per category and shows only the one matching the model's category.

@@ -4,14 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 
-using Effect;
-using Story;
-using CreateMenu;
-using GACHA;
 
 using UnitV2;
 
-using ModuleWindow;
 
 public class UnitV2Manager : Singleton<UnitV2Manager>
 {

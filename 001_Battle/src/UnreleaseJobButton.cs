@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using System;
-using GMSystem;
 
 /// <summary>
 /// Job button used when unlocking a gift slot; it shows that job's points and decides whether the

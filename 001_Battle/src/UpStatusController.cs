@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using GMSystem;
-using Network;
 
 /// <summary>
 /// Popup that totals the stat bonuses of every unlocked gift for each job and lists them under that

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using LitJson;
 using UniRx;
-using ZalviNix;
 
 /// <summary>
 /// 

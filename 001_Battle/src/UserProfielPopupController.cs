@@ -11,6 +11,7 @@ using LitJson;
 using BattleLobby;
 using GuildChat;
 using Guild;
+using GuildData = Guild.GuildData;
 
 /// <summary>
 /// プロフィールウインドウ総合コントロール

@@ -1,12 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using XUI;
 using UnityEngine.UI;
 
 using UniRx;
-using XExtension;
-using XUtil;
 
 /// <summary>
 /// Filter popup for the unit list. The toggle states are snapshotted on every enable so that a

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using XUtil;
-using XUI.UserInfo;
-using XUI;
 
 using UnityEngine.UI;
 

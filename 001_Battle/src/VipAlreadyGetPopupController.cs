@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using LitJson;
-using Calvobex.App.Data.Size;
 using UniRx;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.UI;
 using System;
 using LitJson;
-using Calvobex.App.Data.Size;
 using UniRx;
 
 /// <summary>

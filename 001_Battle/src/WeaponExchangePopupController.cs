@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
-using DarkTonic.MasterAudio;
-using ZalviNix;
 using UniRx;
 
 public class WeaponExchangePopupController : MonoBehaviour {

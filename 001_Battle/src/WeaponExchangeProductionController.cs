@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using CodeStage.AntiCheat.Detectors;
-using DarkTonic.MasterAudio;
 using UnityEngine;
 using UnityEngine.UI;
-using ZalviNix;
 using UniRx;
 
 public class WeaponExchangeProductionController : MonoBehaviour {

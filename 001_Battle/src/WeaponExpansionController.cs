@@ -1,6 +1,5 @@
 using System;
 using UnityEngine.UI;
-using ZalviNix;
 using UniRx;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using ZalviNix;
 using UniRx;
-using DarkTonic.MasterAudio;
 using UnityEngine.UI;
 
 public class WeaponIconController : MonoBehaviour {

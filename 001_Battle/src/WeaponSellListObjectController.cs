@@ -2,8 +2,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Scm.Common.GameParameter;
-using Scm.Common.MasterData;
 
 public class WeaponSellListObjectController : WeaponListObjectController
 {

@@ -497,6 +497,13 @@ public static class ZalviNixExtensions
     {
         return Convert.ToSingle(self.ToString());
     }
+    /// <summary>
+    /// LitJsonDataがオブジェクトで指定キーを持つか
+    /// </summary>
+    public static bool KeyExists(this LitJson.JsonData self, string key)
+    {
+        return self != null && self.IsObject && self.ContainsKey(key);
+    }
 
     /// <summary>
     /// WWWクラスを別スレッドで非同期破棄

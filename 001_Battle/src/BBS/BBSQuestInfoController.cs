@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UI.Common;
 using UniRx;
-using Coffee.UIEffects;
 
 namespace BBS
 {

@@ -1,5 +1,3 @@
-using Cysharp.Text;
-using Language.Lua;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +8,6 @@ using UnityEngine.UI;
 using UniRx;
 using System;
 using DG.Tweening;
-using MessagePack;
 
 namespace BBS
 {

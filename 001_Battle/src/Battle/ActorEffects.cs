@@ -1,5 +1,4 @@
 using Battle;
-using BattleFlowV2;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.Detectors;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Enemy;
-using Partner;
 using UnityEngine;
 
 namespace Battle

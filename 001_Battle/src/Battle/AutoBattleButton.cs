@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using Common.Service;
 
 namespace Battle
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Ixvetor.Util;
 using System.Collections.Generic;
 
 namespace Battle

@@ -1,10 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Effekseer;
-using Judge;
-using ZalviNix;
-using GameEvent;
 
 namespace Battle
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
-using Judge;
 
 namespace Battle
 {

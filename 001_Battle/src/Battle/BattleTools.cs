@@ -1,9 +1,6 @@
-using Cards2;
 using UnityEngine;
 using UnityEngine.UI;
-using ZalviNix.UI;
 using DG.Tweening;
-using ZalviNix.StringUtility;
 
 namespace Battle
 {

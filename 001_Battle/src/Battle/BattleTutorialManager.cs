@@ -5,9 +5,6 @@ using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine.UI;
 
-using GameParameter;
-using BattleParameter;
-using BattleParameter.ActorState;
 
 namespace Battle
 {

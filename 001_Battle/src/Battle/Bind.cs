@@ -1,6 +1,4 @@
 using UnityEngine;
-using Judge;
-using ZalviNix;
 
 namespace Battle
 {

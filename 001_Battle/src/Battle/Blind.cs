@@ -1,9 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using ZalviNix;
-using Effekseer;
-using Judge;
 
 namespace Battle
 {

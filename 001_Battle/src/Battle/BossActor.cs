@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using Monster.Input;
 using UnityEngine;
 
 namespace Battle

@@ -2,8 +2,6 @@ using UnityEngine;
 
 namespace Battle
 {
-    using Effect;
-    using ZalviNix;
 
     /// <summary>
     /// 遠隔武器の弾丸の衝突を処理するクラス。

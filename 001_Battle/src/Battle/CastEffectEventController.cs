@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ZalviNix;
 using UnityEngine;
 using System.Collections;
 

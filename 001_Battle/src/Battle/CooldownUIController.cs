@@ -2,11 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Monster;
-using GameData;
 using Message;
-using CruiserUDP;
-using Utage;
 
 namespace Battle
 {

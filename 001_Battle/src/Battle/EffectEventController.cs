@@ -1,4 +1,3 @@
-using ZalviNix;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Message;
-using GameData;
-using CruiserUDP;
 
 namespace Battle
 {

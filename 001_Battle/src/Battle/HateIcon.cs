@@ -1,8 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using GameData;
-using Monster;
-using CruiserUDP;
 
 namespace Battle
 {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Constant;
-using Evolve;
 
 namespace Battle
 {

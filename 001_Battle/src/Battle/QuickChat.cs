@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Constant;
 using Photon;
 using UniRx;
 using CriWare;

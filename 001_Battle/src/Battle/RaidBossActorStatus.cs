@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
 using LitJson;
-using Constant;
 
 namespace Battle
 {

@@ -1,5 +1,4 @@
 using System.IO;
-using SRPG;
 
 namespace Battle
 {

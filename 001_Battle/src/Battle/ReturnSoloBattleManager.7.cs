@@ -1,4 +1,3 @@
-using RoomDataNameSpace;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Constant;
-using Info;
 using UnityEngine;
 
 namespace Battle

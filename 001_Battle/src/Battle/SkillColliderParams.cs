@@ -1,6 +1,3 @@
-using Judge;
-using ZalviNix;
-using GameEvent;
 using UnityEngine;
 
 namespace Battle

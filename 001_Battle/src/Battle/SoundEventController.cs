@@ -1,4 +1,3 @@
-using ZalviNix;
 using UnityEngine;
 
 namespace Battle

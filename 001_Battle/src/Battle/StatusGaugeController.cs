@@ -1,4 +1,3 @@
-using RubyMasterUtility;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using BattleLobby.DataModel;
 using UnityEngine;
 
 namespace BattleLobby

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ZalviNix;
-using MIROVIA.Json;
 using System;
 
 namespace BattleLobby

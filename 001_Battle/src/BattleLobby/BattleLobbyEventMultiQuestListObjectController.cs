@@ -1,5 +1,4 @@
 using UnityEngine;
-using MaterialUI;
 using System;
 using System.Collections.Generic;
 using UnityEngine.UI;

@@ -3,15 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
-using GameDataEnum;
-using CommonMigrationEnum;
-using CommonPopup.Battle;
-using MultiMigrationEnum;
 using ExitGames.Client.Photon;
 
 namespace BattleLobby
 {
-	public class BattleLobbyManager : PhotonSingleton<BattleLobbyManager>
+	public partial class BattleLobbyManager : PhotonSingleton<BattleLobbyManager>
 	{
 		/// <summary>
 		/// ロビー画面から他の画面へ遷移したかどうかのフラグ

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Transcendence;
 using UniRx;
-using TranscendenceConst;
 
 namespace BattleLobby
 {

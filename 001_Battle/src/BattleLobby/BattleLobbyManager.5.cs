@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UniRx;
-using MasterDataTable;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -1,17 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BattlePerformance;
 using CriWare;
 using ExitGames.Client.Photon;
-using GeneralUI;
-using MasterData;
-using MultiMaintenance;
-using ZalviNix.Monobit;
-using ZalviNix.Popup;
-using PunExt;
-using Scripts.Sound;
-using TutorialConnection;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
@@ -33,19 +24,11 @@ namespace BattleLobby
 
 		public bool IsReady;
 
-		public bool IsLeave;
-
 		public bool InRoom;
-
-		public bool IsDisconnect;
 
 		public bool IsNotConnected;
 
-		public bool IsKick;
-
 		public bool IsBattleStart;
-
-		public bool IsLastBattleStart;
 
 		public bool waitStart;
 
@@ -54,8 +37,6 @@ namespace BattleLobby
 		public long unit_unique_id;
 
 		public SendInfomationType nowInfometionType;
-
-		private LobbyString lobbyStr;
 
 		public bool isMovePlayer;
 
@@ -107,8 +88,6 @@ namespace BattleLobby
 
 		private bool isUnitListLoad;
 
-		public bool isUnitListInstance;
-
 		public bool isUnitDetailInstance;
 
 		/// <summary>
@@ -151,12 +130,6 @@ namespace BattleLobby
 		public GameObject UnitListCanvasPre;
 
 		public GameObject UnitListCameraPre;
-
-		private GameObject UnitListCanvas;
-
-		public GameObject UnitListCamera;
-
-		private GameObject UnitListBgCanvas;
 
 		private IEnumerator Start()
 		{

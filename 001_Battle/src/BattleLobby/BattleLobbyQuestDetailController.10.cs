@@ -4,9 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;
 using System.Collections;
-using Libs;
 using DG.Tweening;
-using GameDataManager;
+using static GameDataManager;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace BattleLobby

@@ -4,7 +4,6 @@ using System;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
-using Radical;
 
 namespace BattleLobby{
 public partial class BattleLobbyQuestDetailController : MonoBehaviour {

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using Photon;
 using ExitGames.Client.Photon;
 using UniRx;
-using ZalviNix;
-using FormulaBase;
 
 
 namespace BattleLobby

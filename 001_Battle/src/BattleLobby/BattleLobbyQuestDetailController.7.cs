@@ -1,4 +1,4 @@
-using GameDataManager;
+using static GameDataManager;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -7,7 +7,7 @@ using System;
 
 namespace BattleLobby
 {
-    public class BattleLobbyQuestDetailController : MonoBehaviour
+    public partial class BattleLobbyQuestDetailController : MonoBehaviour
     {
         /// <summary>
         /// Fills every field of the detail panel for one event multiplayer quest. The row is looked

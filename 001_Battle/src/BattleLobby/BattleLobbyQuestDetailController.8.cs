@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Att;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;

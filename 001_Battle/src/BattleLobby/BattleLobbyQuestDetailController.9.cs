@@ -9,20 +9,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using UniRx;
-using Cute;
-using ZalviNix;
-using SnsSDK.Facebook;
-using UnityDefine;
 using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
-using MasterData;
-using GameMaster;
 using BestHTTP.SignalR.Hubs;
 using PhotonHashTable = ExitGames.Client.Photon.Hashtable;
-using Utility.Extensions;
 using UnityEngineOld = UnityEngine;
 
-using ZalviNix.Tasks;
 
 namespace BattleLobby
 {

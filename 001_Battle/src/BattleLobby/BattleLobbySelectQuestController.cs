@@ -1,12 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using BaseModel;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using GameStates;
 using UniRx.Triggers;
 using UniRx;
 using DG.Tweening;

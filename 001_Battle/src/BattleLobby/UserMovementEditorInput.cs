@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Assets.Common;
 
 namespace BattleLobby {
 	public class UserMovementEditorInput : MonoBehaviour, IDragHandler, IPointerDownHandler, IPointerUpHandler {

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UniRx;
-using ZalviNix.StringExtension;
 using System.Linq;
 
 namespace BattleTower

@@ -1,4 +1,3 @@
-using BestHTTP.Cookies;
 using BestHTTP.Extensions;
 using BestHTTP.Forms;
 using BestHTTP.Logger;

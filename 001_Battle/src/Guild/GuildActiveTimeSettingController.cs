@@ -2,7 +2,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using Modal;
 using UniRx;
 
 namespace Guild

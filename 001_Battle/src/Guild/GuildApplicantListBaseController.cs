@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using System;
-using Modal;
 
 namespace Guild
 {

@@ -6,8 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using DG.Tweening;
 using DG.Tweening.Core;
-using AppConst;
-using AppConst.Scene;
 using UniRx;
 
 

@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using System.Linq.Expressions;
 using DG.Tweening;
 using DG.Tweening.Core;
-using AppConst;
-using AppConst.Scene;
 using UniRx;
 
 namespace Guild

@@ -2,9 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using UniRx;
-using TD.UI;
-using TD.Data;
-using App.Message;
 
 namespace Guild
 {

@@ -4,13 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using System;
-using Connect;
-using LWUtility;
-using MultiBattle;
-using MultiCommon;
-using PhotonApiBridge;
-using ZalviNix;
-using DropHelper;
 
 namespace Guild
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Message;
 using UnityEngine.UI;
-using Boomlagoon.JSON;
 using System.Collections.Generic;
 using UniRx;
 using ObscuredTypes;

@@ -1,5 +1,4 @@
 using LitJson;
-using NCMB;
 using System.Collections;
 using System.Collections.Generic;
 using UniRx;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using HTTP;
-using Utage;
 using UnityEngine.UI;
 
 namespace Guild

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Constants;
-using DorreTo.ScrollView;
 using UnityEngine.UI;
 using UnityEngine.Events;
 

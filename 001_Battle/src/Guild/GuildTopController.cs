@@ -3,7 +3,6 @@ namespace Guild
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
-	using Event;
 	using UniRx;
 	using UnityEngine;
 	using UnityEngine.UI;
