@@ -176,7 +176,7 @@ public class ChatPhotonContorller : MonoBehaviourCustom
     {
         PhotonNetwork.playerName = Singleton<UserDataController>.Instance.UserName;
 
-        GameDataManager.Unit unit;
+        UserUnitData unit;
         if (id == 0)
         {
             PhotonNetwork.SetPlayerCustomProperties(Singleton<MultiPropertyManager>.Instance.SetPlayerHash());

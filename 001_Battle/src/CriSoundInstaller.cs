@@ -940,7 +940,7 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
     /// ギミックSEをバインド
     /// </summary>
     /// <returns></returns>
-    public IEnumerator BindGimmickSE(UniRx.IObserver<CriBindQueue.Response> observer)
+    public IEnumerator BindGimmickSE(System.IObserver<CriBindQueue.Response> observer)
     {
         string fileName = Singleton<GameDataManager>.Instance.GetPersistentDataPath() + "/Sound/" + "GimmickEffectSE";
 

@@ -128,7 +128,7 @@ public class CriSoundManager : Singleton<CriSoundManager>
         // The registration, ACF and default sheets must be in place before any cue can play. The
         // title sheet is added by a coroutine, so it is not loaded on the first frame.
         CriSoundLoader.Instance.InitRegister();
-        var folderPath = CriWare.streamingAssetsPath;
+        var folderPath = CriWare.Common.streamingAssetsPath;
         // On Android, streamingAssetsPath is used with no separator added before "Sound/". Other
         // platforms add "/" first.
         folderPath += Application.platform == RuntimePlatform.Android ? string.Empty : "/";

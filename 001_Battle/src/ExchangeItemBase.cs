@@ -26,7 +26,7 @@ public class ExchangeItemBase : MonoBehaviourCustom {
 		tdata = _tdata;
 		ctrlPopup = _ctrlPopup;
 
-		ticketNameText.text = AssetString.GetAssetName ((Master.ASSET_TYPE)tdata.item1Type, tdata.item1Id, 1, false);
+		ticketNameText.text = AssetString.GetAssetName ((ASSET_TYPE)tdata.item1Type, tdata.item1Id, 1, false);
 
 		priceText.text = "x" + tdata.price.ToString ();
 		numText.text = "x" + tdata.item1Value;

@@ -1068,7 +1068,7 @@ public class FriendChatUIController : MonoBehaviour
 		.AddTo(buttonDisposableList, this);
 	}
 
-	UniRx.IObservable<Unit> sendGuildInviteMessage()
+	System.IObservable<Unit> sendGuildInviteMessage()
 	{
 		return Observable.Create<Unit>(_ =>
 		{

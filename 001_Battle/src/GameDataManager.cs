@@ -6,7 +6,7 @@ using System.Security.Cryptography;
 using System.Collections.Generic;
 using LitJson;
 
-public class GameDataManager : Singleton<GameDataManager>
+public partial class GameDataManager : Singleton<GameDataManager>
 {
 	private const string dorbetorPath = "combo20151102";
 	private const string developmentServerPath = "http://203.0.113.10/combo/web/";

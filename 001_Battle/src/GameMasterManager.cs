@@ -1682,7 +1682,7 @@ public class GameMasterManager : Singleton<GameMasterManager>
     /// JSONテキストの変換
     /// </summary>
     /// <param name="_masterName">マスター名</param>
-    public void ConvertDictionary(string _masterName, string _jsonText, string decrypt, bool isSave, UniRx.IObserver<string> observer = null)
+    public void ConvertDictionary(string _masterName, string _jsonText, string decrypt, bool isSave, System.IObserver<string> observer = null)
     {
         // Stays empty unless parsing fails, and that choice decides Loaded versus Error below.
         string flash = string.Empty;

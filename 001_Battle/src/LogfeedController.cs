@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using BestHTTP.SocketIO;
 using BestHTTP.SocketIO.Events;
-using BestHTTPLitJson;
+using LitJson;
 
 /// <summary>
 /// Handles the log-feed side of the chat socket: initial sync on connect, incremental

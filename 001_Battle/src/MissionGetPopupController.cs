@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.Rendering;
 using UniRx;
 using UniRx.Triggers;
-using Message;
 using System.Linq;
 using Object = UnityEngine.Object;
 using Guild;

@@ -1,6 +1,5 @@
 using System.Net.NetworkInformation;
 
-using ExitGames.Client.Photon.LoadBalancing;
 
 using ExitGames.Client.Photon;
 using Photon;

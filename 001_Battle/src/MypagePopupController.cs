@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using UniRx;
-using WebMediator;
+using static WebMediator;
 using System;
 using System.Collections.Generic;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public static class SceneNameExt
 {
-	public static string GetSceneName( SCENE_NAME scene )
+	public static string GetSceneName( this SCENE_NAME scene )
 	{
 		return scene.ToString();
 	}

@@ -84,7 +84,7 @@ public class SearchRoomGuildRaidListObjectController : MonoBehaviour
 		UIAssetLoadController uIAssetLoadController = BossIconImage[0].GetComponent<UIAssetLoadController>();
 		string text = "/Image/icon/Monster/mm";
 		// The icon path uses the base monster's id, not the boss id itself.
-		MonsterMasterDataModel monsterMasterDataModel = CacheManager.MonsterMasterData[data.boss01_id.ToString()];
+		MonsterDataModel monsterMasterDataModel = CacheManager.MonsterMasterData[data.boss01_id.ToString()];
 		uIAssetLoadController.Load(text + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[monsterMasterDataModel.base_id.ToString()].id) + "_tex", false, true);
 		// A boss02_id of 0 means a single-boss quest, so the second icon stays in whatever state
 		// the prefab gives it.
@@ -93,7 +93,7 @@ public class SearchRoomGuildRaidListObjectController : MonoBehaviour
 			BossIconImage[1].gameObject.SetActive(true);
 			UIAssetLoadController uIAssetLoadController2 = BossIconImage[1].GetComponent<UIAssetLoadController>();
 			string text2 = "/Image/icon/Monster/mm";
-			MonsterMasterDataModel monsterMasterDataModel2 = CacheManager.MonsterMasterData[data.boss02_id.ToString()];
+			MonsterDataModel monsterMasterDataModel2 = CacheManager.MonsterMasterData[data.boss02_id.ToString()];
 			uIAssetLoadController2.Load(text2 + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[monsterMasterDataModel2.base_id.ToString()].id) + "_tex", false, true);
 		}
 		List<int> data2 = Singleton<GameDataManager>.Instance.userGuildRaidMissionData.GetData(data.id);

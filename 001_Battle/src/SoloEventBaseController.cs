@@ -206,7 +206,7 @@ public class SoloEventBaseController : MonoBehaviour {
 
 				// The balloon count is refreshed every frame, so it follows mission progress
 				// without any explicit notification.
-				int num = Singleton<Cute.GameDataManager>.Instance.missionData.GetEventMissionBalloonNum (0, eventID);
+				int num = Singleton<GameDataManager>.Instance.missionData.GetEventMissionBalloonNum (0, eventID);
 				if (num > 0) {
 					MissionBalloon.SetActive (true);
 					MissionBalloonNumText.text = num.ToString ();

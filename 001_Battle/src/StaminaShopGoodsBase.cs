@@ -79,7 +79,7 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 	//1回コメントが通過したら次動かすまでの時間調整
 	private int frame;
 
-	public void Init( ItemShopGoods _goodsData, StaminaShopPopupController _ctrlShopPopup)
+	public virtual void Init( ItemShopGoods _goodsData, StaminaShopPopupController _ctrlShopPopup)
 	{
 		goodsData = _goodsData;
 		ctrlShopPopup = _ctrlShopPopup;
@@ -161,7 +161,7 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 		}
 	}
 
-	private void SetText()
+	protected virtual void SetText()
 	{
 		itemNameText.text = goodsData.itemName;
 		itemNumText.text = goodsData.price.ToString();
@@ -195,7 +195,7 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 		}
 	}
 
-	private void CtrlButton()
+	protected virtual void CtrlButton()
 	{
 		//buygoods
 		CtrlBuyButton();

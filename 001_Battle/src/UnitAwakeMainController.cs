@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
-using Unit;
 using UniRx;
 using UnityEngine.Events;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Unit;
-using Unit.Jewel;
 using Battle;
 using Solo;
 using UniRx;

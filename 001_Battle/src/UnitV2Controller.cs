@@ -6,6 +6,7 @@ using System.Collections;
 using UniRx;
 using Battle;
 using UnitV2;
+using ExtentionType = UnitV2Controller.ExtensionsType;
 
 public class UnitV2Controller : Singleton<UnitV2Controller>
 {

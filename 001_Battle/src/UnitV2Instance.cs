@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using ExtentionType = UnitV2Controller.ExtensionsType;
 
 /// <summary>
 /// Creates and tears down the screen's panels and popups, recording most of them in UnitV2Object so

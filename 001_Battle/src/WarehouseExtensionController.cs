@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using ExtentionType = UnitV2Controller.ExtensionsType;
 
 /// <summary>
 /// Storage extension popup. Init must be called once per popup, because each call adds another

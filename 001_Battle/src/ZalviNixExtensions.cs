@@ -506,6 +506,28 @@ public static class ZalviNixExtensions
     }
 
     /// <summary>
+    /// LitJsonDataがオブジェクトなら辞書で返す（オブジェクトでなければnull）
+    /// </summary>
+    public static IDictionary<string, LitJson.JsonData> GetDictionary(this LitJson.JsonData self)
+    {
+        if (self == null || !self.IsObject) return null;
+        var dic = new Dictionary<string, LitJson.JsonData>();
+        foreach (var key in self.Keys) dic[key] = self[key];
+        return dic;
+    }
+
+    /// <summary>
+    /// LitJsonDataが配列ならリストで返す（配列でなければnull）
+    /// </summary>
+    public static IList<LitJson.JsonData> GetList(this LitJson.JsonData self)
+    {
+        if (self == null || !self.IsArray) return null;
+        var list = new List<LitJson.JsonData>();
+        for (int i = 0; i < self.Count; i++) list.Add(self[i]);
+        return list;
+    }
+
+    /// <summary>
     /// WWWクラスを別スレッドで非同期破棄
     /// </summary>
     /// <param name="www">破棄するWWW</param>

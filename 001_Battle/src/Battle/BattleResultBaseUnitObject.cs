@@ -105,7 +105,7 @@ namespace Battle
         /// </summary>
         void LoadCoroutine(int i)
         {
-            Battle.Data.UnitAssetPath UAssetPath = new Battle.Data.UnitAssetPath((int)Singleton<BattleResultDataController>.Instance.ubDataList[i].unit_id, (int)Singleton<BattleResultDataController>.Instance.ubDataList[i].skin_id);
+            UnitAssetPath UAssetPath = new UnitAssetPath((int)Singleton<BattleResultDataController>.Instance.ubDataList[i].unit_id, (int)Singleton<BattleResultDataController>.Instance.ubDataList[i].skin_id);
             UIAssetLoadController assetController = UnitImage.GetComponent<UIAssetLoadController>();
             assetController.LoadWithAlpha(GMSingleton<GameManager>.Instance.IconLoader.GetUnitUpperBodyAssetPath(UAssetPath), GMSingleton<GameManager>.Instance.IconLoader.GetAlfaUnitUpperBodyAssetPath(UAssetPath));
         }

@@ -51,7 +51,7 @@ namespace Battle
 
             // Unit base ID 114 reads the AI hit count and gets color shading; others use
             // HitCountInDefence.
-            isLightDefender = (int)((GameData.EnemyActorStatus)actor.Status).UnitBaseID == 114 ? true : false;
+            isLightDefender = (int)((EnemyActorStatus)actor.Status).UnitBaseID == 114 ? true : false;
         }
 
         void LateUpdate()

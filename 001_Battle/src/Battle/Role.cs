@@ -17,6 +17,7 @@ namespace Battle
 		HateController,
 		Leaper,
 		Buffer,
-		Healer
+		Healer,
+		ALL
 	}
 }

@@ -314,7 +314,7 @@ public class BattleLobbyUserUnitUIController : MonoBehaviour
         // screen is 568.
         characterScrPosision = new Vector2(characterScrPosision.x * Screen.width, characterScrPosision.y * Screen.height);
         PlayerName.transform.localPosition = Singleton<BattleLobbyDataManager>.Instance.GetObjectlocalPosition(PlayerName.transform.parent.GetComponent<RectTransform>(), characterScrPosision, Singleton<BattleLobbyObject>.Instance.UnitUICamera);
-        PlayerName.transform.localPosition += new Vector3(0, getYposition(200 * target.GetComponent<AllyActor>().UnitSize), 0);
+        PlayerName.transform.localPosition += new Vector3(0, getYposition(200 * target.GetComponent<Battle.AllyActor>().UnitSize), 0);
     }
     #endregion
 

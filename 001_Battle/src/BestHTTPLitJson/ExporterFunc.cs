@@ -1,3 +1,5 @@
+using LitJson;
+
 namespace BestHTTPLitJson
 {
 	internal delegate void ExporterFunc(object obj, JsonWriter writer);

@@ -1,3 +1,5 @@
+using LitJson;
+
 namespace BestHTTPLitJson
 {
 	public delegate IJsonWrapper WrapperFactory();

@@ -1,9 +1,7 @@
 using UnityEngine;
-using Message;
 using UnityEngine.UI;
 using UniRx;
 using System.Collections.Generic;
-using ObscuredTypes;
 
 namespace Guild
 {

@@ -1,7 +1,5 @@
 using UnityEngine;
-using Message;
 using UnityEngine.UI;
-using ObscuredTypes;
 using UniRx;
 
 namespace Guild

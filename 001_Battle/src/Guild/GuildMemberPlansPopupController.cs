@@ -1,10 +1,8 @@
 using UnityEngine;
 using System.Collections;
-using Message;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UniRx;
-using ObscuredTypes;
 
 namespace Guild
 {

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Triggers;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

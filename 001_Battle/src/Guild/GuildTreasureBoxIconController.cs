@@ -1,4 +1,3 @@
-using Triggers;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -210,7 +210,7 @@ namespace GuildChat{
 	public class GuildMemberChatData : FriendData
 	{
 		public bool isInGuildFlg;
-		public GuildRole role;
+		public MEMBER_ROLE role;
 
 		/// <summary>
 		/// Push is on unless the server or the friend list says otherwise.
@@ -259,7 +259,7 @@ namespace GuildChat{
 			}
 
 			if(dic.ContainsKey("role")){
-				info.role = (GuildRole)Convert.ToInt32(dic["role"].ToString());
+				info.role = (MEMBER_ROLE)Convert.ToInt32(dic["role"].ToString());
 			}
 
 			if(dic.ContainsKey("created_time")){

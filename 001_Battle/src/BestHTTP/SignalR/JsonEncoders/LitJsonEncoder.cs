@@ -11,18 +11,18 @@ namespace BestHTTP.SignalR.JsonEncoders
 
         public string Encode(object obj)
         {
-            var writer = new BestHTTPLitJson.JsonWriter();
-            BestHTTPLitJson.JsonMapper.ToJson(obj, writer);
+            var writer = new LitJson.JsonWriter();
+            LitJson.JsonMapper.ToJson(obj, writer);
             return writer.ToString();
         }
 
         public IDictionary<string, object> DecodeMessage(string json)
         {
-            BestHTTPLitJson.JsonReader reader = new BestHTTPLitJson.JsonReader(json);
+            LitJson.JsonReader reader = new LitJson.JsonReader(json);
 
             // The text must be a JSON object at top level, because it is mapped onto a dictionary
             // keyed by string; each call uses a fresh reader.
-            return BestHTTPLitJson.JsonMapper.ToObject<Dictionary<string, object>>(reader);
+            return LitJson.JsonMapper.ToObject<Dictionary<string, object>>(reader);
         }
     }
 }

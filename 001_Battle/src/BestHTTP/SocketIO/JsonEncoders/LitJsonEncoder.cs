@@ -11,10 +11,10 @@ namespace BestHTTP.SocketIO.JsonEncoders
 
         public List<object> Decode(string json)
         {
-            var reader = new BestHTTPLitJson.JsonReader(json);
+            var reader = new LitJson.JsonReader(json);
 
             // The text must be a JSON array at top level; elements keep their order in the list.
-            return BestHTTPLitJson.JsonMapper.ToObject<List<object>>(reader);
+            return LitJson.JsonMapper.ToObject<List<object>>(reader);
         }
 
         /// <summary>
@@ -22,8 +22,8 @@ namespace BestHTTP.SocketIO.JsonEncoders
         /// </summary>
         public string Encode(List<object> obj)
         {
-            var writer = new BestHTTPLitJson.JsonWriter();
-            BestHTTPLitJson.JsonMapper.ToJson(obj, writer);
+            var writer = new LitJson.JsonWriter();
+            LitJson.JsonMapper.ToJson(obj, writer);
 
             return writer.ToString();
         }

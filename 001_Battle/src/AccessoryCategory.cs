@@ -1,0 +1,5 @@
+public enum AccessoryCategory
+{
+	Ring = 1,
+	Talisman
+}

@@ -1,0 +1,20 @@
+public enum AccessoryJob
+{
+	All,
+	LightWarrior,
+	Swordman,
+	Thief,
+	HeavyWarrior,
+	Berserker,
+	Warrior,
+	Shield,
+	Tanker,
+	Shielder,
+	Ranged,
+	Archer,
+	Ranger,
+	Magicians,
+	Magician,
+	Healer,
+	Comon
+}

@@ -1,0 +1,4 @@
+public enum AnimPhase
+{
+	Pickup
+}

@@ -1,0 +1,7 @@
+public enum AtkElement
+{
+	Slash,
+	Smash,
+	Shot,
+	Magic
+}

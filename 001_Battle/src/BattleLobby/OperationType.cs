@@ -1,0 +1,6 @@
+namespace BattleLobby
+{
+	public enum OperationType
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace BattleTower
+{
+	public class TowerInfiniteScroll : InfiniteScroll
+	{
+	}
+}

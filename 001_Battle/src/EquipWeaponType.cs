@@ -1,0 +1,5 @@
+public enum EquipWeaponType
+{
+	MAIN_WEAPON = 1,
+	SUB_WEAPON
+}

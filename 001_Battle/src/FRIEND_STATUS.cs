@@ -1,0 +1,9 @@
+public enum FRIEND_STATUS
+{
+	OffLine,
+	OnLine,
+	InBattle,
+	Training,
+	Offline = OffLine,
+	NonOnline = OffLine
+}

@@ -1,0 +1,37 @@
+using System;
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FriendListBase : ChatUIBase
+{
+	[SerializeField]
+	RawImage iconImg;
+	[SerializeField]
+	Text nameText;
+	[SerializeField]
+	Text mrText;
+	[SerializeField]
+	Text statusText;
+	[SerializeField]
+	GameObject selectedObj;
+	[SerializeField]
+	Button button;
+
+	private IDisposable buttonDisposable;
+
+	public void InitBattleMenberInvite(bool isSelected, FriendData data, Action<FriendData, GameObject> buttonAction)
+	{
+		SetUserIconImage(iconImg, data.iconId);
+		nameText.text = data.userName;
+		if (mrText != null) mrText.text = data.multiRank;
+		if (statusText != null)
+		{
+			statusText.text = data.status.ToString();
+			statusText.color = ChatStatusColor.colors[Mathf.Clamp((int)data.status, 0, ChatStatusColor.colors.Length - 1)];
+		}
+		if (selectedObj != null) selectedObj.SetActive(isSelected);
+		if (buttonDisposable != null) buttonDisposable.Dispose();
+		buttonDisposable = button.OnClickAsObservable().Subscribe(_ => buttonAction(data, gameObject)).AddTo(this);
+	}
+}

@@ -1,0 +1,5 @@
+public enum GachaCategory
+{
+	Scout,
+	Weapon
+}

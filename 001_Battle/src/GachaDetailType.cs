@@ -1,0 +1,9 @@
+public enum GachaDetailType
+{
+	One = 1,
+	Ten,
+	PayOne,
+	PayTen,
+	Step2,
+	Step4
+}

@@ -1,0 +1,10 @@
+namespace GachaItem
+{
+	public class DrawAssets
+	{
+		public int TypeID;
+		public int ID;
+		public int Count;
+		public int BoxType;
+	}
+}

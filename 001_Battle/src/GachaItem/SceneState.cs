@@ -1,0 +1,10 @@
+namespace GachaItem
+{
+	public enum SceneState
+	{
+		Loading,
+		Building,
+		Gacha,
+		Result
+	}
+}

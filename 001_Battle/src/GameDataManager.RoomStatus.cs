@@ -1,0 +1,7 @@
+public partial class GameDataManager
+{
+	public enum RoomStatus
+	{
+		Active
+	}
+}

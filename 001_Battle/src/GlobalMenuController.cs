@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GlobalMenuController : SingletonMonoBehaviour<GlobalMenuController>
+{
+	public GlobalUIObject ctrlUI;
+	public HeaderChatController ctrlChat;
+	public Button uiBackButton;
+	public GameObject BackButtonObj;
+	public GameObject HeaderBaseImage;
+
+	public void SetButtonInteractable(bool isOn)
+	{
+		SingletonMonoBehaviour<FooderController>.Instance.SetButtonInteractable(isOn);
+		SingletonMonoBehaviour<HeaderController>.Instance.SetButtonInteractable(isOn);
+		ctrlChat.SetButtonInteractable(isOn);
+		uiBackButton.interactable = isOn;
+	}
+
+	public void HeaderBaseImageOnOff(bool isOn)
+	{
+		if (HeaderBaseImage != null) HeaderBaseImage.SetActive(isOn);
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class GlobalUIObject : SingletonMonoBehaviour<GlobalUIObject>
+{
+	public Sprite[] headerSprite;
+}

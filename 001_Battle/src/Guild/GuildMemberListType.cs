@@ -1,0 +1,9 @@
+namespace Guild
+{
+	public enum GuildMemberListType
+	{
+		None,
+		Appointment,
+		Expulsion
+	}
+}

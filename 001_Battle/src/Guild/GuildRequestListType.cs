@@ -1,0 +1,9 @@
+namespace Guild
+{
+	public enum GuildRequestListType
+	{
+		Recommend,
+		Search,
+		Applying
+	}
+}

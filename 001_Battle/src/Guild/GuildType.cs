@@ -1,0 +1,12 @@
+namespace Guild
+{
+	public enum GuildType
+	{
+		Subscribe,
+		Request,
+		CancelRequest,
+		None,
+		Free = Subscribe,
+		Requesting = CancelRequest
+	}
+}

@@ -1,0 +1,9 @@
+namespace Guild
+{
+	public enum ReplyMessage
+	{
+		Join = 1,
+		Pending,
+		NotJoin
+	}
+}

@@ -1,0 +1,9 @@
+namespace GuildChat
+{
+	public enum GUILD_ROLE
+	{
+		Master = 1,
+		SubMaster,
+		Member
+	}
+}

@@ -1,0 +1,8 @@
+namespace GuildChat
+{
+	public enum LogType
+	{
+		GetUnit,
+		Facility
+	}
+}

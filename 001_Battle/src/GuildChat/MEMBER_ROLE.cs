@@ -1,0 +1,7 @@
+namespace GuildChat
+{
+	public enum MEMBER_ROLE
+	{
+		none
+	}
+}

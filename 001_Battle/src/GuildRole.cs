@@ -1,0 +1,6 @@
+public enum GuildRole
+{
+	Master = 1,
+	SubMaster,
+	Member
+}

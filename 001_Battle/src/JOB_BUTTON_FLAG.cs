@@ -1,0 +1,6 @@
+public enum JOB_BUTTON_FLAG
+{
+	NONE,
+	CAN_SELECT,
+	NOT_SELECT
+}

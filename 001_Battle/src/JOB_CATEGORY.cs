@@ -1,0 +1,4 @@
+public enum JOB_CATEGORY
+{
+	LIGHT = 1
+}

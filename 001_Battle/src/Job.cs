@@ -1,0 +1,16 @@
+public enum Job
+{
+	None,
+	Swordman,
+	Thief,
+	Warrior,
+	Berserker,
+	Tanker,
+	Shielder,
+	Archer,
+	Ranger,
+	Magician,
+	Healer,
+	Lancer,
+	RANGER = Ranger
+}

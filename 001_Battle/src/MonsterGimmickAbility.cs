@@ -1,0 +1,16 @@
+public enum MonsterGimmickAbility
+{
+	None,
+	GradeUpDebuff,
+	DamageBarrier,
+	BreakBarrier,
+	PushDisabled,
+	HitCorrectionDisabled,
+	GravityUP,
+	MinionAffordBreak,
+	Reflection,
+	Duplicate,
+	Reborn,
+	Prison,
+	RandomHate
+}

@@ -1,0 +1,9 @@
+public class OpenRecController
+{
+	public enum RecordType
+	{
+		Now,
+		Battle,
+		Gacha
+	}
+}

@@ -1,0 +1,9 @@
+namespace RankingDatabase
+{
+	public enum UserType
+	{
+		None,
+		User,
+		Npc
+	}
+}

@@ -1,0 +1,10 @@
+public enum RoomStatus
+{
+	Lobby,
+	Battle,
+	Wait,
+	MasterWait,
+	Play,
+	Result,
+	Finish
+}

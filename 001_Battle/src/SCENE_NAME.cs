@@ -1,0 +1,28 @@
+public enum SCENE_NAME
+{
+	Logo,
+	Title,
+	Mypage,
+	Loading,
+	Battle,
+	Solo,
+	MultiLoby,
+	Unit,
+	UnitV2,
+	Gacha,
+	GachaItem,
+	JobCraft,
+	Adventure,
+	BattleLobby,
+	Other,
+	Guild,
+	GuildRaid,
+	Movie,
+	Opening,
+	ReloadBattle,
+	TrialRomEndScene,
+	Empty,
+	None,
+	Invalid,
+	Unknown
+}

@@ -1,0 +1,5 @@
+public enum ScenePhase
+{
+	Top,
+	Gacha
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TimeDestroyObject : MonoBehaviour
+{
+	public void Init(float time)
+	{
+		Destroy(gameObject, time);
+	}
+}

@@ -1,0 +1,13 @@
+namespace UnitDetail
+{
+	public enum DetailState
+	{
+		DetailMain,
+		LvUp,
+		BreakLimit,
+		SkillList,
+		SkillUpGrade,
+		AccessaryAttach,
+		AbilityDetail
+	}
+}

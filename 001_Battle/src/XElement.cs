@@ -1,0 +1,9 @@
+public class XElement<T>
+{
+	public T element;
+
+	public XElement(T element)
+	{
+		this.element = element;
+	}
+}
