@@ -62,6 +62,11 @@ public class AccessoryControllerV2 : MonoBehaviour
 
 	public GameObject TutorialArtifactObj;
 
+	public enum ArrowPositionIndex
+	{
+		ARTIFACT_EQUIPMENT
+	}
+
 	public GameObject TutorialArtifactCursol;
 
 	public GameObject TutorialCursolPre;
@@ -148,7 +153,7 @@ public class AccessoryControllerV2 : MonoBehaviour
 		gameObject.transform.SetParent(base.gameObject.transform);
 		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
 		CtrlList = gameObject.GetComponent<AccessoryListControllerV2>();
-		CtrlList.AccessoryDetail.SetListMode(isSell ? AccessoryListControllerV2.AccessoryListMode.ExcludeEquipped : AccessoryListControllerV2.AccessoryListMode.Normal);
+		CtrlList.AccessoryDetail.SetListMode(isSell ? AccessoryListControllerV2.AccessoryListMode.Remove : AccessoryListControllerV2.AccessoryListMode.List);
 		CtrlList.SetAccessory(unit_id, action);
 		AcceList = gameObject;
 		// Tutorial values 2 and 3 lock the sort picker.

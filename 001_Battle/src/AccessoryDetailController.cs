@@ -70,7 +70,7 @@ public class AccessoryDetailController : MonoBehaviourCustom
     /// Favourite requests are blocked while the toggle is being refreshed and only re-enabled at
     /// the end, so SetAccessoryFavorite does not post a request.
     /// </summary>
-    public void Set(UserAccessoryData accessory, long unitEquip_id)
+    public void Set(UserAccessoryData accessory, long unitEquip_id = 0)
     {
         favoriteChangeEnabled = false;
         UnitEquip_id = unitEquip_id;

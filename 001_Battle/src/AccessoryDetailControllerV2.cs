@@ -191,7 +191,7 @@ public class AccessoryDetailControllerV2 : MonoBehaviourCustom
     }
 
     //型１アクセサリ
-    public void Set(UserAccessoryData accessory, long unitEquip_id, int type = 0, bool isList  = false)
+    public void Set(UserAccessoryData accessory, long unitEquip_id = 0, int type = 0, bool isList  = false)
     {
         //お気に入りボタンに入っているフラグを防ぐ
         favoriteChangeEnabled = false;

@@ -7,7 +7,7 @@ public static class AccessoryExtension
     /// Opens an accessory detail popup under parent; closing plays the animation, then destroys the
     /// popup.
     /// </summary>
-    public static GameObject OpenAccePop(GameObject popupPrefab, Transform parent, int acce_upgrade_id)
+    public static GameObject OpenAccePop(this GameObject popupPrefab, Transform parent, int acce_upgrade_id)
     {
         var popup = Object.Instantiate(popupPrefab);
 

@@ -1003,8 +1003,8 @@ public class AccessoryListController : MonoBehaviourCustom
 
         if (AcceHaveText) AcceHaveText.text = DataList.Count.ToString();
 
-        // The label key is "Acce_Sort" followed by the saved sort type.
-        if (CurrentSortText) CurrentSortText.text = U_Localization.Get("Acce_Sort" + AccessorySort.LoadSortDefaultType());
+        // The label is the name of the saved sort type.
+        if (CurrentSortText) CurrentSortText.text = AccessorySortV2.GetSortName(AccessorySort.LoadSortDefaultType());
     }
 
     /// <summary>

@@ -4,6 +4,7 @@ using UniRx;
 using System;
 using System.Collections.Generic;
 using Solo;
+using ITEM_CATEGORY = ItemCategory;
  
 /// <summary>
 /// One row in an item-selection popup. It drives a boost item, an experience-quest ticket, or the

@@ -332,7 +332,7 @@ public class AdventureChangeController : MonoBehaviourCustom {
 				if(iEffectId != -1) {
 					ctrlAnim.CurrentTrapId = iEffectId;
 					if(ctrlAnim.isTrapThrow) {
-						ctrlAnim.CurrentJobSkillEffect = Singleton<AdventureController>.Instance.ctrlInstance.InstanceEffect(Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.TRAP][iEffectId.ToString()], trans, Vector3.zero, iDir);
+						ctrlAnim.CurrentJobSkillEffect = Singleton<AdventureController>.Instance.ctrlInstance.InstanceEffect(Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.TRAP_EFFECT][iEffectId.ToString()], trans, Vector3.zero, iDir);
 						// The thrown trap effect is created far off screen with all children
 						// disabled, so nothing shows until the animation itself moves and enables
 						// it.
@@ -643,7 +643,7 @@ public class AdventureChangeController : MonoBehaviourCustom {
 				break;
 			case "target_type":
 				// target_type 0 means a mini character; any other value means an enemy.
-				ctrlAnim.TargetType = (par.Value == 0) ? AdventureData.LoadType.MINI_CHARA : AdventureData.LoadType.ENEMY;
+				ctrlAnim.TargetType = (par.Value == 0) ? AdventureData.LoadType.MINI_CHARA : AdventureData.LoadType.ENEMY_CHARA;
 				break;
 			case "branch_id":
 				ctrlAnim.BranchId = par.Value;

@@ -95,6 +95,8 @@ public class AdventureManager : Singleton<AdventureManager>
 		//コントローラーのボタンの初期化
 		Singleton<AdventureController>.Instance.ctrlButton.TapButton = Tap;
 		Singleton<AdventureController>.Instance.ctrlButton.SkipButton = Skip;
+		Singleton<AdventureController>.Instance.ctrlButton.FastForwardButton = FastForward;
+		Singleton<AdventureController>.Instance.ctrlButton.Init();
 
 		// The key is prefixed with the user Id, so each user on the device keeps a separate saved
 		// scenario type.

@@ -26,7 +26,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager> {
 
 	void Awake() {
 		if (assetBundleQueue == null) {
-			assetBundleQueue = base.gameObject.GetComponent<AssetBundleQueue>();
+			assetBundleQueue = Singleton<AssetBundleQueue>.Instance;
 		}
 		if(SystemInfo.systemMemorySize <= 512){
 			QueueMaxCount = 5;

@@ -20,7 +20,7 @@ public class AwakeItemIconController : MonoBehaviour
 
     public void Init(UserAwakeItemData data)
     {
-        GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(ItemIcon, (int)IconLoader.Category.AWAKENING, data.itemId, false);
+        GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(ItemIcon, (int)AssetIconLoader.ASSET_TYPE.AWAKENING_ITEM, data.itemId, false);
 
         // Counts of 10000 and up show as a cap, e.g. 12345 shows "×9999+", while 9999 shows
         // "×9999".

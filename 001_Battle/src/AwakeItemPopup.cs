@@ -9,7 +9,7 @@ public class AwakeItemPopup : PopupObjects
 {
     public void SetData(int id)
     {
-        Singleton<GameManager>.Instance.IconLoader.DownLoadRawImage(rawImage, (int)IconLoader.Category.AWAKENING, id, false);
+        Singleton<GameManager>.Instance.IconLoader.DownLoadRawImage(rawImage, (int)AssetIconLoader.ASSET_TYPE.AWAKENING_ITEM, id, false);
         // The id must exist in AwakeningItemMasterData; the lookup by its string form throws
         // otherwise.
         SetDetailText(CacheManager.AwakeningItemMasterData[id.ToString()].comment );

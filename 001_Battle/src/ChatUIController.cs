@@ -140,7 +140,7 @@ public class ChatUIController : MonoBehaviourCustom
 		chatObjects.GroupListObj.SetActive(false);
 		// The default state opens the timeline field and the friend list, matching the tab buttons
 		// set just above.
-		Singleton<ChatUIObject>.Instance.OpenField(CHAT_TYPE.TIMELINE, permanently: false, active: true);
+		Singleton<ChatUIObject>.Instance.OpenField(CHAT_TYPE.TIMELINE, false, true);
 		Singleton<ChatUIObject>.Instance.OpenList(CHAT_TYPE.FRIEND);
 		if (Singleton<UserDataController>.Instance.isChatTuto)
 		{
@@ -155,9 +155,9 @@ public class ChatUIController : MonoBehaviourCustom
 	/// </summary>
 	private IEnumerator EventSystemOff()
 	{
-		Singleton<GameSceneManager>.Instance.SetEventSystemEneble(through: false);
+		Singleton<GameSceneManager>.Instance.SetEventSystemEneble(false);
 		yield return new WaitForSeconds(0.3f);
-		Singleton<GameSceneManager>.Instance.SetEventSystemEneble(through: true);
+		Singleton<GameSceneManager>.Instance.SetEventSystemEneble(true);
 	}
 
 	private void MakeTutorialObj()
@@ -294,7 +294,7 @@ public class ChatUIController : MonoBehaviourCustom
 	{
 		TimelineButton.OnClickAsObservable().Subscribe(delegate
 		{
-			Singleton<ChatUIObject>.Instance.OpenField(CHAT_TYPE.TIMELINE, permanently: false, active: true);
+			Singleton<ChatUIObject>.Instance.OpenField(CHAT_TYPE.TIMELINE, false, true);
 			Singleton<ChatDataBase>.Instance.ClearTimelineBalloonCount();
 			SetActiveButtonTop(ACTIVE_TYPE.TIMELINE);
 		}).AddTo(this);
@@ -312,7 +312,7 @@ public class ChatUIController : MonoBehaviourCustom
 				Singleton<ChatDataBase>.Instance.isInviteFlg = true;
 			}
 			ctrlInviteInfoUI.Init();
-			Singleton<ChatUIObject>.Instance.OpenField(CHAT_TYPE.INFO, permanently: false, active: true);
+			Singleton<ChatUIObject>.Instance.OpenField(CHAT_TYPE.INFO, false, true);
 			Singleton<ChatDataBase>.Instance.ClearInviteBalloonCount();
 			SetActiveButtonTop(ACTIVE_TYPE.INVITE);
 		}).AddTo(this);
@@ -367,7 +367,7 @@ public class ChatUIController : MonoBehaviourCustom
 				// no visible effect.
 				if ((Singleton<GameChatManager>.Instance.isConnecting || !Singleton<GameChatManager>.Instance.IsConnecting()) && !Singleton<GameSceneManager>.Instance.isChanging)
 				{
-					Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup("確認", "フレンド情報を取得できません。\n通信環境が良い場所でもう一度お試しください。", null, isUseDimmed: true);
+					Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup("確認", "フレンド情報を取得できません。\n通信環境が良い場所でもう一度お試しください。", null, true);
 					Singleton<GameChatManager>.Instance.PowerConnect();
 				}
 				else
@@ -375,7 +375,7 @@ public class ChatUIController : MonoBehaviourCustom
 					Singleton<GameChatManager>.Instance.ctrlFriend.GetRecentlyList();
 					SetActiveButtonTop(ACTIVE_TYPE.FRIEND);
 					SetActiveButtonUnder(ACTIVE_TYPE.FRIEND);
-					Singleton<ChatUIObject>.Instance.OpenField(CHAT_TYPE.ADD, permanently: false, active: true);
+					Singleton<ChatUIObject>.Instance.OpenField(CHAT_TYPE.ADD, false, true);
 					ctrlFriendOfferUI.Init();
 				}
 			}
@@ -393,7 +393,7 @@ public class ChatUIController : MonoBehaviourCustom
 			{
 				if ((Singleton<GameChatManager>.Instance.isConnecting || !Singleton<GameChatManager>.Instance.IsConnecting()) && !Singleton<GameSceneManager>.Instance.isChanging)
 				{
-					Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup("確認", "グループ情報を取得できません。\n通信環境が良い場所でもう一度お試しください。", null, isUseDimmed: true);
+					Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup("確認", "グループ情報を取得できません。\n通信環境が良い場所でもう一度お試しください。", null, true);
 					Singleton<GameChatManager>.Instance.PowerConnect();
 				}
 				else
@@ -421,7 +421,7 @@ public class ChatUIController : MonoBehaviourCustom
 			{
 				if ((Singleton<GameChatManager>.Instance.isConnecting || !Singleton<GameChatManager>.Instance.IsConnecting()) && !Singleton<GameSceneManager>.Instance.isChanging)
 				{
-					Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup("確認", "ユニオン情報を取得できません。\n通信環境が良い場所でもう一度お試しください。", null, isUseDimmed: true);
+					Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup("確認", "ユニオン情報を取得できません。\n通信環境が良い場所でもう一度お試しください。", null, true);
 					Singleton<GameChatManager>.Instance.PowerConnect();
 				}
 				else
@@ -440,7 +440,7 @@ public class ChatUIController : MonoBehaviourCustom
 
 	public IEnumerator SetUnitSelect(Action<long> act)
 	{
-		Singleton<BackButtonManager>.Instance.SetEneble(through: false);
+		Singleton<BackButtonManager>.Instance.SetEneble(false);
 		InstanceCollider();
 		InstanceUnitList();
 		// The unit list starts from the party whose id is CurrentPartyId, found through
@@ -470,7 +470,7 @@ public class ChatUIController : MonoBehaviourCustom
 		// For 0.3 s after the list opens, the back button is disabled and a blocking collider
 		// covers the canvas. This stops input from reaching the list while it sets up.
 		yield return new WaitForSeconds(0.3f);
-		Singleton<BackButtonManager>.Instance.SetEneble(through: true);
+		Singleton<BackButtonManager>.Instance.SetEneble(true);
 		DestroyCollider();
 	}
 

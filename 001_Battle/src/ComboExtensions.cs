@@ -272,7 +272,7 @@ public static class ComboExtensions
 		return GetTraitIDs(GetMemberUnit(unitID, member, true), GetMemberAccessories(member), GetMemberWeapons(member, "main"), GetMemberWeapons(member, "sub"), true);
 	}
 
-	public static Dictionary<int, Dictionary<int, EnchantMasterDataModel>> GetGimmickBreakTraits(int unitID)
+	public static Dictionary<int, Dictionary<int, EnchantMasterDataModel>> GetGimmickBreakTraits(this int unitID)
 	{
 		return GetGimmickBreakTraits(GetTraitIDs(unitID, true));
 	}
@@ -546,7 +546,7 @@ public static class ComboExtensions
 		return 0;
 	}
 
-	public static SkillUpgradeDataModel GetSkillUpgradeDataModel(int baseID, int rank)
+	public static SkillUpgradeDataModel GetSkillUpgradeDataModel(this int baseID, int rank)
 	{
 		Dictionary<string, SkillUpgradeDataModel> upgrades;
 		SkillUpgradeDataModel upgrade;
@@ -560,7 +560,7 @@ public static class ComboExtensions
 		return BuildSkill(unitID, upgrade != null ? upgrade.skill_evolve : baseID, rank, index);
 	}
 
-	public static int GetSkillDamage(Skill skill, int rank)
+	public static int GetSkillDamage(this Skill skill, int rank)
 	{
 		double damage = CacheManager.SkillBaseMasterData[skill.SkillBaseID.ToString()].dmg;
 		SkillUpgradeDataModel upgrade = GetSkillUpgradeDataModel(skill.SkillBaseID, rank);
@@ -607,7 +607,7 @@ public static class ComboExtensions
 		return skill;
 	}
 
-	private static void SetUpgrade(Skill skill, int upgradeType, int upgradeValue)
+	public static void SetUpgrade(this Skill skill, int upgradeType, int upgradeValue)
 	{
 		float rate = upgradeValue * 0.01f;
 		switch (upgradeType)
@@ -686,7 +686,7 @@ public static class ComboExtensions
 		return skill;
 	}
 
-	public static WeaponAllData GetWeaponAllData(int weaponID, int level, int awakening)
+	public static WeaponAllData GetWeaponAllData(this int weaponID, int level, int awakening)
 	{
 		WeaponDataModel weaponDM = CacheManager.WeaponMasterData[weaponID.ToString()];
 		WeaponAllData data = new WeaponAllData();

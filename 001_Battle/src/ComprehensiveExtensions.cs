@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 
-public class ComprehensiveExtensions
+public static class ComprehensiveExtensions
 {
 	public class QuestInfo
 	{
@@ -41,7 +41,7 @@ public class ComprehensiveExtensions
 		ABILITY = 8
 	}
 
-	public static int GetPoint(UserUnitData unitData, PointOption option = PointOption.ALL)
+	public static int GetPoint(this UserUnitData unitData, PointOption option = PointOption.ALL)
 	{
 		if (option == PointOption.ALL)
 		{
@@ -95,7 +95,7 @@ public class ComprehensiveExtensions
 	/// Same as the plain overload, but enchant lookups also add quest-specific bonuses matched
 	/// against the quest type, event type and the two info values.
 	/// </summary>
-	public static int GetPoint(UserUnitData unitData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
+	public static int GetPoint(this UserUnitData unitData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
 	{
 		QuestInfo questInfo3 = new QuestInfo(questType, eventType, questInfo1, questInfo2);
 		if (option == PointOption.ALL)
@@ -142,7 +142,7 @@ public class ComprehensiveExtensions
 	/// <summary>
 	/// Returns 0 when the unit id is not in the user's unit data, rather than throwing.
 	/// </summary>
-	public static int GetPoint(int unitID, PointOption option = PointOption.ALL)
+	public static int GetPoint(this int unitID, PointOption option = PointOption.ALL)
 	{
 		UserUnitData unitData = Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unitID);
 		if (unitData == null)
@@ -156,7 +156,7 @@ public class ComprehensiveExtensions
 	/// Scores a unit with a caller-supplied loadout instead of the one stored on the unit; null
 	/// arrays and null entries are skipped, so a partial loadout still works.
 	/// </summary>
-	public static int GetPoint(UserUnitData unitData, UserAccessoryData[] accessoryData, UserWeaponData[] mainWeaponData, UserWeaponData[] subWeaponData, PointOption option = PointOption.ALL)
+	public static int GetPoint(this UserUnitData unitData, UserAccessoryData[] accessoryData, UserWeaponData[] mainWeaponData, UserWeaponData[] subWeaponData, PointOption option = PointOption.ALL)
 	{
 		if (option == PointOption.ALL)
 		{
@@ -204,7 +204,7 @@ public class ComprehensiveExtensions
 		return num + GetStackPoint(unitData, accessoryData, mainWeaponData, subWeaponData, null, option);
 	}
 
-	public static int GetPoint(UserUnitData unitData, UserAccessoryData[] accessoryData, UserWeaponData[] mainWeaponData, UserWeaponData[] subWeaponData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
+	public static int GetPoint(this UserUnitData unitData, UserAccessoryData[] accessoryData, UserWeaponData[] mainWeaponData, UserWeaponData[] subWeaponData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
 	{
 		QuestInfo questInfo3 = new QuestInfo(questType, eventType, questInfo1, questInfo2);
 		if (option == PointOption.ALL)
@@ -257,7 +257,7 @@ public class ComprehensiveExtensions
 	/// enchants and stack bonuses. Accessories therefore contribute 0 and weapons only their base
 	/// table value.
 	/// </summary>
-	public static int GetNoEnchantPoint(int unitID)
+	public static int GetNoEnchantPoint(this int unitID)
 	{
 		UserUnitData unitData = Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unitID);
 		if (unitData == null)
@@ -295,7 +295,7 @@ public class ComprehensiveExtensions
 	/// Rebuilds the no-enchant score from another player's party JSON. Fields left at 0 when no
 	/// entry matches both ids, so an unknown unit scores only its skills.
 	/// </summary>
-	public static int GetNoEnchantPoint(int unitID, long userID, JsonData partyMembers)
+	public static int GetNoEnchantPoint(this int unitID, long userID, JsonData partyMembers)
 	{
 		int level = 0;
 		int awake = 0;
@@ -399,7 +399,7 @@ public class ComprehensiveExtensions
 	/// UnitPointOption works like PointOption: ALL (0) becomes all bits, and LEVEL, AWAKE, SKILL
 	/// and ABILITY add independent parts.
 	/// </summary>
-	public static int GetUnitPoint(UserUnitData userUnit, UnitPointOption option = UnitPointOption.ALL)
+	public static int GetUnitPoint(this UserUnitData userUnit, UnitPointOption option = UnitPointOption.ALL)
 	{
 		if (option == UnitPointOption.ALL)
 		{
@@ -429,7 +429,7 @@ public class ComprehensiveExtensions
 	/// Only the ability part takes quest info; level, awakening and skill points do not vary by
 	/// quest.
 	/// </summary>
-	public static int GetUnitPoint(UserUnitData userUnit, QuestInfo questInfo, UnitPointOption option = UnitPointOption.ALL)
+	public static int GetUnitPoint(this UserUnitData userUnit, QuestInfo questInfo, UnitPointOption option = UnitPointOption.ALL)
 	{
 		if (option == UnitPointOption.ALL)
 		{
@@ -568,7 +568,7 @@ public class ComprehensiveExtensions
 		return 0;
 	}
 
-	public static int GetWeaponPoint(UserWeaponData weaponData, int unit_element = -1, QuestInfo questInfo = null, bool noEnchant = false)
+	public static int GetWeaponPoint(this UserWeaponData weaponData, int unit_element = -1, QuestInfo questInfo = null, bool noEnchant = false)
 	{
 		int num = 0;
 		WeaponDataModel weaponDataModel = CacheManager.WeaponMasterData[weaponData.weapon_id.ToString()];
@@ -613,7 +613,7 @@ public class ComprehensiveExtensions
 	/// Base weapon value only, with no enchants; an unknown weapon id returns 0 instead of
 	/// throwing.
 	/// </summary>
-	public static int GetWeaponPoint(int weaponID, int level, int awakening)
+	public static int GetWeaponPoint(this int weaponID, int level, int awakening)
 	{
 		int num = 0;
 		if (!CacheManager.WeaponMasterData.ContainsKey(weaponID.ToString()))
@@ -856,12 +856,12 @@ public class ComprehensiveExtensions
 	/// <summary>
 	/// Counts only quest-dependent bonuses on the unit's traits. The option parameter is not used.
 	/// </summary>
-	public static int GetEnchantUpPoint(UserUnitData unitData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
+	public static int GetEnchantUpPoint(this UserUnitData unitData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
 	{
 		return GetEnchantPoint(ComboExtensions.GetTraitIDs(unitData.unitDM.id, adjustCrossUnit: true), unitData.unitDM.use_element, new QuestInfo(questType, eventType, questInfo1, questInfo2));
 	}
 
-	public static int GetEnchantUpPoint(UserUnitData unitData, UserAccessoryData[] accessoryData, UserWeaponData[] mainWeaponData, UserWeaponData[] subWeaponData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
+	public static int GetEnchantUpPoint(this UserUnitData unitData, UserAccessoryData[] accessoryData, UserWeaponData[] mainWeaponData, UserWeaponData[] subWeaponData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
 	{
 		return GetEnchantPoint(ComboExtensions.GetTraitIDs(unitData, accessoryData, mainWeaponData, subWeaponData, adjustCrossUnit: true), unitData.unitDM.use_element, new QuestInfo(questType, eventType, questInfo1, questInfo2));
 	}
@@ -1025,7 +1025,7 @@ public class ComprehensiveExtensions
 	/// A nonzero buffPow replaces the curve^minimum divisor with a fixed one; only power above the
 	/// quest minimum counts.
 	/// </summary>
-	public static float[] GetBuff(int point, ZoneDataModel questData, double buffPow = 0.0)
+	public static float[] GetBuff(this int point, ZoneDataModel questData, double buffPow = 0.0)
 	{
 		if (buffPow != 0.0)
 		{
@@ -1034,7 +1034,7 @@ public class ComprehensiveExtensions
 		return GetBuff(point - questData.minnimum_light, questData.minnimum_light, questData.light_base_coefficient, questData.light_curve_coefficient, questData.light_atk_enchant_value, questData.light_def_enchant_value);
 	}
 
-	public static float[] GetBuff(int point, BattleStepDifficultyDataModel questData, double buffPow = 0.0)
+	public static float[] GetBuff(this int point, BattleStepDifficultyDataModel questData, double buffPow = 0.0)
 	{
 		if (buffPow != 0.0)
 		{
@@ -1043,7 +1043,7 @@ public class ComprehensiveExtensions
 		return GetBuff(point - questData.minnimum_light, questData.minnimum_light, questData.light_base_coefficient, questData.light_curve_coefficient, questData.light_atk_enchant_value, questData.light_def_enchant_value);
 	}
 
-	public static float[] GetBuff(int point, MultiQuestDataModel questData, double buffPow = 0.0)
+	public static float[] GetBuff(this int point, MultiQuestDataModel questData, double buffPow = 0.0)
 	{
 		if (buffPow != 0.0)
 		{
@@ -1052,7 +1052,7 @@ public class ComprehensiveExtensions
 		return GetBuff(point - questData.minnimum_light, questData.minnimum_light, questData.light_base_coefficient, questData.light_curve_coefficient, questData.light_atk_enchant_value, questData.light_def_enchant_value);
 	}
 
-	public static float[] GetBuff(int point, EventMultiQuestDataModel questData, double buffPow = 0.0)
+	public static float[] GetBuff(this int point, EventMultiQuestDataModel questData, double buffPow = 0.0)
 	{
 		if (buffPow != 0.0)
 		{
@@ -1061,7 +1061,7 @@ public class ComprehensiveExtensions
 		return GetBuff(point - questData.minnimum_light, questData.minnimum_light, questData.light_base_coefficient, questData.light_curve_coefficient, questData.light_atk_enchant_value, questData.light_def_enchant_value);
 	}
 
-	public static float[] GetBuff(int point, DimensionQuestDataModel questData, double buffPow = 0.0)
+	public static float[] GetBuff(this int point, DimensionQuestDataModel questData, double buffPow = 0.0)
 	{
 		if (buffPow != 0.0)
 		{
@@ -1125,7 +1125,7 @@ public class ComprehensiveExtensions
 	/// Integer-exponent power by repeated squaring. A negative y gives 1, except that a negative x
 	/// with a negative y gives 0. Example: 2^5 is 2*16 = 32.
 	/// </summary>
-	public static double Pow(double x, int y)
+	public static double Pow(this double x, int y)
 	{
 		if (x < 0.0 && y < 0)
 		{
@@ -1170,7 +1170,7 @@ public class ComprehensiveExtensions
 	/// Truncates toward zero to the given number of digits: 1.239 becomes 1.23 and -1.239 becomes
 	/// -1.23.
 	/// </summary>
-	public static double ToRoundDown(double val, int digits)
+	public static double ToRoundDown(this double val, int digits)
 	{
 		int num = Pow(10, digits);
 		if (val > 0.0)
@@ -1180,7 +1180,7 @@ public class ComprehensiveExtensions
 		return Math.Ceiling(val * (double)num) / (double)num;
 	}
 
-	public static float ToRoundDownF(float val, int digits)
+	public static float ToRoundDownF(this float val, int digits)
 	{
 		int num = Pow(10, digits);
 		if (val > 0f)

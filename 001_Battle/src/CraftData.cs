@@ -40,6 +40,11 @@ public class CraftJobData
     public List<int> canOpenJobTypeList = new List<int>(); // 開放可能なジョブ
     public GameObject iconObj;
 
+    public static class ICON_STATUS
+    {
+        public const int UNDER_START = 0, UNDER_PRISENT = 1, UNDER_STATUS = 2, UNDER_BLANK = 4;
+    }
+
     /// <summary>
     /// Copies all values and lists so the clone can be edited without touching the source, but
     /// leaves iconObj null so the copy never shares a scene object.

@@ -20,7 +20,7 @@ public class CriInstallManager : Singleton<CriInstallManager> {
 	/// Downloads a sound or movie file when its version is out of date; callback gets null on
 	/// success or when the file is current, otherwise the error text.
 	/// </summary>
-	public IEnumerator DownloadFile(string filePath, InstallType type, UnityAction<string> callback, UnityAction<CriInstallQueue.Response> progressCallback = null) {
+	public IEnumerator DownloadFile(string filePath, InstallType type, UnityAction<string> callback = null, UnityAction<CriInstallQueue.Response> progressCallback = null) {
 		// 同時にリクエストしたファイルがダウンロードされるのを待機する
 		while (DownloadingDic.ContainsKey(filePath))
 			yield return null;

@@ -1947,7 +1947,7 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
 		// SkillSERoot
 		loadCount++;
 		StartCoroutine (Singleton<CriSoundInstaller>.Instance.BindSkillSERoot (
-			delegate {
+			delegate () {
 				StartCoroutine (Singleton<CriSoundLoader>.Instance.LoadSkillSERoot (
 					delegate {
 						loadCompCount++;
@@ -1959,7 +1959,7 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
 		// EnemyVoiceRoot
 		loadCount++;
 		StartCoroutine (Singleton<CriSoundInstaller>.Instance.BindEnemyVoiceRoot (
-			delegate {
+			delegate () {
 				StartCoroutine (Singleton<CriSoundLoader>.Instance.LoadEnemyVoiceRoot (
 					delegate {
 						loadCompCount++;

@@ -76,6 +76,11 @@ public class CriSoundManager : Singleton<CriSoundManager>
     }
     public List<SceneBGMSetting> BgmSettings;
 
+    public static class Cue
+    {
+        public const string TapSoundSE = "TapSoundSE";
+    }
+
     string currentBGM = string.Empty;
 
     CriAtomExPlayback fadeCue;

@@ -38,7 +38,7 @@ public static class DateTimeConvert
 	/// 文字列からDateTimeを取得する。
 	/// </summary>
 	/// <param name="timeStr">Time string.</param>
-	public static System.DateTime FromString(string timeStr)
+	public static System.DateTime FromString(this string timeStr)
 	{
 		// ParseExact throws FormatException unless the text matches this pattern exactly, with
 		// two-digit, zero-padded fields and a 24-hour clock.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class EnchantExtensions
+public static class EnchantExtensions
 {
     #region 対象エンチャント
     /// <summary>endchant_target_id
@@ -972,7 +972,7 @@ public class EnchantExtensions
     /// </summary>
     /// <param name="debuffID"></param>
     /// <returns></returns>
-    public static string GetDebuffName(int debuffID)
+    public static string GetDebuffName(this int debuffID)
     {
         switch ((StatusAilment)debuffID)
         {

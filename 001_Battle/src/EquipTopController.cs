@@ -242,8 +242,8 @@ public class EquipTopController : MonoBehaviour
         {
             this.LightLvText.text = Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ALL).ToString();
         }
-        // The added figure is the ATTRIBUTE and BOOST part of the point, shown as "(+n)".
-        this.LightLvAddText.text = "(+" + Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ATTRIBUTE | ComprehensiveExtensions.PointOption.BOOST).ToString() + ")";
+        // The added figure is the accessory and weapon part of the point, shown as "(+n)".
+        this.LightLvAddText.text = "(+" + Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ACCE | ComprehensiveExtensions.PointOption.WEAPON).ToString() + ")";
 
         //先に武器関連
         if (data.main_weapon_ids[0] != 0)
@@ -485,7 +485,7 @@ public class EquipTopController : MonoBehaviour
     }
     IEnumerator SetArtifactTutorial()
     {
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialGuideController.GuideType.ARTIFACT_2)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2)
         {
             //ボタンを無効化
             SetTutorialButton(false);
@@ -497,7 +497,7 @@ public class EquipTopController : MonoBehaviour
             ctrl.SetEquipController(this);
             ctrl.Init(TutorialGuideController.GuideType.ARTIFACT_2);
         }
-        else if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialGuideController.GuideType.ARTIFACT_3)
+        else if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 3)
         {
             SetTutorialButton(false);
             // The artifact tab must be fully set up before the accessory controller is put into
@@ -517,7 +517,7 @@ public class EquipTopController : MonoBehaviour
             }
             StartCoroutine(AccessoryControllerV2.Instance.CtrlList.AccessoryDetail.TutorialCoroutineSetAccessory());
         }
-        else if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialGuideController.GuideType.ARTIFACT_4)
+        else if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 4)
         {
             SetTutorialButton(false);
             yield return new WaitForSeconds(0.5f);
@@ -788,7 +788,7 @@ public class EquipTopController : MonoBehaviour
     {
         // In tutorial step 2, the cursor is replaced by the next guide as soon as the artifact tab
         // opens.
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialGuideController.GuideType.ARTIFACT_2)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2)
         {
             Singleton<UnitMainV2Instance>.Instance.DestroyTutorialCursol();
             Singleton<UnitMainV2Object>.Instance.TutorialGuide = Singleton<UnitMainV2Instance>.Instance.InstanceTutorialUnit();
@@ -932,7 +932,7 @@ public class EquipTopController : MonoBehaviour
             BackGroundAnim.SetBool("UnitBgFlag", false);
 
             yield return new WaitForSeconds(0.333f);
-            Singleton<UnitDetailMainControllerV2>.Instance.SetSceneAnimation((int)EquipSceneT.Detail);
+            Singleton<UnitDetailMainControllerV2>.Instance.SetSceneAnimation(1);
             Singleton<UnitDetailInstanceV2>.Instance.DestroyUnitDetailCollider();
             Singleton<BackButtonManager>.Instance.SetEneble(true);
 
@@ -980,7 +980,7 @@ public class EquipTopController : MonoBehaviour
         {
             this.LightLvText.text = Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ALL).ToString();
         }
-        this.LightLvAddText.text = "(+" + Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ATTRIBUTE | ComprehensiveExtensions.PointOption.BOOST).ToString() + ")";
+        this.LightLvAddText.text = "(+" + Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ACCE | ComprehensiveExtensions.PointOption.WEAPON).ToString() + ")";
 
         //メイン武器選択中
         if (NowFocusType == EquipFocusType.MAIN_WEAPON)
@@ -1177,7 +1177,7 @@ public class EquipTopController : MonoBehaviour
         {
             this.LightLvText.text = Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ALL).ToString();
         }
-        this.LightLvAddText.text = "(+" + Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ATTRIBUTE | ComprehensiveExtensions.PointOption.BOOST).ToString() + ")";
+        this.LightLvAddText.text = "(+" + Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ACCE | ComprehensiveExtensions.PointOption.WEAPON).ToString() + ")";
     }
 
     /// <summary>護符変更処理</summary>
@@ -1211,7 +1211,7 @@ public class EquipTopController : MonoBehaviour
         {
             this.LightLvText.text = Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ALL).ToString();
         }
-        this.LightLvAddText.text = "(+" + Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ATTRIBUTE | ComprehensiveExtensions.PointOption.BOOST).ToString() + ")";
+        this.LightLvAddText.text = "(+" + Singleton<GameDataManager>.Instance.userUnitData.Data[my_unit_data.id].GetPoint(ComprehensiveExtensions.PointOption.ACCE | ComprehensiveExtensions.PointOption.WEAPON).ToString() + ")";
     }
     #endregion
 
@@ -1223,7 +1223,7 @@ public class EquipTopController : MonoBehaviour
     {
         // Waits briefly before loading the model. Only the battle-lobby animation is requested.
         yield return new WaitForSeconds(0.1f);
-        List<int> basicIds = new List<int>(new int[] { (int)AnimID.BattleLobby });
+        List<int> basicIds = new List<int>(new int[] { (int)UnitAnimName.Run });
 
         UnitAssetPath unitAsset = new UnitAssetPath(my_unit_data.unitDM.id, my_unit_data.skin_id);
         UnitBundle unit = Singleton<UnitLoader>.Instance.LoadUnitSpecificAnim(unitAsset, basicIds, true);
@@ -1310,7 +1310,7 @@ public class EquipTopController : MonoBehaviour
                     // below). Dividing each weapon point's grandchildren by that size cancels it
                     // out. With size 2, a part at scale 1 becomes 0.5 here and shows as 1 on
                     // screen.
-                    point_child.localScale = new Vector2(point_child.localScale.x / CacheManager.UnitMasterData[unitAsset.unit_id.ToString()].size, point_child.localScale.y / CacheManager.UnitMasterData[unitAsset.unit_id.ToString()].size);
+                    point_child.localScale = new Vector2(point_child.localScale.x / (float)CacheManager.UnitMasterData[unitAsset.unit_id.ToString()].size, point_child.localScale.y / (float)CacheManager.UnitMasterData[unitAsset.unit_id.ToString()].size);
                 }
             }
 
@@ -1318,7 +1318,7 @@ public class EquipTopController : MonoBehaviour
             {
                 foreach (Transform point_child in point)
                 {
-                    point_child.localScale = new Vector2(point_child.localScale.x / CacheManager.UnitMasterData[unitAsset.unit_id.ToString()].size, point_child.localScale.y / CacheManager.UnitMasterData[unitAsset.unit_id.ToString()].size);
+                    point_child.localScale = new Vector2(point_child.localScale.x / (float)CacheManager.UnitMasterData[unitAsset.unit_id.ToString()].size, point_child.localScale.y / (float)CacheManager.UnitMasterData[unitAsset.unit_id.ToString()].size);
                 }
             }
 
@@ -1457,7 +1457,7 @@ public class EquipTopController : MonoBehaviour
         {
             foreach (Transform point_child in point)
             {
-                point_child.localScale = new Vector2(point_child.localScale.x / my_unit_data.unitDM.size, point_child.localScale.y / my_unit_data.unitDM.size);
+                point_child.localScale = new Vector2(point_child.localScale.x / (float)my_unit_data.unitDM.size, point_child.localScale.y / (float)my_unit_data.unitDM.size);
             }
         }
 
@@ -1465,7 +1465,7 @@ public class EquipTopController : MonoBehaviour
         {
             foreach (Transform point_child in point)
             {
-                point_child.localScale = new Vector2(point_child.localScale.x / my_unit_data.unitDM.size, point_child.localScale.y / my_unit_data.unitDM.size);
+                point_child.localScale = new Vector2(point_child.localScale.x / (float)my_unit_data.unitDM.size, point_child.localScale.y / (float)my_unit_data.unitDM.size);
             }
         }
 

@@ -1142,7 +1142,7 @@ public class FooderController : SingletonMonoBehaviour<FooderController>
 			});
 		});
 	}
-	public void ChangeScene(UnityEngine.UI.Button button, SCENE_NAME sceneName, Action beforeChangeAction)
+	public void ChangeScene(UnityEngine.UI.Button button, SCENE_NAME sceneName, Action beforeChangeAction = null)
 	{
 		ChangeScene(() =>
 		{

@@ -1081,7 +1081,7 @@ public class FriendChatUIController : MonoBehaviour
 			}
 			var member = Singleton<ChatDataBase>.Instance.MyGuild.FindMember(x => x.id == Singleton<GameDataManager>.Instance.userData.Id);
 			// Only roles other than plain members may send invites.
-			if(member.role == GuildChatManager.RoleType.MEMBER)
+			if(member.role == GuildChat.MEMBER_ROLE.none)
 			{
 				GuildInvitePopup.CreateOneButton("確認", "ユニオンへの勧誘は、\nユニオンマスターまたは、サブマスターのみ\n行うことが出来ます。");
 				return Disposable.Empty;
@@ -1103,7 +1103,7 @@ public class FriendChatUIController : MonoBehaviour
 	{
 		// This assumes MyGuild is set. The button is not interactable while MyGuild is null.
 		var member = Singleton<ChatDataBase>.Instance.MyGuild.FindMember(x => x.id == Singleton<GameDataManager>.Instance.userData.Id);
-		if(member.role == GuildChatManager.RoleType.MEMBER)
+		if(member.role == GuildChat.MEMBER_ROLE.none)
 		{
 			GuildInvitePopup.CreateOneButton("確認", "ユニオンへの勧誘は、\nユニオンマスターまたは、サブマスターのみ\n行うことが出来ます。");
 		}

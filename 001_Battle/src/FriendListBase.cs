@@ -34,4 +34,32 @@ public class FriendListBase : ChatUIBase
 		if (buttonDisposable != null) buttonDisposable.Dispose();
 		buttonDisposable = button.OnClickAsObservable().Subscribe(_ => buttonAction(data, gameObject)).AddTo(this);
 	}
+
+	public void InitCreateGroup(bool isSelected, FriendData data, Action<FriendData, GameObject> buttonAction, FriendChatUIController ctrlFriendChatUI, ChatUIController ctrlChatUI)
+	{
+		InitBattleMenberInvite(isSelected, data, buttonAction);
+	}
+
+	public void InitAppointment(string groupId, GroupMenberData data, Action closeAction)
+	{
+		InitBattleMenberInvite(false, data, (d, o) => Singleton<GameUIManager>.Instance.ctrlPopup.MakeTwoButtonPopup("確認", d.userName + "をマスターに任命しますか？", "はい", "いいえ", () =>
+		{
+			GroupController ctrlGroup = Singleton<GameChatManager>.Instance.ctrlGroup;
+			if (ctrlGroup.isAppointing) return;
+			ctrlGroup.isAppointing = true;
+			ctrlGroup.ChangeMaster(groupId, d.id.ToString(), closeAction);
+		}));
+	}
+
+	public void InitKick(string groupId, GroupMenberData data, Action closeAction)
+	{
+		InitBattleMenberInvite(false, data, (d, o) => Singleton<GameUIManager>.Instance.ctrlPopup.MakeTwoButtonPopup("確認", d.userName + "をキックしますか？", "はい", "いいえ",
+			() => Singleton<GameChatManager>.Instance.ctrlGroup.KickMember(groupId, d.id.ToString(), closeAction)));
+	}
+
+	public void InitReport(FriendData data)
+	{
+		InitBattleMenberInvite(false, data, (d, o) => { });
+		button.interactable = false;
+	}
 }

@@ -1059,7 +1059,7 @@ public class GachaAssetLoader : SingletonMonoBehaviour<GachaAssetLoader>
         addCountAction(progress);
         };
 
-        yield return StartCoroutine(Singleton<CriSoundLoader>.Instance.InstallAndBindUnitVoice(unitId, delegate
+        yield return StartCoroutine(Singleton<CriSoundLoader>.Instance.InstallAndBindUnitVoice(unitId, delegate()
         {
             Singleton<CriSoundLoader>.Instance.LoadUnitEtcVoice(unitId, CriSoundModel.EtcVoice.NewGet);
             Singleton<CriSoundLoader>.Instance.LoadUnitEtcVoice(unitId, CriSoundModel.EtcVoice.DuplicateGet);

@@ -155,7 +155,9 @@ public partial class GameDataManager : Singleton<GameDataManager>
 		MULTIQUEST = 3,
 		EVENTMULTIQUEST = 4,
         SOLOEXPERIENCEQUEST = 5,
-		TRAINING = 99
+		TRAINING = 99,
+		ONEMORE,
+		RAID
 	}
 
 	public enum EventType
@@ -172,8 +174,30 @@ public partial class GameDataManager : Singleton<GameDataManager>
 		MultiQuest = 8,
 		TrialTower = 9,
 		Raid = 1000,
-		GuildRaid = 2000
+		GuildRaid = 2000,
+		Intrusion
 	}
+
+	public enum EventMultiQuestType
+	{
+		RAID = (int)EventType.Raid,
+		DIMENSION = (int)EventType.GuildRaid,
+		SPHERE
+	}
+
+	public enum RecommendQuestDropType
+	{
+		Rune = (int)ASSET_TYPE.RUNE,
+		Accessory = (int)ASSET_TYPE.ACCESSORY,
+		Item = (int)ASSET_TYPE.EVENT_ITEM
+	}
+
+	public enum GAMEDATA
+	{
+		PARTY_UNIT = 4
+	}
+
+	public const int EFFECT_COUNT = 3;
 
 	public class AdvStoryClass
 	{
@@ -1534,6 +1558,14 @@ public partial class GameDataManager : Singleton<GameDataManager>
 	public string GetServerProgramPath()
 	{
 		return serverProgramPath;
+	}
+
+	// Every API address, the fixed ones included, is sent to the server named by GAME_SERVER_URL (this machine by default).
+	public static string ToLocalServer(string url)
+	{
+		Uri uri;
+		string local = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8080/";
+		return Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.Scheme.StartsWith("http") ? local.TrimEnd('/') + uri.PathAndQuery : url;
 	}
 	
 	public string GetServerAssetPath()

@@ -974,7 +974,7 @@ public class GameMasterManager : Singleton<GameMasterManager>
     {
         // Starts the standard battle BGM and waits one second before the cue sheets and bind
         // registrations are cleared.
-        Singleton<CriSoundManager>.Instance.PlayBGM(CriSoundModel.BGMName[(int)CriSoundModel.BGMType.BTL_NORMAL_01_STANDARD]);
+        Singleton<CriSoundManager>.Instance.PlayBGM(CriSoundModel.BGMName[(int)CriSoundModel.BGM.Battle]);
         yield return new WaitForSeconds(1f);
 
         // Existing cue sheets and bindings are removed and the registers set up again before new
@@ -995,8 +995,8 @@ public class GameMasterManager : Singleton<GameMasterManager>
             foreach (var item in CriSoundModel.BGMName)
             {
                 // 固定BGM(Mypage)は除外
-                if (item == CriSoundModel.BGMName[(int)CriSoundModel.BGMType.MYPAGE_NORMAL_02_LOBBY] ||
-                    item == CriSoundModel.BGMName[(int)CriSoundModel.BGMType.BTL_NORMAL_01_STANDARD])
+                if (item == CriSoundModel.BGMName[(int)CriSoundModel.BGM.MyPage] ||
+                    item == CriSoundModel.BGMName[(int)CriSoundModel.BGM.Battle])
                 {
                     continue;
                 }

@@ -49,6 +49,9 @@ public class GameUIManager : Singleton<GameUIManager>
     public GameObject SceneFade;
     private GameObject SceneFadeObj;
 
+    public GameObject IconDetailPre;
+    public GameObject ShopSetPopupPre;
+
     public  Texture2D RaidIconTex;
     public Material UnitIconMaterial;
     public Material UserIconMaterial;
@@ -243,7 +246,7 @@ public class GameUIManager : Singleton<GameUIManager>
             callBack();
     }
 
-    public IEnumerator FadeIO(bool isIn, GameObject obj, Color color, float time)
+    public IEnumerator FadeIO(bool isIn, GameObject obj, Color color, float time = 1f)
     {
         yield return StartCoroutine(ctrlFade.ObjectFadeIO(isIn, obj, time, color));
     }
@@ -271,6 +274,27 @@ public class GameUIManager : Singleton<GameUIManager>
         rect.offsetMin = Vector2.zero;
         rect.offsetMax = Vector2.zero;
         rect.sizeDelta = Vector2.zero;
+    }
+
+    public void InitRectTransform(GameObject obj)
+    {
+        InitRectTransform(obj, Vector3.one);
+    }
+
+    public void InstanceIconDetail(int type, int id)
+    {
+        GameObject obj = Instantiate(IconDetailPre);
+        obj.transform.SetParent(Canvas.transform);
+        InitRectTransform(obj, Vector3.one);
+        obj.GetComponent<IconDetailPopup>().Set(type, id);
+    }
+
+    public void InstanceIconDetail(ItemShopGoods data)
+    {
+        GameObject obj = Instantiate(ShopSetPopupPre);
+        obj.transform.SetParent(Canvas.transform);
+        InitRectTransform(obj, Vector3.one);
+        obj.GetComponent<ShopSetPopupController>().Init(data);
     }
 
     /// <summary>

@@ -465,13 +465,13 @@ public class GroupController : ChatControllerBase
 
 		if (Singleton<ChatDataBase>.Instance.GroupDic.ContainsKey (args [0].ToString ())) {
 			// The player becomes MANAGER only when the new master id in args[1] is the player's
-			// own id. In every other case the player is set to NORMAL.
-			var role = (GROUP_ROLE)(Singleton<ChatDataBase>.Instance.MyData.id.ToString () == args [1].ToString () ? (int)GROUP_ROLE.MANAGER : (int)GROUP_ROLE.NORMAL);
+			// own id. In every other case the player is set to MEMBER.
+			var role = (GROUP_ROLE)(Singleton<ChatDataBase>.Instance.MyData.id.ToString () == args [1].ToString () ? (int)GROUP_ROLE.MANAGER : (int)GROUP_ROLE.MEMBER);
 			Singleton<ChatDataBase>.Instance.GroupDic [args [0].ToString ()].role = role;
 		}
 
 		var memberDic = Singleton<ChatDataBase>.Instance.GroupInfoDic [args [0].ToString ()].member;
-		// Every other member is set to NORMAL, so each group ends up with a single manager.
+		// Every other member is set to MEMBER, so each group ends up with a single manager.
 		foreach (var member in memberDic.Values) {
 			if (member.id.ToString () == args [1].ToString ()) {
 				member.role = GROUP_ROLE.MANAGER;
@@ -482,7 +482,7 @@ public class GroupController : ChatControllerBase
 				// the master is not listed, the callback stays set until the next change.
 				masterChangeAction = null;
 			} else {
-				member.role = GROUP_ROLE.NORMAL;
+				member.role = GROUP_ROLE.MEMBER;
 			}
 		}
 	}

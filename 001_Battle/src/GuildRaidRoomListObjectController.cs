@@ -216,7 +216,7 @@ public class GuildRaidRoomListObjectController : MonoBehaviourCustom
                     Singleton<GuildRaidController>.Instance.raidRoomStatus = GuildRaidController.RaidRoomStatus.NONE;
                     // The room's password property must be present, since ToString is called on it
                     // directly.
-                    ctrl.ConnectPhoton( roomInfo.name, roomInfo, hash[ lobbyStr.GetRoomPropaty( LobbyString.ROOM_PROPATY.PASSWORD ) ].ToString() );
+                    ctrl.ConnectPhoton( roomInfo.name, roomInfo, hash[ lobbyStr.GetRoomPropaty( LobbyString.ROOM_PROPATY.PASSWORD ) ].ToString(), false, false );
                 }
             };
             // The quest id is stored before unit selection starts, so it is already set while the
@@ -236,19 +236,19 @@ public class GuildRaidRoomListObjectController : MonoBehaviourCustom
         // Fewer than two entries means there is no item id, so the button is left unbound.
         if(data.Length < 2)   return;
         
-        if(data[0] == (int)Quest.DropType.RUNE || data[0] == (int)Quest.DropType.EARRING || data[0] == (int)Quest.DropType.EVENTITEM)
+        if(data[0] == (int)ASSET_TYPE.RUNE || data[0] == (int)ASSET_TYPE.ACCESSORY || data[0] == (int)ASSET_TYPE.EVENT_ITEM)
         {
             button.OnClickAsObservable().Where(x => (Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape))).Subscribe(_ => 
             {
                 switch(data[0])
                 {
-                    case (int)Quest.DropType.RUNE:
+                    case (int)ASSET_TYPE.RUNE:
                         RuneExtension.OpenRunePopup(Singleton<Guild.GuildObjects>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, data[1]);
                         break;
-                    case (int)Quest.DropType.EARRING:
+                    case (int)ASSET_TYPE.ACCESSORY:
                         AccessoryExtension.OpenAccePop(Singleton<Guild.GuildObjects>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, data[1]);
                         break;
-                    case (int)Quest.DropType.EVENTITEM:
+                    case (int)ASSET_TYPE.EVENT_ITEM:
                         Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<Guild.GuildObjects>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                         break;
                 }

@@ -12,5 +12,11 @@ public enum LayerType
 	Trigger,
 	Element,
 	Breaked,
-	Floor = Ground
+	Ignore,
+	ForeGroundLimit,
+	Actor,
+	Floor = Ground,
+	DeadBody = 11,
+	Foreground = WallEnemy,
+	Box = Actor
 }

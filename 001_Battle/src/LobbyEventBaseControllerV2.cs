@@ -4,6 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using UniRx;
+using UniRx.Triggers;
+using UnityEngine.Events;
 
 public class LobbyEventBaseControllerV2 : MonoBehaviourCustom
 {
@@ -763,6 +765,130 @@ public class LobbyEventBaseControllerV2 : MonoBehaviourCustom
         else { return 0L; }
 
     }
+
+    /// <summary>
+    /// Banner on the lobby top: a tap opens the quest select screen of the event.
+    /// </summary>
+    public void Init(int eventID, GameDataManager.EventType eventType, LobbyTopControllerV2 controller)
+    {
+        SetEventBanner(eventID, eventType, () =>
+        {
+            GameObject obj = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.SelectQuestV2);
+            obj.GetComponent<LobbySelectQuestControllerV2>().Init(eventID, eventType, false);
+        });
+    }
+
+    /// <summary>
+    /// Banner in the quest select screen: a tap lists the quests of the event there.
+    /// </summary>
+    public void Init_2(int eventID, GameDataManager.EventType eventType, LobbySelectQuestController controller)
+    {
+        SetEventBanner(eventID, eventType, () => MakeEventMultiQuestList(controller, eventID, eventType));
+    }
+
+    void SetEventBanner(int eventID, GameDataManager.EventType eventType, UnityAction open)
+    {
+        bool isRaid = eventType == GameDataManager.EventType.Raid;
+        string path = (isRaid ? "/Image/Banner/br" : "/Image/Banner/be") + eventID.Complete(4);
+        BannerImage.material = new Material(BannerImage.material);
+        LogoImage.material = new Material(LogoImage.material);
+        BannerImage.GetComponent<UIAssetLoadController>().Load(path + "_mini_tex", false, true);
+        LogoImage.GetComponent<UIAssetLoadController>().Load(path + (isRaid ? "_logo_tex" : "_logo2_tex"), false, true);
+        EventTimeManager.SetTimeEventList(eventID, eventType, gameObject, RemainTimeText, DateText, LimitCover, thisBtn, EndExChangeCover);
+
+        // The reward points of a small raid are kept under its raid id
+        int pointID = eventType == GameDataManager.EventType.SmallRaid ? CacheManager.EventMasterData[eventID.ToString()].raid_id : eventID;
+        bool isCollect = Singleton<GameDataManager>.Instance.eventData.collectEventData.ContainsKey(eventID);
+        bool isExchange = eventType == GameDataManager.EventType.CollectionChange;
+        MissionReceiveClick.gameObject.SetActive((isRaid ? CacheManager.RaidEventMasterData[eventID.ToString()].event_mission_flag : CacheManager.EventMasterData[eventID.ToString()].event_mission_flag) != 0);
+        RankingClick.gameObject.SetActive(!isRaid && isCollect && Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID].ranking_flag >= 1);
+        TreasureBattleBtn.gameObject.SetActive(!isRaid && isCollect && Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID].treasurebattle_flag != 0);
+        ClearringHouseBtn.SetActive(isExchange);
+        RewardReceiveBtn.SetActive(!isExchange && eventType != GameDataManager.EventType.Normal);
+
+        this.UpdateAsObservable().Subscribe(_ =>
+        {
+            bool reward = CheckRewardBalloon(pointID, eventType);
+            RewardReceiveBalloon.SetActive(reward && !isExchange);
+            ClearringHouseBalloon.SetActive(reward && isExchange);
+            int missionNum = Singleton<GameDataManager>.Instance.missionData.GetEventMissionBalloonNum(isRaid ? 1 : 0, eventID);
+            MissionReceiveBalloon.SetActive(missionNum > 0);
+            MissionReceiveBalloonNumText.text = missionNum.ToString();
+            bool treasure = CheckTreasureBattleBalloon(eventID, eventType);
+            TreasureBattleBalloon.SetActive(treasure);
+            if (treasure) TreasureBattleBalloonText.text = GetRewardBalloonNum(eventID).ToString();
+        }).AddTo(this);
+
+        Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, thisClick, () =>
+        {
+            if (EventTimeManager.CheckEventTime(eventID, eventType) && (!isRaid || EventTimeManager.CheckRaidEventTime(eventID, eventType)))
+            {
+                open();
+            }
+            else
+            {
+                Singleton<LobbyManager>.Instance.MakeEventEndPopup();
+            }
+            Singleton<LobbyButtonManager>.Instance.isDown = false;
+        });
+        Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, HowToPlayClick, () =>
+        {
+            Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+            CreateWebView(isRaid ? Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].url : Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID].url);
+            Singleton<LobbyButtonManager>.Instance.isDown = false;
+        });
+        UnityAction reward = () =>
+        {
+            Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+            switch (eventType)
+            {
+                case GameDataManager.EventType.Raid:
+                case GameDataManager.EventType.SmallRaid:
+                    OpenPopup(Singleton<LobbyObject>.Instance.RaidEventPointPopup).GetComponent<SubjugationPointController>().Init(pointID);
+                    break;
+                case GameDataManager.EventType.CollectionChange:
+                    OpenPopup(Singleton<LobbyObject>.Instance.EventQuestExchangePopup).GetComponent<EventQuestExchangeController>().Init(eventID);
+                    break;
+                case GameDataManager.EventType.Challenge:
+                    OpenPopup(Singleton<LobbyObject>.Instance.EventQuestChallengePopup).GetComponent<EventQuestChallengeController>().Init(eventID);
+                    break;
+                default:
+                    OpenPopup(Singleton<LobbyObject>.Instance.EventQuestRewardPopup).GetComponent<EventQuestRewardController>().Init(eventID);
+                    break;
+            }
+            Singleton<LobbyButtonManager>.Instance.isDown = false;
+        };
+        Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, RewardReceiveClick, reward);
+        Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, ClearringHouseClick, reward);
+        Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, MissionReceiveClick, () =>
+        {
+            Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+            OpenPopup(Singleton<LobbyObject>.Instance.EventMission).GetComponent<EventMissionUIController>().Init(isRaid ? 1 : 0, eventID);
+            Singleton<LobbyButtonManager>.Instance.isDown = false;
+        });
+        Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, RankingClick, () =>
+        {
+            Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+            var data = Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID];
+            OpenPopup(Singleton<LobbyObject>.Instance.EventRankingPopup).GetComponent<RankingListController>().Init(new RankingListController.Data(eventID, data.ranking_flag, data.multi_flag));
+            Singleton<LobbyButtonManager>.Instance.isDown = false;
+        });
+        Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, TreasureBattleClick, () =>
+        {
+            Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+            OpenPopup(Singleton<LobbyObject>.Instance.TreasureBattlePopup).GetComponent<TreasureBattlePopupController>().Init(eventID, eventType);
+            Singleton<LobbyButtonManager>.Instance.isDown = false;
+        });
+    }
+
+    GameObject OpenPopup(GameObject prefab)
+    {
+        GameObject obj = Instantiate(prefab);
+        obj.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+        Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
+        return obj;
+    }
+
     /// <summary>
     /// WebView
     /// </summary>

@@ -1089,7 +1089,7 @@ public class LobbyManager : Singleton<LobbyManager>
 	/// action, which may be null, runs after the close animation and before the popup is destroyed,
 	/// from either OK or back.
 	/// </summary>
-	public void MakeEventEndPopup(Action action)
+	public void MakeEventEndPopup(Action action = null)
 	{
 		GameObject popup = Instantiate(LobbyObject.Instance.Popup01Mid);
 		RectTransform rect = popup.GetComponent<RectTransform>();
@@ -1141,7 +1141,7 @@ public class LobbyManager : Singleton<LobbyManager>
 	/// <summary>
 	/// Same flow as MakeEventEndPopup, with the raid boss message.
 	/// </summary>
-	public void MakeRaidEventEndPopup(Action action)
+	public void MakeRaidEventEndPopup(Action action = null)
 	{
 		GameObject popup = Instantiate(LobbyObject.Instance.Popup01Mid);
 		RectTransform rect = popup.GetComponent<RectTransform>();
@@ -1193,7 +1193,7 @@ public class LobbyManager : Singleton<LobbyManager>
 	/// <summary>
 	/// Same flow as MakeEventEndPopup, with the raid message.
 	/// </summary>
-	public void MakeSmallRaidEventEndPopup(Action action)
+	public void MakeSmallRaidEventEndPopup(Action action = null)
 	{
 		GameObject popup = Instantiate(LobbyObject.Instance.Popup01Mid);
 		RectTransform rect = popup.GetComponent<RectTransform>();
@@ -1245,7 +1245,7 @@ public class LobbyManager : Singleton<LobbyManager>
 	/// <summary>
 	/// Unlike the other end popups, this one never sets or clears the lobby button lock.
 	/// </summary>
-	public void InstanceEventEndPopup(Action action)
+	public void InstanceEventEndPopup(Action action = null)
 	{
 		GameObject popup = Instantiate(LobbyObject.Instance.Popup01Mid);
 		RectTransform rect = popup.GetComponent<RectTransform>();

@@ -219,7 +219,7 @@ public class LobbyMultiQuestListObjectController : MonoBehaviourCustom
                 viewSelectQuestRect.sizeDelta = Vector2.zero;
 
                 LobbyQuestDetailController obj_toViewSelectQuestController = obj_toViewSelectQuest.GetComponent<LobbyQuestDetailController>();
-                obj_toViewSelectQuestController.Init_2(questID, difficultyID);
+                obj_toViewSelectQuestController.Init_2(questID, difficultyID, false, null);
             }
             else
             {
@@ -232,7 +232,7 @@ public class LobbyMultiQuestListObjectController : MonoBehaviourCustom
                     viewSelectQuestRect.sizeDelta = Vector2.zero;
 
                     LobbyQuestDetailController obj_toViewSelectQuestController = obj_toViewSelectQuest.GetComponent<LobbyQuestDetailController>();
-                    obj_toViewSelectQuestController.Init_2(questID, difficultyID);
+                    obj_toViewSelectQuestController.Init_2(questID, difficultyID, false, null);
                 }, CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].stamina);
             }
             Singleton<LobbyButtonManager>.Instance.isDown = false;

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
@@ -82,8 +83,8 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			// shown as "+12.3%". A value of 0 shows "-%", and a negative value keeps its own minus
 			// sign.
 			float[] fBuff = ComprehensiveExtensions.GetBuff( CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].required_light, CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()], 0d );
-			double fAddBuff = fBuff[0].ToRoundDown( 1 );
-			double fDamageBuff = fBuff[1].ToRoundDown( 1 );
+			double fAddBuff = ((double)fBuff[0]).ToRoundDown( 1 );
+			double fDamageBuff = ((double)fBuff[1]).ToRoundDown( 1 );
 			if ( fAddBuff > 0 ) {
 				SynthesisAddDmgText.text = "+" + fAddBuff.ToString() + "%";
 			} else if ( fAddBuff < 0 ) {
@@ -249,7 +250,7 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 				EmptyTargetTextObj.SetActive( true );
 			}
 			//おすすめドロップ
-			int[] dropArray1 = QuestRecommendDropController.GetRecommendDropItemID( 0, questID );
+			int[] dropArray1 = QuestRecommendDropController.GetRecommendDropItemID( 0, questID, questType );
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( DropItemImage[0], dropArray1[0], dropArray1[1], false );
 			// Only drop types 3, 4 and 9 have a popup: rune, accessory and event item. For any
 			// other type the Button component is disabled, so the icon cannot be clicked.
@@ -274,7 +275,7 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			} else {
 				DropItemImage[0].GetComponent<Button>().enabled = false;
 			}
-			int[] dropArray2 = QuestRecommendDropController.GetRecommendDropItemID( 1, questID );
+			int[] dropArray2 = QuestRecommendDropController.GetRecommendDropItemID( 1, questID, questType );
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( DropItemImage[1], dropArray2[0], dropArray2[1], false );
 			if ( dropArray2[0] == 3 || dropArray2[0] == 4 || dropArray2[0] == 9 ) {
 				DropItemImage[1].GetComponent<Button>().OnClickAsObservable().Where( x => Input.touchCount < 2 && !Input.GetKey( KeyCode.Escape ) ).Subscribe( _ => {
@@ -293,7 +294,7 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			} else {
 				DropItemImage[1].GetComponent<Button>().enabled = false;
 			}
-			int[] dropArray3 = QuestRecommendDropController.GetRecommendDropItemID( 2, questID );
+			int[] dropArray3 = QuestRecommendDropController.GetRecommendDropItemID( 2, questID, questType );
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( DropItemImage[2], dropArray3[0], dropArray3[1], false );
 			if ( dropArray3[0] == 3 || dropArray3[0] == 4 || dropArray3[0] == 9 ) {
 				DropItemImage[2].GetComponent<Button>().OnClickAsObservable().Where( x => Input.touchCount < 2 && !Input.GetKey( KeyCode.Escape ) ).Subscribe( _ => {
@@ -313,13 +314,13 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 				DropItemImage[2].GetComponent<Button>().enabled = false;
 			}
 			//レアドロップ有無
-			if ( QuestRecommendDropController.CheckRareDrop( 0, questID ) ) {
+			if ( QuestRecommendDropController.CheckRareDrop( 0, questID, questType ) ) {
 				DropRareIcon[0].SetActive( true );
 			}
-			if ( QuestRecommendDropController.CheckRareDrop( 1, questID ) ) {
+			if ( QuestRecommendDropController.CheckRareDrop( 1, questID, questType ) ) {
 				DropRareIcon[1].SetActive( true );
 			}
-			if ( QuestRecommendDropController.CheckRareDrop( 2, questID ) ) {
+			if ( QuestRecommendDropController.CheckRareDrop( 2, questID, questType ) ) {
 				DropRareIcon[2].SetActive( true );
 			}
 			RequiredLvText.text = CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].required_lv.ToString();
@@ -424,7 +425,29 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 		Singleton<BackButtonManager>.Instance.SetEvent( this, () => { StartCoroutine( ClosePopup() ); }, () => { /* DoNothing */ } );
 
 		CallBBSBtn.OnClickAsObservable().First().Repeat()
-				  .Subscribe( _ => {
-				  } );
+				  .Subscribe( Handlers( questID, difficultyID, isEvent, questType ).OnBulletinBoardClick );
+	}
+
+	private dha Handlers( int questID, int difficultyID, bool isEvent, GameDataManager.QuestType questType ) {
+		return new dha { questID = questID, difficultyID = difficultyID, isEvent = isEvent, questType = questType, eventType = EventType, owner = this };
+	}
+
+	private void PressedMultiBtn( int questID, int difficultyID, bool isEvent, GameDataManager.QuestType questType ) {
+		Handlers( questID, difficultyID, isEvent, questType ).OpenRoomSetting();
+	}
+
+	private void PressedSoloBtn( int questID, int difficultyID, bool isEvent, LobbySelectQuestControllerV2 controller, GameDataManager.QuestType questType ) {
+		Handlers( questID, difficultyID, isEvent, questType ).OpenSoloMultiPreparation();
+	}
+
+	private void PressedRoomCreateBtn( int questID, bool isEvent, LobbySelectQuestControllerV2 controller, GameDataManager.QuestType questType ) {
+		Handlers( questID, DifficultyID, isEvent, questType ).CreateRoom();
+	}
+
+	private IEnumerator ClosePopup() {
+		bool closed = false;
+		closeAnim.WaitBooleanEndEvent( "PopupFlag", false, () => closed = true );
+		while ( !closed ) yield return null;
+		new dha { owner = this }.CloseDetail();
 	}
 }

@@ -9,8 +9,8 @@ using UnityEngine.UI;
 public partial class LobbyQuestDetailController : MonoBehaviourCustom
 {
 	/// <summary>
-	/// Fills the quest detail panel for one quest and difficulty and wires the solo, quick-join,
-	/// custom room, back and board buttons. Non-event quests read MultiQuestMasterData keyed by
+	/// Fills the quest detail panel for one quest and difficulty and wires the multi, solo, room
+	/// create, back and board buttons as Init does. Non-event quests read MultiQuestMasterData keyed by
 	/// difficulty, then quest; raid and other event quests read tables keyed by quest, then
 	/// difficulty, so the two IDs swap roles between branches. A quest or difficulty missing from
 	/// the table it reads throws a KeyNotFoundException partway through, leaving the panel half
@@ -18,7 +18,7 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 	/// </summary>
 	public void Init_2(int questID, int difficultyID, bool isEvent, LobbySelectQuestController controller, GameDataManager.EventType eventType = GameDataManager.EventType.None)
 	{
-		base.IsInit = true;
+		this.IsInit = true;
 		this.roomSetting.roomName = Singleton<UserDataController>.Instance.UserName + "の部屋";
 		this.IsEvent = isEvent;
 		this.QuestId = questID;
@@ -488,101 +488,24 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			this.roomSetting.limitRank = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId().ToString() + "LimitRankDef").ToInt32();
 		}
 		base.StartCoroutine(this.ChangeRoomSetting(limitRank, limitRankMax));
-		// The quick-join button only builds a room directly when the saved privacy setting is
-		// HOST; any other setting opens the room setting screen instead.
 		Singleton<LobbyButtonManager>.Instance.SetButton(this, this.MultiBtn, delegate
 		{
-			RoomSettingController component2 = base.GetComponent<RoomSettingController>();
-			RoomSettingController.PrivacyType privacyType = (RoomSettingController.PrivacyType)component2.myPrivacySettingType;
-			if (privacyType != RoomSettingController.PrivacyType.HOST)
-			{
-				component2.OpenRoomSetting(QuestId, DifficultyID, questType, isEvent, eventType);
-			}
-			else
-			{
-				// Takes roomSetting from the RoomSettingController on this object, while the solo
-				// and custom buttons take it from the roomSettingController field.
-				this.roomSetting = component2.roomSetting;
-				this.roomSetting.questID = this.QuestId;
-				this.roomSetting.difficulty = this.DifficultyID;
-				this.roomSetting.isEvent = this.isEvent;
-				this.roomSetting.questType = questType;
-				this.roomSetting.eventType = eventType;
-				this.roomSetting.passWord = string.Empty;
-				// entryType 0 is used by the quick-join and solo paths and 1 only by the custom
-				// room button; the settings are otherwise filled the same way.
-				this.roomSetting.entryType = 0;
-				this.roomSetting.isAchivement = this.IsAchivement;
-				this.roomSetting.autoStart = false;
-				Singleton<LobbyMatchingController>.Instance.RoomSetting = this.roomSetting;
-				this.MakeRoom(this.myPlayer, this.roomSetting);
-			}
+			this.Handlers(questID, difficultyID, isEvent, questType).OpenRoomSetting();
 		});
 		Singleton<LobbyButtonManager>.Instance.SetButton(this, this.SoloBtn, delegate
 		{
-			// Each tap rebuilds the room settings from the controller's current values, so edits
-			// made in the room setting screen are picked up.
-			this.roomSetting = this.roomSettingController.roomSetting;
-			this.roomSetting.questID = this.QuestId;
-			this.roomSetting.difficulty = this.DifficultyID;
-			this.roomSetting.isEvent = this.isEvent;
-			this.roomSetting.questType = questType;
-			this.roomSetting.eventType = eventType;
-			this.roomSetting.passWord = string.Empty;
-			this.roomSetting.entryType = 0;
-			this.roomSetting.isAchivement = this.IsAchivement;
-			this.roomSetting.autoStart = false;
-			Singleton<LobbyMatchingController>.Instance.RoomSetting = this.roomSetting;
-			this.MakeRoom(this.myPlayer, this.roomSetting);
+			this.Handlers(questID, difficultyID, isEvent, questType).OpenSoloMultiPreparation();
 		});
 		Singleton<LobbyButtonManager>.Instance.SetButton(this, this.RoomCreateBtn, delegate
 		{
-			this.roomSetting = this.roomSettingController.roomSetting;
-			this.roomSetting.questID = this.QuestId;
-			this.roomSetting.difficulty = this.DifficultyID;
-			this.roomSetting.isEvent = this.isEvent;
-			this.roomSetting.questType = questType;
-			this.roomSetting.eventType = eventType;
-			this.roomSetting.passWord = string.Empty;
-			this.roomSetting.entryType = 1;
-			this.roomSetting.isAchivement = this.IsAchivement;
-			this.roomSetting.autoStart = false;
-			Singleton<LobbyMatchingController>.Instance.RoomSetting = this.roomSetting;
-			this.MakeRoom(this.myPlayer, this.roomSetting);
+			this.Handlers(questID, difficultyID, isEvent, questType).CreateRoom();
 		});
 		Singleton<BackButtonManager>.Instance.SetEvent(this, delegate
 		{
-			// Stops any tweens running on this transform before the exit animation starts, so the
-			// two do not fight over it.
-			DOTween.Kill(this.transform, false);
-			base.StartCoroutine(Singleton<LobbyObject>.Instance.DetailBackAnim(this.questDetailPanelRect, 0.5f, delegate
-			{
-				AppMain mine = Singleton<GameManager>.Instance.magicOnion.Mine;
-				// Leaves the waiting room only when the connection reports state 2 and is in a
-				// matching room, so backing out does not leave the player queued.
-				if (mine != null && mine.State == 2 && mine.IsInMatchingRoom)
-				{
-					mine.LeaveWaitingRoomAsync(0);
-				}
-				Singleton<LobbyObject>.Instance.DetailBackAnimAfter();
-				// These flags are cleared only after the exit animation ends, so a tap during the
-				// animation still sees the detail panel as open.
-				Singleton<LobbySelectQuestController>.Instance.OpenQuestDetailFlag = false;
-				Singleton<LobbySelectTopController>.Instance.IsError = false;
-			}));
+			base.StartCoroutine(this.ClosePopup());
 		}, delegate
 		{
 		});
-		// First followed by Repeat takes each click as a one-off and then subscribes again, so the
-		// handler runs once per click.
-		this.CallBBSBtn.OnClickAsObservable().First<Unit>().Repeat<Unit>().Subscribe(delegate
-		{
-			// The board is loaded only when it has not finished loading and has not failed, so a
-			// board that failed to load stays unloaded on later clicks.
-			if (!Singleton<LobbyMenuManager>.Instance.IsBBSLoadEnd && !Singleton<LobbyMenuManager>.Instance.IsBBSLoadError)
-			{
-				StartCoroutine(Singleton<LobbyMenuManager>.Instance.LoadingBBS());
-			}
-		});
+		this.CallBBSBtn.OnClickAsObservable().First<Unit>().Repeat<Unit>().Subscribe(this.Handlers(questID, difficultyID, isEvent, questType).OnBulletinBoardClick);
 	}
 }

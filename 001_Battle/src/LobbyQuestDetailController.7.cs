@@ -7,6 +7,8 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 {
 	private sealed partial class dgy
 	{
+		internal LobbyQuestDetailController amxt;
+
 		internal void CreateRoomWithUnit(long id)
 		{
 			this.amxt.select_unit_id = id;
@@ -342,19 +344,11 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 					// the player sees when both windows are closed.
 					if (!EventTimeManager.CheckRaidEventTime(this.questID, this.eventType))
 					{
-						Singleton<LobbyManager>.Instance.MakeEventEndPopup(delegate
-						{
-							// Leaving the end popup tears down the lobby view rather than staying
-							// on this detail screen.
-							Singleton<LobbyObject>.Instance.DestoryView();
-						});
+						Singleton<LobbyManager>.Instance.MakeEventEndPopup(new Action(this.ReturnToLobbyTopOnEventEnd));
 					}
 					else if (!EventTimeManager.CheckEventTime(this.questID, this.eventType))
 					{
-						Singleton<LobbyManager>.Instance.MakeRaidEventEndPopup(delegate
-						{
-							Singleton<LobbyObject>.Instance.DestoryView();
-						});
+						Singleton<LobbyManager>.Instance.MakeRaidEventEndPopup(new Action(this.ReturnToLobbyTopOnRaidEnd));
 					}
 					else
 					{
@@ -388,17 +382,11 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 					// second step.
 					if (!EventTimeManager.CheckRaidEventTime(this.questID, this.eventType))
 					{
-						Singleton<LobbyManager>.Instance.MakeEventEndPopup(delegate
-						{
-							Singleton<LobbyObject>.Instance.DestoryView();
-						});
+						Singleton<LobbyManager>.Instance.MakeEventEndPopup(new Action(this.ReturnToLobbyTopOnSmallRaidEventEnd));
 					}
 					else if (!EventTimeManager.CheckEventTime(this.questID, this.eventType))
 					{
-						Singleton<LobbyManager>.Instance.MakeSmallRaidEventEndPopup(delegate
-						{
-							Singleton<LobbyObject>.Instance.DestoryView();
-						});
+						Singleton<LobbyManager>.Instance.MakeSmallRaidEventEndPopup(new Action(this.ReturnToLobbyTopOnSmallRaidEnd));
 					}
 					else
 					{
@@ -472,10 +460,7 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 				default:
 					if (!EventTimeManager.CheckEventTime(this.questID, this.eventType))
 					{
-						Singleton<LobbyManager>.Instance.MakeEventEndPopup(delegate
-						{
-							Singleton<LobbyObject>.Instance.DestoryView();
-						});
+						Singleton<LobbyManager>.Instance.MakeEventEndPopup(new Action(this.ReturnToLobbyTopOnNormalEventEnd));
 					}
 					else
 					{

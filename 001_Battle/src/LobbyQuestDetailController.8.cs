@@ -7,6 +7,8 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 {
     private sealed partial class dha
     {
+        private LobbyQuestDetailController amys { get { return this.owner; } }
+
         internal void OnSelectUnit(long id)
         {
             // The room settings are filled in before Connect, the last step, so they are already

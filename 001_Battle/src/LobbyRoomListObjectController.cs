@@ -205,7 +205,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                 GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[0], dropArray1[0], dropArray1[1]);
                 // Only rune, accessory and event-item drops open a detail popup. Every other kind
                 // has its Button component disabled so a tap does nothing.
-                if (dropArray1[0] == (int)RewardKindList.RewardType.RUNE || dropArray1[0] == (int)RewardKindList.RewardType.ACCE || dropArray1[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                if (dropArray1[0] == (int)ASSET_TYPE.RUNE || dropArray1[0] == (int)ASSET_TYPE.ACCESSORY || dropArray1[0] == (int)ASSET_TYPE.EVENT_ITEM)
                 {
                     // The filter ignores taps made while two or more fingers touch, or while
                     // Escape is held. AddTo(this) disposes the subscription when this row is
@@ -216,15 +216,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                         {
                             switch (dropArray1[0])
                             {
-                                case (int)RewardKindList.RewardType.RUNE:
+                                case (int)ASSET_TYPE.RUNE:
                                     Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1[1]);
                                     break;
 
-                                case (int)RewardKindList.RewardType.ACCE:
+                                case (int)ASSET_TYPE.ACCESSORY:
                                     Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1[1]);
                                     break;
 
-                                case (int)RewardKindList.RewardType.EVENTITEM:
+                                case (int)ASSET_TYPE.EVENT_ITEM:
                                     // Event items open a single shared popup and do not pass the
                                     // item id, unlike runes and accessories.
                                     Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
@@ -239,7 +239,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
 
                 int[] dropArray2 = QuestRecommendDropController.GetRecommendDropItemID(1, questId.ToInt32(), GameDataManager.QuestType.MULTIQUEST, 0);
                 GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[1], dropArray2[0], dropArray2[1]);
-                if (dropArray2[0] == (int)RewardKindList.RewardType.RUNE || dropArray2[0] == (int)RewardKindList.RewardType.ACCE || dropArray2[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                if (dropArray2[0] == (int)ASSET_TYPE.RUNE || dropArray2[0] == (int)ASSET_TYPE.ACCESSORY || dropArray2[0] == (int)ASSET_TYPE.EVENT_ITEM)
                 {
                     multiDropIcon[1].GetComponent<Button>().OnClickAsObservable().
                         Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -247,15 +247,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                         {
                             switch (dropArray2[0])
                             {
-                                case (int)RewardKindList.RewardType.RUNE:
+                                case (int)ASSET_TYPE.RUNE:
                                     Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2[1]);
                                     break;
 
-                                case (int)RewardKindList.RewardType.ACCE:
+                                case (int)ASSET_TYPE.ACCESSORY:
                                     Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2[1]);
                                     break;
 
-                                case (int)RewardKindList.RewardType.EVENTITEM:
+                                case (int)ASSET_TYPE.EVENT_ITEM:
                                     Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                     break;
                             }
@@ -268,7 +268,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
 
                 int[] dropArray3 = QuestRecommendDropController.GetRecommendDropItemID(2, questId.ToInt32(), GameDataManager.QuestType.MULTIQUEST, 0);
                 GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[2], dropArray3[0], dropArray3[1]);
-                if (dropArray3[0] == (int)RewardKindList.RewardType.RUNE || dropArray3[0] == (int)RewardKindList.RewardType.ACCE || dropArray3[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                if (dropArray3[0] == (int)ASSET_TYPE.RUNE || dropArray3[0] == (int)ASSET_TYPE.ACCESSORY || dropArray3[0] == (int)ASSET_TYPE.EVENT_ITEM)
                 {
                     multiDropIcon[2].GetComponent<Button>().OnClickAsObservable().
                         Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -276,15 +276,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                         {
                             switch (dropArray3[0])
                             {
-                                case (int)RewardKindList.RewardType.RUNE:
+                                case (int)ASSET_TYPE.RUNE:
                                     Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3[1]);
                                     break;
 
-                                case (int)RewardKindList.RewardType.ACCE:
+                                case (int)ASSET_TYPE.ACCESSORY:
                                     Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3[1]);
                                     break;
 
-                                case (int)RewardKindList.RewardType.EVENTITEM:
+                                case (int)ASSET_TYPE.EVENT_ITEM:
                                     Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                     break;
                             }
@@ -397,7 +397,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                         // Event rooms also draw their drops into multiDropIcon, so a single set of
                         // three drop slots serves every panel.
                         GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[0], dropArray1er[0], dropArray1er[1]);
-                        if (dropArray1er[0] == (int)RewardKindList.RewardType.RUNE || dropArray1er[0] == (int)RewardKindList.RewardType.ACCE || dropArray1er[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                        if (dropArray1er[0] == (int)ASSET_TYPE.RUNE || dropArray1er[0] == (int)ASSET_TYPE.ACCESSORY || dropArray1er[0] == (int)ASSET_TYPE.EVENT_ITEM)
                         {
                             multiDropIcon[0].GetComponent<Button>().OnClickAsObservable().
                                 Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -405,15 +405,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                                 {
                                     switch (dropArray1er[0])
                                     {
-                                        case (int)RewardKindList.RewardType.RUNE:
+                                        case (int)ASSET_TYPE.RUNE:
                                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1er[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.ACCE:
+                                        case (int)ASSET_TYPE.ACCESSORY:
                                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1er[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.EVENTITEM:
+                                        case (int)ASSET_TYPE.EVENT_ITEM:
                                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                             break;
                                     }
@@ -426,7 +426,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
 
                         int[] dropArray2er = QuestRecommendDropController.GetRecommendDropItemID(1, difficultyId.ToInt32(), GameDataManager.QuestType.EVENTMULTIQUEST, questId.ToInt32(), GameDataManager.EventType.Raid);
                         GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[1], dropArray2er[0], dropArray2er[1]);
-                        if (dropArray2er[0] == (int)RewardKindList.RewardType.RUNE || dropArray2er[0] == (int)RewardKindList.RewardType.ACCE || dropArray2er[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                        if (dropArray2er[0] == (int)ASSET_TYPE.RUNE || dropArray2er[0] == (int)ASSET_TYPE.ACCESSORY || dropArray2er[0] == (int)ASSET_TYPE.EVENT_ITEM)
                         {
                             multiDropIcon[1].GetComponent<Button>().OnClickAsObservable().
                                 Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -434,15 +434,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                                 {
                                     switch (dropArray2er[0])
                                     {
-                                        case (int)RewardKindList.RewardType.RUNE:
+                                        case (int)ASSET_TYPE.RUNE:
                                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2er[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.ACCE:
+                                        case (int)ASSET_TYPE.ACCESSORY:
                                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2er[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.EVENTITEM:
+                                        case (int)ASSET_TYPE.EVENT_ITEM:
                                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                             break;
                                     }
@@ -455,7 +455,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
 
                         int[] dropArray3er = QuestRecommendDropController.GetRecommendDropItemID(2, difficultyId.ToInt32(), GameDataManager.QuestType.EVENTMULTIQUEST, questId.ToInt32(), GameDataManager.EventType.Raid);
                         GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[2], dropArray3er[0], dropArray3er[1]);
-                        if (dropArray3er[0] == (int)RewardKindList.RewardType.RUNE || dropArray3er[0] == (int)RewardKindList.RewardType.ACCE || dropArray3er[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                        if (dropArray3er[0] == (int)ASSET_TYPE.RUNE || dropArray3er[0] == (int)ASSET_TYPE.ACCESSORY || dropArray3er[0] == (int)ASSET_TYPE.EVENT_ITEM)
                         {
                             multiDropIcon[2].GetComponent<Button>().OnClickAsObservable().
                                 Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -463,15 +463,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                                 {
                                     switch (dropArray3er[0])
                                     {
-                                        case (int)RewardKindList.RewardType.RUNE:
+                                        case (int)ASSET_TYPE.RUNE:
                                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3er[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.ACCE:
+                                        case (int)ASSET_TYPE.ACCESSORY:
                                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3er[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.EVENTITEM:
+                                        case (int)ASSET_TYPE.EVENT_ITEM:
                                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                             break;
                                     }
@@ -608,7 +608,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                         eventNeedMRText.text = CacheManager.EventMultiQuestMasterData[questId][difficultyId].required_lv.ToString();
                         int[] dropArray1esr = QuestRecommendDropController.GetRecommendDropItemID(0, difficultyId.ToInt32(), GameDataManager.QuestType.EVENTMULTIQUEST, questId.ToInt32(), GameDataManager.EventType.SmallRaid);
                         GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[0], dropArray1esr[0], dropArray1esr[1]);
-                        if (dropArray1esr[0] == (int)RewardKindList.RewardType.RUNE || dropArray1esr[0] == (int)RewardKindList.RewardType.ACCE || dropArray1esr[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                        if (dropArray1esr[0] == (int)ASSET_TYPE.RUNE || dropArray1esr[0] == (int)ASSET_TYPE.ACCESSORY || dropArray1esr[0] == (int)ASSET_TYPE.EVENT_ITEM)
                         {
                             multiDropIcon[0].GetComponent<Button>().OnClickAsObservable().
                                 Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -616,15 +616,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                                 {
                                     switch (dropArray1esr[0])
                                     {
-                                        case (int)RewardKindList.RewardType.RUNE:
+                                        case (int)ASSET_TYPE.RUNE:
                                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1esr[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.ACCE:
+                                        case (int)ASSET_TYPE.ACCESSORY:
                                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1esr[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.EVENTITEM:
+                                        case (int)ASSET_TYPE.EVENT_ITEM:
                                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                             break;
                                     }
@@ -637,7 +637,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
 
                         int[] dropArray2esr = QuestRecommendDropController.GetRecommendDropItemID(1, difficultyId.ToInt32(), GameDataManager.QuestType.EVENTMULTIQUEST, questId.ToInt32(), GameDataManager.EventType.SmallRaid);
                         GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[1], dropArray2esr[0], dropArray2esr[1]);
-                        if (dropArray2esr[0] == (int)RewardKindList.RewardType.RUNE || dropArray2esr[0] == (int)RewardKindList.RewardType.ACCE || dropArray2esr[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                        if (dropArray2esr[0] == (int)ASSET_TYPE.RUNE || dropArray2esr[0] == (int)ASSET_TYPE.ACCESSORY || dropArray2esr[0] == (int)ASSET_TYPE.EVENT_ITEM)
                         {
                             multiDropIcon[1].GetComponent<Button>().OnClickAsObservable().
                                 Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -645,15 +645,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                                 {
                                     switch (dropArray2esr[0])
                                     {
-                                        case (int)RewardKindList.RewardType.RUNE:
+                                        case (int)ASSET_TYPE.RUNE:
                                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2esr[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.ACCE:
+                                        case (int)ASSET_TYPE.ACCESSORY:
                                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2esr[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.EVENTITEM:
+                                        case (int)ASSET_TYPE.EVENT_ITEM:
                                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                             break;
                                     }
@@ -666,7 +666,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
 
                         int[] dropArray3esr = QuestRecommendDropController.GetRecommendDropItemID(2, difficultyId.ToInt32(), GameDataManager.QuestType.EVENTMULTIQUEST, questId.ToInt32(), GameDataManager.EventType.SmallRaid);
                         GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[2], dropArray3esr[0], dropArray3esr[1]);
-                        if (dropArray3esr[0] == (int)RewardKindList.RewardType.RUNE || dropArray3esr[0] == (int)RewardKindList.RewardType.ACCE || dropArray3esr[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                        if (dropArray3esr[0] == (int)ASSET_TYPE.RUNE || dropArray3esr[0] == (int)ASSET_TYPE.ACCESSORY || dropArray3esr[0] == (int)ASSET_TYPE.EVENT_ITEM)
                         {
                             multiDropIcon[2].GetComponent<Button>().OnClickAsObservable().
                                 Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -674,15 +674,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                                 {
                                     switch (dropArray3esr[0])
                                     {
-                                        case (int)RewardKindList.RewardType.RUNE:
+                                        case (int)ASSET_TYPE.RUNE:
                                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3esr[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.ACCE:
+                                        case (int)ASSET_TYPE.ACCESSORY:
                                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3esr[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.EVENTITEM:
+                                        case (int)ASSET_TYPE.EVENT_ITEM:
                                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                             break;
                                     }
@@ -878,7 +878,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                         eventNeedMRText.text           = CacheManager.EventMultiQuestMasterData[questId][difficultyId].required_lv.ToString();
                         int[] dropArray1e  = QuestRecommendDropController.GetRecommendDropItemID(0, difficultyId.ToInt32(), GameDataManager.QuestType.EVENTMULTIQUEST, questId.ToInt32(), lobbyStr.GetRoomEventType(roomInfo.customProperties));
                         GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[0], dropArray1e[0], dropArray1e[1]);
-                        if (dropArray1e[0] == (int)RewardKindList.RewardType.RUNE || dropArray1e[0] == (int)RewardKindList.RewardType.ACCE || dropArray1e[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                        if (dropArray1e[0] == (int)ASSET_TYPE.RUNE || dropArray1e[0] == (int)ASSET_TYPE.ACCESSORY || dropArray1e[0] == (int)ASSET_TYPE.EVENT_ITEM)
                         {
                             multiDropIcon[0].GetComponent<Button>().OnClickAsObservable().
                                 Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -886,15 +886,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                                 {
                                     switch (dropArray1e[0])
                                     {
-                                        case (int)RewardKindList.RewardType.RUNE:
+                                        case (int)ASSET_TYPE.RUNE:
                                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1e[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.ACCE:
+                                        case (int)ASSET_TYPE.ACCESSORY:
                                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1e[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.EVENTITEM:
+                                        case (int)ASSET_TYPE.EVENT_ITEM:
                                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                             break;
                                     }
@@ -907,7 +907,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
 
                         int[] dropArray2e = QuestRecommendDropController.GetRecommendDropItemID(1, difficultyId.ToInt32(), GameDataManager.QuestType.EVENTMULTIQUEST, questId.ToInt32(), lobbyStr.GetRoomEventType(roomInfo.customProperties));
                         GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[1], dropArray2e[0], dropArray2e[1]);
-                        if (dropArray2e[0] == (int)RewardKindList.RewardType.RUNE || dropArray2e[0] == (int)RewardKindList.RewardType.ACCE || dropArray2e[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                        if (dropArray2e[0] == (int)ASSET_TYPE.RUNE || dropArray2e[0] == (int)ASSET_TYPE.ACCESSORY || dropArray2e[0] == (int)ASSET_TYPE.EVENT_ITEM)
                         {
                             multiDropIcon[1].GetComponent<Button>().OnClickAsObservable().
                                 Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -915,15 +915,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                                 {
                                     switch (dropArray2e[0])
                                     {
-                                        case (int)RewardKindList.RewardType.RUNE:
+                                        case (int)ASSET_TYPE.RUNE:
                                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2e[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.ACCE:
+                                        case (int)ASSET_TYPE.ACCESSORY:
                                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2e[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.EVENTITEM:
+                                        case (int)ASSET_TYPE.EVENT_ITEM:
                                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                             break;
                                     }
@@ -936,7 +936,7 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
 
                         int[] dropArray3e = QuestRecommendDropController.GetRecommendDropItemID(2, difficultyId.ToInt32(), GameDataManager.QuestType.EVENTMULTIQUEST, questId.ToInt32(), lobbyStr.GetRoomEventType(roomInfo.customProperties));
                         GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(multiDropIcon[2], dropArray3e[0], dropArray3e[1]);
-                        if (dropArray3e[0] == (int)RewardKindList.RewardType.RUNE || dropArray3e[0] == (int)RewardKindList.RewardType.ACCE || dropArray3e[0] == (int)RewardKindList.RewardType.EVENTITEM)
+                        if (dropArray3e[0] == (int)ASSET_TYPE.RUNE || dropArray3e[0] == (int)ASSET_TYPE.ACCESSORY || dropArray3e[0] == (int)ASSET_TYPE.EVENT_ITEM)
                         {
                             multiDropIcon[2].GetComponent<Button>().OnClickAsObservable().
                                 Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).
@@ -944,15 +944,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                                 {
                                     switch (dropArray3e[0])
                                     {
-                                        case (int)RewardKindList.RewardType.RUNE:
+                                        case (int)ASSET_TYPE.RUNE:
                                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3e[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.ACCE:
+                                        case (int)ASSET_TYPE.ACCESSORY:
                                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3e[1]);
                                             break;
 
-                                        case (int)RewardKindList.RewardType.EVENTITEM:
+                                        case (int)ASSET_TYPE.EVENT_ITEM:
                                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                                             break;
                                     }
@@ -1357,9 +1357,9 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
 
         // Only rune, accessory and event-item kinds get a click subscription. Any other kind
         // disables the Button component.
-        if(data[0] == (int)RewardKindList.RewardType.RUNE 
-        || data[0] == (int)RewardKindList.RewardType.ACCE 
-        || data[0] == (int)RewardKindList.RewardType.EVENTITEM)
+        if(data[0] == (int)ASSET_TYPE.RUNE 
+        || data[0] == (int)ASSET_TYPE.ACCESSORY 
+        || data[0] == (int)ASSET_TYPE.EVENT_ITEM)
         {
             // The subscription ignores multi-touch and a held Escape, and it is disposed with this
             // object.
@@ -1369,15 +1369,15 @@ public class LobbyRoomListObjectController : MonoBehaviourCustom
                 {
                     switch (data[0])
                     {
-                        case (int)RewardKindList.RewardType.RUNE:
+                        case (int)ASSET_TYPE.RUNE:
                             Singleton<LobbyObject>.Instance.RunePopup.OpenRunePopup(Singleton<GameUIManager>.Instance.Canvas.transform, data[1]);
                             break;
 
-                        case (int)RewardKindList.RewardType.ACCE:
+                        case (int)ASSET_TYPE.ACCESSORY:
                             Singleton<LobbyObject>.Instance.AccePopup.OpenAccePop(Singleton<GameUIManager>.Instance.Canvas.transform, data[1]);
                             break;
 
-                        case (int)RewardKindList.RewardType.EVENTITEM:
+                        case (int)ASSET_TYPE.EVENT_ITEM:
                             Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<LobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
                             break;
                     }

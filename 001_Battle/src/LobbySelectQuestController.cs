@@ -340,8 +340,8 @@ public class LobbySelectQuestController : MonoBehaviourCustom
 					// Each new header, quest and story row is moved to sibling index 0, so the
 					// rows end up in the reverse of the master data order.
 					rect.SetSiblingIndex(0);
-					EventQuestDifficultyObject Com = tmp.GetComponent<EventQuestDifficultyObject>();
-					Com.DifficultyText.text = CacheManager.EventLevelMasterData[i.Value.level.ToString()].name;
+					EventQuestDifficultyObject DifficultyCom = tmp.GetComponent<EventQuestDifficultyObject>();
+					DifficultyCom.DifficultyText.text = CacheManager.EventLevelMasterData[i.Value.level.ToString()].name;
 					tmp.SetActive(false);
 
 					lockedLevelToListObjectDictionary.Add(i.Value.level, tmp);

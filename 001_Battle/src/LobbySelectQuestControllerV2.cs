@@ -54,7 +54,7 @@ public class LobbySelectQuestControllerV2 : MonoBehaviourCustom
 		{
 			GameObject gameObject = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
 			LobbyTopControllerV2 component = gameObject.GetComponent<LobbyTopControllerV2>();
-			component.Init(count: false, back: false, isActiveExContents: false);
+			component.Init(false, false, false);
 			Singleton<LobbyButtonManager>.Instance.isDown = false;
 		});
 	}

@@ -42,7 +42,7 @@ public class LobbyTopControllerV2 : MonoBehaviourCustom
     /// With isEventTransition set, this only starts the Photon connection and returns, so the rank
     /// display, banners and buttons are never built. OnJoinedLobby continues from there.
     /// </summary>
-    public void Init(bool isEventTransition,bool isFitPos,bool isTower= false)
+    public void Init(bool isEventTransition = false,bool isFitPos = false,bool isTower= false)
     {
         IsEventTransition = isEventTransition;
         if (IsEventTransition)
@@ -134,7 +134,7 @@ public class LobbyTopControllerV2 : MonoBehaviourCustom
 
         for (int i = 0; i < PriorityList.Count; i++)
         {
-            if (PriorityList[i].Value.event_type == (int)GameDataManager.EventType.Tower)
+            if (PriorityList[i].Value.event_type == (int)GameDataManager.EventType.TrialTower)
             {
                 var eventOb = Instantiate(TowerListObject);
                 var eventRect = eventOb.GetComponent<RectTransform>();

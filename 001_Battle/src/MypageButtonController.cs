@@ -322,7 +322,7 @@ public class MypageButtonController : MonoBehaviour
 			.Repeat()
 			.Subscribe(delegate
 			{
-				ctrlPopup.MakeInfoPopup(gameDataManager.InfoURL);
+				ctrlPopup.MakeInfoPopup(gameDataManager.InfoURL, null);
 			})
 			.AddTo(base.gameObject);
 	}

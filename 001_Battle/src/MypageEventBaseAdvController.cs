@@ -102,6 +102,6 @@ public class MypageEventBaseAdvController : MonoBehaviour
         PlayerPrefs.SetFloat(Singleton<UserDataController>.Instance.Id.ToString() + "EventPosY", controller.Content.GetComponent<RectTransform>().anchoredPosition.y);
 
         //アドベンチャーシーンへの遷移
-        Singleton<GameSceneManager>.Instance.ChangeScene( SCENE_NAME.Adventure, null, null );
+        Singleton<GameSceneManager>.Instance.ChangeScene( SCENE_NAME.Adventure );
     }
 }

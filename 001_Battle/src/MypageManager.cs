@@ -392,7 +392,7 @@ public class MypageManager : Photon.MonoBehaviour
                 return false;
 
         if (Singleton<GameDataManager>.Instance.userData.isJobcraftOpen)
-            if (Singleton<GameDataManager>.Instance.jobcraftData.GetOpenFlgType() == GameDataManager.OpenFlgType.NOT_OPENED)
+            if (Singleton<GameDataManager>.Instance.jobcraftData.GetOpenFlgType() == JobcraftFlgData.OpenFlgType.NoFlg)
                 return false;
 
         // ギルド演出途中の場合は終了
@@ -430,7 +430,7 @@ public class MypageManager : Photon.MonoBehaviour
                 return false;
 
         if (Singleton<GameDataManager>.Instance.userData.isJobcraftOpen)
-            if (Singleton<GameDataManager>.Instance.jobcraftData.GetOpenFlgType() == GameDataManager.OpenFlgType.NOT_OPENED)
+            if (Singleton<GameDataManager>.Instance.jobcraftData.GetOpenFlgType() == JobcraftFlgData.OpenFlgType.NoFlg)
                 return false;
 
         // ギルド演出途中の場合は終了
@@ -460,7 +460,7 @@ public class MypageManager : Photon.MonoBehaviour
                 return false;
 
         if (Singleton<GameDataManager>.Instance.userData.isJobcraftOpen)
-            if (Singleton<GameDataManager>.Instance.jobcraftData.GetOpenFlgType() == GameDataManager.OpenFlgType.NOT_OPENED)
+            if (Singleton<GameDataManager>.Instance.jobcraftData.GetOpenFlgType() == JobcraftFlgData.OpenFlgType.NoFlg)
                 return false;
 
         // ギルド演出途中の場合は終了

@@ -148,7 +148,7 @@ public class MypageMultiDataManager : Singleton<MypageMultiDataManager>
 	/// Same close flow as the password popup, but runs action after unlocking and before
 	/// destroying; action may be null.
 	/// </summary>
-	public void MakeEventEndPopup(Action action)
+	public void MakeEventEndPopup(Action action = null)
 	{
 		var pop = GameObject.Instantiate(Singleton<MypageMultiObject>.Instance.Popup01Mid);
 		pop.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
@@ -188,7 +188,7 @@ public class MypageMultiDataManager : Singleton<MypageMultiDataManager>
 	/// <summary>
 	/// Same flow as MakeEventEndPopup with the raid boss message.
 	/// </summary>
-	public void MakeRaidEventEndPopup(Action action)
+	public void MakeRaidEventEndPopup(Action action = null)
 	{
 		var pop = GameObject.Instantiate(Singleton<MypageMultiObject>.Instance.Popup01Mid);
 		pop.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
@@ -228,7 +228,7 @@ public class MypageMultiDataManager : Singleton<MypageMultiDataManager>
 	/// <summary>
 	/// Same flow as MakeEventEndPopup with the shorter raid message.
 	/// </summary>
-	public void MakeSmallRaidEventEndPopup(Action action)
+	public void MakeSmallRaidEventEndPopup(Action action = null)
 	{
 		var pop = GameObject.Instantiate(Singleton<MypageMultiObject>.Instance.Popup01Mid);
 		pop.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);

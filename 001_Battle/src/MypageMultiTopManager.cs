@@ -175,7 +175,7 @@ public class MypageMultiTopManager : MonoBehaviour
 			{
 				Singleton<BackButtonManager>.Instance.UIBackButtonOnOff(isOn: true);
 				GameObject gameObject = Singleton<MypageMultiDataManager>.Instance.MakeSceneObject(Singleton<MypageMultiObject>.Instance.SelectQuest);
-				gameObject.GetComponent<MypageMultiSelectQuestController>().Init(eventID, type, isPractice: false);
+				gameObject.GetComponent<MypageMultiSelectQuestController>().Init(eventID, type, false);
 			}
 			else
 			{
@@ -197,7 +197,7 @@ public class MypageMultiTopManager : MonoBehaviour
 		{
 			if (EventTimeManager.CheckRaidEventTime(eventID, type) && EventTimeManager.CheckEventTime(eventID, type))
 			{
-				Singleton<BackButtonManager>.Instance.SetEneble(isOn: false);
+				Singleton<BackButtonManager>.Instance.SetEneble(false);
 				Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow(LoadingController.LoadType.Load);
 				// On success this screen stays open until OnJoinedLobby replaces it. The back
 				// button stays disabled and a loading window is shown until then.
@@ -385,7 +385,7 @@ public class MypageMultiTopManager : MonoBehaviour
 			gameObject.GetComponent<MypageSearchRoomController>().Init(MyEventID, MyEventType);
 			UnityEngine.Object.Destroy(base.gameObject);
 			Singleton<MypageMultiButtonManager>.Instance.isDown = false;
-			Singleton<BackButtonManager>.Instance.SetEneble(isOn: true);
+			Singleton<BackButtonManager>.Instance.SetEneble(true);
 		}
 	}
 
@@ -475,11 +475,11 @@ public class MypageMultiTopManager : MonoBehaviour
 				WebViewAreaRect = transform.GetComponent<RectTransform>();
 			}
 		}
-		Singleton<BackButtonManager>.Instance.SetEneble(isOn: false);
+		Singleton<BackButtonManager>.Instance.SetEneble(false);
 		// The back button stays disabled for one second while the popup settles, and the close
 		// handlers are attached only after that.
 		yield return new WaitForSeconds(1f);
-		Singleton<BackButtonManager>.Instance.SetEneble(isOn: true);
+		Singleton<BackButtonManager>.Instance.SetEneble(true);
 		// First() makes the close button act once. AddTo ties the subscription to the popup
 		// object, so it ends when the popup is destroyed.
 		okButton.OnClickAsObservable().First().Subscribe(delegate

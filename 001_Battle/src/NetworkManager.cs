@@ -156,7 +156,7 @@ public class NetworkManager : Singleton<NetworkManager> {
 		foreach (var p in param) {
 			form.AddField(p.Key, p.Value ?? string.Empty);
 		}
-		var www = new WWW(request.Url, form);
+		var www = new WWW(GameDataManager.ToLocalServer(request.Url), form);
 		var startAt = DateTime.UtcNow;
 		while (!www.isDone) {
 			res.progress = www.progress;

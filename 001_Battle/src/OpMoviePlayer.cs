@@ -47,7 +47,7 @@ public class OpMoviePlayer : MonoBehaviour
 		}
 	}
 
-	public IEnumerator Load(UnityAction<uint> callback)
+	public IEnumerator Load(UnityAction<uint> callback = null)
 	{
 		// The movie archive is read from the persistent data path, not from the build.
 		string filePath = Singleton<GameDataManager>.Instance.GetPersistentDataPath() + "/Movie/" + OpMovieFileName;

@@ -6,6 +6,9 @@ using System;
 /// </summary>
 public class PartyData : BaseGameData
 {
+    // leaderIndex values: unit01 to unit04
+    public enum LEADER_UNIT { A = 1, B, C, D }
+
     public long id { get; private set; }
 
     public string partyName { get; private set; }

@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using UniRx;
 using System;
 using System.Collections.Generic;
+using ITEM_CATEGORY = ItemCategory;
 
     /// <summary>
     /// List popup for selecting items. One of the flags isItemDrop, isExp or isSoloExp picks the

@@ -214,19 +214,19 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[0], dropArray1[0], dropArray1[1], false);
 			// Only rune, accessory and event item drops open a detail popup. Every other type has
 			// its button turned off so the icon does nothing on tap.
-			if (dropArray1[0] == (int)SearchManager.ItemType.RUNE || dropArray1[0] == (int)SearchManager.ItemType.ACCESORIES || dropArray1[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropArray1[0] == (int)ASSET_TYPE.RUNE || dropArray1[0] == (int)ASSET_TYPE.ACCESSORY || dropArray1[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				// Taps made with two or more fingers on screen, or while Escape is held, are
 				// ignored. AddTo ties the subscription to this component, so it is disposed when
 				// the component is destroyed.
 				DropItems[0].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropArray1[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropArray1[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropArray1[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						// The event item popup opens without the item id, so every event item drop
 						// opens the same popup.
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
@@ -239,16 +239,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 
 			int[] dropArray2 = QuestRecommendDropController.GetRecommendDropItemID(1, qId, GameDataManager.QuestType.MULTIQUEST);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[1], dropArray2[0], dropArray2[1], false);
-			if (dropArray2[0] == (int)SearchManager.ItemType.RUNE || dropArray2[0] == (int)SearchManager.ItemType.ACCESORIES || dropArray2[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropArray2[0] == (int)ASSET_TYPE.RUNE || dropArray2[0] == (int)ASSET_TYPE.ACCESSORY || dropArray2[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[1].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropArray2[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropArray2[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropArray2[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -259,16 +259,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 
 			int[] dropArray3 = QuestRecommendDropController.GetRecommendDropItemID(2, qId, GameDataManager.QuestType.MULTIQUEST);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[2], dropArray3[0], dropArray3[1], false);
-			if (dropArray3[0] == (int)SearchManager.ItemType.RUNE || dropArray3[0] == (int)SearchManager.ItemType.ACCESORIES || dropArray3[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropArray3[0] == (int)ASSET_TYPE.RUNE || dropArray3[0] == (int)ASSET_TYPE.ACCESSORY || dropArray3[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[2].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropArray3[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropArray3[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropArray3[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -508,16 +508,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 			
 			int[] dropRaidArray1 = QuestRecommendDropController.GetRecommendDropItemID(0, qId, GameDataManager.QuestType.EVENTMULTIQUEST, nId, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[0], dropRaidArray1[0], dropRaidArray1[1], false);
-			if (dropRaidArray1[0] == (int)SearchManager.ItemType.RUNE || dropRaidArray1[0] == (int)SearchManager.ItemType.ACCESORIES || dropRaidArray1[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropRaidArray1[0] == (int)ASSET_TYPE.RUNE || dropRaidArray1[0] == (int)ASSET_TYPE.ACCESSORY || dropRaidArray1[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[0].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropRaidArray1[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropRaidArray1[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropRaidArray1[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -528,16 +528,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 			
 			int[] dropRaidArray2 = QuestRecommendDropController.GetRecommendDropItemID(1, qId, GameDataManager.QuestType.EVENTMULTIQUEST, nId, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[1], dropRaidArray2[0], dropRaidArray2[1], false);
-			if (dropRaidArray2[0] == (int)SearchManager.ItemType.RUNE || dropRaidArray2[0] == (int)SearchManager.ItemType.ACCESORIES || dropRaidArray2[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropRaidArray2[0] == (int)ASSET_TYPE.RUNE || dropRaidArray2[0] == (int)ASSET_TYPE.ACCESSORY || dropRaidArray2[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[1].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropRaidArray2[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropRaidArray2[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropRaidArray2[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -548,16 +548,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 			
 			int[] dropRaidArray3 = QuestRecommendDropController.GetRecommendDropItemID(2, qId, GameDataManager.QuestType.EVENTMULTIQUEST, nId, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[2], dropRaidArray3[0], dropRaidArray3[1], false);
-			if (dropRaidArray3[0] == (int)SearchManager.ItemType.RUNE || dropRaidArray3[0] == (int)SearchManager.ItemType.ACCESORIES || dropRaidArray3[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropRaidArray3[0] == (int)ASSET_TYPE.RUNE || dropRaidArray3[0] == (int)ASSET_TYPE.ACCESSORY || dropRaidArray3[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[2].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropRaidArray3[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropRaidArray3[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropRaidArray3[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -703,16 +703,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 			
 			int[] dropSmallRaidArray1 = QuestRecommendDropController.GetRecommendDropItemID(0, qId, GameDataManager.QuestType.EVENTMULTIQUEST, nId, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[0], dropSmallRaidArray1[0], dropSmallRaidArray1[1], false);
-			if (dropSmallRaidArray1[0] == (int)SearchManager.ItemType.RUNE || dropSmallRaidArray1[0] == (int)SearchManager.ItemType.ACCESORIES || dropSmallRaidArray1[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropSmallRaidArray1[0] == (int)ASSET_TYPE.RUNE || dropSmallRaidArray1[0] == (int)ASSET_TYPE.ACCESSORY || dropSmallRaidArray1[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[0].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropSmallRaidArray1[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropSmallRaidArray1[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropSmallRaidArray1[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -723,16 +723,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 			
 			int[] dropSmallRaidArray2 = QuestRecommendDropController.GetRecommendDropItemID(1, qId, GameDataManager.QuestType.EVENTMULTIQUEST, nId, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[1], dropSmallRaidArray2[0], dropSmallRaidArray2[1], false);
-			if (dropSmallRaidArray2[0] == (int)SearchManager.ItemType.RUNE || dropSmallRaidArray2[0] == (int)SearchManager.ItemType.ACCESORIES || dropSmallRaidArray2[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropSmallRaidArray2[0] == (int)ASSET_TYPE.RUNE || dropSmallRaidArray2[0] == (int)ASSET_TYPE.ACCESSORY || dropSmallRaidArray2[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[1].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropSmallRaidArray2[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropSmallRaidArray2[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropSmallRaidArray2[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -743,16 +743,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 			
 			int[] dropSmallRaidArray3 = QuestRecommendDropController.GetRecommendDropItemID(2, qId, GameDataManager.QuestType.EVENTMULTIQUEST, nId, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[2], dropSmallRaidArray3[0], dropSmallRaidArray3[1], false);
-			if (dropSmallRaidArray3[0] == (int)SearchManager.ItemType.RUNE || dropSmallRaidArray3[0] == (int)SearchManager.ItemType.ACCESORIES || dropSmallRaidArray3[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropSmallRaidArray3[0] == (int)ASSET_TYPE.RUNE || dropSmallRaidArray3[0] == (int)ASSET_TYPE.ACCESSORY || dropSmallRaidArray3[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[2].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropSmallRaidArray3[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropSmallRaidArray3[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropSmallRaidArray3[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -870,16 +870,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 
 			int[] dropEventArray1 = QuestRecommendDropController.GetRecommendDropItemID (0, qId, GameDataManager.QuestType.EVENTMULTIQUEST, nId, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[0], dropEventArray1[0], dropEventArray1 [1], false);
-			if (dropEventArray1[0] == (int)SearchManager.ItemType.RUNE || dropEventArray1[0] == (int)SearchManager.ItemType.ACCESORIES || dropEventArray1[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropEventArray1[0] == (int)ASSET_TYPE.RUNE || dropEventArray1[0] == (int)ASSET_TYPE.ACCESSORY || dropEventArray1[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[0].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropEventArray1[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropEventArray1[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropEventArray1[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -890,16 +890,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 
 			int[] dropEventArray2 = QuestRecommendDropController.GetRecommendDropItemID (1, qId, GameDataManager.QuestType.EVENTMULTIQUEST, nId, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[1], dropEventArray2[0], dropEventArray2 [1], false);
-			if (dropEventArray2[0] == (int)SearchManager.ItemType.RUNE || dropEventArray2[0] == (int)SearchManager.ItemType.ACCESORIES || dropEventArray2[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropEventArray2[0] == (int)ASSET_TYPE.RUNE || dropEventArray2[0] == (int)ASSET_TYPE.ACCESSORY || dropEventArray2[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[1].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropEventArray2[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropEventArray2[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropEventArray2[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}
@@ -910,16 +910,16 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 
 			int[] dropEventArray3 = QuestRecommendDropController.GetRecommendDropItemID (2, qId, GameDataManager.QuestType.EVENTMULTIQUEST, nId, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropItems[2], dropEventArray3[0], dropEventArray3 [1], false);
-			if (dropEventArray3[0] == (int)SearchManager.ItemType.RUNE || dropEventArray3[0] == (int)SearchManager.ItemType.ACCESORIES || dropEventArray3[0] == (int)SearchManager.ItemType.EVENTITEM) {
+			if (dropEventArray3[0] == (int)ASSET_TYPE.RUNE || dropEventArray3[0] == (int)ASSET_TYPE.ACCESSORY || dropEventArray3[0] == (int)ASSET_TYPE.EVENT_ITEM) {
 				DropItems[2].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
 					switch (dropEventArray3[0]) {
-					case (int)SearchManager.ItemType.RUNE:
+					case (int)ASSET_TYPE.RUNE:
 						RuneExtension.OpenRunePopup(RunePopup, GameUIManager.Instance.Canvas.transform, dropEventArray3[1]);
 						break;
-					case (int)SearchManager.ItemType.ACCESORIES:
+					case (int)ASSET_TYPE.ACCESSORY:
 						AccessoryExtension.OpenAccePop(AccePopup, GameUIManager.Instance.Canvas.transform, dropEventArray3[1]);
 						break;
-					case (int)SearchManager.ItemType.EVENTITEM:
+					case (int)ASSET_TYPE.EVENT_ITEM:
 						GameUIManager.Instance.ctrlPopup.OpenEventItemPop(EventItemPopup, GameUIManager.Instance.Canvas.transform);
                             break;
 					}

@@ -2079,11 +2079,10 @@ public class QuestRecommendDropController : MonoBehaviourCustom
     /// True only when the rarity flag of slot recNum equals exactly 1. A stored 0, 2 or any other
     /// value gives false. The flags are recommend_drop_rare1, 2 and 3 for recNum 0, 1 and 2. Each
     /// quest type reads the same table GetRecommendDropItemID reads, with questID in place of id.
-    /// Unlike GetRecommendDropItemID, eventID and eventType have no defaults here, and a recNum
-    /// outside 0..2 returns false instead of reading slot 1. Example: QUEST, questID 1203, recNum
+    /// Unlike GetRecommendDropItemID, a recNum outside 0..2 returns false instead of reading slot 1. Example: QUEST, questID 1203, recNum
     /// 2, with recommend_drop_rare3 = 1 in ZoneDropMasterData["1203"], returns true.
     /// </summary>
-    public static bool CheckRareDrop(int recNum, int questID, GameDataManager.QuestType questType, int eventID, GameDataManager.EventType eventType)
+    public static bool CheckRareDrop(int recNum, int questID, GameDataManager.QuestType questType, int eventID = 0, GameDataManager.EventType eventType = GameDataManager.EventType.None)
     {
         // The case order differs from GetRecommendDropItemID, but each quest type reads the same
         // table it reads there.

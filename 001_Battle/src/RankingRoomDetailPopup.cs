@@ -53,8 +53,8 @@ public class RankingRoomDetailPopup : MonoBehaviour
                         continue;
                     }
                     RawImage image = userInfos[j].gameObject.GetComponent<RawImage>() ?? userInfos[j].gameObject.AddComponent<RawImage>();
-                    if (userInfos[j].name == "UnitIcon") { GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(image, IconLoader.TYPE.UNIT, data.roomUsers[i].unitId, false); }
-                    if (userInfos[j].name == "UserIcon") { GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(image, IconLoader.TYPE.PLAYER_ICON, data.roomUsers[i].userIconId, false); }
+                    if (userInfos[j].name == "UnitIcon") { GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(image, (int)AssetIconLoader.ASSET_TYPE.UNIT_ICON, data.roomUsers[i].unitId, false); }
+                    if (userInfos[j].name == "UserIcon") { GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(image, (int)AssetIconLoader.ASSET_TYPE.EVENT_PROFILE_ICON, data.roomUsers[i].userIconId, false); }
                     // The job icon looks up unit master data by unitId as a string key, so a
                     // unitId missing from that table throws here.
                     if (userInfos[j].name == "JobIcon") { GMSingleton<GameManager>.Instance.IconLoader.DownLoadJobIcon(image, CacheManager.UnitMasterData[data.roomUsers[i].unitId.ToString()].job_id); }

@@ -9,7 +9,7 @@ public static class RuneExtension
 	/// <summary>
 	/// Shows the name and tips of a user's rune in a popup on the main canvas.
 	/// </summary>
-	public static void OpenRunePopup(GameObject popup, UserJobRuneData userRune)
+	public static void OpenRunePopup(this GameObject popup, UserJobRuneData userRune)
 	{
 		var obj = UnityEngine.GameObject.Instantiate(popup);
 
@@ -116,7 +116,7 @@ public static class RuneExtension
 	/// Opens the popup under the given parent and returns it. Layout is reset through
 	/// InitRectTransform instead of by hand.
 	/// </summary>
-	public static GameObject OpenRunePopup(GameObject popupPrefab, Transform parent, int rune_id)
+	public static GameObject OpenRunePopup(this GameObject popupPrefab, Transform parent, int rune_id)
 	{
 		var popup = UnityEngine.GameObject.Instantiate(popupPrefab);
 		popup.transform.SetParent(parent);

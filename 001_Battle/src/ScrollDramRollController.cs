@@ -249,6 +249,12 @@ public class ScrollDramRollController : MonoBehaviour
         rt.anchoredPosition = new Vector3(rt.anchoredPosition.x, -Position.y);
     }
 
+    public void SetContentXPosition(float x)
+    {
+        var rt = Content.GetComponent<RectTransform>();
+        rt.anchoredPosition = new Vector2(x, rt.anchoredPosition.y);
+    }
+
     /// <summary>
     /// Returns the entry whose anchored y cancels out the content's local y most closely, meaning
     /// the one nearest the snap point. Returns null when ContentsList is empty, which makes the

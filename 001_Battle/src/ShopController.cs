@@ -733,12 +733,12 @@ public class ShopController : MonoBehaviourCustom
 
         }
 
-        // Only INSTANT items get buttons. The index passed is the item's position in the full
+        // Only NORMAL items get buttons. The index passed is the item's position in the full
         // list, not a count of the buttons shown.
         for (int i = 0; i < itemDataList.Count; i++)
         {
 
-            if(itemDataList[i].itemType == ChargeData.ItemType.INSTANT)//IAPだけ表示
+            if(itemDataList[i].itemType == ChargeData.ItemType.NORMAL)//IAPだけ表示
             {
                 MakeBaseButton(i, parent, itemDataList[i], false);
             }
@@ -940,7 +940,7 @@ public class ShopController : MonoBehaviourCustom
     private Discount MakeDiscountData(JsonData json)
     {
         //データがnull場合はnull
-        if (json.GetJsonType() == JsonType.Null) { return null; }
+        if (json == null) { return null; }
 
         return new Discount
         {
@@ -963,7 +963,7 @@ public class ShopController : MonoBehaviourCustom
     private Incentives MakeIncentiveData(JsonData json)
     {
         //データがnull場合はnull
-        if (json.GetJsonType() == JsonType.Null) { return null; }
+        if (json == null) { return null; }
 
         var data = new Incentives();
 

@@ -374,7 +374,7 @@ public class SkillDetailListController : MonoBehaviourCustom
     // screen is rebuilt.
     Singleton<SkillDetailMainController>.Instance.LastPosition = ContentObject.transform.position;
     Singleton<UnitDetailInstanceV2>.Instance.InstanceUnitDetailCollider();
-    Singleton<BackButtonManager>.Instance.SetEneble(is_enable: false);
+    Singleton<BackButtonManager>.Instance.SetEneble(false);
     SceneAnime.SetInteger("DetailSceneFlag", 3);
     yield return new WaitForSeconds(AnimTime / 2f);
     GameObject obj = Singleton<SkillDetailMainController>.Instance.InstanceSkillUpgrade();
@@ -387,7 +387,7 @@ public class SkillDetailListController : MonoBehaviourCustom
     // coroutine. They restore the collider and the back button that were taken at the start.
     Destroy(base.gameObject);
     Singleton<UnitDetailInstanceV2>.Instance.DestroyUnitDetailCollider();
-    Singleton<BackButtonManager>.Instance.SetEneble(is_enable: true);
+    Singleton<BackButtonManager>.Instance.SetEneble(true);
     if (Singleton<UnitDetailDataV2>.Instance.isSkillUpGradeTuto)
     {
       // During the tutorial a fresh collider is added at sibling index 2, so input stays limited

@@ -652,7 +652,7 @@ public class SkillUpGradeControllerV2 : MonoBehaviourCustom
 				List<int> skillRanks = ComboExtensions.GetSkillRanks (Singleton<UnitDetailDataV2>
 					.Instance.Data.unitDM.id);
 				List<Skill> data = ComboExtensions.GetSkills (Singleton<UnitDetailDataV2>
-					.Instance.Data.unitDM.id, skillIDs, skillRanks );
+					.Instance.Data.unitDM.id, skillIDs, skillRanks, ComboExtensions.GetSkillIndex (Singleton<UnitDetailDataV2>.Instance.Data.unitDM.id) );
 	
 				// ランクアップ前のデータを保持
 				Singleton<SkillDetailMainController>.Instance.PrevSkill = 

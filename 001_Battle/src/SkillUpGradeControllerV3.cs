@@ -1440,7 +1440,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 										// ranks 2–3.
 										if (i == 3)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_A14_OPEN_EFF : SkillUpGradeDataV3.SkillIconType.ICON_A02_OPEN_EFF).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN_LV4).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 											skillIconController.SetNotOpenIcon(!flag2, flag4);
 											if (this.UpGradeData.ContainsKey(current.Key))
@@ -1456,7 +1456,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 										}
 										else
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_DN_OPEN_EFF : SkillUpGradeDataV3.SkillIconType.ICON_D1_OPEN_EFF).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 											skillIconController.SetNotOpenIcon(!flag2, flag4);
 											if (this.UpGradeData.ContainsKey(current.Key))
@@ -1477,23 +1477,23 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 										// and 4 correspond to slots 1, 2 and 3.
 										if (i == 1)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_DN_A15 : SkillUpGradeDataV3.SkillIconType.ICON_D1_A03).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV2).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (i == 2)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_DN_A16 : SkillUpGradeDataV3.SkillIconType.ICON_D1_A04).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV3).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (i == 3)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_DN_A17 : SkillUpGradeDataV3.SkillIconType.ICON_D1_A05).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV4).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 									}
 									else
 									{
-										skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_DN_A12 : SkillUpGradeDataV3.SkillIconType.ICON_D1_A00).GetComponent<global::SkillIconController>();
+										skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_CANT_OPEN).GetComponent<global::SkillIconController>();
 										skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 									}
 								}
@@ -1600,7 +1600,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 										{
 											// Here the rank-4 branch-0 next icon uses SA_ICON_A8,
 											// which is not an OPEN_EFF type.
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_AN_OPEN_EFF : SkillUpGradeDataV3.SkillIconType.SA_ICON_A8).GetComponent<global::SkillIconController>();
+											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<global::SkillIconController>();
 											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
 											skillIconController2.SetNotOpenIcon(!flag8, flag10);
 											if (this.UpGradeData.ContainsKey(current3.Key))
@@ -1616,7 +1616,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 										}
 										else
 										{
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_DN_OPEN_EFF : SkillUpGradeDataV3.SkillIconType.SA_ICON_A7).GetComponent<global::SkillIconController>();
+											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN).GetComponent<global::SkillIconController>();
 											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
 											skillIconController2.SetNotOpenIcon(!flag8, flag10);
 											if (this.UpGradeData.ContainsKey(current3.Key))
@@ -1635,23 +1635,23 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 									{
 										if (j == 1)
 										{
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_DN_A21 : SkillUpGradeDataV3.SkillIconType.SA_ICON_A9).GetComponent<global::SkillIconController>();
+											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV2).GetComponent<global::SkillIconController>();
 											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
 										}
 										else if (j == 2)
 										{
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_DN_A22 : SkillUpGradeDataV3.SkillIconType.SA_ICON_A10).GetComponent<global::SkillIconController>();
+											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV3).GetComponent<global::SkillIconController>();
 											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
 										}
 										else if (j == 3)
 										{
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_DN_A23 : SkillUpGradeDataV3.SkillIconType.SA_ICON_A11).GetComponent<global::SkillIconController>();
+											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV4).GetComponent<global::SkillIconController>();
 											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
 										}
 									}
 									else
 									{
-										skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_DN_A18 : SkillUpGradeDataV3.SkillIconType.SA_ICON_A6).GetComponent<global::SkillIconController>();
+										skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_CANT_OPEN).GetComponent<global::SkillIconController>();
 										skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
 									}
 								}
@@ -1777,28 +1777,28 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				{
 					if (this.CtrlData.CurrentSkillRank == 2)
 					{
-						skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_DN_A21 : SkillUpGradeDataV3.SkillIconType.SA_ICON_A9).GetComponent<SkillIconController>();
+						skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV2).GetComponent<SkillIconController>();
 					}
 					else if (this.CtrlData.CurrentSkillRank == 3)
 					{
-						skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_DN_A22 : SkillUpGradeDataV3.SkillIconType.SA_ICON_A10).GetComponent<SkillIconController>();
+						skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV3).GetComponent<SkillIconController>();
 					}
 					else if (this.CtrlData.CurrentSkillRank == 4)
 					{
-						skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_DN_A23 : SkillUpGradeDataV3.SkillIconType.SA_ICON_A11).GetComponent<SkillIconController>();
+						skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV4).GetComponent<SkillIconController>();
 					}
 				}
 				else if (this.CtrlData.CurrentSkillRank == 2)
 				{
-					skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_DN_A15 : SkillUpGradeDataV3.SkillIconType.ICON_D1_A03).GetComponent<SkillIconController>();
+					skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV2).GetComponent<SkillIconController>();
 				}
 				else if (this.CtrlData.CurrentSkillRank == 3)
 				{
-					skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_DN_A16 : SkillUpGradeDataV3.SkillIconType.ICON_D1_A04).GetComponent<SkillIconController>();
+					skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV3).GetComponent<SkillIconController>();
 				}
 				else if (this.CtrlData.CurrentSkillRank == 4)
 				{
-					skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_DN_A17 : SkillUpGradeDataV3.SkillIconType.ICON_D1_A05).GetComponent<SkillIconController>();
+					skillIconController = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV4).GetComponent<SkillIconController>();
 				}
 				if (skillIconController != null)
 				{
@@ -1857,7 +1857,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					bool flag3 = !flag2 && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[this.CtrlData.CurrentSkill.SkillID.ToString()].base_id, this.CtrlData.CurrentSkillRank);
 					if (this.CtrlData.CurrentSkillRank + 1 == 4)
 					{
-						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_AN_OPEN_EFF : SkillUpGradeDataV3.SkillIconType.SA_ICON_A8).GetComponent<SkillIconController>();
+						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<SkillIconController>();
 						skillIconController2.SetNotOpenIcon(!flag, flag3);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
@@ -1872,7 +1872,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else
 					{
-						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.SA_ICON_DN_OPEN_EFF : SkillUpGradeDataV3.SkillIconType.SA_ICON_A7).GetComponent<SkillIconController>();
+						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN).GetComponent<SkillIconController>();
 						skillIconController2.SetNotOpenIcon(!flag, flag3);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
@@ -1893,7 +1893,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					bool flag6 = !flag5 && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[this.CtrlData.CurrentSkill.SkillID.ToString()].base_id, this.CtrlData.CurrentSkillRank);
 					if (this.CtrlData.CurrentSkillRank + 1 == 4)
 					{
-						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_A14_OPEN_EFF : SkillUpGradeDataV3.SkillIconType.ICON_A02_OPEN_EFF).GetComponent<SkillIconController>();
+						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN_LV4).GetComponent<SkillIconController>();
 						skillIconController2.SetNotOpenIcon(!flag4, flag6);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
@@ -1908,7 +1908,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else
 					{
-						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.ICON_DN_OPEN_EFF : SkillUpGradeDataV3.SkillIconType.ICON_D1_OPEN_EFF).GetComponent<SkillIconController>();
+						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN).GetComponent<SkillIconController>();
 						skillIconController2.SetNotOpenIcon(!flag4, flag6);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{

@@ -1225,19 +1225,19 @@ public class SoloButtonController : MonoBehaviour
 		// owner id below.
 		if (pid[0] != 0)
 		{
-			pmU[0] = Singleton<GameDataManager>.Instance.userUnitData.Data[pid[0]].unit_id.ToString().ToInt();
+			pmU[0] = Singleton<GameDataManager>.Instance.userUnitData.Data[pid[0]].unit_id.ToString().ToInt32();
 		}
 		if (pid[1] != 0)
 		{
-			pmU[1] = Singleton<GameDataManager>.Instance.userUnitData.Data[pid[1]].unit_id.ToString().ToInt();
+			pmU[1] = Singleton<GameDataManager>.Instance.userUnitData.Data[pid[1]].unit_id.ToString().ToInt32();
 		}
 		if (pid[2] != 0)
 		{
-			pmU[2] = Singleton<GameDataManager>.Instance.userUnitData.Data[pid[2]].unit_id.ToString().ToInt();
+			pmU[2] = Singleton<GameDataManager>.Instance.userUnitData.Data[pid[2]].unit_id.ToString().ToInt32();
 		}
 		if (pid[3] != 0)
 		{
-			pmU[3] = Singleton<GameDataManager>.Instance.userUnitData.Data[pid[3]].unit_id.ToString().ToInt();
+			pmU[3] = Singleton<GameDataManager>.Instance.userUnitData.Data[pid[3]].unit_id.ToString().ToInt32();
 		}
 		for (int i = 0; i < pmPID.Length; i++)
 		{

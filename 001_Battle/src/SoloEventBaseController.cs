@@ -140,7 +140,7 @@ public class SoloEventBaseController : MonoBehaviour {
 					.First ()
 					.Repeat ()
 					.Subscribe (_ => {
-						Singleton<SoloInstance>.Instance.MakeEventEndPopup ();
+						Singleton<SoloInstance>.Instance.MakeEventEndPopup (null);
 				});
 			}
 			// The end-state styling is applied once here and again every frame below, so the

@@ -216,9 +216,9 @@ public class SoloManager : Singleton<SoloManager>
         //難易度情報の取得
         Singleton<SoloData>.Instance.Difficulty = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchDifficulty") ? (SoloData.DIFFICULTY)PlayerPrefs.GetInt(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchDifficulty") : (SoloData.DIFFICULTY)Singleton<GameDataManager>.Instance.userData.CurrentDifficulty;
         //検索地点
-        Singleton<SoloData>.Instance.SarchStory = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchStory") ? (SoloData.SARCH_STORY)PlayerPrefs.GetInt(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchStory") : SoloData.SARCH_STORY.MAIN;
+        Singleton<SoloData>.Instance.SarchStory = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchStory") ? (SoloData.SARCH_STORY)PlayerPrefs.GetInt(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchStory") : SoloData.SARCH_STORY.STORY;
         //クリア可不可
-        Singleton<SoloData>.Instance.SarchClear = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchClear") ? (SoloData.SARCH_CLEAR)PlayerPrefs.GetInt(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchClear") : SoloData.SARCH_CLEAR.NONE;
+        Singleton<SoloData>.Instance.SarchClear = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchClear") ? (SoloData.SARCH_CLEAR)PlayerPrefs.GetInt(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchClear") : SoloData.SARCH_CLEAR.ALL;
         //Lv条件
         Singleton<SoloData>.Instance.SarchLv = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchLv") ? (int)PlayerPrefs.GetInt(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchLv") : 0;
         //名称検索
@@ -543,7 +543,7 @@ public class SoloManager : Singleton<SoloManager>
             foreach (var sm in CacheManager.StoryMasterData[fm.Value.id.ToString()])
             {
                 //メインストーリー以外
-                if (sm.Value.type != (int)EventManager.STORY_TYPE.main)
+                if (sm.Value.type != (int)SoloData.CONTENTS.NORMAL)
                     continue;
 
                 if (storyId < sm.Value.id)
@@ -572,7 +572,7 @@ public class SoloManager : Singleton<SoloManager>
     {
         // A missing record or a status of IN_BATTLE both count as locked.
         if (Singleton<GameDataManager>.Instance.userQuestData.GetData(Singleton<SoloData>.Instance.CurrentLastMainQuestId.ToString(), ((int)SoloData.DIFFICULTY.NORMAL).ToString()) != null &&
-            Singleton<GameDataManager>.Instance.userQuestData.GetData(Singleton<SoloData>.Instance.CurrentLastMainQuestId.ToString(), ((int)SoloData.DIFFICULTY.NORMAL).ToString()).status != (int)QuestManager.REACHMENT_LEVEL.IN_BATTLE)
+            Singleton<GameDataManager>.Instance.userQuestData.GetData(Singleton<SoloData>.Instance.CurrentLastMainQuestId.ToString(), ((int)SoloData.DIFFICULTY.NORMAL).ToString()).status != (int)SoloData.QUEST_STAUTS.NONE)
         {
             return true;
         }

@@ -43,7 +43,7 @@ public class SoloTutorialController : Singleton<SoloTutorialController>
         Camera thisCamera = SoloTutorialCamera.GetComponent<Camera>();
         GetComponent<Canvas>().worldCamera = thisCamera;
         // チュートリアル用のカメラは表示遅くする
-        if(Singleton<GameDataManager>.Instance.userData.Tutorial == (int)TUTORIAL_PROGRESS.Cure_Grind)
+        if(Singleton<GameDataManager>.Instance.userData.Tutorial == (int)TutorialController.TutorialType.WORLD_2)
         {
             // A higher depth draws this camera after the lower-depth cameras at the Cure_Grind
             // step.

@@ -11,7 +11,7 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 {
 
 	[SerializeField]
-	private RawImage iconImg;
+	protected RawImage iconImg;
 
 	//商品名
 	[SerializeField]
@@ -23,19 +23,19 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 
 	//商品のコメント
 	[SerializeField]
-	private GameObject itemCommentObj;
+	protected GameObject itemCommentObj;
 
 	//吹き出し
 	[SerializeField]
-	private GameObject balloonObj;
+	protected GameObject balloonObj;
 
 	[SerializeField]
-	private GameObject limitTimeObj;
+	protected GameObject limitTimeObj;
 	[SerializeField]
 	private Text limitTimeText;
 
 	[SerializeField]
-	private GameObject limitMRObj;
+	protected GameObject limitMRObj;
 	[SerializeField]
 	private Text lowMRText;
 	[SerializeField]
@@ -44,7 +44,7 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 	[SerializeField]
 	private GameObject remaindObj;
 	[SerializeField]
-	private Text remaindNumText;
+	protected Text remaindNumText;
 
 	//商品の中身を見るボタン
 	[SerializeField]
@@ -52,7 +52,7 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 
 	//商品の購入ボタン
 	[SerializeField]
-	private LimitingDistanceClick buyButton;
+	protected LimitingDistanceClick buyButton;
 
 	//商品の中身を見る
 	[SerializeField]
@@ -62,19 +62,19 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 	private float commentSize = 260f;
 	private float commentSpeed = 0.5f;
 
-	private ItemShopGoods goodsData;
+	protected ItemShopGoods goodsData;
 	private StaminaShopPopupController ctrlShopPopup;
 
 	//商品が初期化終わったらコメント動かす
-	private bool isInitEnd;
+	protected bool isInitEnd;
 
 	//コメントの初期位置
-	private Vector3 commentStartPos;
+	protected Vector3 commentStartPos;
 
 	//コメントを動かす時に加算する
 	private float moveValue;
 	//コメントの横幅
-	private RectTransform commentRect;
+	protected RectTransform commentRect;
 
 	//1回コメントが通過したら次動かすまでの時間調整
 	private int frame;
@@ -159,6 +159,13 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 			moveValue = 0;
 			itemCommentObj.transform.localPosition = commentStartPos;
 		}
+	}
+
+	protected void resetCommentMove()
+	{
+		moveValue = 0;
+		frame = 0;
+		itemCommentObj.transform.localPosition = commentStartPos;
 	}
 
 	protected virtual void SetText()

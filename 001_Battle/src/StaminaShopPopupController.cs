@@ -130,7 +130,7 @@ public class StaminaShopPopupController : MonoBehaviourCustom
         }
     }
 
-    private void CtrlButton()
+    public void CtrlButton()
     {
         CtrlJemButton();
         CtrlCloseButton();

@@ -38,6 +38,7 @@ public sealed class JobcraftFlgData : IStorageBaseClass
     public enum OpenFlgType
     {
         Close,
+        NoFlg = Close,
         Prodact,
         Open,
     }

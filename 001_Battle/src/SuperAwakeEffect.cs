@@ -72,7 +72,7 @@ public class SuperAwakeEffect : MonoBehaviour
                 {
                     Singleton<BackButtonManager>.Instance.SetEneble(true);
                     // 通常クエストでタップ表示されて戻る場合はデータ再取得(ユニット詳細の限界突破ボタン誤表示防止)
-                    if (Singleton<BreakLimitControllerV2>.Instance.Type == BreakLimitControllerV2.UnitType.Deck)
+                    if (Singleton<BreakLimitControllerV2>.Instance.Type == BreakLimitControllerV2.LimitBreakType.UNIT_DETAIL)
                     {
                         if (Singleton<UnitDetailObjectV2>.Instance.UnitDetailMain != null)
                             Singleton<UnitDetailObjectV2>.Instance.UnitDetailMain.GetComponent<UnitDetailMainControllerV2>().InitFromBreakLimit();

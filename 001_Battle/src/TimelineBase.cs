@@ -194,7 +194,7 @@ public class TimelineBase : ChatUIBase
 				var isMyGuildMember = Singleton<ChatDataBase>.Instance.MyGuild != null ? Singleton<ChatDataBase>.Instance.MyGuild.FindMember(x => x.id == friendData.id) : null;
 
 				var chatType = isMyGuildMember != null ? CHAT_TYPE.GUILD_FRIEND : CHAT_TYPE.FRIEND;
-				var activeType = chatType == CHAT_TYPE.FRIEND ? ChatUIController.ACTIVE_TYPE.FRIEND : ChatUIController.ACTIVE_TYPE.GUILD_FRIENDS;
+				var activeType = chatType == CHAT_TYPE.FRIEND ? ChatUIController.ACTIVE_TYPE.FRIEND : ChatUIController.ACTIVE_TYPE.GUILD;
 
 				Singleton<ChatUIObject>.Instance.OpenList(chatType);
 				Singleton<GameChatManager>.Instance.chatType = CHAT_TYPE.FRIEND;

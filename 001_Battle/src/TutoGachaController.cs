@@ -71,7 +71,7 @@ public class TutoGachaController : GachaControllerBase
 
 		StopAllGachaSe();
 
-		yield return StartCoroutine(LoadAsset(true));
+		yield return StartCoroutine(LoadAsset(true, false));
 
 		SetAnimator();
 

@@ -87,6 +87,18 @@ public class TutorialController : Singleton<TutorialController>
 
     }
 
+    public enum TutorialTransStep
+    {
+        ARTIFACT_1 = 2,
+        ARTIFACT_2 = 3,
+    }
+
+    public enum ArtifactMasterId
+    {
+        UPGRADE_ONE,
+        UPGRADE_TWO,
+    }
+
 
 
     private void Awake()

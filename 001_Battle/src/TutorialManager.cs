@@ -35,6 +35,11 @@ public class TutorialManager : Singleton<TutorialManager> {
             number = reder.ReadInt32();
         }
     }
+    public enum ErrorProductionType
+    {
+        ARTIFACT_TUTORIAL_2,
+    }
+
     //ここからステータスデータ保存　一時的な場所がここ
 
     public void SetNum(int num)

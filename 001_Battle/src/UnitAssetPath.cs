@@ -16,7 +16,7 @@ public class UnitAssetPath
     /// constructor
     /// </summary>
     /// <param name="uId">ユニットID</param>
-    public UnitAssetPath(int uId, int sId)
+    public UnitAssetPath(int uId, int sId = 0)
     {
         this.unit_id = uId;
         this.skin_id = sId;

@@ -33,7 +33,7 @@ public class UnitChangeControllerV2 : Singleton<UnitChangeControllerV2> {
 
 	public void Init() {
 		// モード別に初期化
-		Singleton<UnitChangeV2Data>.Instance.Mode = Singleton<GameSceneManager>.Instance.nowSceneName == SCENE_NAME.UnitV2 ? UnitChangeV2Data.UnitMode.UNIT_SELECT : UnitChangeV2Data.UnitMode.INITAILIZE;
+		Singleton<UnitChangeV2Data>.Instance.Mode = Singleton<GameSceneManager>.Instance.nowSceneName == SCENE_NAME.UnitV2 ? UnitChangeV2Data.UnitMode.UNIT_SELECT : UnitChangeV2Data.UnitMode.NONE;
 
 		// ユニット詳細の場合
 		if(Singleton<UnitChangeV2Data>.Instance.Mode == UnitChangeV2Data.UnitMode.UNIT_SELECT)

@@ -727,7 +727,7 @@ public class UnitDetailControllerV2 : Singleton<UnitDetailControllerV2> {
         {
             yield return new WaitForSeconds(0.5f);
 
-            Singleton<GameSceneManager>.Instance.PlayIOAnim(true, null);
+            Singleton<GameSceneManager>.Instance.PlayIOAnim(true);
 
             Singleton<UnitV2Instance>.Instance.DestroyBlackWindow();
             Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();

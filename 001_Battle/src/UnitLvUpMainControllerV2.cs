@@ -969,7 +969,7 @@ public class UnitLvUpMainControllerV2 : MonoBehaviourCustom
             FoxPlugin.sendLtvWithParameter(6864, 6862, "tutorial", "10");
         }
         isConnect = true;
-        Singleton<GameUIManager>.Instance.ctrlLoading.CreateLoadingWindow();
+        Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow();
         using (NetworkManager.NetworkResponse lvUp = Singleton<NetworkManager>.Instance.request("unitlvup", "use", CreatePostData()))
         {
             while (lvUp.IsDone == false)
@@ -1866,7 +1866,7 @@ public class UnitLvUpMainControllerV2 : MonoBehaviourCustom
             }
         }
 
-        GameObject arrow = Singleton<TutorialController>.Instance.InstanceTutorialArrow(TutorialController.TutorialARROW.FOOTER);
+        GameObject arrow = Singleton<TutorialController>.Instance.InstanceTutorialArrow();
         arrow.transform.SetParent(storyButton.transform);
         RectTransform arrowRect = arrow.GetComponent<RectTransform>();
         arrowRect.localScale = Vector3.one;

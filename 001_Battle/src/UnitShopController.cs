@@ -402,7 +402,7 @@ public class UnitShopController : MonoBehaviour {
                 // reflect the purchase.
                 updateShopGoods();
                 closePopup(popup);
-            });
+            }, null);
         popup = PopupObjects.ResourcesLoad("Popup01Medium", model);
         popup.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
         Singleton<GameUIManager>.Instance.InitRectTransform(popup, Vector3.one);

@@ -10,6 +10,7 @@ public class UnitShopGoods : ItemShopGoods {
 
     public List<int> useItemIds;
     public int useItemNum;
+    public int usePriceType;
 
     public static UnitShopGoods Serialize(JsonData json) {
         UnitShopGoods shopGoodsBase = new UnitShopGoods();
@@ -22,6 +23,9 @@ public class UnitShopGoods : ItemShopGoods {
 
         if (json.KeyExists("use_item_num")) {
             shopGoodsBase.useItemNum = System.Convert.ToInt32(json["use_item_num"].ToString());
+        }
+        if (json.KeyExists("use_price_type")) {
+            shopGoodsBase.usePriceType = System.Convert.ToInt32(json["use_price_type"].ToString());
         }
         return shopGoodsBase;
     }

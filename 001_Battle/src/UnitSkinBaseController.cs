@@ -112,6 +112,20 @@ public class UnitSkinBaseController : MonoBehaviour
 			});
 	}
 
+	public void DetailInit(bool canOpenDetail)
+	{
+		// Entries of the owned-skin list have no unit given; it is the owned unit of the skin's chara.
+		if (Data == null && CacheManager.SkinMasterData.ContainsKey(SkinID.ToString()))
+		{
+			Data = Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(CacheManager.SkinMasterData[SkinID.ToString()].chara_id);
+		}
+		Init();
+		if (!canOpenDetail && Click != null)
+		{
+			Click.OnClick = new LimitingDistanceClick.LimitClick();
+		}
+	}
+
 	private IEnumerator LoadImage(string path)
 	{
 		UnitImage.GetComponent<RawImage>().texture = null;

@@ -156,19 +156,19 @@ public class UnitStatusController : MonoBehaviourCustom
 			TotalHp.color = Color.white;
 
 			int valueHp = 0;
-			if (traitValue.ContainsKey((int)ENUM_ENCHANT.HP_PER_PAPALAM))
+			if (traitValue.ContainsKey((int)EnchantExtensions.EnchantType.AffectingHp))
 			{
-				if (traitValue[(int)ENUM_ENCHANT.HP_PER_PAPALAM].ContainsKey(0))
+				if (traitValue[(int)EnchantExtensions.EnchantType.AffectingHp].ContainsKey(0))
 				{
 					// Key 0 holds a flat HP amount taken directly from the merged accessory
 					// traits.
-					valueHp = traitValue[(int)ENUM_ENCHANT.HP_PER_PAPALAM][0];
+					valueHp = traitValue[(int)EnchantExtensions.EnchantType.AffectingHp][0];
 				}
-				if (traitValue[(int)ENUM_ENCHANT.HP_PER_PAPALAM].ContainsKey(1))
+				if (traitValue[(int)EnchantExtensions.EnchantType.AffectingHp].ContainsKey(1))
 				{
 					// Key 1 holds a percentage of base HP. For example, a value of 20 with hp 1500
 					// adds (int)(20*1500/100) = 300. The result is truncated toward zero.
-					valueHp += (int)((float)traitValue[(int)ENUM_ENCHANT.HP_PER_PAPALAM][1] * data.hp / 100.0f);
+					valueHp += (int)((float)traitValue[(int)EnchantExtensions.EnchantType.AffectingHp][1] * data.hp / 100.0f);
 				}
 
 				if (0 != valueHp)
@@ -201,15 +201,15 @@ public class UnitStatusController : MonoBehaviourCustom
 			TotalAtk.color = Color.white;
 
 			int valueAtk = 0;
-			if (traitValue.ContainsKey((int)ENUM_ENCHANT.ATK_PER_PAPALAM))
+			if (traitValue.ContainsKey((int)EnchantExtensions.EnchantType.AffectingAtk))
 			{
-				if (traitValue[(int)ENUM_ENCHANT.ATK_PER_PAPALAM].ContainsKey(0))
+				if (traitValue[(int)EnchantExtensions.EnchantType.AffectingAtk].ContainsKey(0))
 				{
-					valueAtk = traitValue[(int)ENUM_ENCHANT.ATK_PER_PAPALAM][0];
+					valueAtk = traitValue[(int)EnchantExtensions.EnchantType.AffectingAtk][0];
 				}
-				if (traitValue[(int)ENUM_ENCHANT.ATK_PER_PAPALAM].ContainsKey(1))
+				if (traitValue[(int)EnchantExtensions.EnchantType.AffectingAtk].ContainsKey(1))
 				{
-					valueAtk += (int)((float)traitValue[(int)ENUM_ENCHANT.ATK_PER_PAPALAM][1] * data.atk / 100.0f);
+					valueAtk += (int)((float)traitValue[(int)EnchantExtensions.EnchantType.AffectingAtk][1] * data.atk / 100.0f);
 				}
 
 				if (0 != valueAtk)
@@ -240,15 +240,15 @@ public class UnitStatusController : MonoBehaviourCustom
 			TotalAgi.color = Color.white;
 
 			int valueAgi = 0;
-			if (traitValue.ContainsKey((int)ENUM_ENCHANT.AGI_PER_PAPALAM))
+			if (traitValue.ContainsKey((int)EnchantExtensions.EnchantType.AffectingAgi))
 			{
-				if (traitValue[(int)ENUM_ENCHANT.AGI_PER_PAPALAM].ContainsKey(0))
+				if (traitValue[(int)EnchantExtensions.EnchantType.AffectingAgi].ContainsKey(0))
 				{
-					valueAgi = traitValue[(int)ENUM_ENCHANT.AGI_PER_PAPALAM][0];
+					valueAgi = traitValue[(int)EnchantExtensions.EnchantType.AffectingAgi][0];
 				}
-				if (traitValue[(int)ENUM_ENCHANT.AGI_PER_PAPALAM].ContainsKey(1))
+				if (traitValue[(int)EnchantExtensions.EnchantType.AffectingAgi].ContainsKey(1))
 				{
-					valueAgi += (int)((float)traitValue[(int)ENUM_ENCHANT.AGI_PER_PAPALAM][1] * data.agi / 100.0f);
+					valueAgi += (int)((float)traitValue[(int)EnchantExtensions.EnchantType.AffectingAgi][1] * data.agi / 100.0f);
 				}
 
 				if (0 != valueAgi)

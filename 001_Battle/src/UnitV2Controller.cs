@@ -1384,7 +1384,7 @@ public class UnitV2Controller : Singleton<UnitV2Controller>
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
 			
 			string Url = Singleton<NetworkManager>.Instance.GetUrl(Singleton<GameDataManager>.Instance.GetServerProgramPath() + "api/party/save", null, true);
-			string Data = Singleton<UnitMainV2Controller>.Instance.SetPartyChange();
+			Dictionary<string, string> Data = Singleton<UnitMainV2Controller>.Instance.SetPartyChange();
 			
 			using (NetworkManager.NetworkResponse response = Singleton<NetworkManager>.Instance.Download(Url, Data, true, true, null, true))
 			{

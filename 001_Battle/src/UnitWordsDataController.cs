@@ -20,37 +20,37 @@ public class UnitWordsDataController : MonoBehaviourCustom
         // A kind without a case here falls through and leaves the result empty.
         switch (commentType)
         {
-            case UnitWordsType.Comment1:
+            case UnitWordsType.Morning:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment1;
                 break;
-            case UnitWordsType.Comment2:
+            case UnitWordsType.Noon:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment2;
                 break;
-            case UnitWordsType.Comment3:
+            case UnitWordsType.Night:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment3;
                 break;
-            case UnitWordsType.Comment4:
+            case UnitWordsType.MidNight:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment4;
                 break;
-            case UnitWordsType.Comment5:
+            case UnitWordsType.Tap1:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment5;
                 break;
-            case UnitWordsType.Comment6:
+            case UnitWordsType.Tap2:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment6;
                 break;
-            case UnitWordsType.Comment7:
+            case UnitWordsType.Tap3:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment7;
                 break;
-            case UnitWordsType.Comment8:
+            case UnitWordsType.RaidBefore:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment8;
                 break;
-            case UnitWordsType.Comment9:
+            case UnitWordsType.Raid:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment9;
                 break;
-            case UnitWordsType.Comment10:
+            case UnitWordsType.NewGet:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment10;
                 break;
-            case UnitWordsType.Comment11:
+            case UnitWordsType.AddGet:
                 str = CacheManager.UnitCommentMasterData[unitId.ToString()].comment11;
                 break;
         }

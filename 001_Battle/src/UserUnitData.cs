@@ -643,4 +643,16 @@ public class UserUnitData : BaseGameData
 	}
 	////////////////////// Current Command Setting ////////////////////////////
 
+	// Only the skin's own bonus: type 0 adds a flat value, any other type a percent of this unit's stat.
+	public UnitParameter GetSkinUpParameter( int skinId )
+	{
+		SkinDataModel skin;
+		if( !CacheManager.SkinMasterData.TryGetValue( skinId.ToString(), out skin ) ) return null;
+		UnitParameter param = new UnitParameter();
+		param.UnitID = this.unitDM.id;
+		param.HP = skin.hp_type == 0 ? skin.hp : (int)( this.hp * skin.hp * 0.01f );
+		param.Atk = skin.atk_type == 0 ? skin.atk : (int)( this.atk * skin.atk * 0.01f );
+		param.Agi = skin.agi_type == 0 ? skin.agi : (int)( this.agi * skin.agi * 0.01f );
+		return param;
+	}
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+
 public class WeaponDataModel
 {
     public int id;
@@ -32,4 +34,15 @@ public class WeaponDataModel
     public int awakening_mws_value;
 
     public int stack_id;
+
+    public int[] GetJobIds()
+    {
+        UserWeaponDataController ctrl = Singleton<GameDataManager>.Instance.userWeaponData;
+        if (ctrl.WeaponJobData.ContainsKey(job)) return new int[] { ctrl.WeaponJobData[job] };
+        if (ctrl.WeaponJobCategoryData.ContainsKey(job))
+        {
+            return CacheManager.JobMasterData.Values.Where(x => x.job_category_id == ctrl.WeaponJobCategoryData[job]).Select(x => x.id).ToArray();
+        }
+        return job == 0 ? new int[] { 0 } : new int[0];
+    }
 }

@@ -163,7 +163,7 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
         convertedDataList = WeaponSort.CommonSort(
             sortType: WeaponSort.LoadSortDefaultType(weaponScene),
             jobSortDic: JobSortDic,
-            convertedDataList: ref convertedDataList);
+            result: ref convertedDataList);
         // The model list and isLimitList are both built from the same sorted result, so the entry
         // at index n in each describes the same weapon.
         List<WeaponDataModel> result_X = WeaponSort.returnWeaponDataSortDataList(convertedDataList);//positionlistでできたデータをもとに変換したリスト
@@ -228,11 +228,11 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
                 DataList = new List<WeaponSortData>(WeaponSort.GetExchangeHopeWeaponDataList());
 
                 var request = new WeaponDramRollController.Request(
-                    isDetail: IsDetail,
-                    sortScene: weaponScene,
-                    weaponDataList: DataList,
-                    jobSortDic: JobSortDic,
-                    onSortUpdate: response =>
+                    IsDetail,
+                    weaponScene,
+                    DataList,
+                    JobSortDic,
+                    response =>
                     {
                         SortUpdate(response.result);
                     });
@@ -270,10 +270,10 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
                 DataList = new List<WeaponSortData>(WeaponSort.GetExchangeHopeWeaponDataList());
 
                 var request = new WeaponRefineController.Request(
-                                        sortScene: weaponScene,
-                                        weaponDataList: DataList,
-                                        jobSortDic: JobSortDic,
-                                        onSortUpdate: response => SortUpdate(response.result)
+                                        weaponScene,
+                                        DataList,
+                                        JobSortDic,
+                                        response => SortUpdate(response.result)
                                         );
                 controller.Set(request);
                 controller.Init();
@@ -601,7 +601,7 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
 
         // isLimitList is indexed by the in-page index num, but it is built for the whole sorted
         // list.
-        weaponIconController.UpdateColor(type:null, isLimit: isLimitList[num]);
+        weaponIconController.UpdateColor(null, isLimitList[num]);
     }
     #endregion
 

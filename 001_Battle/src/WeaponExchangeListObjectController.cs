@@ -301,7 +301,7 @@ public class WeaponExchangeListObjectController : WeaponListObjectController
 
                 WeaponDetailPopupController com = gameObj.GetComponent<WeaponDetailPopupController>();
                 // Removal from the popup calls UpdateListUI with the updated data.
-                com.InitUserWeapon(my_weapon_data, isComp: false, isRemove: true, removeAction: UpdateListUI);
+                com.InitUserWeapon(my_weapon_data, false, true, UpdateListUI);
             })
             .AddTo(this);
     }

@@ -59,7 +59,7 @@ public class WeaponRefineController : MonoBehaviourCustom {
 				icon.LoadUIsize = LoadingController.LOAD_UI_SIZE.L32x32;
 				// The job number is zero-padded to four digits, so job 7 gives "jo0007_mini_tex".
 				string iconPath = string.Format("/Image/icon/job_mini/jo{0:D4}_mini_tex", (int)WeaponSort.GetJob(item.JobType));
-				icon.Load(iconPath, isPending: false, isDestroy: true);
+				icon.Load(iconPath, false, true);
 				item.Toggle.isOn = true;
 			}
 		} else {
@@ -83,7 +83,7 @@ public class WeaponRefineController : MonoBehaviourCustom {
 				}
 				icon.LoadUIsize = LoadingController.LOAD_UI_SIZE.L32x32;
 				string iconPath = string.Format("/Image/icon/job_mini/jo{0:D4}_mini_tex", (int)WeaponSort.GetJob(item.JobType));
-				icon.Load(iconPath, isPending: false, isDestroy: true);
+				icon.Load(iconPath, false, true);
 				item.Toggle.isOn = decodeSortData[(int)item.JobType];
 			}
 		}

@@ -444,7 +444,7 @@ public class WeaponSellController : MonoBehaviour
         Obj.transform.SetParent(SellContent[(SellList.Count - 1)].transform);
         Singleton<GameUIManager>.Instance.InitRectTransform(Obj, Vector3.one);
         var com = Obj.GetComponent<WeaponIconController>();
-        com.SetAll(CacheManager.WeaponMasterData[data.weapon_id.ToString()], data, true, isGrayout: true);
+        com.SetAll(CacheManager.WeaponMasterData[data.weapon_id.ToString()], data, true, true);
         com.UpdateColor();
         SellWeaponList.Add(data.id, Obj);
 

@@ -25,7 +25,7 @@ public class WeaponSellListObjectController : WeaponListObjectController
         var weaponParam = ComboExtensions.GetWeaponParameter(data.weapon_id, data.level, data.awakening);
         var weaponAllData = ComboExtensions.GetWeaponAllData(data.weapon_id, data.level, data.awakening);
 
-        weaponIconController.SetAll(weaponMasterData, data, true, isGrayout: true);
+        weaponIconController.SetAll(weaponMasterData, data, true, true);
         weaponIconController.UpdateColor();
         WeaponNameText.text = weaponMasterData.name.ToString();
 

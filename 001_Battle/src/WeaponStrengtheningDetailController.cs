@@ -93,12 +93,12 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 		gameObject2.transform.SetParent(BeforeParent.transform);
 		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject2, Vector3.one);
 		before_weapon_detail = gameObject2.GetComponent<WeaponDetailController>();
-		before_weapon_detail.InitUserWeapon(uwData, isDark: false, isLongPress: false);
+		before_weapon_detail.InitUserWeapon(uwData, false, false);
 		GameObject gameObject3 = UnityEngine.Object.Instantiate(DetailBase);
 		gameObject3.transform.SetParent(AfterParent.transform);
 		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject3, Vector3.one);
 		after_weapon_detail = gameObject3.GetComponent<WeaponDetailController>();
-		after_weapon_detail.InitUserWeapon(uwData, isDark: false, isLongPress: false);
+		after_weapon_detail.InitUserWeapon(uwData, false, false);
 		// Stats in the current state, used as the baseline for the up-colour comparisons below.
 		WeaponAllData weaponAllData = ComboExtensions.GetWeaponAllData(uwData.weapon_id, uwData.level, uwData.awakening);
 		int num3 = 0;
@@ -206,7 +206,7 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 			Singleton<BackButtonManager>.Instance.SetCloneDate();
 			// The back button stays disabled while the request and the effect run, so the screen
 			// cannot be closed midway.
-			Singleton<BackButtonManager>.Instance.SetEneble(enable: false);
+			Singleton<BackButtonManager>.Instance.SetEneble(false);
 			Dictionary<string, string> dictionary = new Dictionary<string, string>();
 			UserWeaponData uWeaponData = uwData;
 			// Form fields are base_uwid plus material_uwids[0..n-1], indexed in list enumeration
@@ -244,7 +244,7 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 	/// </summary>
 	private IEnumerator InstanceProduction(UserWeaponData uwData, WeaponStrengtheningController controller, Action multiAction, JsonData json)
 	{
-		Singleton<BackButtonManager>.Instance.SetEneble(enable: false);
+		Singleton<BackButtonManager>.Instance.SetEneble(false);
 		StartCoroutine(LoadProductionPre());
 		while (!isProductionPreLoad)
 		{

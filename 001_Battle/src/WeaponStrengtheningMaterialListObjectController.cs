@@ -159,7 +159,7 @@ public class WeaponStrengtheningMaterialListObjectController : WeaponListObjectC
 				component.localPosition = Vector3.zero;
 				component.localScale = Vector3.one;
 				component.sizeDelta = Vector2.zero;
-				gameObject.GetComponent<WeaponDetailPopupController>().InitUserWeapon(base.my_weapon_data, isDark: false, isLongPress: true, UpdateListUI);
+				gameObject.GetComponent<WeaponDetailPopupController>().InitUserWeapon(base.my_weapon_data, false, true, UpdateListUI);
 			}
 		}).AddTo(this);
 		thisBtn.OnClick.AsObservable().Where((Unit x) => !controller.NonSelect(data) && !controller.IsMakeList && (!Input.GetKey(KeyCode.Escape) && Input.touchCount < 2) ? true : false).Subscribe(delegate

@@ -33,7 +33,7 @@ public static class ZalviNixExtensions
     /// </summary>
     /// <param name="originalString">もともとの文字列</param>
     /// <returns>変換された文字列</returns>
-    public static string ConvertToHankaku(string originalString)
+    public static string ConvertToHankaku(this string originalString)
     {
         var resultSb = new StringBuilder();
 
@@ -156,7 +156,7 @@ public static class ZalviNixExtensions
     /// <param name="value">数値</param>
     /// <param name="length">桁数</param>
     /// <returns>文字列</returns>
-    public static string Complete(int value, int length)
+    public static string Complete(this int value, int length)
     {
         // The D format pads with leading zeros to at least the given width and never cuts.
         // Example: Complete(7, 3) gives "007", Complete(1234, 2) gives "1234".
@@ -245,6 +245,10 @@ public static class ZalviNixExtensions
     {
         return Convert.ToSingle(self);
     }
+    public static float ToSingle(this double self)
+    {
+        return (float)self;
+    }
     /// <summary>
     /// 文字列をカンマで区切る
     /// </summary>
@@ -257,7 +261,7 @@ public static class ZalviNixExtensions
     /// </summary>
     /// <param name="time">秒単位の時間</param>
     /// <returns>99:99（分：秒）</returns>
-    public static string GetDigitalTime(int time)
+    public static string GetDigitalTime(this int time)
     {
         // Minutes are not capped at 59. Example: 3725 seconds gives "62:05". A negative time comes
         // out with a minus sign.

@@ -38,12 +38,27 @@ public class CriFsLoadAssetBundleRequest : CriFsRequest
 
 public class CriFsBinder : IDisposable
 {
-	static readonly Dictionary<uint, string> bound = new Dictionary<uint, string>();
+	static readonly Dictionary<uint, KeyValuePair<CriFsBinder, string>> bound = new Dictionary<uint, KeyValuePair<CriFsBinder, string>>();
 	static uint lastId;
 
-	internal static uint Bind(string path) { lock (bound) { bound[++lastId] = path; return lastId; } }
+	internal static uint Bind(CriFsBinder binder, string path) { lock (bound) { bound[++lastId] = new KeyValuePair<CriFsBinder, string>(binder, path); return lastId; } }
 	public static void Unbind(uint bindId) { lock (bound) bound.Remove(bindId); }
-	public void Dispose() { }
+
+	// Size of a file bound to this binder, found by its path or by the tail of its path; -1 when none is.
+	public long GetFileSize(string path)
+	{
+		if (string.IsNullOrEmpty(path)) return -1;
+		var tail = "/" + path.Replace('\\', '/').TrimStart('/');
+		lock (bound)
+			foreach (var b in bound.Values)
+			{
+				var full = b.Value.Replace('\\', '/');
+				if (b.Key == this && (full == path || full.EndsWith(tail)) && File.Exists(b.Value)) return new FileInfo(b.Value).Length;
+			}
+		return -1;
+	}
+
+	public void Dispose() { lock (bound) foreach (var id in new List<uint>(bound.Keys)) if (bound[id].Key == this) bound.Remove(id); }
 }
 
 public static class CriFsUtility
@@ -67,7 +82,7 @@ public static class CriFsUtility
 	public static CriFsBindRequest BindFile(CriFsBinder targetBinder, string srcPath)
 	{
 		var r = new CriFsBindRequest();
-		if (File.Exists(srcPath)) r.bindId = CriFsBinder.Bind(srcPath); else r.error = "Failed to bind: " + srcPath;
+		if (File.Exists(srcPath)) r.bindId = CriFsBinder.Bind(targetBinder, srcPath); else r.error = "Failed to bind: " + srcPath;
 		return r;
 	}
 

@@ -14,6 +14,15 @@ namespace UniRx
 		public static IObservable<T> Create<T>(Func<IObserver<T>, IDisposable> subscribe) => Rx.Create(subscribe);
 		public static IObservable<long> Timer(TimeSpan dueTime) => Rx.Timer(dueTime, FrameScheduler.Instance);
 
+		// Counts the frames from the next one on, once a frame, until disposed.
+		public static IObservable<long> EveryUpdate() => Rx.Create<long>(observer =>
+		{
+			long count = 0;
+			bool stopped = false;
+			FrameLoop.Every(() => { if (!stopped) observer.OnNext(count++); return !stopped; });
+			return Disposable.Create(() => stopped = true);
+		});
+
 		public static IObservable<Unit> FromCoroutine(Func<IEnumerator> coroutine)
 			=> Run<Unit>(observer => coroutine(), observer => { observer.OnNext(Unit.Default); observer.OnCompleted(); });
 

@@ -26,6 +26,6 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; } = -1;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-		public static void Quit() { Debug.Log("Application.Quit"); }
+		public static void Quit() { Debug.Log("Application.Quit"); Host.Quit(); }
 	}
 }

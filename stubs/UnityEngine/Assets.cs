@@ -37,6 +37,7 @@ namespace UnityEngine
 	{
 		public int depth { get; set; }
 		public bool enableRandomWrite { get; set; }
+		public static RenderTexture active { get; set; }
 		public RenderTexture(int width, int height, int depth) { m_Width = width; m_Height = height; this.depth = depth; }
 		public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0) => new RenderTexture(width, height, depthBuffer);
 		public static void ReleaseTemporary(RenderTexture temp) { }
@@ -48,7 +49,7 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
 		{
 			if (texture == null) return null;
 			return new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), name = texture.name };

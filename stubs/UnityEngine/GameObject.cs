@@ -41,6 +41,7 @@ namespace UnityEngine
 				foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
 					if (t != null && GetComponent(t) is null) AddComponent(t);
 			var c = (Component)Activator.CreateInstance(type, true);
+			Fill(c);
 			c.m_GameObject = this;
 			components.Add(c);
 			if (c is Behaviour b && !asset) { Host.behaviours.Add(b); Host.Refresh(b); }
@@ -123,9 +124,8 @@ namespace UnityEngine
 			map[src] = go;
 			foreach (var c in src.components)
 			{
-				var n = (Component)c.CloneRaw();
+				var n = c is Transform ? (Component)c.CloneRaw() : (Component)New(c.GetType());
 				n.m_GameObject = go;
-				if (n is Behaviour b) { b.awoken = b.live = b.started = false; }
 				if (n is Transform t) { t.children = new List<Transform>(); t.m_Parent = null; go.m_Transform = t; }
 				go.components.Add(n);
 				map[c] = n;

@@ -20,6 +20,17 @@ namespace UnityEngine
 
 		internal sealed class Invocation { public MonoBehaviour owner; public string method; public float at, rate; }
 
+		public static bool quit { get; private set; }
+		static bool quitAsked;
+		public static void Quit()
+		{
+			if (inFrame) { quitAsked = true; return; }
+			if (quit) return;
+			quit = true;
+			foreach (var b in behaviours.ToArray()) if (b.live) Call(b, "OnApplicationQuit");
+			foreach (var g in objects.ToArray()) if (!g.destroyed && g.transform.parent is null) Object.DestroyImmediate(g);
+		}
+
 		public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
 		public static void Step()
 		{
@@ -57,6 +68,7 @@ namespace UnityEngine
 					if (p.Value <= Time.time + 1e-4f) { pendingDestroy.Remove(p); Object.DestroyImmediate(p.Key); }
 			}
 			finally { inFrame = false; inEndOfFrame = false; }
+			if (quitAsked) Quit();
 		}
 
 		internal static MethodInfo Method(Type t, string name)

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -11,7 +12,7 @@ namespace UnityEngine
 	public class Object
 	{
 		static int lastId;
-		int id = ++lastId;
+		internal int id = ++lastId;
 		string m_Name = "";
 		internal bool destroyed;
 		public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
@@ -64,10 +65,15 @@ namespace UnityEngine
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			var srcGo = original as GameObject ?? (original as Component)?.gameObject;
-			if (srcGo is null) { var a = original.CloneRaw(); a.name = original.name + "(Clone)"; return a; }
+			if (srcGo is null) { var a = (Object)New(original.GetType()); CopyFields(original, a, null, 0); a.name = original.name + "(Clone)"; return a; }
 			var map = new Dictionary<Object, Object>();
 			var go = GameObject.CloneTree(srcGo, map);
-			foreach (var c in map.Values.OfType<Component>().ToList()) Remap(c, map);
+			foreach (var p in map.ToList())
+				if (p.Value is Component c && !(c is Transform))
+				{
+					CopyFields(p.Key, c, map, 0);
+					if (c is Behaviour b) b.awoken = b.live = b.started = false;
+				}
 			go.name = srcGo.name + "(Clone)";
 			var t = go.transform;
 			if (pose.HasValue) { t.SetParent(parent, false); t.position = pose.Value.p; t.rotation = pose.Value.r; }
@@ -76,35 +82,98 @@ namespace UnityEngine
 			return original is GameObject ? go : map[original];
 		}
 
+		// Copies follow Unity's serialization: the stand-in's own fields are all copied, a game type's serialized fields are copied
+		// deep (own lists, events, [Serializable] objects; references inside the cloned tree point at the copies), other fields keep their initial values.
 		static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
-		static void Remap(Component c, Dictionary<Object, Object> map)
+		static readonly MethodInfo memberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+		static FieldInfo[] Fields(Type type)
 		{
-			if (c is Transform) return;
-			if (!fieldCache.TryGetValue(c.GetType(), out var fields))
+			if (fieldCache.TryGetValue(type, out var fields)) return fields;
+			var l = new List<FieldInfo>();
+			for (var t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+				l.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
+			return fieldCache[type] = l.ToArray();
+		}
+		static bool Engine(Type t) => t.Assembly == typeof(Object).Assembly;
+		static bool SerialType(Type t, bool inner = false)
+		{
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+			if (t.IsArray) return !inner && t.GetArrayRank() == 1 && SerialType(t.GetElementType(), true);
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return !inner && SerialType(t.GetGenericArguments()[0], true);
+			return !t.IsGenericType && !t.IsAbstract && !typeof(Delegate).IsAssignableFrom(t) && (t.IsValueType && Engine(t) || t.IsSerializable && !(t.Namespace ?? "").StartsWith("System"));
+		}
+		static bool Serialized(FieldInfo f) => !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && SerialType(f.FieldType);
+		static bool DeepClass(Type t) => t.IsClass && !typeof(Object).IsAssignableFrom(t) && !typeof(YieldInstruction).IsAssignableFrom(t) && SerialType(t)
+			|| Engine(t) && t.IsClass && !typeof(Delegate).IsAssignableFrom(t) && (t.Namespace ?? "").StartsWith("UnityEngine") && !typeof(Object).IsAssignableFrom(t) && !typeof(YieldInstruction).IsAssignableFrom(t);
+
+		internal static object New(Type t)
+		{
+			try { return Activator.CreateInstance(t, true); }
+			catch (Exception e) when (e is MissingMethodException || e is TargetInvocationException)
 			{
-				var l = new List<FieldInfo>();
-				for (var t = c.GetType(); t != typeof(Component) && t != null; t = t.BaseType)
-					l.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsArray && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType())
-							|| f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>) && typeof(Object).IsAssignableFrom(f.FieldType.GetGenericArguments()[0])));
-				fieldCache[c.GetType()] = fields = l.ToArray();
+				if (e is TargetInvocationException) Debug.LogException(e.InnerException);
+				var o = RuntimeHelpers.GetUninitializedObject(t);
+				if (o is Object u) u.id = ++lastId;
+				return o;
 			}
-			foreach (var f in fields)
+		}
+
+		static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth)
+		{
+			foreach (var f in Fields(src.GetType()))
+				if (Engine(f.DeclaringType)) f.SetValue(dst, Dup(f.GetValue(src), map, depth));
+				else if (Serialized(f)) f.SetValue(dst, Dup(f.GetValue(src), map, depth) ?? NewSerial(f.FieldType, depth));
+		}
+
+		static object Dup(object v, Dictionary<Object, Object> map, int depth)
+		{
+			switch (v)
 			{
-				var v = f.GetValue(c);
-				if (v is Object o) { if (map.TryGetValue(o, out var n)) f.SetValue(c, n); }
-				else if (v is Array arr && arr.Cast<object>().Any(e => e is Object eo && map.ContainsKey(eo)))
-				{
-					var copy = (Array)arr.Clone();
-					for (int i = 0; i < copy.Length; i++) if (copy.GetValue(i) is Object eo && map.TryGetValue(eo, out var n)) copy.SetValue(n, i);
-					f.SetValue(c, copy);
-				}
-				else if (v is IList list && !(v is Array))
-				{
-					var copy = (IList)Activator.CreateInstance(v.GetType());
-					foreach (var e in list) copy.Add(e is Object eo && map.TryGetValue(eo, out var n) ? n : e);
-					f.SetValue(c, copy);
-				}
+				case null: return null;
+				case Object o: return map != null && map.TryGetValue(o, out var n) ? n : o;
+				case Events.UnityEventBase _: return New(v.GetType());
+				case Array a:
+					var ac = (Array)a.Clone();
+					if (!a.GetType().GetElementType().IsValueType) for (int i = 0; i < ac.Length; i++) ac.SetValue(Dup(a.GetValue(i), map, depth + 1), i);
+					return ac;
+			}
+			var t = v.GetType();
+			if (depth > 7 || !t.IsClass || t == typeof(string)) return v;
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				var l = (IList)Activator.CreateInstance(t);
+				foreach (var e in (IList)v) l.Add(Dup(e, map, depth + 1));
+				return l;
+			}
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+			{
+				var d = (IDictionary)Activator.CreateInstance(t);
+				foreach (DictionaryEntry e in (IDictionary)v) d[Dup(e.Key, map, depth + 1)] = Dup(e.Value, map, depth + 1);
+				return d;
+			}
+			if (!DeepClass(t)) return v;
+			var c = Engine(t) ? memberwise.Invoke(v, null) : New(t);
+			CopyFields(v, c, map, depth + 1);
+			return c;
+		}
+
+		static object NewSerial(Type t, int depth)
+		{
+			if (depth > 7 || t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return null;
+			if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+			var o = New(t);
+			Fill(o, depth + 1);
+			return o;
+		}
+
+		internal static void Fill(object o, int depth = 0)
+		{
+			foreach (var f in Fields(o.GetType()))
+			{
+				if (Engine(f.DeclaringType) || !Serialized(f) || f.FieldType.IsValueType) continue;
+				var v = f.GetValue(o);
+				if (v == null) f.SetValue(o, NewSerial(f.FieldType, depth));
+				else if (depth < 7 && DeepClass(f.FieldType) && !(v is IList)) Fill(v, depth + 1);
 			}
 		}
 

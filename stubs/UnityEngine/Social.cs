@@ -13,6 +13,7 @@ namespace UnityEngine.SocialPlatforms
 	{
 		ILocalUser localUser { get; }
 		void ShowAchievementsUI();
+		void ReportProgress(string achievementID, double progress, Action<bool> callback) { callback?.Invoke(false); }
 	}
 }
 
@@ -33,5 +34,6 @@ namespace UnityEngine
 		public static ISocialPlatform Active { get; set; } = new Platform();
 		public static ILocalUser localUser => Active.localUser;
 		public static void ShowAchievementsUI() { Active.ShowAchievementsUI(); }
+		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
 	}
 }

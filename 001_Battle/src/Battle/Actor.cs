@@ -693,7 +693,7 @@ namespace Battle
             // ウルト演出とウルト攻撃のタイミングのずれ対策
             // 連撃, BurstでウルトWaitEndが呼ばれてしまい, ロジックの不整合が発生した場合,
             // こちらの処理で, 再度ウルトWaitEndが呼ばれない様にするための処理
-            if (!isInvincible && !Status.IsAlive && gameObject.layer == (int)CollisionLayer.DeadBody)
+            if (!isInvincible && !Status.IsAlive && gameObject.layer == (int)LayerType.DeadBody)
             {
                 return;
             }
@@ -1009,19 +1009,19 @@ namespace Battle
                         //ここから被ダメージ時のアニメーション処理
                         if (!IsSpecialAerial ||
                             (detail.IsBoundAtk &&
-                             ((hitParams.SkillParams.Skill.SkillID > (int)SkillConstants.SkillConstantsId.WeaponSkillIndex)
+                             ((hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillIndex)
                                  ? !this.WeaponGroundBoundAttackerIDs.Contains(attacker.photonView.viewID)
                                  : !this.GroundBoundAttackerIDs.Contains(attacker.photonView.viewID))) ||
                             (detail.IsKirimomiAtk &&
-                             ((hitParams.SkillParams.Skill.SkillID > (int)SkillConstants.SkillConstantsId.WeaponSkillIndex)
+                             ((hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillIndex)
                                  ? !this.WeaponSpinAttackerIDs.Contains(attacker.photonView.viewID)
                                  : !this.SpinAttackerIDs.Contains(attacker.photonView.viewID))) ||
                             (detail.IsDaisharinAtk &&
-                             ((hitParams.SkillParams.Skill.SkillID > (int)SkillConstants.SkillConstantsId.WeaponSkillIndex)
+                             ((hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillIndex)
                                  ? !this.WeaponSpinAttackerIDs.Contains(attacker.photonView.viewID)
                                  : !this.SpinAttackerIDs.Contains(attacker.photonView.viewID))) ||
                             (detail.IsHaritsukeAtk &&
-                             ((hitParams.SkillParams.Skill.SkillID > (int)SkillConstants.SkillConstantsId.WeaponSkillIndex)
+                             ((hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillIndex)
                                  ? !this.WeaponHaritsukeAttackerIDs.Contains(attacker.photonView.viewID)
                                  : !this.HaritsukeAttackerIDs.Contains(attacker.photonView.viewID))))
                         {
@@ -1081,7 +1081,7 @@ namespace Battle
                 {
                     photonView.RPC("SetHitHistory", PhotonTargets.All, hitParams.SkillParams.Attacker.photonView.viewID,
                         detail.IsBoundAtk, (detail.IsKirimomiAtk) ? true : ((detail.IsDaisharinAtk) ? true : false),
-                        detail.IsHaritsukeAtk, hitParams.SkillParams.Skill.SkillID > (int)SkillConstants.SkillConstantsId.WeaponSkillIndex);
+                        detail.IsHaritsukeAtk, hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillIndex);
                 }
 
                 if (PhotonSingleton<BattleManager>.Instance.IsGachaItemScene)
@@ -1737,7 +1737,7 @@ namespace Battle
             if (hitParams.Detail.IsHaritsukeAtk)
             {
                 // A pin is applied only once for each attacker until the history is cleared.
-                if ((hitParams.SkillParams.Skill.SkillID > (int)SkillConstants.SkillConstantsId.WeaponSkillIndex) ? !this.WeaponHaritsukeAttackerIDs.Contains(hitParams.SkillParams.Attacker.photonView.viewID) :
+                if ((hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillIndex) ? !this.WeaponHaritsukeAttackerIDs.Contains(hitParams.SkillParams.Attacker.photonView.viewID) :
                         !this.HaritsukeAttackerIDs.Contains(hitParams.SkillParams.Attacker.photonView.viewID))
                 {
                     photonView.RPC("HaritsukeRPC", PhotonTargets.All, Status.BurstNum);
@@ -1891,11 +1891,11 @@ namespace Battle
 
         protected virtual void OnCollisionEnter2D(Collision2D col)
         {
-            if (col.gameObject.layer == (int)CollisionLayer.Field)
+            if (col.gameObject.layer == (int)LayerType.Ground)
             {
                 IsGrounded = true;
             }
-            if (col.gameObject.layer == (int)CollisionLayer.Wall)
+            if (col.gameObject.layer == (int)LayerType.Wall)
             {
                 IsWalled = true;
             }
@@ -1903,11 +1903,11 @@ namespace Battle
 
         private void OnCollisionStay2D(Collision2D col)
         {
-            if (col.gameObject.layer == (int)CollisionLayer.Field)
+            if (col.gameObject.layer == (int)LayerType.Ground)
             {
                 IsGrounded = true;
             }
-            if (col.gameObject.layer == (int)CollisionLayer.Wall)
+            if (col.gameObject.layer == (int)LayerType.Wall)
             {
                 IsWalled = true;
             }
@@ -1915,11 +1915,11 @@ namespace Battle
 
         protected virtual void OnCollisionExit2D(Collision2D col)
         {
-            if (col.gameObject.layer == (int)CollisionLayer.Field)
+            if (col.gameObject.layer == (int)LayerType.Ground)
             {
                 IsGrounded = false;
             }
-            if (col.gameObject.layer == (int)CollisionLayer.Wall)
+            if (col.gameObject.layer == (int)LayerType.Wall)
             {
                 IsWalled = false;
             }
@@ -1929,7 +1929,7 @@ namespace Battle
         {
             if (ExistsColliderParts) return;
 
-            if (col.gameObject.layer == (int)CollisionLayer.SkillCollider)
+            if (col.gameObject.layer == (int)LayerType.SkillCollider)
             {
                 HitCheck(col, 1);
             }
@@ -1939,7 +1939,7 @@ namespace Battle
         {
             if (ExistsColliderParts) return;
 
-            if (col.gameObject.layer == (int)CollisionLayer.SkillCollider)
+            if (col.gameObject.layer == (int)LayerType.SkillCollider)
             {
                 HitCheck(col, 1);
             }

@@ -413,7 +413,7 @@ namespace Battle
 		}
 
 
-		public void HiddenRecast(int value, int recastTarget, bool isFrame)
+		public void HiddenRecast(int value, int recastTarget, bool isFrame = true)
 		{
 			switch(recastTarget) {
 			case 0:

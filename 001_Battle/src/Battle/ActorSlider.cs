@@ -114,7 +114,7 @@ namespace Battle
                     if (colliders[cnt].gameObject.name.HasString("WallCollider"))
                     {
                         this.actor.ExistsWallCollider = true;
-                        colliders[cnt].gameObject.layer = (int)Gjobs.LayerType.ForeGroundLimit;
+                        colliders[cnt].gameObject.layer = (int)LayerType.ForeGroundLimit;
                         colliders[cnt].isTrigger = false;
                         WallColliderObserver observer = colliders[cnt].gameObject.AddComponent<WallColliderObserver>();
                         observer.SetActor(this.actor);
@@ -122,7 +122,7 @@ namespace Battle
                     else if (colliders[cnt].gameObject.name.HasString("PartsCollider") )
                     {
                         this.actor.ExistsWallCollider = true;
-                        colliders[cnt].gameObject.layer = (int)Gjobs.LayerType.Actor;
+                        colliders[cnt].gameObject.layer = (int)LayerType.Actor;
                         WallColliderObserver observer = colliders[cnt].gameObject.AddComponent<WallColliderObserver>();
                         observer.SetActor(this.actor);
                     }
@@ -207,7 +207,7 @@ namespace Battle
                 }
 
                 if (overlapping != null &&
-                    overlapping.gameObject.layer != (int)Gjobs.LayerType.Ignore &&
+                    overlapping.gameObject.layer != (int)LayerType.Ignore &&
                     !overlapping.AnimationEventController.IsEnemyLeaping &&
                     !overlapping.AnimationEventController.IsWarping())
                 {
@@ -242,7 +242,7 @@ namespace Battle
                         lastTime = Time.time;
 
                         if (this.actor.IsDamaging() ||
-                            this.actor.gameObject.layer != (int)Gjobs.LayerType.Ignore)
+                            this.actor.gameObject.layer != (int)LayerType.Ignore)
                         {
                             Slide();
                         }
@@ -258,7 +258,7 @@ namespace Battle
                         overlapColTransDict.Add(col.transform, overlapping);
                     }
 
-                    if (overlapping.gameObject.layer == (int)Gjobs.LayerType.Foreground && 
+                    if (overlapping.gameObject.layer == (int)LayerType.Foreground && 
                         this.actor.Status.ActorType == ActorType.Ally)
                     {
                         // An ally to the right of a wall-like enemy's collider is blocked on its
@@ -301,7 +301,7 @@ namespace Battle
                     {
                         //. めり込むことはあるけど、ほぼくっついて動いているとき。横に移動した高さによっては強化Ultが飛んでしまうので。
                         if (((this.actor.GetCurrentAnimName() == UnitAnimName.Run &&
-                            (p.Key.parent.gameObject.layer != (int)Gjobs.LayerType.Foreground ||
+                            (p.Key.parent.gameObject.layer != (int)LayerType.Foreground ||
                                 myTransform.position.y >= p.Value.transform.position.y)) ||
                             this.actor.GetCurrentAnimName() == UnitAnimName.Step ||
                             this.actor.GetCurrentAnimName() == UnitAnimName.Backstep)
@@ -367,7 +367,7 @@ namespace Battle
                 if (!isAllyActor)
                 {
                     if (this.actor.ExistsWallCollider ||
-                        this.actor.gameObject.layer == (int)Gjobs.LayerType.Foreground)
+                        this.actor.gameObject.layer == (int)LayerType.Foreground)
                     {
                         // An enemy with a wall collider or on the Foreground layer is not pushed
                         // while its target is within walledPoint of the centre; only past that
@@ -379,7 +379,7 @@ namespace Battle
                     }
                 }
 
-                if (mainTarget.parent.gameObject.layer == (int)Gjobs.LayerType.Foreground)
+                if (mainTarget.parent.gameObject.layer == (int)LayerType.Foreground)
                 {
                     WallEnemied(mainTarget);
                 }

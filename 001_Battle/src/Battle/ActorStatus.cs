@@ -881,7 +881,7 @@ namespace Battle
 
 		protected void StatusChange(HitParams hitParams)
 		{
-			if (StatusChanges.NONE == hitParams.Detail.StatusChange)
+			if (StatusChanges.None == hitParams.Detail.StatusChange)
 			{
 				return;
 			}

@@ -119,10 +119,9 @@ namespace Battle
                 if (0 < traitIDs[i])
                 {
                     Trait trait = new Trait(CacheManager.EnchantMasterData[traitIDs[i].ToString()]);
-                    // Hit-triggered traits of the five activation types go to the trigger map,
-                    // because they need an Activate call rather than being read as passive
-                    // modifiers.
-                    if (trait.Trigger == TraitTrigger.Hit &&
+                    // Always-on traits are read as passive modifiers, except the five activation
+                    // types, which go to the trigger map because they need an Activate call.
+                    if (trait.Trigger == TraitTrigger.Always &&
                         trait.Type != TraitType.Gain &&
                         trait.Type != TraitType.UltCharge &&
                         trait.Type != TraitType.CooldownReduced &&
@@ -340,7 +339,7 @@ namespace Battle
         /// </summary>
         public int GetCastTime(int commandIndex, int castTime,bool isCast)
         {
-            TraitType traitType = isCast ? TraitType.AffectingCast : TraitType.AffectingChargeTime;
+            TraitType traitType = isCast ? TraitType.AffectingCastTime : TraitType.AffectingChargeTime;
             if (!this.traitDictionary.ContainsKey(traitType))
             {
                 return 0;
@@ -1075,7 +1074,7 @@ namespace Battle
         /// only DamageCut is filled; otherwise Damage, Break and Hate are. An actor that is not an
         /// ally gets nothing unless it is the one taking damage.
         /// </summary>
-        public void SpecificTrait(Actor enemyActor, SpecificData specific,bool playerDamage)
+        public void SpecificTrait(Actor enemyActor, SpecificData specific,bool playerDamage = false)
         {
             specific.Init();
             if (!playerDamage && this.actor.Status.ActorType != ActorType.Ally)
@@ -1840,7 +1839,7 @@ namespace Battle
                     this.ActivateNonParamsTraits(TraitTrigger.CastTaunt);
                     break;
                 case 10008:
-                    if (this.actor.Skill.RangerStatus == RangerStatus.Start)
+                    if (this.actor.Skill.RangerStatus == ActorSkill.RangerJobStatus.Throw)
                     {
                         this.ActivateNonParamsTraits(TraitTrigger.CastFootholdTrap);
                     }

@@ -82,7 +82,7 @@ namespace Battle
         {
             base.InstanceModelRPC(unitID);
             
-            UnitSize = CacheManager.UnitMasterData[unitID.ToString()].size;
+            UnitSize = (float)CacheManager.UnitMasterData[unitID.ToString()].size;
             if (UnitSize == 0)
             {
                 UnitSize = 1;

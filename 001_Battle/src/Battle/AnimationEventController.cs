@@ -3476,7 +3476,7 @@ namespace Battle
 			turret.Init(actor.photonView.viewID,
 				actor.Status.ActorType,
 				TurretActionType.Remote,
-				colleder != null ? TurretType.Attack : TurretType.Decoy,
+				colleder != null ? TurretType.Trap : TurretType.Decoy,
 				delegate()
 				{
 					actor.Skill.RangerJobSkillRecast();

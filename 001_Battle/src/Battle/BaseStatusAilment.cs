@@ -194,7 +194,7 @@ namespace Battle
 					// エフェクトを停止状態に
 					if (effect != null)
 					{
-						if (GameObjectExtensions.GetActive(effect))
+						if (effect.GetActive())
 						{
 							effect.SetActive(false);
 						}
@@ -205,7 +205,7 @@ namespace Battle
 				// エフェクトを再表示
 				if (effect != null)
 				{
-					if (!GameObjectExtensions.GetActive(effect))
+					if (!effect.GetActive())
 					{
 						effect.SetActive(true);
 					}

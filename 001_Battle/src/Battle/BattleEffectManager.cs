@@ -2061,7 +2061,7 @@ namespace Battle
                 // The clip is chosen by the last character of its name: A start, B loop, C hit, D
                 // destroy.
                 string name = state.clip.name.End();
-                if (animType == SkillAnimationType.Start && name == "A"
+                if (animType == SkillAnimationType.In && name == "A"
                 || animType == SkillAnimationType.Loop && name == "B"
                 || animType == SkillAnimationType.Hit && name == "C"
                 || animType == SkillAnimationType.Destroy && name == "D")
@@ -2658,9 +2658,9 @@ namespace Battle
         {
             if (GetTurretObj(viewID) != null)
             {
-                // The arrow is rebuilt only while the newest turret is in the Fly state; without a
+                // The arrow is rebuilt only while the newest turret is in the Idle state; without a
                 // turret any existing arrow is removed.
-                if (GetTurretObj(viewID).Status == TurretStatus.Fly)
+                if (GetTurretObj(viewID).Status == TurretStatus.Idle)
                 {
                     if (RangerjobArrow != null)
                     {

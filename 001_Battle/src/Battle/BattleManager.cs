@@ -1448,7 +1448,7 @@ namespace Battle
         {
             foreach (PhotonPlayer photonPlayer in PhotonNetwork.otherPlayers)
             {
-                if (photonPlayer.customProperties.ContainsKey("rP") == true && (int)photonPlayer.customProperties["rP"] == (int)PlayerPhase.Wait)
+                if (photonPlayer.customProperties.ContainsKey("rP") == true && (int)photonPlayer.customProperties["rP"] == (int)PlayerPhase.Reconnect)
                 {
                     continue;
                 }
@@ -1488,7 +1488,7 @@ namespace Battle
             {
                 foreach (PhotonPlayer photonPlayer in PhotonNetwork.otherPlayers)
                 {
-                    if (photonPlayer.customProperties.ContainsKey("rP") == true && (int)photonPlayer.customProperties["rP"] == (int)PlayerPhase.Wait)
+                    if (photonPlayer.customProperties.ContainsKey("rP") == true && (int)photonPlayer.customProperties["rP"] == (int)PlayerPhase.Reconnect)
                     {
                         continue;
                     }
@@ -2506,7 +2506,7 @@ namespace Battle
                     }
 
                     //再接続し戻す人は判定に加えない
-                    if (photonPlayer.customProperties.ContainsKey("rP") == true && (int)photonPlayer.customProperties["rP"] == (int)PlayerPhase.Wait
+                    if (photonPlayer.customProperties.ContainsKey("rP") == true && (int)photonPlayer.customProperties["rP"] == (int)PlayerPhase.Reconnect
                         && (int)photonPlayer.customProperties["P"] == (int)PlayerPhase.None)
                     {
                         readyCount++;

@@ -262,7 +262,7 @@ namespace Battle
 					}
 					// An animated child with exactly four clips, unless it is the trap object, is
 					// treated as a projectile and gets movement, bullet and physics components.
-					if (transformArray[i].GetComponent<Animation>().GetClipCount() == 4 && transformArray[i].name != EffectsController.EffectObjectName.trap.ToString())
+					if (transformArray[i].GetComponent<Animation>().GetClipCount() == 4 && transformArray[i].name != "trap")
 					{
 						if (transformArray[i].gameObject.GetComponent<FireballMovement>() == null)
 						{
@@ -295,7 +295,7 @@ namespace Battle
 							trapTransform.gameObject.AddComponent<TrapCollider>();
 						}
 					}
-					if (transformArray[i].name == EffectsController.EffectObjectName.trap.ToString() && transformArray[i].gameObject.GetComponent<TurretObjController>() == null)
+					if (transformArray[i].name == "trap" && transformArray[i].gameObject.GetComponent<TurretObjController>() == null)
 					{
 						transformArray[i].gameObject.AddComponent<TurretObjController>();
 					}
@@ -3437,7 +3437,7 @@ namespace Battle
 					{
 						UnityEngine.Object.Destroy(transformArray[i].GetComponent<SkillParams>());
 					}
-					if (transformArray[i].GetComponent<Animation>().GetClipCount() == 4 && transformArray[i].name != EffectsController.EffectObjectName.trap.ToString())
+					if (transformArray[i].GetComponent<Animation>().GetClipCount() == 4 && transformArray[i].name != "trap")
 					{
 						if (transformArray[i].GetComponent<FireballMovement>() != null)
 						{
@@ -3466,7 +3466,7 @@ namespace Battle
 							UnityEngine.Object.Destroy(trapTransform.GetComponent<TrapCollider>());
 						}
 					}
-					if (transformArray[i].name == EffectsController.EffectObjectName.trap.ToString() && transformArray[i].gameObject.GetComponent<TurretObjController>() != null)
+					if (transformArray[i].name == "trap" && transformArray[i].gameObject.GetComponent<TurretObjController>() != null)
 					{
 						UnityEngine.Object.Destroy(transformArray[i].GetComponent<TurretObjController>());
 					}

@@ -74,7 +74,7 @@ namespace Battle
             }
         }
 
-        public void Hit(int dmg, int viewID, long userunitID)
+        public void Hit(int dmg, int viewID, long userunitID = 0)
         {
             TotalDamage += dmg;
             // A unit ID of 0 still adds to TotalDamage but can never become the strongest hit. On

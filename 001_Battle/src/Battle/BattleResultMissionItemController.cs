@@ -2114,11 +2114,11 @@ namespace Battle
             {
                 if (Singleton<GameDataManager>.Instance.userData.Tutorial == 23)
                 {
-                    GameObject obj = Instantiate(PhotonSingleton<BattleManager>.Instance.TutorialGuidePopup);
-                    obj.transform.SetParent(PhotonSingleton<BattleResultManager>.Instance.gameObject.transform.parent);
-                    Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
+                    GameObject guideObj = Instantiate(PhotonSingleton<BattleManager>.Instance.TutorialGuidePopup);
+                    guideObj.transform.SetParent(PhotonSingleton<BattleResultManager>.Instance.gameObject.transform.parent);
+                    Singleton<GameUIManager>.Instance.InitRectTransform(guideObj, Vector3.one);
 
-                    TutorialGuideController ctr = obj.GetComponent<TutorialGuideController>();
+                    TutorialGuideController ctr = guideObj.GetComponent<TutorialGuideController>();
                     Canvas canvas = Singleton<BattleResultObject>.Instance.GetComponent<Canvas>();
 
                     ctr.FocusDropMagia(DropParentObj.GetComponent<DropItemListController>().DropItems[0], canvas);

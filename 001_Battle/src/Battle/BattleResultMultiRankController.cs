@@ -388,7 +388,7 @@ namespace Battle
             // 初期値
             long addExp = Singleton<BattleResultDataController>.Instance.multiExpDataList[0];
             // 加算する差分
-            var getExp = Singleton<BattleResultDataController>.Instance.multiExpDataList[1] - Singleton<BattleResultDataController>.Instance.multiExpDataList[0];
+            long getExp = Singleton<BattleResultDataController>.Instance.multiExpDataList[1] - Singleton<BattleResultDataController>.Instance.multiExpDataList[0];
 
             nowPlayBack = Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundModel.BattleSystemSE.CrystalCount);
             

@@ -228,16 +228,16 @@ namespace Battle
 				var assetLoadController = UnitIcon.GetComponent<UIAssetLoadController> ();
 				assetLoadController.Load (
 					GMSingleton<GameManager>.Instance.IconLoader.GetUnitIconPath (assetPath),
-					isOverwrite: false,
-					isCache: true);
+					false,
+					true);
 			}
 			
 			{
 				var assetLoadController = JobIcon.GetComponent<UIAssetLoadController> ();
 				assetLoadController.Load (
 					"/Image/icon/job_mini/jo" + Singleton<LobbyAssetBundleController>.Instance.ConvertID (unitDataModel.job_id) + "_mini_tex",
-					isOverwrite: false,
-					isCache: true);
+					false,
+					true);
 			}
 
 			int rarity = unitDataModel.rarity;

@@ -257,7 +257,7 @@ namespace Battle
 				// 走っていたら止める
 				if( actor.GetCurrentAnimName() == UnitAnimName.Run )
 				{
-					actor.Idle( is_force_update_1f:true );
+					actor.Idle( forceMode:true );
 				}
 			}
 
@@ -303,7 +303,7 @@ namespace Battle
 				if (actor.Status.IsAlive)
 				{
 					actor.UltIdle();
-					actor.Idle( is_force_update_1f:true );
+					actor.Idle( forceMode:true );
 				}
 			}
 		}
@@ -708,7 +708,7 @@ namespace Battle
 		/// </summary>
 		/// <param name="x">比較する座標</param>
 		/// <returns>順のActor</returns>
-		public List<Actor> GetBosses(float x)
+		public List<Actor> GetBosses(float x = 0f)
 		{
 			//引数x座標と、Bossクラスのactorのx座標の距離に基づいてListを作る
 			List<Actor> ret = new List<Actor>();
@@ -1251,7 +1251,7 @@ namespace Battle
 				{
 					actor.GetComponent<ActorAnimation>().StopAllCoroutinesOnDamage();
 					actor.GetComponent<ActorAnimation>().ResetAiming();
-					actor.Idle( is_force_update_1f:true );
+					actor.Idle( forceMode:true );
 				}
 			}
 		}
@@ -1278,7 +1278,7 @@ namespace Battle
 		/// <returns>アクターのゲームオブジェクト</returns>
 		public GameObject GetActorObj(long userID)
 		{
-			foreach (var item in PhotonSingleton<BattleManager>.Instance.Friends)
+			foreach (Transform item in PhotonSingleton<BattleManager>.Instance.Friends)
 			{
 				// Only actors owned by this client are searched.
 				if (item.GetComponent<Actor>().photonView.isMine)
@@ -1523,7 +1523,7 @@ namespace Battle
 			// AIを動かし続けるためのstart処理。AIが動き始めたら攻撃に移行した時点で止まる。
 			if (!PhotonSingleton<BattleManager>.Instance.InUlt && this.players.ContainsKey(player) && this.players[player].Status.IsAlive)
 			{
-				this.players[player].Idle( is_force_update_1f:true );
+				this.players[player].Idle( forceMode:true );
 				this.players[player].AI.StartAI();
 				this.players[player].AnimationEventController.StopAir();
 				this.players[player].AnimationEventController.EnableGravity();

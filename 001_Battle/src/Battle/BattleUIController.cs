@@ -839,7 +839,7 @@ namespace Battle
 		/// </summary>
 		/// <param name="userID">ユーザーID</param>
 		/// <param name="flag">切断しているか</param>
-		public void GetConnectPartyIndex(long userID, bool flag)
+		public void GetConnectPartyIndex(long userID, bool flag = true)
 		{
 			int num = 0;
 			// The user ID is matched against the quest's four slots, giving player numbers 1 to 4.
@@ -1470,7 +1470,7 @@ namespace Battle
 		/// <param name="isWait">待機時間中</param>
 		/// <param name="isBranch">分岐待ち</param>
 		/// <param name="skillID">スキルID</param>
-		public void SetWaitButtonImage(bool isWait, bool isBranch, int skillID = 0)
+		public void SetWaitButtonImage(bool isWait, bool isBranch = false, int skillID = 0)
 		{
 			CooldownUIObj.SetWaitImage(isWait, isBranch, skillID);
 		}

@@ -88,7 +88,7 @@ namespace Battle
 					// エフェクトを停止状態に
 					if (effect != null)
 					{
-						if (GameObjectExtensions.GetActive(effect))
+						if (effect.GetActive())
 						{
 							effect.SetActive(false);
 						}
@@ -105,7 +105,7 @@ namespace Battle
 				// 本人にはエフェクトを再表示
 				if (effect != null)
 				{
-					if (!GameObjectExtensions.GetActive(effect))
+					if (!effect.GetActive())
 					{
 						if (actor == PhotonSingleton<BattleManager>.Instance.MyActor)
 						{
@@ -117,7 +117,7 @@ namespace Battle
 				// 本人以外にはエフェクトを非表示に
 				if (effect != null)
 				{
-					if (GameObjectExtensions.GetActive(effect))
+					if (effect.GetActive())
 					{
 						if (actor != PhotonSingleton<BattleManager>.Instance.MyActor)
 						{

@@ -651,7 +651,7 @@ namespace Battle
 			this.shakePower = 0.0f;
 		}
 
-		public void Focus(float focusPositionX, bool isBoss)
+		public void Focus(float focusPositionX, bool isBoss = true)
 		{
 			if (this.IsFocusing == true)
 			{

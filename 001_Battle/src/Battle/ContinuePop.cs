@@ -519,10 +519,9 @@ namespace Battle
                     MissionIcon.sprite = MissionIconImage[2];
                     break;
                 case GameDataManager.QuestType.EVENTMULTIQUEST:
-                    // The first branch already covers DIMENSION when it matches
-                    // BgEventType.Dimension, so the order of these checks decides which icon is
-                    // shown.
-                    if (questData.eventType == (int)BgEventType.Dimension ||
+                    // The first branch already covers DIMENSION, so the order of these checks
+                    // decides which icon is shown.
+                    if (questData.eventType == (int)GameDataManager.EventMultiQuestType.DIMENSION ||
                         questData.eventType == (int)GameDataManager.EventMultiQuestType.RAID)
                     {
                         MissionIcon.sprite = MissionIconImage[5];

@@ -436,12 +436,12 @@ namespace Battle
 
 			// The re-hit list stops one collider from hitting twice, except for SkillType 3, which
 			// may hit repeatedly. ColliderID 0 and SkillType 4 are never recorded.
-			if (hitParams.Detail.SkillType != 3 && this.reHitList.Contains (hitParams.ColliderID)) {
+			if (hitParams.Detail.SkillType != 3 && this.eyy.Contains (hitParams.ColliderID)) {
 				return false;
 			}
 
 			if (hitParams.ColliderID != 0 && hitParams.Detail.SkillType != 4) {
-				this.reHitList.Add (hitParams.ColliderID);
+				this.eyy.Add (hitParams.ColliderID);
 			}
 
 			// An Undead target turns a SkillType 2 hit into damage, but invincibility still blocks

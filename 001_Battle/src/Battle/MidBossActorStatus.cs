@@ -92,7 +92,7 @@ namespace Battle
 			}
 			hitParams.SkillParams.Attacker.Traits.SpecificTrait (actor, specific);
 			Hate (hitParams);
-			if (hitParams.Detail.SkillType == Constant.ActionSkill.SkillRole.Attack 
+			if (hitParams.Detail.SkillType == SkillType.Damage 
 				|| hitParams.IsHitHealDamage) {
 				Break (hitParams);
 				hitParams.SkillParams.Attacker.Traits.SpecificTrait (actor, specific);
@@ -102,10 +102,10 @@ namespace Battle
 				{
 					actor.AI.Hit ();
 				}
-			} else if (hitParams.Detail.SkillType == Constant.ActionSkill.SkillRole.StatusChangeDebuff 
-				|| hitParams.Detail.SkillType == Constant.ActionSkill.SkillRole.StatusChangeBuff) {
+			} else if (hitParams.Detail.SkillType == SkillType.Status 
+				|| hitParams.Detail.SkillType == SkillType.HateReset) {
 				StatusChange (hitParams);
-			} else if (hitParams.Detail.SkillType == Constant.ActionSkill.SkillRole.Heal) {
+			} else if (hitParams.Detail.SkillType == SkillType.Heal) {
 				Heal (hitParams);
 			}
 			StackStatusAilment (hitParams);
@@ -136,7 +136,7 @@ namespace Battle
 		{
 			// Zero-damage hits never touch the gauge, and a broken or gauge-less boss ignores
 			// break entirely.
-			if (Condition == Condition.NoGauge || Condition == Condition.Break || hitParams.Detail.DamageValue == 0) {
+			if (Condition == Condition.None || Condition == Condition.Break || hitParams.Detail.DamageValue == 0) {
 				return;
 			}
 			float breakPer = Singleton<BattleMasterDataManager>.Instance.GetRaiseParam (hitParams.SkillParams.Attacker.UserID, hitParams.SkillParams.Attacker.Status.UnitID).breakPer;

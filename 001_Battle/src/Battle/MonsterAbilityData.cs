@@ -341,7 +341,7 @@ namespace Battle
                         data.SetActive(false);
 
                         //無効化エフェクト表示
-                        gimmickController.PlayEffectAnimation(data.AbilityType, data.Kind, type == MonsterGimmickAbility.MinionAffordBreak ? GimmickEffectController.GimmickAnima.END : GimmickEffectController.GimmickAnima.INVALID);
+                        gimmickController.PlayEffectAnimation(data.AbilityType, data.Kind, type == MonsterGimmickAbility.MinionAffordBreak ? GimmickEffectController.GimmickAnima.BREAK : GimmickEffectController.GimmickAnima.INVALID);
                     }
                 }
             }

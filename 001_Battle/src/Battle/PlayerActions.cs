@@ -88,11 +88,11 @@ namespace Battle
             // Player skills keep their own ID range below the weapon and trap offsets.
             ID = id;
             Name = dm.name;
-            Damage = dm.dmg;
+            Damage = (float)dm.dmg;
             RecastTime = dm.cd;
             MinRange = dm.min_range;
             MaxRange = dm.max_range;
-            Break = dm.break_;
+            Break = (float)dm.break_;
             Hate = dm.hate;
             CastTime = dm.casttime;
             SkillType = dm.skill_type;
@@ -112,7 +112,7 @@ namespace Battle
         {
             ID = dm.id;
             Name = dm.name;
-            Damage = dm.dmg;
+            Damage = (float)dm.dmg;
             RecastTime = dm.cd;
             MinRange = dm.min_range;
             MaxRange = dm.max_range;
@@ -140,11 +140,11 @@ namespace Battle
         {
             ID = dm.id;
             Name = dm.name;
-            Damage = dm.dmg;
+            Damage = (float)dm.dmg;
             // Target is set only by this constructor.
             Target = dm.target;
             RecastTime = dm.cd;
-            Break = dm.break_;
+            Break = (float)dm.break_;
         }
 
         /// <summary>
@@ -156,11 +156,11 @@ namespace Battle
         {
             ID = dm.id + 100000;
             Name = dm.name;
-            Damage = dm.dmg;
+            Damage = (float)dm.dmg;
             RecastTime = dm.cd;
             MinRange = dm.min_range;
             MaxRange = dm.max_range;
-            Break = dm.break_;
+            Break = (float)dm.break_;
             Hate = dm.hate;
             CastTime = dm.casttime;
             SkillType = dm.skill_type;
@@ -179,11 +179,11 @@ namespace Battle
         {
             ID = dm.id + 1000000;
             Name = dm.name;
-            Damage = dm.dmg;
+            Damage = (float)dm.dmg;
             RecastTime = dm.cd;
             MinRange = dm.min_range;
             MaxRange = dm.max_range;
-            Break = dm.break_;
+            Break = (float)dm.break_;
             SkillType = dm.skill_type;
             // Job is fixed to Ranger whatever the row says; Hate, CastTime and cast effects stay
             // 0.

@@ -36,14 +36,14 @@ namespace Battle
             waveStartData.LastWave = PhotonSingleton<BattleManager>.Instance.CurrentWave;
             // The explicit cast narrows GetSoulCrystalNum to the int field. If the source is a
             // floating type the fraction is dropped toward zero, so 12.9 is stored as 12.
-            waveStartData.SoulCrystalCount = (int)PhotonSingleton<BattleManager>.Instance.MyActor.GetSoulCrystalNum;
+            waveStartData.SoulCrystalCount = (int)((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GetSoulCrystalNum;
             // The three item counts map by rarity: GreenEngramNum goes to Rarity1ItemCount,
             // BlueEngramNum to Rarity2ItemCount and GoldEngramNum to Rarity3ItemCount. These three
             // and the lines above come only from MyActor, the local player, and are refreshed on
             // every call whatever PlayerNumbers holds.
-            waveStartData.Rarity1ItemCount = PhotonSingleton<BattleManager>.Instance.MyActor.GreenEngramNum;
-            waveStartData.Rarity2ItemCount = PhotonSingleton<BattleManager>.Instance.MyActor.BlueEngramNum;
-            waveStartData.Rarity3ItemCount = PhotonSingleton<BattleManager>.Instance.MyActor.GoldEngramNum;
+            waveStartData.Rarity1ItemCount = ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GreenEngramNum;
+            waveStartData.Rarity2ItemCount = ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).BlueEngramNum;
+            waveStartData.Rarity3ItemCount = ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GoldEngramNum;
 
             // One variable serves every lookup in the loop. It is assigned in whichever slot
             // branch runs and assigned again after the branches for the shared Player array. No

@@ -30,7 +30,7 @@ namespace Battle
 			// Room settings are saved only when a Photon room exists and the quest is not one of
 			// the listed types or events. Otherwise IsMultiQuest stays false and the room fields
 			// keep their empty defaults.
-			if (Singleton<GameDataManager>.Instance.GetQuestData().questType != Constant.Quest.QUEST_TYPE.DECK_SELECT_ONLY_IN_THE_QUEST && Singleton<GameDataManager>.Instance.GetQuestData().questType != Constant.Quest.QUEST_TYPE.MULTI && Singleton<GameDataManager>.Instance.GetQuestData().questType != Constant.Quest.QUEST_TYPE.SPECIAL && Singleton<GameDataManager>.Instance.GetQuestData().eventType != Constant.Event.EVENT_TYPE.MULTI_SEARCH && PhotonNetwork.room != null)
+			if (Singleton<GameDataManager>.Instance.GetQuestData().questType != (int)GameDataManager.QuestType.QUEST && Singleton<GameDataManager>.Instance.GetQuestData().questType != (int)GameDataManager.QuestType.BATTLESTEP && Singleton<GameDataManager>.Instance.GetQuestData().questType != (int)GameDataManager.QuestType.SOLOEXPERIENCEQUEST && Singleton<GameDataManager>.Instance.GetQuestData().eventType != (int)GameDataManager.EventType.SoloEvent && PhotonNetwork.room != null)
 			{
 				battleData.IsMultiQuest = true;
 				LobbyString lobbyString = new LobbyString();

@@ -166,21 +166,21 @@ namespace Battle {
             // none, and a type not listed keeps the previous value.
             switch (PhotonSingleton<BattleManager>.Instance.CurrentQuestData.questType)
             {
-                case Consts.Quest.QuestType.PARTY:
+                case (int)GameDataManager.QuestType.QUEST:
                     SpeedClearTime = CacheManager.ZoneMasterData[PhotonSingleton<BattleManager>.Instance.CurrentQuestData.difficulty.ToString()][PhotonSingleton<BattleManager>.Instance.CurrentQuestData.questId.ToString()].speedclear;
                     break;
-                case Consts.Quest.QuestType.ARENA:
+                case (int)GameDataManager.QuestType.BATTLESTEP:
                     SpeedClearTime = CacheManager.BattleStepDifficultyMasterData[PhotonSingleton<BattleManager>.Instance.CurrentQuestData.difficulty.ToString()][PhotonSingleton<BattleManager>.Instance.CurrentQuestData.questId.ToString()].speedclear;
                     break;
-                case Consts.Quest.QuestType.MULTI:
+                case (int)GameDataManager.QuestType.MULTIQUEST:
                     SpeedClearTime = CacheManager.MultiQuestMasterData[PhotonSingleton<BattleManager>.Instance.CurrentQuestData.difficulty.ToString()][PhotonSingleton<BattleManager>.Instance.CurrentQuestData.questId.ToString()].speedclear;
                     break;
-                case Consts.Quest.QuestType.EVENT:
-                    if (PhotonSingleton<BattleManager>.Instance.CurrentQuestData.eventType == Consts.Quest.Event.EventType.TOWER)
+                case (int)GameDataManager.QuestType.EVENTMULTIQUEST:
+                    if (PhotonSingleton<BattleManager>.Instance.CurrentQuestData.eventType == (int)GameDataManager.EventType.TrialTower)
                     {
                         SpeedClearTime = 0;
                     }
-                    else if (PhotonSingleton<BattleManager>.Instance.CurrentQuestData.eventType == Consts.Quest.Event.EventType.RAID)
+                    else if (PhotonSingleton<BattleManager>.Instance.CurrentQuestData.eventType == (int)GameDataManager.EventType.Raid)
                     {
                         SpeedClearTime = 0;
                     }
@@ -189,7 +189,7 @@ namespace Battle {
                         SpeedClearTime = CacheManager.EventMultiQuestMasterData[PhotonSingleton<BattleManager>.Instance.CurrentQuestData.questId.ToString()][PhotonSingleton<BattleManager>.Instance.CurrentQuestData.difficulty.ToString()].speedclear;
                     }
                     break;
-                case Consts.Quest.QuestType.EXPERIENCE:
+                case (int)GameDataManager.QuestType.SOLOEXPERIENCEQUEST:
                     SpeedClearTime = CacheManager.ExperienceZoneMasterData[PhotonSingleton<BattleManager>.Instance.CurrentQuestData.questId.ToString()].speedclear;
                     break;
             }
@@ -352,7 +352,7 @@ namespace Battle {
                 // The voice is skipped at tutorial steps 4, 20 and 29.
                 if (Singleton<GameDataManager>.Instance.userData.Tutorial != 4 && Singleton<GameDataManager>.Instance.userData.Tutorial != 20 && Singleton<GameDataManager>.Instance.userData.Tutorial != 29)
                 {
-                    PhotonSingleton<BattleSyncDataManager>.Instance.PlayRandomAliveUnitVoice(Consts.CriSoundModel.BattleVoice.TimeUpOneMinute);
+                    PhotonSingleton<BattleSyncDataManager>.Instance.PlayRandomAliveUnitVoice(CriSoundModel.BattleVoice.TimeUpOneMinute);
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace Battle
             GravityStack = 0.0f;
             Status.Raise();
             actorMovement.StopAllCoroutinesOnDamage();
-            AttackerIDs.Clear();
+            eyy.Clear();
             GroundBoundAttackerIDs.Clear();
             SpinAttackerIDs.Clear();
             HaritsukeAttackerIDs.Clear();

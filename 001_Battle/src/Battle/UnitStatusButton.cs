@@ -66,7 +66,7 @@ namespace Battle
             state = State.Down;
             // During the early steps of tutorial battle 3, a press stays a plain tap and the long
             // press is never raised.
-            if (Singleton<BattleTutorialManager>.Instance.IsTutorialBattle3() && (Singleton<BattleTutorialManager>.Instance.Battle3State <= BattleTutorialManager.BattleState.State06))
+            if (Singleton<BattleTutorialManager>.Instance.IsTutorialBattle3() && (Singleton<BattleTutorialManager>.Instance.Battle3State <= BattleTutorialManager.TutorialBattle3State.CecilUltStandBy))
             {
                 state = State.Down;
             }

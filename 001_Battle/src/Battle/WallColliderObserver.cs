@@ -30,7 +30,7 @@ namespace Battle
 
         void Update()
         {
-            if (this.gameObject.layer != (int)Layer.Box)
+            if (this.gameObject.layer != (int)LayerType.Box)
             {
                 return;
             }

@@ -5,6 +5,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using UniRx;
+using UniRx.Triggers;
+using UnityEngine.Events;
 using BattleLobby;
 
 namespace BattleLobby
@@ -884,6 +886,103 @@ namespace BattleLobby
 				}
 			}
 			return com.NewQuestObj;
+		}
+
+		/// <summary>
+		/// Banner in the quest select screen: a tap lists the quests of the event there.
+		/// </summary>
+		public void Init(int eventID, GameDataManager.EventType eventType, BattleLobbySelectQuestController controller)
+		{
+			bool isRaid = eventType == GameDataManager.EventType.Raid;
+			string path = (isRaid ? "/Image/Banner/br" : "/Image/Banner/be") + eventID.Complete(4);
+			BannerImage.material = new Material(BannerImage.material);
+			LogoImage.material = new Material(LogoImage.material);
+			BannerImage.GetComponent<UIAssetLoadController>().Load(path + "_mini_tex", false, true);
+			LogoImage.GetComponent<UIAssetLoadController>().Load(path + (isRaid ? "_logo_tex" : "_logo2_tex"), false, true);
+			EventTimeManager.SetTimeEventList(eventID, eventType, gameObject, RemainTimeText, DateText, LimitCover, thisBtn, EndExChangeCover);
+
+			// The reward points of a small raid are kept under its raid id
+			int pointID = eventType == GameDataManager.EventType.SmallRaid ? CacheManager.EventMasterData[eventID.ToString()].raid_id : eventID;
+			bool isCollect = Singleton<GameDataManager>.Instance.eventData.collectEventData.ContainsKey(eventID);
+			bool isExchange = eventType == GameDataManager.EventType.CollectionChange;
+			MissionReceiveClick.gameObject.SetActive((isRaid ? CacheManager.RaidEventMasterData[eventID.ToString()].event_mission_flag : CacheManager.EventMasterData[eventID.ToString()].event_mission_flag) != 0);
+			RankingClick.gameObject.SetActive(!isRaid && isCollect && Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID].ranking_flag >= 1);
+			TreasureBattleBtn.gameObject.SetActive(!isRaid && isCollect && Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID].treasurebattle_flag != 0);
+			ClearringHouseBtn.SetActive(isExchange);
+			RewardReceiveBtn.SetActive(!isExchange && eventType != GameDataManager.EventType.Normal);
+
+			this.UpdateAsObservable().Subscribe(_ =>
+			{
+				bool reward = CheckRewardBalloon(pointID, eventType);
+				RewardReceiveBalloon.SetActive(reward && !isExchange);
+				ClearringHouseBalloon.SetActive(reward && isExchange);
+				int missionNum = Singleton<GameDataManager>.Instance.missionData.GetEventMissionBalloonNum(isRaid ? 1 : 0, eventID);
+				MissionReceiveBalloon.SetActive(missionNum > 0);
+				MissionReceiveBalloonNumText.text = missionNum.ToString();
+				bool treasure = CheckTreasureBattleBalloon(eventID, eventType);
+				TreasureBattleBalloon.SetActive(treasure);
+				if (treasure) TreasureBattleBalloonText.text = GetRewardBalloonNum(eventID).ToString();
+			}).AddTo(this);
+
+			Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, thisClick, () =>
+			{
+				if (EventTimeManager.CheckEventTime(eventID, eventType) && (!isRaid || EventTimeManager.CheckRaidEventTime(eventID, eventType)))
+				{
+					MakeEventMultiQuestList(controller, eventID, eventType);
+				}
+				else
+				{
+					PhotonSingleton<BattleLobbyManager>.Instance.MakeEventEndPopup();
+				}
+				Singleton<LobbyButtonManager>.Instance.isDown = false;
+			});
+			Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, HowToPlayClick, () =>
+			{
+				Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+				CreateWebView(isRaid ? Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].url : Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID].url);
+				Singleton<LobbyButtonManager>.Instance.isDown = false;
+			});
+			UnityAction rewardAction = () =>
+			{
+				Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+				switch (eventType)
+				{
+				case GameDataManager.EventType.Raid:
+				case GameDataManager.EventType.SmallRaid:
+					OpenPopup(Singleton<BattleLobbyObject>.Instance.RaidEventPointPopup).GetComponent<SubjugationPointController>().Init(pointID);
+					break;
+				case GameDataManager.EventType.CollectionChange:
+					OpenPopup(Singleton<BattleLobbyObject>.Instance.EventQuestExchangePopup).GetComponent<EventQuestExchangeController>().Init(eventID);
+					break;
+				case GameDataManager.EventType.Challenge:
+					OpenPopup(Singleton<BattleLobbyObject>.Instance.EventQuestChallengePopup).GetComponent<EventQuestChallengeController>().Init(eventID);
+					break;
+				default:
+					OpenPopup(Singleton<BattleLobbyObject>.Instance.EventQuestRewardPopup).GetComponent<EventQuestRewardController>().Init(eventID);
+					break;
+				}
+				Singleton<LobbyButtonManager>.Instance.isDown = false;
+			};
+			Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, RewardReceiveClick, rewardAction);
+			Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, ClearringHouseClick, rewardAction);
+			Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, MissionReceiveClick, () =>
+			{
+				Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+				OpenPopup(Singleton<BattleLobbyObject>.Instance.EventMission).GetComponent<EventMissionUIController>().Init(isRaid ? 1 : 0, eventID);
+				Singleton<LobbyButtonManager>.Instance.isDown = false;
+			});
+			Singleton<LobbyButtonManager>.Instance.SetLimitDistanceClick(this, RankingClick, () =>
+			{
+				Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+				var data = Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID];
+				OpenPopup(Singleton<BattleLobbyObject>.Instance.EventRankingPopup).GetComponent<RankingListController>().Init(new RankingListController.Data(eventID, data.ranking_flag, data.multi_flag));
+				Singleton<LobbyButtonManager>.Instance.isDown = false;
+			});
+		}
+
+		private GameObject OpenPopup(GameObject prefab)
+		{
+			return PhotonSingleton<BattleLobbyManager>.Instance.MakePopupObject(prefab, Singleton<GameUIManager>.Instance.Canvas.transform);
 		}
 
 		public void CreateWebView(string url)

@@ -114,9 +114,9 @@ namespace BattleLobby
 
 			// Only rune, accessory and event-item drops have a detail popup. For any other kind,
 			// the icon's button is disabled so a tap does nothing.
-			if (dropArray[0] == (int)GameDataManager.WindowType.RUNE ||
-				dropArray[0] == (int)GameDataManager.WindowType.ACCE ||
-				dropArray[0] == (int)GameDataManager.WindowType.EVENT_ITEM)
+			if (dropArray[0] == (int)ASSET_TYPE.RUNE ||
+				dropArray[0] == (int)ASSET_TYPE.ACCESSORY ||
+				dropArray[0] == (int)ASSET_TYPE.EVENT_ITEM)
 			{
 				// Clicks are ignored during multi-touch or while Escape is held. AddTo(this) ends
 				// the subscription when this list entry is destroyed, so handlers do not outlive
@@ -125,13 +125,13 @@ namespace BattleLobby
 				{
 					switch (dropArray[0])
 					{
-						case (int)GameDataManager.WindowType.RUNE:
+						case (int)ASSET_TYPE.RUNE:
 							RuneExtension.OpenRunePopup(Singleton<BattleLobbyObject>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.ACCE:
+						case (int)ASSET_TYPE.ACCESSORY:
 							AccessoryExtension.OpenAccePop(Singleton<BattleLobbyObject>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.EVENT_ITEM:
+						case (int)ASSET_TYPE.EVENT_ITEM:
 							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<BattleLobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
 							break;
 					}
@@ -145,21 +145,21 @@ namespace BattleLobby
 			dropArray = QuestRecommendDropController.GetRecommendDropItemID(1, questID, GameDataManager.QuestType.EVENTMULTIQUEST, eventID, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(dropIcon[1], dropArray[0], dropArray[1]);
 
-			if (dropArray[0] == (int)GameDataManager.WindowType.RUNE ||
-				dropArray[0] == (int)GameDataManager.WindowType.ACCE ||
-				dropArray[0] == (int)GameDataManager.WindowType.EVENT_ITEM)
+			if (dropArray[0] == (int)ASSET_TYPE.RUNE ||
+				dropArray[0] == (int)ASSET_TYPE.ACCESSORY ||
+				dropArray[0] == (int)ASSET_TYPE.EVENT_ITEM)
 			{
 				dropIcon[1].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 				{
 					switch (dropArray[0])
 					{
-						case (int)GameDataManager.WindowType.RUNE:
+						case (int)ASSET_TYPE.RUNE:
 							RuneExtension.OpenRunePopup(Singleton<BattleLobbyObject>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.ACCE:
+						case (int)ASSET_TYPE.ACCESSORY:
 							AccessoryExtension.OpenAccePop(Singleton<BattleLobbyObject>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.EVENT_ITEM:
+						case (int)ASSET_TYPE.EVENT_ITEM:
 							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<BattleLobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
 							break;
 					}
@@ -173,21 +173,21 @@ namespace BattleLobby
 			dropArray = QuestRecommendDropController.GetRecommendDropItemID(2, questID, GameDataManager.QuestType.EVENTMULTIQUEST, eventID, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(dropIcon[2], dropArray[0], dropArray[1]);
 
-			if (dropArray[0] == (int)GameDataManager.WindowType.RUNE ||
-				dropArray[0] == (int)GameDataManager.WindowType.ACCE ||
-				dropArray[0] == (int)GameDataManager.WindowType.EVENT_ITEM)
+			if (dropArray[0] == (int)ASSET_TYPE.RUNE ||
+				dropArray[0] == (int)ASSET_TYPE.ACCESSORY ||
+				dropArray[0] == (int)ASSET_TYPE.EVENT_ITEM)
 			{
 				dropIcon[2].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 				{
 					switch (dropArray[0])
 					{
-						case (int)GameDataManager.WindowType.RUNE:
+						case (int)ASSET_TYPE.RUNE:
 							RuneExtension.OpenRunePopup(Singleton<BattleLobbyObject>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.ACCE:
+						case (int)ASSET_TYPE.ACCESSORY:
 							AccessoryExtension.OpenAccePop(Singleton<BattleLobbyObject>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.EVENT_ITEM:
+						case (int)ASSET_TYPE.EVENT_ITEM:
 							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<BattleLobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
 							break;
 					}
@@ -386,21 +386,21 @@ namespace BattleLobby
 			int[] dropArray = QuestRecommendDropController.GetRecommendDropItemID(0, questID, GameDataManager.QuestType.EVENTMULTIQUEST, eventID, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(dropIcon[0], dropArray[0], dropArray[1]);
 
-			if (dropArray[0] == (int)GameDataManager.WindowType.RUNE ||
-				dropArray[0] == (int)GameDataManager.WindowType.ACCE ||
-				dropArray[0] == (int)GameDataManager.WindowType.EVENT_ITEM)
+			if (dropArray[0] == (int)ASSET_TYPE.RUNE ||
+				dropArray[0] == (int)ASSET_TYPE.ACCESSORY ||
+				dropArray[0] == (int)ASSET_TYPE.EVENT_ITEM)
 			{
 				dropIcon[0].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 				{
 					switch (dropArray[0])
 					{
-						case (int)GameDataManager.WindowType.RUNE:
+						case (int)ASSET_TYPE.RUNE:
 							RuneExtension.OpenRunePopup(Singleton<BattleLobbyObject>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.ACCE:
+						case (int)ASSET_TYPE.ACCESSORY:
 							AccessoryExtension.OpenAccePop(Singleton<BattleLobbyObject>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.EVENT_ITEM:
+						case (int)ASSET_TYPE.EVENT_ITEM:
 							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<BattleLobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
 							break;
 					}
@@ -414,21 +414,21 @@ namespace BattleLobby
 			dropArray = QuestRecommendDropController.GetRecommendDropItemID(1, questID, GameDataManager.QuestType.EVENTMULTIQUEST, eventID, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(dropIcon[1], dropArray[0], dropArray[1]);
 
-			if (dropArray[0] == (int)GameDataManager.WindowType.RUNE ||
-				dropArray[0] == (int)GameDataManager.WindowType.ACCE ||
-				dropArray[0] == (int)GameDataManager.WindowType.EVENT_ITEM)
+			if (dropArray[0] == (int)ASSET_TYPE.RUNE ||
+				dropArray[0] == (int)ASSET_TYPE.ACCESSORY ||
+				dropArray[0] == (int)ASSET_TYPE.EVENT_ITEM)
 			{
 				dropIcon[1].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 				{
 					switch (dropArray[0])
 					{
-						case (int)GameDataManager.WindowType.RUNE:
+						case (int)ASSET_TYPE.RUNE:
 							RuneExtension.OpenRunePopup(Singleton<BattleLobbyObject>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.ACCE:
+						case (int)ASSET_TYPE.ACCESSORY:
 							AccessoryExtension.OpenAccePop(Singleton<BattleLobbyObject>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.EVENT_ITEM:
+						case (int)ASSET_TYPE.EVENT_ITEM:
 							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<BattleLobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
 							break;
 					}
@@ -442,21 +442,21 @@ namespace BattleLobby
 			dropArray = QuestRecommendDropController.GetRecommendDropItemID(2, questID, GameDataManager.QuestType.EVENTMULTIQUEST, eventID, eventType);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(dropIcon[2], dropArray[0], dropArray[1]);
 
-			if (dropArray[0] == (int)GameDataManager.WindowType.RUNE ||
-				dropArray[0] == (int)GameDataManager.WindowType.ACCE ||
-				dropArray[0] == (int)GameDataManager.WindowType.EVENT_ITEM)
+			if (dropArray[0] == (int)ASSET_TYPE.RUNE ||
+				dropArray[0] == (int)ASSET_TYPE.ACCESSORY ||
+				dropArray[0] == (int)ASSET_TYPE.EVENT_ITEM)
 			{
 				dropIcon[2].GetComponent<Button>().OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 				{
 					switch (dropArray[0])
 					{
-						case (int)GameDataManager.WindowType.RUNE:
+						case (int)ASSET_TYPE.RUNE:
 							RuneExtension.OpenRunePopup(Singleton<BattleLobbyObject>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.ACCE:
+						case (int)ASSET_TYPE.ACCESSORY:
 							AccessoryExtension.OpenAccePop(Singleton<BattleLobbyObject>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray[1]);
 							break;
-						case (int)GameDataManager.WindowType.EVENT_ITEM:
+						case (int)ASSET_TYPE.EVENT_ITEM:
 							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<BattleLobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform);
 							break;
 					}

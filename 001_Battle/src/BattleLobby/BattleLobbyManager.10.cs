@@ -296,29 +296,29 @@ namespace BattleLobby
 			if (!player.isLocal) {
 				//MultiBattleで相手のUnitの取り方をしている所で使っているものは一緒
 				unitData = UserUnitData.SetNotUserUnit (
-					unitId: lobbyStr.GetPlayerLeaderUnit (player.customProperties),
-					level: lobbyStr.GetPlayerUnitLevel (player.customProperties),
-					limitOverNum: lobbyStr.GetPlayerUnitLimitOverNum(player.customProperties),
-					experience: lobbyStr.GetPlayerUnitExp(player.customProperties),
-					commandSkillIndex: commandSkillIndex,
-					commandSkillRank: commandSkillRank,
-					expLightLv: lobbyStr.GetPlayerUnitExpLightLv(player.customProperties),
-					awakening:lobbyStr.GetPlayerUnitAwakening(player.customProperties),
-					management_code: 0
+					lobbyStr.GetPlayerLeaderUnit (player.customProperties),
+					lobbyStr.GetPlayerUnitLevel (player.customProperties),
+					lobbyStr.GetPlayerUnitLimitOverNum(player.customProperties),
+					lobbyStr.GetPlayerUnitExp(player.customProperties),
+					commandSkillIndex,
+					commandSkillRank,
+					lobbyStr.GetPlayerUnitExpLightLv(player.customProperties),
+					lobbyStr.GetPlayerUnitAwakening(player.customProperties),
+					0
 				);
 
 
 				if (lobbyStr.GetPlayerAcceUniqueID (player.customProperties) != 0) {
 					accessory [0] = Singleton<GameDataManager>.Instance.userAccessoryData.SetNoUserAccessory (
-						accessoryId: lobbyStr.GetPlayerAcceID (player.customProperties),
-						awakening: lobbyStr.GetPlayerAcceRank (player.customProperties)
+						lobbyStr.GetPlayerAcceID (player.customProperties),
+						lobbyStr.GetPlayerAcceRank (player.customProperties)
 					);
 				}
 
 				if (lobbyStr.GetPlayerAcceUniqueID_2 (player.customProperties) != 0) {
 					accessory [1] = Singleton<GameDataManager>.Instance.userAccessoryData.SetNoUserAccessory (
-						accessoryId: lobbyStr.GetPlayerAcceID_2 (player.customProperties),
-						awakening: lobbyStr.GetPlayerAcceRank_2 (player.customProperties)
+						lobbyStr.GetPlayerAcceID_2 (player.customProperties),
+						lobbyStr.GetPlayerAcceRank_2 (player.customProperties)
 					);
 				}
 
@@ -329,18 +329,18 @@ namespace BattleLobby
 				for (int i = 0; i < lobbyStr.GetPlayerUnitMainWeaponID (player.customProperties).Split (',').Length; i++) {
 					if (lobbyStr.GetPlayerUnitMainWeaponID (player.customProperties).Split (',') [i].ToInt32 () != 0 && i < MainWeapon.Length) {
 						MainWeapon [i] = Singleton<GameDataManager>.Instance.userWeaponData.CreateOtherData (
-							idRuntime: lobbyStr.GetPlayerUnitMainWeaponID (player.customProperties).Split (',') [i].ToInt32 (),
-							level: lobbyStr.GetPlayerUnitMainWeaponLevel (player.customProperties).Split (',') [i].ToInt32 (),
-							awakening: lobbyStr.GetPlayerUnitMainWeaponAwakening (player.customProperties).Split (',') [i].ToInt32 ()
+							lobbyStr.GetPlayerUnitMainWeaponID (player.customProperties).Split (',') [i].ToInt32 (),
+							lobbyStr.GetPlayerUnitMainWeaponLevel (player.customProperties).Split (',') [i].ToInt32 (),
+							lobbyStr.GetPlayerUnitMainWeaponAwakening (player.customProperties).Split (',') [i].ToInt32 ()
 						);
 					}
 				}
 				for (int i = 0; i < lobbyStr.GetPlayerUnitSubWeaponID (player.customProperties).Split (',').Length; i++) {
 					if (lobbyStr.GetPlayerUnitSubWeaponID (player.customProperties).Split (',') [i].ToInt32 () != 0 && i < SubWeapon.Length) {
 						SubWeapon [i] = Singleton<GameDataManager>.Instance.userWeaponData.CreateOtherData (
-							idRuntime: lobbyStr.GetPlayerUnitSubWeaponID (player.customProperties).Split (',') [i].ToInt32 (),
-							level: lobbyStr.GetPlayerUnitSubWeaponLevel (player.customProperties).Split (',') [i].ToInt32 (),
-							awakening: lobbyStr.GetPlayerUnitSubWeaponAwakening (player.customProperties).Split (',') [i].ToInt32 ()
+							lobbyStr.GetPlayerUnitSubWeaponID (player.customProperties).Split (',') [i].ToInt32 (),
+							lobbyStr.GetPlayerUnitSubWeaponLevel (player.customProperties).Split (',') [i].ToInt32 (),
+							lobbyStr.GetPlayerUnitSubWeaponAwakening (player.customProperties).Split (',') [i].ToInt32 ()
 						);
 					}
 				}
@@ -400,47 +400,47 @@ namespace BattleLobby
 			if (!player.isLocal) {
 				//MultiBattleで相手のUnitの取り方をしている所で使っているものは一緒
 				unitData = UserUnitData.SetNotUserUnit (
-					unitId: lobbyStr.GetPlayerNPCUnitID (player.customProperties, type),
-					level: lobbyStr.GetPlayerNPCUnitLevel (player.customProperties, type),
-					limitOverNum: lobbyStr.GetPlayerNPCUnitLimitOverNum(player.customProperties, type),
-					experience: lobbyStr.GetPlayerNPCUnitExp(player.customProperties, type),
-					commandSkillIndex: commandSkillIndex,
-					commandSkillRank: commandSkillRank,
-					expLightLv: lobbyStr.GetPlayerNPCExpLightLv(player.customProperties, type),
-					awakening:lobbyStr.GetPlayerNPCAwakening(player.customProperties, type),
-					management_code: 0
+					lobbyStr.GetPlayerNPCUnitID (player.customProperties, type),
+					lobbyStr.GetPlayerNPCUnitLevel (player.customProperties, type),
+					lobbyStr.GetPlayerNPCUnitLimitOverNum(player.customProperties, type),
+					lobbyStr.GetPlayerNPCUnitExp(player.customProperties, type),
+					commandSkillIndex,
+					commandSkillRank,
+					lobbyStr.GetPlayerNPCExpLightLv(player.customProperties, type),
+					lobbyStr.GetPlayerNPCAwakening(player.customProperties, type),
+					0
 				);
 
 
 				if (lobbyStr.GetPlayerNPCAcceUniqueID (player.customProperties, type) != 0) {
 					accessory [0] = Singleton<GameDataManager>.Instance.userAccessoryData.SetNoUserAccessory (
-						accessoryId: lobbyStr.GetPlayerNPCAcceID (player.customProperties, type),
-						awakening: lobbyStr.GetPlayerNPCAcceRank (player.customProperties, type)
+						lobbyStr.GetPlayerNPCAcceID (player.customProperties, type),
+						lobbyStr.GetPlayerNPCAcceRank (player.customProperties, type)
 					);
 				}
 
 				if (lobbyStr.GetPlayerNPCAcceUniqueID_2 (player.customProperties, type) != 0) {
 					accessory [1] = Singleton<GameDataManager>.Instance.userAccessoryData.SetNoUserAccessory (
-						accessoryId: lobbyStr.GetPlayerNPCAcceID_2 (player.customProperties, type),
-						awakening: lobbyStr.GetPlayerNPCAcceRank_2 (player.customProperties, type)
+						lobbyStr.GetPlayerNPCAcceID_2 (player.customProperties, type),
+						lobbyStr.GetPlayerNPCAcceRank_2 (player.customProperties, type)
 					);
 				}
 
 				for (int i = 0; i < lobbyStr.GetPlayerNPCMainWeaponID (player.customProperties, type).Split (',').Length; i++) {
 					if (lobbyStr.GetPlayerNPCMainWeaponID (player.customProperties, type).Split (',') [i].ToInt32 () != 0 && i < MainWeapon.Length) {
 						MainWeapon [i] = Singleton<GameDataManager>.Instance.userWeaponData.CreateOtherData (
-							idRuntime: lobbyStr.GetPlayerNPCMainWeaponID (player.customProperties, type).Split (',') [i].ToInt32 (),
-							level: lobbyStr.GetPlayerNPCMainWeaponLevel (player.customProperties, type).Split (',') [i].ToInt32 (),
-							awakening: lobbyStr.GetPlayerNPCMainWeaponAwakening (player.customProperties, type).Split (',') [i].ToInt32 ()
+							lobbyStr.GetPlayerNPCMainWeaponID (player.customProperties, type).Split (',') [i].ToInt32 (),
+							lobbyStr.GetPlayerNPCMainWeaponLevel (player.customProperties, type).Split (',') [i].ToInt32 (),
+							lobbyStr.GetPlayerNPCMainWeaponAwakening (player.customProperties, type).Split (',') [i].ToInt32 ()
 						);
 					}
 				}
 				for (int i = 0; i < lobbyStr.GetPlayerNPCSubWeaponID (player.customProperties, type).Split (',').Length; i++) {
 					if (lobbyStr.GetPlayerNPCSubWeaponID (player.customProperties, type).Split (',') [i].ToInt32 () != 0 && i < SubWeapon.Length) {
 						SubWeapon [i] = Singleton<GameDataManager>.Instance.userWeaponData.CreateOtherData (
-							idRuntime: lobbyStr.GetPlayerNPCSubWeaponID (player.customProperties, type).Split (',') [i].ToInt32 (),
-							level: lobbyStr.GetPlayerNPCSubWeaponLevel (player.customProperties, type).Split (',') [i].ToInt32 (),
-							awakening: lobbyStr.GetPlayerNPCSubWeaponAwakening (player.customProperties, type).Split (',') [i].ToInt32 ()
+							lobbyStr.GetPlayerNPCSubWeaponID (player.customProperties, type).Split (',') [i].ToInt32 (),
+							lobbyStr.GetPlayerNPCSubWeaponLevel (player.customProperties, type).Split (',') [i].ToInt32 (),
+							lobbyStr.GetPlayerNPCSubWeaponAwakening (player.customProperties, type).Split (',') [i].ToInt32 ()
 						);
 					}
 				}

@@ -16,7 +16,7 @@ namespace BattleLobby
 		/// <summary>
 		/// ロビーのイベント終了時の処理
 		/// </summary>
-		public void MakeEventEndPopup (System.Action action)
+		public void MakeEventEndPopup (System.Action action = null)
 		{
 			//ポップアップオブジェクトの生成
 			var pop = PhotonSingleton<BattleLobbyManager>.Instance.MakePopupObject (
@@ -214,7 +214,7 @@ namespace BattleLobby
 		/// <summary>
 		/// ロビーのイベント終了時の処理
 		/// </summary>
-		public void MakeRaidEventEndPopup (System.Action action)
+		public void MakeRaidEventEndPopup (System.Action action = null)
 		{
 			//ポップアップオブジェクトの生成
 			var pop = PhotonSingleton<BattleLobbyManager>.Instance.MakePopupObject (
@@ -277,7 +277,7 @@ namespace BattleLobby
 		/// <summary>
 		/// ロビーのイベント終了時の処理
 		/// </summary>
-		public void MakeSmallRaidEventEndPopup (System.Action action)
+		public void MakeSmallRaidEventEndPopup (System.Action action = null)
 		{
 			//ポップアップオブジェクトの生成
 			var pop = PhotonSingleton<BattleLobbyManager>.Instance.MakePopupObject (
@@ -341,7 +341,7 @@ namespace BattleLobby
 		/// <summary>
 		/// ギルドレイドのイベント終了時の処理
 		/// </summary>
-		public void MakeGuildRaidEventEndPopup (System.Action action)
+		public void MakeGuildRaidEventEndPopup (System.Action action = null)
 		{
 			//ポップアップオブジェクトの生成
 			var pop = PhotonSingleton<BattleLobbyManager>.Instance.MakePopupObject (
@@ -403,7 +403,7 @@ namespace BattleLobby
 		/// <summary>
 		/// ガチャでイベントが終了時の処理
 		/// </summary>
-		public void InstanceEventEndPopup (System.Action action)
+		public void InstanceEventEndPopup (System.Action action = null)
 		{
 			//ポップアップオブジェクトの生成
 			var pop = Instantiate (Singleton<BattleLobbyObject> .Instance.PopupMid01);

@@ -277,7 +277,7 @@ namespace BattleLobby
 			{
 				yield return 0;
 			}
-			yield return StartCoroutine(Singleton<CriSoundInstaller>.Instance.BindEmotionSE());
+			yield return StartCoroutine(Singleton<CriSoundInstaller>.Instance.BindEmotionSE(null));
 			yield return StartCoroutine(Singleton<CriSoundLoader>.Instance.LoadEmotionSE(delegate
 			{
 			}));

@@ -182,7 +182,7 @@ namespace BattleLobby
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( DropIcon[0], dropArray1[0], dropArray1[1], false );
 			// Only rune, accessory and treasure drops get a click handler. Any other drop type has
 			// its button disabled.
-			if( dropArray1[0] == (int)MstType.RUNE || dropArray1[0] == (int)MstType.ACCE || dropArray1[0] == (int)MstType.TREASURE )
+			if( dropArray1[0] == (int)ASSET_TYPE.RUNE || dropArray1[0] == (int)ASSET_TYPE.ACCESSORY || dropArray1[0] == (int)ASSET_TYPE.EVENT_ITEM )
 			{
 				// A subscription is added on every call and lives until this component is
 				// destroyed. Calling this again for the same icon stacks another handler, so one
@@ -194,16 +194,16 @@ namespace BattleLobby
 				{
 					switch( dropArray1[0] )
 					{
-						case (int)MstType.RUNE:
+						case (int)ASSET_TYPE.RUNE:
 							RuneExtension.OpenRunePopup( Singleton<BattleLobbyObject>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1[1] );
 							break;
 
-						case (int)MstType.ACCE:
+						case (int)ASSET_TYPE.ACCESSORY:
 							AccessoryExtension.OpenAccePop( Singleton<BattleLobbyObject>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray1[1] );
 							break;
 
 							// お宝ポップアップ
-						case (int)MstType.TREASURE:
+						case (int)ASSET_TYPE.EVENT_ITEM:
 							// The treasure popup takes no item ID, so the same event item popup
 							// opens whichever treasure is shown.
 							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop( Singleton<BattleLobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform );
@@ -226,7 +226,7 @@ namespace BattleLobby
 
 			int[] dropArray2 = QuestRecommendDropController.GetRecommendDropItemID( 1, CacheManager.RaidQuestMasterData[difficultyID.ToString()][questID.ToString()].id, GameDataManager.QuestType.EVENTMULTIQUEST, CacheManager.RaidQuestMasterData[difficultyID.ToString()][questID.ToString()].event_id, GameDataManager.EventType.Raid );
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( DropIcon[1], dropArray2[0], dropArray2[1], false );
-			if( dropArray2[0] == (int)MstType.RUNE || dropArray2[0] == (int)MstType.ACCE || dropArray2[0] == (int)MstType.TREASURE )
+			if( dropArray2[0] == (int)ASSET_TYPE.RUNE || dropArray2[0] == (int)ASSET_TYPE.ACCESSORY || dropArray2[0] == (int)ASSET_TYPE.EVENT_ITEM )
 			{
 				DropIcon[1].GetComponent<Button>()
 					.OnClickAsObservable()
@@ -235,16 +235,16 @@ namespace BattleLobby
 				{
 					switch( dropArray2[0] )
 					{
-						case (int)MstType.RUNE:
+						case (int)ASSET_TYPE.RUNE:
 							RuneExtension.OpenRunePopup( Singleton<BattleLobbyObject>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2[1] );
 							break;
 
-						case (int)MstType.ACCE:
+						case (int)ASSET_TYPE.ACCESSORY:
 							AccessoryExtension.OpenAccePop( Singleton<BattleLobbyObject>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray2[1] );
 							break;
 
 							// お宝ポップアップ
-						case (int)MstType.TREASURE:
+						case (int)ASSET_TYPE.EVENT_ITEM:
 							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop( Singleton<BattleLobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform );
 							break;
 
@@ -262,7 +262,7 @@ namespace BattleLobby
 
 			int[] dropArray3 = QuestRecommendDropController.GetRecommendDropItemID( 2, CacheManager.RaidQuestMasterData[difficultyID.ToString()][questID.ToString()].id, GameDataManager.QuestType.EVENTMULTIQUEST, CacheManager.RaidQuestMasterData[difficultyID.ToString()][questID.ToString()].event_id, GameDataManager.EventType.Raid );
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( DropIcon[2], dropArray3[0], dropArray3[1], false );
-			if( dropArray3[0] == (int)MstType.RUNE || dropArray3[0] == (int)MstType.ACCE || dropArray3[0] == (int)MstType.TREASURE )
+			if( dropArray3[0] == (int)ASSET_TYPE.RUNE || dropArray3[0] == (int)ASSET_TYPE.ACCESSORY || dropArray3[0] == (int)ASSET_TYPE.EVENT_ITEM )
 			{
 				DropIcon[2].GetComponent<Button>()
 					.OnClickAsObservable()
@@ -271,16 +271,16 @@ namespace BattleLobby
 				{
 					switch( dropArray3[0] )
 					{
-						case (int)MstType.RUNE:
+						case (int)ASSET_TYPE.RUNE:
 							RuneExtension.OpenRunePopup( Singleton<BattleLobbyObject>.Instance.RunePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3[1] );
 							break;
 
-						case (int)MstType.ACCE:
+						case (int)ASSET_TYPE.ACCESSORY:
 							AccessoryExtension.OpenAccePop( Singleton<BattleLobbyObject>.Instance.AccePopup, Singleton<GameUIManager>.Instance.Canvas.transform, dropArray3[1] );
 							break;
 
 							// お宝ポップアップ
-						case (int)MstType.TREASURE:
+						case (int)ASSET_TYPE.EVENT_ITEM:
 							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop( Singleton<BattleLobbyObject>.Instance.EventItemPopup, Singleton<GameUIManager>.Instance.Canvas.transform );
 							break;
 

@@ -305,7 +305,7 @@ namespace BattleLobby
                 if (iconID != nowIconID ||
                     nowPlayerID != MyPlayer.ID)
                 {
-                    GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(UserIconRawImage, IconLoader.ICON_TYPE.SUPPORTER, iconID);
+                    GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(UserIconRawImage, (int)AssetIconLoader.ASSET_TYPE.EVENT_PROFILE_ICON, iconID);
                 }
                 nowIconID = iconID;
                 nowPlayerID = MyPlayer.ID;
@@ -466,7 +466,7 @@ namespace BattleLobby
                         // The buff is computed from the amount by which the total exceeds
                         // minnimum_light, with the curve coefficient raised to the power
                         // minnimum_light.
-                        float[] buffArr = myUnit.GetBuff(point + synAdd - BattleLobbyDataManager.Instance.GetSynthesisData().minnimum_light, BattleLobbyDataManager.Instance.GetSynthesisData().light_base_coefficient, BattleLobbyDataManager.Instance.GetSynthesisData().light_atk_enchant_value, BattleLobbyDataManager.Instance.GetSynthesisData().light_def_enchant_value
+                        float[] buffArr = ComprehensiveExtensions.GetBuff(point + synAdd - BattleLobbyDataManager.Instance.GetSynthesisData().minnimum_light, BattleLobbyDataManager.Instance.GetSynthesisData().light_base_coefficient, BattleLobbyDataManager.Instance.GetSynthesisData().light_atk_enchant_value, BattleLobbyDataManager.Instance.GetSynthesisData().light_def_enchant_value
                                                         , ComprehensiveExtensions.Pow(BattleLobbyDataManager.Instance.GetSynthesisData().light_curve_coefficient, BattleLobbyDataManager.Instance.GetSynthesisData().minnimum_light));
 
                         // Values are rounded down to one decimal. A value that rounds to 0 shows
@@ -762,7 +762,7 @@ namespace BattleLobby
                     if (BattleLobbyDataManager.Instance.GetSynthesisData().required_light <= point + synAdd &&
                         BattleLobbyDataManager.Instance.GetSynthesisData().required_light != 0)
                     {
-                        float[] buffArr = myUnit.GetBuff(point + synAdd - BattleLobbyDataManager.Instance.GetSynthesisData().minnimum_light, BattleLobbyDataManager.Instance.GetSynthesisData().light_base_coefficient, BattleLobbyDataManager.Instance.GetSynthesisData().light_atk_enchant_value, BattleLobbyDataManager.Instance.GetSynthesisData().light_def_enchant_value
+                        float[] buffArr = ComprehensiveExtensions.GetBuff(point + synAdd - BattleLobbyDataManager.Instance.GetSynthesisData().minnimum_light, BattleLobbyDataManager.Instance.GetSynthesisData().light_base_coefficient, BattleLobbyDataManager.Instance.GetSynthesisData().light_atk_enchant_value, BattleLobbyDataManager.Instance.GetSynthesisData().light_def_enchant_value
                                                         , ComprehensiveExtensions.Pow(BattleLobbyDataManager.Instance.GetSynthesisData().light_curve_coefficient, BattleLobbyDataManager.Instance.GetSynthesisData().minnimum_light));
 
                         float atkF = buffArr[0].ToRoundDownF(1);

@@ -168,7 +168,7 @@ public class BattleLobbyUserUnitUIController : MonoBehaviour
                         PlayerTag[MyNum].SetActive(true);
                         UserIcon[MyNum].gameObject.SetActive(true);
                         this.AssetLoadController.DestroyAssetLoadObj();
-                        GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(RawImage[MyNum], CommonIconLoad.ICON_TYPE.PLAYER, lobbyStr.GetPlayerIconID(MyActor.photonView.owner.customProperties));
+                        GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(RawImage[MyNum], (int)AssetIconLoader.ASSET_TYPE.EVENT_PROFILE_ICON, lobbyStr.GetPlayerIconID(MyActor.photonView.owner.customProperties));
                     }
 
                     if (prevNum != MyNum)
@@ -180,7 +180,7 @@ public class BattleLobbyUserUnitUIController : MonoBehaviour
                         PlayerTag[MyNum].SetActive(true);
                         UserIcon[MyNum].gameObject.SetActive(true);
                         this.AssetLoadController.DestroyAssetLoadObj();
-                        GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(RawImage[MyNum], CommonIconLoad.ICON_TYPE.PLAYER, lobbyStr.GetPlayerIconID(MyActor.photonView.owner.customProperties));
+                        GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(RawImage[MyNum], (int)AssetIconLoader.ASSET_TYPE.EVENT_PROFILE_ICON, lobbyStr.GetPlayerIconID(MyActor.photonView.owner.customProperties));
                         NameText01[MyNum].text = MyActor.photonView.owner.name;
                     }
 
@@ -228,7 +228,7 @@ public class BattleLobbyUserUnitUIController : MonoBehaviour
         {
             UserIcon[MyNum].gameObject.SetActive(true);
             this.AssetLoadController.DestroyAssetLoadObj();
-            GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(RawImage[MyNum], CommonIconLoad.ICON_TYPE.PLAYER, lobbyStr.GetPlayerIconID(MyActor.photonView.owner.customProperties));
+            GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(RawImage[MyNum], (int)AssetIconLoader.ASSET_TYPE.EVENT_PROFILE_ICON, lobbyStr.GetPlayerIconID(MyActor.photonView.owner.customProperties));
             NameText01[MyNum].text = player.name;
         }
         else
@@ -271,7 +271,7 @@ public class BattleLobbyUserUnitUIController : MonoBehaviour
         {
             UserIcon[MyNum].SetActive(true);
             this.AssetLoadController.DestroyAssetLoadObj();
-            GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(RawImage[MyNum], CommonIconLoad.ICON_TYPE.PLAYER, lobbyStr.GetPlayerIconID(MyActor.photonView.owner.customProperties));
+            GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(RawImage[MyNum], (int)AssetIconLoader.ASSET_TYPE.EVENT_PROFILE_ICON, lobbyStr.GetPlayerIconID(MyActor.photonView.owner.customProperties));
             NameText01[MyNum].text = player.name;
         }
         else

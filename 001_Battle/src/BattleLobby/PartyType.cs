@@ -9,6 +9,9 @@ namespace BattleLobby
 		LeaderUnit,
 		NPC_A,
 		NPC_B,
-		NPC_C
+		NPC_C,
+		LocalPlayer = LeaderUnit,
+		Ours = LeaderUnit,
+		Blue = LeaderUnit
 	}
 }

@@ -26,7 +26,7 @@ namespace GachaItem
 			
 			if (IsAlly)
 			{
-				UnitSize = CacheManager.UnitMasterData[unitID.ToString()].size;
+				UnitSize = (float)CacheManager.UnitMasterData[unitID.ToString()].size;
 				if (UnitSize == 0) UnitSize = 1;
 				// The ally model comes from the draw's own unit bundle and base animation, not
 				// from the regular battle loaders.
@@ -75,7 +75,7 @@ namespace GachaItem
 				// The base RPC already ran at the top of this method, so in the monster branch it
 				// runs twice.
 				base.InstanceModelRPC(unitID);
-				UnitSize = monsterBaseDataModel.size;
+				UnitSize = (float)monsterBaseDataModel.size;
 				SpawnSummonAnimID = monsterBaseDataModel.summon_anim;
 				SpawnSummonEffectID = monsterBaseDataModel.respawn_eff;
 				// A size of 0 in master data would scale the monster to nothing, so it falls back

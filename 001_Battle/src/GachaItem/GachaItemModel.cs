@@ -48,7 +48,7 @@ namespace GachaItem
 		public GameObject AllyBaseAnimation;
 
 		public int over_falg;
-		public OverMessage over_message;
+		public OverMessage over_message = new OverMessage();
 		public int max_remaining_count;
 		public int remaining_count;
 		public int schedule_id;
@@ -72,13 +72,11 @@ namespace GachaItem
 
 					use_event_item_id = gachaJson["use_event_item_id"].ToInt32();
 
-					// over_flag and over_message are optional. over_message is written field by
-					// field, which needs OverMessage to be a value type or already set.
+					// over_flag and over_message are optional.
 					if (gachaJson.KeyExists("over_flag")) over_falg = gachaJson["over_flag"].ToInt32();
 					if (gachaJson.KeyExists("over_message"))
 					{
-						over_message.title = gachaJson["over_message"]["title"].ToString();
-						over_message.detail = gachaJson["over_message"]["detail"].ToString();
+						over_message.Set(gachaJson["over_message"]);
 					}
 
 					// One entry per wave, in wave order. CurrentWave - 1 indexes this list and
@@ -140,8 +138,7 @@ namespace GachaItem
 					if (gachaJson.KeyExists("over_flag")) over_falg = gachaJson["over_flag"].ToInt32();
 					if (gachaJson.KeyExists("over_message"))
 					{
-						over_message.title = gachaJson["over_message"]["title"].ToString();
-						over_message.detail = gachaJson["over_message"]["detail"].ToString();
+						over_message.Set(gachaJson["over_message"]);
 					}
 
 					for(int i = 0; i < gachaJson["treasure_battle_data"].Count; i++) {

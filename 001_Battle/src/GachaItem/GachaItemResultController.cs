@@ -144,11 +144,11 @@ namespace GachaItem
             GachaItemInit();
 
             //ガチャライン用アイコン周りの設定
-            ItemOneRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/EventItem/ei" + model.use_event_item_id.Complete(4) + "_tex", loadIconFormMasterData: false);
-            ItemTenRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/EventItem/ei" + model.use_event_item_id.Complete(4) + "_tex", loadIconFormMasterData: false);
-            HaveItemRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/EventItem/ei" + GameDataManager.Instance.eventData.collectEventData[model.EventID].treasure_battle_data.use_event_item_id.Complete(4) + "_tex", loadIconFormMasterData: false);
-            GetpointRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/TreasureBattle/et" + model.EventItemID.Complete(4) + "_tex", loadIconFormMasterData: false);
-            HavePointRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/TreasureBattle/et" + model.EventItemID.Complete(4) + "_tex", loadIconFormMasterData: false);
+            ItemOneRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/EventItem/ei" + model.use_event_item_id.Complete(4) + "_tex", false);
+            ItemTenRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/EventItem/ei" + model.use_event_item_id.Complete(4) + "_tex", false);
+            HaveItemRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/EventItem/ei" + GameDataManager.Instance.eventData.collectEventData[model.EventID].treasure_battle_data.use_event_item_id.Complete(4) + "_tex", false);
+            GetpointRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/TreasureBattle/et" + model.EventItemID.Complete(4) + "_tex", false);
+            HavePointRawImage.GetComponent<UIAssetLoadController>().Load("/Image/icon/TreasureBattle/et" + model.EventItemID.Complete(4) + "_tex", false);
 
 
             // A draw with items is only offered when the held count covers the configured cost.
@@ -704,10 +704,10 @@ namespace GachaItem
 
                 GameManager.Instance.IconLoader.DownLoadRawImage(DropItems[i].GetComponent<GachaItemObject>().DropItem, model.DrawAssets[i].TypeID, model.DrawAssets[i].ID, true);
 
-                // An Item prize whose added asset has a different type shows the tear badge with
+                // A unit prize whose added asset has a different type shows the tear badge with
                 // the added asset's count. Otherwise a plain "×n" is shown only when more than one
                 // was drawn.
-                if (DropItems[i].GetComponent<GachaItemObject>().MyAssetType == (int)AssetType.Item && DropItems[i].GetComponent<GachaItemObject>().MyAssetType != DropItems[i].GetComponent<GachaItemObject>().MyAddAssetType)
+                if (DropItems[i].GetComponent<GachaItemObject>().MyAssetType == (int)TYPE.UNIT && DropItems[i].GetComponent<GachaItemObject>().MyAssetType != DropItems[i].GetComponent<GachaItemObject>().MyAddAssetType)
                 {
                     DropItems[i].GetComponent<GachaItemObject>().Tear.SetActive(true);
                     DropItems[i].GetComponent<GachaItemObject>().TearText.text = model.AddAssets[i].Count.ToString();
@@ -762,7 +762,7 @@ namespace GachaItem
                 item.DropItemRoot.GetComponent<Animator>().SetBool("TapSkipFlag", true);
                 GameManager.Instance.IconLoader.DownLoadRawImage(DropItems[i].GetComponent<GachaItemObject>().DropItem.GetComponent<RawImage>(), model.DrawAssets[i].TypeID, model.DrawAssets[i].ID, true);
 
-                if (DropItems[i].GetComponent<GachaItemObject>().MyAssetType == (int)AssetType.Item && DropItems[i].GetComponent<GachaItemObject>().MyAssetType != DropItems[i].GetComponent<GachaItemObject>().MyAddAssetType)
+                if (DropItems[i].GetComponent<GachaItemObject>().MyAssetType == (int)TYPE.UNIT && DropItems[i].GetComponent<GachaItemObject>().MyAssetType != DropItems[i].GetComponent<GachaItemObject>().MyAddAssetType)
                 {
                     DropItems[i].GetComponent<GachaItemObject>().Tear.SetActive(true);
                     DropItems[i].GetComponent<GachaItemObject>().TearText.text = model.AddAssets[i].Count.ToString();

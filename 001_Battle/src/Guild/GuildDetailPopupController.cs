@@ -33,7 +33,7 @@ namespace Guild
         /// </summary>
         public void Init( GuildData data )
         {
-            GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( IconImage, ICON_CATEGORY.GUILD, data.icon_id, false );
+            GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( IconImage, (int)AssetIconLoader.ASSET_TYPE.GUILD_PROFILE_ICON, data.icon_id, false );
             GuildNameText.text = data.name;
             GuildIntroductionText.text = data.introduction;
             GuildMemberText.text = data.user_num.ToString() + "/" + data.user_max.ToString();
@@ -67,7 +67,7 @@ namespace Guild
 
         public void Init( UserGuildData data )
         {
-            GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( IconImage, ICON_CATEGORY.GUILD, data.icon_id, false );
+            GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage( IconImage, (int)AssetIconLoader.ASSET_TYPE.GUILD_PROFILE_ICON, data.icon_id, false );
             GuildNameText.text = data.name;
             GuildIntroductionText.text = data.introduction;
             GuildMemberText.text = data.user_num.ToString() + "/" + data.user_max.ToString();

@@ -170,7 +170,7 @@ namespace Guild
 					{
 						StartCoroutine(EndCoroutine(action));
 						IsProduction = true;
-					}, isDestroyAll: true);
+					}, true);
 			}
 			else
 			{
@@ -324,7 +324,7 @@ namespace Guild
 				EndPop = Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup(jsonData["data"]["title"].ToString(), jsonData["data"]["message"].ToString(), () =>
 					{
 						StartCoroutine(EndCoroutine(action));
-					}, isDestroyAll: true);
+					}, true);
 			}
 			else
 			{

@@ -317,7 +317,7 @@ namespace Guild
         /// Shows an "event ended" popup. action runs after the close animation ends and before the
         /// popup is destroyed. A null action is allowed.
         /// </summary>
-        public void MakeEventEndPopup(Action action)
+        public void MakeEventEndPopup(Action action = null)
         {
             GameObject pop = Instantiate(Singleton<GuildObjects>.Instance.Popup01Mid);
             RectTransform popTr = pop.GetComponent<RectTransform>();
@@ -380,7 +380,7 @@ namespace Guild
         /// <summary>
         /// Same flow as MakeEventEndPopup, with a message saying no raid boss is present.
         /// </summary>
-        public void MakeRaidEventEndPopup(Action action)
+        public void MakeRaidEventEndPopup(Action action = null)
         {
             GameObject pop = Instantiate(Singleton<GuildObjects>.Instance.Popup01Mid);
             RectTransform popTr = pop.GetComponent<RectTransform>();
@@ -432,7 +432,7 @@ namespace Guild
         /// <summary>
         /// Same flow as MakeEventEndPopup, with a message saying no raid is present.
         /// </summary>
-        public void MakeSmallRaidEventEndPopup(Action action)
+        public void MakeSmallRaidEventEndPopup(Action action = null)
         {
             GameObject pop = Instantiate(Singleton<GuildObjects>.Instance.Popup01Mid);
             RectTransform popTr = pop.GetComponent<RectTransform>();
@@ -486,7 +486,7 @@ namespace Guild
         /// Same flow as MakeEventEndPopup, except that the transform is reset through
         /// InitRectTransform rather than being set field by field.
         /// </summary>
-        public void InstanceEventEndPopup(Action action)
+        public void InstanceEventEndPopup(Action action = null)
         {
             GameObject pop = Instantiate(Singleton<GuildObjects>.Instance.Popup01Mid);
             RectTransform popTr = pop.GetComponent<RectTransform>();

@@ -861,7 +861,7 @@ namespace Guild
 			PhotonNetwork.isMessageQueueRunning = true;
 			PhotonNetwork.autoCleanUpPlayerObjects = false;
 			PhotonNetwork.automaticallySyncScene = false;
-			Singleton<GuildManager>.Instance.InitPlayer();
+			Singleton<GuildManager>.Instance.InitPlayer(0, GameDataManager.EventType.None);
 
 			GameObject QuestRoomPre = Instantiate(Singleton<GuildObjects>.Instance.QuestRoomPre);
 			QuestRoomPre.transform.SetParent(Singleton<GuildObjects>.Instance.CanvasUIRoot.transform);

@@ -22,11 +22,11 @@ namespace GuildChat
 
 		public class Model
 		{
-			public GuildData guild;
+			public Guild.GuildData guild;
 			public GameObject popupObj;
 			public long requestId = -1;
 
-			public Model(GuildData guild, GameObject popup)
+			public Model(Guild.GuildData guild, GameObject popup)
 			{
 				this.guild   = guild;
 				this.popupObj = popup;
@@ -56,7 +56,7 @@ namespace GuildChat
 				while(!nr.IsDone)
 					yield return 0;
 				
-				GuildData guild_data = null;
+				Guild.GuildData guild_data = null;
 				// Every failure path (transport error, missing "request_guild", or a value that is
 				// not an object) emits null instead of an error, so subscribers must handle a null
 				// model.
@@ -74,7 +74,7 @@ namespace GuildChat
 						yield break;
 					}
 					
-					guild_data = new GuildData();
+					guild_data = new Guild.GuildData();
 					guild_data.Set(nr.JsonData["data"]["request_guild"]);
 					
 					Model model = new Model(guild_data, null);

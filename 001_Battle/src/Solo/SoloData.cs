@@ -107,6 +107,46 @@ namespace Solo
 			NOT_COMPLETE,
 		}
 
+		// The story type of StoryDataModel: 1 for the main story, 0 for the others.
+		public enum CONTENTS
+		{
+			EVENT = 0,
+			NORMAL = 1,
+		}
+
+		// A quest in the list: cleared, or its zone missions completed, rank above NOT_CLEAR.
+		public enum CLEAR_TYPE
+		{
+			NOT_CLEAR = 0,
+			CLEAR,
+			NOT_COMPLETE,
+		}
+
+		// The type of a map point.
+		public enum UNLOCK_STORY_TYPE
+		{
+			FACILITY = 1,
+			BATTLE = 2,
+			TREASURE = 3,
+		}
+
+		public enum ZONE_MISSION_STATUS
+		{
+			COMPLETE = 1,
+		}
+
+		public enum QUEST_STAUTS
+		{
+			NONE = 0,
+			CLEAR = 1,
+		}
+
+		// Route progress starts at point 1 when a route opens.
+		public enum ROOT_NO
+		{
+			OPEN = 1,
+		}
+
 		#endregion
 
 		/// <summary>

@@ -398,7 +398,7 @@ namespace UnitDetail
 		{
 			List<int> list = new List<int>();
 			Dictionary<string, UnitCommandDataModel> dictionary = CacheManager.UnitCommandMasterData[unitID.ToString()];
-			List<int> commandList = Singleton<GameDataManager>.Instance.userUnitData.GetUnitData((long)unitID).commandList;
+			List<int> commandList = Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unitID).commandList;
 			for (int i = 0; i < dictionary.Count; i++)
 			{
 				if (commandList[i] == 0)

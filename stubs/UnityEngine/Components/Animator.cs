@@ -90,6 +90,7 @@ namespace UnityEngine
 			s.clip = clip;
 		}
 		public void RemoveClip(string clipName) { states.RemoveAll(s => s.name == clipName); }
+		public void RemoveClip(AnimationClip clip) { states.RemoveAll(s => s.clip == clip); }
 		public bool Play() => clip != null && Play(clip.name);
 		public bool Play(string animation)
 		{

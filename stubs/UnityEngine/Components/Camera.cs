@@ -8,6 +8,7 @@ namespace UnityEngine
 
 	public sealed class Camera : Behaviour
 	{
+		public static Camera[] allCameras => Array.FindAll(FindObjectsOfType<Camera>(), c => c.isActiveAndEnabled);
 		public static Camera main
 		{
 			get

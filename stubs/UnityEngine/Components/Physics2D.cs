@@ -51,6 +51,7 @@ namespace UnityEngine
 			velocity += mode == ForceMode2D.Impulse ? force / mass : force * (Time.fixedDeltaTime / mass);
 		}
 		public void WakeUp() { }
+		public void Sleep() { velocity = Vector2.zero; }
 	}
 
 	public class Collision2D

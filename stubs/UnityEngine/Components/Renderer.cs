@@ -1,4 +1,4 @@
-// Stand-in for Unity (UnityEngine): materials, shaders and renderers, holding their values (nothing is drawn).
+// Stand-in for Unity (UnityEngine): materials, shaders, renderers, Graphics and GL, holding their values (nothing is drawn).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -59,6 +59,17 @@ namespace UnityEngine
 			}
 			set { m_Shared = (Material[])value.Clone(); instanced = true; }
 		}
+	}
+
+	public static class Graphics
+	{
+		public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
+		public static void Blit(Texture source, RenderTexture dest, Material mat = null, int pass = -1) { mat?.SetTexture("_MainTex", source); }
+	}
+
+	public static class GL
+	{
+		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 	}
 
 	public class MeshRenderer : Renderer { }

@@ -74,9 +74,12 @@ namespace UnityEngine.UI
 	{
 		public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
+		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		string m_Text = "";
 		public int characterLimit { get; set; }
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+		public OnChangeEvent onValueChange { get { return onValueChanged; } set { onValueChanged = value; } }
 		public OnValidateInput onValidateInput { get; set; }
 		public Graphic placeholder { get; set; }
 		public Text textComponent { get; set; }
@@ -87,8 +90,10 @@ namespace UnityEngine.UI
 			{
 				var v = value ?? "";
 				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+				if (m_Text == v) return;
 				m_Text = v;
 				if (textComponent != null) textComponent.text = v;
+				onValueChanged.Invoke(v);
 			}
 		}
 	}

@@ -1,0 +1,5 @@
+public enum AccessoryPosition
+{
+	One = 1,
+	Two = 2
+}

@@ -1,0 +1,4 @@
+public enum AddItemType
+{
+	Transfer = 7
+}

@@ -1,0 +1,4 @@
+public enum ArrowCreateType
+{
+	NOT_EVOLUATION_ARTIFACT_LIST
+}

@@ -1,0 +1,18 @@
+namespace GachaItem
+{
+	public enum TYPE
+	{
+		NONE = 0,
+		ITEM = (int)ASSET_TYPE.ITEM,
+		RUNE = (int)ASSET_TYPE.RUNE,
+		ACCESSORY = (int)ASSET_TYPE.ACCESSORY,
+		UNIT = (int)ASSET_TYPE.UNIT,
+		KIZUNA = (int)ASSET_TYPE.EVENT_ITEM,
+		PLAYERICON = (int)ASSET_TYPE.USER_ICON,
+		GUILDWEAPONS = (int)ASSET_TYPE.WEAPON,
+		ZENY,
+		SOSHE,
+		MEDAL,
+		SOURCE
+	}
+}

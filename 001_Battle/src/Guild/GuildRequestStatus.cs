@@ -1,0 +1,8 @@
+namespace Guild
+{
+    public enum GuildRequestStatus
+    {
+        Approve,
+        UnApprove
+    }
+}

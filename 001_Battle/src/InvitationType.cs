@@ -1,0 +1,6 @@
+public enum InvitationType
+{
+	Rare = 1,
+	Unique = 2,
+	Pickup = 3
+}

@@ -1,0 +1,4 @@
+public enum Rarity
+{
+	SR = 2
+}

@@ -1,0 +1,4 @@
+public enum TutorialMilestone
+{
+	Tutorial18 = 18
+}

@@ -1,0 +1,5 @@
+public enum UnitTextureSuffix
+{
+	Normal = 0,
+	SelPortrait = 1
+}

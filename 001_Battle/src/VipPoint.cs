@@ -1,0 +1,4 @@
+public enum VipPoint
+{
+	Smile = 21
+}
