@@ -160,7 +160,7 @@ public static class AccessorySort {
         // accessories stay visible.
         jobSortDic[AccessoryJob.LightWarrior] = jobSortDic[AccessoryJob.Swordman] || jobSortDic[AccessoryJob.Thief];
         jobSortDic[AccessoryJob.HeavyWarrior] = jobSortDic[AccessoryJob.Warrior] || jobSortDic[AccessoryJob.Berserker];
-        jobSortDic[AccessoryJob.Shield] = jobSortDic[AccessoryJob.Shield] || jobSortDic[AccessoryJob.Tanker];
+        jobSortDic[AccessoryJob.Shield] = jobSortDic[AccessoryJob.Shielder] || jobSortDic[AccessoryJob.Tanker];
         jobSortDic[AccessoryJob.Ranged] = jobSortDic[AccessoryJob.Archer] || jobSortDic[AccessoryJob.Ranger];
         jobSortDic[AccessoryJob.Magicians] = jobSortDic[AccessoryJob.Magician] || jobSortDic[AccessoryJob.Healer];
 

@@ -578,7 +578,7 @@ public class AdventureConversationController : MonoBehaviourCustom
     public void StSpeed()
     {
         --Singleton<AdventureController>.Instance.ctrlData.ScenarioConut;
-        float defaultSpecSpeed = Singleton<AdventureController>.Instance.ctrlData.defaultSpd;
+        float defaultSpecSpeed = 1f;
 
         while (Singleton<AdventureController>.Instance.ctrlData.ScenarioConut < Singleton<AdventureController>.Instance.ctrlData.ScenarioText.Length)
         {
