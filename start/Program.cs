@@ -5,12 +5,25 @@ using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 
-static class Program
+public static class Program
 {
 	static void Main(string[] args)
 	{
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 0;
+		BuildScene();
+		BuildLogo();
+		for (int i = 0; (frames == 0 || i < frames) && !Host.quit; i++)
+		{
+			Host.Step();
+			if (frames == 0) Thread.Sleep(TimeSpan.FromSeconds(Time.unscaledDeltaTime));
+		}
+	}
 
+	/// <summary>The root objects that the first scene holds: GameManager with Data and UIController, Config, Atom.</summary>
+	public static GameManager BuildScene()
+	{
+		// A shipped Android build: in-app billing on, so purchases go through the store and carry its receipt.
+		new GameObject("Config").AddComponent<Config>().UseGoogleIAB = true;
 		GameObject root = new GameObject("GameManager") { tag = "GameController" };
 		GameObject data = new GameObject("Data");
 		data.transform.SetParent(root.transform);
@@ -24,11 +37,23 @@ static class Program
 		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
 		uiManager.SceneFade = Resources.Load<GameObject>("SceneFade");
 		root.AddComponent<AssetIconLoader>();
+		// The managers sit on the root, which scene changes keep (GameSceneManager.GetRootName).
+		foreach (Type t in new[] { typeof(GameSceneManager), typeof(GameDataManager), typeof(GameMasterManager), typeof(NetworkManager), typeof(TutorialManager) })
+			root.AddComponent(t);
+		CriSoundManager sound = root.AddComponent<CriSoundManager>();
+		sound.SoundPrefab = new GameObject("SoundSource", typeof(CriAtomSource));
+		sound.SoundPrefab.transform.SetParent(root.transform);
+		sound.SoundContainer = new GameObject("SoundContainer");
+		sound.SoundContainer.transform.SetParent(root.transform);
 		GameObject atom = new GameObject("Atom");
 		atom.AddComponent<Atom>();
 		UnityEngine.Object.DontDestroyOnLoad(atom);
-		root.AddComponent<GameManager>();
+		return root.AddComponent<GameManager>();
+	}
 
+	/// <summary>The logo screen; returns its skip button.</summary>
+	public static Button BuildLogo()
+	{
 		LogoObjects logo = new GameObject("LogoObjects").AddComponent<LogoObjects>();
 		logo.Canvas = new GameObject("Canvas", typeof(RectTransform));
 		Func<string, GameObject> image = name => { GameObject o = new GameObject(name, typeof(RectTransform), typeof(RawImage)); o.transform.SetParent(logo.Canvas.transform); return o; };
@@ -36,12 +61,8 @@ static class Program
 		logo.PhLogo = image("PhLogo");
 		logo.AgeAdvice = image("AgeAdvice");
 		logo.Back = image("Back");
-		new GameObject("LogoManager").AddComponent<LogoManager>().SkipButton = new GameObject("Skip", typeof(RectTransform), typeof(Button)).GetComponent<Button>();
-
-		for (int i = 0; (frames == 0 || i < frames) && !Host.quit; i++)
-		{
-			Host.Step();
-			if (frames == 0) Thread.Sleep(TimeSpan.FromSeconds(Time.unscaledDeltaTime));
-		}
+		Button skip = new GameObject("Skip", typeof(RectTransform), typeof(Button)).GetComponent<Button>();
+		new GameObject("LogoManager").AddComponent<LogoManager>().SkipButton = skip;
+		return skip;
 	}
 }

@@ -14,11 +14,8 @@ public class SocialChatTests : GameTest
 	readonly List<string> timeline = new List<string>();
 	static ChatDataBase Db => Singleton<ChatDataBase>.Instance;
 
-	static ChatDataBase last;
 	public SocialChatTests()
 	{
-		if (last is not null) Assert.True(false, "prev destroyed=" + (last == null) + " same=" + ReferenceEquals(last, Db) + " go=" + Db.gameObject.name + " sgo null=" + (SingletonManager.SingletonGameObject == null));
-		last = Db;
 		// The chat object of the scene: one controller of each kind, all listening on the one socket.
 		GameObject obj = new GameObject("ChatObj");
 		foreach (Type t in new[] { typeof(FriendController), typeof(GroupController), typeof(GuildApiController), typeof(LogfeedController), typeof(UserDetailController), typeof(GroupInfoController) })
@@ -34,10 +31,10 @@ public class SocialChatTests : GameTest
 		chat.UpdateMyData();
 	}
 
-	// The blank stand-in of the "ConnectingSmall" prefab has no RectTransform, so a window is put up in its place.
-	static void Loading() => Field(Singleton<GameUIManager>.Instance.ctrlLoading, "LoadingWindow", new GameObject("ConnectingSmall"));
+	// The chat manager goes first: its OnDestroy reports the user offline through ChatDataBase, which would
+	// otherwise be made anew on the object being torn down and outlive the test.
+	public override void Dispose() { UnityEngine.Object.DestroyImmediate(chat); base.Dispose(); }
 
-	static Component Get(object o, string name) => (Component)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 	static void Field(object o, string name, object value) => o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
 	static void Call(object o, string name) => o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, null);
 	// The server's event arrives on the socket as BestHTTP hands it over: dictionaries, lists and strings.
@@ -85,6 +82,59 @@ public class SocialChatTests : GameTest
 		Assert.True(Db.messageDic[CHAT_TYPE.FRIEND][room].Values.All(m => m.isAlreadyRead));
 	}
 
+	[Fact]
+	public void OlderFriendMessagesEndWithAHistoryMarker()
+	{
+		string room = Room();
+		int rebuilt = 0;
+		chat.ctrlFriend.makeOldChatLog = () => rebuilt++;
+		Receive("friend_message_received_old", room, "0", L(Msg("1", room, "first"), Msg("2", "1", "second")));
+		Receive("friend_message_received_old", room, "0", L(Msg("1", room, "first")));
+
+		Dictionary<string, MessageData> log = Db.messageDic[CHAT_TYPE.FRIEND][room];
+		Assert.Equal(2, rebuilt);
+		Assert.Equal(new[] { "1", "2", MessageData.EndHistoryNumber }, log.Keys);
+		Assert.True(log.Values.All(m => m.isAlreadyRead));
+		Assert.Equal(string.Empty, Db.GetNewMessageId(CHAT_TYPE.FRIEND, room));
+	}
+
+	[Fact]
+	public void EndedBattleInviteStaysEndedInTheStoredLog()
+	{
+		string room = Room();
+		var invite = Msg("4", "5", "{\"name\":\"room1\"}");
+		invite["type"] = "1";
+		Receive("group_message_received", room, "900", L(Msg("3", "5", "go?"), invite), "0");
+		Assert.Equal(CHAT_TYPE.GROUP_BATTLE_INVITE, Db.messageDic[CHAT_TYPE.GROUP][room]["4"].type);
+
+		Receive("group_message_type_changed", room, "4");
+		Assert.Equal(CHAT_TYPE.GROUP_END_BATTLE_INVITE, Db.messageDic[CHAT_TYPE.GROUP][room]["4"].type);
+		Db.messageDic.Clear();
+		Db.LoadMessageData(CHAT_TYPE.GROUP, long.Parse(room), 10);
+		Db.LoadGroupInviteMessageData(long.Parse(room), 10);
+		Assert.Equal(new[] { CHAT_TYPE.GROUP, CHAT_TYPE.GROUP_END_BATTLE_INVITE }, Db.messageDic[CHAT_TYPE.GROUP][room].Values.Select(m => m.type));
+	}
+
+	[Fact]
+	public void InitialDataSetsFriendsGroupsGuildAndBadges()
+	{
+		var data = D("friends", L(D("id", "5", "name", "Aki", "online", "1", "badge", "2", "push", "0")),
+			"groups", L(D("id", "40", "name", "Raiders", "badge", "3", "badge_invite", "1")),
+			"system", D("badge", "-4"),
+			"guild", D("id", "90", "name", "Dawn", "badge", "2", "badge_invite", "1", "badge_system_log", "4"));
+		Receive("initial_data_received", data);
+		Receive("initial_data_received", data);
+
+		Assert.False(Db.FriendDic["5"].isPushOn);
+		Assert.Equal(1, Db.onlineFriendNum);
+		Assert.Equal("Raiders", Db.GroupDic["40"].groupName);
+		Assert.Equal(3, Db.GetGroupBalloonNum("40", CHAT_TYPE.GROUP));
+		Assert.Equal(1, Db.GetGroupBalloonNum("40", CHAT_TYPE.GROUP_BATTLE_INVITE));
+		Assert.Equal(0, Db.newTimelineCount);
+		Assert.Equal("Dawn", Db.MyGuild.guildName.Value);
+		Assert.Equal(7, Db.GetGuildBalloonNum());
+	}
+
 	[Theory]
 	[InlineData("group_message_received_new", "0", "5", 1, 0, 0)]
 	[InlineData("group_message_received_new", "1", "5", 0, 1, 0)]
@@ -100,16 +150,19 @@ public class SocialChatTests : GameTest
 	}
 
 	[Theory]
-	[InlineData(CHAT_TYPE.GROUP, "1", CHAT_TYPE.GROUP_BATTLE_INVITE)]
-	[InlineData(CHAT_TYPE.GROUP, "2", CHAT_TYPE.GROUP_END_BATTLE_INVITE)]
-	[InlineData(CHAT_TYPE.GROUP, "3", CHAT_TYPE.GROUP_MASTER_CHANGE)]
-	[InlineData(CHAT_TYPE.GROUP, "0", CHAT_TYPE.GROUP)]
-	[InlineData(CHAT_TYPE.GUILD, "1", CHAT_TYPE.GUILD_BATTLE_INVITE)]
-	[InlineData(CHAT_TYPE.GUILD, "3", CHAT_TYPE.GUILD)]
-	[InlineData(CHAT_TYPE.FRIEND, "1", CHAT_TYPE.FRIEND)]
-	public void ServerMessageKindGivesTheMessageType(CHAT_TYPE room, string kind, CHAT_TYPE expected)
+	[InlineData("group_message_received", CHAT_TYPE.GROUP, "1", CHAT_TYPE.GROUP_BATTLE_INVITE)]
+	[InlineData("group_message_received", CHAT_TYPE.GROUP, "2", CHAT_TYPE.GROUP_END_BATTLE_INVITE)]
+	[InlineData("group_message_received", CHAT_TYPE.GROUP, "3", CHAT_TYPE.GROUP_MASTER_CHANGE)]
+	[InlineData("guild_message_received", CHAT_TYPE.GUILD, "1", CHAT_TYPE.GUILD_BATTLE_INVITE)]
+	[InlineData("guild_message_received", CHAT_TYPE.GUILD, "3", CHAT_TYPE.GUILD)]
+	[InlineData("friend_message_received", CHAT_TYPE.FRIEND, "1", CHAT_TYPE.FRIEND)]
+	public void ServerMessageKindGivesTheMessageType(string ev, CHAT_TYPE room, string kind, CHAT_TYPE expected)
 	{
-		Assert.Equal(expected, ChatDataBase.SerializeMessage(room, D("num", "1", "type", kind), "40").type);
+		string id = Room();
+		var m = Msg("1", "5", "x");
+		m["type"] = kind;
+		Receive(ev, id, "10", L(m), "0");
+		Assert.Equal(expected, Db.messageDic[room][id]["1"].type);
 	}
 
 	[Fact]
@@ -228,9 +281,7 @@ public class SocialServerTests : GameTest
 	public override void Dispose() { server.Dispose(); base.Dispose(); }
 
 	// Frames go on while the answer travels over the loopback.
-	static List<string> logs = new List<string>();
-	static SocialServerTests() { Application.logMessageReceived += (m, t, ty) => logs.Add(ty + " " + m + "\n" + t); }
-	static void Wait(Func<bool> done) { for (int i = 0; i < 300 && !done(); i++) { Host.Step(); System.Threading.Thread.Sleep(5); } Assert.True(done(), string.Join("\n", logs)); }
+	static void Wait(Func<bool> done) { for (int i = 0; i < 300 && !done(); i++) { Host.Step(); System.Threading.Thread.Sleep(5); } Assert.True(done()); }
 
 	void On(string path, string data) => server.On(path, body => { lock (posted) posted.Add(System.Web.HttpUtility.ParseQueryString(body)); return "{\"returnCode\":\"0\",\"data\":" + data + "}"; });
 
@@ -275,20 +326,56 @@ public class SocialServerTests : GameTest
 	static Component Get(object o, string name) => (Component)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 	static void Field(object o, string name, object value) => o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
 
-	[Fact]
-	public void BoardOpensWithTheServersPostList()
+	BBS.BBSManager OpenBoard(params string[] posts)
 	{
-		On("api/bbs/list", "{\"continue_flag\":1,\"bbs\":[" + Post(11, "Boss tips", 3) + "," + Post(12, "Party?", 0) + "]}");
+		On("api/bbs/list", "{\"continue_flag\":1,\"bbs\":[" + string.Join(",", posts) + "]}");
 		BBS.BBSManager board = Board();
 		Loading();
 		board.Init(7, GameDataManager.QuestType.MULTIQUEST, 2, GameDataManager.EventType.None);
-		Wait(() => board.BBSData.Data.Count == 2);
+		Wait(() => board.BBSData.Data.Count == posts.Length);
 		Host.Step();
+		return board;
+	}
 
+	[Fact]
+	public void BoardOpensWithTheServersPostList()
+	{
+		BBS.BBSManager board = OpenBoard(Post(11, "Boss tips", 3), Post(12, "Party?", 0));
 		Assert.Equal("7", posted[0]["qid"]);
 		Assert.Equal("3", posted[0]["qtype"]);
 		Assert.Equal("2", posted[0]["sort"]);
 		Assert.Equal("0", posted[0]["offset"]);
 		Assert.Equal(new[] { "Boss tips", "Party?" }, board.ListController.GetComponentsInChildren<BBS.BBSListBaseController>().Select(r => r.bbsData.title));
 	}
+
+	[Theory]
+	[InlineData(0, "0")]
+	[InlineData(3, "1")]
+	public void ReportSendsThePostAndWhetherItIsAReply(int replyIndex, string replyType)
+	{
+		On("api/bbs/report", "{}");
+		OpenBoard(Post(11, "Boss tips", 3));
+		Loading();
+		Singleton<BBS.BBSTransmissionManager>.Instance.Transmission(BBS.TransmissionType.Report, BBS.BBSBaseData.GetReportData(11, 2, "spam link", replyIndex));
+		Wait(() => posted.Count == 2);
+		Assert.Equal(new[] { "11", replyType, "2", "spam link" }, new[] { "bid", "reply_type", "rtype", "content" }.Select(k => posted[1][k]));
+	}
+
+	[Theory]
+	[InlineData(BBS.BBSSortType.Contribution, new long[] { 3, 2, 1 })]
+	[InlineData(BBS.BBSSortType.Favorite, new long[] { 2, 3, 1 })]
+	[InlineData(BBS.BBSSortType.Reply, new long[] { 1, 3, 2 })]
+	public void BoardSortOrders(BBS.BBSSortType type, long[] expected)
+	{
+		// Post 1: 1 heart, 2 replies; post 2: 5 hearts, no reply; post 3: 1 heart, 1 reply.
+		var list = new[] { (1L, 1, "[{},{}]"), (2L, 5, "[]"), (3L, 1, "[{}]") }.Select(p =>
+		{
+			var data = new BBS.BBSBaseData();
+			data.Set(LitJson.JsonMapper.ToObject(Post(p.Item1, "t", p.Item2).TrimEnd('}') + ",\"reply\":" + p.Item3 + "}"));
+			return new KeyValuePair<long, BBS.BBSBaseData>(p.Item1, data);
+		}).ToList();
+		BBS.BBSDataSortManager.Sort(type, list);
+		Assert.Equal(expected, list.Select(p => p.Key));
+	}
+
 }

@@ -3,38 +3,55 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Adventure;
+using Solo;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
+using LitJson;
 
 public abstract class StoryTest : GameTest
 {
-	readonly ITestOutputHelper output;
-	protected StoryTest(ITestOutputHelper o) { output = o; Application.logMessageReceived += Log; }
-	void Log(string m, string t, LogType type) { if (type == LogType.Exception) output.WriteLine(m + "\n" + t); }
-	public override void Dispose() { Application.logMessageReceived -= Log; base.Dispose(); }
+	readonly List<Action> undo = new List<Action>();
+	public override void Dispose() { undo.ForEach(a => a()); base.Dispose(); }
 
-	// The root objects of the first scene, as the start program builds them.
+	// Puts rows into a master table for this test only.
+	protected void Master<T>(Dictionary<string, Dictionary<string, T>> table, string key, params T[] rows)
+	{
+		Dictionary<string, T> d = new Dictionary<string, T>();
+		for (int i = 0; i < rows.Length; i++) d[(i + 1).ToString()] = rows[i];
+		table[key] = d;
+		undo.Add(() => table.Remove(key));
+	}
+
+	// The root objects of the first scene, as the start program builds them; the shop's object also holds the age check, as in its prefab.
 	protected static void Root()
 	{
+		new GameObject("Config").AddComponent<Config>();
 		GameObject root = new GameObject("GameManager") { tag = "GameController" };
 		GameObject data = new GameObject("Data");
 		data.transform.SetParent(root.transform);
-		foreach (Type t in new[] { typeof(AppDataController), typeof(UserUnitDataController), typeof(PartyDataController), typeof(GiftDataController),
-			typeof(InfomationDataController), typeof(MissionDataController), typeof(UserQuestDataController), typeof(UserHintDataController),
-			typeof(PrefsDataController), typeof(EventDataController), typeof(UserMapRootDataController), typeof(UserMapPositionController) })
-			data.AddComponent(t);
+		foreach (PropertyInfo p in typeof(GameDataManager).GetProperties(BindingFlags.Public | BindingFlags.Instance))
+			if (p.PropertyType.IsSubclassOf(typeof(MonoBehaviour)) && p.PropertyType != typeof(UserDataController)) data.AddComponent(p.PropertyType);
 		GameObject ui = new GameObject("UIController");
 		ui.transform.SetParent(root.transform);
-		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController), typeof(ShopController), typeof(AgeCheckController) })
+		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController), typeof(ShopController), typeof(StaminaShopController), typeof(AgeCheckController) })
 			ui.AddComponent(t);
+		ui.GetComponent<LoadingController>().loadPrefabs = Array.ConvertAll(new int[8], i => (UnityEngine.Object)Ui("Loading"));
 		GameUIManager uiManager = root.AddComponent<GameUIManager>();
 		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
 		uiManager.SceneFade = Resources.Load<GameObject>("SceneFade");
-		new GameObject("Atom").AddComponent<Atom>();
+		foreach (Type t in new[] { typeof(AssetIconLoader), typeof(GameSceneManager), typeof(GameDataManager), typeof(GameMasterManager), typeof(NetworkManager), typeof(TutorialManager) })
+			root.AddComponent(t);
+		CriSoundManager sound = root.AddComponent<CriSoundManager>();
+		sound.SoundPrefab = Ui("SoundSource", ":CriAtomSource");
+		sound.SoundContainer = new GameObject("SoundContainer");
+		sound.SoundContainer.transform.SetParent(root.transform);
+		GameObject atom = new GameObject("Atom");
+		atom.AddComponent<Atom>();
+		UnityEngine.Object.DontDestroyOnLoad(atom);
 		GameManager gm = root.AddComponent<GameManager>();
 		StepUntil(() => gm.IsStarted, 10);
+		Singleton<GameDataManager>.Instance.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"http://127.0.0.1/\"}"));
 	}
 
 	// Gives a component the objects its prefab would: a child for each empty public or serialized GameObject or component field.
@@ -59,7 +76,7 @@ public abstract class StoryTest : GameTest
 		return Fill(asset.AddComponent<T>());
 	}
 
-	// A prefab of named parts: "Path/To/Child:Component,Component".
+	// A prefab of named parts: "Path/To/Child:Component:Component".
 	protected static GameObject Ui(string name, params string[] parts)
 	{
 		GameObject asset = Resources.Load<GameObject>(name);
@@ -75,10 +92,21 @@ public abstract class StoryTest : GameTest
 				c.gameObject.AddComponent<RectTransform>();
 				t = c;
 			}
-			foreach (string type in p[1].Split(','))
-				t.gameObject.AddComponent(typeof(Text).Assembly.GetType("UnityEngine.UI." + type) ?? typeof(Animator).Assembly.GetType("UnityEngine." + type) ?? typeof(GameManager).Assembly.GetType(type));
+			for (int i = 1; i < p.Length; i++)
+				t.gameObject.AddComponent(typeof(Text).Assembly.GetType("UnityEngine.UI." + p[i]) ?? typeof(Text).Assembly.GetType("UnityEngine." + p[i])
+					?? typeof(Text).Assembly.GetType(p[i]) ?? typeof(GameManager).Assembly.GetType(p[i]));
 		}
 		return asset;
+	}
+
+	// The parts of the shared canvas prefab that a scene change and the popups use: its content layer and the footer menu.
+	protected static void CanvasParts()
+	{
+		GameObject canvas = Singleton<GameUIManager>.Instance.Canvas;
+		Fill(canvas.AddComponent<UIController>());
+		GameObject footer = new GameObject("Footer", typeof(RectTransform), typeof(HeaderChatController));
+		footer.transform.SetParent(canvas.transform);
+		Fill(footer.AddComponent<FooderController>());
 	}
 
 	protected static T Find<T>(string name) where T : Component
@@ -86,6 +114,15 @@ public abstract class StoryTest : GameTest
 		foreach (T c in UnityEngine.Object.FindObjectsOfType<T>()) if (c.name == name) return c;
 		return null;
 	}
+
+	protected static T Part<T>(Component parent, string name) where T : Component
+	{
+		GameObject g = new GameObject(name, typeof(RectTransform));
+		g.transform.SetParent(parent.transform);
+		return g.AddComponent<T>();
+	}
+
+	protected static string Ok(string data) { return "{\"returnCode\":\"0\",\"data\":" + data + "}"; }
 }
 
 public class StoryPlayerTests : StoryTest
@@ -93,7 +130,7 @@ public class StoryPlayerTests : StoryTest
 	readonly AdventureController adv;
 	readonly AdventureData data;
 
-	public StoryPlayerTests(ITestOutputHelper o) : base(o)
+	public StoryPlayerTests()
 	{
 		adv = Singleton<AdventureController>.Instance;
 		data = adv.ctrlData;
@@ -168,27 +205,26 @@ public class StoryPlayerTests : StoryTest
 
 public class StoryEndTests : StoryTest
 {
-	public StoryEndTests(ITestOutputHelper o) : base(o) { }
 
 	[Theory]
-	[InlineData(SCENE_NAME.Solo, 0, "", SCENE_NAME.Battle)]
-	[InlineData(SCENE_NAME.Solo, 1, "", SCENE_NAME.Solo)]
-	[InlineData(SCENE_NAME.Battle, 1, "", SCENE_NAME.Solo)]
-	[InlineData(SCENE_NAME.Mypage, 0, "", SCENE_NAME.Mypage)]
-	[InlineData(SCENE_NAME.Other, 0, "main 5 6", SCENE_NAME.Adventure)]
-	[InlineData(SCENE_NAME.Other, 0, "main 6", SCENE_NAME.Other)]
-	[InlineData(SCENE_NAME.Other, 0, "event 7", SCENE_NAME.Other)]
-	[InlineData(SCENE_NAME.Mypage, 0, "home 8", SCENE_NAME.Mypage)]
-	public void FinishedStoryGoesOnToTheNextScene(SCENE_NAME from, int befAft, string past, SCENE_NAME expected)
+	[InlineData(SCENE_NAME.Solo, 0, "", SCENE_NAME.Battle, "")]
+	[InlineData(SCENE_NAME.Solo, 1, "", SCENE_NAME.Solo, "")]
+	[InlineData(SCENE_NAME.Battle, 1, "", SCENE_NAME.Solo, "")]
+	[InlineData(SCENE_NAME.Mypage, 0, "", SCENE_NAME.Mypage, "")]
+	[InlineData(SCENE_NAME.Other, 0, "main 5 6", SCENE_NAME.Adventure, "6")]
+	[InlineData(SCENE_NAME.Other, 0, "main 6", SCENE_NAME.Other, "6")]
+	[InlineData(SCENE_NAME.Other, 0, "event 7 8", SCENE_NAME.Other, "7 8")]
+	[InlineData(SCENE_NAME.Mypage, 0, "home 8", SCENE_NAME.Mypage, "")]
+	public void FinishedStoryGoesOnToTheNextScene(SCENE_NAME from, int befAft, string past, SCENE_NAME expected, string left)
 	{
 		Root();
-		GameObject footer = new GameObject("Footer", typeof(RectTransform), typeof(HeaderChatController));
-		UnityEngine.Object.DontDestroyOnLoad(footer);
-		Fill(footer.AddComponent<FooderController>());
+		Application.logMessageReceived += (m, t, ty) => { if (ty == LogType.Exception) Console.WriteLine("EXC " + m + "\n" + t); };
+		foreach (var c in SingletonManager.SingletonGameObject.GetComponents<Component>()) Console.WriteLine("SM " + c.GetType().Name);
+		CanvasParts();
 		GameSceneManager scenes = Singleton<GameSceneManager>.Instance;
 		typeof(GameSceneManager).GetProperty("preSceneName").SetValue(scenes, from);
 		scenes.nowSceneName = SCENE_NAME.Adventure;
-		CacheManager.AdventureMasterData["1"] = new Dictionary<string, AdventureDataModel> { { "5", new AdventureDataModel { id = 5, bef_aft = befAft } } };
+		Master(CacheManager.AdventureMasterData, "9901", new AdventureDataModel { id = 5, bef_aft = befAft });
 		PlayerPrefs.SetInt(Singleton<UserDataController>.Instance.Id + "ScenarioId", 5);
 		GameDataManager gdm = Singleton<GameDataManager>.Instance;
 		string[] p = past.Split(' ');
@@ -198,9 +234,175 @@ public class StoryEndTests : StoryTest
 		for (int i = 1; i < p.Length; i++) story.IdsList.Add(int.Parse(p[i]));
 
 		Singleton<AdventureController>.Instance.End();
-		StepUntil(() => !scenes.isChanging && scenes.nowSceneName != SCENE_NAME.None && scenes.nowSceneName != SCENE_NAME.Adventure || scenes.nowSceneName == expected && !scenes.isChanging, 300);
+		for (int i = 0; i < 300 && !(!scenes.isChanging && scenes.nowSceneName != SCENE_NAME.None); i++) Host.Step(); Assert.Equal("", scenes.isChanging + " " + scenes.nowSceneName);
 
 		Assert.Equal(expected, scenes.nowSceneName);
-		Assert.Equal(p.Length > 2 ? new List<int> { 6 } : story.IdsList, story.IdsList);
+		Assert.Equal(left, string.Join(" ", story.IdsList));
+	}
+}
+
+public class StoryScreenTests : StoryTest
+{
+	readonly TestServer server = new TestServer();
+	readonly Dictionary<string, string> sent = new Dictionary<string, string>();
+
+	public override void Dispose() { server.Dispose(); base.Dispose(); }
+
+	// Answers a path with the given JSON, keeping the body of its first request.
+	void Answer(string path, string json) { server.On(path, body => { lock (sent) sent.TryAdd(path, body); return json; }); }
+
+	[Fact]
+	public void AgeCheckSendsTheBirthMonthAndShowsTheServersAnswer()
+	{
+		Answer("api/purchase/birthday/set", Ok("{\"summary\":\"登録完了\",\"message\":\"登録しました\"}"));
+		Root();
+		ShopController shop = Singleton<GameUIManager>.Instance.ctrlShop;
+		AgeCheckController age = shop.GetComponent<AgeCheckController>();
+		age.BirthdayCheck = Ui("BirthdayCheck", "Root:Animator", "TitleText:Text", "Content/Text:Text", "BtnRoot:Button");
+		age.BirthdayInput = Ui("BirthdayInput", "Root:OnEventWaitAnimator", "BtnRoot1:Button", "BtnRoot2:Button", "YearText:Text", "MonthText:Text");
+
+		shop.MakeAgeCheck("年齢確認", "生年月日を入力してください");
+		Assert.Equal("年齢確認", Find<Text>("TitleText").text);
+		Find<Button>("BtnRoot").onClick.Invoke();
+		StepUntil(() => !shop.isAnimEnd, 60);
+		Find<Button>("BtnRoot1").onClick.Invoke();
+		StepUntil(() => Find<Text>("TitleText")?.text == "登録完了", 120);
+
+		Assert.Contains("date=1995-1-01", sent["api/purchase/birthday/set"]);
+		Assert.Equal("登録しました", Find<Text>("Text").text);
+		StepUntil(() => Find<Button>("BtnRoot1") == null, 60);
+		Find<Button>("BtnRoot").onClick.Invoke();
+		StepUntil(() => !Singleton<GameDataManager>.Instance.isConnect, 60);
+		Assert.Null(Find<Text>("TitleText"));
+	}
+
+	[Theory]
+	[InlineData("0", true)]
+	[InlineData("1", false)]
+	public void TakeOverCheckShowsTheAccountBeforeMovingIt(string code, bool found)
+	{
+		Answer("api/user/takeover/check", "{\"returnCode\":\"" + code + "\",\"data\":{\"user_data\":{\"name\":\"Alba\",\"multi_rank\":12,\"unit_count\":34}}}");
+		Root();
+		TakeOverManager prefab = Prefab<TakeOverManager>();
+		prefab.CheckPopup = Prefab<CheckTakeOverManager>().gameObject;
+		TakeOverManager take = UnityEngine.Object.Instantiate(prefab.gameObject).GetComponent<TakeOverManager>();
+
+		take.IdText.text = "AB12CD";
+		take.PassText.text = "pass1";
+		take.positiveBtn.onClick.Invoke();
+		StepUntil(() => take == null, 120);
+
+		Assert.Contains("take_over_id=AB12CD", sent["api/user/takeover/check"]);
+		CheckTakeOverManager check = UnityEngine.Object.FindObjectOfType<CheckTakeOverManager>();
+		Assert.Equal(found, check != null);
+		if (found)
+		{
+			Assert.Equal(new[] { "Alba", "12", "34" }, new[] { check.param1Detail.text, check.param2Detail.text, check.param3Detail.text });
+			Assert.Equal(new[] { "AB12CD", "pass1" }, new[] { check.inputId, check.inputPass });
+		}
+	}
+
+	[Theory]
+	[InlineData(5, true)]
+	[InlineData((int)HintController.HintUniqIds.HARD_HINT, false)]
+	public void HintPopupShowsItsPagesThenClosesReportingEventHints(int group, bool reported)
+	{
+		Answer("api/mypage/hint/set/status", Ok("{}"));
+		Root();
+		string pages = "{\"1\":{\"comment\":\"first\",\"image\":\"a\"},\"2\":{\"comment\":\"second\",\"image\":\"a\"}}";
+		Singleton<GameDataManager>.Instance.userHintData.SetData(JsonMapper.ToObject("{\"5\":" + pages + "}"));
+		Singleton<GameDataManager>.Instance.userHintData.SetHardHintData(JsonMapper.ToObject(pages));
+		HintController hint = UnityEngine.Object.Instantiate(Prefab<HintController>().gameObject).GetComponent<HintController>();
+		hint.GroupId = group;
+
+		Host.Step();
+		Assert.Equal(new[] { "first", "1", "2" }, new[] { hint.DetailText.text, hint.CurrentPageText.text, hint.MaxPageText.text });
+		hint.TapButton.onClick.Invoke();
+		StepUntil(() => hint.TapButton.enabled, 60);
+		Assert.Equal(new[] { "second", "2" }, new[] { hint.DetailText.text, hint.CurrentPageText.text });
+		hint.TapButton.onClick.Invoke();
+		StepUntil(() => hint == null, 120);
+
+		Assert.Equal(reported, sent.ContainsKey("api/mypage/hint/set/status"));
+		if (reported) Assert.Contains("gid=5", sent["api/mypage/hint/set/status"]);
+	}
+
+	[Fact]
+	public void FinishedTutorialStorySavesTheNextTutorialStep()
+	{
+		Answer("api/user/tutorial/set", Ok("{}"));
+		Root();
+		Singleton<GameDataManager>.Instance.userData.SetTutorial((int)TutorialController.TutorialType.SCENARIO_1_A);
+
+		Singleton<AdventureController>.Instance.End();
+		StepUntil(() => sent.ContainsKey("api/user/tutorial/set"), 120);
+
+		Assert.Contains("val=" + (int)TutorialController.TutorialType.BATTLE_2, sent["api/user/tutorial/set"]);
+	}
+}
+
+public class StoryOptionTests : StoryTest
+{
+
+	[Fact]
+	public void BattleOptionsAreSavedWhenTheirPopupCloses()
+	{
+		Root();
+		CanvasParts();
+		TogglePopup popup = Prefab<TogglePopup>();
+		popup.ToggleObjectList = new List<TogglePopup.ToggleObject>();
+		for (int i = 0; i < 4; i++) popup.ToggleObjectList.Add(new TogglePopup.ToggleObject { toggle = Part<Toggle>(popup, "Toggle" + i) });
+		popup.ButtonEvent.ButtonList = new List<Button> { Part<Button>(popup, "Close") };
+		GameObject screen = new GameObject("Option", typeof(RectTransform));
+		screen.SetActive(false);
+		OptionController option = Fill(screen.AddComponent<OptionController>());
+		option.ButtonEvent.ButtonList = new List<Button>();
+		for (int i = 0; i < 7; i++) option.ButtonEvent.ButtonList.Add(Part<Button>(option, "Button" + i));
+		option.LoadVoice = new TogglePopup.ToggleObject { toggle = Part<Toggle>(option, "LoadVoice"), toggleAnimator = Part<Animator>(option, "Switch") };
+		option.VOICE.fillRect = Part<Image>(option.VOICE, "Fill").rectTransform;
+		option.BattlePopupPrefab = popup.gameObject;
+		screen.SetActive(true);
+		Host.Step();
+
+		option.ButtonEvent.ButtonList[(int)OptionController.ButtonType.BattleOption].onClick.Invoke();
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<TogglePopup>() != null, 60);
+		TogglePopup shown = UnityEngine.Object.FindObjectOfType<TogglePopup>();
+		Host.Step();
+		Assert.False(shown.ToggleObjectList[(int)BattlePrefs.BattleToggle.PadFix].toggle.isOn);
+		shown.ToggleObjectList[(int)BattlePrefs.BattleToggle.PadFix].toggle.isOn = true;
+		shown.ButtonEvent.ButtonList[0].onClick.Invoke();
+		StepUntil(() => shown == null, 60);
+
+		Assert.Equal(1, PlayerPrefs.GetInt("Battle_PadFix"));
+		Assert.Equal(0, PlayerPrefs.GetInt("Battle_PadActive"));
+	}
+}
+
+public class StorySoloMapTests : StoryTest
+{
+
+	[Theory]
+	[InlineData("", false)]
+	[InlineData("{\"1\":{\"402\":\"0\"}}", false)]
+	[InlineData("{\"1\":{\"401\":\"1\"}}", false)]
+	[InlineData("{\"1\":{\"402\":\"1\"}}", true)]
+	[InlineData("{\"2\":{\"402\":\"1\"}}", false)]
+	public void HardModeOpensOnceTheAreasLastMainQuestIsCleared(string records, bool open)
+	{
+		Root();
+		Master(CacheManager.FacilityMasterData, "93", new FacilityDataModel { id = 931 });
+		Master(CacheManager.StoryMasterData, "931", new StoryDataModel { id = 940, type = 1 }, new StoryDataModel { id = 950, type = 0 });
+		Master(CacheManager.QuestMasterData, "940", new QuestDataModel { id = 401 }, new QuestDataModel { id = 402 });
+		Master(CacheManager.QuestMasterData, "950", new QuestDataModel { id = 501 });
+		if (records != "") Singleton<GameDataManager>.Instance.userQuestData.SetData(JsonMapper.ToObject(records));
+		Singleton<Config>.Instance.serverConfig.isUnlockHardFlag = true;
+		SoloData solo = Singleton<SoloData>.Instance;
+		solo.CurrentAreaId = 93;
+		solo.ctrlButton = Fill(new GameObject("SoloButtons", typeof(RectTransform)).AddComponent<SoloButtonController>());
+
+		Singleton<SoloManager>.Instance.SetWorld();
+
+		Assert.Equal(402, solo.CurrentLastMainQuestId);
+		Assert.Equal(open, solo.ctrlButton.DegreeButton.gameObject.activeSelf);
 	}
 }

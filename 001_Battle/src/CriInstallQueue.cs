@@ -139,9 +139,9 @@ public class CriInstallQueue : UniBaseRowQueue<CriInstallQueue, CriInstallQueue.
 				bool isEndWriteFile = false;
 				byte[] tempBytes = null;
 				tempBytes = _loadingWWW.bytes;
-				tempAction.BeginInvoke(response, tempBytes, delegate (System.IAsyncResult result) {
+				System.Threading.Tasks.Task.Run(() => tempAction(response, tempBytes)).ContinueWith(delegate (System.Threading.Tasks.Task result) {
 					isEndWriteFile = true;
-				}, null);
+				});
 
 				while (!isEndWriteFile) {
 					#if DEBUG_DOWNLOAD

@@ -137,7 +137,7 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
         {
             if (response.bindResponse.IsError)
             {
-                callback(response.ErrorMessage);
+                callback(response.bindResponse.ErrorMessage);
                 return;
             }
             BindUnitDic[unitId] = response.bindResponse;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 public class GlobalMenuController : SingletonMonoBehaviour<GlobalMenuController>
 {
-	public GlobalUIObject ctrlUI;
+	public UIController ctrlUI;
 	public HeaderChatController ctrlChat;
 	public Button uiBackButton;
 	public GameObject BackButtonObj;

@@ -11,7 +11,7 @@ public enum LayerType
 	Trailer,
 	Trigger,
 	Element,
-	Breaked = 11,
+	Breaked = 19,
 	Ignore = 20,
 	ForeGroundLimit,
 	Actor,

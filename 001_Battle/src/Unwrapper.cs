@@ -92,7 +92,7 @@ public class Unwrapper
 					Action<NetworkManager.NetworkRequest, NetworkManager.NetworkResponse, byte[]> taskWriteBinary = writeBinary;
 					bool isEndWriteFile = false;
 					byte[] bytes = _loadingWWW.bytes; // WWWから取得したバイト列
-					taskWriteBinary.BeginInvoke(_Request, _Response, bytes, result => { isEndWriteFile = true; }, null);
+					System.Threading.Tasks.Task.Run(() => taskWriteBinary(_Request, _Response, bytes)).ContinueWith(result => { isEndWriteFile = true; });
 					while (!isEndWriteFile) {
 						yield return 0;
 					}

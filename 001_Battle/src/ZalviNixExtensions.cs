@@ -554,9 +554,8 @@ public static class ZalviNixExtensions
             }
         });
 
-        // BeginInvoke runs the dispose on a thread-pool thread. Its result is never collected with
-        // EndInvoke.
-        asyncDispose.BeginInvoke(null, null);
+        // The dispose runs on a thread-pool thread.
+        System.Threading.Tasks.Task.Run(() => asyncDispose());
     }
     #endregion
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal Transform m_Transform;
-		internal bool dontDestroy, asset;
+		internal bool dontDestroy, asset, dying;
 		bool m_Active = true;
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
@@ -29,7 +29,7 @@ namespace UnityEngine
 			this.name = name; this.asset = asset;
 			if (!asset) Host.objects.Add(this);
 		}
-		internal static GameObject Asset(string name) { var g = new GameObject(name, true); g.AttachTransform(new Transform()); return g; }
+		internal static GameObject Asset(string name) { var g = new GameObject(name, true); g.AttachTransform(new RectTransform()); return g; }
 		internal void AttachTransform(Transform t) { t.m_GameObject = this; m_Transform = t; components.Insert(0, t); }
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -44,7 +44,7 @@ namespace UnityEngine
 			Fill(c);
 			c.m_GameObject = this;
 			components.Add(c);
-			if (c is Behaviour b && !asset) { Host.behaviours.Add(b); Host.Refresh(b); }
+			if (c is Behaviour b && !asset && !dying) { Host.behaviours.Add(b); Host.Refresh(b); }
 			return c;
 		}
 
@@ -110,8 +110,9 @@ namespace UnityEngine
 
 		internal void DestroyTree()
 		{
+			dying = true;
 			foreach (var ch in m_Transform.children.ToArray()) ch.m_GameObject.DestroyTree();
-			for (int i = components.Count - 1; i >= 0; i--) if (i < components.Count && !(components[i] is Transform)) components[i].DestroyComponent();
+			for (Component c; !((c = components.LastOrDefault(x => !(x is Transform))) is null); ) c.DestroyComponent();
 			m_Transform.m_Parent?.children.Remove(m_Transform);
 			m_Transform.destroyed = true;
 			Host.objects.Remove(this);

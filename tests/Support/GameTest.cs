@@ -23,8 +23,10 @@ public abstract class GameTest : IDisposable
 
 	static void Clear()
 	{
-		foreach (GameObject o in UnityEngine.Object.FindObjectsOfType<GameObject>())
-			if (o != null && o.transform.parent == null) UnityEngine.Object.DestroyImmediate(o);
+		// Every object, active or not (a scene change cut off midway leaves inactive ones); OnDestroy may make new ones.
+		var all = (List<GameObject>)typeof(Host).GetField("objects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+		for (int pass = 0; pass < 5 && all.Exists(o => o != null); pass++)
+			foreach (GameObject o in all.ToArray()) if (o != null) UnityEngine.Object.DestroyImmediate(o);
 		PlayerPrefs.DeleteAll();
 	}
 

@@ -354,9 +354,8 @@ namespace Battle
 				recastTime *= (1.0f - raisedCooldownReduced);
 			}
 
-			// Here the trait value is subtracted, while Recast and RangerJobSkillRecast add it;
-			// there is also no lower bound of half the base time.
-			recastTime -= this.actor.Traits.GetRecast(skill.Index, skillParams.RecastTime);
+			// The trait value is added as in Recast; there is no lower bound of half the base time.
+			recastTime += this.actor.Traits.GetRecast(skill.Index, skillParams.RecastTime);
 
 
 			if(skillParams.ID == 10002) {

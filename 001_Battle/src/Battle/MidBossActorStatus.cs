@@ -187,7 +187,7 @@ namespace Battle
 			}
 			#endregion tutorial
 			// BurstNum is sent so receivers can drop updates from an older burst.
-			photonView.RPC ("BreakRPC", PhotonTargets.All, remainBP, resultBreakValue, BurstNum);
+			photonView.RPC ("BreakRPC", PhotonTargets.All, (int)remainBP, resultBreakValue, BurstNum);
 			if (remainBP <= 0) {
 				PhotonSingleton<BattleSyncDataManager> .Instance.PlayRandomAliveUnitVoice (CriSoundModel.BattleVoice.Break);
 				Singleton<CriSoundManager> .Instance.PlayMonsterVoice (photonView.viewID, UnitID, CriSoundModel.EnemyVoice.Break);

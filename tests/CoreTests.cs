@@ -1,0 +1,288 @@
+// Tests of the core part: the start, the API client, storage, the master version check, scenes, popups, sound binds, push and helpers.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using LitJson;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+public class CoreTests : GameTest
+{
+	readonly TestServer server = new TestServer();
+	readonly List<string> bodies = new List<string>(), android = new List<string>();
+	readonly ITestOutputHelper output;
+
+	public CoreTests(ITestOutputHelper o) { output = o; Application.logMessageReceived += Log; }
+
+	public override void Dispose()
+	{
+		Application.logMessageReceived -= Log;
+		server.Dispose();
+		if (File.Exists(Application.persistentDataPath + "/Sound/0012CharacterVoice.cpk")) File.Delete(Application.persistentDataPath + "/Sound/0012CharacterVoice.cpk");
+		CacheManager.SoundVersionData.Clear();
+		base.Dispose();
+	}
+
+	void Log(string m, string trace, LogType t)
+	{
+		if (m.StartsWith("[Android]")) lock (android) android.Add(m);
+		if (t == LogType.Exception) output.WriteLine(m + "\n" + trace);
+	}
+
+	void On(string path, string data) => server.On(path, b => { lock (bodies) bodies.Add(path + "?" + Uri.UnescapeDataString(b)); return "{\"returnCode\":\"0\",\"data\":" + data + "}"; });
+
+	bool Sent(string path) { lock (server.Requests) return server.Requests.Any(r => r.EndsWith(path)); }
+
+	// Frames with a short real-time pause, for waits on the local server.
+	static void Wait(Func<bool> done, int frames = 300) => StepUntil(() => { Thread.Sleep(2); return done(); }, frames);
+
+	// The root objects of the first scene, as the start program builds them.
+	static GameManager Build()
+	{
+		GameManager gm = Program.BuildScene();
+		StepUntil(() => gm.IsStarted, 10);
+		return gm;
+	}
+
+	// Gives a component the objects its prefab would: a child for each empty public or serialized GameObject or component field.
+	static T Fill<T>(T c) where T : Component
+	{
+		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+		{
+			bool obj = f.FieldType == typeof(GameObject), comp = typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract;
+			if (!(obj || comp) || f.GetValue(c) as UnityEngine.Object != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+			GameObject g = new GameObject(f.Name, typeof(RectTransform));
+			g.transform.SetParent(c.transform);
+			f.SetValue(c, obj ? (object)g : g.AddComponent(f.FieldType));
+		}
+		return c;
+	}
+
+	// The parts of the shared canvas prefab that a scene change uses: the canvas, its content layer and the footer menu.
+	static void CanvasParts()
+	{
+		GameObject canvas = Singleton<GameUIManager>.Instance.Canvas;
+		canvas.AddComponent<Canvas>();
+		Fill(canvas.AddComponent<UIController>());
+		GameObject footer = new GameObject("Footer", typeof(RectTransform));
+		footer.transform.SetParent(canvas.transform);
+		Fill(footer.AddComponent<FooderController>());
+	}
+
+	[Fact]
+	public void CoreStartChecksTheAppThenLogsInOnTheServerItNames()
+	{
+		On("api/check/app", "{\"api_url\":\"http://api.example/v1/\",\"hit_effect\":0,\"damage_label\":1,\"screen_half\":0,\"graphic_half\":0,\"init_light_weight\":0}");
+		On("api/user/login", "{\"title\":1}");
+		GameManager gm = Build();
+		Assert.NotNull(gm.GameUI.ctrlPopup);
+		Assert.Same(gm.transform.Find("Data").GetComponent<AppDataController>(), gm.GameData.appData);
+
+		Button skip = Program.BuildLogo();
+
+		// The player taps through both logos.
+		Wait(() => { skip.onClick.Invoke(); return Sent("v1/api/user/login"); }, 400);
+		lock (bodies)
+		{
+			Assert.Contains(bodies, b => b.StartsWith("api/check/app?") && b.Contains("hash="));
+			Assert.Contains(bodies, b => b.StartsWith("api/user/login?") && b.Contains("login_id="));
+		}
+		Assert.False(gm.GameData.prefsData.BattlePrefs.isHitEffectActive);
+		Assert.Equal("http://api.example/v1/", PlayerPrefs.GetString("LastConnectServer"));
+	}
+
+	[Fact]
+	public void CoreDownloadHandsASuccessAnswerToTheGameData()
+	{
+		GameManager gm = Build();
+		gm.GameData.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"http://api.example/\"}"));
+		On("api/user/getdata", "{\"user_data\":{\"user_friend_max\":45}}");
+		NetworkManager.NetworkResponse nr = gm.Network.Download(gm.GameData.GetServerProgramPath() + "api/user/getdata", new Dictionary<string, string> { { "flag", "1" } }, false, true);
+		Wait(() => nr.IsDone);
+
+		Assert.Null(nr.Error);
+		Assert.Equal(45, nr.JsonData["data"]["user_data"]["user_friend_max"].ToInt32());
+		Assert.Equal(45, gm.GameData.userData.FriendMaxNum);
+		lock (bodies) Assert.Contains(bodies, b => b.Contains("flag=1") && b.Contains("hash="));
+	}
+
+	[Theory]
+	[InlineData("{\"returnCode\":\"3\",\"data\":{\"error\":\"E3\"}}", "E3", true)]
+	[InlineData("{\"returnCode\":\"9\"}", "9", true)]
+	[InlineData(null, "404", false)]
+	public void CoreDownloadReportsErrorAnswersAndFailures(string answer, string error, bool callback)
+	{
+		GameManager gm = Build();
+		gm.GameData.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"http://api.example/\"}"));
+		if (answer != null) server.On("api/user/info", b => answer);
+		bool called = false;
+		NetworkManager.NetworkResponse nr = gm.Network.Download(gm.GameData.GetServerProgramPath() + "api/user/info", null, false, false, () => called = true);
+		Wait(() => nr.IsDone);
+
+		Assert.Contains(error, nr.Error);
+		Assert.Equal(callback, called);
+		Assert.Equal(answer == null, nr.isTimeout);
+	}
+
+	[Fact]
+	public void CoreStorageKeepsTheLoginAndVersionsUntilCleared()
+	{
+		GameManager gm = Build();
+		gm.GameData.SetDataLoginDeviceId("device-1");
+		gm.GameMaster.SetVersion(7, 8, 9, 10, 11);
+		Assert.Equal("device-1", gm.GameData.GetDataLoginDeviceId());
+
+		gm.GameData.StorageClear();
+		gm.GameMaster.StorageClear();
+		gm.GameMaster.SetLocalVersionData();
+		Assert.Null(gm.GameData.GetDataLoginDeviceId());
+		Assert.Equal(0, gm.GameMaster.GetMasterVersion());
+		Assert.Equal(0, gm.GameMaster.GetMovieVersion());
+	}
+
+	[Fact]
+	public void CoreMasterCheckSendsTheGameToLoadingWhenATableIsMissing()
+	{
+		GameManager gm = Build();
+		CanvasParts();
+		gm.GameData.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"http://api.example/\"}"));
+		gm.GameMaster.SetVersion(5, 5, 5, 5, 5);
+		On("api/check/version", "{\"masterVer\":5,\"assetVer\":5,\"shaderVer\":5,\"soundVer\":5,\"movieVer\":5,\"tables\":{\"core_test_table\":\"0\"}}");
+		gm.StartCoroutine(gm.GameMaster.CheckVersion());
+		Wait(() => gm.GameScene.nowSceneName == SCENE_NAME.Loading && !gm.GameScene.isChanging);
+
+		lock (bodies) Assert.Contains(bodies, b => b.StartsWith("api/check/version?") && b.Contains("cmv=-1"));
+		Assert.Equal("Loading", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(5, gm.GameMaster.GetMasterVersion());
+	}
+
+	[Fact]
+	public void CoreSceneChangeClearsTheOldSceneAndKeepsTheRoot()
+	{
+		GameManager gm = Build();
+		CanvasParts();
+		GameObject old = new GameObject("LogoObjects");
+		gm.GameScene.ChangeScene(SCENE_NAME.Title);
+		Wait(() => gm.GameScene.nowSceneName == SCENE_NAME.Title && !gm.GameScene.isChanging);
+
+		Assert.Equal("Title", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal(SCENE_NAME.Logo, gm.GameScene.preSceneName);
+		Assert.True(old == null);
+		Assert.False(gm == null);
+	}
+
+	[Fact]
+	public void CorePopupOpensOnTheCanvasAndClosesWithItsButton()
+	{
+		GameManager gm = Build();
+		GameObject prefab = new GameObject("EventItemPopup", typeof(RectTransform));
+		PopupObjects parts = Fill(prefab.AddComponent<PopupObjects>());
+		parts.closeAnim = prefab.AddComponent<OnEventWaitAnimator>();
+		GameObject popup = gm.GameUI.ctrlPopup.OpenEventItemPop(prefab, gm.GameUI.Canvas.transform);
+		Assert.Same(gm.GameUI.Canvas.transform, popup.transform.parent);
+
+		popup.GetComponent<PopupObjects>().negativeBtn.onClick.Invoke();
+		StepUntil(() => popup == null, 60);
+		Assert.True(Singleton<BackButtonManager>.Instance.GetEneble());
+		Assert.False(prefab == null);
+	}
+
+	[Fact]
+	public void CoreVoiceIsBoundOnceThroughTheBindQueue()
+	{
+		GameManager gm = Build();
+		Directory.CreateDirectory(gm.GameData.GetPersistentDataPath() + "/Sound");
+		File.WriteAllBytes(gm.GameData.GetPersistentDataPath() + "/Sound/0012CharacterVoice.cpk", new byte[16]);
+		var results = new List<string>();
+		for (int i = 1; i <= 2; i++)
+		{
+			gm.StartCoroutine(Singleton<CriSoundInstaller>.Instance.BindAndLoad(12, e => results.Add(e)));
+			Wait(() => results.Count == i, 60);
+		}
+
+		Assert.Equal(new string[] { null, null }, results);
+		Assert.Single(Singleton<BindManager>.Instance.cacheBindList);
+		Assert.True(Singleton<BindManager>.Instance.ContainsBindIds(Singleton<CriSoundInstaller>.Instance.BindUnitDic[12].BindId));
+	}
+
+	[Fact]
+	public void CoreVoiceBindRefusedAtTheBindLimitReachesTheCaller()
+	{
+		GameManager gm = Build();
+		Directory.CreateDirectory(gm.GameData.GetPersistentDataPath() + "/Sound");
+		File.WriteAllBytes(gm.GameData.GetPersistentDataPath() + "/Sound/0012CharacterVoice.cpk", new byte[16]);
+		Singleton<BindManager>.Instance.cacheBindList.AddRange(Enumerable.Range(0, 200).Select(i => new BindManager.BindResponse()));
+		string error = "none";
+		gm.StartCoroutine(Singleton<CriSoundInstaller>.Instance.BindAndLoad(12, e => error = e));
+		StepUntil(() => error != "none", 60);
+
+		Assert.Equal("max bind", error);
+	}
+
+	[Fact]
+	public void CorePushRegistersTheDeviceAfterTheUserData()
+	{
+		GameManager gm = Build();
+		gm.GameData.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"http://api.example/\"}"));
+		On("api/user/getdata", "{\"user_data\":{\"user_friend_max\":45}}");
+		gm.StartCoroutine(gm.CheckFlg());
+		Wait(() => { lock (android) return android.Any(m => m.Contains("onCallRegistDevice")); });
+
+		List<string> calls;
+		lock (android) calls = android.Where(m => m.Contains(".onCall")).Select(m => m.Substring(m.IndexOf(".onCall") + 1)).ToList();
+		Assert.Equal(new[] { "onCallSetGUID(" + gm.GameData.userData.Id + ")", "onCallInitaillize(YOUR_PNOTE_DEV_APP_ID, YOUR_PNOTE_DEV_SECRET_KEY, YOUR_PNOTE_DEV_SENDER_ID)", "onCallRegistDevice()" }, calls);
+		Assert.True(Sent("api/user/getdata"));
+	}
+
+	[Theory]
+	[InlineData("https://web.game.example/combo/web/api/check/app?appv=314", "combo/web/api/check/app?appv=314")]
+	[InlineData("http://10.26.8.44/combo_assets/sound/BGM.cpk", "combo_assets/sound/BGM.cpk")]
+	[InlineData("file:///data/Json/unit.json", null)]
+	[InlineData("api/user/login", null)]
+	public void CoreEveryServerAddressGoesToTheLocalServer(string url, string path)
+	{
+		Assert.Equal(path == null ? url : server.Url + path, GameDataManager.ToLocalServer(url));
+	}
+
+	[Theory]
+	[InlineData(false, 3, "2", true)]
+	[InlineData(true, 3, "2", true)]
+	[InlineData(true, 3, "3", false)]
+	[InlineData(true, 3, "4", false)]
+	[InlineData(true, -1, "0", false)]
+	public void CoreSoundFileIsDownloadedOnlyWhenMissingOrOlder(bool exists, int serverVersion, string stored, bool update)
+	{
+		GameManager gm = Build();
+		string file = "0012CharacterVoice.cpk";
+		Directory.CreateDirectory(gm.GameData.GetPersistentDataPath() + "/Sound");
+		if (exists) File.WriteAllBytes(gm.GameData.GetPersistentDataPath() + "/Sound/" + file, new byte[1]);
+		if (serverVersion >= 0) CacheManager.SoundVersionData[file] = (uint)serverVersion;
+		PlayerPrefs.SetString(file, stored);
+
+		Assert.Equal(update, Singleton<CriInstallManager>.Instance.checkUpdateVersion(file, CriInstallManager.InstallType.Sound));
+	}
+
+	[Theory]
+	[InlineData(7, 3, "007")]
+	[InlineData(1234, 2, "1234")]
+	[InlineData(0, 2, "00")]
+	public void CoreCompletePadsWithZeros(int value, int length, string expected) => Assert.Equal(expected, value.Complete(length));
+
+	[Theory]
+	[InlineData(0, "00:00")]
+	[InlineData(59, "00:59")]
+	[InlineData(60, "01:00")]
+	[InlineData(3725, "62:05")]
+	public void CoreDigitalTimeIsMinutesAndSeconds(int seconds, string expected) => Assert.Equal(expected, seconds.GetDigitalTime());
+
+	[Theory]
+	[InlineData("１２３abc", "123abc")]
+	[InlineData("Ａ０９", "Ａ09")]
+	[InlineData("", "")]
+	public void CoreHankakuConvertsOnlyFullWidthDigits(string text, string expected) => Assert.Equal(expected, text.ConvertToHankaku());
+}
