@@ -12,16 +12,12 @@ public class BattleTests : GameTest
 	const int Enemy1 = 9001, Unit = 101;
 	readonly BattleManager bm;
 
-	// The battle scene as the game sets it up: the game root (GameManager, Data, UIController, Atom), the battle managers with
-	// their scene objects, and the loaded effect tables.
+	// The battle scene as the game sets it up: the start program's root objects, the battle managers with their scene
+	// objects, and the loaded effect tables.
 	public BattleTests()
 	{
 		PhotonNetwork.offlineMode = true;
-		var root = new GameObject("GameManager") { tag = "GameController" };
-		new GameObject("Data", typeof(UserUnitDataController), typeof(PrefsDataController)).transform.SetParent(root.transform);
-		new GameObject("UIController").transform.SetParent(root.transform);
-		new GameObject("Atom").AddComponent<Atom>();
-		root.AddComponent<GameManager>();
+		Program.BuildScene();
 		Host.Step(2);
 		var ui = Singleton<BattleUIController>.Instance;
 		ui.UIControllerObj = new GameObject("BattleUI", typeof(RectTransform));

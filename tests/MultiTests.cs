@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using LitJson;
+using RankingDatabase;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -17,7 +18,7 @@ public class MultiTests : GameTest
 	// The game root as the start program builds it, with user 7 "Aki" (multi rank 5) whose party leads with unit 11 (unit 101, a job-1 Swordman).
 	public MultiTests()
 	{
-		Application.logMessageReceived += (m, st, t) => { System.IO.File.AppendAllText("/tmp/mymultilog.txt", t + " " + m + "\n" + st + "\n"); };
+		Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || t == LogType.Error) System.IO.File.AppendAllText("/tmp/mymultilog.txt", t + " " + m + "\n" + st + "\n"); };
 		GameObject root = new GameObject("GameManager") { tag = "GameController" };
 		GameObject data = new GameObject("Data");
 		data.transform.SetParent(root.transform);
@@ -39,6 +40,7 @@ public class MultiTests : GameTest
 		foreach (var kv in new Dictionary<string, object> { { "id", 7L }, { "userName", "Aki" }, { "iconId", 3 }, { "currentPartyId", 1L } })
 			typeof(UserDataController).GetField(kv.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(UserDataController.Instance, kv.Value);
 		((UniRx.ReactiveProperty<int>)typeof(UserDataController).GetField("multiRank", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UserDataController.Instance)).Value = 5;
+		LobbyManager.Instance.enabled = false;  // the multi lobby scene, its start-up loading done
 		CacheManager.UnitMasterData = new Dictionary<string, UnitDataModel> { { "101", new UnitDataModel { id = 101, name = "Ann", job_id = 1, rarity = 3 } }, { "102", new UnitDataModel { id = 102, name = "Bea", job_id = 2, rarity = 3 } } };
 		GameDataManager.Instance.SetData(JsonMapper.ToObject(("{'returnCode':'0','data':{'user_data':{'user_party':[{'id':'1','name':'P','leader_index':1,'unit01_id':'11','unit02_id':'12','unit03_id':'0','unit04_id':'0'}],"
 			+ "'user_unit':[" + Unit(11, 101) + "," + Unit(12, 102) + "]}}}").Replace('\'', '"')));
@@ -50,12 +52,11 @@ public class MultiTests : GameTest
 		PhotonNetwork.Disconnect();
 		Server.Clear();
 		PhotonNetwork.isMessageQueueRunning = true;
+		base.Dispose();
 		CacheManager.MultiQuestMasterData.Clear();
 		CacheManager.EventMultiQuestMasterData.Clear();
 		CacheManager.RaidQuestMasterData.Clear();
 		CacheManager.EventMasterData.Clear();
-		Host.Step(2);
-		base.Dispose();
 	}
 
 	static string Unit(long id, int unitId)
@@ -157,7 +158,6 @@ public class MultiTests : GameTest
 		RoomInfo seen = Listed("Gone", 30);
 		Server.Remove("Gone");
 		list.ConnectPhoton("Gone", seen, "", false, false);
-		for (int i = 0; i < 20; i++) { Host.Step(); System.IO.File.AppendAllText("/tmp/mymultilog.txt", i + " " + PhotonNetwork.connectionStateDetailed + " inroom=" + PhotonNetwork.inRoom + " pops=" + UnityEngine.Object.FindObjectsOfType<PopupObjects>().Length + " scene=" + GameDataManager.Instance.lobby_prev_scene_name + " " + string.Join(",", GameUIManager.Instance.Canvas.GetComponentsInChildren<Transform>(true).Select(g => g.name)) + "\n"); }
 		StepUntil(() => UnityEngine.Object.FindObjectsOfType<PopupObjects>().Length > 1, 20);
 
 		PopupObjects shown = UnityEngine.Object.FindObjectsOfType<PopupObjects>().First(p => p.detailText.text != "");
@@ -205,5 +205,110 @@ public class MultiTests : GameTest
 		search.LevelIDRefineList.Add(pickedLevel);
 
 		Assert.Equal(found, search.CheckSearchRoomOption2(Listed("R", 30, type: type, ev: ev)));
+	}
+
+	// The player is in a room of their own as actor `local`, with the listed other players; `master` leads the room.
+	static void InRoom(string party, string present, int master)
+	{
+		PhotonNetwork.ConnectUsingSettings("1");
+		StepUntil(() => PhotonNetwork.insideLobby, 5);
+		Hashtable props = MultiPropertyManager.Instance.SetRoomHash("", 30, 1, 1, false, 101, 1, "1", "Mine", "Aki", GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType.None, 0, "7", "3", 0, 0);
+		props[Str.GetRoomPropaty(LobbyString.ROOM_PROPATY.PARTY_INFOMATION)] = party;
+		PhotonNetwork.CreateRoom("Mine", new RoomOptions { maxPlayers = 4, customRoomProperties = props }, null);
+		StepUntil(() => PhotonNetwork.inRoom, 5);
+		int[] actors = present.Split(',').Select(int.Parse).ToArray();
+		typeof(PhotonPlayer).GetProperty("ID").SetValue(PhotonNetwork.player, actors[0]);
+		typeof(RoomInfo).GetField("masterClientId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(PhotonNetwork.room, actors[0]);
+		foreach (var kv in Player(actors[0], 900 + actors[0], 100 + 2 - actors[0] % 2).customProperties) PhotonNetwork.player.customProperties[kv.Key] = kv.Value;
+		foreach (int a in actors.Skip(1)) Players(PhotonNetwork.room).Add(Player(a, 900 + a, 100 + 2 - a % 2));
+		if (master != actors[0]) PhotonNetwork.SetMasterClient(PhotonPlayer.Find(master));
+	}
+
+	[Theory]
+	[InlineData("1,2,3", "1,3", 1, "1,3")]      // a member left: the others keep their order
+	[InlineData("1,2", "1,2,4", 1, "1,2,4")]    // a newcomer goes to the end
+	[InlineData("1,2,3", "1,2,3", 3, "3,2,1")]  // a new leader goes first and the old leader takes the new leader's place
+	[InlineData("1,2,3", "2,3", 2, "2,3")]      // the leader left and the next one took over
+	public void RoomPartyListFollowsWhoIsInTheRoom(string party, string present, int master, string expected)
+	{
+		InRoom(party, present, master);
+		MultiPropertyManager.Instance.StartUpdateCroutine();
+		Host.Step(2);
+
+		Hashtable room = PhotonNetwork.room.customProperties;
+		Assert.Equal(expected, Str.GetRoomPartyInfomation(room));
+		Assert.Equal(string.Join(",", expected.Split(',').Select(a => 900 + int.Parse(a))), Str.GetRoomUserIds(room));
+		Assert.Equal(string.Join(",", expected.Split(',').Select(a => 2 - int.Parse(a) % 2)), Str.GetRoomJobs(room));
+	}
+
+	// Fills the inspector references a prefab holds (Unity objects) with child objects, their own references too.
+	static T Wire<T>(T c, int depth = 0) where T : Component
+	{
+		for (Type ty = c.GetType(); ty != typeof(MonoBehaviour) && ty != null; ty = ty.BaseType)
+			foreach (FieldInfo f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				Type t = f.FieldType;
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.GetValue(c) as UnityEngine.Object != null || t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)) continue;
+				var g = new GameObject(f.Name, typeof(RectTransform));
+				g.transform.SetParent(c.transform);
+				if (t == typeof(GameObject)) { f.SetValue(c, g); continue; }
+				Component part = g.GetComponent(t) ?? g.AddComponent(t);
+				if (typeof(Selectable).IsAssignableFrom(t)) g.AddComponent<Animator>();
+				f.SetValue(c, depth < 1 && t.Assembly == typeof(GameManager).Assembly ? Wire(part, depth + 1) : part);
+			}
+		return c;
+	}
+
+	// The event ranking board of event 5 with the server's first page of fastest rooms; the player's room is ranked `mine`.
+	RankingListController Board(TestServer server, List<string> asked, int mine)
+	{
+		GameDataManager.Instance.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "\"}"));
+		CacheManager.EventMasterData["5"] = new EventDataModel { id = 5, event_type = (int)GameDataManager.EventType.Normal };
+		server.On("api/ranking/event/multi/sort", body => { lock (asked) asked.Add(Uri.UnescapeDataString(body)); return ("{'returnCode':'0','data':{'eventMultiQuest':{'event_name':'Dragon','level':'Hard'},"
+			+ "'empty_text':{'title_text':'Fastest rooms','update_text':'Daily'},'user_ranking':{'ranking':" + mine + "},'user_best_all':{'room_name':'B','clear_time':70},'user_ranking_flag':1,"
+			+ "'ranking_sort':[{'room_name':'A','clear_time':61.25,'member01_user_id':7,'member01_user_name':'Aki','member02_user_id':3,'member02_user_name':'','member03_user_id':0,'member03_user_name':''},{'room_name':'B','clear_time':70},{'room_name':'C','clear_time':83.5}],"
+			+ "'ranking_max':400}}").Replace('\'', '"'); });
+		var board = Wire(new GameObject("Ranking", typeof(RectTransform)).AddComponent<RankingListController>());
+		board.MultiController.scroll.transform.SetParent(board.MultiController.scrollRect.transform);
+		board.Init(new RankingListController.Data(5, 1, 2));
+		StepUntil(() => board.MultiController.UpdateText.text == "Daily", 100);
+		return board;
+	}
+
+	[Fact]
+	public void EventRankingListsTheFastestRoomsAndMarksThePlayersRoom()
+	{
+		using var server = new TestServer();
+		var asked = new List<string>();
+		RankingListController board = Board(server, asked, 2);
+
+		Assert.Contains("eid=5", asked[0]);
+		Assert.Contains("offset=0", asked[0]);
+		var rows = board.MultiController.scroll.DataList;
+		Assert.Equal(new[] { "A 1 01:01.25", "B 2 01:10.00", "C 3 01:23.50" }, rows.Select(r => r.name + " " + r.rank + " " + r.clearTime.ToString("mm:ss.ff")));
+		Assert.Equal(new[] { false, true, false }, rows.Select(r => r.isMyRanking));
+		Assert.Equal(new[] { UserType.User, UserType.Npc, UserType.None }, rows[0].roomUsers.Take(3).Select(u => u.userType));
+		Assert.Equal("Fastest rooms", board.TitleText.text);
+		Assert.True(board.MyBorderButton.interactable);
+		Assert.True(board.MultiController.gameObject.activeSelf);
+		Assert.False(board.SoloController.gameObject.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(257, "offset=200", "201位-300位")]
+	[InlineData(300, "offset=200", "201位-300位")]  // the last rank of a page stays on that page
+	[InlineData(100, "offset=0", "1位-100位")]
+	[InlineData(7, "offset=0", "1位-100位")]
+	public void MyRankButtonOpensThePageHoldingThePlayersRank(int mine, string offset, string shown)
+	{
+		using var server = new TestServer();
+		var asked = new List<string>();
+		RankingListController board = Board(server, asked, mine);
+		var first = board.MultiController.scroll.DataList;
+		board.MyBorderButton.onClick.Invoke();
+		StepUntil(() => board.MultiController.scroll.DataList != first, 100);
+
+		Assert.Contains(offset, asked[1]);
+		Assert.Equal(shown, ((Text)Get(board, "ShowRangeTextMulti")).text);
 	}
 }

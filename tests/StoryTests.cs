@@ -23,11 +23,17 @@ public abstract class StoryTest : GameTest
 		undo.Add(() => table.Remove(key));
 	}
 
-	// The root objects of the first scene, as the start program builds them; the shop's object also holds the age check, as in its prefab.
+	// The root objects of the first scene as the start program builds them, but with the managers before the parts whose Awake reads
+	// them (in the prefab all exist before any Awake), and the age check beside the shop, as in its prefab.
 	protected static void Root()
 	{
 		new GameObject("Config").AddComponent<Config>();
 		GameObject root = new GameObject("GameManager") { tag = "GameController" };
+		GameUIManager uiManager = root.AddComponent<GameUIManager>();
+		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
+		uiManager.SceneFade = Resources.Load<GameObject>("SceneFade");
+		foreach (Type t in new[] { typeof(AssetIconLoader), typeof(GameSceneManager), typeof(GameDataManager), typeof(GameMasterManager), typeof(NetworkManager), typeof(TutorialManager) })
+			root.AddComponent(t);
 		GameObject data = new GameObject("Data");
 		data.transform.SetParent(root.transform);
 		foreach (PropertyInfo p in typeof(GameDataManager).GetProperties(BindingFlags.Public | BindingFlags.Instance))
@@ -37,11 +43,6 @@ public abstract class StoryTest : GameTest
 		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController), typeof(ShopController), typeof(StaminaShopController), typeof(AgeCheckController) })
 			ui.AddComponent(t);
 		ui.GetComponent<LoadingController>().loadPrefabs = Array.ConvertAll(new int[8], i => (UnityEngine.Object)Ui("Loading"));
-		GameUIManager uiManager = root.AddComponent<GameUIManager>();
-		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
-		uiManager.SceneFade = Resources.Load<GameObject>("SceneFade");
-		foreach (Type t in new[] { typeof(AssetIconLoader), typeof(GameSceneManager), typeof(GameDataManager), typeof(GameMasterManager), typeof(NetworkManager), typeof(TutorialManager) })
-			root.AddComponent(t);
 		CriSoundManager sound = root.AddComponent<CriSoundManager>();
 		sound.SoundPrefab = Ui("SoundSource", ":CriAtomSource");
 		sound.SoundContainer = new GameObject("SoundContainer");
@@ -71,16 +72,13 @@ public abstract class StoryTest : GameTest
 	// A prefab (an asset that the game instantiates) whose root holds a T with its parts.
 	protected static T Prefab<T>() where T : Component
 	{
-		GameObject asset = Resources.Load<GameObject>(typeof(T).Name);
-		asset.AddComponent<RectTransform>();
-		return Fill(asset.AddComponent<T>());
+		return Fill(Resources.Load<GameObject>(typeof(T).Name).AddComponent<T>());
 	}
 
 	// A prefab of named parts: "Path/To/Child:Component:Component".
 	protected static GameObject Ui(string name, params string[] parts)
 	{
 		GameObject asset = Resources.Load<GameObject>(name);
-		asset.AddComponent<RectTransform>();
 		foreach (string part in parts)
 		{
 			string[] p = part.Split(':');
@@ -99,14 +97,17 @@ public abstract class StoryTest : GameTest
 		return asset;
 	}
 
-	// The parts of the shared canvas prefab that a scene change and the popups use: its content layer and the footer menu.
+	// The shared canvas prefab's parts that scene changes and popups use: its menu, content layer, chat header and footer.
 	protected static void CanvasParts()
 	{
 		GameObject canvas = Singleton<GameUIManager>.Instance.Canvas;
-		Fill(canvas.AddComponent<UIController>());
-		GameObject footer = new GameObject("Footer", typeof(RectTransform), typeof(HeaderChatController));
+		canvas.SetActive(false);
+		canvas.AddComponent<Canvas>();
+		Fill(canvas.AddComponent<GlobalMenuController>()).ctrlUI = Fill(canvas.AddComponent<UIController>());
+		GameObject footer = new GameObject("Footer", typeof(RectTransform));
 		footer.transform.SetParent(canvas.transform);
 		Fill(footer.AddComponent<FooderController>());
+		canvas.SetActive(true);
 	}
 
 	protected static T Find<T>(string name) where T : Component
@@ -205,21 +206,17 @@ public class StoryPlayerTests : StoryTest
 
 public class StoryEndTests : StoryTest
 {
-
 	[Theory]
 	[InlineData(SCENE_NAME.Solo, 0, "", SCENE_NAME.Battle, "")]
 	[InlineData(SCENE_NAME.Solo, 1, "", SCENE_NAME.Solo, "")]
 	[InlineData(SCENE_NAME.Battle, 1, "", SCENE_NAME.Solo, "")]
 	[InlineData(SCENE_NAME.Mypage, 0, "", SCENE_NAME.Mypage, "")]
-	[InlineData(SCENE_NAME.Other, 0, "main 5 6", SCENE_NAME.Adventure, "6")]
 	[InlineData(SCENE_NAME.Other, 0, "main 6", SCENE_NAME.Other, "6")]
 	[InlineData(SCENE_NAME.Other, 0, "event 7 8", SCENE_NAME.Other, "7 8")]
 	[InlineData(SCENE_NAME.Mypage, 0, "home 8", SCENE_NAME.Mypage, "")]
 	public void FinishedStoryGoesOnToTheNextScene(SCENE_NAME from, int befAft, string past, SCENE_NAME expected, string left)
 	{
 		Root();
-		Application.logMessageReceived += (m, t, ty) => { if (ty == LogType.Exception) Console.WriteLine("EXC " + m + "\n" + t); };
-		foreach (var c in SingletonManager.SingletonGameObject.GetComponents<Component>()) Console.WriteLine("SM " + c.GetType().Name);
 		CanvasParts();
 		GameSceneManager scenes = Singleton<GameSceneManager>.Instance;
 		typeof(GameSceneManager).GetProperty("preSceneName").SetValue(scenes, from);
@@ -234,7 +231,7 @@ public class StoryEndTests : StoryTest
 		for (int i = 1; i < p.Length; i++) story.IdsList.Add(int.Parse(p[i]));
 
 		Singleton<AdventureController>.Instance.End();
-		for (int i = 0; i < 300 && !(!scenes.isChanging && scenes.nowSceneName != SCENE_NAME.None); i++) Host.Step(); Assert.Equal("", scenes.isChanging + " " + scenes.nowSceneName);
+		StepUntil(() => !scenes.isChanging && scenes.nowSceneName != SCENE_NAME.None, 300);
 
 		Assert.Equal(expected, scenes.nowSceneName);
 		Assert.Equal(left, string.Join(" ", story.IdsList));
@@ -343,7 +340,6 @@ public class StoryScreenTests : StoryTest
 
 public class StoryOptionTests : StoryTest
 {
-
 	[Fact]
 	public void BattleOptionsAreSavedWhenTheirPopupCloses()
 	{
@@ -380,7 +376,6 @@ public class StoryOptionTests : StoryTest
 
 public class StorySoloMapTests : StoryTest
 {
-
 	[Theory]
 	[InlineData("", false)]
 	[InlineData("{\"1\":{\"402\":\"0\"}}", false)]

@@ -11,7 +11,7 @@ public enum LayerType
 	Trailer,
 	Trigger,
 	Element,
-	Breaked = 19,
+	Breaked = 11,
 	Ignore = 20,
 	ForeGroundLimit,
 	Actor,

@@ -1,0 +1,209 @@
+// Tests of the shop part's second half: gifts, unit/VIP/mileage shops, exchanges, banners, weapon and accessory work.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using LitJson;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class Shop2Tests : GameTest
+{
+	readonly TestServer server = new TestServer();
+	readonly List<string> bodies = new List<string>();
+
+	readonly Xunit.Abstractions.ITestOutputHelper output;
+	void Log(string m, string t, LogType ty) { if (ty == LogType.Exception || ty == LogType.Error) output.WriteLine(m + "\n" + t); }
+
+	public Shop2Tests(Xunit.Abstractions.ITestOutputHelper o)
+	{
+		output = o; Application.logMessageReceived += Log;
+		GameManager gm = Program.BuildScene();
+		StepUntil(() => gm.IsStarted, 10);
+		Singleton<GameUIManager>.Instance.IconMaterial = new Material((Shader)null);
+		Singleton<GameDataManager>.Instance.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "\"}"));
+	}
+
+	public override void Dispose()
+	{
+		server.Dispose();
+		Application.logMessageReceived -= Log;
+		base.Dispose();
+	}
+
+	void On(string path, string data) => server.On(path, b => { lock (bodies) bodies.Add(path + "?" + Uri.UnescapeDataString(b)); return "{\"returnCode\":\"0\",\"data\":" + data + "}"; });
+
+	bool Sent(string path, string part = "") { lock (bodies) return bodies.Any(b => b.StartsWith(path + "?") && b.Contains(part)); }
+
+	// Frames with a short real-time pause, for waits on the local server.
+	static void Wait(Func<bool> done, int frames = 200) => StepUntil(() => { System.Threading.Thread.Sleep(2); return done(); }, frames);
+
+	static readonly HashSet<Type> Leaf = new HashSet<Type> { typeof(LimitingDistanceClick), typeof(OnEventWaitAnimator), typeof(UIAssetLoadController), typeof(PopupObjects), typeof(CriButtonSoundPlayer) };
+
+	// Fills the inspector references a prefab would hold (Unity and plain UI parts; icon holders with their loaders) with new child objects.
+	static T Wire<T>(T c) where T : Component
+	{
+		for (Type ty = c.GetType(); ty != typeof(MonoBehaviour) && ty != typeof(Component); ty = ty.BaseType)
+			foreach (FieldInfo f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) continue;
+				Type ft = f.FieldType, e = ft.IsArray ? ft.GetElementType() : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? ft.GetGenericArguments()[0] : ft;
+				if (e != typeof(GameObject) && !Leaf.Contains(e) && !(typeof(Component).IsAssignableFrom(e) && !e.IsAbstract && (e.Namespace ?? "").StartsWith("UnityEngine"))) continue;
+				Func<object> make = () =>
+				{
+					var g = new GameObject(f.Name, typeof(RectTransform));
+					g.transform.SetParent(c.transform);
+					if (f.Name.ToLower().Contains("icon")) { g.AddComponent<AssetIconLoader>(); g.AddComponent<UIAssetLoadController>(); }
+					if (e == typeof(GameObject)) return g;
+					Component k = g.GetComponent(e) ?? g.AddComponent(e);
+					return k is PopupObjects ? Wire(k) : k;
+				};
+				object v = f.GetValue(c);
+				if (ft.IsArray) { var a = v is Array x && x.Length > 0 ? x : Array.CreateInstance(e, 2); for (int i = 0; i < a.Length; i++) if (a.GetValue(i) as UnityEngine.Object == null) a.SetValue(make(), i); f.SetValue(c, a); }
+				else if (ft != e) { var l = (IList)(v ?? Activator.CreateInstance(ft)); while (l.Count < 2) l.Add(make()); f.SetValue(c, l); }
+				else if (v as UnityEngine.Object == null) f.SetValue(c, make());
+			}
+		return c;
+	}
+
+	// A prefab: an asset (no lifecycle until instantiated) whose root holds a wired T.
+	static T Prefab<T>() where T : Component => Wire(Resources.Load<GameObject>(typeof(T).Name).AddComponent<T>());
+
+	// A live screen object: wired and set up before its Awake runs.
+	static T Make<T>(Action<T> setup = null) where T : Component
+	{
+		GameObject go = new GameObject(typeof(T).Name, typeof(RectTransform));
+		go.SetActive(false);
+		T c = Wire(go.AddComponent<T>());
+		setup?.Invoke(c);
+		go.SetActive(true);
+		return c;
+	}
+
+	static object Get(object o, string field) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
+	static void Set(object o, string field, object value) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
+
+	// --- gifts ---
+
+	static string Present(int id) => "{\"present_box_id\":\"" + id + "\",\"message\":\"m\",\"asset_type_id\":1,\"asset_id\":1,\"asset_count\":50,\"reason_code\":0,\"status_code\":0,\"order_number\":\"\",\"unit_param_level\":0,\"unit_param_break_limit\":0}";
+
+	[Fact]
+	public void Gift_ClaimSendsThePresentAndShowsWhatCameAndTheRest()
+	{
+		On("api/present/list", "{\"present_count\":2,\"user_data\":{\"user_present_box\":[" + Present(11) + "," + Present(12) + "]}}");
+		On("api/present/receive", "{\"present_count\":1,\"over_flag\":\"0\",\"receive_text\":[\"50 gems\"],\"user_data\":{\"user_present_box\":[" + Present(12) + "]}}");
+		GameObject mypage = new GameObject("Mypage");
+		mypage.AddComponent<MypageData>();
+		mypage.AddComponent<MypageBalloonController>();
+		mypage.AddComponent<MypageConnectController>();
+		MypageObject objects = mypage.AddComponent<MypageObject>();
+		GiftBaseUIController row = Prefab<GiftBaseUIController>();
+		objects.GiftBasePopup = row.gameObject;
+		GiftGetUIController got = Prefab<GiftGetUIController>();
+		got.TextPre = Prefab<Text>().gameObject;
+		objects.ReceivePopup = got.gameObject;
+		objects.GiftPopup = Prefab<GiftUIController>().gameObject;
+		GiftPopupController gifts = mypage.AddComponent<GiftPopupController>();
+
+		gifts.StartCoroutine(gifts.MakeGiftPopupCoroutine());
+		Wait(() => UnityEngine.Object.FindObjectsOfType<GiftBaseUIController>().Count(r => r.gameObject.activeInHierarchy) == 2);
+		GiftBaseUIController first = UnityEngine.Object.FindObjectsOfType<GiftBaseUIController>().First(r => r.data?.presentId == "11");
+		first.getPresentButton.onClick.Invoke();
+		Wait(() => UnityEngine.Object.FindObjectOfType<GiftGetUIController>() != null);
+
+		Assert.True(Sent("api/present/receive", "pid=11") && Sent("api/present/receive", "page=1"));
+		Assert.Equal("50 gems", UnityEngine.Object.FindObjectOfType<GiftGetUIController>().Content.GetComponentInChildren<Text>().text);
+		Assert.Equal(new[] { "12" }, SingletonMonoBehaviour<MypageData>.Instance.giftData.Select(g => g.presentId));
+		UnityEngine.Object.FindObjectOfType<GiftGetUIController>().okButton.onClick.Invoke();
+		StepUntil(() => UnityEngine.Object.FindObjectOfType<GiftGetUIController>() == null, 60);
+		Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<GiftBaseUIController>().Count(r => r.gameObject.activeInHierarchy));
+	}
+
+	// --- VIP shop ---
+
+	static string Charge(int id, int type) => "{\"purchase_item_data_id\":" + id + ",\"item_identifier\":\"vip" + id + "\",\"name\":\"VIP\",\"currency_symbol\":\"Y\",\"price\":\"980\",\"asset_type_id\":1,\"asset_id\":1,\"asset_count\":0,\"item_type\":" + type + "}";
+
+	[Fact]
+	public void VipShop_StandardBoxPurchaseEndsUnpaidAndGrantsNothing()
+	{
+		On("api/purchase/list", "{\"purchaseItems\":[" + Charge(41, 1) + "," + Charge(42, 2) + "],\"smiles_exchange_id\":5,\"standard_lucky_box_Id\":6,\"deluxe_lucky_box_Id\":7}");
+		On("api/purchase/check", "{}");
+		On("api/purchase/status/set", "{\"trunsaction_id\":\"T9\"}");
+		On("api/purchase/buy", "{\"vip_assets\":[]}");
+		new GameObject("ComboIAB", typeof(ComboIABEventListener));
+		ShopController shop = Singleton<GameUIManager>.Instance.ctrlShop;
+		List<ChargeData> items = null;
+		shop.StartCoroutine(shop.MakeVipItemList(l => items = l));
+		Wait(() => items != null);
+		VipMenuPopupController vip = Make<VipMenuPopupController>(v =>
+		{
+			v.SetData(items[0], items[1]);
+			foreach (string banner in new[] { "smileExchangeBanner", "standardBanner", "deluxeBanner" })
+				foreach (Type t in new[] { typeof(Button), typeof(RawImage), typeof(UIAssetLoadController) }) ((GameObject)Get(v, banner)).AddComponent(t);
+			Set(v, "conformPopup", Prefab<PopupObjects>().gameObject);
+			Set(v, "payGetPopup", Prefab<VipGetPopupController>().gameObject);
+		});
+		Host.Step();
+
+		((GameObject)Get(vip, "standardBanner")).GetComponent<Button>().onClick.Invoke();
+		Wait(() => Singleton<GameUIManager>.Instance.Canvas.GetComponentInChildren<PopupObjects>() != null);
+		Singleton<GameUIManager>.Instance.Canvas.GetComponentInChildren<PopupObjects>().positiveBtn.onClick.Invoke();
+		Wait(() => Sent("api/purchase/status/set", "status=201"));
+
+		Assert.True(Sent("api/purchase/check", "pid=41") && Sent("api/purchase/status/set", "tid=T9"));
+		Assert.False(Sent("api/purchase/buy"));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<VipGetPopupController>());
+	}
+
+	// --- exchanges ---
+
+	static ExchangeGoods Goods(int price, int limit, int remaining) => new ExchangeGoods { id = 31, price = price, limit = limit, remaining = remaining, item1Type = (int)ASSET_TYPE.EXP_ITEM, item1Id = 1, item1Value = 5 };
+
+	static void Tears(int n) => ((UniRx.ReactiveProperty<int>)Get(Singleton<UserDataController>.Instance, "breakLimitItem")).Value = n;
+
+	[Fact]
+	public void TearExchange_ChosenCountIsSentAfterBothConfirmations()
+	{
+		Tears(250);
+		On("api/shop/tears/list", "{\"exchangeItems\":[{\"id\":31,\"price\":30,\"purchase_limit\":10,\"limit_reset\":1,\"item1_type\":5,\"item1_id\":1,\"item1_value\":5,"
+			+ string.Join(",", Enumerable.Range(2, 4).Select(i => "\"item" + i + "_type\":0,\"item" + i + "_id\":0,\"item" + i + "_value\":0")) + ",\"remaining\":4}]}");
+		On("api/shop/exchange", "{\"message\":\"done\"}");
+		ExchangeItemBase row = Prefab<ExchangeItemBase>();
+		GachaExchangeNum01Popup count = Prefab<GachaExchangeNum01Popup>();
+		Set(count, "lastCheckPopupPre", Prefab<GachaExchangeNum02Popup>().gameObject);
+		Set(row, "numSetPopupPre", count.gameObject);
+		FairyTearExchangePopup list = Make<FairyTearExchangePopup>(p => Set(p, "listBasePre", row.gameObject));
+
+		list.Init();
+		Wait(() => list.GetComponentInChildren<ExchangeItemBase>() != null);
+		((LimitingDistanceClick)Get(list.GetComponentInChildren<ExchangeItemBase>(), "button")).OnClick.Invoke();
+		GachaExchangeNum01Popup first = UnityEngine.Object.FindObjectOfType<GachaExchangeNum01Popup>();
+		((Button)Get(first, "tenPlusButton")).onClick.Invoke();
+		((Button)Get(first, "okButton")).onClick.Invoke();
+		GachaExchangeNum02Popup second = UnityEngine.Object.FindObjectOfType<GachaExchangeNum02Popup>();
+		((Button)Get(second, "okButton")).onClick.Invoke();
+		Wait(() => Sent("api/shop/exchange"));
+
+		Assert.True(Sent("api/shop/exchange", "exchange_id=31") && Sent("api/shop/exchange", "num=4"));
+		Assert.Equal(new[] { "20個", "130" }, new[] { ((Text)Get(second, "itemNumText")).text, ((Text)Get(second, "afterHaveNumText")).text });
+	}
+
+	[Theory]
+	[InlineData(250, 0, 0, "tenPlusButton", "008")]
+	[InlineData(250, 10, 3, "tenPlusButton", "003")]
+	[InlineData(20, 0, 0, "onePlusButton", "001")]
+	[InlineData(250, 0, 0, "oneMinusButton", "001")]
+	public void TearExchangeCount_StaysBetweenOneAndWhatTearsAndTheLimitAllow(int tears, int limit, int remaining, string button, string shown)
+	{
+		Tears(tears);
+		GachaExchangeNum01Popup popup = Make<GachaExchangeNum01Popup>();
+		popup.Init(Goods(30, limit, remaining), null);
+
+		((Button)Get(popup, button)).onClick.Invoke();
+
+		Assert.Equal(shown, string.Concat(new[] { "hundredNumText", "tenNumText", "oneNumText" }.Select(f => ((Text)Get(popup, f)).text)));
+	}
+}
