@@ -25,21 +25,23 @@ public static class Program
 		// A shipped Android build: in-app billing on, so purchases go through the store and carry its receipt.
 		new GameObject("Config").AddComponent<Config>().UseGoogleIAB = true;
 		GameObject root = new GameObject("GameManager") { tag = "GameController" };
+		GameUIManager uiManager = root.AddComponent<GameUIManager>();
+		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
+		uiManager.SceneFade = Resources.Load<GameObject>("SceneFade");
+		// The managers sit on the root, which scene changes keep (GameSceneManager.GetRootName); they come before the
+		// data controllers, whose Awake asks for them.
+		foreach (Type t in new[] { typeof(AssetIconLoader), typeof(GameSceneManager), typeof(GameDataManager), typeof(GameMasterManager), typeof(NetworkManager), typeof(TutorialManager) })
+			root.AddComponent(t);
 		GameObject data = new GameObject("Data");
 		data.transform.SetParent(root.transform);
 		foreach (PropertyInfo p in typeof(GameDataManager).GetProperties(BindingFlags.Public | BindingFlags.Instance))
 			if (p.PropertyType.IsSubclassOf(typeof(MonoBehaviour)) && p.PropertyType != typeof(UserDataController)) data.AddComponent(p.PropertyType);
 		GameObject ui = new GameObject("UIController");
 		ui.transform.SetParent(root.transform);
-		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController), typeof(ShopController), typeof(StaminaShopController) })
+		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController), typeof(ShopController), typeof(StaminaShopController), typeof(AgeCheckController) })
 			ui.AddComponent(t);
-		GameUIManager uiManager = root.AddComponent<GameUIManager>();
-		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
-		uiManager.SceneFade = Resources.Load<GameObject>("SceneFade");
-		root.AddComponent<AssetIconLoader>();
-		// The managers sit on the root, which scene changes keep (GameSceneManager.GetRootName).
-		foreach (Type t in new[] { typeof(GameSceneManager), typeof(GameDataManager), typeof(GameMasterManager), typeof(NetworkManager), typeof(TutorialManager) })
-			root.AddComponent(t);
+		// One loading prefab for each LoadingController.LOAD_UI_SIZE.
+		ui.GetComponent<LoadingController>().loadPrefabs = Array.ConvertAll(Enum.GetNames(typeof(LoadingController.LOAD_UI_SIZE)), n => (UnityEngine.Object)Resources.Load<GameObject>("Loading" + n));
 		CriSoundManager sound = root.AddComponent<CriSoundManager>();
 		sound.SoundPrefab = new GameObject("SoundSource", typeof(CriAtomSource));
 		sound.SoundPrefab.transform.SetParent(root.transform);

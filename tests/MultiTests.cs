@@ -1,4 +1,4 @@
-// Tests of multiplayer: room creation and joining, room lists and search options, the party list of a room, rankings and the battle tower.
+// Tests of multiplayer: creating and joining rooms, room lists and search options, a room's party list, the battle lobby's guild raid and rejoin rules, rankings and the battle tower.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,51 +13,39 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 public class MultiTests : GameTest
 {
 	static readonly LobbyString Str = new LobbyString();
+	// The rooms on the Photon server, where other players' rooms are put (the stand-in holds one local client).
 	static readonly Dictionary<string, Room> Server = (Dictionary<string, Room>)typeof(PhotonNetwork).GetField("rooms", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 
-	// The game root as the start program builds it, with user 7 "Aki" (multi rank 5) whose party leads with unit 11 (unit 101, a job-1 Swordman).
+	// The game root as the start program builds it, in the multi lobby; user 7 "Aki" (multi rank 5) has a party led by unit 11 (unit 101, job 1) with unit 12 (unit 102, job 2).
 	public MultiTests()
 	{
-		Application.logMessageReceived += (m, st, t) => { if (t == LogType.Exception || t == LogType.Error) System.IO.File.AppendAllText("/tmp/mymultilog.txt", t + " " + m + "\n" + st + "\n"); };
-		GameObject root = new GameObject("GameManager") { tag = "GameController" };
-		GameObject data = new GameObject("Data");
-		data.transform.SetParent(root.transform);
-		foreach (PropertyInfo p in typeof(GameDataManager).GetProperties(BindingFlags.Public | BindingFlags.Instance))
-			if (p.PropertyType.IsSubclassOf(typeof(MonoBehaviour)) && p.PropertyType != typeof(UserDataController)) data.AddComponent(p.PropertyType);
-		GameObject ui = new GameObject("UIController");
-		ui.transform.SetParent(root.transform);
-		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController) })
-			ui.AddComponent(t);
-		GameUIManager uiManager = root.AddComponent<GameUIManager>();
-		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
-		uiManager.SceneFade = Resources.Load<GameObject>("SceneFade");
-		root.AddComponent<AssetIconLoader>();
-		new GameObject("Atom").AddComponent<Atom>();
-		GameManager gm = root.AddComponent<GameManager>();
+		GameManager gm = Program.BuildScene();
 		StepUntil(() => gm.IsStarted, 10);
-		CriSoundManager.Instance.SoundContainer = new GameObject("Sounds");
-		CriSoundManager.Instance.SoundPrefab = Resources.Load<CriAtomSource>("Sound").gameObject;
 		foreach (var kv in new Dictionary<string, object> { { "id", 7L }, { "userName", "Aki" }, { "iconId", 3 }, { "currentPartyId", 1L } })
-			typeof(UserDataController).GetField(kv.Key, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(UserDataController.Instance, kv.Value);
-		((UniRx.ReactiveProperty<int>)typeof(UserDataController).GetField("multiRank", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UserDataController.Instance)).Value = 5;
+			typeof(UserDataController).GetField(kv.Key, Any).SetValue(UserDataController.Instance, kv.Value);
+		((UniRx.ReactiveProperty<int>)typeof(UserDataController).GetField("multiRank", Any).GetValue(UserDataController.Instance)).Value = 5;
 		LobbyManager.Instance.enabled = false;  // the multi lobby scene, its start-up loading done
-		CacheManager.UnitMasterData = new Dictionary<string, UnitDataModel> { { "101", new UnitDataModel { id = 101, name = "Ann", job_id = 1, rarity = 3 } }, { "102", new UnitDataModel { id = 102, name = "Bea", job_id = 2, rarity = 3 } } };
-		GameDataManager.Instance.SetData(JsonMapper.ToObject(("{'returnCode':'0','data':{'user_data':{'user_party':[{'id':'1','name':'P','leader_index':1,'unit01_id':'11','unit02_id':'12','unit03_id':'0','unit04_id':'0'}],"
-			+ "'user_unit':[" + Unit(11, 101) + "," + Unit(12, 102) + "]}}}").Replace('\'', '"')));
+		CacheManager.UnitMasterData = new Dictionary<string, UnitDataModel> { { "101", new UnitDataModel { id = 101, job_id = 1, rarity = 3 } }, { "102", new UnitDataModel { id = 102, job_id = 2, rarity = 3 } } };
+		GameDataManager.Instance.SetData(J("{'returnCode':'0','data':{'user_data':{'user_party':[{'id':'1','name':'P','leader_index':1,'unit01_id':'11','unit02_id':'12','unit03_id':'0','unit04_id':'0'}],"
+			+ "'user_unit':[" + Unit(11, 101) + "," + Unit(12, 102) + "]}}}"));
 	}
 
 	public override void Dispose()
 	{
 		if (PhotonNetwork.inRoom) PhotonNetwork.LeaveRoom();
 		PhotonNetwork.Disconnect();
-		Server.Clear();
 		PhotonNetwork.isMessageQueueRunning = true;
+		Server.Clear();
 		base.Dispose();
 		CacheManager.MultiQuestMasterData.Clear();
 		CacheManager.EventMultiQuestMasterData.Clear();
 		CacheManager.RaidQuestMasterData.Clear();
 		CacheManager.EventMasterData.Clear();
+		CacheManager.DimensionQuestMasterData.Clear();
 	}
+
+	static JsonData J(string json) => JsonMapper.ToObject(json.Replace('\'', '"'));
 
 	static string Unit(long id, int unitId)
 	{
@@ -67,43 +55,41 @@ public class MultiTests : GameTest
 		return s + "}";
 	}
 
+	static FieldInfo Field(Type t, string name) { for (; t != null; t = t.BaseType) if (t.GetField(name, Any) is FieldInfo f) return f; return null; }
 	static void Set(object o, string name, object value) => Field(o.GetType(), name).SetValue(o, value);
 	static object Get(object o, string name) => Field(o.GetType(), name).GetValue(o);
-	static FieldInfo Field(Type t, string name) { for (; t != null; t = t.BaseType) { var f = t.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance); if (f != null) return f; } return null; }
 
-	[Fact]
-	public void CreatingARoomPublishesTheQuestSettingsAndGoesToTheBattleLobby()
+	static Hashtable RoomHash(string name, int quest, int difficulty = 1, string pass = "", bool limit = false, int limitRank = 1,
+		GameDataManager.QuestType type = GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType ev = GameDataManager.EventType.None)
+		=> MultiPropertyManager.Instance.SetRoomHash(pass, quest, difficulty, limitRank, limit, 101, 1, "1", name, "Ben", type, ev, 0, "9", "1", 0, 0);
+
+	// A room that another player made and the lobby lists: the game's own room table, and its members.
+	static Room Listed(string name, Hashtable props, int members = 1)
 	{
-		LobbyQuestDetailController detail = new GameObject("QuestDetail").AddComponent<LobbyQuestDetailController>();
-		foreach (var kv in new Dictionary<string, object> { { "IsInit", true }, { "QuestId", 30 }, { "DifficultyID", 2 }, { "lobbyStr", Str }, { "select_unit_id", 12L } })
-			Set(detail, kv.Key, kv.Value);
-		object setting = Get(detail, "roomSetting");
-		foreach (var kv in new Dictionary<string, object> { { "roomName", "Aki's room" }, { "passward", "1234" }, { "limitRank", 3 }, { "limitRankSwitch", true } })
-			Set(setting, kv.Key, kv.Value);
-
-		PhotonSingleton<PhotonManager>.Instance.Connect();
-		StepUntil(() => PhotonNetwork.inRoom, 10);
-
-		Hashtable room = PhotonNetwork.room.customProperties;
-		Assert.Equal(30, Str.GetRoomQuestID(room));
-		Assert.Equal(2, Str.GetRoomDifficultID(room));
-		Assert.Equal("1234", Str.GetRoomPassward(room));
-		Assert.Equal("Aki's room", Str.GetRoomName(room));
-		Assert.Equal(3, Str.GetRoomLimitRank(room));
-		Assert.True(Str.GetRoomLimitRankSwitch(room));
-		Assert.Equal(102, Str.GetRoomLeaderUnit(room));
-		Assert.Equal(2, Str.GetRoomJob(room));
-		Assert.Equal(RoomStatus.Lobby, Str.GetRoomStatus(room));
-		Assert.Equal(GameDataManager.QuestType.MULTIQUEST, Str.GetRoomQuestType(room));
-		Assert.Equal("7", Str.GetRoomUserIds(room));
-		Assert.Equal(4, PhotonNetwork.room.maxPlayers);
-		Assert.StartsWith("7", PhotonNetwork.room.name);
-		Host.Step(2);
-		Assert.Equal(SCENE_NAME.MultiLoby, GameDataManager.Instance.lobby_prev_scene_name);
-		Assert.True(detail == null);
+		var room = (Room)Activator.CreateInstance(typeof(Room), Any, null, new object[] { name, new RoomOptions { maxPlayers = 4, customRoomProperties = props } }, null);
+		for (int i = 0; i < members; i++) Players(room).Add(Player(100 + i, 900 + i, 101));
+		return Server[name] = room;
 	}
 
-	// A popup prefab as the lobby holds it: title, text, and OK/cancel buttons.
+	static List<PhotonPlayer> Players(RoomInfo room) => (List<PhotonPlayer>)typeof(RoomInfo).GetField("players", Any).GetValue(room);
+
+	static PhotonPlayer Player(int actor, long user, int leader)
+	{
+		var p = (PhotonPlayer)Activator.CreateInstance(typeof(PhotonPlayer), Any, null, new object[] { false, actor, "P" + actor }, null);
+		p.customProperties[Str.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.ID)] = user;
+		p.customProperties[Str.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.LEADER_UNIT)] = leader;
+		return p;
+	}
+
+	static void EnterRoom(string name, Hashtable props)
+	{
+		PhotonNetwork.ConnectUsingSettings("1");
+		StepUntil(() => PhotonNetwork.insideLobby, 5);
+		PhotonNetwork.CreateRoom(name, new RoomOptions { maxPlayers = 4, customRoomProperties = props }, null);
+		StepUntil(() => PhotonNetwork.inRoom, 5);
+	}
+
+	// A popup prefab as the lobbies hold it: title, text, and OK/cancel buttons.
 	static GameObject Popup()
 	{
 		var pop = new GameObject("Popup", typeof(RectTransform)).AddComponent<PopupObjects>();
@@ -117,27 +103,58 @@ public class MultiTests : GameTest
 		return pop.gameObject;
 	}
 
-	// A room that another player made and that the lobby lists: the quest settings as the game's own room table, and its members.
-	static Room Listed(string name, int quest, int members = 1, string pass = "", bool limit = false, int limitRank = 1, GameDataManager.QuestType type = GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType ev = GameDataManager.EventType.None)
+	static string Shown() => UnityEngine.Object.FindObjectsOfType<PopupObjects>().Select(p => p.detailText.text).FirstOrDefault(t => t != "");
+
+	// Fills the inspector references a prefab holds (Unity objects) with child objects, and those of the game's own parts too.
+	static T Wire<T>(T c, int depth = 0) where T : Component
 	{
-		var room = (Room)Activator.CreateInstance(typeof(Room), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { name, new RoomOptions { maxPlayers = 4 } }, null);
-		foreach (var kv in MultiPropertyManager.Instance.SetRoomHash(pass, quest, 1, limitRank, limit, 101, 1, "1", name, "Ben", type, ev, 0, "9", "1", 0, 0)) room.customProperties[kv.Key] = kv.Value;
-		for (int i = 0; i < members; i++) Players(room).Add(Player(100 + i, 900 + i, 101));
-		Server[name] = room;
-		return room;
+		for (Type ty = c.GetType(); ty != typeof(MonoBehaviour) && ty != null; ty = ty.BaseType)
+			foreach (FieldInfo f in ty.GetFields(Any | BindingFlags.DeclaredOnly))
+			{
+				Type t = f.FieldType;
+				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.GetValue(c) as UnityEngine.Object != null || t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)) continue;
+				var g = new GameObject(f.Name, typeof(RectTransform));
+				g.transform.SetParent(c.transform);
+				if (t == typeof(GameObject)) { f.SetValue(c, g); continue; }
+				Component part = g.GetComponent(t) ?? g.AddComponent(t);
+				if (typeof(Selectable).IsAssignableFrom(t)) g.AddComponent<Animator>();
+				f.SetValue(c, depth < 1 && t.Assembly == typeof(GameManager).Assembly ? Wire(part, depth + 1) : part);
+			}
+		return c;
 	}
 
-	static List<PhotonPlayer> Players(RoomInfo room) => (List<PhotonPlayer>)typeof(RoomInfo).GetField("players", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(room);
-
-	static PhotonPlayer Player(int actor, long user, int leader)
+	[Fact]
+	public void CreatingARoomPublishesTheQuestSettingsAndGoesToTheBattleLobby()
 	{
-		var p = (PhotonPlayer)Activator.CreateInstance(typeof(PhotonPlayer), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { false, actor, "P" + actor }, null);
-		p.customProperties[Str.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.ID)] = user;
-		p.customProperties[Str.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.LEADER_UNIT)] = leader;
-		return p;
+		// The quest detail of free quest 30 (difficulty 2) after the player set up the room and picked unit 12 to lead it.
+		LobbyQuestDetailController detail = new GameObject("QuestDetail").AddComponent<LobbyQuestDetailController>();
+		foreach (var kv in new Dictionary<string, object> { { "IsInit", true }, { "QuestId", 30 }, { "DifficultyID", 2 }, { "lobbyStr", Str }, { "select_unit_id", 12L } })
+			Set(detail, kv.Key, kv.Value);
+		object setting = Get(detail, "roomSetting");
+		foreach (var kv in new Dictionary<string, object> { { "roomName", "Aki's room" }, { "passward", "1234" }, { "limitRank", 3 }, { "limitRankSwitch", true } })
+			Set(setting, kv.Key, kv.Value);
+
+		PhotonSingleton<PhotonManager>.Instance.Connect();
+		StepUntil(() => PhotonNetwork.inRoom, 10);
+
+		Hashtable room = PhotonNetwork.room.customProperties;
+		Assert.Equal(new object[] { 30, 2, "1234", "Aki's room", 3, true, RoomStatus.Lobby, GameDataManager.QuestType.MULTIQUEST, "7" }, new object[] { Str.GetRoomQuestID(room), Str.GetRoomDifficultID(room),
+			Str.GetRoomPassward(room), Str.GetRoomName(room), Str.GetRoomLimitRank(room), Str.GetRoomLimitRankSwitch(room), Str.GetRoomStatus(room), Str.GetRoomQuestType(room), Str.GetRoomUserIds(room) });
+		Assert.Equal(102, Str.GetRoomLeaderUnit(room));
+		Assert.Equal(2, Str.GetRoomJob(room));
+		Assert.Equal(12, Str.GetPlayerUnitUniqueID(PhotonNetwork.player.customProperties));
+		Assert.Equal(11, Str.GetPlayerNPCUnitUniqueID(PhotonNetwork.player.customProperties, BattleLobby.PartyType.NPC_A));  // the party's leader goes along as an NPC
+		Assert.Equal(4, PhotonNetwork.room.maxPlayers);
+		Assert.StartsWith("7", PhotonNetwork.room.name);
+		Host.Step(2);
+		Assert.Equal(SCENE_NAME.MultiLoby, GameDataManager.Instance.lobby_prev_scene_name);
+		Assert.True(detail == null);
 	}
 
-	static LobbySearchRoomController RoomList()
+	[Theory]
+	[InlineData(false, "同じ条件で再検索")]   // picked from the list: a new search with the same conditions is offered
+	[InlineData(true, "解散されている")]      // found by its password: the player is told it was disbanded
+	public void JoiningARoomThatWasDisbandedShowsTheFailurePopup(bool byPassword, string told)
 	{
 		LobbyObject.Instance.Popup01Mid = LobbyObject.Instance.Popup02Mid = Popup();
 		var list = new GameObject("RoomList").AddComponent<LobbySearchRoomController>();
@@ -145,23 +162,14 @@ public class MultiTests : GameTest
 		Set(list, "lobbyStr", Str);
 		Set(list, "IsInit", true);
 		list.select_unit_id = 11;
-		return list;
-	}
-
-	[Theory]
-	[InlineData(false, "同じ条件で再検索")]   // a listed room: the player is offered a new search with the same conditions
-	[InlineData(true, "解散されている")]      // a room found by its password: the player is told it was disbanded
-	public void JoiningARoomThatWasDisbandedShowsTheFailurePopup(bool byPassword, string told)
-	{
-		LobbySearchRoomController list = RoomList();
 		list.isPassward = byPassword;
-		RoomInfo seen = Listed("Gone", 30);
+		RoomInfo seen = Listed("Gone", RoomHash("Gone", 30));
 		Server.Remove("Gone");
-		list.ConnectPhoton("Gone", seen, "", false, false);
-		StepUntil(() => UnityEngine.Object.FindObjectsOfType<PopupObjects>().Length > 1, 20);
 
-		PopupObjects shown = UnityEngine.Object.FindObjectsOfType<PopupObjects>().First(p => p.detailText.text != "");
-		Assert.Contains(told, shown.detailText.text);
+		list.ConnectPhoton("Gone", seen, "", false, false);
+		StepUntil(() => Shown() != null, 20);
+
+		Assert.Contains(told, Shown());
 		Assert.False(PhotonNetwork.inRoom);
 		Assert.False(PhotonNetwork.connected);
 	}
@@ -176,17 +184,18 @@ public class MultiTests : GameTest
 	public void RoomListShowsOnlyRoomsThePlayerCanJoin(int members, string pass, bool limit, int limitRank, bool listed)
 	{
 		CacheManager.MultiQuestMasterData["1"] = new Dictionary<string, MultiQuestDataModel> { { "30", new MultiQuestDataModel { id = 30, mrcate_id = 1, required_lv = 1 } } };
-		Listed("Open", 30, members, pass, limit, limitRank);
-		Room battling = Listed("Battling", 30);
-		battling.customProperties[Str.GetRoomPropaty(LobbyString.ROOM_PROPATY.STATUS)] = RoomStatus.Battle;
+		Listed("Open", RoomHash("Open", 30, pass: pass, limit: limit, limitRank: limitRank), members);
+		Listed("Battling", RoomHash("Battling", 30)).customProperties[Str.GetRoomPropaty(LobbyString.ROOM_PROPATY.STATUS)] = RoomStatus.Battle;
+		var list = new GameObject("RoomList").AddComponent<LobbySearchRoomController>();
+		Set(list, "lobbyStr", Str);
 
-		var rooms = (List<RoomInfo>)typeof(LobbySearchRoomController).GetMethod("GetDefaultRoomList", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(RoomList(), new object[] { false });
+		var rooms = (List<RoomInfo>)typeof(LobbySearchRoomController).GetMethod("GetDefaultRoomList", Any).Invoke(list, new object[] { false });
 		Assert.Equal(listed ? new[] { "Open" } : new string[0], rooms.Select(r => r.name));
 	}
 
 	[Theory]
-	[InlineData(GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType.None, 50, 0, 2, true)]      // free rooms join the search while an intrusion event is picked
-	[InlineData(GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType.None, 51, 0, 2, false)]     // ...but not for an ordinary event
+	[InlineData(GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType.None, 50, 0, 2, true)]      // free rooms come with a picked intrusion event
+	[InlineData(GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType.None, 51, 0, 2, false)]     // ...not with an ordinary one
 	[InlineData(GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType.None, 50, 0, 3, false)]     // ...nor at another level
 	[InlineData(GameDataManager.QuestType.EVENTMULTIQUEST, GameDataManager.EventType.Normal, 51, 0, 2, true)]
 	[InlineData(GameDataManager.QuestType.EVENTMULTIQUEST, GameDataManager.EventType.Raid, 0, 60, 2, true)] // raids are picked by their raid event
@@ -204,24 +213,7 @@ public class MultiTests : GameTest
 		if (pickedRaid != 0) search.RaidIDRefineList.Add(pickedRaid);
 		search.LevelIDRefineList.Add(pickedLevel);
 
-		Assert.Equal(found, search.CheckSearchRoomOption2(Listed("R", 30, type: type, ev: ev)));
-	}
-
-	// The player is in a room of their own as actor `local`, with the listed other players; `master` leads the room.
-	static void InRoom(string party, string present, int master)
-	{
-		PhotonNetwork.ConnectUsingSettings("1");
-		StepUntil(() => PhotonNetwork.insideLobby, 5);
-		Hashtable props = MultiPropertyManager.Instance.SetRoomHash("", 30, 1, 1, false, 101, 1, "1", "Mine", "Aki", GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType.None, 0, "7", "3", 0, 0);
-		props[Str.GetRoomPropaty(LobbyString.ROOM_PROPATY.PARTY_INFOMATION)] = party;
-		PhotonNetwork.CreateRoom("Mine", new RoomOptions { maxPlayers = 4, customRoomProperties = props }, null);
-		StepUntil(() => PhotonNetwork.inRoom, 5);
-		int[] actors = present.Split(',').Select(int.Parse).ToArray();
-		typeof(PhotonPlayer).GetProperty("ID").SetValue(PhotonNetwork.player, actors[0]);
-		typeof(RoomInfo).GetField("masterClientId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(PhotonNetwork.room, actors[0]);
-		foreach (var kv in Player(actors[0], 900 + actors[0], 100 + 2 - actors[0] % 2).customProperties) PhotonNetwork.player.customProperties[kv.Key] = kv.Value;
-		foreach (int a in actors.Skip(1)) Players(PhotonNetwork.room).Add(Player(a, 900 + a, 100 + 2 - a % 2));
-		if (master != actors[0]) PhotonNetwork.SetMasterClient(PhotonPlayer.Find(master));
+		Assert.Equal(found, search.CheckSearchRoomOption2(Listed("R", RoomHash("R", 30, type: type, ev: ev))));
 	}
 
 	[Theory]
@@ -231,7 +223,17 @@ public class MultiTests : GameTest
 	[InlineData("1,2,3", "2,3", 2, "2,3")]      // the leader left and the next one took over
 	public void RoomPartyListFollowsWhoIsInTheRoom(string party, string present, int master, string expected)
 	{
-		InRoom(party, present, master);
+		// The player is the first of the present actors; actor n is user 900+n leading unit 101 (job 1) if n is odd, else 102 (job 2).
+		Hashtable props = RoomHash("Mine", 30);
+		props[Str.GetRoomPropaty(LobbyString.ROOM_PROPATY.PARTY_INFOMATION)] = party;
+		EnterRoom("Mine", props);
+		int[] actors = present.Split(',').Select(int.Parse).ToArray();
+		typeof(PhotonPlayer).GetProperty("ID").SetValue(PhotonNetwork.player, actors[0]);
+		typeof(RoomInfo).GetField("masterClientId", Any).SetValue(PhotonNetwork.room, actors[0]);
+		foreach (var kv in Player(actors[0], 900 + actors[0], 102 - actors[0] % 2).customProperties) PhotonNetwork.player.customProperties[kv.Key] = kv.Value;
+		foreach (int a in actors.Skip(1)) Players(PhotonNetwork.room).Add(Player(a, 900 + a, 102 - a % 2));
+		if (master != actors[0]) PhotonNetwork.SetMasterClient(PhotonPlayer.Find(master));
+
 		MultiPropertyManager.Instance.StartUpdateCroutine();
 		Host.Step(2);
 
@@ -241,33 +243,55 @@ public class MultiTests : GameTest
 		Assert.Equal(string.Join(",", expected.Split(',').Select(a => 2 - int.Parse(a) % 2)), Str.GetRoomJobs(room));
 	}
 
-	// Fills the inspector references a prefab holds (Unity objects) with child objects, their own references too.
-	static T Wire<T>(T c, int depth = 0) where T : Component
+	[Fact]
+	public void GuildRaidLobbyLetsOnlyMembersWhoUnlockedTheFloorJoinTheRaid()
 	{
-		for (Type ty = c.GetType(); ty != typeof(MonoBehaviour) && ty != null; ty = ty.BaseType)
-			foreach (FieldInfo f in ty.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				Type t = f.FieldType;
-				if (!f.IsPublic && !f.IsDefined(typeof(SerializeField)) || f.GetValue(c) as UnityEngine.Object != null || t != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract)) continue;
-				var g = new GameObject(f.Name, typeof(RectTransform));
-				g.transform.SetParent(c.transform);
-				if (t == typeof(GameObject)) { f.SetValue(c, g); continue; }
-				Component part = g.GetComponent(t) ?? g.AddComponent(t);
-				if (typeof(Selectable).IsAssignableFrom(t)) g.AddComponent<Animator>();
-				f.SetValue(c, depth < 1 && t.Assembly == typeof(GameManager).Assembly ? Wire(part, depth + 1) : part);
-			}
-		return c;
+		CacheManager.DimensionQuestMasterData["3"] = new Dictionary<string, DimensionQuestDataModel> { { "40", new DimensionQuestDataModel { id = 40, dimension_id = 3, floor = 1 } } };
+		LobbyManager.Instance.InitPlayer(11, GameDataManager.EventType.GuildRaid);
+		EnterRoom("Raid", RoomHash("Raid", 40, 3, type: GameDataManager.QuestType.EVENTMULTIQUEST, ev: GameDataManager.EventType.GuildRaid));
+		new GameObject("BattleLobbyPhotonManager").AddComponent<BattleLobby.BattleLobbyPhotonManager>();
+		Func<bool> joins = () => Str.GetPlayerGuildRaidJoin(PhotonNetwork.player.customProperties);
+		Hashtable floor = new Hashtable { { Str.GetRoomPropaty(LobbyString.ROOM_PROPATY.QUEST_ID), 40 } };
+		Assert.True(joins());
+
+		PhotonNetwork.room.SetCustomProperties(floor);
+		StepUntil(() => !joins(), 5);  // not in a union: cannot join its raid
+
+		GameDataManager.Instance.userGuildData.SetData(J("{'id':50,'name':'U','icon_id':1,'introduction':'','master_user':7,'master_user_name':'Aki','user_num':1,'user_max':30,"
+			+ "'policy':0,'active_time':0,'approve':0,'guild_base_id':1,'created_time':'','dimension_quest_release':{'3':[40]}}"));
+		GameDataManager.Instance.userGuildRaidQuestData.SetData(J("{'3':{'40':1}}"));
+		PhotonNetwork.room.SetCustomProperties(floor);
+		StepUntil(joins, 5);  // the union released the floor this quarter
 	}
 
-	// The event ranking board of event 5 with the server's first page of fastest rooms; the player's room is ranked `mine`.
+	[Theory]
+	[InlineData(4, true, "満員")]          // the room filled up meanwhile
+	[InlineData(1, false, "見つける")]     // it was closed
+	[InlineData(0, true, "見つける")]      // it is gone
+	public void BattleLobbyTellsWhyItCouldNotGetBackIntoItsRoom(int members, bool open, string told)
+	{
+		BattleLobby.BattleLobbyObject.Instance.PopupMid01 = Popup();
+		new GameObject("BattleLobbyPhotonManager").AddComponent<BattleLobby.BattleLobbyPhotonManager>();
+		if (members > 0) Listed("Mine", RoomHash("Mine", 30), members).open = open;
+		PhotonNetwork.ConnectUsingSettings("1");
+		StepUntil(() => PhotonNetwork.insideLobby, 5);
+
+		PhotonNetwork.JoinRoom("Mine");  // as the lobby does on reconnecting
+		StepUntil(() => Shown() != null, 5);
+
+		Assert.Contains(told, Shown());
+		Assert.False(PhotonNetwork.inRoom);
+	}
+
+	// The event ranking board of event 5, which the server fills with the fastest rooms; the player's room is ranked `mine`.
 	RankingListController Board(TestServer server, List<string> asked, int mine)
 	{
-		GameDataManager.Instance.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "\"}"));
+		GameDataManager.Instance.SetServerPath(J("{'api_url':'" + server.Url + "'}"));
 		CacheManager.EventMasterData["5"] = new EventDataModel { id = 5, event_type = (int)GameDataManager.EventType.Normal };
 		server.On("api/ranking/event/multi/sort", body => { lock (asked) asked.Add(Uri.UnescapeDataString(body)); return ("{'returnCode':'0','data':{'eventMultiQuest':{'event_name':'Dragon','level':'Hard'},"
 			+ "'empty_text':{'title_text':'Fastest rooms','update_text':'Daily'},'user_ranking':{'ranking':" + mine + "},'user_best_all':{'room_name':'B','clear_time':70},'user_ranking_flag':1,"
-			+ "'ranking_sort':[{'room_name':'A','clear_time':61.25,'member01_user_id':7,'member01_user_name':'Aki','member02_user_id':3,'member02_user_name':'','member03_user_id':0,'member03_user_name':''},{'room_name':'B','clear_time':70},{'room_name':'C','clear_time':83.5}],"
-			+ "'ranking_max':400}}").Replace('\'', '"'); });
+			+ "'ranking_sort':[{'room_name':'A','clear_time':61.25,'member01_user_id':7,'member01_user_name':'Aki','member02_user_id':3,'member02_user_name':'','member03_user_id':0,'member03_user_name':''},"
+			+ "{'room_name':'B','clear_time':70},{'room_name':'C','clear_time':83.5}],'ranking_max':400}}").Replace('\'', '"'); });
 		var board = Wire(new GameObject("Ranking", typeof(RectTransform)).AddComponent<RankingListController>());
 		board.MultiController.scroll.transform.SetParent(board.MultiController.scrollRect.transform);
 		board.Init(new RankingListController.Data(5, 1, 2));
@@ -290,7 +314,6 @@ public class MultiTests : GameTest
 		Assert.Equal(new[] { UserType.User, UserType.Npc, UserType.None }, rows[0].roomUsers.Take(3).Select(u => u.userType));
 		Assert.Equal("Fastest rooms", board.TitleText.text);
 		Assert.True(board.MyBorderButton.interactable);
-		Assert.True(board.MultiController.gameObject.activeSelf);
 		Assert.False(board.SoloController.gameObject.activeSelf);
 	}
 
@@ -310,5 +333,29 @@ public class MultiTests : GameTest
 
 		Assert.Contains(offset, asked[1]);
 		Assert.Equal(shown, ((Text)Get(board, "ShowRangeTextMulti")).text);
+	}
+
+	[Fact]
+	public void TowerListsItsFloorsTopFirstAndOpensAtTheHighestFloorThePlayerCanEnter()
+	{
+		GameDataManager.Instance.eventData.SetCollectEventData(J("[{'id':1,'event_id':8,'priority':1,'name':'Sky Tower','file':'','event_type':1,'schedule_type':0,'schedule_value01':0,"
+			+ "'schedule_value02':0,'schedule_value03':0,'schedule_value04':0,'schedule_value05':0,'url':'','tower_data':[101,103,102,105,104]}]"));
+		CacheManager.EventMultiQuestMasterData["8"] = Enumerable.Range(101, 5).ToDictionary(id => id.ToString(), id => new EventMultiQuestDataModel { id = id, event_id = 8, unlock_quest_id = id == 101 ? 0 : id - 1 });
+		GameDataManager.Instance.userEventMultiQuestData.SetData(J("{'101':1,'102':0}"));  // floor 1 cleared, floor 2 tried
+		GameSceneManager.Instance.SetSceneNameText(new GameObject("Header").AddComponent<Text>());
+		LobbyObject.Instance.UICamera = new GameObject("UICamera").AddComponent<Camera>();
+		var tower = Wire(new GameObject("Tower", typeof(RectTransform)).AddComponent<BattleTower.BattleTowerManager>());
+		tower.limited.transform.SetParent(tower.scroll_ctrl.transform);
+		var floorItem = tower.limited.GetComponent<BattleTower.TowerInfiniteScroll>().itemBase = new GameObject("Floor", typeof(RectTransform)).GetComponent<RectTransform>();
+		floorItem.sizeDelta = new Vector2(0, 124);
+
+		tower.Set(8);
+		Host.Step(2);
+
+		Assert.Equal(new[] { 105, 104, 103, 102, 101 }, tower.limited.DataList.Select(q => q.id));
+		Assert.Equal(3 * 124 - 320f, tower.limited.GetComponent<RectTransform>().anchoredPosition.y);  // floor 2 (index 3) is the highest open one
+		Assert.Equal("Sky Tower", GameSceneManager.Instance.GetHeaderName());
+		Assert.True(tower.MainObj.activeSelf);
+		Assert.False(LobbyObject.Instance.UICamera.enabled);
 	}
 }

@@ -23,12 +23,15 @@ public class Shop2Tests : GameTest
 		GameManager gm = Program.BuildScene();
 		StepUntil(() => gm.IsStarted, 10);
 		Singleton<GameUIManager>.Instance.IconMaterial = new Material((Shader)null);
+		Singleton<GameUIManager>.Instance.ctrlLoading.loadPrefabs = Enumerable.Range(0, 8).Select(i => Resources.Load("AssetLoading")).ToArray();
 		Singleton<GameDataManager>.Instance.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "\"}"));
 	}
 
 	public override void Dispose()
 	{
 		server.Dispose();
+		foreach (IDictionary d in new IDictionary[] { CacheManager.WeaponMasterData, CacheManager.WeaponRarityMasterData, CacheManager.WeapnLightLvMasterData, CacheManager.UnitMasterData, CacheManager.AccessoryMasterData, CacheManager.AccessoryUpgradeMasterData })
+			d.Clear();
 		Application.logMessageReceived -= Log;
 		base.Dispose();
 	}
@@ -129,7 +132,7 @@ public class Shop2Tests : GameTest
 	[Fact]
 	public void VipShop_StandardBoxPurchaseEndsUnpaidAndGrantsNothing()
 	{
-		On("api/purchase/list", "{\"purchaseItems\":[" + Charge(41, 1) + "," + Charge(42, 2) + "],\"smiles_exchange_id\":5,\"standard_lucky_box_Id\":6,\"deluxe_lucky_box_Id\":7}");
+		On("api/purchase/list", "{\"purchaseItems\":[" + Charge(41, 1) + "," + Charge(42, 2) + "],\"smiles_exchange_id\":5,\"standard_lucky_box_Id\":6,\"deluxe_lucky_box_Id\":7,\"user_data\":{\"user_vip\":{}}}");
 		On("api/purchase/check", "{}");
 		On("api/purchase/status/set", "{\"trunsaction_id\":\"T9\"}");
 		On("api/purchase/buy", "{\"vip_assets\":[]}");
@@ -171,6 +174,7 @@ public class Shop2Tests : GameTest
 		On("api/shop/tears/list", "{\"exchangeItems\":[{\"id\":31,\"price\":30,\"purchase_limit\":10,\"limit_reset\":1,\"item1_type\":5,\"item1_id\":1,\"item1_value\":5,"
 			+ string.Join(",", Enumerable.Range(2, 4).Select(i => "\"item" + i + "_type\":0,\"item" + i + "_id\":0,\"item" + i + "_value\":0")) + ",\"remaining\":4}]}");
 		On("api/shop/exchange", "{\"message\":\"done\"}");
+		new GameObject("Gacha").AddComponent<GachaConnectController>();
 		ExchangeItemBase row = Prefab<ExchangeItemBase>();
 		GachaExchangeNum01Popup count = Prefab<GachaExchangeNum01Popup>();
 		Set(count, "lastCheckPopupPre", Prefab<GachaExchangeNum02Popup>().gameObject);
@@ -205,5 +209,151 @@ public class Shop2Tests : GameTest
 		((Button)Get(popup, button)).onClick.Invoke();
 
 		Assert.Equal(shown, string.Concat(new[] { "hundredNumText", "tenNumText", "oneNumText" }.Select(f => ((Text)Get(popup, f)).text)));
+	}
+
+	// --- weapons ---
+
+	// A server answer's user data reaching the game as any API answer does.
+	static void Answer(string userData) => Singleton<GameDataManager>.Instance.SetData(JsonMapper.ToObject("{\"returnCode\":\"0\",\"data\":{\"user_data\":{" + userData + "}}}"));
+
+	static string Unit(long id, long main) => "{\"id\":" + id + ",\"unit_id\":101,\"level\":1,\"break_limit\":0,\"exp\":0,\"created_time\":\"\",\"updated_time\":\"\",\"accessory01_id\":0,\"accessory02_id\":0,"
+		+ "\"weapon_main_id\":0,\"weapon_sub_id\":0,\"weapon_main_ids\":[" + main + "],\"awakening\":0,\"exp_light_lv\":0,\"skin_id\":0" + string.Concat(Enumerable.Range(1, 7).Select(i => ",\"select_command0" + i + "\":0,\"command0" + i + "\":\"0\"")) + "}";
+
+	// Weapons as "id:weapon_id:level:awakening"; masters 1001 (hp 50, atk 10) and 1002 (hp 20, atk 30, magician) of rarity 3, 1003 of rarity 2, 1004 an event weapon of rarity 3.
+	static void Weapons(params string[] weapons)
+	{
+		foreach (WeaponDataModel m in new[] { new WeaponDataModel { id = 1001, rarity = 3, name = "A", hp = 50, atk = 10, atk_grow = 1 }, new WeaponDataModel { id = 1002, rarity = 3, name = "B", hp = 20, atk = 30, job = (int)WeaponJob.Magician },
+			new WeaponDataModel { id = 1003, rarity = 2, name = "C" }, new WeaponDataModel { id = 1004, rarity = 3, name = "D", event_ = 1 } })
+			CacheManager.WeaponMasterData[m.id.ToString()] = m;
+		foreach (int r in new[] { 2, 3 })
+		{
+			CacheManager.WeaponRarityMasterData[r.ToString()] = new WeaponRarityDataModel { id = r, rarity = r, name = "R" + r, maxlv = 10 * r, next_exp = 100, material_exp = 50 * r, sale_soul = 5 };
+			CacheManager.WeapnLightLvMasterData[r.ToString()] = Enumerable.Range(0, 5).ToDictionary(a => a.ToString(), a => Enumerable.Range(1, 30).ToDictionary(l => l.ToString(),
+				l => new Dictionary<string, WeapnLightLvDataModel> { { "0", new WeapnLightLvDataModel { light_lv = l + a } }, { "1", new WeapnLightLvDataModel { light_lv = l } } }));
+		}
+		CacheManager.UnitMasterData["101"] = new UnitDataModel { id = 101, name = "Ann", job_id = 1, rarity = 3 };
+		Answer("\"user_weapon\":[" + string.Join(",", weapons.Select(w => w.Split(':')).Select(w =>
+			"{\"id\":" + w[0] + ",\"user_id\":1,\"weapon_id\":" + w[1] + ",\"level\":" + w[2] + ",\"exp\":0,\"favorite\":0,\"awakening\":" + w[3] + "}")) + "]");
+	}
+
+	static UserWeaponData Weapon(long id) => Singleton<GameDataManager>.Instance.userWeaponData.GetData(id);
+
+	// The weapon detail panel prefab, with its icon, the outline on its light level text and its stat arrows hidden.
+	static GameObject DetailPanel()
+	{
+		WeaponDetailController d = Prefab<WeaponDetailController>();
+		d.weaponIconController = Wire(new GameObject("Icon", typeof(RectTransform)).AddComponent<WeaponIconController>());
+		d.weaponIconController.transform.SetParent(d.transform);
+		d.LightLvText.gameObject.AddComponent<Outline>();
+		foreach (GameObject arrow in new[] { d.HpUpObj, d.HpDownObj, d.AtkUpObj, d.AtkDownObj, d.AgiUpObj, d.AgiDownObj }) arrow.SetActive(false);
+		return d.gameObject;
+	}
+
+	[Fact]
+	public void WeaponEquip_ComparesWithTheSlotThenSendsUnitWeaponAndSlot()
+	{
+		Weapons("21:1001:1:0", "22:1002:1:0");
+		Answer("\"user_unit\":[" + Unit(11, 21) + "]");
+		On("api/unit/weapon/equip", "{\"user_data\":{\"user_unit\":[" + Unit(11, 22) + "]}}");
+		WeaponChangeEquipController popup = Make<WeaponChangeEquipController>(p => p.DetailBase = DetailPanel());
+		bool equipped = false;
+
+		popup.Init(Singleton<GameDataManager>.Instance.userUnitData.GetData(11), EquipWeaponType.MAIN_WEAPON, Weapon(21), Weapon(22), null, () => equipped = true);
+		WeaponDetailController after = popup.AfterDetailBaseParent.GetComponentInChildren<WeaponDetailController>();
+		popup.OKBtn.onClick.Invoke();
+		Wait(() => equipped);
+
+		Assert.Equal(new[] { true, false, false, true }, new[] { after.HpDownObj, after.HpUpObj, after.AtkDownObj, after.AtkUpObj }.Select(o => o.activeSelf));
+		Assert.True(Sent("api/unit/weapon/equip", "user_unit_id=11") && Sent("api/unit/weapon/equip", "uwid=22") && Sent("api/unit/weapon/equip", "slot=1"));
+		Assert.Equal(22, Singleton<GameDataManager>.Instance.userUnitData.GetData(11).main_weapon_ids[0]);
+	}
+
+	WeaponStrengtheningController Strengthening(long baseId, params long[] materials)
+	{
+		WeaponStrengtheningController c = Make<WeaponStrengtheningController>();
+		c.select_weapon_data = Weapon(baseId);
+		foreach (long m in materials) c.StrengtheningList.Add(m, Weapon(m));
+		return c;
+	}
+
+	[Fact]
+	public void WeaponStrengthen_PreviewsTheGainThenSendsBaseAndMaterials()
+	{
+		Weapons("21:1001:1:0", "23:1001:2:0", "24:1002:1:0");
+		On("api/weapon/upgrade", "{\"user_data\":{\"user_weapon\":[{\"id\":21,\"user_id\":1,\"weapon_id\":1001,\"level\":5,\"exp\":50,\"favorite\":0,\"awakening\":1}]}}");
+		WeaponStrengtheningDetailController popup = Make<WeaponStrengtheningDetailController>(p =>
+		{
+			p.DetailBase = DetailPanel();
+			p.WeaponIcon = Prefab<WeaponIconController>().gameObject;
+		});
+
+		popup.Init(Weapon(21), Strengthening(21, 23, 24), null);
+		popup.OKBtn.onClick.Invoke();
+		Wait(() => Weapon(23) == null);
+
+		Assert.Equal("5", popup.after_weapon_detail.NowLvText.text);
+		Assert.True(popup.after_weapon_detail.NewAwakeObjs[0].activeSelf && popup.AlertObj.activeSelf);
+		Assert.True(Sent("api/weapon/upgrade", "base_uwid=21") && Sent("api/weapon/upgrade", "material_uwids[0]=23") && Sent("api/weapon/upgrade", "material_uwids[1]=24"));
+		Assert.Equal(new[] { 5, 1 }, new[] { Weapon(21).level, Weapon(21).awakening });
+	}
+
+	[Theory]
+	[InlineData("21:1001:1:0", "23:1001:2:0", 3, 1)]
+	[InlineData("21:1001:28:0", "24:1002:5:0", 2, 0)]
+	[InlineData("21:1001:1:1", "23:1001:1:2,25:1001:1:0", 3, 4)]
+	[InlineData("21:1003:1:0", "24:1002:1:0,25:1003:1:0", 2, 1)]
+	public void WeaponStrengthenGain_IsMaterialExpByLevelCappedAtMaxAndSameWeaponsAwaken(string baseWeapon, string materials, int levels, int awakenings)
+	{
+		Weapons(materials.Split(',').Append(baseWeapon).ToArray());
+		WeaponStrengtheningController c = Strengthening(21, materials.Split(',').Select(m => long.Parse(m.Split(':')[0])).ToArray());
+
+		Assert.Equal(new[] { levels, awakenings }, new[] { c.GetLevelUpValue(Weapon(21)), c.UpAwakeNum(Weapon(21)) });
+	}
+
+	WeaponRefineController Refine(Action<WeaponRefineController.Response> sorted) => Make<WeaponRefineController>(r =>
+	{
+		r.ClassObjects = new List<WeaponRefineController.JobObject>();
+		r.JobObjects = Enum.GetValues(typeof(WeaponJob)).Cast<WeaponJob>().Select(j => new WeaponRefineController.JobObject { JobType = j, Toggle = new GameObject(j.ToString()).AddComponent<Toggle>() }).ToList();
+		r.Set(new WeaponRefineController.Request(WeaponScene.Sell, WeaponSort.GetWeaponSortData(), new Dictionary<WeaponJob, bool>(), x => sorted(x)));
+	});
+
+	[Fact]
+	public void WeaponRefine_PutsHiddenJobsLastAndKeepsTheChoiceForTheScreen()
+	{
+		Weapons("21:1001:1:0", "22:1002:1:0", "23:1001:2:0");
+		WeaponRefineController.Response got = null;
+		WeaponRefineController refine = Refine(r => got = r);
+		refine.Init();
+
+		refine.JobObjects.Single(j => j.JobType == WeaponJob.Magician).Toggle.isOn = false;
+		refine.SortButton.onClick.Invoke();
+		StepUntil(() => got != null, 60);
+		WeaponRefineController again = Refine(null);
+		again.Init();
+
+		Assert.Equal("22*", string.Join(",", got.result.Select(r => r.uwData.id + (r.isLimit ? "*" : ""))).Split(',').Last());
+		Assert.Equal(new[] { WeaponJob.Magician }, again.JobObjects.Where(j => !j.Toggle.isOn).Select(j => j.JobType));
+	}
+
+	[Fact]
+	public void WeaponExchange_OffersSameRarityWeaponsAndSendsFiveForTheChosenOne()
+	{
+		Weapons("21:1001:1:0", "22:1002:1:0", "23:1001:2:0", "24:1001:3:0", "25:1001:4:0", "26:1003:1:0", "27:1004:1:0");
+		On("api/weapon/exchange", "{\"user_data\":{\"user_weapon\":[{\"id\":28,\"user_id\":1,\"weapon_id\":1002,\"level\":1,\"exp\":0,\"favorite\":0,\"awakening\":0}]}}");
+		List<WeaponSortData> offered = WeaponSort.GetExchangeWeaponDataList(CacheManager.WeaponMasterData["1002"]);
+		WeaponExchangeMaterialController materials = Make<WeaponExchangeMaterialController>();
+		foreach (long id in new long[] { 21, 22, 23, 24, 25 }) materials.AddSelect(Weapon(id));
+		WeaponExchangePopupController popup = Make<WeaponExchangePopupController>(p =>
+		{
+			p.DetailBase = DetailPanel();
+			p.WeaponIconObj = Prefab<WeaponIconController>().gameObject;
+		});
+
+		popup.Init(new SelectWeaponData { weaponID = 1002 }, materials);
+		popup.OKBtn.onClick.Invoke();
+		Wait(() => Weapon(28) != null);
+
+		Assert.Equal(new long[] { 21, 22, 23, 24, 25 }, offered.Select(w => w.userWeaponData.id).OrderBy(i => i));
+		Assert.True(Sent("api/weapon/exchange", "get_wid=1002") && Enumerable.Range(0, 5).All(i => Sent("api/weapon/exchange", "uwids[" + i + "]=" + (21 + i))));
 	}
 }

@@ -160,4 +160,96 @@ public class Social2ChatTests : GameTest
 		Assert.Equal("[\"send_friend_message\",\"5\",\"hello\"]", Sent("send_friend_message"));
 		Assert.Equal("", input.text);
 	}
+
+	[Fact]
+	public void CreatingAGroupSendsItsSettingsAndOpensItOnceTheServerListsIt()
+	{
+		GroupData opened = null;
+		chat.ctrlGroup.openGroupChatUI = g => opened = g;
+		chat.ctrlGroup.CreateNewGroup("Raiders", new List<string> { "5", "6" }, true, false, new List<int> { 2 }, "Weekly raids");
+		Assert.Equal("[\"create_group\",\"Raiders\",[\"5\",\"6\"],1,0,[2],\"Weekly raids\"]", Sent("create_group"));
+
+		server.Emit("group_created", "77");
+		server.Emit("group_list_received", "500", new { update = new[] { new { id = "77", name = "Raiders", role = "1" } } });
+		Wait(() => opened != null);
+		Assert.Equal(GROUP_ROLE.MANAGER, opened.role);
+		Assert.Equal("[\"get_group_member\",\"77\"]", Sent("get_group_member"));
+	}
+
+	[Theory]
+	[InlineData(CHAT_TYPE.FRIEND, "5", "[\"send_report\",1,\"5\",\"12\",\"3\",\"rude\"]")]
+	[InlineData(CHAT_TYPE.GROUP, "78", "[\"send_report\",2,\"78\",\"12\",\"3\",\"rude\"]")]
+	[InlineData(CHAT_TYPE.GUILD, "90", "[\"send_report\",3,\"90\",\"12\",\"3\",\"rude\"]")]
+	public void ReportingAMessageSendsItsRoomAndReasonAndConfirms(CHAT_TYPE room, string roomId, string expected)
+	{
+		// Aki (5) is a friend, a member of group 78 and of the player's guild 90.
+		var aki = new { id = "5", name = "Aki", online = "1", deleted = "0", role = "3" };
+		server.Emit("friend_list_received", "100", new { update = new[] { aki } });
+		server.Emit("group_member_received", new { id = "78", name = "Raiders", members = new[] { aki } });
+		server.Emit("guild_list_received", "600", new { update = new[] { new { id = "90", name = "Dawn", role = "3" } } });
+		server.Emit("guild_member_received", new { id = "90", name = "Dawn", members = new[] { aki } });
+		Wait(() => Db.MyGuild != null && Db.MyGuild.memberCount == 1);
+		Db.SetReportType(LitJson.JsonMapper.ToObject("{\"3\":\"Spam\"}"));
+
+		ReportPopupController report = Wired<ReportPopupController>();
+		Field(report, "userPre", Wired<FriendListBase>().gameObject);
+		report.Init(new MessageData { type = room, id = roomId, senderId = "5", num = "12", message = "..." });
+		Get<UnityEngine.UI.InputField>(report, "inputFieldText").text = "rude";
+		Get<UnityEngine.UI.Button>(report, "reportButton").onClick.Invoke();
+		Assert.Equal(expected, Sent("send_report"));
+	}
+
+	[Fact]
+	public void ServerConfirmationOfAReportShowsTheOkPopup()
+	{
+		// The chat screen's OK popup prefab: a title, a text under Content and a button root.
+		GameObject ok = new GameObject("OkPopup", typeof(RectTransform));
+		foreach (string path in new[] { "TitleText", "Content", "Content/Text", "BtnRoot" })
+		{
+			GameObject part = new GameObject(path.Split('/').Last(), typeof(RectTransform), path == "BtnRoot" ? typeof(UnityEngine.UI.Button) : typeof(UnityEngine.UI.Text));
+			part.transform.SetParent(path == "Content/Text" ? ok.transform.Find("Content") : ok.transform);
+		}
+		Wired<ChatUIObject>().OkPopup = ok;
+		server.Emit("report_sended");
+		Transform shown = null;
+		Wait(() => (shown = Singleton<GameUIManager>.Instance.Canvas.transform.Find("OkPopup(Clone)")) != null);
+		Assert.Equal("通報しました", shown.Find("Content/Text").GetComponent<UnityEngine.UI.Text>().text);
+	}
+
+	[Fact]
+	public void UserDetailRequestOpensTheProfileWithTheServersAnswer()
+	{
+		chat.ctrlUserDetail.GetUserDetail(5, PROFIEL_TYPE.NORMAL);
+		Assert.Equal("[\"get_user_detail\",5]", Sent("get_user_detail"));
+		server.Emit("receive_user_detail", new[] { new { id = "5", name = "Aki", multi_rank = "12" } });
+		for (int i = 0; i < 50; i++) { Host.Step(); Thread.Sleep(5); }
+		foreach (Transform t in Singleton<GameUIManager>.Instance.Canvas.GetComponentsInChildren<Transform>()) Console.WriteLine("CANVAS " + t.name);
+		Wait(() => Singleton<GameUIManager>.Instance.Canvas.transform.Find("UserProfilePopup(Clone)") != null);
+	}
+
+	[Theory]
+	[InlineData(10, "[\"set_event_status\",\"ev1\",1]")]
+	[InlineData(0, null)]
+	public void AcceptingAFriendRequestOnTheProfileAnswersTheEventUnlessTheFriendListIsFull(int friendMax, string expected)
+	{
+		Singleton<UserDataController>.Instance.FriendMaxNum = friendMax;
+		Singleton<GameUIManager>.Instance.ctrlLoading.loadPrefabs = Enum.GetNames(typeof(LoadingController.LOAD_UI_SIZE)).Select(n => (UnityEngine.Object)new GameObject(n)).ToArray();
+		GameObject chatUI = new GameObject("ChatUI", typeof(RectTransform));
+		Wired<ChatUIController>(chatUI);
+		Wired<ChatUIObject>(chatUI);
+		Wired<GroupFocusController>();
+		// The profile prefab: the popup with its user and unit panels.
+		UserProfielPopupController profile = Wired<UserProfielPopupController>();
+		Wired<UserProfielInfoController>(profile.gameObject);
+		Wired<UnitProfielInfoController>(profile.gameObject);
+		CacheManager.UnitMasterData["101"] = new UnitDataModel { id = 101, name = "Ann", job_id = 1, rarity = 3 };
+		CacheManager.UnitCommandMasterData["101"] = new Dictionary<string, UnitCommandDataModel>();
+		var aki = new UserDetailData { id = 5, userName = "Aki" };
+		aki.unit.unitId = 101;
+		profile.Init(aki, PROFIEL_TYPE.FRIEND_INVITE, "ev1");
+		Get<UnityEngine.UI.Button>(profile, "friendInviteOKButton").onClick.Invoke();
+		if (expected != null) Assert.Equal(expected, Sent("set_event_status"));
+		for (int i = 0; i < 30; i++) Host.Step();
+		Assert.Equal(expected == null, profile != null);
+	}
 }

@@ -18,6 +18,7 @@ public class CriAtom : MonoBehaviour
 	public static void SetCategoryVolume(string name, float volume) { categoryVolumes[name] = volume; }
 }
 
+[System.Serializable]
 public class CriAtomCueSheet
 {
 	public string name = "";
