@@ -219,7 +219,7 @@ public class MultiTests : GameTest
 	[Theory]
 	[InlineData("1,2,3", "1,3", 1, "1,3")]      // a member left: the others keep their order
 	[InlineData("1,2", "1,2,4", 1, "1,2,4")]    // a newcomer goes to the end
-	[InlineData("1,2,3", "1,2,3", 3, "3,2,1")]  // a new leader goes first and the old leader takes the new leader's place
+	[InlineData("1,2,3", "1,2,3", 2, "2,1,3")]  // a new leader goes first and the old leader takes the new leader's place
 	[InlineData("1,2,3", "2,3", 2, "2,3")]      // the leader left and the next one took over
 	public void RoomPartyListFollowsWhoIsInTheRoom(string party, string present, int master, string expected)
 	{

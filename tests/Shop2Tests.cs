@@ -7,6 +7,7 @@ using System.Reflection;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
+using UniRx;
 using Xunit;
 
 public class Shop2Tests : GameTest
@@ -30,7 +31,7 @@ public class Shop2Tests : GameTest
 	public override void Dispose()
 	{
 		server.Dispose();
-		foreach (IDictionary d in new IDictionary[] { CacheManager.WeaponMasterData, CacheManager.WeaponRarityMasterData, CacheManager.WeapnLightLvMasterData, CacheManager.UnitMasterData, CacheManager.AccessoryMasterData, CacheManager.AccessoryUpgradeMasterData })
+		foreach (IDictionary d in new IDictionary[] { CacheManager.WeaponMasterData, CacheManager.WeaponRarityMasterData, CacheManager.WeapnLightLvMasterData, CacheManager.UnitMasterData, CacheManager.AccessoryMasterData, CacheManager.AccessoryUpgradeMasterData, CacheManager.RuneMasterData })
 			d.Clear();
 		Application.logMessageReceived -= Log;
 		base.Dispose();
@@ -43,7 +44,7 @@ public class Shop2Tests : GameTest
 	// Frames with a short real-time pause, for waits on the local server.
 	static void Wait(Func<bool> done, int frames = 200) => StepUntil(() => { System.Threading.Thread.Sleep(2); return done(); }, frames);
 
-	static readonly HashSet<Type> Leaf = new HashSet<Type> { typeof(LimitingDistanceClick), typeof(OnEventWaitAnimator), typeof(UIAssetLoadController), typeof(PopupObjects), typeof(CriButtonSoundPlayer) };
+	static readonly HashSet<Type> Leaf = new HashSet<Type> { typeof(LimitingDistanceClick), typeof(OnEventWaitAnimator), typeof(UIAssetLoadController), typeof(PopupObjects), typeof(CriButtonSoundPlayer), typeof(RuneItem) };
 
 	// Fills the inspector references a prefab would hold (Unity and plain UI parts; icon holders with their loaders) with new child objects.
 	static T Wire<T>(T c) where T : Component
@@ -61,11 +62,11 @@ public class Shop2Tests : GameTest
 					if (f.Name.ToLower().Contains("icon")) { g.AddComponent<AssetIconLoader>(); g.AddComponent<UIAssetLoadController>(); }
 					if (e == typeof(GameObject)) return g;
 					Component k = g.GetComponent(e) ?? g.AddComponent(e);
-					return k is PopupObjects ? Wire(k) : k;
+					return Wire(k);
 				};
 				object v = f.GetValue(c);
-				if (ft.IsArray) { var a = v is Array x && x.Length > 0 ? x : Array.CreateInstance(e, 2); for (int i = 0; i < a.Length; i++) if (a.GetValue(i) as UnityEngine.Object == null) a.SetValue(make(), i); f.SetValue(c, a); }
-				else if (ft != e) { var l = (IList)(v ?? Activator.CreateInstance(ft)); while (l.Count < 2) l.Add(make()); f.SetValue(c, l); }
+				if (ft.IsArray) { var a = v is Array x && x.Length > 0 ? x : Array.CreateInstance(e, 3); for (int i = 0; i < a.Length; i++) if (a.GetValue(i) as UnityEngine.Object == null) a.SetValue(make(), i); f.SetValue(c, a); }
+				else if (ft != e) { var l = (IList)(v ?? Activator.CreateInstance(ft)); while (l.Count < 3) l.Add(make()); f.SetValue(c, l); }
 				else if (v as UnityEngine.Object == null) f.SetValue(c, make());
 			}
 		return c;
@@ -163,16 +164,18 @@ public class Shop2Tests : GameTest
 
 	// --- exchanges ---
 
+	static readonly string EmptySlots = string.Join(",", Enumerable.Range(2, 4).Select(i => "\"item" + i + "_type\":0,\"item" + i + "_id\":0,\"item" + i + "_value\":0"));
+
 	static ExchangeGoods Goods(int price, int limit, int remaining) => new ExchangeGoods { id = 31, price = price, limit = limit, remaining = remaining, item1Type = (int)ASSET_TYPE.EXP_ITEM, item1Id = 1, item1Value = 5 };
 
-	static void Tears(int n) => ((UniRx.ReactiveProperty<int>)Get(Singleton<UserDataController>.Instance, "breakLimitItem")).Value = n;
+	static void Tears(int n) => ((ReactiveProperty<int>)Get(Singleton<UserDataController>.Instance, "breakLimitItem")).Value = n;
 
 	[Fact]
 	public void TearExchange_ChosenCountIsSentAfterBothConfirmations()
 	{
 		Tears(250);
 		On("api/shop/tears/list", "{\"exchangeItems\":[{\"id\":31,\"price\":30,\"purchase_limit\":10,\"limit_reset\":1,\"item1_type\":5,\"item1_id\":1,\"item1_value\":5,"
-			+ string.Join(",", Enumerable.Range(2, 4).Select(i => "\"item" + i + "_type\":0,\"item" + i + "_id\":0,\"item" + i + "_value\":0")) + ",\"remaining\":4}]}");
+			+ EmptySlots + ",\"remaining\":4}]}");
 		On("api/shop/exchange", "{\"message\":\"done\"}");
 		new GameObject("Gacha").AddComponent<GachaConnectController>();
 		ExchangeItemBase row = Prefab<ExchangeItemBase>();
@@ -216,7 +219,7 @@ public class Shop2Tests : GameTest
 	// A server answer's user data reaching the game as any API answer does.
 	static void Answer(string userData) => Singleton<GameDataManager>.Instance.SetData(JsonMapper.ToObject("{\"returnCode\":\"0\",\"data\":{\"user_data\":{" + userData + "}}}"));
 
-	static string Unit(long id, long main) => "{\"id\":" + id + ",\"unit_id\":101,\"level\":1,\"break_limit\":0,\"exp\":0,\"created_time\":\"\",\"updated_time\":\"\",\"accessory01_id\":0,\"accessory02_id\":0,"
+	static string Unit(long id, long main, long accessory = 0) => "{\"id\":" + id + ",\"unit_id\":101,\"level\":1,\"break_limit\":0,\"exp\":0,\"created_time\":\"\",\"updated_time\":\"\",\"accessory01_id\":" + accessory + ",\"accessory02_id\":0,"
 		+ "\"weapon_main_id\":0,\"weapon_sub_id\":0,\"weapon_main_ids\":[" + main + "],\"awakening\":0,\"exp_light_lv\":0,\"skin_id\":0" + string.Concat(Enumerable.Range(1, 7).Select(i => ",\"select_command0" + i + "\":0,\"command0" + i + "\":\"0\"")) + "}";
 
 	// Weapons as "id:weapon_id:level:awakening"; masters 1001 (hp 50, atk 10) and 1002 (hp 20, atk 30, magician) of rarity 3, 1003 of rarity 2, 1004 an event weapon of rarity 3.
@@ -341,7 +344,7 @@ public class Shop2Tests : GameTest
 		Weapons("21:1001:1:0", "22:1002:1:0", "23:1001:2:0", "24:1001:3:0", "25:1001:4:0", "26:1003:1:0", "27:1004:1:0");
 		On("api/weapon/exchange", "{\"user_data\":{\"user_weapon\":[{\"id\":28,\"user_id\":1,\"weapon_id\":1002,\"level\":1,\"exp\":0,\"favorite\":0,\"awakening\":0}]}}");
 		List<WeaponSortData> offered = WeaponSort.GetExchangeWeaponDataList(CacheManager.WeaponMasterData["1002"]);
-		WeaponExchangeMaterialController materials = Make<WeaponExchangeMaterialController>();
+		WeaponExchangeMaterialController materials = Make<WeaponExchangeMaterialController>(m => m.WeaponIconObj = Prefab<WeaponIconController>().gameObject);
 		foreach (long id in new long[] { 21, 22, 23, 24, 25 }) materials.AddSelect(Weapon(id));
 		WeaponExchangePopupController popup = Make<WeaponExchangePopupController>(p =>
 		{
@@ -353,7 +356,146 @@ public class Shop2Tests : GameTest
 		popup.OKBtn.onClick.Invoke();
 		Wait(() => Weapon(28) != null);
 
-		Assert.Equal(new long[] { 21, 22, 23, 24, 25 }, offered.Select(w => w.userWeaponData.id).OrderBy(i => i));
+		Assert.Equal(new long[] { 21, 22, 23, 24, 25 }, offered.Select(w => w.uwData.id).OrderBy(i => i));
 		Assert.True(Sent("api/weapon/exchange", "get_wid=1002") && Enumerable.Range(0, 5).All(i => Sent("api/weapon/exchange", "uwids[" + i + "]=" + (21 + i))));
+	}
+
+	// --- accessories ---
+
+	// Accessories as "id:accessory_id:rank"; master 1 of rarity 3, master 2 of rarity 1; each rank up costs five of rune 7.
+	static void Accessories(params string[] list)
+	{
+		foreach (int a in new[] { 1, 2 })
+		{
+			CacheManager.AccessoryMasterData[a.ToString()] = new AccessoryDataModel { id = a, rarity = a == 1 ? 3 : 1, category = 1 };
+			CacheManager.AccessoryUpgradeMasterData[a.ToString()] = Enumerable.Range(1, 3).ToDictionary(r => r.ToString(), r => new AccessoryUpgradeDataModel { id = a * 10 + r, accessory_id = a, rank = r, name = "A" + a, flavor = "", upgrade_rune1 = 7, upgrade_rune_value1 = 5 });
+		}
+		CacheManager.UnitMasterData["101"] = new UnitDataModel { id = 101, name = "Ann", job_id = 1, rarity = 3 };
+		Answer("\"user_accessory\":[" + string.Join(",", list.Select(a => a.Split(':')).Select(a => "{\"id\":" + a[0] + ",\"user_id\":1,\"accessory_id\":" + a[1] + ",\"rank\":" + a[2] + ",\"favorite\":0,\"created_time\":\"\",\"updated_time\":\"\"}")) + "]");
+	}
+
+	static UserAccessoryData Accessory(long id) => Singleton<GameDataManager>.Instance.userAccessoryData.Data[id];
+
+	[Fact]
+	public void AccessoryEquip_IntoAnEmptySlotSendsUnitAccessoryAndSlot()
+	{
+		Accessories("5:1:1", "6:2:1");
+		Answer("\"user_unit\":[" + Unit(11, 0) + "]");
+		On("api/unit/accessory/equip", "{\"user_data\":{\"user_unit\":[" + Unit(11, 0, 6) + "]}}");
+		Make<AccessoryControllerV2>();
+		AccessoryListControllerV2 list = Make<AccessoryListControllerV2>(l => l.Unit_id = 11);
+
+		list.SetUserAccessory(6);
+		Wait(() => Sent("api/unit/accessory/equip"));
+
+		Assert.True(Sent("api/unit/accessory/equip", "user_unit_id=11") && Sent("api/unit/accessory/equip", "uaid=6") && Sent("api/unit/accessory/equip", "slot=1"));
+		Assert.Equal(6, Singleton<GameDataManager>.Instance.userUnitData.GetData(11).accessories_id);
+	}
+
+	[Fact]
+	public void AccessorySell_ConfirmSendsThePicksAndWarnsAboutRareOnes()
+	{
+		Accessories("5:1:1", "6:2:1", "7:2:1");
+		On("api/accessory/sell", "{\"user_data\":{\"user_accessory\":[{\"id\":7,\"user_id\":1,\"accessory_id\":2,\"rank\":1,\"favorite\":0,\"created_time\":\"\",\"updated_time\":\"\"}]}}");
+		Make<FooderController>();
+		AccessoryExchngePopV2 confirm = Prefab<AccessoryExchngePopV2>();
+		for (int i = 0; i < 2; i++) new GameObject("Slot" + i, typeof(RectTransform)).transform.SetParent(confirm.ExchangeAcceIcon.transform);
+		AccessoryListV2 icon = Prefab<AccessoryListV2>();
+		icon.FavoriteIcon.AddComponent<Image>();
+		icon.View = Make<AccessoryViewV2>();
+		icon.View.transform.SetParent(icon.transform);
+		Make<AccessoryControllerV2>(c => { c.AcceExchangePopV2Pre = confirm.gameObject; c.AcceListIconV2Pre = icon.gameObject; });
+		AccessoryListControllerV2 list = Make<AccessoryListControllerV2>(l => l.AccessoryDetail = Make<AccessoryDetailControllerV2>());
+		((List<UserAccessoryData>)Get(list, "accessoryComp")).AddRange(new[] { Accessory(5), Accessory(6) });
+
+		list.RemoveAccessory();
+		AccessoryExchngePopV2 shown = UnityEngine.Object.FindObjectOfType<AccessoryExchngePopV2>();
+		shown.YesButton.onClick.Invoke();
+		Wait(() => Sent("api/accessory/sell"));
+
+		Assert.True(shown.cautionText.gameObject.activeSelf);
+		Assert.True(Sent("api/accessory/sell", "uaids[0]=5") && Sent("api/accessory/sell", "uaids[1]=6"));
+		Assert.Equal(new long[] { 7 }, Singleton<GameDataManager>.Instance.userAccessoryData.Data.Keys);
+	}
+
+	[Fact]
+	public void AccessoryUpgradeEffect_ShowsTheRuneCountThenSkipsAndClosesOnTaps()
+	{
+		Accessories("5:1:1");
+		AccessoryControllerV2 acce = Make<AccessoryControllerV2>(c => c.AcceProductionCanvas = new GameObject("Canvas"));
+		AccessoryProductionController effect = Make<AccessoryProductionController>(p => Set(p, "RuneEffects", Enumerable.Range(0, 3).Select(i => new GameObject("Rune" + i)).ToArray()));
+		bool ended = false;
+		Host.Step();
+
+		effect.Init(2, Accessory(5), () => ended = true);
+		Button tap = (Button)Get(effect, "TapArea");
+		tap.onClick.Invoke();
+		tap.onClick.Invoke();
+		StepUntil(() => ended, 30);
+
+		Assert.Equal(new[] { false, true, false }, ((GameObject[])Get(effect, "RuneEffects")).Select(r => r.activeSelf));
+		Assert.Null(acce.AcceProductionCanvas);
+	}
+
+	[Fact]
+	public void AccessoryUpgrade_NeedsEnoughOfEveryRuneThenSendsTheAccessory()
+	{
+		Accessories("5:1:1");
+		CacheManager.RuneMasterData["7"] = new RuneDataModel { id = 7, name = "Rune" };
+		On("api/accessory/upgrade", "{\"user_data\":{\"user_accessory\":[{\"id\":5,\"user_id\":1,\"accessory_id\":1,\"rank\":2,\"favorite\":0,\"created_time\":\"\",\"updated_time\":\"\"}]}}");
+		Make<AccessoryControllerV2>();
+		AccessoryDetailControllerV2 detail = Prefab<AccessoryDetailControllerV2>();
+		detail.View = Make<AccessoryViewV2>(v => v.Magic = Make<AccessoryMagicView>(m => m.MagicObjects = Enumerable.Range(0, 3).Select(i => new AccessoryMagicView.MagicObj { MagicText = new GameObject().AddComponent<Text>(), KeyLocks = new GameObject() }).ToList()));
+		detail.View.transform.SetParent(detail.transform);
+		RuneUsePopupController runes = Prefab<RuneUsePopupController>();
+		Wire(runes.gameObject.AddComponent<PopupObjects>());
+		AccessoryUpgradePopV2 upgrade = Make<AccessoryUpgradePopV2>(u => { u.AccessorDetailPrefab = detail.gameObject; u.RunePrefab = runes.gameObject; });
+
+		Answer("\"user_rune\":[{\"rune_id\":7,\"num\":4}]");
+		upgrade.SetAccessory(5);
+		bool shortOfRunes = !upgrade.UpGrade.interactable;
+		Answer("\"user_rune\":[{\"rune_id\":7,\"num\":5}]");
+		upgrade.SetAccessory(5);
+		upgrade.UpGrade.onClick.Invoke();
+		UnityEngine.Object.FindObjectOfType<RuneUsePopupController>().GetComponent<PopupObjects>().positiveBtn.onClick.Invoke();
+		Wait(() => Accessory(5).rank == 2);
+
+		Assert.True(shortOfRunes && Sent("api/accessory/upgrade", "uaid=5"));
+	}
+
+	// --- unit shop ---
+
+	[Fact]
+	public void UnitShop_ListsTheServersGoodsAndTradesAnOwnedTicketForOne()
+	{
+		On("api/shop/unit/list", "{\"unit_shop_items\":[{\"id\":51,\"item_name\":\"Skin\",\"description\":\"\",\"mr_lower_limit\":0,\"mr_upper_limit\":0,\"price\":300,\"purchase_limit\":1,"
+			+ "\"item1_type\":5,\"item1_id\":1,\"item1_value\":1," + EmptySlots + ",\"remaining\":1,\"start_time\":0,\"end_time\":0,\"use_item_id\":[5],\"use_item_num\":1,\"use_price_type\":1}],\"unit_shop_exist_flag\":1}");
+		On("api/shop/unit/buy", "{}");
+		Singleton<GameDataManager>.Instance.SetData(JsonMapper.ToObject("{\"returnCode\":\"0\",\"data\":{\"item_data\":{\"5\":{\"id\":5,\"active\":1,\"category_id\":4,\"name\":\"Ticket\",\"comment\":\"\",\"value1\":0,\"value2\":0}},"
+			+ "\"user_data\":{\"user_item\":[{\"user_id\":1,\"item_id\":5,\"num\":2,\"created_time\":\"\",\"updated_time\":\"\",\"category_id\":4}]}}}"));
+		UnitShopListBaseController row = Prefab<UnitShopListBaseController>();
+		foreach (string layout in new[] { "UnitBase", "SkinBase" })
+		{
+			UnitShopListBase goods = Make<UnitShopListBase>(g => ((GameObject)Get(g, "itemCommentObj")).AddComponent<Text>());
+			goods.transform.SetParent(row.transform);
+			Set(row, layout, goods);
+		}
+		UnitShopTicketController tickets = Prefab<UnitShopTicketController>();
+		Set(tickets, "TicketBase", Prefab<UnitShopTicketBase>().gameObject);
+		UnitShopController.Model model = null;
+		UnitShopController.GetUnitShopGoods().Subscribe(m => model = m);
+		Wait(() => model != null);
+		UnitShopController shop = Make<UnitShopController>(u => { Set(u, "GoodsBase", row.gameObject); Set(u, "ticketPopup", tickets.gameObject); });
+
+		shop.Subscribe(model);
+		Host.Step();
+		((LimitingDistanceClick)Get(shop.GetComponentInChildren<UnitShopListBase>(), "TicketPurchaseButton")).OnClick.Invoke();
+		Host.Step();
+		((LimitingDistanceClick)Get(UnityEngine.Object.FindObjectOfType<UnitShopTicketBase>(), "button")).OnClick.Invoke();
+		((Button)Get(UnityEngine.Object.FindObjectOfType<UnitShopTicketController>(), "OkButton")).onClick.Invoke();
+		Wait(() => Sent("api/shop/unit/buy"));
+
+		Assert.Equal("Skin", ((Text)Get(shop.GetComponentInChildren<UnitShopListBase>(), "itemNameText")).text);
+		Assert.True(Sent("api/shop/unit/buy", "sid=51") && Sent("api/shop/unit/buy", "tid=5"));
 	}
 }

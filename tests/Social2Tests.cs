@@ -1,6 +1,7 @@
 // Tests of the social part's sending side: what the game emits on the chat socket (to a local Socket.IO server), guild screens and profiles over the API.
 using System;
-using System.Collections.Concurrent;
+using System.Collections;
+using Guild;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -221,9 +222,7 @@ public class Social2ChatTests : GameTest
 	{
 		chat.ctrlUserDetail.GetUserDetail(5, PROFIEL_TYPE.NORMAL);
 		Assert.Equal("[\"get_user_detail\",5]", Sent("get_user_detail"));
-		server.Emit("receive_user_detail", new[] { new { id = "5", name = "Aki", multi_rank = "12" } });
-		for (int i = 0; i < 50; i++) { Host.Step(); Thread.Sleep(5); }
-		foreach (Transform t in Singleton<GameUIManager>.Instance.Canvas.GetComponentsInChildren<Transform>()) Console.WriteLine("CANVAS " + t.name);
+		server.Emit("receive_user_detail", (object)new[] { new { id = "5", name = "Aki", multi_rank = "12" } });
 		Wait(() => Singleton<GameUIManager>.Instance.Canvas.transform.Find("UserProfilePopup(Clone)") != null);
 	}
 
@@ -251,5 +250,123 @@ public class Social2ChatTests : GameTest
 		if (expected != null) Assert.Equal(expected, Sent("set_event_status"));
 		for (int i = 0; i < 30; i++) Host.Step();
 		Assert.Equal(expected == null, profile != null);
+	}
+}
+
+public class Social2GuildTests : GameTest
+{
+	readonly TestServer server = new TestServer();
+	readonly List<System.Collections.Specialized.NameValueCollection> posted = new List<System.Collections.Specialized.NameValueCollection>();
+	readonly GameManager gm;
+
+	public Social2GuildTests()
+	{
+		gm = Program.BuildScene();
+		StepUntil(() => gm.IsStarted, 10);
+		gm.GameData.SetServerPath(LitJson.JsonMapper.ToObject("{\"api_url\":\"http://game.example/\"}"));
+		Field(gm.GameData.userData, "id", 1L);
+		gm.GameUI.IconMaterial = new Material((Shader)null);
+		CacheManager.IconsMasterData["1"] = new IconsDataModel { id = 1 };
+		gm.GameUI.ctrlLoading.loadPrefabs = Enum.GetNames(typeof(LoadingController.LOAD_UI_SIZE)).Select(n => (UnityEngine.Object)new GameObject(n)).ToArray();
+		// The player (1) is master of guild 90 with Aki (5) and Ben (6); its base (facility 1) needs 800 more points.
+		gm.GameData.SetData(Json("{'data':{'guild':" + Guild(3, Member(1, "Me", 1), Member(5, "Aki", 3), Member(6, "Ben", 3)) + "}}"));
+	}
+
+	public override void Dispose() { base.Dispose(); server.Dispose(); }
+
+	static LitJson.JsonData Json(string s) => LitJson.JsonMapper.ToObject(s.Replace('\'', '"'));
+	static string Member(long id, string name, int role) => "{'user_id':" + id + ",'icon_id':1,'role':" + role + ",'contribute_point':0,'user_name':'" + name + "','multi_rank':3,'last_login_time':'2024-05-01 10:00:00','favorite_type':1}";
+	static string Guild(int num, params string[] members) => "{'id':90,'name':'Dawn','icon_id':1,'introduction':'','master_user':1,'master_user_name':'Me','user_num':" + num + ",'user_max':30,'policy':1,'active_time':1,'approve':1,'guild_base_id':1,'created_time':'2024-05-01 10:00:00','member':[" + string.Join(",", members) + "],"
+		+ "'facility':[{'id':1,'name':'Base','comment':'','open_flag':1,'level':2,'unlock_level':1,'max_level':10,'contribute_point':4200,'next_contribute_point':5000,'unlock_comment':''}]}";
+	static string Request(long id, long user, string name) => "{'id':" + id + ",'user_id':" + user + ",'guild_id':90,'type':1,'value':'','status':0,'user_data':" + Member(user, name, 3) + "}";
+
+	void On(string path, string code, string data) => server.On(path, body => { lock (posted) posted.Add(System.Web.HttpUtility.ParseQueryString(body)); return ("{'returnCode':'" + code + "','data':" + data + "}").Replace('\'', '"'); });
+
+	// The guild top screen behind the popups, as the guild scene holds it.
+	static GuildTopController Top() { GuildTopController top = Wired<GuildTopController>(); Singleton<GuildObjects>.Instance.GuildTopObj = top.gameObject; return top; }
+
+	// A list row prefab: its job icon loads through an asset loader.
+	static GameObject Row<T>() where T : Component { T row = Wired<T>(); row.GetComponentInChildren<UnityEngine.UI.RawImage>(true)?.gameObject.AddComponent<UIAssetLoadController>(); foreach (var f in typeof(T).GetFields()) if (f.Name == "JobIcon") ((Component)f.GetValue(row)).gameObject.AddComponent<UIAssetLoadController>(); return row.gameObject; }
+
+	static void Masters()
+	{
+		CacheManager.GuildPolicyMasterData["1"] = new GuildPolicyDataModel { id = 1, name = "Casual" };
+		CacheManager.GuildActivityMasterData["1"] = new GuildActivityDataModel { id = 1, name = "Nights" };
+	}
+
+	// The applicant list of the guild base popup, with Cid's request (501).
+	static GuildApplicantListController Applicants()
+	{
+		Top();
+		var list = Wired<GuildApplicantListController>();
+		list.ListBase = Row<GuildApplicantListBaseController>();
+		var request = new GuildRequestData();
+		request.Set(Json(Request(501, 7, "Cid")));
+		list.Init(new List<GuildRequestData> { request }, () => { });
+		return list;
+	}
+
+	static IEnumerator Private(object o, string name, params object[] args) => (IEnumerator)o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+
+	// The confirmation and result popups are loaded blank from Resources: the test starts what the confirm button starts, and the flow stops at the result popup.
+	[Theory]
+	[InlineData(GuildRequestStatus.Approve, "1")]
+	[InlineData(GuildRequestStatus.UnApprove, "2")]
+	public void ConfirmedApplicantDecisionIsSentForThePlayersGuild(GuildRequestStatus decision, string status)
+	{
+		var list = Applicants();
+		On("api/guild/request/set/status", "0", "{'guild':" + Guild(4, Member(1, "Me", 1)) + ",'request':[]}");
+		list.StartCoroutine(Private(list, "Approve", list.GuildRequestDataList[0], (int)decision, null));
+		Wait(() => Singleton<GameUIManager>.Instance.Canvas.transform.Find("Popup01Medium(Clone)") != null);
+		Assert.Equal(new[] { "90", "501", status }, new[] { "guild_id", "request_id", "status" }.Select(k => posted[0][k]));
+		Assert.Equal(4, gm.GameData.userGuildData.Data.user_num);
+	}
+
+	[Fact]
+	public void RefusedApplicantDecisionShowsTheServersRemainingRequests()
+	{
+		var list = Applicants();
+		On("api/guild/request/set/status", "12", "{'request':[" + Request(502, 8, "Dan") + "]}");
+		list.StartCoroutine(Private(list, "Approve", list.GuildRequestDataList[0], (int)GuildRequestStatus.Approve, null));
+		Wait(() => list.GuildRequestDataList.Count == 1 && list.GuildRequestDataList[0].id == 502);
+		Host.Step();
+		Assert.Equal(new[] { "Dan" }, list.Content.GetComponentsInChildren<GuildApplicantListBaseController>().Select(r => r.UserNameText.text));
+	}
+
+	[Fact]
+	public void GuildCreateFormSendsItsSettingsAndClosesTheRequestScreen()
+	{
+		Masters();
+		var requests = Wired<GuildRequestPopupController>();
+		var form = Wired<GuildCreatePopupController>();
+		form.Init(requests);
+		form.GuildIntroductionInput.textComponent = form.GuildIntroductionText;
+		form.GuildNameInput.text = "Dawn";
+		form.GuildIntroductionInput.text = "Friendly folk";
+		On("api/guild/create", "0", "{}");
+		form.GuildCreateBtn.onClick.Invoke();
+		Wait(() => requests == null && form == null);
+		Assert.Equal(new[] { "Dawn", "Friendly folk", "1", "1", "1", "1" }, new[] { "name", "introduction", "policy", "active_time", "approve", "icon" }.Select(k => posted[0][k]));
+	}
+
+	[Theory]
+	[InlineData("Dawn", "1")]
+	[InlineData("", "-1")]
+	public void GuildSearchSendsAndKeepsTheFiltersAndListsTheResults(string name, string nameFlag)
+	{
+		Masters();
+		var requests = Wired<GuildRequestPopupController>();
+		requests.ListBase = Row<GuildRequestListBaseController>();
+		requests.NonGuildRequestObj.AddComponent<UnityEngine.UI.Text>();
+		var search = Wired<GuildSearchPopupController>();
+		search.Init(requests);
+		search.input.text = name;
+		On("api/guild/search", "0", "{'search_result':[" + Guild(3) + "]}");
+		search.GuildSearchBtn.onClick.Invoke();
+		Wait(() => search == null);
+		Host.Step();
+		Assert.Equal(new[] { name, nameFlag, "-1", "-1", "-1" }, new[] { "name", "name_flag", "policy", "active_time", "approve" }.Select(k => posted[0][k]));
+		Assert.Equal(name, PlayerPrefs.GetString(gm.GameData.GetLoginId() + "UnionSearchName"));
+		Assert.Equal(new[] { "Dawn" }, requests.Content.GetComponentsInChildren<GuildRequestListBaseController>().Select(r => r.GuildNameText.text));
 	}
 }

@@ -5,7 +5,7 @@ public enum LayerType
 	Friend,
 	Enemy,
 	WallEnemy,
-	PartyMain,
+	PartyMain = 15,
 	SkillCollider = 15,
 	HateTarget,
 	Trailer,

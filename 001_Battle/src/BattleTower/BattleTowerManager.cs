@@ -31,7 +31,7 @@ namespace BattleTower
 		public TowerScrollLimited limited;
 
 
-		void Awale()
+		void Awake()
 		{
 			MainObj.SetActive (false);
 		}

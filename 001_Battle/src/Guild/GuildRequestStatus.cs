@@ -2,7 +2,7 @@ namespace Guild
 {
     public enum GuildRequestStatus
     {
-        Approve,
-        UnApprove
+        Approve = 1,
+        UnApprove = 2
     }
 }
