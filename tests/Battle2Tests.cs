@@ -76,6 +76,7 @@ public class Battle2Tests : GameTest
 		BattleMasterDataManager.Instance.EnemySkillIDs[Enemy1] = new List<int>();
 		BattleMasterDataManager.Instance.EnemyModels[Enemy1] = boss ? Model("2") : Model();
 		var enemy = new GameObject("Enemy", typeof(BoxCollider2D), typeof(Rigidbody2D), status ?? typeof(EnemyActorStatus), typeof(EnemyActorSkill), typeof(EnemyActorAI)).AddComponent<EnemyActor>();
+		enemy.photonView.viewID = PhotonNetwork.AllocateViewID();  // as PhotonNetwork.Instantiate gives each actor
 		enemy.BuildUnit(Enemy1);
 		return enemy;
 	}
@@ -105,6 +106,7 @@ public class Battle2Tests : GameTest
 		m.AllySkillIDs[0] = new Dictionary<int, List<int>> { { Unit, new List<int> { skill.SkillID } } };
 		m.AllyModels[0] = new Dictionary<int, UnitBundle> { { Unit, Model() } };
 		var ally = new GameObject("Ally", typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(AllyActorStatus), typeof(AllyActorSkill), typeof(AllyActorAI), typeof(AllyActorSynchronizer)).AddComponent<AllyActor>();
+		ally.photonView.viewID = PhotonNetwork.AllocateViewID();
 		PhotonSingleton<BattleSyncDataManager>.Instance.PlayerNumbers[ally.photonView.viewID] = slot;
 		ally.BuildUnit(Unit);
 		return ally;
@@ -171,7 +173,9 @@ public class Battle2Tests : GameTest
 		enemy.RegisterDropInfoKey(5);
 		BattleMasterDataManager.Instance.MinionDropInfos[5] = new Dictionary<int, List<DropInfo>> { { 1, new List<DropInfo> { new DropInfo { DropRarity = 1 }, new DropInfo { DropRarity = 3 }, new DropInfo { DropRarity = 3 } } } };
 		Strike(ally, enemy, skill);
-		StepUntil(() => enemy == null, 200);  // it falls, dies and is removed
+		Assert.False(enemy.Status.IsAlive);
+		enemy.Die();  // as its animation does once the body lies on the ground (no physics here to land it)
+		Host.Step();
 		Assert.InRange((int)ally.GetSoulCrystalNum, 9, 11);  // the modulus x 0.9, 1.0 or 1.1
 		Assert.Equal(new[] { 1, 0, 2 }, new[] { ally.GreenEngramNum, ally.BlueEngramNum, ally.GoldEngramNum });
 	}
@@ -185,5 +189,121 @@ public class Battle2Tests : GameTest
 		AllyActor ally = DropScene(Skill(), modulus);
 		Enemy(status).Die();
 		Assert.Contains((int)ally.GetSoulCrystalNum, new[] { low, mid, high });
+	}
+
+	static void Wait(Func<bool> done, int frames = 300)
+	{
+		for (int i = 0; i < frames && !done(); i++) { System.Threading.Thread.Sleep(2); Host.Step(); }
+		Assert.True(done());
+	}
+
+	[Fact]
+	public void RetiringAStoryQuestSendsTheDefeatWithEachUnitsDeathsAndLeavesForMyPage()
+	{
+		using var server = new TestServer();
+		string sent = null;
+		server.On("api/quest/story/result", body => { sent = Uri.UnescapeDataString(body); return "{\"returnCode\":\"0\",\"data\":{}}"; });
+		Ally(Skill());
+		bm.SetUnitDeathCount(1, 2);
+		bm.Retire(true, false, false);  // the battle menu's retire button
+		var scenes = GMSingleton<GameManager>.Instance.GameScene;
+		Wait(() => scenes.nowSceneName == SCENE_NAME.Mypage);
+		Assert.Contains("members[0][die]=2&members[1][die]=0", sent);
+		Assert.Contains("zid=31&clear=0", sent);
+	}
+
+	// Ailments other than paralysis each block their own part of a unit's actions; the time comes from the caller or the
+	// ailment's own length. A cursed unit can't be healed.
+	[Theory]
+	[InlineData(StatusAilment.Paralysis, 0, 150, false, false, true, 2500)]  // units stay paralysed 150 frames, enemies 240
+	[InlineData(StatusAilment.Silence, 0, 900, true, true, false, 2500)]     // no special attacks
+	[InlineData(StatusAilment.Bind, 120, 120, false, true, true, 2500)]      // held in place for the time given
+	[InlineData(StatusAilment.Curse, 0, 900, true, true, true, 2000)]        // heals do nothing
+	public void AilmentOnAUnitBlocksItsOwnActions(StatusAilment ailment, int time, int frames, bool move, bool attack, bool special, int hpAfterHeal)
+	{
+		AllyActor ally = Ally(Skill());
+		ally.Status.Gain(-1000);
+		ally.Status.SetStatusAilment(ailment, time);
+		Host.Step(2);
+		Assert.InRange(ally.Status.GetRemainDebuffTime(ailment), frames - 2, frames);
+		Assert.Equal(new[] { move, attack, special }, new[] { ally.Status.CanMove(), ally.Status.CanAttack(), ally.Status.CanSpecialAttack() });
+		ally.Status.Gain(500);
+		Assert.Equal(hpAfterHeal, (int)ally.Status.RemainHP);
+	}
+
+	// An enemy skill's ailment stack builds on a unit until it reaches the unit's resist (1000 with no resist of its own).
+	[Theory]
+	[InlineData(StatusAilment.Silence, StatusChanges.None, 1000, true)]
+	[InlineData(StatusAilment.Silence, StatusChanges.None, 999, false)]
+	[InlineData(StatusAilment.Silence, StatusChanges.ResistSilence, 1000, false)]  // a resist buff keeps it off
+	[InlineData(StatusAilment.Bind, StatusChanges.None, 1000, false)]             // binds hold only super-armoured targets
+	public void EnemyAilmentHitTakesHoldOnceTheStackReachesTheResist(StatusAilment ailment, StatusChanges buff, int stack, bool held)
+	{
+		Skill skill = Skill(damage: 0, ailment: ailment, stack: stack);
+		BattleMasterDataManager.Instance.EnemySkillDictionary[skill.SkillID] = skill;
+		AllyActor ally = Ally(skill);
+		if (buff != StatusChanges.None) ally.Status.SetStatusChange(buff, 600, 100);
+		Strike(Enemy(), ally, skill);
+		Assert.Equal(held, ally.Status.HasStatusAilment(ailment));
+	}
+
+	[Fact]
+	public void EnemyTargetsTheUnitThatBuiltTheMostHate()
+	{
+		Skill skill = Skill();
+		AllyActor first = Ally(skill, 1), second = Ally(skill, 2);
+		EnemyActor enemy = Enemy();
+		Strike(first, enemy, skill);
+		Strike(second, enemy, skill);
+		Strike(second, enemy, skill);
+		var sync = PhotonSingleton<BattleSyncDataManager>.Instance;
+		Assert.Equal(new[] { 100, 200 }, new[] { sync.GetHateValue(enemy.photonView.viewID, first.photonView.viewID), sync.GetHateValue(enemy.photonView.viewID, second.photonView.viewID) });
+		Assert.Same(second, typeof(EnemyActorAI).GetMethod("GetTarget", Any).Invoke(enemy.GetComponent<EnemyActorAI>(), null));
+	}
+
+	// A damage barrier (a super-armoured enemy's gimmick) cancels hits of up to 1000; a unit whose gimmick-killer trait
+	// reaches the gimmick's level breaks through.
+	[Theory]
+	[InlineData(1, 0, 5000)]
+	[InlineData(1, 1, 4400)]
+	[InlineData(2, 1, 5000)]
+	public void DamageBarrierCancelsWeakHitsUnlessAGimmickKillerBreaksIt(int barrierLevel, int killerLevel, int hpLeft)
+	{
+		var killer = new EnchantMasterDataModel { id = 72, requirement_id = (int)TraitTrigger.Always, enchant_target_id = (int)TraitTarget.Me,
+			enchant_id = (int)Battle.TraitType.GimmickKiller, enchant_value1 = (int)MonsterGimmickAbility.DamageBarrier, enchant_value2 = 1, enchant_value3 = killerLevel };
+		Skill skill = Skill();
+		AllyActor ally = killerLevel > 0 ? Ally(skill, 1, killer) : Ally(skill);
+		EnemyActor enemy = Enemy(typeof(MidBossActorStatus));
+		var barrier = new GimmickDataModel { id = 3, gimmick_category_id = (int)MonsterGimmickAbility.DamageBarrier, gimmick_value1 = 1, gimmick_value2 = 1000 };
+		enemy.MonsterAbilityClass.AddData(new MonsterAbility(barrier, 0, barrierLevel));
+		Strike(ally, enemy, skill);
+		Assert.Equal(hpLeft, (int)enemy.Status.RemainHP);
+	}
+
+	// Resuming a solo battle after the app was closed: the unit is rebuilt with the ailment it had at the wave's start
+	// and the time it had left (named fields for the older ailments, the per-player table from Blind on).
+	[Theory]
+	[InlineData(StatusAilment.Silence)]
+	[InlineData(StatusAilment.Blind)]
+	public void ResumedSoloBattleGivesTheUnitBackItsAilment(StatusAilment ailment)
+	{
+		var solo = Singleton<ReturnSoloBattleManager>.Instance;
+		Skill skill = Skill();
+		solo.StartBattle(true);
+		solo.StartSoloBattle();
+		AllyActor ally = Ally(skill);
+		bm.MyActor = ally;
+		ally.Status.SetStatusAilment(ailment, 300);
+		Host.Step(100);
+		solo.WaveClear();
+		solo.SaveSoloBattleData();
+		UnityEngine.Object.DestroyImmediate(ally.gameObject);
+		bm.IsReturnSoloBattle = true;
+		bm.ReturnSoloBattleWaveStartData = solo.GetReturnSoloBattleWaveStartData();
+		bm.ReturnSoloBattleEverySecondData = solo.GetReturnSoloBattleEverySecondData();
+		AllyActor back = Ally(skill);
+		Host.Step();
+		Assert.True(back.Status.HasStatusAilment(ailment));
+		Assert.InRange(back.Status.GetRemainDebuffTime(ailment), 190, 200);
 	}
 }

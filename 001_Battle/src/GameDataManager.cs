@@ -778,7 +778,7 @@ public partial class GameDataManager : Singleton<GameDataManager>
 			serverProgramPath = json["api_url"].ToString();
 		}
 		if (json.KeyExists("asset_url")) {
-			serverAssetPath = Singleton<Config>.Instance.isLoadLocalServer ? "http://10.26.8.44/combo_assets/editor5/" : json["asset_url"].ToString();
+			serverAssetPath = ToLocalServer(Singleton<Config>.Instance.isLoadLocalServer ? "http://10.26.8.44/combo_assets/editor5/" : json["asset_url"].ToString());
 		}
 		if (json.KeyExists("chat_url")) {
 			chat_url = json["chat_url"].ToString();
@@ -790,10 +790,10 @@ public partial class GameDataManager : Singleton<GameDataManager>
 			master_url = json["master_url"].ToString();
 		}
 		if (json.KeyExists("sound_url")) {
-			sound_url = Singleton<Config>.Instance.isLoadLocalServer ? "http://10.26.8.44/combo_assets/sound/" : json["sound_url"].ToString();
+			sound_url = ToLocalServer(Singleton<Config>.Instance.isLoadLocalServer ? "http://10.26.8.44/combo_assets/sound/" : json["sound_url"].ToString());
 		}
 		if (json.KeyExists("movie_url")) {
-			movie_url = Singleton<Config>.Instance.isLoadLocalServer ? "http://10.26.8.44/combo_assets/movie/" : json["movie_url"].ToString();
+			movie_url = ToLocalServer(Singleton<Config>.Instance.isLoadLocalServer ? "http://10.26.8.44/combo_assets/movie/" : json["movie_url"].ToString());
 		}
 		if (json.KeyExists("openrec_id")) {
 			openrec_id = json["openrec_id"].ToInt32();

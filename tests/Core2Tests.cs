@@ -1,0 +1,213 @@
+// Tests of the core part's loaders and data: asset bundles, sound installs, the row queue, user data, the master registry and the back button.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+public class Core2Tests : GameTest
+{
+	readonly TestServer server = new TestServer();
+
+	public override void Dispose()
+	{
+		server.Dispose();
+		CacheManager.AssetHashData.Clear();
+		CacheManager.SoundVersionData.Clear();
+		base.Dispose();
+	}
+
+	static void Wait(Func<bool> done, int frames = 300) => StepUntil(() => { Thread.Sleep(2); return done(); }, frames);
+
+	static GameManager Build()
+	{
+		GameManager gm = Program.BuildScene();
+		StepUntil(() => gm.IsStarted, 10);
+		return gm;
+	}
+
+	// The server paths as the check answer gives them, all on the local test server.
+	void Paths(GameManager gm)
+	{
+		string url = server.Url.TrimEnd('/');
+		gm.GameData.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"" + url + "/api/\",\"asset_url\":\"" + url + "/assets\",\"sound_url\":\"" + url + "/sound/\"}"));
+	}
+
+	bool Sent(string path) { lock (server.Requests) return server.Requests.Any(r => r.EndsWith(path)); }
+
+	[Fact]
+	public void Core2AssetBundleIsDownloadedSavedAndCachedFromTheAssetServer()
+	{
+		GameManager gm = Build();
+		Paths(gm);
+		server.On("assets/unit_0012.cpk", b => "bundle-bytes");
+		CacheManager.AssetHashData["unit_0012.cpk"] = "h12";
+		NetworkManager.NetworkResponse res = Singleton<AssetBundleManager>.Instance.GetAssetBundle("unit/unit_0012", false, false);
+		Wait(() => res.IsDone);
+
+		Assert.Null(res.Error);
+		Assert.Equal("bundle-bytes", File.ReadAllText(gm.GameData.GetPersistentDataPath() + "/AssetBundle/unit_0012.cpk"));
+		Assert.NotNull(res.AssetBundle);
+		Assert.Same(res.AssetBundle, Singleton<AssetBundleManager>.Instance.AssetBundlesObjList["h12"]);
+		Assert.Equal(0, Singleton<AssetBundleManager>.Instance.QueueCount);
+		Assert.Empty(Singleton<AssetBundleManager>.Instance.AssetBundlesListCheck);
+	}
+
+	[Theory]
+	[InlineData(null, false, true)]
+	[InlineData("old", false, true)]
+	[InlineData("new", false, false)]
+	[InlineData("old", true, false)]
+	public void Core2AssetBundleIsDownloadedOnlyWhenMissingOrChanged(string stored, bool givenHash, bool download)
+	{
+		GameManager gm = Build();
+		Paths(gm);
+		server.On("assets/unit_0013.cpk", b => "new");
+		string dir = gm.GameData.GetPersistentDataPath() + "/AssetBundle/";
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(dir + "unit_0013.cpk", "new");
+		CacheManager.AssetHashData["unit_0013.cpk"] = HashUtility.MD5(dir + "unit_0013.cpk");
+		if (stored == null) File.Delete(dir + "unit_0013.cpk"); else File.WriteAllText(dir + "unit_0013.cpk", stored);
+		NetworkManager.NetworkResponse res = Singleton<AssetBundleManager>.Instance.GetAssetBundle("unit_0013.ab", false, false, 0, givenHash ? "given" : "");
+		Wait(() => res.IsDone);
+
+		Assert.Equal(download, Sent("unit_0013.cpk"));
+		Assert.Equal(download ? "new" : stored, File.ReadAllText(dir + "unit_0013.cpk"));
+		Assert.NotNull(res.AssetBundle);
+		File.Delete(dir + "unit_0013.cpk");
+	}
+
+	[Fact]
+	public void Core2JobIconIsLoadedFromTheAssetServerIntoItsImage()
+	{
+		GameManager gm = Build();
+		Paths(gm);
+		server.On("assets/jo0007_mini_tex.cpk", b => "icon");
+		CacheManager.AssetHashData["jo0007_mini_tex.cpk"] = "h7";
+		GameObject icon = new GameObject("Icon", typeof(RectTransform));
+		icon.transform.SetParent(gm.GameUI.Canvas.transform);
+		UnityEngine.UI.RawImage image = icon.AddComponent<UnityEngine.UI.RawImage>();
+		icon.AddComponent<AssetIconLoader>().DownLoadJobIcon(image, 7);
+		Wait(() => Singleton<AssetBundleManager>.Instance.AssetBundlesObjList.ContainsKey("h7") && Singleton<AssetBundleManager>.Instance.QueueCount == 0);
+
+		Assert.True(File.Exists(gm.GameData.GetPersistentDataPath() + "/AssetBundle/jo0007_mini_tex.cpk"));
+		Assert.True(Sent("assets/jo0007_mini_tex.cpk"));
+		File.Delete(gm.GameData.GetPersistentDataPath() + "/AssetBundle/jo0007_mini_tex.cpk");
+	}
+
+	[Theory]
+	[InlineData(16, null)]
+	[InlineData(5000001, null)]
+	[InlineData(-1, "404")]
+	public void Core2SoundFileIsInstalledFromTheSoundServer(int size, string error)
+	{
+		GameManager gm = Build();
+		Paths(gm);
+		const string file = "0099CharacterVoice.cpk";
+		if (size >= 0) server.On("sound/" + file, b => new string('x', size));
+		CacheManager.SoundVersionData[file] = 4;
+		string result = "none";
+		gm.StartCoroutine(Singleton<CriInstallManager>.Instance.DownloadFile(file, CriInstallManager.InstallType.Sound, e => result = e));
+		Wait(() => result != "none", 600);
+
+		string path = gm.GameData.GetPersistentDataPath() + "/Sound/" + file;
+		if (error == null)
+		{
+			Assert.Null(result);
+			Assert.Equal(size, new FileInfo(path).Length);
+			Assert.Equal("4", PlayerPrefs.GetString(file));
+			File.Delete(path);
+		}
+		else
+		{
+			Assert.Contains(error, result);
+			Assert.False(File.Exists(path));
+			Assert.Equal("", PlayerPrefs.GetString(file));
+		}
+	}
+
+	[Fact]
+	public void Core2InstallQueueRunsItsRowsInTurnAndDropsCancelledRequests()
+	{
+		GameManager gm = Build();
+		Paths(gm);
+		server.On("sound/a.cpk", b => "a");
+		server.On("sound/b.cpk", b => "b");
+		CriInstallQueue queue = Singleton<CriInstallQueue>.Instance;
+		queue.RowCount = 1;
+		var done = new List<string>();
+		string dir = gm.GameData.GetPersistentDataPath() + "/Sound/";
+		var a = new CriInstallQueue.Request(gm.GameData.GetSoundAssetPath(), dir, "a.cpk", r => done.Add("a"));
+		var b = new CriInstallQueue.Request(gm.GameData.GetSoundAssetPath(), dir, "b.cpk", r => done.Add("b"));
+		queue.Enqueue(a);
+		queue.Enqueue(b);
+		Assert.Equal(new[] { a }, queue.GetWorkingRequests());
+		b.Cancelled = true;
+		Wait(() => done.Count == 1 && queue.GetWorkingRequests().Count == 0);
+		for (int i = 0; i < 10; i++) Host.Step();
+
+		Assert.Equal(new[] { "a" }, done);
+		Assert.True(File.Exists(dir + "a.cpk"));
+		Assert.False(Sent("b.cpk"));
+		File.Delete(dir + "a.cpk");
+	}
+
+	[Fact]
+	public void Core2UserDataAnswerFillsItemsQuestsAndVip()
+	{
+		GameManager gm = Build();
+		Paths(gm);
+		server.On("api/user/getdata", b => "{\"returnCode\":\"0\",\"data\":{\"user_data\":{" +
+			"\"user_item\":[{\"user_id\":\"7\",\"item_id\":\"30\",\"num\":\"12\",\"category_id\":\"1\",\"created_time\":\"\",\"updated_time\":\"\"}]," +
+			"\"user_quest\":{\"2\":{\"1001\":\"3\"}}," +
+			"\"user_vip\":{\"bonus_index\":\"4\"}}}}");
+		NetworkManager.NetworkResponse nr = gm.Network.Download(gm.GameData.GetServerProgramPath() + "api/user/getdata", null, false, true);
+		Wait(() => nr.IsDone);
+
+		Assert.Null(nr.Error);
+		Assert.Equal(12, gm.GameData.userItemData.GetUserItemData((ItemCategory)1, 30).num);
+		UserQuestData quest = gm.GameData.userQuestData.GetData("1001", "2");
+		Assert.Equal(3, quest.status);
+		Assert.Equal(2, quest.difficulty);
+		Assert.Null(gm.GameData.userQuestData.GetData("1001", "1"));
+		Assert.Equal(4, gm.GameData.userVipData.Data.bonusIndex);
+	}
+
+	[Theory]
+	[InlineData(new[] { "area" }, new[] { "area" }, true)]
+	[InlineData(new[] { "area" }, new[] { "area", "map" }, false)]
+	[InlineData(new string[0], new[] { "area" }, false)]
+	[InlineData(new string[0], new[] { "no_such_table" }, true)]
+	public void Core2MasterTablesCountAsLoadedOnlyWhenEveryNamedOneIs(string[] loaded, string[] asked, bool expected)
+	{
+		CacheManager.Initialize();
+		foreach (string name in loaded) CacheManager.SetLoadState(name, CacheManager.LoadState.Loaded);
+
+		Assert.Equal(expected, CacheManager.IsAllMasterLoaded(asked.ToList()));
+		Assert.False(CacheManager.IsAllMasterLoaded());
+	}
+
+	[Theory]
+	[InlineData(false, "top")]
+	[InlineData(true, "under")]
+	public void Core2BackButtonRunsTheTopMostLiveTarget(bool destroyTop, string expected)
+	{
+		Build();
+		BackButtonManager back = Singleton<BackButtonManager>.Instance;
+		var ran = new List<string>();
+		GameObject under = new GameObject("under"), top = new GameObject("top");
+		back.SetEvent(under.AddComponent<BackTarget>(), () => ran.Add("under"));
+		back.SetEvent(top.AddComponent<BackTarget>(), () => ran.Add("top"));
+		if (destroyTop) UnityEngine.Object.DestroyImmediate(top);
+		back.PushBackButton();
+		back.PushBackButton();
+
+		Assert.Equal(destroyTop ? new[] { "under" } : new[] { "top", "under" }, ran);
+		Assert.Equal(expected, ran[0]);
+	}
+
+	public class BackTarget : MonoBehaviour { }
+}
