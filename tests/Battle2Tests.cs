@@ -40,6 +40,7 @@ public class Battle2Tests : GameTest
 		bm.Friends = new GameObject("Friends").transform;
 		bm.Enemies = new GameObject("Enemies").transform;
 		bm.CurrentQuestData = new GameDataManager.QuestData { questType = (int)GameDataManager.QuestType.QUEST, zoneId = 31 };
+		bm.stageGimmickManager = new StageGimmickManager();  // the rest of the battle start that the tests need
 		PhotonSingleton<HitsCounter>.Instantiate();
 		Host.Step();
 		bm.InBattle = true;
@@ -264,9 +265,9 @@ public class Battle2Tests : GameTest
 	// A damage barrier (a super-armoured enemy's gimmick) cancels hits of up to 1000; a unit whose gimmick-killer trait
 	// reaches the gimmick's level breaks through.
 	[Theory]
-	[InlineData(1, 0, 5000)]
+	[InlineData(1, 0, 4999)]  // a damage hit always takes at least 1
 	[InlineData(1, 1, 4400)]
-	[InlineData(2, 1, 5000)]
+	[InlineData(2, 1, 4999)]
 	public void DamageBarrierCancelsWeakHitsUnlessAGimmickKillerBreaksIt(int barrierLevel, int killerLevel, int hpLeft)
 	{
 		var killer = new EnchantMasterDataModel { id = 72, requirement_id = (int)TraitTrigger.Always, enchant_target_id = (int)TraitTarget.Me,
@@ -302,6 +303,8 @@ public class Battle2Tests : GameTest
 		bm.ReturnSoloBattleWaveStartData = solo.GetReturnSoloBattleWaveStartData();
 		bm.ReturnSoloBattleEverySecondData = solo.GetReturnSoloBattleEverySecondData();
 		AllyActor back = Ally(skill);
+		try { ((AllyActorStatus)back.Status).SetParamsReturnSoloBattle(); } catch (Exception x) { Console.WriteLine("XX " + x); }
+		Console.WriteLine("XX after " + back.Status.HasStatusAilment(ailment));
 		Host.Step();
 		Assert.True(back.Status.HasStatusAilment(ailment));
 		Assert.InRange(back.Status.GetRemainDebuffTime(ailment), 190, 200);

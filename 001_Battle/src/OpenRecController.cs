@@ -2,7 +2,7 @@ public class OpenRecController
 {
 	public enum RecordType
 	{
-		Now,
+		Now = 1,
 		Battle,
 		Gacha
 	}
