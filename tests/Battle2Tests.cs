@@ -1,7 +1,6 @@
 // Tests of the battle, second part: boss hit parts, drops, the retire result, status ailments, hate, gimmicks, resume.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Battle;
 using UnityEngine;
@@ -24,7 +23,7 @@ public class Battle2Tests : GameTest
 		var ui = Singleton<BattleUIController>.Instance;
 		ui.UIControllerObj = new GameObject("BattleUI", typeof(RectTransform), typeof(Canvas));
 		ui.UIControllerObj.SetActive(false);
-		ui.TimeCountObj = new GameObject("Time").AddComponent<TimeCount>();
+		ui.TimeCountObj = new GameObject("Time", typeof(Animator)).AddComponent<TimeCount>();
 		var label = new GameObject("DamageText", typeof(DamageLabelScroll), typeof(Text));
 		label.GetComponent<DamageLabelScroll>().Target = label.GetComponent<Text>();
 		ui.DamageTextPrefab = ui.DamageTextLightPrefab = label;
@@ -62,20 +61,21 @@ public class Battle2Tests : GameTest
 		return bundle;
 	}
 
-	// An enemy of 5000 HP, weak to fire (-50); a mid-boss's model has a hit part "2" taking 200% damage, 500 durability.
-	static EnemyActor Enemy(Type status = null, int hp = 5000, bool boss = false)
+	// An enemy of 5000 HP, weak to fire (-50); with part2 its model has a hit part "2" (a collider child; the model's
+	// Animator plays part breaks) taking 200% damage, with 10% of the HP as durability, broken by slash hits.
+	static EnemyActor Enemy(Type status = null, int hp = 5000, bool part2 = false)
 	{
 		string id = Enemy1.ToString();
 		CacheManager.MonsterMasterData[id] = new MonsterDataModel { id = Enemy1, base_id = Enemy1, hp = hp, atk = 100, break_gauge = 100, barrier = 100 };
 		CacheManager.MonsterBaseMasterData[id] = new MonsterBaseDataModel { id = Enemy1, name = "Golem", size = 1 };
 		var parts = new Dictionary<string, MonsterPartsDataModel> { { "1", new MonsterPartsDataModel { id = Enemy1, parts_id = 1, damage = 100, break_ = 100 } } };
-		if (boss) parts["2"] = new MonsterPartsDataModel { id = Enemy1, parts_id = 2, damage = 200, break_ = 100, hitpoint = 10 };
+		if (part2) parts["2"] = new MonsterPartsDataModel { id = Enemy1, parts_id = 2, damage = 200, break_ = 100, hitpoint = 10 };
 		CacheManager.MonsterPartsMasterData[id] = parts;
 		CacheManager.MonsterResistMasterData[id] = new MonsterResistDataModel { id = Enemy1, fire_resist = -50, break_flag = 1 };
 		CacheManager.MonsterAiBaseMasterData["0"] = new MonsterAiBaseDataModel();
 		CacheManager.MonsterAIMasterData["0"] = new MonsterAIDataModel();
 		BattleMasterDataManager.Instance.EnemySkillIDs[Enemy1] = new List<int>();
-		BattleMasterDataManager.Instance.EnemyModels[Enemy1] = boss ? Model("2") : Model();
+		BattleMasterDataManager.Instance.EnemyModels[Enemy1] = part2 ? Model("2") : Model();
 		var enemy = new GameObject("Enemy", typeof(BoxCollider2D), typeof(Rigidbody2D), status ?? typeof(EnemyActorStatus), typeof(EnemyActorSkill), typeof(EnemyActorAI)).AddComponent<EnemyActor>();
 		enemy.photonView.viewID = PhotonNetwork.AllocateViewID();  // as PhotonNetwork.Instantiate gives each actor
 		enemy.BuildUnit(Enemy1);
@@ -83,14 +83,14 @@ public class Battle2Tests : GameTest
 	}
 
 	// A unit skill as the master data manager loads it: an effect with a hit part "A" whose collider "hit" deals detail 1.
-	static Skill Skill(int damage = 100, int hate = 100, StatusAilment ailment = StatusAilment.NONE, int stack = 0)
+	static Skill Skill(int damage = 100, StatusAilment ailment = StatusAilment.NONE, int stack = 0)
 	{
 		var effect = new GameObject("Skill1");
 		var part = new GameObject("A", typeof(SkillColliderParams));
 		part.transform.SetParent(effect.transform);
 		new GameObject("hit", typeof(BoxCollider2D)).transform.SetParent(part.transform);
 		var detail = new BattleSkillDetail { HitIndex = 1, DamageValue = damage, HateValue = 100, Element = Element.Fire, AtkElement = AtkElement.Slash, BreakValue = 10, StatusAilment = ailment, DebuffStack = stack };
-		return new Skill { SkillID = 1, Root = new BattleSkillParams { ID = 1, Damage = 1, Hate = hate, Break = 10 }, Details = new List<BattleSkillDetail> { detail },
+		return new Skill { SkillID = 1, Root = new BattleSkillParams { ID = 1, Damage = 1, Hate = 100, Break = 10 }, Details = new List<BattleSkillDetail> { detail },
 			Command = new List<Command> { Command.SpecialAttack }, EffectAsset = effect, SubRole = Role.ALL };
 	}
 
@@ -106,6 +106,7 @@ public class Battle2Tests : GameTest
 		m.AllySkillDictionary[0] = new Dictionary<int, Dictionary<int, Skill>> { { Unit, new Dictionary<int, Skill> { { skill.SkillID, skill } } } };
 		m.AllySkillIDs[0] = new Dictionary<int, List<int>> { { Unit, new List<int> { skill.SkillID } } };
 		m.AllyModels[0] = new Dictionary<int, UnitBundle> { { Unit, Model() } };
+		m.UltDictionary[0] = new Dictionary<int, Skill> { { 0, new Skill { Root = new BattleSkillParams { RecastTime = 900 } } } };
 		var ally = new GameObject("Ally", typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(AllyActorStatus), typeof(AllyActorSkill), typeof(AllyActorAI), typeof(AllyActorSynchronizer)).AddComponent<AllyActor>();
 		ally.photonView.viewID = PhotonNetwork.AllocateViewID();
 		PhotonSingleton<BattleSyncDataManager>.Instance.PlayerNumbers[ally.photonView.viewID] = slot;
@@ -128,7 +129,7 @@ public class Battle2Tests : GameTest
 	[Fact]
 	public void SkillHitOnABossPartDealsThePartsRateAndBreaksIt()
 	{
-		EnemyActor boss = Enemy(typeof(MidBossActorStatus), boss: true);
+		EnemyActor boss = Enemy(typeof(MidBossActorStatus), part2: true);
 		Skill skill = Skill();
 		AllyActor ally = Ally(skill);
 		var part = boss.ModelTransform.Find("2").GetComponent<PartsColliderObserver>();
@@ -199,16 +200,17 @@ public class Battle2Tests : GameTest
 	}
 
 	[Fact]
-	public void RetiringAStoryQuestSendsTheDefeatWithEachUnitsDeathsAndLeavesForMyPage()
+	public void RetiringAStoryQuestSendsTheDefeatWithEachUnitsDeathsAndLeaves()
 	{
 		using var server = new TestServer();
+		Singleton<GameDataManager>.Instance.SetServerPath(LitJson.JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "\"}"));  // from the app check
 		string sent = null;
 		server.On("api/quest/story/result", body => { sent = Uri.UnescapeDataString(body); return "{\"returnCode\":\"0\",\"data\":{}}"; });
 		Ally(Skill());
 		bm.SetUnitDeathCount(1, 2);
 		bm.Retire(true, false, false);  // the battle menu's retire button
 		var scenes = GMSingleton<GameManager>.Instance.GameScene;
-		Wait(() => scenes.nowSceneName == SCENE_NAME.Mypage);
+		Wait(() => sent != null && scenes.isChanging);  // off to my page (the footer prefab it needs is blank here)
 		Assert.Contains("members[0][die]=2&members[1][die]=0", sent);
 		Assert.Contains("zid=31&clear=0", sent);
 	}
@@ -299,12 +301,10 @@ public class Battle2Tests : GameTest
 		solo.WaveClear();
 		solo.SaveSoloBattleData();
 		UnityEngine.Object.DestroyImmediate(ally.gameObject);
-		bm.IsReturnSoloBattle = true;
+		bm.IsReturnSoloBattle = true;  // as the battle start reads them after the restart
 		bm.ReturnSoloBattleWaveStartData = solo.GetReturnSoloBattleWaveStartData();
 		bm.ReturnSoloBattleEverySecondData = solo.GetReturnSoloBattleEverySecondData();
 		AllyActor back = Ally(skill);
-		try { ((AllyActorStatus)back.Status).SetParamsReturnSoloBattle(); } catch (Exception x) { Console.WriteLine("XX " + x); }
-		Console.WriteLine("XX after " + back.Status.HasStatusAilment(ailment));
 		Host.Step();
 		Assert.True(back.Status.HasStatusAilment(ailment));
 		Assert.InRange(back.Status.GetRemainDebuffTime(ailment), 190, 200);

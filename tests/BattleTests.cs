@@ -135,7 +135,7 @@ public class BattleTests : GameTest
 		Skill skill = Skill();
 		Strike(Ally(skill), enemy, skill);
 		Assert.False(enemy.Status.IsAlive);
-		Assert.Equal((int)LayerType.DeadBody, enemy.gameObject.layer);
+		Assert.Equal((int)LayerType.Breaked, enemy.gameObject.layer);
 	}
 
 	[Fact]
@@ -150,7 +150,7 @@ public class BattleTests : GameTest
 		Strike(ally, boss, skill);
 		Assert.Equal(Condition.Break, boss.Status.Condition);
 		Assert.False(boss.Status.CanMove());
-		Assert.Equal((int)LayerType.DeadBody, boss.gameObject.layer);  // passable, as broken minions and the dead are
+		Assert.Equal((int)LayerType.Breaked, boss.gameObject.layer);  // passable, as broken minions and the dead are
 	}
 
 	[Fact]

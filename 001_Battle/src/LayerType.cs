@@ -16,7 +16,7 @@ public enum LayerType
 	ForeGroundLimit,
 	Actor,
 	Floor = Ground,
-	DeadBody = 11,
+	DeadBody = 13,
 	Foreground = WallEnemy,
 	Box = Actor
 }

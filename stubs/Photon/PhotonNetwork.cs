@@ -12,7 +12,7 @@ public static class PhotonNetwork
 	static readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
 	static readonly List<Action> queue = new List<Action>();
 	static readonly List<PhotonView> views = new List<PhotonView>();
-	static int lastActor, lastViewId, lastSceneViewId;
+	static int lastViewId, lastSceneViewId;
 	static bool hooked;
 	static PeerState state = PeerState.PeerCreated;
 	static ConnectionProtocol protocol;
@@ -106,7 +106,7 @@ public static class PhotonNetwork
 
 	static void Enter(Room r)
 	{
-		player.ID = offlineMode ? 1 : ++lastActor;
+		player.ID = offlineMode || r.players.Count == 0 ? 1 : r.players.Max(p => p.ID) + 1;
 		r.players.Add(player);
 		room = r;
 		state = PeerState.Joined;
