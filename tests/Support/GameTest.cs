@@ -28,6 +28,10 @@ public abstract class GameTest : IDisposable
 		for (int pass = 0; pass < 5 && all.Exists(o => o != null); pass++)
 			foreach (GameObject o in all.ToArray()) if (o != null) UnityEngine.Object.DestroyImmediate(o);
 		PlayerPrefs.DeleteAll();
+		// Photon's one local client leaves its room and server; no callback of the old world reaches the next.
+		PhotonNetwork.Disconnect();
+		PhotonNetwork.isMessageQueueRunning = true;
+		((List<Action>)typeof(PhotonNetwork).GetField("queue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 	}
 
 	/// <summary>Runs frames until the condition holds; fails after the given number of frames.</summary>
