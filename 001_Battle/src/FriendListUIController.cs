@@ -1,16 +1,7 @@
-using System.Collections;
-using System.Collections.Generic;
-using UniRx;
 using UnityEngine;
-using UnityEngine.UI;
 
-public class FriendListUIController : UIControllerBase
+public class FriendListUIController : ChatListUIControllerBase
 {
-	[SerializeField]
-	private GameObject ListContent;
-	[SerializeField]
-	private GameObject ListPre;
-
 	public override void Init()
 	{
 		base.Init();
@@ -26,46 +17,12 @@ public class FriendListUIController : UIControllerBase
 	{
 		Singleton<GameChatManager>.Instance.ctrlFriend.updateUI = null;
 		Singleton<GameChatManager>.Instance.ctrlFriend.addFriendList = null;
-		DisposableList.ForEach(x => x.Dispose());
-		DisposableList.Clear();
-		foreach (GameObject obj in new List<GameObject>(ListObjDic.Values))
-		{
-			MonoBehaviourCustom.Destroy(obj);
-		}
-		ListObjDic.Clear();
-	}
-
-	public void UpdateUI()
-	{
-		StartCoroutine(UpdateUICoroutine());
-	}
-
-	private IEnumerator UpdateUICoroutine()
-	{
-		Close();
-		yield return 0;
-		Init();
+		ClearList();
 	}
 
 	private void MakeFriendBase(FriendData data)
 	{
-		if (ListObjDic.ContainsKey(data.id.ToString())) return;
-		GameObject listObj = Instantiate(ListPre);
-		listObj.transform.SetParent(ListContent.transform);
-		listObj.transform.localPosition = Vector3.zero;
-		listObj.transform.localScale = Vector3.one;
-		foreach (Transform t in listObj.GetComponentsInChildren<Transform>())
-		{
-			if (t.name == "UserName")
-			{
-				t.GetComponent<Text>().text = data.userName;
-			}
-			else if (t.name == "ChatButton")
-			{
-				DisposableList.Add(t.GetComponent<Button>().OnClickAsObservable().Subscribe(_ => OpenChat(data)));
-			}
-		}
-		ListObjDic.Add(data.id.ToString(), listObj);
+		MakeListBase(data.id.ToString(), data.userName, () => OpenChat(data));
 	}
 
 	private void OpenChat(FriendData data)

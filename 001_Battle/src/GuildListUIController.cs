@@ -1,13 +1,7 @@
-using System.Collections;
 using UnityEngine;
 
-public class GuildListUIController : UIControllerBase
+public class GuildListUIController : ChatListUIControllerBase
 {
-	[SerializeField]
-	private GameObject ListContent;
-	[SerializeField]
-	private GameObject ListPre;
-
 	private GameObject listObj;
 
 	public override void Init()
@@ -17,10 +11,7 @@ public class GuildListUIController : UIControllerBase
 		Singleton<GameChatManager>.Instance.ctrlGuild.openGuildChatUI = OpenChat;
 		GuildChat.GuildData data = Singleton<ChatDataBase>.Instance.MyGuild;
 		if (data == null || listObj != null) return;
-		listObj = Instantiate(ListPre);
-		listObj.transform.SetParent(ListContent.transform);
-		listObj.transform.localPosition = Vector3.zero;
-		listObj.transform.localScale = Vector3.one;
+		listObj = MakeListObj();
 		GuildListBase guildListBase = listObj.GetComponent<GuildListBase>();
 		guildListBase.SubScribe(data);
 		guildListBase.ChatButton.OnClick.AddListener(() => OpenChat(data));
@@ -32,18 +23,6 @@ public class GuildListUIController : UIControllerBase
 		Singleton<GameChatManager>.Instance.ctrlGuild.openGuildChatUI = null;
 		if (listObj != null) MonoBehaviourCustom.Destroy(listObj);
 		listObj = null;
-	}
-
-	public void UpdateUI()
-	{
-		StartCoroutine(UpdateUICoroutine());
-	}
-
-	private IEnumerator UpdateUICoroutine()
-	{
-		Close();
-		yield return 0;
-		Init();
 	}
 
 	private void OpenChat(GuildChat.GuildData data)
