@@ -7,123 +7,39 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Battle2Tests : GameTest
+public class Battle2Tests : BattleWorld
 {
 	const int Enemy1 = 9101, Unit = 111;
-	const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-	readonly BattleManager bm;
 
-	// The battle scene as the game sets it up: the start program's root objects, the battle managers with their scene
-	// objects, and the loaded effect tables.
-	public Battle2Tests()
-	{
-		PhotonNetwork.offlineMode = true;
-		Program.BuildScene();
-		Host.Step(2);
-		var ui = Singleton<BattleUIController>.Instance;
-		ui.UIControllerObj = new GameObject("BattleUI", typeof(RectTransform), typeof(Canvas));
-		ui.UIControllerObj.SetActive(false);
-		ui.TimeCountObj = new GameObject("Time", typeof(Animator)).AddComponent<TimeCount>();
-		var label = new GameObject("DamageText", typeof(DamageLabelScroll), typeof(Text));
-		label.GetComponent<DamageLabelScroll>().Target = label.GetComponent<Text>();
-		ui.DamageTextPrefab = ui.DamageTextLightPrefab = label;
-		ui.DamageLabelsParent = new GameObject("DamageLabels");
-		new GameObject("MainCamera", typeof(Camera)).tag = "MainCamera";
-		var fx = Singleton<BattleEffectManager>.Instance;
-		fx.Initialize();
-		Fill(fx.CommonEffects); Fill(fx.HitEffects); Fill(fx.BuffInEffects); Fill(fx.BuffLoopEffects);
-		Fill(fx.DebuffInEffects); Fill(fx.DebuffLoopEffects); Fill(fx.DebuffOutEffects);
-		fx.EnemyCirclePrefab = new GameObject("Circle");
-		BattleMasterDataManager.Instance.AllyBaseAnimations[1] = new GameObject("Base", typeof(Animation));
-		bm = PhotonSingleton<BattleManager>.Instance;
-		bm.Friends = new GameObject("Friends").transform;
-		bm.Enemies = new GameObject("Enemies").transform;
-		bm.CurrentQuestData = new GameDataManager.QuestData { questType = (int)GameDataManager.QuestType.QUEST, zoneId = 31 };
-		bm.stageGimmickManager = new StageGimmickManager();  // the rest of the battle start that the tests need
-		PhotonSingleton<HitsCounter>.Instantiate();
-		Host.Step();
-		bm.InBattle = true;
-	}
-
-	public override void Dispose() { base.Dispose(); PhotonNetwork.offlineMode = false; }
-
-	static void Fill<T>(Dictionary<T, UnityEngine.Object> table) where T : struct, Enum
-	{
-		foreach (T id in Enum.GetValues(typeof(T))) table[id] = new GameObject(id.ToString());
-	}
-
-	static UnitBundle Model(params string[] partColliders)
-	{
-		var model = new GameObject("Model", partColliders.Length > 0 ? new[] { typeof(Animation), typeof(Animator) } : new[] { typeof(Animation) });
-		foreach (string p in partColliders) new GameObject(p, typeof(BoxCollider2D)).transform.SetParent(model.transform);
-		var bundle = new UnitBundle { UnitAsset = model };
-		foreach (UnitAnimName n in Enum.GetValues(typeof(UnitAnimName))) bundle.AnimClipDictionary[n] = new AnimationClip();
-		return bundle;
-	}
+	public Battle2Tests() : base(questStart: true) { }
 
 	// An enemy of 5000 HP, weak to fire (-50); with part2 its model has a hit part "2" (a collider child; the model's
 	// Animator plays part breaks) taking 200% damage, with 10% of the HP as durability, broken by slash hits.
 	static EnemyActor Enemy(Type status = null, int hp = 5000, bool part2 = false)
 	{
-		string id = Enemy1.ToString();
-		CacheManager.MonsterMasterData[id] = new MonsterDataModel { id = Enemy1, base_id = Enemy1, hp = hp, atk = 100, break_gauge = 100, barrier = 100 };
-		CacheManager.MonsterBaseMasterData[id] = new MonsterBaseDataModel { id = Enemy1, name = "Golem", size = 1 };
-		var parts = new Dictionary<string, MonsterPartsDataModel> { { "1", new MonsterPartsDataModel { id = Enemy1, parts_id = 1, damage = 100, break_ = 100 } } };
-		if (part2) parts["2"] = new MonsterPartsDataModel { id = Enemy1, parts_id = 2, damage = 200, break_ = 100, hitpoint = 10 };
-		CacheManager.MonsterPartsMasterData[id] = parts;
-		CacheManager.MonsterResistMasterData[id] = new MonsterResistDataModel { id = Enemy1, fire_resist = -50, break_flag = 1 };
-		CacheManager.MonsterAiBaseMasterData["0"] = new MonsterAiBaseDataModel();
-		CacheManager.MonsterAIMasterData["0"] = new MonsterAIDataModel();
-		BattleMasterDataManager.Instance.EnemySkillIDs[Enemy1] = new List<int>();
-		BattleMasterDataManager.Instance.EnemyModels[Enemy1] = part2 ? Model("2") : Model();
-		var enemy = new GameObject("Enemy", typeof(BoxCollider2D), typeof(Rigidbody2D), status ?? typeof(EnemyActorStatus), typeof(EnemyActorSkill), typeof(EnemyActorAI)).AddComponent<EnemyActor>();
+		EnemyData(Enemy1, "Golem", hp, new MonsterResistDataModel { id = Enemy1, fire_resist = -50, break_flag = 1 }, part2 ? Model("2") : Model(),
+			part2 ? new[] { new MonsterPartsDataModel { id = Enemy1, parts_id = 2, damage = 200, break_ = 100, hitpoint = 10 } } : new MonsterPartsDataModel[0]);
+		var enemy = NewEnemy(status);
 		enemy.photonView.viewID = PhotonNetwork.AllocateViewID();  // as PhotonNetwork.Instantiate gives each actor
 		enemy.BuildUnit(Enemy1);
 		return enemy;
 	}
 
-	// A unit skill as the master data manager loads it: an effect with a hit part "A" whose collider "hit" deals detail 1.
 	static Skill Skill(int damage = 100, StatusAilment ailment = StatusAilment.NONE, int stack = 0)
 	{
-		var effect = new GameObject("Skill1");
-		var part = new GameObject("A", typeof(SkillColliderParams));
-		part.transform.SetParent(effect.transform);
-		new GameObject("hit", typeof(BoxCollider2D)).transform.SetParent(part.transform);
-		var detail = new BattleSkillDetail { HitIndex = 1, DamageValue = damage, HateValue = 100, Element = Element.Fire, AtkElement = AtkElement.Slash, BreakValue = 10, StatusAilment = ailment, DebuffStack = stack };
-		return new Skill { SkillID = 1, Root = new BattleSkillParams { ID = 1, Damage = 1, Hate = 100, Break = 10 }, Details = new List<BattleSkillDetail> { detail },
-			Command = new List<Command> { Command.SpecialAttack }, EffectAsset = effect, SubRole = Role.ALL };
+		return UnitSkill(0, 0, damage, 10, 10, ailment, stack);
 	}
 
 	// A level-1 Swordman with 3000 HP and 400 attack in player slot `slot`; its job ability gives it the listed traits.
 	static AllyActor Ally(Skill skill, int slot = 1, params EnchantMasterDataModel[] traits)
 	{
-		CacheManager.UnitMasterData[Unit.ToString()] = new UnitDataModel { id = Unit, name = "Hero", job_id = 1, hp = 3000, atk = 400, agi = 50, rarity = 1 };
-		CacheManager.UnitRegistMasterData[Unit.ToString()] = new UnitRegistDataModel();
-		CacheManager.JobMasterData["1"] = new JobDataModel { ability01 = traits.Length > 0 ? 7 : 0 };
-		CacheManager.AbilityMasterData["7"] = new AbilityDataModel { id = 7, ability1 = traits.Length > 0 ? traits[0].id : 0 };
-		foreach (var t in traits) CacheManager.EnchantMasterData[t.id.ToString()] = t;
-		var m = BattleMasterDataManager.Instance;
-		m.AllySkillDictionary[0] = new Dictionary<int, Dictionary<int, Skill>> { { Unit, new Dictionary<int, Skill> { { skill.SkillID, skill } } } };
-		m.AllySkillIDs[0] = new Dictionary<int, List<int>> { { Unit, new List<int> { skill.SkillID } } };
-		m.AllyModels[0] = new Dictionary<int, UnitBundle> { { Unit, Model() } };
-		m.UltDictionary[0] = new Dictionary<int, Skill> { { 0, new Skill { Root = new BattleSkillParams { RecastTime = 900 } } } };
-		var ally = new GameObject("Ally", typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(AllyActorStatus), typeof(AllyActorSkill), typeof(AllyActorAI), typeof(AllyActorSynchronizer)).AddComponent<AllyActor>();
+		AllyData(Unit, skill, traits);
+		BattleMasterDataManager.Instance.UltDictionary[0] = new Dictionary<int, Skill> { { 0, new Skill { Root = new BattleSkillParams { RecastTime = 900 } } } };
+		var ally = NewAlly();
 		ally.photonView.viewID = PhotonNetwork.AllocateViewID();
 		PhotonSingleton<BattleSyncDataManager>.Instance.PlayerNumbers[ally.photonView.viewID] = slot;
 		ally.BuildUnit(Unit);
 		return ally;
-	}
-
-	// The attacker acts; its animation event releases hit part "A" into the field and the physics engine reports that the
-	// part's collider touches `touched` (the target's body, or one of its hit parts).
-	static void Strike(Actor attacker, Component touched, Skill skill)
-	{
-		attacker.Action(skill);
-		Transform part = attacker.Skill.CurrentSkillEffect.transform.Find("A");
-		part.SetParent(null);
-		part.GetComponent<SkillColliderParams>().CopySkillParams(attacker.Skill.CurrentSkillEffect.GetComponent<SkillParams>());
-		(touched is Actor ? typeof(Actor) : touched.GetType()).GetMethod("OnTriggerEnter2D", Any).Invoke(touched, new object[] { part.Find("hit").GetComponent<Collider2D>() });
-		Host.Step(2);
 	}
 
 	[Fact]

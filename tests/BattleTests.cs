@@ -7,111 +7,31 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class BattleTests : GameTest
+public class BattleTests : BattleWorld
 {
 	const int Enemy1 = 9001, Unit = 101;
-	readonly BattleManager bm;
-
-	// The battle scene as the game sets it up: the start program's root objects, the battle managers with their scene
-	// objects, and the loaded effect tables.
-	public BattleTests()
-	{
-		PhotonNetwork.offlineMode = true;
-		Program.BuildScene();
-		Host.Step(2);
-		var ui = Singleton<BattleUIController>.Instance;
-		ui.UIControllerObj = new GameObject("BattleUI", typeof(RectTransform));
-		ui.UIControllerObj.SetActive(false);
-		ui.TimeCountObj = new GameObject("Time").AddComponent<TimeCount>();
-		var label = new GameObject("DamageText", typeof(DamageLabelScroll), typeof(Text));
-		label.GetComponent<DamageLabelScroll>().Target = label.GetComponent<Text>();
-		ui.DamageTextPrefab = ui.DamageTextLightPrefab = label;
-		ui.DamageLabelsParent = new GameObject("DamageLabels");
-		new GameObject("MainCamera", typeof(Camera)).tag = "MainCamera";
-		var fx = Singleton<BattleEffectManager>.Instance;
-		fx.Initialize();
-		Fill(fx.CommonEffects); Fill(fx.HitEffects); Fill(fx.BuffInEffects); Fill(fx.BuffLoopEffects);
-		Fill(fx.DebuffInEffects); Fill(fx.DebuffLoopEffects); Fill(fx.DebuffOutEffects);
-		fx.EnemyCirclePrefab = new GameObject("Circle");
-		BattleMasterDataManager.Instance.AllyBaseAnimations[1] = new GameObject("Base", typeof(Animation));
-		bm = PhotonSingleton<BattleManager>.Instance;
-		bm.Friends = new GameObject("Friends").transform;
-		bm.Enemies = new GameObject("Enemies").transform;
-		PhotonSingleton<HitsCounter>.Instantiate();
-		Host.Step();
-		bm.InBattle = true;
-	}
-
-	public override void Dispose() { base.Dispose(); PhotonNetwork.offlineMode = false; }
-
-	static void Fill<T>(Dictionary<T, UnityEngine.Object> table) where T : struct, Enum
-	{
-		foreach (T id in Enum.GetValues(typeof(T))) table[id] = new GameObject(id.ToString());
-	}
-
-	static UnitBundle Model()
-	{
-		var bundle = new UnitBundle { UnitAsset = new GameObject("Model", typeof(Animation)) };
-		foreach (UnitAnimName n in Enum.GetValues(typeof(UnitAnimName))) bundle.AnimClipDictionary[n] = new AnimationClip();
-		return bundle;
-	}
 
 	static EnemyActor Enemy(int hp = 5000, int fireResist = -50, int paralysisResist = 0, Type status = null)
 	{
-		string id = Enemy1.ToString();
-		CacheManager.MonsterMasterData[id] = new MonsterDataModel { id = Enemy1, base_id = Enemy1, hp = hp, atk = 100, break_gauge = 100, barrier = 100 };
-		CacheManager.MonsterBaseMasterData[id] = new MonsterBaseDataModel { id = Enemy1, name = "Slime", size = 1 };
-		CacheManager.MonsterPartsMasterData[id] = new Dictionary<string, MonsterPartsDataModel> { { "1", new MonsterPartsDataModel { id = Enemy1, parts_id = 1, damage = 100, break_ = 100 } } };
-		CacheManager.MonsterResistMasterData[id] = new MonsterResistDataModel { id = Enemy1, fire_resist = fireResist, paralysis_resist = paralysisResist };
-		CacheManager.MonsterAiBaseMasterData["0"] = new MonsterAiBaseDataModel();
-		CacheManager.MonsterAIMasterData["0"] = new MonsterAIDataModel();
-		BattleMasterDataManager.Instance.EnemySkillIDs[Enemy1] = new List<int>();
-		BattleMasterDataManager.Instance.EnemyModels[Enemy1] = Model();
-		var enemy = new GameObject("Enemy", typeof(BoxCollider2D), typeof(Rigidbody2D), status ?? typeof(EnemyActorStatus), typeof(EnemyActorSkill), typeof(EnemyActorAI)).AddComponent<EnemyActor>();
+		EnemyData(Enemy1, "Slime", hp, new MonsterResistDataModel { id = Enemy1, fire_resist = fireResist, paralysis_resist = paralysisResist }, Model());
+		var enemy = NewEnemy(status);
 		enemy.BuildUnit(Enemy1);
 		return enemy;
 	}
 
-	// A unit skill as the master data manager loads it: an effect with a hit part "A" whose collider "hit" deals detail 1.
 	static Skill Skill(int recast = 60, int hitType = 0, int damage = 100, StatusAilment ailment = StatusAilment.NONE, int stack = 0)
 	{
-		var effect = new GameObject("Skill1");
-		var part = new GameObject("A", typeof(SkillColliderParams));
-		part.transform.SetParent(effect.transform);
-		new GameObject("hit", typeof(BoxCollider2D)).transform.SetParent(part.transform);
-		var detail = new BattleSkillDetail { HitIndex = 1, HitType = hitType, DamageValue = damage, HateValue = 100, Element = Element.Fire, AtkElement = AtkElement.Slash, BreakValue = 100, StatusAilment = ailment, DebuffStack = stack };
-		return new Skill { SkillID = 1, Root = new BattleSkillParams { ID = 1, Damage = 1, RecastTime = recast, Hate = 100, Break = 60 }, Details = new List<BattleSkillDetail> { detail },
-			Command = new List<Command> { Command.SpecialAttack }, EffectAsset = effect, SubRole = Role.ALL };
+		return UnitSkill(recast, hitType, damage, 100, 60, ailment, stack);
 	}
 
 	// A level-1 Swordman with 3000 HP and 400 attack; its job ability gives it the listed traits.
 	static AllyActor Ally(Skill skill, params EnchantMasterDataModel[] traits)
 	{
-		CacheManager.UnitMasterData[Unit.ToString()] = new UnitDataModel { id = Unit, name = "Hero", job_id = 1, hp = 3000, atk = 400, agi = 50, rarity = 1 };
-		CacheManager.UnitRegistMasterData[Unit.ToString()] = new UnitRegistDataModel();
-		CacheManager.JobMasterData["1"] = new JobDataModel { ability01 = traits.Length > 0 ? 7 : 0 };
-		CacheManager.AbilityMasterData["7"] = new AbilityDataModel { id = 7, ability1 = traits.Length > 0 ? traits[0].id : 0 };
-		foreach (var t in traits) CacheManager.EnchantMasterData[t.id.ToString()] = t;
-		var m = BattleMasterDataManager.Instance;
-		m.AllySkillDictionary[0] = new Dictionary<int, Dictionary<int, Skill>> { { Unit, new Dictionary<int, Skill> { { skill.SkillID, skill } } } };
-		m.AllySkillIDs[0] = new Dictionary<int, List<int>> { { Unit, new List<int> { skill.SkillID } } };
-		m.AllyModels[0] = new Dictionary<int, UnitBundle> { { Unit, Model() } };
-		var ally = new GameObject("Ally", typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(AllyActorStatus), typeof(AllyActorSkill), typeof(AllyActorAI), typeof(AllyActorSynchronizer)).AddComponent<AllyActor>();
+		AllyData(Unit, skill, traits);
+		var ally = NewAlly();
 		PhotonSingleton<BattleSyncDataManager>.Instance.PlayerNumbers[ally.photonView.viewID] = 1;
 		ally.BuildUnit(Unit);
 		return ally;
-	}
-
-	// The attacker acts; its animation event releases hit part "A" into the field and the physics engine reports that the
-	// part's collider touches the target.
-	static void Strike(Actor attacker, Actor target, Skill skill)
-	{
-		attacker.Action(skill);
-		Transform part = attacker.Skill.CurrentSkillEffect.transform.Find("A");
-		part.SetParent(null);
-		part.GetComponent<SkillColliderParams>().CopySkillParams(attacker.Skill.CurrentSkillEffect.GetComponent<SkillParams>());
-		typeof(Actor).GetMethod("OnTriggerEnter2D", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { part.Find("hit").GetComponent<Collider2D>() });
-		Host.Step(2);
 	}
 
 	[Theory]
