@@ -1,0 +1,7 @@
+namespace Collider2DEvent
+{
+	public interface IClickCollider2D
+	{
+		void OnClickCollider2D(ColliderPointer pointer);
+	}
+}
