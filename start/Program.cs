@@ -35,7 +35,7 @@ public static class Program
 		GameObject data = new GameObject("Data");
 		data.transform.SetParent(root.transform);
 		foreach (PropertyInfo p in typeof(GameDataManager).GetProperties(BindingFlags.Public | BindingFlags.Instance))
-			if (p.PropertyType.IsSubclassOf(typeof(MonoBehaviour)) && p.PropertyType != typeof(UserDataController)) data.AddComponent(p.PropertyType);
+			if (p.PropertyType.IsSubclassOf(typeof(MonoBehaviour))) data.AddComponent(p.PropertyType);
 		GameObject ui = new GameObject("UIController");
 		ui.transform.SetParent(root.transform);
 		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController), typeof(ShopController), typeof(StaminaShopController), typeof(AgeCheckController) })

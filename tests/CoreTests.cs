@@ -75,25 +75,30 @@ public class CoreTests : GameTest
 	}
 
 	[Fact]
-	public void CoreStartChecksTheAppThenLogsInOnTheServerItNames()
+	public void CoreStartChecksTheAppThenLogsInOnTheServerItNamesAndTakesTheUserToTheTitle()
 	{
 		On("api/check/app", "{\"api_url\":\"http://api.example/v1/\",\"hit_effect\":0,\"damage_label\":1,\"screen_half\":0,\"graphic_half\":0,\"init_light_weight\":0}");
 		On("api/user/login", "{\"title\":1}");
 		GameManager gm = Build();
+		CanvasParts();
 		Assert.NotNull(gm.GameUI.ctrlPopup);
 		Assert.Same(gm.transform.Find("Data").GetComponent<AppDataController>(), gm.GameData.appData);
+		typeof(UserDataController).GetField("id", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(gm.GameData.userData, 7L);
 
 		Button skip = Program.BuildLogo();
 
-		// The player taps through both logos.
-		Wait(() => { skip.onClick.Invoke(); return Sent("v1/api/user/login"); }, 400);
+		// The player taps through both logos; the login's answer sends the game to the title.
+		Wait(() => { skip.onClick.Invoke(); return gm.GameScene.nowSceneName == SCENE_NAME.Title && !gm.GameScene.isChanging; }, 600);
 		lock (bodies)
 		{
 			Assert.Contains(bodies, b => b.StartsWith("api/check/app?") && b.Contains("hash="));
 			Assert.Contains(bodies, b => b.StartsWith("api/user/login?") && b.Contains("login_id="));
 		}
+		Assert.True(Sent("v1/api/user/login"));
 		Assert.False(gm.GameData.prefsData.BattlePrefs.isHitEffectActive);
 		Assert.Equal("http://api.example/v1/", PlayerPrefs.GetString("LastConnectServer"));
+		// The user's data sits on Data, which the scene change keeps.
+		Assert.Equal(7L, Singleton<UserDataController>.Instance.Id);
 	}
 
 	[Fact]
