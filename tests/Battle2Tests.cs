@@ -200,12 +200,16 @@ public class Battle2Tests : BattleWorld
 	}
 
 	// Resuming a solo battle after the app was closed: the unit is rebuilt with the ailment it had at the wave's start
-	// and the time it had left (named fields for the older ailments, the per-player table from Blind on).
+	// and the time it had left (named fields for the older ailments, the per-player table from Blind on), and with the
+	// HP of the battle's every-second save.
 	[Theory]
 	[InlineData(StatusAilment.Silence)]
 	[InlineData(StatusAilment.Blind)]
 	public void ResumedSoloBattleGivesTheUnitBackItsAilment(StatusAilment ailment)
 	{
+		object battleScene = new UnityEngine.SceneManagement.Scene();  // the battle scene is the active one
+		typeof(UnityEngine.SceneManagement.Scene).GetField("m_Name", Any).SetValue(battleScene, "Battle");
+		typeof(UnityEngine.SceneManagement.SceneManager).GetField("active", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, battleScene);
 		var solo = Singleton<ReturnSoloBattleManager>.Instance;
 		Skill skill = Skill();
 		solo.StartBattle(true);
@@ -215,7 +219,8 @@ public class Battle2Tests : BattleWorld
 		ally.Status.SetStatusAilment(ailment, 300);
 		Host.Step(100);
 		solo.WaveClear();
-		solo.SaveSoloBattleData();
+		ally.Status.Gain(-1000);
+		Host.Step(61);  // the next every-second save
 		UnityEngine.Object.DestroyImmediate(ally.gameObject);
 		bm.IsReturnSoloBattle = true;  // as the battle start reads them after the restart
 		bm.ReturnSoloBattleWaveStartData = solo.GetReturnSoloBattleWaveStartData();
@@ -224,5 +229,6 @@ public class Battle2Tests : BattleWorld
 		Host.Step();
 		Assert.True(back.Status.HasStatusAilment(ailment));
 		Assert.InRange(back.Status.GetRemainDebuffTime(ailment), 190, 200);
+		Assert.Equal(2000, (int)back.Status.RemainHP);
 	}
 }

@@ -117,6 +117,9 @@ public class Social2ChatTests : GameTest
 		gm.GameData.SetChatProductID("p1");
 		Field(gm.GameData.userData, "id", 1L);
 		Field(gm.GameData.userData, "tutorial", 99);
+		// No guild timestamp stored: the stored files outlive a test, so another test's are overwritten with none.
+		Db.SaveGuildMessageTsData();
+		Db.SaveGuildSystemMessageTsData();
 		chat.PowerConnect();
 		Wait(() => chat.IsConnecting());
 	}
@@ -139,6 +142,7 @@ public class Social2ChatTests : GameTest
 		Assert.Equal("[\"initialize\"]", Sent("initialize"));
 		Assert.Equal("[\"set_login_status\",1]", Sent("set_login_status"));
 		Assert.StartsWith("[\"get_initial_data\",\"0\",\"0\",", Sent("get_initial_data"));
+		Assert.EndsWith(",\"{}\",\"{}\"]", Sent("get_initial_data"));  // no guild timestamp: empty guild and guild-system maps
 	}
 
 	[Fact]

@@ -28,8 +28,8 @@ public class ChatDataBase : Singleton<ChatDataBase>
 	public Dictionary<int, string> ReportType = new Dictionary<int, string>();
 	public Dictionary<string, string> friendMessageTs = new Dictionary<string, string>();
 	public Dictionary<string, string> groupMessageTs = new Dictionary<string, string>();
-	public KeyValuePair<string, string> guildMessageTs = new KeyValuePair<string, string>(string.Empty, null);
-	public KeyValuePair<string, string> guildSystemMessageTs = new KeyValuePair<string, string>(string.Empty, null);
+	public KeyValuePair<string, string> guildMessageTs = new KeyValuePair<string, string>(null, null);
+	public KeyValuePair<string, string> guildSystemMessageTs = new KeyValuePair<string, string>(null, null);
 
 	public int newTimelineCount;
 	public int newInviteCount;
@@ -677,8 +677,8 @@ public class ChatDataBase : Singleton<ChatDataBase>
 		if (type == CHAT_TYPE.GROUP && groupMessageTs.Remove(id)) SaveGroupMessageTsData();
 		if (type == CHAT_TYPE.GUILD)
 		{
-			guildMessageTs = new KeyValuePair<string, string>(string.Empty, null);
-			guildSystemMessageTs = new KeyValuePair<string, string>(string.Empty, null);
+			guildMessageTs = new KeyValuePair<string, string>(null, null);
+			guildSystemMessageTs = new KeyValuePair<string, string>(null, null);
 			SaveGuildMessageTsData();
 			SaveGuildSystemMessageTsData();
 		}

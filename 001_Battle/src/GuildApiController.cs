@@ -109,7 +109,7 @@ public class GuildApiController : ChatControllerBase
 
 					// Seeds the message timestamp with the first updated guild's id and "0", only
 					// while no key is set yet.
-					if (Singleton<ChatDataBase>.Instance.guildMessageTs.Key == string.Empty) {
+					if (Singleton<ChatDataBase>.Instance.guildMessageTs.Key == null) {
 						Singleton<ChatDataBase>.Instance.guildMessageTs = new KeyValuePair<string, string> (messageData["id"].ToString (), "0");
 					}
 				}

@@ -125,6 +125,7 @@ namespace Battle
 			this.isSoloBattle = true;
 			this.everySecData = new ReturnSoloBattleManager.ReturnSoloBattleEverySecondData();
 			this.waveStartData = new ReturnSoloBattleManager.ReturnSoloBattleWaveStartData();
+			base.StartCoroutine("SaveEverySecond");
 		}
 
 		private IEnumerator SaveEverySecond()
