@@ -13,7 +13,8 @@ using Step = TutorialController.TutorialType;
 public abstract class Story2Test : StoryTest
 {
 	protected readonly TestServer server = new TestServer();
-	readonly List<string> sent = new List<string>(), errors = new List<string>();
+	readonly List<string> sent = new List<string>();
+	protected readonly List<string> errors = new List<string>();
 	readonly List<Action> undo = new List<Action>();
 
 	protected Story2Test() { Application.logMessageReceived += Log; }

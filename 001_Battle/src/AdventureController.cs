@@ -6,7 +6,6 @@ using Adventure;
 
 public class AdventureController : Singleton<AdventureController>
 {
-	GameObject root;
 	AdventureData data;
 	AdventureObject obj;
 	AdventureAssetBundleController asset;
@@ -19,6 +18,7 @@ public class AdventureController : Singleton<AdventureController>
 	AdventureChangeController ctrlChange;
 	AdventureDeleteController ctrlDelete;
 	AdventureMoveController ctrlMove;
+	AdventureSetController ctrlSet;
 	AdventureTutorialController ctrlTuto;
 
 	public AdventureData ctrlData { get { Build(); return data; } }
@@ -31,27 +31,33 @@ public class AdventureController : Singleton<AdventureController>
 	public AdventureConversationController ctrlAdvCon { get { Build(); return advCon; } }
 	public AdventureInstance ctrlInstance { get { Build(); return instance; } }
 
-	// The parts live on one object of the current scene, so a scene change drops them and the next use starts afresh.
+	// The parts are the components of this object (the controller prefab's, with what it holds); any it lacks is added.
 	void Build()
 	{
-		if (root != null)
+		if (data != null)
 		{
 			return;
 		}
-		root = new GameObject("AdventureController");
-		data = root.AddComponent<AdventureData>();
-		obj = root.AddComponent<AdventureObject>();
-		asset = root.AddComponent<AdventureAssetBundleController>();
-		button = root.AddComponent<AdventureButtonController>();
-		sound = root.AddComponent<AdventureSoundController>();
-		advLoad = root.AddComponent<AdventureLoadController>();
-		ui = root.AddComponent<AdventureUIController>();
-		advCon = root.AddComponent<AdventureConversationController>();
-		instance = root.AddComponent<AdventureInstance>();
-		ctrlChange = root.AddComponent<AdventureChangeController>();
-		ctrlDelete = root.AddComponent<AdventureDeleteController>();
-		ctrlMove = root.AddComponent<AdventureMoveController>();
-		ctrlTuto = root.AddComponent<AdventureTutorialController>();
+		data = Part<AdventureData>();
+		obj = Part<AdventureObject>();
+		asset = Part<AdventureAssetBundleController>();
+		button = Part<AdventureButtonController>();
+		sound = Part<AdventureSoundController>();
+		advLoad = Part<AdventureLoadController>();
+		ui = Part<AdventureUIController>();
+		advCon = Part<AdventureConversationController>();
+		instance = Part<AdventureInstance>();
+		ctrlChange = Part<AdventureChangeController>();
+		ctrlDelete = Part<AdventureDeleteController>();
+		ctrlMove = Part<AdventureMoveController>();
+		ctrlSet = Part<AdventureSetController>();
+		ctrlTuto = Part<AdventureTutorialController>();
+	}
+
+	T Part<T>() where T : Component
+	{
+		T part = GetComponent<T>();
+		return part != null ? part : gameObject.AddComponent<T>();
 	}
 
 	public void AdventureFlagInit()
@@ -292,6 +298,12 @@ public class AdventureController : Singleton<AdventureController>
 			case "user_name_popup": co = ctrlUI.UserNamePopup(); break;
 			case "cover_bg_color": co = ctrlUI.CoverBgColor(); break;
 			case "active_skip_button": ctrlUI.ActiveSkipButton(); break;
+			case "set_chara": co = ctrlSet.SetCharaImage(); break;
+			case "set_mini_chara": co = ctrlSet.SetMiniChara(mini); break;
+			case "set_enemy": co = ctrlSet.SetMiniChara(enemy); break;
+			case "set_effect": co = ctrlSet.SetEffect(); break;
+			case "set_se": co = ctrlSet.SetSe(); break;
+			case "set_voice": co = ctrlSet.SetVoice(); break;
 			case "change_chara_image": ctrlChange.ChangeCharaImage(); break;
 			case "change_mini_chara": ctrlChange.ChangeMiniChara(mini); break;
 			case "change_enemy": ctrlChange.ChangeMiniChara(enemy); break;

@@ -38,6 +38,7 @@ public class AdventureObject : MonoBehaviourCustom
 	public GameObject TextBalloon05Pre;
 	public GameObject TextBalloon06Pre;
 	public GameObject DirectionPre;
+	public GameObject CharaImagePre;
 	public GameObject RotCharaPre;
 	public GameObject UnitShadowPre;
 	public GameObject TapCursolPre;

@@ -64,7 +64,10 @@ namespace UnityEngine
 
 	public class TextAsset : Object
 	{
-		public string text => "";
-		public byte[] bytes => new byte[0];
+		readonly string content = "";
+		public TextAsset() { }
+		public TextAsset(string text) { content = text; }
+		public string text => content;
+		public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(content);
 	}
 }

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using ExitGames.Client.Photon;
+using LitJson;
 
 using UnityEngine;
 using UnityEngine.Events;
@@ -42,9 +43,7 @@ namespace Battle{
         private bool IsMultiRankUpLoad;
 
 		public BattleResultCommunicationManager(){
-            
-            
-
+			lobbyStr = new LobbyString();
 		}
 
 		public void UpdatePlayerHash() {
@@ -141,6 +140,172 @@ namespace Battle{
                 // an empty BeforeJobDataDictionary.
                 Singleton<BattleResultDataManager>.Instance.BeforeJobDataDictionary.Add(Singleton<GameDataManager>.Instance.jobCategoryData.Data[i].id, data);
             }
+		}
+
+		/// <summary>
+		/// Sends the won battle's result to the address of its quest kind, hands each part of the
+		/// answer to its parser, loads the result assets and starts the result screen. An error
+		/// answer ends it, as the retire result does (NetworkManager shows the error).
+		/// </summary>
+		public IEnumerator ResultCommunication() {
+			BattleManager bm = PhotonSingleton<BattleManager>.Instance;
+			GameDataManager.QuestData quest = bm.CurrentQuestData;
+			BattleResultDataController result = Singleton<BattleResultDataController>.Instance;
+			Dictionary<string, string> QueryParams = bm.ResultQueryParams;
+			string url = string.Empty;
+
+			Singleton<ReturnSoloBattleManager>.Instance.BattleClear();
+			SetBeforeData();
+
+			soulCount = (int)((AllyActor)bm.MyActor).GetSoulCrystalNum;
+			die = bm.TotalDeathCount;
+
+			for (int i = 0; i < 4; i++) {
+				QueryParams.Add("members[" + i + "][die]", bm.GetUnitDeathCount(i + 1).ToString());
+			}
+			for (int i = 0; i < bm.ResultUnitParamList.Count; i++) {
+				QueryParams.Add("units[" + i + "][user_id]", bm.ResultUnitParamList[i].UserID.ToString());
+				QueryParams.Add("units[" + i + "][id]", bm.ResultUnitParamList[i].UniqueUnitID.ToString());
+				QueryParams.Add("units[" + i + "][atk]", bm.ResultUnitParamList[i].Atk.ToString());
+				QueryParams.Add("units[" + i + "][hp]", bm.ResultUnitParamList[i].Hp.ToString());
+				QueryParams.Add("units[" + i + "][agi]", bm.ResultUnitParamList[i].Agi.ToString());
+			}
+			QueryParams.Add("clear", "1");
+			QueryParams.Add("die", die.ToString());
+			QueryParams.Add("soul", soulCount.ToString());
+
+			switch ((GameDataManager.QuestType)quest.questType) {
+				case GameDataManager.QuestType.BATTLESTEP:
+					QueryParams.Add("dif", quest.difficulty.ToString());
+					QueryParams.Add("sid", quest.questId.ToString());
+					url = battleStepUrl;
+					break;
+				case GameDataManager.QuestType.QUEST:
+					QueryParams.Add("zid", quest.zoneId.ToString());
+					url = Singleton<BattleTutorialManager>.Instance.IsTutorialBattle1() ? tutorialUrl : storyUrl;
+					break;
+				case GameDataManager.QuestType.MULTIQUEST:
+					QueryParams.Add("qid", quest.questId.ToString());
+					QueryParams.Add("pidx", quest.hostIndex.ToString());
+					url = multiUrl;
+					break;
+				case GameDataManager.QuestType.EVENTMULTIQUEST:
+					// A guild raid (event type 2000) sends the quest as qid, the others as eid.
+					QueryParams.Add("room_name", Singleton<GameDataManager>.Instance.GetRoomName());
+					QueryParams.Add("qid", (quest.eventType == 2000 ? quest.questId : quest.difficulty).ToString());
+					QueryParams.Add("eid", (quest.eventType == 2000 ? quest.difficulty : quest.questId).ToString());
+					QueryParams.Add("pidx", quest.hostIndex.ToString());
+					if (bm.IsRaidBattle) {
+						QueryParams.Add("instance_id", Singleton<BattleConnectData>.Instance.raidInstanceId.ToString());
+						foreach (KeyValuePair<int, long> partsDamage in bm.PartsDamages) {
+							QueryParams.Add("parts_damage[" + partsDamage.Key + "]", partsDamage.Value.ToString());
+						}
+						url = raidUrl;
+					}
+					else {
+						url = (quest.eventType == 2000) ? guildRaidUrl : eventUrl;
+					}
+					break;
+				case GameDataManager.QuestType.SOLOEXPERIENCEQUEST:
+					QueryParams.Add("zid", quest.questId.ToString());
+					QueryParams.Add("area_id", quest.areaId.ToString());
+					QueryParams.Add("difficulty", quest.zoneId.ToString());
+					url = soloExperienceUrl;
+					break;
+			}
+
+			if (bm.IsSoloBattle) {
+				List<Job> jobPop = Singleton<BattleUIController>.Instance.GetJobPopupList();
+				for (int i = 0; i < jobPop.Count; i++) {
+					QueryParams.Add("watch_job[" + (int)jobPop[i] + "]", Singleton<BattleUIController>.Instance.GetJobTutorial(jobPop[i]) ? "2" : "1");
+				}
+				if (jobPop.Count == 0) {
+					QueryParams.Add("watch_job", "0");
+				}
+				QueryParams.Add("change_tuto", Singleton<BattleUIController>.Instance.GetfirstPlayerDie() ? "1" : "0");
+			}
+
+			QueryParams.Add("rare_monster_num", bm.IsRareEnemyKilled ? "1" : "0");
+			Singleton<BattleMissionDataManager>.Instance.SetQuery(QueryParams);
+			QueryParams.Add("broken_parts", "0");
+			QueryParams.Add("current_wave", bm.CurrentWave.ToString());
+
+			using (NetworkManager.NetworkResponse nr = Singleton<NetworkManager>.Instance.Download(Singleton<GameDataManager>.Instance.GetServerProgramPath() + url, QueryParams, true)) {
+				while (!nr.IsDone) {
+					yield return null;
+				}
+
+				if (nr.Error != null) {
+					yield break;
+				}
+
+				JsonData data = nr.JsonData["data"];
+				result.SetUnitBeforeData(ResultPart(data, "unit_before"), bm.IsSoloBattle);
+				result.SetUnitAfterData(ResultPart(data, "unit_after"), bm.IsSoloBattle);
+				if (bm.IsRaidBattle) {
+					result.SetRaidEventDropItemData(ResultPart(data, "drop_item"));
+				}
+				else {
+					result.SetDropItemData(ResultPart(data, "drop_item"));
+				}
+				result.SetTotalDropitemData(ResultPart(data, "total_drop_item"));
+				result.SetMissionRewardData(ResultPart(data, "mission_reward"));
+				result.SetRewardEffectData(ResultPart(data, "reward_effect"));
+				result.SetNoContinueBonusData(ResultPart(data, "no_continue_bonus"));
+				result.SetSpeedClearBonusData(ResultPart(data, "speed_clear_bonus"));
+				result.SetRaidPartsData(ResultPart(data, "raid_parts"));
+				result.SetDimensionMissionTreasureData(ResultPart(data, "dimension_mission"));
+				result.SetDimensionClearTreasureData(ResultPart(data, "dimension_clear"));
+			}
+
+			// Five loads a unit (model, icon, job icon, both upper bodies), three for a guild raid
+			// (no upper bodies) with its two treasure prefabs; the weapon and the rare monster
+			// icon count only when there is one.
+			bm.IsResultAssetLoading = true;
+			if (quest.eventType == 2000) {
+				AddDimensionCnt();
+				StartCoroutine(DimensionTreasurePreLoad());
+				StartCoroutine(DimensionTreasureOpenPreLoad());
+			}
+			else {
+				AddCnt();
+			}
+			AddCntExternalFile();
+			StartCoroutine(FeverTimePreLoad());
+			StartCoroutine(MultiRankPreLoad());
+			StartCoroutine(MultiRankUpPreLoad());
+
+			// One unit after another, so the icon lists keep the order of ubDataList.
+			for (int i = 0; i < result.ubDataList.Count; i++) {
+				yield return StartCoroutine(UnitModelLoad(i));
+				yield return StartCoroutine(UnitWeaponLoad(i));
+				yield return StartCoroutine(UnitIconLoad(i));
+				yield return StartCoroutine(JobIconLoad(i));
+				if (quest.eventType != 2000) {
+					yield return StartCoroutine(UnitUpperBodyMainLoad(i));
+					yield return StartCoroutine(UnitUpperBodyAlfaLoad(i));
+				}
+			}
+			yield return StartCoroutine(RareMonsterIconLoad());
+
+			// A load that timed out restarts from its popup; wait until every counted one is in.
+			while (loadedCnt < loadCnt) {
+				yield return 0;
+			}
+			bm.IsResultAssetLoading = false;
+
+			if (!bm.IsSoloBattle) {
+				UpdatePlayerHash();
+			}
+
+			PhotonSingleton<BattleResultManager>.Instance.Init();
+		}
+
+		/// <summary>
+		/// A part of the result answer, or null when the answer has none (the parsers skip null).
+		/// </summary>
+		JsonData ResultPart(JsonData data, string key) {
+			return data.KeyExists(key) ? data[key] : null;
 		}
 
 		/// <summary>

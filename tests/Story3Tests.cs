@@ -1,0 +1,106 @@
+// Tests of the story player's stage: a story script played from the story scene puts characters on stage, moves and removes them.
+using Adventure;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class Story3StageTests : Story2Test
+{
+	AdventureManager manager;
+
+	public override void Dispose() { CacheManager.UnitMasterData.Remove("9001"); base.Dispose(); }
+
+	// The story scene as its objects hold it, opened from the home screen to play story 5 (the script): the manager with the
+	// scene's parts, and the controller prefab with the prefabs the stage reads; unit 9001's upper body and mini character are in the cache.
+	void Scene(string script)
+	{
+		Build();
+		typeof(GameSceneManager).GetProperty("preSceneName").SetValue(Scenes, SCENE_NAME.Mypage);
+		Scenes.nowSceneName = SCENE_NAME.Adventure;
+		PlayerPrefs.SetInt(Singleton<UserDataController>.Instance.Id + "ScenarioId", 5);
+		Cached("ms0005_txt.cpk", new TextAsset(script));
+		Cached("un9001_up_c_tex.cpk", new Texture2D(4, 4));
+		Cached("un9001_up_a_tex.cpk", new Texture2D(4, 4));
+		Cached("un9001_m.cpk", new Material((Shader)null));
+		Cached("un9001_pre.cpk", new GameObject("Model"));
+		Cached("un9001_idle_ani.cpk", new AnimationClip());
+		CacheManager.UnitMasterData["9001"] = new UnitDataModel { id = 9001, size = 1 };
+
+		GameObject controller = Resources.Load<GameObject>("AdventureController");
+		controller.AddComponent<AdventureController>();
+		AdventureData settings = controller.AddComponent<AdventureData>();
+		settings.defaultFontSize = 24;
+		settings.defaultSpd = 0.01f;
+		AdventureObject prefabs = controller.AddComponent<AdventureObject>();
+		prefabs.TextPre = Ui("Text", ":Text");
+		prefabs.TapCursolPre = Ui("TapCursol", ":RectTransform");
+		prefabs.ConversationPre = Ui("Conversation", ":RectTransform");
+		prefabs.TextBalloon01Pre = Ui("TextBalloon01", ":RectTransform", "Window", "Text");
+		prefabs.CharaNamePre = Ui("CharaName", ":RectTransform", "Name:Text");
+		AdventureImageCharaController image = Ui("CharaImage", ":RectTransform", ":CanvasGroup", "Image:Image").AddComponent<AdventureImageCharaController>();
+		image.image = image.transform.Find("Image").GetComponent<Image>();
+		image.CharaImage = image.image.gameObject;
+		prefabs.CharaImagePre = image.gameObject;
+		prefabs.RotCharaPre = Ui("RotChara");
+		prefabs.UnitShadowPre = Ui("UnitShadow");
+
+		manager = new GameObject("AdventureManager").AddComponent<AdventureManager>();
+		manager.ControllerPre = controller;
+		Fill(manager);
+		Host.Step();
+	}
+
+	AdventureData Data => Singleton<AdventureController>.Instance.ctrlData;
+
+	// Plays on until the story waits for a tap.
+	void UntilTap() => Wait(() => Data.isTap);
+
+	void Tap()
+	{
+		manager.Tap.onClick.Invoke();
+		Host.Step();
+	}
+
+	[Fact]
+	public void StoryPutsACharacterAndAMiniCharacterOnStageMovesAndRemovesThemAndGoesBack()
+	{
+		Scene("[load_chara,id=9001][pre_load_mini_chara,id=9001,skin_id=0]\n"
+			+ "[set_chara,id=0,chara_id=9001,name=\"Alba\",x=-200,flip=1][set_mini_chara,id=1,chara_id=9001,x=2,y=1,flip=1]\n"
+			+ "[st,id=0]Hi[wait_tap]\n"
+			+ "[move_mini_chara,id=1,x=4,y=1,time=100]Bye[wait_tap]\n"
+			+ "[delete_chara,id=0,del_flg=1][delete_mini_chara,id=1,del_flg=1][end]");
+
+		UntilTap();
+		AdventureData data = Data;
+		GameObject chara = data.SetChara[0], mini = data.SetMiniChara[1];
+		Assert.Same(manager.CharaImageContent.transform, chara.transform.parent);
+		Assert.Equal(new Vector3(-200, 0, 0), chara.transform.localPosition);
+		Assert.True(chara.transform.localScale.x < 0);
+		Assert.Same(data.SaveChara[0].mat, chara.GetComponent<AdventureImageCharaController>().image.material);
+		Assert.Equal("Alba", data.ST_Dic[0].transform.Find("CharaName(Clone)/Name").GetComponent<Text>().text);
+		Assert.Same(manager.CharaParent.transform, mini.transform.parent);
+		Assert.Equal(new Vector3(2, 1, 0), mini.transform.localPosition);
+
+		Tap();
+		UntilTap();
+		Assert.Equal(new Vector3(4, 1, 0), mini.transform.localPosition);
+		Tap();
+		Wait(() => Scenes.nowSceneName == SCENE_NAME.Mypage && !Scenes.isChanging);
+
+		Assert.Empty(data.SetChara);
+		Assert.Empty(data.SetMiniChara);
+	}
+
+	[Fact]
+	public void ScriptNamingACharacterThatWasNotSetStopsThereWithTheErrorLogged()
+	{
+		Scene("[load_chara,id=9001][set_chara,id=0,chara_id=9001][st,id=1]Hi[wait_tap][end]");
+
+		Wait(() => errors.Exists(e => e.StartsWith("KeyNotFoundException")));
+		Host.Step(30);
+
+		Assert.False(Data.isScenarioEnd);
+		Assert.Equal(SCENE_NAME.Adventure, Scenes.nowSceneName);
+		Assert.True(Data.SetChara.ContainsKey(0));
+	}
+}
