@@ -23,34 +23,12 @@ public abstract class StoryTest : GameTest
 		undo.Add(() => table.Remove(key));
 	}
 
-	// The root objects of the first scene as the start program builds them, but with the managers before the parts whose Awake reads
-	// them (in the prefab all exist before any Awake), and the age check beside the shop, as in its prefab.
+	// The root objects of the first scene as the start program builds them, with loading and sound prefabs that hold their parts.
 	protected static void Root()
 	{
-		new GameObject("Config").AddComponent<Config>();
-		GameObject root = new GameObject("GameManager") { tag = "GameController" };
-		GameUIManager uiManager = root.AddComponent<GameUIManager>();
-		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
-		uiManager.SceneFade = Resources.Load<GameObject>("SceneFade");
-		foreach (Type t in new[] { typeof(AssetIconLoader), typeof(GameSceneManager), typeof(GameDataManager), typeof(GameMasterManager), typeof(NetworkManager), typeof(TutorialManager) })
-			root.AddComponent(t);
-		GameObject data = new GameObject("Data");
-		data.transform.SetParent(root.transform);
-		foreach (PropertyInfo p in typeof(GameDataManager).GetProperties(BindingFlags.Public | BindingFlags.Instance))
-			if (p.PropertyType.IsSubclassOf(typeof(MonoBehaviour))) data.AddComponent(p.PropertyType);
-		GameObject ui = new GameObject("UIController");
-		ui.transform.SetParent(root.transform);
-		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController), typeof(ShopController), typeof(StaminaShopController), typeof(AgeCheckController) })
-			ui.AddComponent(t);
-		ui.GetComponent<LoadingController>().loadPrefabs = Array.ConvertAll(new int[8], i => (UnityEngine.Object)Ui("Loading"));
-		CriSoundManager sound = root.AddComponent<CriSoundManager>();
-		sound.SoundPrefab = Ui("SoundSource", ":CriAtomSource");
-		sound.SoundContainer = new GameObject("SoundContainer");
-		sound.SoundContainer.transform.SetParent(root.transform);
-		GameObject atom = new GameObject("Atom");
-		atom.AddComponent<Atom>();
-		UnityEngine.Object.DontDestroyOnLoad(atom);
-		GameManager gm = root.AddComponent<GameManager>();
+		GameManager gm = Program.BuildScene();
+		gm.GetComponentInChildren<LoadingController>().loadPrefabs = Array.ConvertAll(new int[8], i => (UnityEngine.Object)Ui("Loading"));
+		Singleton<CriSoundManager>.Instance.SoundPrefab = Ui("SoundSource", ":CriAtomSource");
 		StepUntil(() => gm.IsStarted, 10);
 		Singleton<GameDataManager>.Instance.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"http://127.0.0.1/\"}"));
 	}
