@@ -117,9 +117,6 @@ public class Social2ChatTests : GameTest
 		gm.GameData.SetChatProductID("p1");
 		Field(gm.GameData.userData, "id", 1L);
 		Field(gm.GameData.userData, "tutorial", 99);
-		// No guild timestamp stored: the stored files outlive a test, so another test's are overwritten with none.
-		Db.SaveGuildMessageTsData();
-		Db.SaveGuildSystemMessageTsData();
 		chat.PowerConnect();
 		Wait(() => chat.IsConnecting());
 	}

@@ -27,6 +27,9 @@ public abstract class GameTest : IDisposable
 		var all = (List<GameObject>)typeof(Host).GetField("objects", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 		for (int pass = 0; pass < 5 && all.Exists(o => o != null); pass++)
 			foreach (GameObject o in all.ToArray()) if (o != null) UnityEngine.Object.DestroyImmediate(o);
+		// Saved files too (Storage, chat timestamps): no test reads another's.
+		if (Directory.Exists(Application.persistentDataPath))
+			foreach (string file in Directory.GetFiles(Application.persistentDataPath, "*", SearchOption.AllDirectories)) File.Delete(file);
 		PlayerPrefs.DeleteAll();
 		// Photon's one local client leaves its room and server; no callback of the old world reaches the next.
 		PhotonNetwork.Disconnect();
