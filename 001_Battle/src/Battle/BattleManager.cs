@@ -2035,6 +2035,7 @@ namespace Battle
             BattleUI.SetActive(false);
             Singleton<GameUIManager>.Instance.Canvas.SetActive(true);
             Singleton<BattleEffectManager>.Instance.MakeBattleResult();
+            StartCoroutine(Singleton<BattleResultCommunicationManager>.Instance.ResultCommunication());
         }
 
         public void SyncTimeCount()

@@ -140,10 +140,54 @@ namespace Battle{
                 // an empty BeforeJobDataDictionary.
                 Singleton<BattleResultDataManager>.Instance.BeforeJobDataDictionary.Add(Singleton<GameDataManager>.Instance.jobCategoryData.Data[i].id, data);
             }
+
+            BattleResultDataManager resultData = Singleton<BattleResultDataManager>.Instance;
+            GameDataManager.EventType eventType = (GameDataManager.EventType)resultData.QuestData.eventType;
+            resultData.BeforeSoulCrystal = Singleton<GameDataManager>.Instance.userData.SoulCristal;
+            resultData.GiveDamage = PhotonSingleton<BattleManager>.Instance.RaidBossTotalDmg;
+            // While the quest is still uncleared in userQuestData: a first clear queues its story.
+            resultData.IsAdventure = resultData.GetAdventure();
+
+            // The missions achieved before the battle, from the data that CheckMissionAchievement
+            // reads after it; the result screen shows up to three.
+            List<int> mission = null;
+            switch (resultData.GetQuestType()) {
+                case GameDataManager.QuestType.SOLOEXPERIENCEQUEST:
+                    mission = Singleton<GameDataManager>.Instance.userExperienceZoneMissionData.GetData(resultData.GetExperienceZoneMasterData().id.ToString());
+                    break;
+                case GameDataManager.QuestType.QUEST:
+                    mission = Singleton<GameDataManager>.Instance.userZoneMissionData.GetData(resultData.GetZoneMasterData().id.ToString());
+                    break;
+                case GameDataManager.QuestType.MULTIQUEST:
+                    mission = Singleton<GameDataManager>.Instance.userMultiQuestMissionData.GetData(resultData.GetMultiQuestMasterData().id);
+                    break;
+                case GameDataManager.QuestType.EVENTMULTIQUEST:
+                    if (eventType == GameDataManager.EventType.GuildRaid) {
+                        mission = Singleton<GameDataManager>.Instance.userGuildRaidMissionData.GetData(resultData.GetDimensionQuestMasterData().id);
+                    }
+                    else if (eventType != GameDataManager.EventType.Raid) {
+                        mission = Singleton<GameDataManager>.Instance.userEventMultiQuestMissionData.GetData(resultData.GetEventMultiQuestMasterData().id);
+                    }
+                    break;
+            }
+            for (int i = 0; i < 3; i++) {
+                resultData.MissionAchievementDictionary[i] = mission != null && i < mission.Count && mission[i] == 1;
+            }
+
+            // The raid points held, under the keys that the result screen reads them by.
+            string raidKey = null;
+            if (eventType == GameDataManager.EventType.Raid) {
+                raidKey = resultData.QuestData.questId.ToString();
+            }
+            else if (eventType == GameDataManager.EventType.SmallRaid) {
+                raidKey = CacheManager.EventMasterData[resultData.GetEventMultiQuestMasterData().event_id.ToString()].raid_id.ToString();
+            }
+            resultData.HaveRaidPoint = raidKey != null && Singleton<GameDataManager>.Instance.userRaidEventData.Data.ContainsKey(raidKey) ? Singleton<GameDataManager>.Instance.userRaidEventData.Data[raidKey].point : 0;
 		}
 
 		/// <summary>
-		/// Sends the won battle's result to the address of its quest kind, hands each part of the
+		/// Sends the result of a won battle, or of a raid that ran out of time (the raid's damage
+		/// counts as a clear does), to the address of its quest kind, hands each part of the
 		/// answer to its parser, loads the result assets and starts the result screen. An error
 		/// answer ends it, as the retire result does (NetworkManager shows the error).
 		/// </summary>
@@ -240,6 +284,7 @@ namespace Battle{
 				}
 
 				JsonData data = nr.JsonData["data"];
+				result.Clear();
 				result.SetUnitBeforeData(ResultPart(data, "unit_before"), bm.IsSoloBattle);
 				result.SetUnitAfterData(ResultPart(data, "unit_after"), bm.IsSoloBattle);
 				if (bm.IsRaidBattle) {
@@ -256,6 +301,44 @@ namespace Battle{
 				result.SetRaidPartsData(ResultPart(data, "raid_parts"));
 				result.SetDimensionMissionTreasureData(ResultPart(data, "dimension_mission"));
 				result.SetDimensionClearTreasureData(ResultPart(data, "dimension_clear"));
+
+				// The parts the code names no key for: soul, exp, multi_exp, raid_point and
+				// collect_event_point (arrays of numbers, base first, then with each bonus),
+				// guild_reward, event_collect_special_reward, weapon_special_reward and
+				// skin_special_reward (arrays of drop items) with event_collect_special_reward_unit_id,
+				// weapon_special_reward_weapon_id and skin_special_reward_skin_id.
+				SetResultValues(result.soulDataList, ResultPart(data, "soul"));
+				SetResultValues(result.expDataList, ResultPart(data, "exp"));
+				SetResultValues(result.multiExpDataList, ResultPart(data, "multi_exp"));
+				SetResultValues(result.raidPointDataList, ResultPart(data, "raid_point"));
+				SetResultValues(result.collectEventPointDataList, ResultPart(data, "collect_event_point"));
+				SetResultItems(result.GuildRewardList, ResultPart(data, "guild_reward"));
+				SetResultItems(result.EventCollectSpecialRewardList, ResultPart(data, "event_collect_special_reward"));
+				SetResultItems(result.WeaponSpecialRewardList, ResultPart(data, "weapon_special_reward"));
+				SetResultItems(result.SkinSpecialRewardList, ResultPart(data, "skin_special_reward"));
+				result.EventCollectSpecialRewardUnitID = data.KeyExists("event_collect_special_reward_unit_id") ? data["event_collect_special_reward_unit_id"].ToInt64() : 0;
+				result.WeaponSpecialRewardWeaponID = data.KeyExists("weapon_special_reward_weapon_id") ? data["weapon_special_reward_weapon_id"].ToInt64() : 0;
+				result.SkinSpecialRewardSkinID = data.KeyExists("skin_special_reward_skin_id") ? data["skin_special_reward_skin_id"].ToInt64() : 0;
+
+				result.over_flag = data.KeyExists("over_flag") ? data["over_flag"].ToInt32() : 0;
+				if (data.KeyExists("over_message")) {
+					result.OverMessageData.Set(data["over_message"]);
+				}
+				// The quests that this clear opened; a new holder each result, as Set only appends.
+				result.ReleaseMultiQuestData = new MultiRelease();
+				result.ReleaseEventQuestData = new EventRelease();
+				if (data.KeyExists("multi_release")) {
+					result.ReleaseMultiQuestData.Set(data["multi_release"]);
+				}
+				if (data.KeyExists("event_release")) {
+					result.ReleaseEventQuestData.Set(data["event_release"]);
+				}
+				result.ReleaseMultiQuest = result.ReleaseMultiQuestData.nameList.Count > 0 ? 1 : 0;
+				result.ReleaseEventQuest = result.ReleaseEventQuestData.nameList.Count > 0 ? 1 : 0;
+				result.ReleasePromotionQuest = data.KeyExists("promotion_release") ? 1 : 0;
+				if (result.ReleasePromotionQuest == 1) {
+					result.ReleasePromotionQuestData.Set(data["promotion_release"]);
+				}
 			}
 
 			// Five loads a unit (model, icon, job icon, both upper bodies), three for a guild raid
@@ -306,6 +389,27 @@ namespace Battle{
 		/// </summary>
 		JsonData ResultPart(JsonData data, string key) {
 			return data.KeyExists(key) ? data[key] : null;
+		}
+
+		/// <summary>
+		/// Replaces a result list of numbers with the answer's array (empty when the answer has none).
+		/// </summary>
+		void SetResultValues(List<int> list, JsonData json) {
+			list.Clear();
+			for (int i = 0; json != null && i < json.Count; i++) {
+				list.Add(json[i].ToInt32());
+			}
+		}
+
+		/// <summary>
+		/// Fills a result list of reward items (emptied by Clear) from the answer's array.
+		/// </summary>
+		void SetResultItems(List<DropItem> list, JsonData json) {
+			for (int i = 0; json != null && i < json.Count; i++) {
+				DropItem item = new DropItem();
+				item.Set(json[i]);
+				list.Add(item);
+			}
 		}
 
 		/// <summary>
