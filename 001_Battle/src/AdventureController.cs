@@ -496,7 +496,8 @@ public class AdventureController : Singleton<AdventureController>
 	float GetRate(float time, float endTime, int ease)
 	{
 		float t = endTime <= 0 ? 1f : Mathf.Clamp01(time / endTime);
-		return ease == 1 ? 1f - (1f - t) * (1f - t) : ease == 2 ? t * t : t;
+		// 0 linear, 1 ease-out, 2 ease-in, any other ease-in-out, as the game's other interpolations.
+		return ease == 0 ? t : ease == 1 ? 1f - (1f - t) * (1f - t) : ease == 2 ? t * t : t * t * (3f - 2f * t);
 	}
 
 	public Vector3 GetVecInterpolation(float time, float endTime, Vector3 from, Vector3 to, int ease)

@@ -358,20 +358,30 @@ namespace Battle{
 			StartCoroutine(MultiRankPreLoad());
 			StartCoroutine(MultiRankUpPreLoad());
 
-			// One unit after another, so the icon lists keep the order of ubDataList.
+			// One unit after another, so the icon lists keep the order of ubDataList; a load that
+			// timed out restarts from its popup, and the next waits until its flag is set.
 			for (int i = 0; i < result.ubDataList.Count; i++) {
 				yield return StartCoroutine(UnitModelLoad(i));
+				while (!IsUnitModelLoad) { yield return 0; }
+				if (result.ubDataList[i].weapon_id != 0) { loadCnt += 1; }
 				yield return StartCoroutine(UnitWeaponLoad(i));
+				while (!IsUnitWeaponLoad) { yield return 0; }
 				yield return StartCoroutine(UnitIconLoad(i));
+				while (!IsUnitIconLoad) { yield return 0; }
 				yield return StartCoroutine(JobIconLoad(i));
+				while (!IsJobIconLoad) { yield return 0; }
 				if (quest.eventType != 2000) {
 					yield return StartCoroutine(UnitUpperBodyMainLoad(i));
+					while (!IsUnitUpperBodyMainLoad) { yield return 0; }
 					yield return StartCoroutine(UnitUpperBodyAlfaLoad(i));
+					while (!IsUnitUpperBodyAlfaLoad) { yield return 0; }
 				}
 			}
+			if (result.rewardEffectData.rare_monster != 0) { loadCnt += 1; }
 			yield return StartCoroutine(RareMonsterIconLoad());
+			while (!IsRareMonsterLoad) { yield return 0; }
 
-			// A load that timed out restarts from its popup; wait until every counted one is in.
+			// The prefabs loaded beside them; wait until every counted load is in.
 			while (loadedCnt < loadCnt) {
 				yield return 0;
 			}
