@@ -105,25 +105,15 @@ public class ChatDataBase : Singleton<ChatDataBase>
 		else if (subTime < 3600) text.text = ((int)(subTime / 60)) + "分前";
 		else if (subTime < 86400) text.text = ((int)(subTime / 3600)) + "時間前";
 		else if (subTime < 604800) text.text = ((int)(subTime / 86400)) + "日前";
-		else text.text = "1週間以上前";
+		else text.text = "一週間以上前";
 	}
 
 	public void SetReportType(JsonData json)
 	{
 		ReportType.Clear();
-		if (json.IsArray)
+		foreach (string key in json.Keys)
 		{
-			foreach (JsonData item in json)
-			{
-				ReportType[item["id"].ToString().ToInt32()] = item["name"].ToString();
-			}
-		}
-		else if (json.IsObject)
-		{
-			foreach (string key in json.Keys)
-			{
-				ReportType[key.ToInt32()] = json[key].ToString();
-			}
+			ReportType[key.ToInt32()] = json[key].ToString();
 		}
 	}
 
@@ -691,21 +681,24 @@ public class ChatDataBase : Singleton<ChatDataBase>
 		if (messages == null) nums.Add(num);
 		else foreach (object o in (List<object>)messages) nums.Add(Str(o as Dictionary<string, object>, "num"));
 		Dictionary<string, MessageData> room = Room(type, id);
+		string file = FileName(type == CHAT_TYPE.GROUP ? CHAT_TYPE.GROUP_BATTLE_INVITE : CHAT_TYPE.GUILD_BATTLE_INVITE, id);
+		MessageStorageData data = null;
+		bool changed = false;
 		foreach (string n in nums)
 		{
 			if (!room.ContainsKey(n)) continue;
 			MessageData m = room[n];
 			if (m.type != CHAT_TYPE.GROUP_BATTLE_INVITE && m.type != CHAT_TYPE.GUILD_BATTLE_INVITE) continue;
 			m.type = m.type == CHAT_TYPE.GROUP_BATTLE_INVITE ? CHAT_TYPE.GROUP_END_BATTLE_INVITE : CHAT_TYPE.GUILD_END_BATTLE_INVITE;
-			string file = FileName(m.type, id);
-			MessageStorageData data = new MessageStorageData();
-			Storage.LoadLast(int.MaxValue - 1, data, file);
+			if (data == null) Storage.LoadLast(int.MaxValue - 1, data = new MessageStorageData(), file);
 			int i = data.num.IndexOf(n);
 			if (i < 0) continue;
 			data.type[i] = (int)m.type;
-			Storage.DeleteChatFile(file);
-			Storage.SaveAppend(data, file);
+			changed = true;
 		}
+		if (!changed) return;
+		Storage.DeleteChatFile(file);
+		Storage.SaveAppend(data, file);
 	}
 
 	public void UpdateGroupInviteMesaage(string id, string num, object messages = null)

@@ -55,6 +55,11 @@ public class ChatListUIControllerBase : UIControllerBase
 	{
 		DisposableList.ForEach(x => x.Dispose());
 		DisposableList.Clear();
+		DestroyList();
+	}
+
+	protected void DestroyList()
+	{
 		foreach (GameObject obj in new List<GameObject>(ListObjDic.Values))
 		{
 			MonoBehaviourCustom.Destroy(obj);

@@ -16,10 +16,8 @@ public static class ComboExtensions
 	{
 		public class StackAbillityLevelData
 		{
-			public int id;
 			public int index;
 			public int stack;
-			public string stack_name;
 			public List<int> enchantIdList = new List<int>();
 		}
 
@@ -176,11 +174,6 @@ public static class ComboExtensions
 		return Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unitID);
 	}
 
-	private static int WeaponRank(UserWeaponData weapon)
-	{
-		return weapon.upgrade_rank > 0 ? weapon.upgrade_rank : weapon.awakening + 1;
-	}
-
 	private static List<int> GetBaseEnchantIDs(UserUnitData unit, UserAccessoryData[] accessories, UserWeaponData[] mains, UserWeaponData[] subs)
 	{
 		List<int> list = new List<int>();
@@ -191,7 +184,7 @@ public static class ComboExtensions
 		}
 		foreach (UserWeaponData weapon in (mains ?? new UserWeaponData[0]).Concat(subs ?? new UserWeaponData[0]))
 		{
-			if (weapon != null && weapon.weapon_id > 0) GetWeaponSubSkillEnchantIDs(list, weapon.weapon_id, WeaponRank(weapon));
+			if (weapon != null && weapon.weapon_id > 0) GetWeaponSubSkillEnchantIDs(list, weapon.weapon_id, weapon.upgrade_rank);
 		}
 		return list;
 	}
@@ -238,7 +231,7 @@ public static class ComboExtensions
 		List<StackAbility.StackAbillityLevelData> list = new List<StackAbility.StackAbillityLevelData>();
 		for (int i = 0; i < levels.Count; i++)
 		{
-			var levelData = new StackAbility.StackAbillityLevelData { id = levels[i].id, index = i + 1, stack = levels[i].stack, stack_name = levels[i].stack_ability_name };
+			var levelData = new StackAbility.StackAbillityLevelData { index = i + 1, stack = levels[i].stack };
 			AddEnchantIDs(levelData.enchantIdList, levels[i].ability1, levels[i].ability2, levels[i].ability3);
 			list.Add(levelData);
 		}
@@ -330,9 +323,7 @@ public static class ComboExtensions
 		List<UserAccessoryData> list = new List<UserAccessoryData>();
 		for (int i = 0; member.KeyExists("accessory") && member["accessory"].IsArray && i < member["accessory"].Count; i++)
 		{
-			UserAccessoryData accessory = new UserAccessoryData();
-			accessory.SetNoUserAccessory(member["accessory"][i]["accessory_id"].ToInt32(), member["accessory"][i]["rank"].ToInt32());
-			list.Add(accessory);
+			list.Add(Singleton<GameDataManager>.Instance.userAccessoryData.SetNoUserAccessory(member["accessory"][i]["accessory_id"].ToInt32(), member["accessory"][i]["rank"].ToInt32()));
 		}
 		return list.ToArray();
 	}
@@ -609,27 +600,7 @@ public static class ComboExtensions
 
 	public static void SetUpgrade(this Skill skill, int upgradeType, int upgradeValue)
 	{
-		float rate = upgradeValue * 0.01f;
-		switch (upgradeType)
-		{
-		case 1: skill.Root.Damage *= rate; break;
-		case 2: skill.Root.RecastTime = (int)(skill.Root.RecastTime * rate); break;
-		case 7: skill.Root.Break *= rate; break;
-		case 10:
-		case 11: skill.Root.CastTime = (int)(skill.Root.CastTime * rate); break;
-		}
-		foreach (BattleSkillDetail detail in skill.Details)
-		{
-			switch (upgradeType)
-			{
-			case 3: detail.BuffTime = (int)(detail.BuffTime * rate); break;
-			case 4: detail.BuffValue = (int)(detail.BuffValue * rate); break;
-			case 5: detail.DebuffStack = (int)(detail.DebuffStack * rate); break;
-			case 6: detail.GravityStack = (int)(detail.GravityStack * rate); break;
-			case 8: detail.PowerX = (int)(detail.PowerX * rate); detail.PowerY = (int)(detail.PowerY * rate); break;
-			case 9: detail.KnockbackPower = (int)(detail.KnockbackPower * rate); detail.ForceKnockbackPower = (int)(detail.ForceKnockbackPower * rate); break;
-			}
-		}
+		SkillUpGradeControllerV2.SetUpgrade(skill, upgradeType, upgradeValue);
 	}
 
 	public static string GetSkillAnimName(this int skillID)

@@ -11,6 +11,7 @@ public class DimensionQuestDataModel
     public int unlock_floor;
 
     public int required_lv;
+    public int required_mr;
     public int required_light;
     public int minnimum_light;
     /// <summary>

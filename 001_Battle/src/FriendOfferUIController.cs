@@ -1,18 +1,13 @@
-using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class FriendOfferUIController : UIControllerBase
+public class FriendOfferUIController : ChatListUIControllerBase
 {
 	[SerializeField]
 	private InputField_Fix serchInput;
 	[SerializeField]
 	private Button serchButton;
-	[SerializeField]
-	private GameObject ListContent;
-	[SerializeField]
-	private GameObject ListPre;
 
 	public override void Init()
 	{
@@ -26,18 +21,7 @@ public class FriendOfferUIController : UIControllerBase
 	public override void Close()
 	{
 		Singleton<GameChatManager>.Instance.ctrlFriend.makeSerchUSerList = null;
-		DisposableList.ForEach(x => x.Dispose());
-		DisposableList.Clear();
-		DestroyList();
-	}
-
-	private void DestroyList()
-	{
-		foreach (GameObject obj in new List<GameObject>(ListObjDic.Values))
-		{
-			MonoBehaviourCustom.Destroy(obj);
-		}
-		ListObjDic.Clear();
+		ClearList();
 	}
 
 	private void MakeSerchUserList()
@@ -46,10 +30,7 @@ public class FriendOfferUIController : UIControllerBase
 		foreach (FriendData data in Singleton<ChatDataBase>.Instance.SerchUserDic.Values)
 		{
 			if (ListObjDic.ContainsKey(data.id.ToString())) continue;
-			GameObject listObj = Instantiate(ListPre);
-			listObj.transform.SetParent(ListContent.transform);
-			listObj.transform.localPosition = Vector3.zero;
-			listObj.transform.localScale = Vector3.one;
+			GameObject listObj = MakeListObj();
 			listObj.GetComponent<SerchUserBase>().Init(data);
 			ListObjDic.Add(data.id.ToString(), listObj);
 		}

@@ -47,7 +47,7 @@ public class GuildRaidModeDramRollController : MonoBehaviour
             // other entry only scrolls the roll to it.
             if (CtrlDramRoll.GetNearObject() == CtrlDramRoll.ContentsList[0])
             {
-                Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+                Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundManager.Cue.TapSoundSE, CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
                 // The back-button entry is removed before this object is destroyed, so it does not
                 // outlive the selector.
                 Singleton<BackButtonManager>.Instance.DeleteLastEvent();
@@ -56,7 +56,7 @@ public class GuildRaidModeDramRollController : MonoBehaviour
             }
             else
             {
-                Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.SELECT]);
+                Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundManager.Cue.TapSoundSE, CriSoundModel.buttonNameDic[SE_NAME.SELECT]);
                 CtrlDramRoll.MoveTargetObject(CtrlDramRoll.ContentsList[0]);
             }
         });
@@ -68,14 +68,14 @@ public class GuildRaidModeDramRollController : MonoBehaviour
         {
             if (CtrlDramRoll.GetNearObject() == CtrlDramRoll.ContentsList[1])
             {
-                Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+                Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundManager.Cue.TapSoundSE, CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
                 Singleton<BackButtonManager>.Instance.DeleteLastEvent();
                 if (EndAction != null) EndAction(1);
                 Destroy(gameObject);//現在のものを確定で閉じる
             }
             else
             {
-                Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.SELECT]);
+                Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundManager.Cue.TapSoundSE, CriSoundModel.buttonNameDic[SE_NAME.SELECT]);
                 CtrlDramRoll.MoveTargetObject(CtrlDramRoll.ContentsList[1]);
             }
         });
@@ -87,14 +87,14 @@ public class GuildRaidModeDramRollController : MonoBehaviour
         {
             if (CtrlDramRoll.GetNearObject() == CtrlDramRoll.ContentsList[2])
             {
-                Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
+                Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundManager.Cue.TapSoundSE, CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
                 Singleton<BackButtonManager>.Instance.DeleteLastEvent();
                 if (EndAction != null) EndAction(2);
                 Destroy(gameObject);//現在のものを確定で閉じる
             }
             else
             {
-                Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.SELECT]);
+                Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundManager.Cue.TapSoundSE, CriSoundModel.buttonNameDic[SE_NAME.SELECT]);
                 CtrlDramRoll.MoveTargetObject(CtrlDramRoll.ContentsList[2]);
             }
         });

@@ -2,5 +2,5 @@ public enum GuildRole
 {
 	Master = 1,
 	SubMaster,
-	Member
+	Member = 0
 }

@@ -5,12 +5,7 @@ using UnityEngine.EventSystems;
 
 public class InfiniteScroll : UIBehaviour
 {
-	public class OnItemPositionChange
-	{
-		private List<UnityAction<int, GameObject>> listeners = new List<UnityAction<int, GameObject>>();
-		public void AddListener(UnityAction<int, GameObject> call) { listeners.Add(call); }
-		public void Invoke(int index, GameObject obj) { foreach (var call in listeners.ToArray()) call(index, obj); }
-	}
+	public class OnItemPositionChange : UnityEvent<int, GameObject> {}
 
 	public RectTransform itemBase;
 	public int instantiateItemCount = 9;

@@ -445,9 +445,7 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 	}
 
 	private IEnumerator ClosePopup() {
-		bool closed = false;
-		closeAnim.WaitBooleanEndEvent( "PopupFlag", false, () => closed = true );
-		while ( !closed ) yield return null;
-		new dha { owner = this }.CloseDetail();
+		closeAnim.WaitBooleanEndEvent( "PopupFlag", false, new dha { owner = this }.CloseDetail );
+		yield break;
 	}
 }

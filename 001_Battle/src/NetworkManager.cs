@@ -84,9 +84,6 @@ public class NetworkManager : Singleton<NetworkManager> {
 		var res = request.GetResponse();
 		try {
 			res.Text = File.ReadAllText(url.StartsWith("file://") ? url.Substring(7) : url);
-			if (isJson) {
-				res.JsonData = JsonMapper.ToObject(res.Text);
-			}
 		} catch (Exception e) {
 			res.Error = e.Message;
 		}

@@ -181,7 +181,7 @@ public class OtherUnitDetailController : MonoBehaviour
 		CtrlData.BackButtonAnim.SetBool("SceneAnimFlag", false);
 		var bgAnimator = CtrlObject.RootObject.transform.parent.GetComponent<Animator>();
 		bgAnimator.SetBool("UnitDetailBgFlag", false);
-		CtrlMain.SetSceneAnimation(2);
+		CtrlMain.SetSceneAnimation((int)OnEventAnimationStart.BACK2POPUP);
 
 		yield return new WaitForSeconds(AnimationTime);
 
@@ -232,7 +232,7 @@ public class OtherUnitDetailController : MonoBehaviour
 
 		if (CtrlMain != null)
 		{
-			CtrlMain.SetSceneAnimation(2);
+			CtrlMain.SetSceneAnimation((int)OnEventAnimationStart.BACK2POPUP);
 		}
 
 		if(CtrlObject.EffectList != null)
@@ -276,7 +276,7 @@ public class OtherUnitDetailController : MonoBehaviour
 
 		var bgAnimator = CtrlObject.RootObject.transform.parent.GetComponent<Animator>();
 		bgAnimator.SetBool("UnitDetailBgFlag", true);
-		CtrlMain.SetSceneAnimation(1);
+		CtrlMain.SetSceneAnimation((int)OnEventAnimationStart.POPUP2BACK);
 
 
 		//背景差し替え

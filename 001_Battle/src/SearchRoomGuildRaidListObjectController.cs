@@ -71,7 +71,7 @@ public class SearchRoomGuildRaidListObjectController : MonoBehaviour
 		WaveText.text = CacheManager.DimensionWaveMasterData[data.id.ToString()].Count.ToString();
 		StaminaText.text = data.stamina.ToString();
 		RequiredLvText.text = data.required_lv.ToString();
-		RequiredMRText.text = data.required_lv.ToString();
+		RequiredMRText.text = data.required_mr.ToString();
 		// A light requirement below 1 is shown as "-" rather than as a number.
 		if (data.required_light < 1)
 		{

@@ -491,7 +491,7 @@ public class SkillUpGradeControllerV2 : MonoBehaviourCustom
 		return ret;
 	}
 	// パラメータを取得するメソッド
-	static void SetUpgrade(Skill skill, int upgradeType, int upgradeValue ) 
+	internal static void SetUpgrade(Skill skill, int upgradeType, int upgradeValue ) 
 	{
 		// Applies one upgrade slot as a percentage multiplier where upgradeValue 100 keeps the
 		// value, e.g. Damage 200 with upgradeValue 120 becomes 240. Integer fields are truncated

@@ -1598,8 +1598,6 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 									{
 										if (j == 3)
 										{
-											// Here the rank-4 branch-0 next icon uses SA_ICON_A8,
-											// which is not an OPEN_EFF type.
 											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<global::SkillIconController>();
 											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
 											skillIconController2.SetNotOpenIcon(!flag8, flag10);

@@ -379,7 +379,7 @@ public class SoloManager : Singleton<SoloManager>
         if (Singleton<Config>.Instance.serverConfig.isUnlockHardFlag)
         {
             // The difficulty button appears only once the last main quest of the area has a
-            // normal-mode record whose status is not IN_BATTLE.
+            // normal-mode record whose status is not NONE.
             Singleton<SoloData>.Instance.ctrlButton.DegreeButton.gameObject.SetActive(GetDegree());
         }
         else
@@ -570,7 +570,7 @@ public class SoloManager : Singleton<SoloManager>
     /// <returns><c>true</c>, if degree was gotten, <c>false</c> otherwise.</returns>
     public bool GetDegree()
     {
-        // A missing record or a status of IN_BATTLE both count as locked.
+        // A missing record or a status of NONE both count as locked.
         if (Singleton<GameDataManager>.Instance.userQuestData.GetData(Singleton<SoloData>.Instance.CurrentLastMainQuestId.ToString(), ((int)SoloData.DIFFICULTY.NORMAL).ToString()) != null &&
             Singleton<GameDataManager>.Instance.userQuestData.GetData(Singleton<SoloData>.Instance.CurrentLastMainQuestId.ToString(), ((int)SoloData.DIFFICULTY.NORMAL).ToString()).status != (int)SoloData.QUEST_STAUTS.NONE)
         {

@@ -45,7 +45,7 @@ public class SoloTutorialController : Singleton<SoloTutorialController>
         // チュートリアル用のカメラは表示遅くする
         if(Singleton<GameDataManager>.Instance.userData.Tutorial == (int)TutorialController.TutorialType.WORLD_2)
         {
-            // A higher depth draws this camera after the lower-depth cameras at the Cure_Grind
+            // A higher depth draws this camera after the lower-depth cameras at the WORLD_2
             // step.
             thisCamera.depth = 75;
         }

@@ -120,10 +120,6 @@ public class UnitSkinBaseController : MonoBehaviour
 			Data = Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(CacheManager.SkinMasterData[SkinID.ToString()].chara_id);
 		}
 		Init();
-		if (!canOpenDetail && Click != null)
-		{
-			Click.OnClick = new LimitingDistanceClick.LimitClick();
-		}
 	}
 
 	private IEnumerator LoadImage(string path)

@@ -335,7 +335,7 @@ public static class ZalviNixExtensions
     /// <param name="strMax">１行の最大文字数</param>
     /// <param name="newLineMax">改行の最大数</param>
     /// <returns>制限後の文字列</returns>
-    public static string GetTextConfig(InputField_Fix IFF, int strMax, int newLineMax, string prevText)
+    public static string GetTextConfig(this InputField_Fix IFF, int strMax, int newLineMax, string prevText)
     {
         string text = IFF.text;
         if (text.Length <= 0)

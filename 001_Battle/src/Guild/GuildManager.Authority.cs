@@ -6,7 +6,7 @@ namespace Guild
 		{
 			Master = 1,
 			SubMaster,
-			Member
+			Member = 0
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UniRx;
+using GUILD_ROLE = GuildRole;
 
 namespace GuildChat{
 

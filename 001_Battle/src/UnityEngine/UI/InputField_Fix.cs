@@ -23,11 +23,6 @@ namespace UnityEngine.UI
 			return found;
 		}
 
-		public string GetTextConfig(int strMax, int newLineMax, string prevText)
-		{
-			return ZalviNixExtensions.GetTextConfig(this, strMax, newLineMax, prevText);
-		}
-
 		public static char SurrogateRemove(char addedChar)
 		{
 			return char.IsSurrogate(addedChar) ? '\0' : addedChar;
