@@ -1,6 +1,5 @@
-// Stand-in for the native clipboard plug-in (ClipBoard): the device clipboard is a text kept in memory.
+// Stand-in for the native clipboard plug-in (ClipBoard): there is no device clipboard, so nothing is copied.
 public static class ClipBoard
 {
-	static string text = "";
-	public static void ExportString(string s) { text = s ?? ""; }
+	public static void ExportString(string s) { }
 }

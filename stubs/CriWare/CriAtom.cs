@@ -5,7 +5,6 @@ using UnityEngine;
 public class CriAtom : MonoBehaviour
 {
 	static readonly Dictionary<string, CriAtomCueSheet> sheets = new Dictionary<string, CriAtomCueSheet>();
-	static readonly Dictionary<string, float> categoryVolumes = new Dictionary<string, float>();
 
 	public static CriAtomCueSheet AddCueSheet(string name, string acbFile, string awbFile, CriFsBinder binder = null)
 	{
@@ -15,7 +14,7 @@ public class CriAtom : MonoBehaviour
 	}
 	public static void RemoveCueSheet(string name) { if (name != null) sheets.Remove(name); }
 	public static CriAtomCueSheet GetCueSheet(string name) { CriAtomCueSheet s; return name != null && sheets.TryGetValue(name, out s) ? s : null; }
-	public static void SetCategoryVolume(string name, float volume) { categoryVolumes[name] = volume; }
+	public static void SetCategoryVolume(string name, float volume) { }
 }
 
 [System.Serializable]
@@ -38,9 +37,8 @@ public class CriAtomExAcb
 public static class CriAtomEx
 {
 	public struct CueInfo { public string name; public long length; }
-	static string acfFile;
-	public static void RegisterAcf(CriFsBinder binder, string acfPath) { acfFile = acfPath; }
-	public static void UnregisterAcf() { acfFile = null; }
+	public static void RegisterAcf(CriFsBinder binder, string acfPath) { }
+	public static void UnregisterAcf() { }
 }
 
 public struct CriAtomExPlayback
@@ -80,13 +78,10 @@ public class CriAtomEx3dListener { }
 public class CriAtomExPlayer
 {
 	internal readonly List<CriAtomExPlayback> playbacks = new List<CriAtomExPlayback>();
-	CriAtomEx3dListener listener;
-	bool hasFader;
-	int fadeInTime, fadeOutTime;
-	public void Set3dListener(CriAtomEx3dListener l) { listener = l; }
-	public void AttachFader() { hasFader = true; }
-	public void SetFadeInTime(int ms) { fadeInTime = ms; }
-	public void SetFadeOutTime(int ms) { fadeOutTime = ms; }
+	public void Set3dListener(CriAtomEx3dListener l) { }
+	public void AttachFader() { }
+	public void SetFadeInTime(int ms) { }
+	public void SetFadeOutTime(int ms) { }
 	internal CriAtomExPlayback Start(bool loop)
 	{
 		playbacks.RemoveAll(p => p.status == CriAtomExPlayback.Status.Removed);

@@ -10,11 +10,10 @@ namespace NoahUnity
 		public enum Orientation { Unspecified, Portrait, LANDSCAPE }
 		public enum ResultState { INTERNAL_ERROR, NETWORK_ERROR, QUIT_WIDGET_PAGE }
 		public static Noah Instance { get; } = new Noah();
-		string guid;
 
 		public string GetNoahID() => null;
 		public bool GetOfferFlag() => false;
-		public void SetGUID(string id, Action<Hashtable> callback) { guid = id; }
+		public void SetGUID(string id, Action<Hashtable> callback) { }
 		public void Offer(string guid) { }
 		public void Offer(string guid, Orientation orientation, Action<Hashtable> callback) { }
 		public void Widget(string guid, Orientation orientation, Action<Hashtable> callback) { }

@@ -15,7 +15,6 @@ public static class PhotonNetwork
 	static int lastViewId, lastSceneViewId;
 	static bool hooked;
 	static PeerState state = PeerState.PeerCreated;
-	static ConnectionProtocol protocol;
 
 	public static readonly PhotonPlayer player = new PhotonPlayer(true, -1, "");
 	public static Room room { get; private set; }
@@ -65,7 +64,7 @@ public static class PhotonNetwork
 		Raise("OnDisconnectedFromPhoton", null);
 	}
 
-	public static void SwitchToProtocol(ConnectionProtocol cp) { protocol = cp; }
+	public static void SwitchToProtocol(ConnectionProtocol cp) { }
 
 	public static RoomInfo[] GetRoomList() => rooms.Values.Where(r => r.visible && r != room).ToArray<RoomInfo>();
 

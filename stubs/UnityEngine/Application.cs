@@ -10,6 +10,7 @@ namespace UnityEngine
 	public static class Application
 	{
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		// The tests' hook: they subscribe to read what the game logs.
 		public static event LogCallback logMessageReceived;
 		internal static void RaiseLog(string m, string trace, LogType t) { logMessageReceived?.Invoke(m, trace, t); }
 
@@ -20,9 +21,6 @@ namespace UnityEngine
 		public static string streamingAssetsPath => Dir("streaming");
 
 		public static RuntimePlatform platform => RuntimePlatform.Android;
-		public static bool isPlaying => true;
-		public static string version => "1.0.0";
-		public static string identifier => "com.example.game";
 		public static int targetFrameRate { get; set; } = -1;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }

@@ -5,12 +5,7 @@ namespace UnityEngine
 {
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 
-	public class UnityException : Exception
-	{
-		public UnityException() { }
-		public UnityException(string message) : base(message) { }
-		public UnityException(string message, Exception inner) : base(message, inner) { }
-	}
+	public class UnityException : Exception { }
 
 	public static class Debug
 	{
@@ -21,12 +16,8 @@ namespace UnityEngine
 			Application.RaiseLog(s, trace, t);
 		}
 		public static void Log(object m) { Write(LogType.Log, m); }
-		public static void Log(object m, Object context) { Write(LogType.Log, m); }
 		public static void LogWarning(object m) { Write(LogType.Warning, m); }
-		public static void LogWarning(object m, Object context) { Write(LogType.Warning, m); }
 		public static void LogError(object m) { Write(LogType.Error, m); }
-		public static void LogError(object m, Object context) { Write(LogType.Error, m); }
 		public static void LogException(Exception e) { Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace); }
-		public static void LogException(Exception e, Object context) { LogException(e); }
 	}
 }

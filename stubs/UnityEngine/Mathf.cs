@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public static float Sin(float f) => (float)Math.Sin(f);
@@ -17,22 +16,12 @@ namespace UnityEngine
 		public static float Sqrt(float f) => (float)Math.Sqrt(f);
 		public static float Abs(float f) => Math.Abs(f);
 		public static int Abs(int v) => Math.Abs(v);
-		public static float Min(float a, float b) => a < b ? a : b;
-		public static float Min(params float[] v) { var m = v[0]; foreach (var x in v) if (x < m) m = x; return m; }
-		public static int Min(int a, int b) => a < b ? a : b;
-		public static int Min(params int[] v) { var m = v[0]; foreach (var x in v) if (x < m) m = x; return m; }
 		public static float Max(float a, float b) => a > b ? a : b;
-		public static float Max(params float[] v) { var m = v[0]; foreach (var x in v) if (x > m) m = x; return m; }
 		public static int Max(int a, int b) => a > b ? a : b;
-		public static int Max(params int[] v) { var m = v[0]; foreach (var x in v) if (x > m) m = x; return m; }
 		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-		public static float Exp(float p) => (float)Math.Exp(p);
-		public static float Log(float f, float p) => (float)Math.Log(f, p);
-		public static float Log(float f) => (float)Math.Log(f);
 		public static float Log10(float f) => (float)Math.Log10(f);
 		public static float Ceil(float f) => (float)Math.Ceiling(f);
 		public static float Floor(float f) => (float)Math.Floor(f);
-		public static float Round(float f) => (float)Math.Round(f);
 		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
 		public static int FloorToInt(float f) => (int)Math.Floor(f);
 		public static int RoundToInt(float f) => (int)Math.Round(f);
@@ -40,7 +29,6 @@ namespace UnityEngine
 		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01(float v) => v < 0f ? 0f : v > 1f ? 1f : v;
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-		public static float Repeat(float t, float l) => Clamp(t - Floor(t / l) * l, 0f, l);
 	}
 
 	public static class Random

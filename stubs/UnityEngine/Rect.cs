@@ -8,7 +8,6 @@ namespace UnityEngine
 		float m_X, m_Y, m_W, m_H;
 		public Rect(float x, float y, float width, float height) { m_X = x; m_Y = y; m_W = width; m_H = height; }
 		public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-		public static Rect zero => new Rect(0, 0, 0, 0);
 		public float x { get { return m_X; } set { m_X = value; } }
 		public float y { get { return m_Y; } set { m_Y = value; } }
 		public float width { get { return m_W; } set { m_W = value; } }

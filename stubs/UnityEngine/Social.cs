@@ -21,7 +21,7 @@ namespace UnityEngine
 {
 	public static class Social
 	{
-		sealed class Local : ILocalUser
+		internal sealed class Local : ILocalUser
 		{
 			public bool authenticated => false;
 			public void Authenticate(Action<bool> callback) { Debug.Log("Social: sign-in unavailable"); callback?.Invoke(false); }

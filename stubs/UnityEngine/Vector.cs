@@ -90,7 +90,6 @@ namespace UnityEngine
 		public Vector4(float x, float y, float z) : this(x, y, z, 0) { }
 		public float this[int i] { get { return i == 0 ? x : i == 1 ? y : i == 2 ? z : i == 3 ? w : throw new IndexOutOfRangeException(); } set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else if (i == 3) w = value; else throw new IndexOutOfRangeException(); } }
 		public static Vector4 zero => new Vector4(0, 0, 0, 0);
-		public static Vector4 one => new Vector4(1, 1, 1, 1);
 		public float magnitude => (float)Math.Sqrt(Dot(this, this));
 		public float sqrMagnitude => Dot(this, this);
 		public Vector4 normalized { get { var m = magnitude; return m > 1e-5f ? this / m : zero; } }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public byte[] bytes;
 		public string error;
 		public long code;
-		public readonly Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		public bool done { get { try { task.Wait(); } catch (AggregateException) { } return true; } }
 		public HttpCall(string method, string url, byte[] body, IDictionary<string, string> reqHeaders) { task = Run(method, url, body, reqHeaders); }
 		async Task Run(string method, string url, byte[] body, IDictionary<string, string> reqHeaders)
@@ -37,9 +36,6 @@ namespace UnityEngine
 					using (var resp = await client.SendAsync(req).ConfigureAwait(false))
 					{
 						code = (long)resp.StatusCode;
-						foreach (var h in resp.Headers) headers[h.Key] = string.Join(", ", h.Value);
-						foreach (var h in resp.Content.Headers) headers[h.Key] = string.Join(", ", h.Value);
-						headers["STATUS"] = "HTTP/" + resp.Version + " " + code + " " + resp.ReasonPhrase;
 						bytes = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 						if (!resp.IsSuccessStatusCode) error = code + " " + resp.ReasonPhrase;
 					}
@@ -56,7 +52,6 @@ namespace UnityEngine
 		public string url { get; }
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			this.url = url;
@@ -68,9 +63,6 @@ namespace UnityEngine
 		public byte[] bytes => isDone && call.bytes != null ? call.bytes : new byte[0];
 		public int bytesDownloaded => bytes.Length;
 		public string text => isDone ? HttpCall.Text(call.bytes) : "";
-		public Dictionary<string, string> responseHeaders => isDone ? call.headers : new Dictionary<string, string>();
-		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(bytes); return t; } }
-		public AssetBundle assetBundle => isDone && call.error == null ? AssetBundle.LoadFromMemory(bytes) : null;
 		public override bool keepWaiting => !isDone;
 		public void Dispose() { }
 		public static string EscapeURL(string s) => WebUtility.UrlEncode(s);
@@ -80,8 +72,6 @@ namespace UnityEngine
 	{
 		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, string value, Encoding e) { AddField(fieldName, value); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 		public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
 		public byte[] data
 		{

@@ -1,9 +1,5 @@
-// Stand-in for Unity (UnityEngine.Assertions): Assert, logging failed assertions.
+// Stand-in for Unity (UnityEngine.Assertions): the game names the namespace in usings and uses none of its types.
 namespace UnityEngine.Assertions
 {
-	public static class Assert
-	{
-		public static void IsTrue(bool condition) { IsTrue(condition, null); }
-		public static void IsTrue(bool condition, string message) { if (!condition) Debug.LogError("Assertion failed. " + message); }
-	}
+	public static class Assert { }
 }

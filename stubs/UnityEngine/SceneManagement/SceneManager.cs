@@ -29,6 +29,5 @@ namespace UnityEngine.SceneManagement
 			sceneLoaded?.Invoke(s, mode);
 		}
 		public static AsyncOperation LoadSceneAsync(string name) { LoadScene(name); return new AsyncOperation(); }
-		public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode) { LoadScene(name, mode); return new AsyncOperation(); }
 	}
 }

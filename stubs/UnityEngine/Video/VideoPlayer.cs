@@ -1,19 +1,5 @@
-// Stand-in for Unity (UnityEngine.Video): VideoPlayer, which shows nothing and reaches its end one frame after Play.
+// Stand-in for Unity (UnityEngine.Video): the game names the namespace in usings and uses none of its types.
 namespace UnityEngine.Video
 {
-	public sealed class VideoPlayer : Behaviour
-	{
-		public delegate void EventHandler(VideoPlayer source);
-		public event EventHandler loopPointReached;
-		public bool isPlaying { get; private set; }
-		public void Play() { if (isPlaying) return; isPlaying = true; Host.Updated += End; }
-		public void Stop() { isPlaying = false; Host.Updated -= End; }
-		void End()
-		{
-			Host.Updated -= End;
-			if (!isPlaying || this == null) return;
-			isPlaying = false;
-			loopPointReached?.Invoke(this);
-		}
-	}
+	public sealed class VideoPlayer { }
 }
