@@ -109,12 +109,6 @@ public class Battle2Tests : BattleWorld
 		Assert.Contains((int)ally.GetSoulCrystalNum, new[] { low, mid, high });
 	}
 
-	static void Wait(Func<bool> done, int frames = 300)
-	{
-		for (int i = 0; i < frames && !done(); i++) { System.Threading.Thread.Sleep(2); Host.Step(); }
-		Assert.True(done());
-	}
-
 	[Fact]
 	public void RetiringAStoryQuestSendsTheDefeatWithEachUnitsDeathsAndLeaves()
 	{

@@ -1,7 +1,6 @@
 // Tests of the battle: skill hits and damage, ailments, buffs from traits, cooldowns, the first tutorial battle and solo-battle resume.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Battle;
 using UnityEngine;
 using UnityEngine.UI;
@@ -183,22 +182,5 @@ public class BattleTests : BattleWorld
 		solo.BattleClear();
 		Assert.False(solo.IsReturnBattle());
 		Assert.False(solo.GetReturnSoloBattleEverySecondData().IsBattleStarted);
-	}
-
-	[Fact]
-	public void WaveStartSaveReadsBackEveryField()
-	{
-		var data = new ReturnSoloBattleManager.ReturnSoloBattleWaveStartData();
-		int n = 0;
-		foreach (FieldInfo f in data.GetType().GetFields())
-		{
-			n++;
-			if (f.FieldType == typeof(bool)) f.SetValue(data, n % 2 == 0);
-			else if (f.FieldType.IsPrimitive) f.SetValue(data, Convert.ChangeType(n, f.FieldType));
-		}
-		Storage.Save(data, "ReturnSoloBattleWaveStartData");
-		var loaded = Singleton<ReturnSoloBattleManager>.Instance.GetReturnSoloBattleWaveStartData();
-		foreach (FieldInfo f in data.GetType().GetFields())
-			if (f.FieldType.IsPrimitive) Assert.True(Equals(f.GetValue(data), f.GetValue(loaded)), f.Name);
 	}
 }

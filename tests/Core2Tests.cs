@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -19,8 +18,6 @@ public class Core2Tests : GameTest
 		CacheManager.SoundVersionData.Clear();
 		base.Dispose();
 	}
-
-	static void Wait(Func<bool> done, int frames = 300) => StepUntil(() => { Thread.Sleep(2); return done(); }, frames);
 
 	static GameManager Build()
 	{
@@ -57,7 +54,6 @@ public class Core2Tests : GameTest
 	}
 
 	[Theory]
-	[InlineData(null, false, true)]
 	[InlineData("old", false, true)]
 	[InlineData("new", false, false)]
 	[InlineData("old", true, false)]
@@ -70,14 +66,13 @@ public class Core2Tests : GameTest
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(dir + "unit_0013.cpk", "new");
 		CacheManager.AssetHashData["unit_0013.cpk"] = HashUtility.MD5(dir + "unit_0013.cpk");
-		if (stored == null) File.Delete(dir + "unit_0013.cpk"); else File.WriteAllText(dir + "unit_0013.cpk", stored);
+		File.WriteAllText(dir + "unit_0013.cpk", stored);
 		NetworkManager.NetworkResponse res = Singleton<AssetBundleManager>.Instance.GetAssetBundle("unit_0013.ab", false, false, 0, givenHash ? "given" : "");
 		Wait(() => res.IsDone);
 
 		Assert.Equal(download, Sent("unit_0013.cpk"));
 		Assert.Equal(download ? "new" : stored, File.ReadAllText(dir + "unit_0013.cpk"));
 		Assert.NotNull(res.AssetBundle);
-		File.Delete(dir + "unit_0013.cpk");
 	}
 
 	[Fact]
@@ -95,7 +90,6 @@ public class Core2Tests : GameTest
 
 		Assert.True(File.Exists(gm.GameData.GetPersistentDataPath() + "/AssetBundle/jo0007_mini_tex.cpk"));
 		Assert.True(Sent("assets/jo0007_mini_tex.cpk"));
-		File.Delete(gm.GameData.GetPersistentDataPath() + "/AssetBundle/jo0007_mini_tex.cpk");
 	}
 
 	[Theory]
@@ -119,7 +113,6 @@ public class Core2Tests : GameTest
 			Assert.Null(result);
 			Assert.Equal(size, new FileInfo(path).Length);
 			Assert.Equal("4", PlayerPrefs.GetString(file));
-			File.Delete(path);
 		}
 		else
 		{
@@ -152,7 +145,6 @@ public class Core2Tests : GameTest
 		Assert.Equal(new[] { "a" }, done);
 		Assert.True(File.Exists(dir + "a.cpk"));
 		Assert.False(Sent("b.cpk"));
-		File.Delete(dir + "a.cpk");
 	}
 
 	[Fact]

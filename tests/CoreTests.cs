@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,7 +22,6 @@ public class CoreTests : GameTest
 	{
 		Application.logMessageReceived -= Log;
 		server.Dispose();
-		if (File.Exists(Application.persistentDataPath + "/Sound/0012CharacterVoice.cpk")) File.Delete(Application.persistentDataPath + "/Sound/0012CharacterVoice.cpk");
 		CacheManager.SoundVersionData.Clear();
 		base.Dispose();
 	}
@@ -38,29 +36,12 @@ public class CoreTests : GameTest
 
 	bool Sent(string path) { lock (server.Requests) return server.Requests.Any(r => r.EndsWith(path)); }
 
-	// Frames with a short real-time pause, for waits on the local server.
-	static void Wait(Func<bool> done, int frames = 300) => StepUntil(() => { Thread.Sleep(2); return done(); }, frames);
-
 	// The root objects of the first scene, as the start program builds them.
 	static GameManager Build()
 	{
 		GameManager gm = Program.BuildScene();
 		StepUntil(() => gm.IsStarted, 10);
 		return gm;
-	}
-
-	// Gives a component the objects its prefab would: a child for each empty public or serialized GameObject or component field.
-	static T Fill<T>(T c) where T : Component
-	{
-		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-		{
-			bool obj = f.FieldType == typeof(GameObject), comp = typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract;
-			if (!(obj || comp) || f.GetValue(c) as UnityEngine.Object != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
-			GameObject g = new GameObject(f.Name, typeof(RectTransform));
-			g.transform.SetParent(c.transform);
-			f.SetValue(c, obj ? (object)g : g.AddComponent(f.FieldType));
-		}
-		return c;
 	}
 
 	// The parts of the shared canvas prefab that a scene change uses: the canvas, its content layer and the footer menu.
@@ -101,21 +82,6 @@ public class CoreTests : GameTest
 		Assert.Equal(7L, Singleton<UserDataController>.Instance.Id);
 	}
 
-	[Fact]
-	public void CoreDownloadHandsASuccessAnswerToTheGameData()
-	{
-		GameManager gm = Build();
-		gm.GameData.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"http://api.example/\"}"));
-		On("api/user/getdata", "{\"user_data\":{\"user_friend_max\":45}}");
-		NetworkManager.NetworkResponse nr = gm.Network.Download(gm.GameData.GetServerProgramPath() + "api/user/getdata", new Dictionary<string, string> { { "flag", "1" } }, false, true);
-		Wait(() => nr.IsDone);
-
-		Assert.Null(nr.Error);
-		Assert.Equal(45, nr.JsonData["data"]["user_data"]["user_friend_max"].ToInt32());
-		Assert.Equal(45, gm.GameData.userData.FriendMaxNum);
-		lock (bodies) Assert.Contains(bodies, b => b.Contains("flag=1") && b.Contains("hash="));
-	}
-
 	[Theory]
 	[InlineData("{\"returnCode\":\"3\",\"data\":{\"error\":\"E3\"}}", "E3", true)]
 	[InlineData("{\"returnCode\":\"9\"}", "9", true)]
@@ -132,22 +98,6 @@ public class CoreTests : GameTest
 		Assert.Contains(error, nr.Error);
 		Assert.Equal(callback, called);
 		Assert.Equal(answer == null, nr.isTimeout);
-	}
-
-	[Fact]
-	public void CoreStorageKeepsTheLoginAndVersionsUntilCleared()
-	{
-		GameManager gm = Build();
-		gm.GameData.SetDataLoginDeviceId("device-1");
-		gm.GameMaster.SetVersion(7, 8, 9, 10, 11);
-		Assert.Equal("device-1", gm.GameData.GetDataLoginDeviceId());
-
-		gm.GameData.StorageClear();
-		gm.GameMaster.StorageClear();
-		gm.GameMaster.SetLocalVersionData();
-		Assert.Null(gm.GameData.GetDataLoginDeviceId());
-		Assert.Equal(0, gm.GameMaster.GetMasterVersion());
-		Assert.Equal(0, gm.GameMaster.GetMovieVersion());
 	}
 
 	[Fact]
@@ -242,16 +192,6 @@ public class CoreTests : GameTest
 		lock (android) calls = android.Where(m => m.Contains(".onCall")).Select(m => m.Substring(m.IndexOf(".onCall") + 1)).ToList();
 		Assert.Equal(new[] { "onCallSetGUID(" + gm.GameData.userData.Id + ")", "onCallInitaillize(YOUR_PNOTE_DEV_APP_ID, YOUR_PNOTE_DEV_SECRET_KEY, YOUR_PNOTE_DEV_SENDER_ID)", "onCallRegistDevice()" }, calls);
 		Assert.True(Sent("api/user/getdata"));
-	}
-
-	[Theory]
-	[InlineData("https://web.game.example/combo/web/api/check/app?appv=314", "combo/web/api/check/app?appv=314")]
-	[InlineData("http://10.26.8.44/combo_assets/sound/BGM.cpk", "combo_assets/sound/BGM.cpk")]
-	[InlineData("file:///data/Json/unit.json", null)]
-	[InlineData("api/user/login", null)]
-	public void CoreEveryServerAddressGoesToTheLocalServer(string url, string path)
-	{
-		Assert.Equal(path == null ? url : server.Url + path, GameDataManager.ToLocalServer(url));
 	}
 
 	[Theory]

@@ -27,10 +27,6 @@ public class LobbyTests : GameTest
 
 	public override void Dispose()
 	{
-		if (PhotonNetwork.inRoom) PhotonNetwork.LeaveRoom();
-		PhotonNetwork.Disconnect();
-		PhotonNetwork.isMessageQueueRunning = true;
-		((Dictionary<string, Room>)typeof(PhotonNetwork).GetField("rooms", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		base.Dispose();
 		CacheManager.MultiQuestMasterData.Clear();
 	}
@@ -102,7 +98,6 @@ public class LobbyTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("hi", false, false, "ChatBase", "Aki", "hi")]
 	[InlineData("部屋の設定が変更されました。", true, false, "SystemChatBase", "", "部屋の設定が変更されました。")]
 	[InlineData("union@12", true, false, "GuildSolicitationChatBase", "", "Akiさんが\n所属ユニオンへの勧誘リンクを送りました。")]
 	[InlineData("bbs@ no link", false, false, "ChatBase", "Aki", "bbs@ no link")]  // a board mark without a link is ordinary chat

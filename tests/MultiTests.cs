@@ -33,10 +33,6 @@ public class MultiTests : GameTest
 
 	public override void Dispose()
 	{
-		if (PhotonNetwork.inRoom) PhotonNetwork.LeaveRoom();
-		PhotonNetwork.Disconnect();
-		PhotonNetwork.isMessageQueueRunning = true;
-		Server.Clear();
 		base.Dispose();
 		CacheManager.MultiQuestMasterData.Clear();
 		CacheManager.EventMultiQuestMasterData.Clear();
@@ -54,10 +50,6 @@ public class MultiTests : GameTest
 		for (int i = 1; i <= 7; i++) s += ",'select_command0" + i + "':'0','command0" + i + "':'0'";
 		return s + "}";
 	}
-
-	static FieldInfo Field(Type t, string name) { for (; t != null; t = t.BaseType) if (t.GetField(name, Any) is FieldInfo f) return f; return null; }
-	static void Set(object o, string name, object value) => Field(o.GetType(), name).SetValue(o, value);
-	static object Get(object o, string name) => Field(o.GetType(), name).GetValue(o);
 
 	static Hashtable RoomHash(string name, int quest, int difficulty = 1, string pass = "", bool limit = false, int limitRank = 1,
 		GameDataManager.QuestType type = GameDataManager.QuestType.MULTIQUEST, GameDataManager.EventType ev = GameDataManager.EventType.None)

@@ -19,9 +19,8 @@ public class Shop2Tests : GameTest
 	{
 		GameManager gm = Program.BuildScene();
 		StepUntil(() => gm.IsStarted, 10);
-		// What the scene's prefabs carry: the icon material and the loading placeholders.
+		// What the scene's prefabs carry: the icon material.
 		Singleton<GameUIManager>.Instance.IconMaterial = new Material((Shader)null);
-		Singleton<GameUIManager>.Instance.ctrlLoading.loadPrefabs = Enumerable.Range(0, 8).Select(i => Resources.Load("AssetLoading")).ToArray();
 		Singleton<GameDataManager>.Instance.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "\"}"));
 	}
 
@@ -42,8 +41,6 @@ public class Shop2Tests : GameTest
 	// A server answer reaching the game as every API answer does (NetworkManager hands it to GameDataManager).
 	static void Answer(string data) => Singleton<GameDataManager>.Instance.SetData(JsonMapper.ToObject(J("{'returnCode':'0','data':" + data + "}")));
 
-	// Frames with a short real-time pause, for waits on the local server.
-	static void Wait(Func<bool> done, int frames = 200) => StepUntil(() => { System.Threading.Thread.Sleep(2); return done(); }, frames);
 	static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 	static readonly HashSet<Type> Parts = new HashSet<Type> { typeof(LimitingDistanceClick), typeof(OnEventWaitAnimator), typeof(UIAssetLoadController), typeof(PopupObjects), typeof(CriButtonSoundPlayer), typeof(RuneItem) };
 
@@ -85,9 +82,6 @@ public class Shop2Tests : GameTest
 		return c;
 	}
 
-	static FieldInfo Field(Type t, string name) => t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) ?? Field(t.BaseType, name);
-	static object Get(object o, string field) => Field(o.GetType(), field).GetValue(o);
-	static void Set(object o, string field, object value) => Field(o.GetType(), field).SetValue(o, value);
 	static void Click(object o, string button) { if (Get(o, button) is Button b) b.onClick.Invoke(); else ((LimitingDistanceClick)Get(o, button)).OnClick.Invoke(); }
 	static string Text(object o, string field) => ((Text)Get(o, field)).text;
 

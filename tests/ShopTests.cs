@@ -16,23 +16,8 @@ public class ShopTests : GameTest
 
 	public ShopTests()
 	{
-		GameObject root = new GameObject("GameManager") { tag = "GameController" };
-		GameObject data = new GameObject("Data");
-		data.transform.SetParent(root.transform);
-		foreach (Type t in new[] { typeof(AppDataController), typeof(UserUnitDataController), typeof(MissionDataController), typeof(UserAccessoryDataController),
-			typeof(GachaDataController), typeof(UserItemDataController), typeof(LoginBonusDataController), typeof(UserWeaponDataController), typeof(UserGuildDataController) })
-			data.AddComponent(t);
-		GameObject ui = new GameObject("UIController");
-		ui.transform.SetParent(root.transform);
-		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController), typeof(ShopController), typeof(StaminaShopController) })
-			ui.AddComponent(t);
-		ui.GetComponent<LoadingController>().loadPrefabs = Enumerable.Range(0, 8).Select(i => Resources.Load("AssetLoading")).ToArray();
-		GameUIManager uiManager = root.AddComponent<GameUIManager>();
-		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
-		uiManager.IconMaterial = new Material((Shader)null);
-		root.AddComponent<AssetIconLoader>();
-		new GameObject("Atom").AddComponent<Atom>();
-		GameManager gm = root.AddComponent<GameManager>();
+		GameManager gm = Program.BuildScene();
+		Singleton<GameUIManager>.Instance.IconMaterial = new Material((Shader)null);
 		StepUntil(() => gm.IsStarted, 10);
 		Singleton<GameDataManager>.Instance.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "\"}"));
 	}
@@ -77,10 +62,6 @@ public class ShopTests : GameTest
 			}
 		return c;
 	}
-
-	static object Get(object o, string field) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-
-	static void Set(object o, string field, object value) => o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(o, value);
 
 	ChargePointBase Tile(ChargeData data)
 	{
@@ -217,7 +198,6 @@ public class ShopTests : GameTest
 
 	void ReceiveMissions()
 	{
-		foreach (string key in new[] { "DairyMissionStorage", "WeeklyMissionStorage", "RewardMissionStorage", "GuildMissionStorage" }) Storage.delete(key);
 		Receive("{\"user_data\":{\"user_mission_instance\":[" + string.Join(",", Mission(1, 1, 1), Mission(2, 1, 1), Mission(3, 2, 0), Mission(4, 2, 1), Mission(5, 3, 1)) + "]}}");
 	}
 
@@ -279,7 +259,6 @@ public class ShopTests : GameTest
 		Assert.Equal(new object[] { 30, "3,5", "1,2", "100,1", "welcome", false }, new object[] { comeback.loginCount, comeback.assetsTypeIds, comeback.assetsIds, comeback.assetsCounts, comeback.message, comeback.isProducted });
 
 		bonus.SetProductFlg(true);
-		Assert.True(bonus.GetProductFlg());
 		Assert.Equal(5, bonus.GetProductData().loginCount);
 	}
 

@@ -28,10 +28,7 @@ public sealed class Social2ChatServer : IDisposable
 
 	public Social2ChatServer()
 	{
-		var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
+		Url = "http://127.0.0.1:" + TestServer.FreePort();
 		listener.Prefixes.Add(Url + "/");
 		listener.Start();
 		Task.Run(Serve);
@@ -90,11 +87,7 @@ static class Social2
 
 	internal static T Get<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
 	internal static void Field(object o, string name, object value) => o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(o, value);
-	// Frames go on while answers travel over the loopback.
-	internal static void Wait(Func<bool> done) { for (int i = 0; i < 300 && !done(); i++) { Host.Step(); Thread.Sleep(5); } Assert.True(done()); }
 	internal static Transform OnCanvas(string name) => Singleton<GameUIManager>.Instance.Canvas.transform.Find(name);
-	// The loading spinners of the scene's loading controller, one for each size.
-	internal static void Spinners() => Singleton<GameUIManager>.Instance.ctrlLoading.loadPrefabs = Enum.GetNames(typeof(LoadingController.LOAD_UI_SIZE)).Select(n => (UnityEngine.Object)new GameObject(n)).ToArray();
 }
 
 public class Social2ChatTests : GameTest
@@ -179,7 +172,7 @@ public class Social2ChatTests : GameTest
 		var aki = new { id = "5", name = "Aki", online = "1", deleted = "0", role = "3" };
 		server.Emit("friend_list_received", "100", new { update = new[] { aki } });
 		server.Emit("group_member_received", new { id = "78", name = "Raiders", members = new[] { aki } });
-		server.Emit("guild_list_received", "600", new { update = new[] { new { id = "90", name = "Dawn", role = "3" } } });
+		server.Emit("guild_list_received", "600", new { update = new[] { new { id = "90", name = "Dawn", role = "0" } } });
 		server.Emit("guild_member_received", new { id = "90", name = "Dawn", members = new[] { aki } });
 		Wait(() => Db.MyGuild != null && Db.MyGuild.memberCount == 1);
 		Db.SetReportType(LitJson.JsonMapper.ToObject("{\"3\":\"Spam\"}"));
@@ -221,7 +214,6 @@ public class Social2ChatTests : GameTest
 	public void AcceptingAFriendRequestOnTheProfileAnswersItUnlessTheFriendListIsFull(int friendMax, string expected)
 	{
 		Singleton<UserDataController>.Instance.FriendMaxNum = friendMax;
-		Spinners();
 		GameObject chatUI = new GameObject("ChatUI", typeof(RectTransform));
 		Wired<ChatUIController>(chatUI);
 		Wired<ChatUIObject>(chatUI);
@@ -258,9 +250,8 @@ public class Social2GuildTests : GameTest
 		CacheManager.IconsMasterData["1"] = new IconsDataModel { id = 1 };
 		CacheManager.GuildPolicyMasterData["1"] = new GuildPolicyDataModel { id = 1, name = "Casual" };
 		CacheManager.GuildActivityMasterData["1"] = new GuildActivityDataModel { id = 1, name = "Nights" };
-		Spinners();
 		// The player (1) is master of guild 90 with Aki (5) and Ben (6); its base (facility 1) needs 800 more points.
-		gm.GameData.SetData(Json("{'data':{'guild':" + Guild(3, 2, Member(1, "Me", 1), Member(5, "Aki", 3), Member(6, "Ben", 3)) + "}}"));
+		gm.GameData.SetData(Json("{'data':{'guild':" + Guild(3, 2, Member(1, "Me", 1), Member(5, "Aki", 0), Member(6, "Ben", 0)) + "}}"));
 	}
 
 	public override void Dispose() { base.Dispose(); server.Dispose(); }
@@ -269,7 +260,7 @@ public class Social2GuildTests : GameTest
 	static string Member(long id, string name, int role) => "{'user_id':" + id + ",'icon_id':1,'role':" + role + ",'contribute_point':0,'user_name':'" + name + "','multi_rank':3,'last_login_time':'2024-05-01 10:00:00','favorite_type':1}";
 	static string Guild(int num, int baseLevel, params string[] members) => "{'id':90,'name':'Dawn','icon_id':1,'introduction':'','master_user':1,'master_user_name':'Me','user_num':" + num + ",'user_max':30,'policy':1,'active_time':1,'approve':1,'guild_base_id':1,'created_time':'2024-05-01 10:00:00','member':[" + string.Join(",", members) + "],"
 		+ "'facility':[{'id':1,'name':'Base','comment':'','open_flag':1,'level':" + baseLevel + ",'unlock_level':1,'max_level':10,'contribute_point':4200,'next_contribute_point':5000,'unlock_comment':''}]}";
-	static string Request(long id, long user, string name) => "{'id':" + id + ",'user_id':" + user + ",'guild_id':90,'type':1,'value':'','status':0,'user_data':" + Member(user, name, 3) + "}";
+	static string Request(long id, long user, string name) => "{'id':" + id + ",'user_id':" + user + ",'guild_id':90,'type':1,'value':'','status':0,'user_data':" + Member(user, name, 0) + "}";
 
 	void On(string path, string code, string data) => server.On(path, body => { lock (posted) posted.Add(System.Web.HttpUtility.ParseQueryString(body)); return ("{'returnCode':'" + code + "','data':" + data + "}").Replace('\'', '"'); });
 	string[] Posted(params string[] keys) => keys.Select(k => posted[0][k]).ToArray();
@@ -368,7 +359,7 @@ public class Social2GuildTests : GameTest
 		var check = Wired<GuildMemberCheckPopupController>();
 		check.JobIcon.gameObject.AddComponent<UIAssetLoadController>();
 		check.Init(action, gm.GameData.userGuildData.Data.member[1], GuildMemberListType.Expulsion);
-		On("api/guild/kick/user", "0", "{'guild':" + Guild(2, 2, Member(1, "Me", 1), Member(6, "Ben", 3)) + "}");
+		On("api/guild/kick/user", "0", "{'guild':" + Guild(2, 2, Member(1, "Me", 1), Member(6, "Ben", 0)) + "}");
 		check.OKBtn.onClick.Invoke();
 		Wait(() => rows().SequenceEqual(new[] { "Ben" }));
 		Assert.Equal(new[] { "90", "5" }, Posted("guild_id", "kick_user_id"));

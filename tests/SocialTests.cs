@@ -265,23 +265,13 @@ public class SocialServerTests : GameTest
 
 	public SocialServerTests()
 	{
-		// The root objects the scene holds: the game manager with its UI controllers, and the API address from the title's settings.
-		GameObject root = new GameObject("GameManager") { tag = "GameController" };
-		GameObject ui = new GameObject("UIController");
-		ui.transform.SetParent(root.transform);
-		ui.AddComponent<LoadingController>();
-		ui.AddComponent<PopupController>();
-		GameUIManager manager = root.AddComponent<GameUIManager>();
-		manager.TapControllerPre = Resources.Load<GameObject>("TapController");
-		manager.SceneFade = Resources.Load<GameObject>("SceneFade");
-		manager.Init(ui);
+		// The root objects the scene holds, as the start program builds them, and the API address from the title's settings.
+		GameManager gm = Program.BuildScene();
+		StepUntil(() => gm.IsStarted, 10);
 		Singleton<GameDataManager>.Instance.SetServerPath(LitJson.JsonMapper.ToObject("{\"api_url\":\"http://game.example/\"}"));
 	}
 
 	public override void Dispose() { server.Dispose(); base.Dispose(); }
-
-	// Frames go on while the answer travels over the loopback.
-	static void Wait(Func<bool> done) { for (int i = 0; i < 300 && !done(); i++) { Host.Step(); System.Threading.Thread.Sleep(5); } Assert.True(done()); }
 
 	void On(string path, string data) => server.On(path, body => { lock (posted) posted.Add(System.Web.HttpUtility.ParseQueryString(body)); return "{\"returnCode\":\"0\",\"data\":" + data + "}"; });
 
@@ -313,7 +303,7 @@ public class SocialServerTests : GameTest
 		BBS.BBSListController list = Wired<BBS.BBSListController>(board.ListController.gameObject);
 		list.GetScrollRect().content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
 		BBS.BBSListBaseController row = Wired<BBS.BBSListBaseController>();
-		Field(Wired<BBS.BBSCategoryIconController>(Get(row, "CategoryIconController").gameObject), "CategoryIcons", new Sprite[2]);
+		Field(Wired<BBS.BBSCategoryIconController>(((Component)Get(row, "CategoryIconController")).gameObject), "CategoryIcons", new Sprite[2]);
 		Field(list, "ListBasePrefab", row.gameObject);
 		// The quest panel was filled when the board first opened; its master data belongs to the quest part.
 		Field(Singleton<BBS.BBSQuestInfoController>.Instance, "isFirstInit", false);
@@ -323,7 +313,6 @@ public class SocialServerTests : GameTest
 	// The blank stand-in of the "ConnectingSmall" prefab has no RectTransform, so a window is put up in its place.
 	static void Loading() => Field(Singleton<GameUIManager>.Instance.ctrlLoading, "LoadingWindow", new GameObject("ConnectingSmall"));
 
-	static Component Get(object o, string name) => (Component)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 	static void Field(object o, string name, object value) => o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
 
 	BBS.BBSManager OpenBoard(params string[] posts)

@@ -27,7 +27,7 @@ public abstract class Story2Test : StoryTest
 	protected bool Sent(string path, string part = "") { lock (sent) return sent.Exists(s => s.StartsWith(path + "?") && s.Contains(part)); }
 
 	// Frames with a short real-time pause, for waits on the local server; a failure shows the exceptions logged.
-	protected void Wait(Func<bool> done, int frames = 300)
+	protected new void Wait(Func<bool> done, int frames = 300)
 	{
 		for (int i = 0; i < frames && !done(); i++) { Thread.Sleep(2); Host.Step(); }
 		Assert.True(done(), string.Join("\n", errors));
@@ -63,8 +63,6 @@ public abstract class Story2Test : StoryTest
 		Singleton<AssetBundleManager>.Instance.AssetBundlesObjList["hash-" + file] = asset;
 		return asset;
 	}
-
-	protected static void Set(object o, string field, object value) => o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
 
 	protected static GameSceneManager Scenes => Singleton<GameSceneManager>.Instance;
 
@@ -190,7 +188,6 @@ public class Story2OptionTests : Story2Test
 
 		CriSoundManager.SoundData saved = new CriSoundManager.SoundData();
 		Storage.Load(saved, "SoundData");
-		Storage.delete("SoundData");
 		Assert.Equal(new[] { 0.25f, 0.5f, 0.75f }, new[] { saved.bgmVolume, saved.seVolume, saved.voiceVolume });
 	}
 

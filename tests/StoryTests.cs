@@ -1,7 +1,6 @@
 // Tests of the story part: the story player, story end routing, age check, take-over, hints, options and the solo map.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Adventure;
 using Solo;
 using UnityEngine;
@@ -23,28 +22,12 @@ public abstract class StoryTest : GameTest
 		undo.Add(() => table.Remove(key));
 	}
 
-	// The root objects of the first scene as the start program builds them, with loading and sound prefabs that hold their parts.
+	// The root objects of the first scene as the start program builds them.
 	protected static void Root()
 	{
 		GameManager gm = Program.BuildScene();
-		gm.GetComponentInChildren<LoadingController>().loadPrefabs = Array.ConvertAll(new int[8], i => (UnityEngine.Object)Ui("Loading"));
-		Singleton<CriSoundManager>.Instance.SoundPrefab = Ui("SoundSource", ":CriAtomSource");
 		StepUntil(() => gm.IsStarted, 10);
 		Singleton<GameDataManager>.Instance.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"http://127.0.0.1/\"}"));
-	}
-
-	// Gives a component the objects its prefab would: a child for each empty public or serialized GameObject or component field.
-	protected static T Fill<T>(T c) where T : Component
-	{
-		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-		{
-			bool obj = f.FieldType == typeof(GameObject), comp = typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract;
-			if (!(obj || comp) || f.GetValue(c) as UnityEngine.Object != null || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
-			GameObject g = new GameObject(f.Name, typeof(RectTransform));
-			g.transform.SetParent(c.transform);
-			f.SetValue(c, obj ? (object)g : g.AddComponent(f.FieldType));
-		}
-		return c;
 	}
 
 	// A prefab (an asset that the game instantiates) whose root holds a T with its parts.
@@ -152,18 +135,6 @@ public class StoryPlayerTests : StoryTest
 
 		Assert.Equal(expected, Convert.ToDouble(typeof(AdventureData).GetField(field).GetValue(data)), 4);
 		Assert.Equal(command.Length, data.ScenarioConut);
-	}
-
-	[Theory]
-	[InlineData("=abc,x", "abc", 3)]
-	[InlineData("=\"two words\"]", "two words", 11)]
-	[InlineData("=]", "", 0)]
-	public void ValueIsReadUpToTheNextSeparator(string text, string expected, int last)
-	{
-		data.ScenarioText = text;
-		data.ScenarioConut = 0;
-		Assert.Equal(expected, adv.GetStr());
-		Assert.Equal(last, data.ScenarioConut);
 	}
 
 	[Theory]

@@ -18,29 +18,14 @@ public abstract class UnitWorld : GameTest
 	protected UnitWorld()
 	{
 		ClearMasters();
-		GameObject root = new GameObject("GameManager") { tag = "GameController" };
-		GameObject data = new GameObject("Data"), ui = new GameObject("UIController");
-		data.transform.SetParent(root.transform);
-		ui.transform.SetParent(root.transform);
-		foreach (Type t in new[] { typeof(UserUnitDataController), typeof(PartyDataController), typeof(UserUnitVoiceController), typeof(UserSkinData), typeof(UserWeaponDataController), typeof(UserAccessoryDataController) })
-			data.AddComponent(t);
-		foreach (Type t in new[] { typeof(FadeController), typeof(PopupController), typeof(LoadingController) })
-			ui.AddComponent(t);
-		GameUIManager uiManager = root.AddComponent<GameUIManager>();
-		uiManager.TapControllerPre = Resources.Load<GameObject>("TapController");
-		uiManager.SceneFade = Resources.Load<GameObject>("SceneFade");
+		GameManager manager = Program.BuildScene();
+		GameUIManager uiManager = manager.GetComponent<GameUIManager>();
 		uiManager.IconMaterial = new Material((Shader)null);
-		ui.GetComponent<LoadingController>().loadPrefabs = Enumerable.Range(0, 8).Select(i => (UnityEngine.Object)Resources.Load<GameObject>("Loading")).ToArray();
-		root.AddComponent<AssetIconLoader>();
-		new GameObject("Atom").AddComponent<Atom>();
 		MemoryCleanManager memory = new GameObject("MemoryClean").AddComponent<MemoryCleanManager>();
 		memory.UnitBgMat = memory.UnitLvUpBgMat = new Material((Shader)null);
-		GameManager manager = root.AddComponent<GameManager>();
 		StepUntil(() => manager.IsStarted, 10);
 		Screen<FooderController>().enabled = false;
 		Screen<HeaderController>().enabled = false;
-		CriSoundManager.Instance.SoundContainer = new GameObject("Sounds");
-		CriSoundManager.Instance.SoundPrefab = Resources.Load<CriAtomSource>("Sound").gameObject;
 		// The blank stand-in of the "ConnectingSmall" prefab has no RectTransform, so a loading window is kept up in its place.
 		FieldInfo window = typeof(LoadingController).GetField("LoadingWindow", BindingFlags.NonPublic | BindingFlags.Instance);
 		Host.Updated += keepLoading = () => window.SetValue(uiManager.ctrlLoading, window.GetValue(uiManager.ctrlLoading) ?? new GameObject("Connecting"));

@@ -47,8 +47,6 @@ public abstract class BattleWorld : GameTest
 		bm.InBattle = true;
 	}
 
-	public override void Dispose() { base.Dispose(); PhotonNetwork.offlineMode = false; }
-
 	protected static void Fill<T>(Dictionary<T, UnityEngine.Object> table) where T : struct, Enum
 	{
 		foreach (T id in Enum.GetValues(typeof(T))) table[id] = new GameObject(id.ToString());
