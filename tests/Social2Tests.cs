@@ -366,6 +366,26 @@ public class Social2GuildTests : GameTest
 	}
 
 	[Fact]
+	public void AppointingASubMasterAPlainMemberSendsTheMembersRole()
+	{
+		gm.GameData.SetData(Json("{'data':{'guild':" + Guild(3, 2, Member(1, "Me", 1), Member(5, "Aki", 2), Member(6, "Ben", 0)) + "}}"));
+		Top();
+		var action = Wired<GuildMemberActionPopupController>();
+		action.ListBase = Row<GuildMemberListBaseController>();
+		var board = Wired<GuildMemberPopupController>();
+		board.ListBase = Row<GuildMemberListBaseController>();
+		action.Init(board, GuildMemberListType.Appointment);
+		var check = Wired<GuildMemberCheckPopupController>();
+		check.JobIcon.gameObject.AddComponent<UIAssetLoadController>();
+		check.Init(action, gm.GameData.userGuildData.Data.member[1], GuildMemberListType.Appointment);
+		On("api/guild/role/set", "0", "{'guild':" + Guild(3, 2, Member(1, "Me", 1), Member(5, "Aki", 0), Member(6, "Ben", 0)) + "}");
+		check.MemberToggle.isOn = true;
+		check.OKBtn.onClick.Invoke();
+		Wait(() => posted.Count > 0);
+		Assert.Equal(new[] { "5", "0" }, Posted("set_user_id", "role"));  // a plain member is role 0, as the guild's other screens read it
+	}
+
+	[Fact]
 	public void ClaimingAGuildMissionSendsItAndShowsTheReward()
 	{
 		// Guild missions 11 (the special slot) and 12, 50 gems each.
