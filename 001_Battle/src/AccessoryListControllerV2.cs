@@ -1821,6 +1821,7 @@ public class AccessoryListControllerV2 : ScrollVirtualObjLineUpBase
         }
 
         pageList.Clear();
+        nowPageList = new List<AccessorySortV2.Result>();
         if (sortResult.Count > 0)
         {
             for (int cnt = 0; cnt < maxPage; cnt++)
@@ -1828,8 +1829,8 @@ public class AccessoryListControllerV2 : ScrollVirtualObjLineUpBase
                 pageList.Add(sortResult.GetRange(cnt * pageMaxNum, (cnt * pageMaxNum + pageMaxNum) >= sortResult.Count ?
                     (sortResult.Count - cnt * pageMaxNum) : pageMaxNum));
             }
-            // pageList is only rebuilt when results exist; with an empty result nowPageList keeps
-            // whatever it held before.
+            // pageList is only rebuilt when results exist; with an empty result nowPageList stays
+            // empty.
             nowPageList = pageList[nowPage - 1];
         }
 
