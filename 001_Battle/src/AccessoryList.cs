@@ -37,7 +37,8 @@ public class AccessoryList : MonoBehaviourCustom
     // Use this for initialization
     void Start()
     {
-        num = 0;
+        // A count already given by SetRemoveNum before Start is kept.
+        if (!ExChangeNum.activeSelf) num = 0;
     }
     /// <summary>
     /// クックしたときの処理

@@ -36,7 +36,8 @@ public class AccessoryListV2 : MonoBehaviourCustom
 
     void Start()
     {
-        num = 0;
+        // A count already given by SetRemoveNum before Start is kept.
+        if (!ExChangeNum.activeSelf) num = 0;
     }
 
     /// <summary>
