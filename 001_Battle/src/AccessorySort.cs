@@ -63,7 +63,7 @@ public static class AccessorySort {
         }
     }
     /// <summary>
-    /// Orders by creation time, oldest first. Equal times return 1 rather than 0.
+    /// Orders by creation time, oldest first. Equal times return 0.
     /// </summary>
     public static int GetUpper(UserAccessoryData a, UserAccessoryData b)
     {
@@ -72,7 +72,7 @@ public static class AccessorySort {
 
         if(a_created_time == b_created_time)
         {
-            return 1;
+            return 0;
         }
         else
         {
