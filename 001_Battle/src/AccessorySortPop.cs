@@ -177,7 +177,7 @@ public class AccessorySortPop : MonoBehaviourCustom
         }
 
         var on = SortToggles.Find( x => true == x.Toggle.isOn );
-        var sortType = on.type;
+        var sortType = on != null ? on.type : (AccessorySortType)AccessorySort.LoadSortDefaultType();
 
         // このタイミングでデフォルトソートを保存する
         AccessorySort.SaveSortDefaultType( sortType );
