@@ -259,6 +259,17 @@ public class AccessorySortPopV2 : MonoBehaviourCustom
     {
         Response response = new Response(request);
         // ユーザーデータの読み込みを行う
+        foreach (var item in ClassObjects)
+        {
+            if (request.JobCategory.ContainsKey(item.JobType))
+            {
+                request.JobCategory[item.JobType] = item.isOn;
+            }
+            else
+            {
+                request.JobCategory.Add(item.JobType, item.isOn);
+            }
+        }
         foreach (var item in JobObjects)
         {
             // Filter dictionaries belong to the caller and are changed in place, so the caller

@@ -143,9 +143,16 @@ public class WeaponRefineController : MonoBehaviourCustom {
 	private Response executeSort(Request request) {
 		//結果
 		var response = new Response(request);
+		foreach (JobObject item in this.ClassObjects) {
+			if (request.JobCategory.ContainsKey(item.JobType)) {
+				request.JobCategory[item.JobType] = item.isOn;
+			} else {
+				request.JobCategory.Add(item.JobType, item.isOn);
+			}
+		}
 		foreach (JobObject item in this.JobObjects) {
-			// Only entries for JobObjects are written; ClassObjects toggles never reach
-			// JobCategory, so class entries keep whatever the caller put in the dictionary.
+			// Class and job toggles are both written, so the saved filter restores what the user
+			// left checked.
 			if (request.JobCategory.ContainsKey(item.JobType)) {
 				request.JobCategory[item.JobType] = item.isOn;
 			} else {
