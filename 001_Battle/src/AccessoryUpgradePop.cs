@@ -217,8 +217,9 @@ public class AccessoryUpgradePop : MonoBehaviourCustom
 
         var Url = Singleton<NetworkManager>.Instance.GetUrl( Singleton<GameDataManager>.Instance.GetServerProgramPath() + "api/accessory/upgrade", null, true );
 
-        // The response is not checked for errors; the data is re-read from local cache after the
-        // request ends.
+        // The data is re-read from local cache after the request ends; a rank that did not go up
+        // means the upgrade failed, and no result popup is shown.
+        int prevRank = this.data.rank;
         using ( NetworkManager.NetworkResponse response = Singleton<NetworkManager>.Instance.Download( Url, this.SetUpGradePost() ) )
         {
             // 処理終了まで待機
@@ -232,6 +233,11 @@ public class AccessoryUpgradePop : MonoBehaviourCustom
         }
 
         Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+        if ( this.data.rank == prevRank )
+        {
+            this.status = Status.SET;
+            yield break;
+        }
         this.GradeUpPop();
     }
 

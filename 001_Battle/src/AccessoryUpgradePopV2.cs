@@ -280,8 +280,8 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
     }
 
     /// <summary>
-    /// Sends the upgrade for this accessory and waits for the response. The response is not checked
-    /// here; the code proceeds straight to the upgrade effect.
+    /// Sends the upgrade for this accessory and waits for the response. A rank that did not go up
+    /// means the upgrade failed, and no upgrade effect is shown.
     /// </summary>
     private IEnumerator SetUpGradeCoroutine()
     {
@@ -289,6 +289,7 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
         string Url = Singleton<NetworkManager>.Instance.GetUrl(Singleton<GameDataManager>.Instance.GetServerProgramPath() + "api/accessory/upgrade");
         // Pairs with SetPrevData after the download, around the request.
         Singleton<BackButtonManager>.Instance.SetCloneDate();
+        int prevRank = data.rank;
         using (NetworkManager.NetworkResponse response = Singleton<NetworkManager>.Instance.Download(Url, SetUpGradePost()))
         {
             while (!response.IsDone)
@@ -299,6 +300,13 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
             yield return 0;
 
             Singleton<BackButtonManager>.Instance.SetPrevData();
+        }
+
+        if (Singleton<GameDataManager>.Instance.userAccessoryData.Data[data.id].rank == prevRank)
+        {
+            Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+            status = Status.SET;
+            yield break;
         }
 
         // Tells the accessory controller it is coming back from an upgrade.
