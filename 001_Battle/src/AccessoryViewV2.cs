@@ -233,6 +233,7 @@ public class AccessoryViewV2 : MonoBehaviourCustom
     {
         if (job01Icon == null || job02Icon == null) return;
         job01Icon.texture = AllJobIcon;
+        job01Icon.gameObject.SetActive(true);
         job02Icon.gameObject.SetActive(false);
     }
 }
