@@ -377,6 +377,7 @@ namespace Adventure {
 			// The target comes from CtrlChara.MovePointX, not from the arguments. Only [1], the
 			// time, is read.
 			float goalX = CtrlChara.MovePointX;
+			float startX = CtrlChara.transform.localPosition.x;
 			float frame = this.GetFrame(slicedArgs[1].ToSingle());
 
 			float prevDiff = 0.0f;
@@ -391,9 +392,9 @@ namespace Adventure {
 				yield return Waits.Wait;
 
 				var pos = CtrlChara.transform.localPosition;
-				// The ease goes from 0 to goalX as a change, applied on top of the current local
-				// x. The snap after the loop then forces the exact local x of goalX.
-				diff = ((float)ease(t, 0.0, goalX, frame));
+				// The ease goes from 0 to the gap between the start x and goalX, applied on top of
+				// the current local x. The snap after the loop then forces the exact local x of goalX.
+				diff = ((float)ease(t, 0.0, goalX - startX, frame));
 
 				pos.x += diff - prevDiff;
 				prevDiff = diff;
@@ -1354,12 +1355,14 @@ namespace Adventure {
 				return;
 			}
 
-			// Unlike Air, a different height does not stop the old coroutine here. StopAir stops
-			// it after any charging ends, while a new one may already be running.
+			// As in Air, a different height stops the old coroutine here before the new one starts.
 			if (this.airCoroutine != null) {
 				if (this.oldStayPoint == diffHeight) {
 					return;
 				}
+
+				this.StopCoroutine(this.airCoroutine);
+				this.airCoroutine = null;
 			}
 
 			this.oldStayPoint = diffHeight;
@@ -2086,7 +2089,7 @@ namespace Adventure {
 			// child exists.
 			if (effectParams.place == 0 && effectParams.parentName != null && this.transform.Find(effectParams.parentName) != null) {
 				// ターゲットの座標にエフェクトを追従させる、右側向き対象とする
-				StartCoroutine(TrackTarget(effect.transform, this.transform.Find(effectParams.parentName), oldOffset, syncX, isDecoy));
+				StartCoroutine(TrackNotTarget(effect.transform, this.transform.Find(effectParams.parentName), oldOffset, syncX, isDecoy));
 			} else if (isRandomTarget) {
 				CtrlChara.TrackEffect(effect, targetActor.transform, oldOffset, syncX);
 			} else if (targetActor == null) {
