@@ -63,6 +63,10 @@ namespace Adventure
 			{
 				return;
 			}
+			if(currentEffect == null)
+			{
+				return;
+			}
 			FireballParams p = GetPosOffsetFireballParams(args);
 			GameObject effect = GetEffect(p.effectName);
 			if(effect == null)
@@ -151,6 +155,10 @@ namespace Adventure
 		public void Shashutsu_Tsuiju(string args)
 		{
 			if(!CtrlAnim.isInjection)
+			{
+				return;
+			}
+			if(currentEffect == null)
 			{
 				return;
 			}

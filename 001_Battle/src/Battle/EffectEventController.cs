@@ -82,11 +82,10 @@ namespace Battle
             ShashutsuActual(fireballParams);
         }
 
-        /// <summary>
-        /// This path has no currentEffect check, unlike the other fire events.
-        /// </summary>
         public void Shashutsu_Tsuiju(string args)
         {
+            if (currentEffect == null) { return; }
+
             ShashutsuActual(GetFireballTsuijuParams(args));
         }
 
@@ -108,6 +107,7 @@ namespace Battle
 
         public void ShashutsuPositionOffset(string args)
         {
+            if (currentEffect == null) { return; }
             FireballParams fireballParams = GetPosOffsetFireballParams(args);
             // Args are parsed before the battle-end check, so malformed args still throw after the
             // battle ends.
@@ -142,6 +142,7 @@ namespace Battle
 
         public void ShashutsuPositionOffset_Homing(string args)
         {
+            if (currentEffect == null) { return; }
             FireballParams fireballParams = GetPosOffsetFireballParams(args);
             fireballParams.IsHoming = true;
             if (PhotonSingleton<BattleManager>.Instance.IsBattleEnd) { return; }
