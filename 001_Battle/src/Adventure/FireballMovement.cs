@@ -541,7 +541,7 @@ namespace Adventure {
       float baseSpeed = bulletSpeed;
       if (baseSpeed < bulletSpeedParams.speed) {
         for (int i = 1; i <= bulletSpeedParams.time; i++) {
-          bulletSpeed = (float) ease(i, baseSpeed, bulletSpeedParams.speed, bulletSpeedParams.time);
+          bulletSpeed = (float) ease(i, baseSpeed, bulletSpeedParams.speed - baseSpeed, bulletSpeedParams.time);
           yield return Waits.Wait;
         }
       }
