@@ -12,6 +12,7 @@ public class AdventureButtonController : MonoBehaviour
     public Button FastForwardButton;
     private bool isSkip;
     private PopupObjects pObj;
+    private int tapHandledFrame = -1;
 
     public void Init()
     {
@@ -33,6 +34,7 @@ public class AdventureButtonController : MonoBehaviour
                 {
                     Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.TEXT_TAP]);
                     Singleton<AdventureController>.Instance.ctrlData.isTap = false;
+                    tapHandledFrame = Time.frameCount;
                     Singleton<AdventureController>.Instance.ctrlData.isReading = false;
 
                     Singleton<AdventureController>.Instance.ctrlInstance.DestroyTapCursol();
@@ -43,7 +45,7 @@ public class AdventureButtonController : MonoBehaviour
         // conversation, when no cut is pending and fast forward is off.
         TapButton.OnClickAsObservable()
             .Where(_ => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape))
-            .Select(_ => Singleton<AdventureController>.Instance.ctrlData.isTap)
+            .Select(_ => Singleton<AdventureController>.Instance.ctrlData.isTap || Time.frameCount == tapHandledFrame)
             .Where(x => !x)
             .Select(_ => Singleton<AdventureController>.Instance.ctrlData.isConversation)
             .Where(y => y)
