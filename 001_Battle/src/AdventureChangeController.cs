@@ -1145,6 +1145,9 @@ public class AdventureChangeController : MonoBehaviourCustom {
 		// background is then replaced by the code below.
 		if(oldBgChange != null) {
 			StopCoroutine(oldBgChange);
+			if(Singleton<AdventureController>.Instance.ctrlData.NewBgList[1] != null) {
+				Destroy(Singleton<AdventureController>.Instance.ctrlData.NewBgList[1].transform.parent.gameObject);
+			}
 		}
 
 		//新背景読み込みと設定が色々必要
@@ -1378,6 +1381,10 @@ public class AdventureChangeController : MonoBehaviourCustom {
 			Singleton<AdventureController>.Instance.ctrlData.ScenarioConut++;
 		}
 
+		if(Singleton<AdventureController>.Instance.ctrlData.NextBgm != null) {
+			Singleton<AdventureController>.Instance.ctrlData.NextBgm.StopSound();
+			Destroy(Singleton<AdventureController>.Instance.ctrlData.NextBgm.gameObject);
+		}
 		Singleton<AdventureController>.Instance.ctrlData.NextBgm = Singleton<CriSoundManager>.Instance.CreateBGMSource(sName);
 		// The string form of StopCoroutine only stops coroutines started with the string form,
 		// which is how FadeBgm is started below. An earlier fade is therefore halted before
