@@ -1319,8 +1319,8 @@ public class AdventureLoadController : MonoBehaviourCustom
 	}
 
 	/// <summary>
-	/// UnitBundleDic adds without checking for the skin. A second load of the same chara and skin,
-	/// such as on retry, throws.
+	/// UnitBundleDic keeps an existing skin entry, so a second load of the same chara and skin,
+	/// such as on retry, does not throw.
 	/// </summary>
 	private IEnumerator LoadMiniCharaCheck(int id, int skin_id, List<int> idList)
 	{
@@ -1335,7 +1335,7 @@ public class AdventureLoadController : MonoBehaviourCustom
 					Dictionary<int, UnitBundle> value = new Dictionary<int, UnitBundle> { { skin_id, asset } };
 					Singleton<AdventureController>.Instance.ctrlData.UnitBundleDic.Add(id, value);
 				}
-				else
+				else if (!Singleton<AdventureController>.Instance.ctrlData.UnitBundleDic[id].ContainsKey(skin_id))
 				{
 					Singleton<AdventureController>.Instance.ctrlData.UnitBundleDic[id].Add(skin_id, asset);
 				}
@@ -2163,6 +2163,7 @@ public class AdventureLoadController : MonoBehaviourCustom
 			{
 				yield return 0;
 			}
+			SetLoadedCount();
 			i++;
 		}
 	}
