@@ -1713,14 +1713,17 @@ public class AdventureMiniCharaController : MonoBehaviourCustom
 		else if(actData.next_effect_type != -1 && actData.next_effect_id != -1) {	// JSK以外
 			isEffectSe = actData.is_next_effect_se;
 			int dir = 1;
-			// The parent defaults to the mini character entry. It is replaced only for enemies.
-			Transform parent = Singleton<AdventureController>.Instance.ctrlData.SetMiniChara[id].transform.GetChild(0);
+			// The parent is the mini character entry, or the enemy entry for enemies.
+			Transform parent = null;
 			if(actData.next_flip == 1) dir = -1;
 
 			if(chara_type == AdventureData.LoadType.ENEMY_CHARA) {
 				dir = 1;
 				parent = Singleton<AdventureController>.Instance.ctrlData.SetEnemy[id].transform.GetChild(0);
 				if(actData.next_flip == 1) dir = -1;
+			}
+			else {
+				parent = Singleton<AdventureController>.Instance.ctrlData.SetMiniChara[id].transform.GetChild(0);
 			}
 
 			CurrentSkillEffect = Singleton<AdventureController>.Instance.ctrlInstance.InstanceEffect(Singleton<AdventureController>.Instance.ctrlData.SaveEffect[actData.next_effect_type][actData.next_effect_id],parent,Vector3.zero,dir);
