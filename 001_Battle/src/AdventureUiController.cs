@@ -356,8 +356,14 @@ public class AdventureUIController : MonoBehaviourCustom
             ++Singleton<AdventureController>.Instance.ctrlData.ScenarioConut;
         }
         // Rest positions are only recaptured when a new shake starts. A stop request (both zero)
-        // must keep the earlier positions so CtrlShake can restore them. Positions are sampled
-        // while a previous shake may still be offsetting them, and become the new rest point.
+        // must keep the earlier positions so CtrlShake can restore them. A previous shake that is
+        // still running is stopped and its layers put back first, so positions are sampled at rest.
+        if (oldShake != null)
+        {
+            StopCoroutine(oldShake);
+            RestoreShakePos();
+            oldShake = null;
+        }
         if (power != 0 || time != 0)
         {
             CurrentImagePos = Singleton<AdventureController>.Instance.ctrlObj.CharaImageContent.transform.localPosition;
@@ -377,8 +383,8 @@ public class AdventureUIController : MonoBehaviourCustom
         {
             StopCoroutine(shakeCoroutine);
         }
-        StartCoroutine(shake);
         oldShake = shake;
+        StartCoroutine(shake);
         // Divides by 1000 to turn wait_time in milliseconds into seconds. For example,
         // wait_time=500 holds for 0.5 s.
         yield return new WaitForSeconds(waitTime / 1000);
@@ -398,6 +404,7 @@ public class AdventureUIController : MonoBehaviourCustom
             Singleton<AdventureController>.Instance.ctrlObj.CharaImageContent.transform.localPosition = CurrentImagePos;
             Singleton<AdventureController>.Instance.ctrlObj.Bg.transform.localPosition = CurrentBgPos;
             Singleton<AdventureController>.Instance.ctrlObj.UIMiniCharaManager.transform.localPosition = CurrentMiniPos;
+            oldShake = null;
             yield break;
         }
         // power 1 means an offset step of 0.01 units. Character images use it times 100, so 1 unit
@@ -411,9 +418,9 @@ public class AdventureUIController : MonoBehaviourCustom
         float maxPower = mainPower;
         if (max_time != 0)
         {
-            // Divides by (max_time/1000)/fps. For example, max_time=1000 at 60 fps multiplies the
-            // value by 60 instead of ramping it down.
-            mainPower /= (max_time / 1000) / Application.targetFrameRate;
+            // Divides by (max_time/1000)*fps. For example, max_time=1000 at 60 fps starts at a
+            // sixtieth of the strength and ramps up to it.
+            mainPower /= (max_time / 1000) * Application.targetFrameRate;
             rate = mainPower;
         }
         int seed = 10;
@@ -450,9 +457,16 @@ public class AdventureUIController : MonoBehaviourCustom
         Singleton<AdventureController>.Instance.ctrlObj.CharaImageContent.transform.localPosition = CurrentImagePos;
         Singleton<AdventureController>.Instance.ctrlObj.Bg.transform.localPosition = CurrentBgPos;
         Singleton<AdventureController>.Instance.ctrlObj.UIMiniCharaManager.transform.localPosition = CurrentMiniPos;
-        // Clears the handle only on normal completion. A shake stopped from outside leaves it set,
-        // and StopCoroutine on an ended coroutine is harmless.
+        // Clears the handle on completion. A caller that stops a shake from outside restores the
+        // layers and clears it, and StopCoroutine on an ended coroutine is harmless.
         oldShake = null;
+    }
+
+    private void RestoreShakePos()
+    {
+        Singleton<AdventureController>.Instance.ctrlObj.CharaImageContent.transform.localPosition = CurrentImagePos;
+        Singleton<AdventureController>.Instance.ctrlObj.Bg.transform.localPosition = CurrentBgPos;
+        Singleton<AdventureController>.Instance.ctrlObj.UIMiniCharaManager.transform.localPosition = CurrentMiniPos;
     }
 
     /// <summary>
@@ -1192,7 +1206,11 @@ public class AdventureUIController : MonoBehaviourCustom
         if (shakeCoroutine != null)
             StopCoroutine(shakeCoroutine);
         if (oldShake != null)
+        {
             StopCoroutine(oldShake);
+            RestoreShakePos();
+            oldShake = null;
+        }
         power *= shakePowerFactor;
         shakeCoroutine = ShakeCoroutine(power, time);
         StartCoroutine(shakeCoroutine);
@@ -1204,6 +1222,7 @@ public class AdventureUIController : MonoBehaviourCustom
 
     private IEnumerator shakeCoroutine;
     private float shakePower;
+    private Vector2 cameraShakeOffset;
 
     private IEnumerator ShakeCoroutine(float power, int time)
     {
@@ -1228,14 +1247,20 @@ public class AdventureUIController : MonoBehaviourCustom
         {
             Vector2 xy = Random.insideUnitCircle * shakePower;
             Vector3 position = myTransform.position;
-            position.x += xy.x;
-            position.y += xy.y;
-            // Offsets are added to the current camera position without being undone, so the camera
-            // can end up away from where it started.
+            position.x += xy.x - cameraShakeOffset.x;
+            position.y += xy.y - cameraShakeOffset.y;
+            // The previous offset is taken off before the new one is added, so the camera shakes
+            // around where it started.
+            cameraShakeOffset = xy;
             myTransform.position = position;
             shakePower -= Time.deltaTime * decreaseFactor;
 
             yield return wait;
         }
+        Vector3 rest = myTransform.position;
+        rest.x -= cameraShakeOffset.x;
+        rest.y -= cameraShakeOffset.y;
+        myTransform.position = rest;
+        cameraShakeOffset = Vector2.zero;
     }
 }
