@@ -237,7 +237,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager> {
 			Response.IsDone = true;
 		} else {
 			if (Request.IsRetry) {
-				RetryGetAssetBundle (Request);
+				StartCoroutine("GetShaderAssetBundleCoroutine", Request);
 			} else {
 				Response.progress = 1.0f;
 				Response.IsDone = true;
