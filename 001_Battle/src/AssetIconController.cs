@@ -50,8 +50,8 @@ public class AssetIconController : MonoBehaviour {
 
 	//アイテム用
 	public void Init(ItemShopGoods data){
-		// Unlike the type and id overload, the handler captures this first data, so a later call
-		// updates the field but not what a tap shows.
+		// Like the type and id overload, the handler reads the field when tapped, so a later call
+		// updates what a tap shows.
 		if (!IsInit) {
 			IsInit = true;
 			MyItemShopGoodsData = data;
@@ -66,11 +66,11 @@ public class AssetIconController : MonoBehaviour {
 				.Where(x => (Input.touchCount < 2) && !Input.GetKey(KeyCode.Escape))
 				.Subscribe(_ => {
 					// A null record makes the tap do nothing.
-					if(data == null){
+					if(MyItemShopGoodsData == null){
 						return;
 					}
 
-					Singleton<GameUIManager>.Instance.InstanceIconDetail(data);
+					Singleton<GameUIManager>.Instance.InstanceIconDetail(MyItemShopGoodsData);
 				})
 				.AddTo(this);
 		}else{
