@@ -256,6 +256,9 @@ namespace BBS
         /// </summary>
         private void NewContribution()
         {
+            // Once closing has started, the post is not sent again.
+            if (destroyFlag)
+                return;
             // Both title and body are required; each empty field's placeholder turns red and a
             // filled one goes back to normal.
             if (TitleInput.text == string.Empty || DetailInput.text == string.Empty)
