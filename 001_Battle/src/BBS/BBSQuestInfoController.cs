@@ -994,10 +994,10 @@ namespace BBS
                             eventTimeController.setTime = oneDay - ((currentTime.Hour * 60 * 60) + (currentTime.Minute * 60) + currentTime.Second);
                             break;
                         case 3: //毎日(時刻指定)
-                            // Timed daily schedule: the window length in seconds, value02 -
-                            // value01, minus the seconds elapsed since midnight. The result can be
+                            // Timed daily schedule: the end time of day in seconds, value02,
+                            // minus the seconds elapsed since midnight. The result can be
                             // negative if the end time has already passed today.
-                            eventTimeController.setTime = raidEvent.schedule_value02 - raidEvent.schedule_value01 - ((currentTime.Hour * 60 * 60) + (currentTime.Minute * 60) + currentTime.Second);
+                            eventTimeController.setTime = raidEvent.schedule_value02 - ((currentTime.Hour * 60 * 60) + (currentTime.Minute * 60) + currentTime.Second);
                             break;
                     }
                     break;
