@@ -65,6 +65,8 @@ namespace BBS
 
         private bool prevBaloonActive = false;
 
+        private bool isButtonEventSet = false;
+
         public BBSBaseData bbsData
         {
             get;
@@ -88,6 +90,11 @@ namespace BBS
 
         private void SetButtonEvent()
         {
+            if (isButtonEventSet)
+            {
+                return;
+            }
+            isButtonEventSet = true;
             // Each click goes through First().Repeat(), which takes one click and then subscribes
             // again. Clicks are ignored while two or more touches are down or Escape is held.
             UserProfielButton.OnClick.AsObservable().Where(_ => Input.touchCount < 2 && !(Input.GetKey(KeyCode.Escape))).First().Repeat().Subscribe(_ =>
@@ -119,6 +126,7 @@ namespace BBS
                 BBSLinkCreater.CreateLinkAndCopy(Singleton<BBSManager>.Instance.QuestID, (int)Singleton<BBSManager>.Instance.QuestType, Singleton<BBSManager>.Instance.DifficultyID, (int)Singleton<BBSManager>.Instance.EventType, Singleton<BBSManager>.Instance.StoryID, Singleton<BBSManager>.Instance.GetRplyTargetData().id, bbsData.reply_index);
             });
 
+            if (MoviewButton != null)
             MoviewButton.OnClick.AsObservable().Where(_ => Input.touchCount < 2 && !(Input.GetKey(KeyCode.Escape))).First().Repeat().Subscribe(_ =>
             {
                 Singleton<BBSManager>.Instance.CreateWebView(bbsData.movie_url);
