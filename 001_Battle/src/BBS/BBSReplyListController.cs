@@ -286,6 +286,13 @@ namespace BBS
                 }
             }
 
+            // Panels beyond the target window are removed so every remaining panel matches the data range.
+            for (int i = replyContentList.Count - 1; i > nextIndex - prevIndex; i--)
+            {
+                Destroy(replyContentList[i]);
+                replyContentList.RemoveAt(i);
+            }
+
             startDataIndex = prevIndex;
             // The end index is worked out from the panel count, not from nextIndex.
             endDataIndex = startDataIndex + (replyContentList.Count - 1);
@@ -375,7 +382,7 @@ namespace BBS
                     }
                     else if (replyContentList.Count + viewAmount >= _listMaxViewNum)
                     {
-                        startDataIndex = replyDataList.Count - (endDataIndex + 1) - (_listMaxViewNum - replyContentList.Count);
+                        startDataIndex = replyDataList.Count - _listMaxViewNum;
                     }
                     viewAmount = replyDataList.Count - (endDataIndex + 1);
                     AddNewReplyButton.gameObject.SetActive(false);
@@ -511,6 +518,10 @@ namespace BBS
 
                 for (int i = 0; i < replyContentList.Count; i++)
                 {
+                    if (startDataIndex + i >= prevReplyDataList.Count)
+                    {
+                        break;
+                    }
                     BBSReplyListBaseController prevReplyListBase = replyContentList[i].GetComponent<BBSReplyListBaseController>();
                     // Only panels whose id still matches the fresh data are refreshed. Rows that
                     // shifted are left to the next rebuild.
