@@ -230,6 +230,8 @@ namespace BBS
 
             Singleton<BBSTransmissionManager>.Instance.Transmission(TransmissionType.Reply, tmpData);
 
+            PostButton.interactable = false;
+
             DestroyEvent();
         }
 
