@@ -227,6 +227,10 @@ namespace BBS
 
         void Report()
         {
+            if (destroyFlag)
+            {
+                return;
+            }
             // An empty description only turns the placeholder to the warning color; nothing is
             // sent.
             if (DetailInput.text == string.Empty)
