@@ -261,6 +261,14 @@ namespace BBS {
 			int length = this.PanelRect.gameObject.transform.childCount;
 			if (length != Banner.Count) {
 				Banner.Clear();
+				foreach (Transform n in PanelRect) {
+					var list = new BBS_Item ();
+					list.obj = n.gameObject;
+					list.num = Banner.Count;
+					var ctrl = list.obj.GetComponent<BBSListBaseController> ();
+					if (ctrl != null) list.set = ctrl.SetData;
+					Banner.Add (list);
+				}
 				initBanner();
 			}
 		}
@@ -337,7 +345,7 @@ namespace BBS {
 				}else{
 					// Vertically, an item is moved to the top only while there is room above the
 					// first item inside the panel.
-					if (Banner[0].obj.transform.localPosition.y + (ButtonSize.y + Pitch) > PanelRect.sizeDelta.y / 2 && Movetype != ScrollRect.MovementType.Unrestricted) {
+					if ((Banner[0].obj.transform.localPosition.y + (ButtonSize.y + Pitch) > PanelRect.sizeDelta.y / 2 && Movetype != ScrollRect.MovementType.Unrestricted) || Banner[0].num <= 0) {
 						return;
 					}
 				}
@@ -369,7 +377,7 @@ namespace BBS {
 						return;
 					}
 				}else{
-					if (Banner[Banner.Count - 1].obj.transform.localPosition.y - (ButtonSize.y +Pitch) < -PanelRect.sizeDelta.y / 2 && Movetype != ScrollRect.MovementType.Unrestricted) {
+					if ((Banner[Banner.Count - 1].obj.transform.localPosition.y - (ButtonSize.y +Pitch) < -PanelRect.sizeDelta.y / 2 && Movetype != ScrollRect.MovementType.Unrestricted) || Banner[Banner.Count - 1].num >= Data.Count - 1) {
 						return;
 					}
 				}
@@ -383,7 +391,7 @@ namespace BBS {
 					Banner.RemoveAt (0);
 					temp.obj.transform.localPosition = new Vector3 (0, Banner [Banner.Count - 1].obj.transform.localPosition.y - (ButtonSize.y + Pitch), 0);
 					// The recycled item shows the entry just after the current last one; the
-					// panel-bound test above keeps it within the Data count.
+					// bound test above keeps it within the Data count.
 					temp.num = Banner[Banner.Count - 1].num + 1;
 					temp.set(Data[temp.num]);
 					Banner.Add (temp);
