@@ -165,7 +165,7 @@ public class BackButtonManager : Singleton<BackButtonManager>
 				// The action may change the list; the entry at i is removed only if it still holds
 				// a method of the same name, otherwise the replacement the action registered is
 				// kept.
-				if (backButtonEventList[i].action.Method.Name == methodName)
+				if (i < backButtonEventList.Count && backButtonEventList[i].action.Method.Name == methodName)
 				{
 					backButtonEventList.Remove(backButtonEventList[i]);
 				}
