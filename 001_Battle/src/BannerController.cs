@@ -33,6 +33,7 @@ public class BannerController : MonoBehaviourCustom {
 		DestroyBanner ();
 
 		if (_data == null) {
+			bannerObjList = new List<GachaBannerBase> ();
 			leftArrawObj.gameObject.SetActive (false);
 			rightArrawObj.gameObject.SetActive (false);
 			return;
@@ -100,6 +101,7 @@ public class BannerController : MonoBehaviourCustom {
 		content.transform.localPosition = Vector3.zero;
 
 		MakeList (currentCategory);
+		bannerObjList = new List<GachaBannerBase> (BannerConDic.Values);
 	}
 
 	// ステップアップガチャの挑戦可能かのチェック
