@@ -9,9 +9,16 @@ public class BasePopup : PopupObjects
 
     protected PopupModel model;
 
+    private static PopupModel pendingModel;
+
     public void Awake()
     {
         base.transform.localPosition = UnityEngine.Vector3.zero;
+        if ( model == null )
+        {
+            model = pendingModel;
+            pendingModel = null;
+        }
     }
 
     private void Start()
@@ -60,10 +67,10 @@ public class BasePopup : PopupObjects
 
     public static UnityEngine.GameObject ResourcesLoad( string resourcePath, PopupModel model )
     {
-        // Sets the model on the loaded prefab asset itself, not on a scene instance.
+        // Holds the model until the next instance of the loaded prefab wakes up.
         UnityEngine.GameObject obj = UnityEngine.Resources.Load<UnityEngine.GameObject>( resourcePath );
         BasePopup popup = obj.GetComponent<BasePopup>();
-        popup.model = model;
+        pendingModel = model;
 
         return obj;
     }
