@@ -501,7 +501,7 @@ namespace Battle
 		[PunRPC]
 		IEnumerator RageRPC()
 		{
-			while (!actor.Status.IsAlive && actor.Status.State == State.Rage)
+			while (actor.Status.IsAlive && actor.Status.State == State.Rage)
 			{
 				// During an ult the color is not changed, so the ult look is kept. The timing
 				// still runs.
