@@ -651,7 +651,7 @@ namespace Battle
 
 			photonView.RPC("SyncRemainHpRPC", PhotonTargets.All, (int)RemainHP, recoverHeal, hitParams.PartsID, element, 0);
 
-			if (hitParams.SkillParams.Attacker.Status.ActorType == ActorType.Ally && 0 < hitParams.Detail.HateValue)
+			if (hitParams.SkillParams.Attacker != null && hitParams.SkillParams.Attacker.Status.ActorType == ActorType.Ally && 0 < hitParams.Detail.HateValue)
 			{
 				PhotonSingleton<BattleSyncDataManager>.Instance.AddHealHate(hitParams);
 			}
@@ -1111,8 +1111,8 @@ namespace Battle
 
 			if (hitParams.SkillParams.Attacker.Status.HasStatusChange(StatusChanges.EnchantPoison))
 			{
-				// As written this passes unless both grades are active.
-				if (!this.HasStatusAilment(StatusAilment.Poison) || !this.HasStatusAilment(StatusAilment.GradeUpPoison))
+				// This passes only when neither grade is active.
+				if (!this.HasStatusAilment(StatusAilment.Poison) && !this.HasStatusAilment(StatusAilment.GradeUpPoison))
 				{
 					if (statusAilmentStacks.ContainsKey((short)StatusAilment.Poison))
 					{
@@ -1137,7 +1137,7 @@ namespace Battle
 
 			if (hitParams.SkillParams.Attacker.Status.HasStatusChange(StatusChanges.EnchantParalysis))
 			{
-				if (!this.HasStatusAilment(StatusAilment.Paralysis) || !this.HasStatusAilment(StatusAilment.GradeUpParalysis))
+				if (!this.HasStatusAilment(StatusAilment.Paralysis) && !this.HasStatusAilment(StatusAilment.GradeUpParalysis))
 				{
 					stackBefore = 0;
 					countBefore = 0;
