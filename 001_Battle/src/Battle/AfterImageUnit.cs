@@ -84,5 +84,18 @@ namespace Battle
             yield return new WaitForSeconds(time);
             obj.SetActive(false);
         }
+
+        void OnDestroy()
+        {
+            foreach (GameObject afterImage in afterImages)
+            {
+                if (afterImage == null) continue;
+                foreach (Renderer renderer in afterImage.GetComponentsInChildren<Renderer>(true))
+                {
+                    Object.Destroy(renderer.sharedMaterial);
+                }
+                Object.Destroy(afterImage);
+            }
+        }
     }
 }
