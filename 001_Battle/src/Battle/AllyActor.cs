@@ -1531,7 +1531,7 @@ namespace Battle
                 {
                     if (actor == null)
                     {
-                        return;
+                        continue;
                     }
 
                     ((AllyActor)actor).GreenEngramNum += num;
@@ -1552,7 +1552,7 @@ namespace Battle
                 {
                     if (actor == null)
                     {
-                        return;
+                        continue;
                     }
 
                     ((AllyActor)actor).BlueEngramNum += num;
@@ -1573,7 +1573,7 @@ namespace Battle
                 {
                     if (actor == null)
                     {
-                        return;
+                        continue;
                     }
 
                     ((AllyActor)actor).GoldEngramNum += num;
@@ -1594,7 +1594,7 @@ namespace Battle
                 {
                     if (actor == null)
                     {
-                        return;
+                        continue;
                     }
 
                     ((AllyActor)actor).GetSoulCrystalNum += num;
@@ -1611,7 +1611,7 @@ namespace Battle
             {
                 if (actor == null)
                 {
-                    return;
+                    continue;
                 }
                 
                 if (GreenEngramNum < ((AllyActor)actor).GreenEngramNum)
@@ -1629,7 +1629,7 @@ namespace Battle
             {
                 if (actor == null)
                 {
-                    return;
+                    continue;
                 }
                 
                 if (BlueEngramNum < ((AllyActor)actor).BlueEngramNum)
@@ -1647,7 +1647,7 @@ namespace Battle
             {
                 if (actor == null)
                 {
-                    return;
+                    continue;
                 }
                 
                 if (GoldEngramNum < ((AllyActor)actor).GoldEngramNum)
