@@ -688,6 +688,7 @@ namespace Battle
 		{
 			StopCoroutine("WarpCoroutine");
 			StopCoroutine("WarpCoroutineXY");
+			isWarping = false;
 
 			if (time == 0)
 			{
@@ -767,6 +768,7 @@ namespace Battle
 		{
 			StopCoroutine("WarpCoroutine");
 			StopCoroutine("WarpCoroutineXY");
+			isWarping = false;
 
 			if (time == 0)
 			{
