@@ -99,6 +99,8 @@ namespace Battle
         private Dictionary<int, float> settiEffectTimeData = new Dictionary<int, float>();
         /// <summary>セッティがすエフェクトの位置情報が積まれるテーブル</summary>
         private Dictionary<int, Vector3> setttiEffectPosData = new Dictionary<int, Vector3>();
+        /// <summary>停止中に非アクティブにしたセッティがすエフェクトのコライダー</summary>
+        private List<GameObject> settiEffectColliders = new List<GameObject>();
         /// <summary>エミッタのテーブル</summary>
         private List<ParticleEmitController> emiter = new List<ParticleEmitController>();
         /// <summary>オーブのエミッタ</summary>
@@ -2455,6 +2457,7 @@ namespace Battle
                 foreach (Collider2D c in colliders)
                 {
                     c.gameObject.SetActive(false);
+                    settiEffectColliders.Add(c.gameObject);
                 }
             }
         }
@@ -2478,7 +2481,6 @@ namespace Battle
 
                 if (setttiEffectPosData.ContainsKey(effect.GetInstanceID()))
                 {
-                    // Colliders deactivated on pause are not reactivated here.
                     effect.transform.position = setttiEffectPosData[effect.GetInstanceID()];
                 }
 
@@ -2490,6 +2492,13 @@ namespace Battle
             }
             settiEffectTimeData.Clear();
             setttiEffectPosData.Clear();
+            // Colliders deactivated on pause are reactivated here.
+            foreach (GameObject c in settiEffectColliders)
+            {
+                if (c != null)
+                { c.SetActive(true); }
+            }
+            settiEffectColliders.Clear();
         }
 
         /// <summary>
