@@ -4262,19 +4262,19 @@ namespace Battle
 
                     if (CurrentQuestData.player1 == userList[i])
                     {
-                        Singleton<BattleUIController>.Instance.SetTelopInfoText(PhotonSingleton<BattleSyncDataManager>.Instance.GetPlayerName(1) + "さんの通信が切断されました");
+                        Singleton<BattleUIController>.Instance.SetTelopInfoText(PhotonSingleton<BattleSyncDataManager>.Instance.GetPlayerName(0) + "さんの通信が切断されました");
                     }
                     if (CurrentQuestData.player2 == userList[i])
                     {
-                        Singleton<BattleUIController>.Instance.SetTelopInfoText(PhotonSingleton<BattleSyncDataManager>.Instance.GetPlayerName(2) + "さんの通信が切断されました");
+                        Singleton<BattleUIController>.Instance.SetTelopInfoText(PhotonSingleton<BattleSyncDataManager>.Instance.GetPlayerName(1) + "さんの通信が切断されました");
                     }
                     if (CurrentQuestData.player3 == userList[i])
                     {
-                        Singleton<BattleUIController>.Instance.SetTelopInfoText(PhotonSingleton<BattleSyncDataManager>.Instance.GetPlayerName(3) + "さんの通信が切断されました");
+                        Singleton<BattleUIController>.Instance.SetTelopInfoText(PhotonSingleton<BattleSyncDataManager>.Instance.GetPlayerName(2) + "さんの通信が切断されました");
                     }
                     if (CurrentQuestData.player4 == userList[i])
                     {
-                        Singleton<BattleUIController>.Instance.SetTelopInfoText(PhotonSingleton<BattleSyncDataManager>.Instance.GetPlayerName(4) + "さんの通信が切断されました");
+                        Singleton<BattleUIController>.Instance.SetTelopInfoText(PhotonSingleton<BattleSyncDataManager>.Instance.GetPlayerName(3) + "さんの通信が切断されました");
                     }
                 }
             }
