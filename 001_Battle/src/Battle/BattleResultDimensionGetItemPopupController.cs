@@ -36,6 +36,7 @@ namespace Battle
                 obj.GetComponent<BattleResultGetItemIconController>().Init(list[i]);
             }
             OKBtn.OnClickAsObservable().Where(x => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ => {
+                OKBtn.interactable = false;
                 Singleton<BackButtonManager>.Instance.SetEneble(false);
                 Singleton<BackButtonManager>.Instance.DeleteLastEvent();
                 // The callbacks run only after the close animation ends, and the back button is
