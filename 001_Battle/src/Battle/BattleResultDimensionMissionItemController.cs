@@ -122,6 +122,7 @@ namespace Battle
                     yield return new WaitForSeconds(missionProductionTime);
                 }
             }
+            isMissionSkip = true;
 
             // Flag 2 means already received and 1 means available now. This branch chain is
             // mirrored in MissionProductionSkip, so any change has to be made in both places.
