@@ -1713,8 +1713,6 @@ namespace Battle
                 SpeedClearBonusSkip();
             }
 
-            StartCoroutine(PopupDestroyCoroutine());
-
             //NEXTの数
             int num = (dropCnt + Singleton<BattleResultDataController>.Instance.EventCollectSpecialRewardList.Count
                         + Singleton<BattleResultDataController>.Instance.GuildRewardList.Count
@@ -1764,6 +1762,7 @@ namespace Battle
             // Stops every running production coroutine, so nothing animates over the rebuilt
             // pages.
             StopAllCoroutines();
+            StartCoroutine(PopupDestroyCoroutine());
             // Returns to the first page to match NowPage = 0 set above.
             ListContent.transform.localPosition = DefListContentPos;
 
@@ -2098,8 +2097,15 @@ namespace Battle
 
                 cnt++;
             }
-            // Set once per page build. The rest of this tail therefore runs once for every page.
+            // Set once per page build. The rest of this tail runs only for the last page.
             IsProductionEnd = true;
+            if (MaxNum * (page + 1) < dropCnt + Singleton<BattleResultDataController>.Instance.EventCollectSpecialRewardList.Count
+                + Singleton<BattleResultDataController>.Instance.GuildRewardList.Count
+                + Singleton<BattleResultDataController>.Instance.WeaponSpecialRewardList.Count
+                + Singleton<BattleResultDataController>.Instance.SkinSpecialRewardList.Count)
+            {
+                return;
+            }
             if (Singleton<BattleResultDataManager>.Instance.GetQuestType() == GameDataManager.QuestType.EVENTMULTIQUEST
                          && Singleton<BattleResultDataManager>.Instance.QuestData.eventType == 4)
             {
@@ -2362,16 +2368,17 @@ namespace Battle
 
         IEnumerator SoulCrystalBonusSkipCoroutine()
         {
+            GameObject skipPopup = nowBonusPopup;
             // When the count-up has already run, the text resets to "0".
             if (IsAddSoulCrystalBonusEnd || IsSoulCrystalBonusEnd)
             {
-                if(nowBonusPopup != null)
+                if(skipPopup != null)
                 {
                     // The popup plays its skip animation for one second before it is destroyed.
-                    nowBonusPopup.GetComponent<BonusPopupObject>().animator.SetBool("TapSkipFlag", true);
+                    skipPopup.GetComponent<BonusPopupObject>().animator.SetBool("TapSkipFlag", true);
                     yield return new WaitForSeconds(1.0f);
 
-                    Destroy(nowBonusPopup);
+                    Destroy(skipPopup);
                 }
 
                 StopCoroutine("SoulCrystalBonusProduction");
@@ -2382,12 +2389,12 @@ namespace Battle
                 yield break;
             }
 
-            if (nowBonusPopup != null)
+            if (skipPopup != null)
             {
-                nowBonusPopup.GetComponent<BonusPopupObject>().animator.SetBool("TapSkipFlag", true);
+                skipPopup.GetComponent<BonusPopupObject>().animator.SetBool("TapSkipFlag", true);
                 yield return new WaitForSeconds(1.0f);
 
-                Destroy(nowBonusPopup);
+                Destroy(skipPopup);
             }
             StopCoroutine("SoulCrystalBonusProduction");
             StopCoroutine("AddSoulCrystalProduction");
