@@ -298,7 +298,10 @@ namespace Battle
                     yield return 0;
                 }
 
-                com.Anim.SetBool("NextTapFlag", true);
+                if (com != null)
+                {
+                    com.Anim.SetBool("NextTapFlag", true);
+                }
 
                 yield return new WaitForSeconds(0.27f);
             }
