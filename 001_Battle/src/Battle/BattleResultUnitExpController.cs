@@ -513,11 +513,12 @@ namespace Battle
         /// </summary>
         IEnumerator RareMonsterBonusSkipCoroutine()
         {
-            if (nowBonusPopup != null)
+            GameObject skipPopup = nowBonusPopup;
+            if (skipPopup != null)
             {
-                nowBonusPopup.GetComponent<BonusPopupObject>().animator.SetBool("TapSkipFlag", true);
+                skipPopup.GetComponent<BonusPopupObject>().animator.SetBool("TapSkipFlag", true);
                 yield return new WaitForSeconds(1f);
-                Destroy(nowBonusPopup);
+                Destroy(skipPopup);
             }
 
             nowPlayBack.Stop();
@@ -788,17 +789,17 @@ namespace Battle
         }
         IEnumerator FeverTimeBonusSkipCoroutine()
         {
-
-            if (nowBonusPopup != null)
+            GameObject skipPopup = nowBonusPopup;
+            if (skipPopup != null)
             {
-                nowBonusPopup.GetComponent<BonusPopupObject>().animator.SetBool("NextTapFlag", true);
+                skipPopup.GetComponent<BonusPopupObject>().animator.SetBool("NextTapFlag", true);
 
-                if (nowBonusPopup.GetComponent<BonusPopupObject>().FeverTimePreAnimator != null)
+                if (skipPopup.GetComponent<BonusPopupObject>().FeverTimePreAnimator != null)
                 {
-                    nowBonusPopup.GetComponent<BonusPopupObject>().FeverTimePreAnimator.SetBool("NextTapFlag", true);
+                    skipPopup.GetComponent<BonusPopupObject>().FeverTimePreAnimator.SetBool("NextTapFlag", true);
                 }
                 yield return new WaitForSeconds(1f);
-                Destroy(nowBonusPopup);
+                Destroy(skipPopup);
             }
 
             // nowPlayBack holds whatever the last bonus stage stored. The fever sound is kept in a
