@@ -197,8 +197,8 @@ namespace Battle
 
 		/// <summary>
 		/// Copies field by field. If the source already went through a constructor, its type 5 has
-		/// already been rewritten to 0, and IsKnockbackAtk is only set here when the source still
-		/// holds 5.
+		/// already been rewritten to 0, so its IsKnockbackAtk and Job are copied along with the
+		/// rest.
 		/// </summary>
 		public BattleSkillDetail(BattleSkillDetail detail)
 		{
@@ -238,6 +238,8 @@ namespace Battle
 			this.HoldValue2 	= detail.HoldValue2;
 			this.HoldType3 		= detail.HoldType3;
 			this.HoldValue3 	= detail.HoldValue3;
+			this.Job = detail.Job;
+			this.IsKnockbackAtk = detail.IsKnockbackAtk;
 			// Type 5 is not kept as a range type of its own. It becomes range type 0 with the
 			// knockback flag raised, so code that checks SkillType never sees 5.
 			if(this.SkillType == 5){
