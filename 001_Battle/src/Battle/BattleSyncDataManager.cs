@@ -1135,11 +1135,10 @@ namespace Battle
 
 				if (attacker != null)
 				{
-					// Traits can rewrite the hate per enemy. The result of one enemy becomes the
-					// input for the next, because hate is reassigned inside this loop and not
-					// reset from sHate.
+					// Traits can rewrite the hate per enemy. Each enemy starts from the
+					// received sHate value.
 					attacker.Traits.SpecificTrait(item.Value, target, false);
-					hate = target.GetHate(hate);
+					hate = target.GetHate(sHate);
 				}
 
 				var dic = this.hateDictionary[item.Key];
