@@ -1281,9 +1281,8 @@ public class SoloButtonController : MonoBehaviour
 				if (Singleton<BattleConnectData>.Instance.PartyMemberJson[i].IsObject)
 				{
 					u_uid[i] = Singleton<BattleConnectData>.Instance.PartyMemberJson[i]["unit_id"].ToInt32();
-					// user_id is read as a float and then converted. Float keeps only 24 bits of
-					// precision, so very large ids can change.
-					u_userid[i] = System.Convert.ToInt64(Singleton<BattleConnectData>.Instance.PartyMemberJson[i]["user_id"].ToSingle());
+					// user_id is read as a long, so large ids keep every digit.
+					u_userid[i] = Singleton<BattleConnectData>.Instance.PartyMemberJson[i]["user_id"].ToInt64();
 				}
 				else
 				{

@@ -1057,13 +1057,13 @@ namespace Battle
 					int[] unitIds = new int[4];
 					long[] userIds = new long[4];
 					// Reads four party slots. A slot that is not a JSON object becomes unit 0 and
-					// user 0. The user ID is read as a float and then converted to a long.
+					// user 0. The user ID is read as a long.
 					for (int j = 0; j < unitIds.Length; j++)
 					{
 						if (Singleton<BattleConnectData>.Instance.PartyMemberJson[j].IsObject)
 						{
 							unitIds[j] = Singleton<BattleConnectData>.Instance.PartyMemberJson[j]["unit_id"].ToInt32();
-							userIds[j] = Convert.ToInt64(Singleton<BattleConnectData>.Instance.PartyMemberJson[j]["user_id"].ToSingle());
+							userIds[j] = Singleton<BattleConnectData>.Instance.PartyMemberJson[j]["user_id"].ToInt64();
 						}
 						else
 						{
