@@ -100,7 +100,7 @@ namespace Battle
 		public void BuffControll()
 		{
 			// Requires BurstNum of at least 1. FixedUpdate calls this only when BurstNum is
-			// between 1 and Count - 1.
+			// between 1 and Count.
 			for (int i = 0; i < bossBurstList[actor.Status.BurstNum - 1].BuffDataList.Count; i++)
 			{
 				if (bossBurstList[actor.Status.BurstNum - 1].BuffDataList[i].infinite)
@@ -158,7 +158,7 @@ namespace Battle
 				{
 					return;
 				}
-				if (actor.Status.BurstNum < bossBurstList.Count)
+				if (actor.Status.BurstNum <= bossBurstList.Count)
 				{
 					BuffControll();
 				}
