@@ -164,8 +164,10 @@ namespace Battle
         /// <param name="buff"></param>
         protected void UpdateBuff(ICollection<StatusChanges> buff)
         {
-            // More statuses than icons means add; otherwise a removal pass runs.
-            if (buffList.Count < buff.Count)
+            // More shown statuses than icons means add; otherwise a removal pass runs. Enemies
+            // show no Shield or Rage icon; allies keep the full count, as their solo icons show Rage.
+            int shownCount = isEnemy ? buff.Count(item => item != StatusChanges.Shield && item != StatusChanges.Rage) : buff.Count;
+            if (buffList.Count < shownCount)
             {
                 InstansBuff(buff);
             }
