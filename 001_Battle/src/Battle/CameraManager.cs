@@ -66,6 +66,7 @@ namespace Battle
 		private float nextSize;
 		private float highest;
 		private IEnumerator shakeCoroutine;
+		private Coroutine focusCoroutine;
 
 		public Actor GachaItemTargetActor;
 		public bool IsGachaItemEnd = false;
@@ -146,13 +147,11 @@ namespace Battle
 		private void SetFocusTargets()
 		{
 			this.highest = 0f;
-			// With no focused enemy the method returns before the ally and turret are read and
-			// before left/right are reset, so the previous frame's span is reused.
+			// With no focused enemy only the ally, turret and player define the span.
 			if (this.Target.FocusingEnemyViewID == 0)
 			{
 				this.oldFocusingEnemyViewID = 0;
 				this.focusingEnemy = null;
-				return;
 			}
 			else
 			{
@@ -655,11 +654,13 @@ namespace Battle
 		{
 			if (this.IsFocusing == true)
 			{
-				// StopCoroutine by name only stops routines started by name; this one is started
-				// from an IEnumerator.
-				this.StopCoroutine("FocusCoroutine");
+				// The running focus routine is stopped through its handle.
+				if (this.focusCoroutine != null)
+				{
+					this.StopCoroutine(this.focusCoroutine);
+				}
 			}
-			this.StartCoroutine(this.FocusCoroutine(focusPositionX, isBoss));
+			this.focusCoroutine = this.StartCoroutine(this.FocusCoroutine(focusPositionX, isBoss));
 		}
 
 		IEnumerator FocusCoroutine(float focusPositionX, bool isBoss)
@@ -702,9 +703,12 @@ namespace Battle
 		{
 			if (this.IsFocusing == true)
 			{
-				this.StopCoroutine("FocusCoroutine");
+				if (this.focusCoroutine != null)
+				{
+					this.StopCoroutine(this.focusCoroutine);
+				}
 			}
-			this.StartCoroutine(this.GimmickfocusCoroutine(focusPositionX, isBoss, GimmickBossPosition, sizeXMax, sizeXMin, gimmickCount));
+			this.focusCoroutine = this.StartCoroutine(this.GimmickfocusCoroutine(focusPositionX, isBoss, GimmickBossPosition, sizeXMax, sizeXMin, gimmickCount));
 		}
 		IEnumerator GimmickfocusCoroutine(float focusPositionX, bool isBoss, List<Actor> GimmickBossPosition, float sizeXMax, float sizeXMin, int gimmickCount)
 		{
