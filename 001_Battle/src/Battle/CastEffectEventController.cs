@@ -14,16 +14,25 @@ namespace Battle
 
         private bool isAllyUnit = false;
 
+        private readonly Dictionary<Transform, Coroutine> running = new Dictionary<Transform, Coroutine>();
+
+        private void Run(Transform effectTrans, IEnumerator routine)
+        {
+            Coroutine old;
+            if (running.TryGetValue(effectTrans, out old) && old != null)
+                StopCoroutine(old);
+            running[effectTrans] = StartCoroutine(routine);
+        }
+
         private void Awake()
         {
-            // GetComponents returns only this object's own Transform, so the loop finds nothing to
-            // disable.
-            Transform[] t = GetComponents<Transform>();
+            // Every direct child effect starts disabled.
+            Transform[] t = GetComponentsInChildren<Transform>(true);
             if (t == null)
                 return;
             for (int i = 0; i < t.Length; i++)
             {
-                if (t[i] == transform)
+                if (t[i].parent != transform)
                     continue;
                 t[i].gameObject.SetActive(false);
             }
@@ -75,7 +84,7 @@ namespace Battle
             }
 
             // The effect keeps following the target until either one is destroyed.
-            StartCoroutine(Tracking(effect.transform, traget));
+            Run(effect.transform, Tracking(effect.transform, traget));
         }
 
         private IEnumerator Tracking(Transform effectTrans, Actor target)
@@ -117,7 +126,7 @@ namespace Battle
 
             // The position is captured once, so the effect stays where the target was at cast
             // time.
-            StartCoroutine(Point(effect.transform, target.transform.position));
+            Run(effect.transform, Point(effect.transform, target.transform.position));
         }
 
         private IEnumerator Point(Transform effectTrans, Vector3 destination)
