@@ -1071,9 +1071,9 @@ namespace Battle
 				{
 					break;
 				}
-				// This filter does not exclude EventCollectSpecialReward, unlike the animated skin
-				// reveal. A slot of that type also counts toward the skin stop count here.
-				if (this.DropItems[i].GetComponent<DropItemObject>().MyBonusType != BattleResultDataController.BonusType.Drop && this.DropItems[i].GetComponent<DropItemObject>().MyBonusType != BattleResultDataController.BonusType.GuildReward && this.DropItems[i].GetComponent<DropItemObject>().MyBonusType != BattleResultDataController.BonusType.WeaponSpecialReward && this.DropItems[i].GetComponent<DropItemObject>().MyBonusType != BattleResultDataController.BonusType.None)
+				// This filter excludes EventCollectSpecialReward, like the animated skin
+				// reveal. Only skin slots count toward the skin stop count here.
+				if (this.DropItems[i].GetComponent<DropItemObject>().MyBonusType != BattleResultDataController.BonusType.Drop && this.DropItems[i].GetComponent<DropItemObject>().MyBonusType != BattleResultDataController.BonusType.GuildReward && this.DropItems[i].GetComponent<DropItemObject>().MyBonusType != BattleResultDataController.BonusType.EventCollectSpecialReward && this.DropItems[i].GetComponent<DropItemObject>().MyBonusType != BattleResultDataController.BonusType.WeaponSpecialReward && this.DropItems[i].GetComponent<DropItemObject>().MyBonusType != BattleResultDataController.BonusType.None)
 				{
 					this.ItemMat.SetTexture("_MainTex", this.whiteTex);
 					this.DropItems[i].GetComponent<DropItemObject>().DropItemRoot.SetActive(true);
