@@ -228,7 +228,9 @@ namespace Battle
             Transform targetTransform = target.transform;
             int moveTime = 0;
 
-            float distance = Mathf.Abs(targetTransform.position.x - this.transform.position.x);
+            float distance = this.actor.IsDecoyTarget
+                ? Mathf.Abs(this.actor.DecoyTarget.x - this.transform.position.x)
+                : Mathf.Abs(targetTransform.position.x - this.transform.position.x);
             bool isMinUnder = distance < this.minRange;
             bool isMaxOver = this.maxRange < distance;
 
