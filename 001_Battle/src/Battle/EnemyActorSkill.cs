@@ -268,8 +268,9 @@ namespace Battle
                     {
                         // A negative ChangeSkillID removes the skill on break without a
                         // replacement. This call shrinks commandList while the loop is still
-                        // indexing it, so the entry after the removed one is not checked.
+                        // indexing it, so the index is stepped back to check the next entry.
                         this.RemoveSkill(this.commandList[i].SkillID, 0);
+                        i--;
                     }
                     else
                     {
