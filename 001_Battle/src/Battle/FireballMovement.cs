@@ -869,7 +869,7 @@ namespace Battle
 					// bulletSpeedParams.time frames, starting at time 1 so the first frame already
 					// moves off baseSpeed. With baseSpeed 2, speed 6, time 10, the last frame
 					// reaches 6.
-					this.bulletSpeed = (float)ease((double)((float)time), (double)baseSpeed, (double)((float)bulletSpeedParams.speed), (double)((float)bulletSpeedParams.time));
+					this.bulletSpeed = (float)ease((double)((float)time), (double)baseSpeed, (double)((float)bulletSpeedParams.speed - baseSpeed), (double)((float)bulletSpeedParams.time));
 					yield return Waits.Wait;
 					time++;
 				}
