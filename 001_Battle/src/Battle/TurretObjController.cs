@@ -285,7 +285,7 @@ namespace Battle
         /// <returns></returns>
         IEnumerator VanishAnimation()
         {
-            if (Type == TurretType.Decoy && Status == TurretStatus.Action)
+            if (Type == TurretType.Decoy && Status == TurretStatus.AfterInvocationDestruction)
             {
                 myAnimation.Play(animaName[7]);
                 while (myAnimation.IsPlaying(animaName[7]))
@@ -309,8 +309,8 @@ namespace Battle
 		/// </summary>
 		public void Action()
 		{
-			// Triggering a second time, or after vanish begins, is ignored.
-			if (Status == TurretStatus.Action || Status == TurretStatus.Destruction) { return; }
+			// Triggering a second time, or after death or vanish begins, is ignored.
+			if (Status == TurretStatus.Action || Status == TurretStatus.Destruction || Status == TurretStatus.AfterInvocationDestruction) { return; }
 			status = TurretStatus.Action;
 			if (Type == TurretType.Decoy)
 			{
