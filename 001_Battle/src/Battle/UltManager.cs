@@ -107,13 +107,6 @@ namespace Battle
 			{
 				return;
 			}
-			// Non-master clients start invincibility and the music fade at once, before the
-			// master's broadcast comes back.
-			if (!PhotonNetwork.player.isMasterClient)
-			{
-				actor.UltInvincible(true);
-				Singleton<CriSoundManager>.Instance.FadeBGM(true);
-			}
 			if (PhotonSingleton<BattleManager>.Instance.IsReconnecting)
 			{
 				return;
@@ -125,6 +118,13 @@ namespace Battle
 			if (actor.IsHaritsuke)
 			{
 				return;
+			}
+			// Non-master clients start invincibility and the music fade at once, before the
+			// master's broadcast comes back.
+			if (!PhotonNetwork.player.isMasterClient)
+			{
+				actor.UltInvincible(true);
+				Singleton<CriSoundManager>.Instance.FadeBGM(true);
 			}
 			// The first request queues the caster on every client. A repeat request while an ult
 			// is playing is treated as a cancel.
@@ -449,9 +449,9 @@ namespace Battle
 				}
 				for (int i = 0; i < this.ultCasterViewIDs.Count; i++)
 				{
-					// Assumes every queued ID still resolves to an actor. A null here would throw.
+					// Queued IDs that no longer resolve to an actor are skipped.
 					Actor allyActor = PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActor(this.ultCasterViewIDs[i]);
-					if (allyActor.Status.IsAlive)
+					if (allyActor != null && allyActor.Status.IsAlive)
 					{
 						this.nextviewID = this.ultCasterViewIDs[i];
 						yield break;
