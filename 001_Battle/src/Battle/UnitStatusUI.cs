@@ -235,6 +235,7 @@ namespace Battle
 				{
 					StopCoroutine(AnimaFlag02Coroutine);
 				}
+				AnimaFlag02Coroutine = null;
 				SetUIFaceImageColor(Color.white);
 				PushAnima.SetInteger("UnitState02Flag", 1);
 				animaflag02 = 1;
