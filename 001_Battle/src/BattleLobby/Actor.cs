@@ -311,9 +311,9 @@ namespace BattleLobby
                 return;
             }
 
-            // The rotation is built straight from the y component with x, y, z and w otherwise
-            // zero, which matches the value sent from ModelTransform.localRotation.y.
-            ModelTransform.localRotation = new Quaternion(0, rotY,0,0);
+            // The rotation is built from the y component sent from ModelTransform.localRotation.y,
+            // with x and z zero and w rebuilt so the quaternion stays a unit rotation about y.
+            ModelTransform.localRotation = new Quaternion(0, rotY,0,Mathf.Sqrt(Mathf.Max(0f, 1f - rotY * rotY)));
             ModelTransform.localScale = new Vector3(UnitSize,UnitSize,scaleZ);
         }
 
