@@ -551,9 +551,9 @@ namespace BattleLobby {
 				if (Mathf.Abs(stayPoint - actorTransform.position.y) < 0.1f)
 					continue;
 
-				// Each fixed step moves by Agi × 0.01; Agi 20 gives 0.2 per step toward the
-				// target.
-				float speed = actor.Status.Agi * 0.01f;
+				// Each fixed step moves by Agi × 0.01, at most the remaining distance; Agi 20 gives
+				// 0.2 per step toward the target.
+				float speed = Mathf.Min(actor.Status.Agi * 0.01f, Mathf.Abs(stayPoint - actorTransform.position.y));
 				if (stayPoint < actorTransform.position.y) {
 					speed *= -1f;
 				}
