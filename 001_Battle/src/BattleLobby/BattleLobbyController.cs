@@ -1613,6 +1613,7 @@ namespace BattleLobby
 				yield break;
 			}
 			Hashtable roomHash =  PhotonNetwork.room.customProperties;
+			Singleton<LobbyButtonManager>.Instance.isDown = false;
 			//スタミナが減るのでスタミナのチェック
 			if(PhotonSingleton<BattleLobbyManager>.Instance.StaminaEmpty())
 			{
@@ -1694,6 +1695,7 @@ namespace BattleLobby
 					}
 			}
 			//ここまで来たらローディングを起動
+			Singleton<LobbyButtonManager>.Instance.isDown = true;
 			Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow(LoadingController.LoadType.Connect);
 			PhotonSingleton<BattleLobbyManager>.Instance.notMoveUnit = true;
 			PhotonSingleton<BattleLobbyManager>.Instance.isMovePlayer = false;
