@@ -920,8 +920,8 @@ namespace BattleLobby
         }
 
         /// <summary>
-        /// Index 0 is the leader and index 1 is NPC_A when set. Entries 2 and 3 are never written
-        /// and stay 0.
+        /// Index 0 is the leader and indexes 1 to 3 are NPC_A, NPC_B and NPC_C when set. Unset
+        /// entries stay 0.
         /// </summary>
         public long[] GetPartyUniqueIDs()
         {
@@ -931,6 +931,12 @@ namespace BattleLobby
 
             if (lobbyStr.GetPlayerNPCUnitUniqueID(PhotonNetwork.player.customProperties, PartyType.NPC_A) != 0)
                 unitID[1] = lobbyStr.GetPlayerNPCUnitUniqueID(PhotonNetwork.player.customProperties, PartyType.NPC_A);
+
+            if (lobbyStr.GetPlayerNPCUnitUniqueID(PhotonNetwork.player.customProperties, PartyType.NPC_B) != 0)
+                unitID[2] = lobbyStr.GetPlayerNPCUnitUniqueID(PhotonNetwork.player.customProperties, PartyType.NPC_B);
+
+            if (lobbyStr.GetPlayerNPCUnitUniqueID(PhotonNetwork.player.customProperties, PartyType.NPC_C) != 0)
+                unitID[3] = lobbyStr.GetPlayerNPCUnitUniqueID(PhotonNetwork.player.customProperties, PartyType.NPC_C);
 
             return unitID;
         }
@@ -1355,10 +1361,10 @@ namespace BattleLobby
                             }
                             else return true;
                             break;
-                        // Guild raids are judged without a lock table. Any drop item refuses use,
-                        // while a soul item alone passes here.
+                        // Guild raids are judged without a lock table. Any drop item or soul item
+                        // refuses use here.
                         case GameDataManager.EventType.GuildRaid:
-                            if (Singleton<QuestAssistItemController>.Instance.DropItemItemId != 0)
+                            if (Singleton<QuestAssistItemController>.Instance.DropItemItemId != 0 || Singleton<QuestAssistItemController>.Instance.SoulDropItemId != 0)
                                 return false;
                             else return true;
                         default:
