@@ -169,16 +169,16 @@ namespace BattleLobby
 
 		public void UnitDataUpdateAction()
 		{
-			// Each UpdateUnitHash call reads the current player properties rather than the
-			// previous hash, so only the last call's result is sent. NPC slots with a unique ID of
+			// Each UpdateUnitHash call builds on the previous hash, so every slot's change is
+			// sent together. NPC slots with a unique ID of
 			// 0 are empty and are not updated.
 			var hash = Singleton<MultiPropertyManager>.Instance.UpdateUnitHash( PhotonNetwork.player.customProperties, PartyType.LeaderUnit, Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.LeaderUnit ) );
 			if( Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_A ) != 0 )
-				hash = Singleton<MultiPropertyManager>.Instance.UpdateUnitHash( PhotonNetwork.player.customProperties, PartyType.NPC_A, Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_A ) );
+				hash = Singleton<MultiPropertyManager>.Instance.UpdateUnitHash( hash, PartyType.NPC_A, Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_A ) );
 			if( Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_B ) != 0 )
-				hash = Singleton<MultiPropertyManager>.Instance.UpdateUnitHash( PhotonNetwork.player.customProperties, PartyType.NPC_B, Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_B ) );
+				hash = Singleton<MultiPropertyManager>.Instance.UpdateUnitHash( hash, PartyType.NPC_B, Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_B ) );
 			if( Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_C ) != 0 )
-				hash = Singleton<MultiPropertyManager>.Instance.UpdateUnitHash( PhotonNetwork.player.customProperties, PartyType.NPC_C, Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_C ) );
+				hash = Singleton<MultiPropertyManager>.Instance.UpdateUnitHash( hash, PartyType.NPC_C, Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_C ) );
 
 			PhotonNetwork.player.SetCustomProperties( hash );
 		}
