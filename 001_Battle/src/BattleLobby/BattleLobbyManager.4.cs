@@ -634,6 +634,11 @@ namespace BattleLobby
                     if (playerCount == 2 && i == 1 && Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID(PartyType.NPC_B) != 0)
                     {
                         uniqueID = Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID(PartyType.NPC_B);
+                        if (Singleton<BattleLobbyDataManager>.Instance.NPCDic.ContainsKey(1) && Singleton<BattleLobbyDataManager>.Instance.NPCDic[1].unitModel != null)
+                        {
+                            Singleton<BattleLobbyDataManager>.Instance.NPCDic[1].unitModel.GetComponent<Actor>().DeleteUI();
+                            PhotonNetwork.Destroy(Singleton<BattleLobbyDataManager>.Instance.NPCDic[1].unitModel);
+                        }
                         Singleton<BattleLobbyDataManager>.Instance.NPCDic.Remove(1);
 
                         // ステータスを更新する
@@ -642,6 +647,11 @@ namespace BattleLobby
                     else if (playerCount == 1 && (i == 1 || i == 2) && Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID(PartyType.NPC_C) != 0)
                     {
                         uniqueID = Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID(PartyType.NPC_C);
+                        if (Singleton<BattleLobbyDataManager>.Instance.NPCDic.ContainsKey(2) && Singleton<BattleLobbyDataManager>.Instance.NPCDic[2].unitModel != null)
+                        {
+                            Singleton<BattleLobbyDataManager>.Instance.NPCDic[2].unitModel.GetComponent<Actor>().DeleteUI();
+                            PhotonNetwork.Destroy(Singleton<BattleLobbyDataManager>.Instance.NPCDic[2].unitModel);
+                        }
                         Singleton<BattleLobbyDataManager>.Instance.NPCDic.Remove(2);
 
                         // ステータスを更新する
