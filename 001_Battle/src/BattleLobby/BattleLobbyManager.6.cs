@@ -57,6 +57,13 @@ namespace BattleLobby
                             Singleton<BackButtonManager>.Instance.SetEneble(true);
                             Singleton<LobbyButtonManager>.Instance.isDown = false;
                             GameObject.Destroy(Not);
+                            if (Singleton<GameUIManager>.Instance.Canvas != null)
+                            {
+                                if (Singleton<GameUIManager>.Instance.Canvas.transform.FindChild("UserProfilePopup(Clone)") != null)
+                                {
+                                    Singleton<GameUIManager>.Instance.Canvas.transform.FindChild("UserProfilePopup(Clone)/Root/ProfielCamera").GetComponent<Camera>().enabled = true;
+                                }
+                            }
                         });
                     }).AddTo(Not);
 
@@ -72,6 +79,13 @@ namespace BattleLobby
                         Singleton<BackButtonManager>.Instance.SetEneble(true);
                         Singleton<LobbyButtonManager>.Instance.isDown = false;
                         GameObject.Destroy(Not);
+                        if (Singleton<GameUIManager>.Instance.Canvas != null)
+                        {
+                            if (Singleton<GameUIManager>.Instance.Canvas.transform.FindChild("UserProfilePopup(Clone)") != null)
+                            {
+                                Singleton<GameUIManager>.Instance.Canvas.transform.FindChild("UserProfilePopup(Clone)/Root/ProfielCamera").GetComponent<Camera>().enabled = true;
+                            }
+                        }
                     });
                 }, SE_NAME.OK_SMALL);
 
