@@ -158,9 +158,9 @@ namespace BattleLobby
             var canvas = Singleton<BattleLobbyObject>.Instance.UICanvas.GetComponent<RectTransform>();
             float width = canvas.sizeDelta.x;
             float height = canvas.sizeDelta.y;
-            // The position is taken from this object's transform, so the tag follows where the
-            // manager sits when the method is called.
-            Vector3 pos = Singleton<BattleLobbyObject>.Instance.UnitCamera.WorldToViewportPoint(this.transform.position);
+            // The position is taken from the model's transform, so the tag follows where the
+            // unit sits when the method is called.
+            Vector3 pos = Singleton<BattleLobbyObject>.Instance.UnitCamera.WorldToViewportPoint(model.transform.position);
             pos.x *= width;
             pos.y *= height;
             pos.x -= width / 2;
