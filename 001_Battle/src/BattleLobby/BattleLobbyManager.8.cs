@@ -559,11 +559,11 @@ namespace BattleLobby
                             if (BattleLobbyDataManager.Instance.NPCDic.ContainsKey((int)changeType - 1))
                             {
                                 // Only the other slot has a companion model, so only that model
-                                // and its record change. Its record keeps Unit_id as its unique
-                                // ID.
+                                // and its record change. Its record takes the unique ID now held
+                                // by that slot.
                                 BattleLobbyDataManager.Instance.NPCDic[(int)changeType - 1].unitModel.GetComponent<Actor>()
                                 .UpdateUnitModel((int)BattleLobbyDataManager.Instance.GetUserPartyUnitID(changeType),BattleLobbyDataManager.Instance.NPCDic[(int)changeType - 1].nowPosition, BattleLobbyDataManager.Instance.GetUserPartyUnitSkinID(changeType));
-                                PhotonSingleton<BattleLobbyManager>.Instance.UpdateNPCDic((int)changeType - 1, (int)BattleLobbyDataManager.Instance.GetUserPartyUnitID(changeType), Unit_id, BattleLobbyDataManager.Instance.GetUserPartyUnitSkinID(changeType));
+                                PhotonSingleton<BattleLobbyManager>.Instance.UpdateNPCDic((int)changeType - 1, (int)BattleLobbyDataManager.Instance.GetUserPartyUnitID(changeType), BattleLobbyDataManager.Instance.GetUserPartyUniqueID(changeType), BattleLobbyDataManager.Instance.GetUserPartyUnitSkinID(changeType));
                             }
                             else
                             {
