@@ -33,7 +33,7 @@ namespace BattleLobby
 		LobbyString lobbyStr;
 
 		/// <summary>
-		/// Holds BtnInit's subscriptions; nothing here disposes it.
+		/// Holds the per-frame and button subscriptions; cleared at the start of each Init.
 		/// </summary>
 		private CompositeDisposable eventResources = new CompositeDisposable();
 
@@ -43,6 +43,7 @@ namespace BattleLobby
 		}
 		public void Init (PhotonPlayer player, PartyType type)
 		{
+			eventResources.Clear();
 			// Checked every frame while the panel is enabled; all four buttons are locked while
 			// the lobby is in its ready state.
 			this.UpdateAsObservable().TakeUntilDestroy(this).TakeUntilDisable(this).Subscribe(_ => 
@@ -62,7 +63,7 @@ namespace BattleLobby
 						KickBtn.interactable = true;
 					}
 				}
-				);
+				).AddTo(this.eventResources);
 			playerID = player.ID;
 			int unitID=0;
 			int skinID = 0;
@@ -91,9 +92,8 @@ namespace BattleLobby
 			// Clears an icon child left from an earlier Init before loading new icons.
 			if(UnitIcon.transform.childCount > 0)
 			{
-				// GetComponentInChildren searches the object itself first, so this can return the
-				// icon's own transform.
-				Transform deleteTrans = UnitIcon.GetComponentInChildren<Transform> ();
+				// Takes the first child directly, so the icon's own transform is never returned.
+				Transform deleteTrans = UnitIcon.transform.GetChild (0);
 				if(deleteTrans != null)
 				{
 					Destroy (deleteTrans.gameObject);
@@ -101,10 +101,10 @@ namespace BattleLobby
 			}
 			if(JobIcon.transform.childCount > 0)
 			{
-				Transform deleteTrans = JobIcon.GetComponentInChildren<Transform> ();
+				Transform deleteTrans = JobIcon.transform.GetChild (0);
 				if(deleteTrans != null)
 				{
-					Destroy (deleteTrans);
+					Destroy (deleteTrans.gameObject);
 				}
 			}
 			UnitAssetPath unitIconPath = new UnitAssetPath(unitID, skinID);
@@ -112,6 +112,10 @@ namespace BattleLobby
 			StartCoroutine (Singleton<LobbyAssetBundleController>.Instance.GetSpriteAssetBundle ("/Image/icon/job_mini/jo" + Singleton<LobbyAssetBundleController>.Instance.ConvertID( CacheManager.UnitMasterData[unitID.ToString()].job_id) + "_mini_tex", JobIcon));
 			// Turns on one star per rarity point, so a rarity of 3 turns on Rare[0] to Rare[2];
 			// Rare holds 4.
+			for(int j = 0; j < Rare.Length; j++)
+			{
+				Rare[j].SetActive(false);
+			}
 			for(int i = CacheManager.UnitMasterData[unitID.ToString()].rarity, j = 0; j < i; j++)
 			{
 				Rare[j].SetActive(true);
