@@ -151,7 +151,7 @@ public partial class BattleLobbyQuestDetailController : MonoBehaviour {
 				DropIcon[0].GetComponent<Button>().enabled = false;
 			}
 			// The second drop slot uses the same type rules as the first. Its type 9 branch
-			// instantiates the popup and sets it up directly.
+			// opens the popup under the canvas like the other slots.
 			int[] dropArray2 = QuestRecommendDropController.GetRecommendDropItemID(1 , CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].id, GameDataManager.QuestType.MULTIQUEST , 0 , GameDataManager.EventType.None);
 			GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(DropIcon[1] , dropArray2[0] , dropArray2[1] , false);
 			//ドロップを押したとき
@@ -171,7 +171,7 @@ public partial class BattleLobbyQuestDetailController : MonoBehaviour {
 							AccessoryExtension.OpenAccePop(Singleton<BattleLobbyObject>.Instance.AccePopup , Singleton<GameUIManager>.Instance.Canvas.transform , dropArray2[1]);
 							break;
 						case 9:
-							Singleton<GameUIManager>.Instance.InitRectTransform(UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.EventItemPopup) , Vector3.one);
+							Singleton<GameUIManager>.Instance.ctrlPopup.OpenEventItemPop(Singleton<BattleLobbyObject>.Instance.EventItemPopup , Singleton<GameUIManager>.Instance.Canvas.transform);
 							break;
 						}
 
