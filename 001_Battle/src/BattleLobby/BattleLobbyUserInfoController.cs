@@ -109,7 +109,7 @@ namespace BattleLobby
 
                     // An empty slot, or one not yet given a player through Init, stops here. The
                     // visibility rules above still apply to it.
-                    if (MyType == PartyType.None) return;
+                    if (MyType == PartyType.None && MyPlayer == null) return;
 
                     if (MyPlayer == null)
                     {
@@ -271,17 +271,19 @@ namespace BattleLobby
 
         /// <summary>
         /// This builds the slot from Photon custom properties. Player slots (MyType None) read the
-        /// player's own properties. Helper slots read the NPC entry for MyType. Icons load again
-        /// only when the ID or skin differs from the last one cached in the now* fields, so
-        /// repeated calls don't download them again.
+        /// player's own properties. Helper slots read the NPC entry for MyType. The user icon
+        /// downloads again only when the icon ID or player differs from the one cached in the
+        /// now* fields, while unit and job icons are reloaded on every call.
         /// </summary>
         public void SetUI()
         {
-            // The loaded icon objects are destroyed at the start, yet a reload happens only when
-            // the IDs change. If the same unit is rebuilt, its icons stay cleared.
+            // The loaded icon objects are destroyed at the start, so the cached unit and job IDs
+            // are reset to make the icons load again below.
             UserIcon.DestroyAssetLoadParentObj();
             UnitIcon.DestroyAssetLoadParentObj();
             JobIcon.DestroyAssetLoadParentObj();
+            nowUnitID = -1;
+            nowJobID = -1;
             if (MyType == PartyType.None)
             {
                 if (!MyPlayer.isLocal)
