@@ -438,7 +438,7 @@ public class BoardController : MonoBehaviourCustom
     {
         if (Input.GetMouseButton(0))
         {
-            if (inputPos != offPos)
+            if (inputPos != offPos && !Input.GetMouseButtonDown(0))
             {
                 // The first frame of a press only records the position. From the second frame on,
                 // the drag delta in screen pixels is scaled by the canvas scale and applied to the
