@@ -379,9 +379,6 @@ public class BreakLimitControllerV3 : Singleton<BreakLimitControllerV3> {
 				Singleton<BackButtonManager>.Instance.SetPrevData();
 				PopupObject.GetComponent<PopupObjects>().closeAnim.WaitBooleanEndEvent("PopupFlag", false, ()=>{
 					Singleton<BackButtonManager>.Instance.DeleteLastEvent();
-					if(LvUpAction != null) {
-						Singleton<BackButtonManager>.Instance.DeleteLastEvent();
-					}
 					MonoBehaviourCustom.Destroy(PopupObject);
                     PopupObject = null;
 				});
