@@ -185,14 +185,15 @@ public static class CacheManager
 
 
 	/// <summary>
-	/// Lookup is by object identity. Any collection not registered in Initialize, including one
-	/// that Load has put into a field in place of the original, reports Error rather than throwing.
+	/// Lookup is by object identity, against the registered collection or the one Load last read
+	/// for it. Any other collection reports Error rather than throwing.
 	/// </summary>
 	public static LoadState GetLoadState<T>(T e) where T : ICollection
 	{
-		if (!loadStates.ContainsKey(e))
+		var found = FindState(e);
+		if (found == null)
 			return LoadState.Error;
-		return loadStates[e].LoadState;
+		return found.LoadState;
 	}
 
 	/// <summary>
@@ -200,9 +201,10 @@ public static class CacheManager
 	/// </summary>
 	public static void SetLoadState<T>(T e, LoadState state) where T : ICollection
 	{
-		if (!loadStates.ContainsKey(e))
+		var found = FindState(e);
+		if (found == null)
 			return;
-		loadStates[e].LoadState = state;
+		found.LoadState = state;
 	}
 
 	/// <summary>
@@ -277,10 +279,11 @@ public static class CacheManager
 		{
 		    if (i.LoadState != LoadState.Waiting)
 		        continue;
-			// The table is marked Loading before the read. If Deserialize throws, the exception
-			// leaves this method with this table stuck at Loading and the remaining tables still
-			// Waiting. On the background thread nothing here catches it.
+			// The table is marked Loading before the read. If Deserialize throws, the table is
+			// marked Error and the remaining tables are still read.
 			i.LoadState = LoadState.Loading;
+			try
+			{
 		    // Only the names listed below are read from file. Others, such as "unit", "job",
 		    // "accessory", "mission" and "icons", fall through to default. They are marked Loaded
 		    // while their collections stay as Initialize left them, empty.
@@ -296,9 +299,8 @@ public static class CacheManager
 							MonsterSkillAtkMasterData.Clear();
 						}
 						// The field now refers to a new object, not the instance registered in
-						// loadStates. GetLoadState, SetLoadState and GetMasterName called with
-						// this field afterwards will not find it and return Error, do nothing, or
-						// return null.
+						// loadStates. Deserialize records it as the entry's Cache, so GetLoadState,
+						// SetLoadState and GetMasterName still find the entry through this field.
 						MonsterSkillAtkMasterData = Deserialize<Dictionary<string, Dictionary<string, MonsterSkillAtkDataModel>>>(i);
 						break;
 					}
@@ -809,6 +811,7 @@ public static class CacheManager
 						// {"1":"a","2":"b"} becomes ["a","b"].
 						var ngWordDict = Deserialize<Dictionary<string, string>>(i);
 						NgWordMaster = new List<string>(ngWordDict.Values);
+						i.Cache = NgWordMaster;
 						break;
 					}
 				case "skill_upgrade":
@@ -1375,6 +1378,12 @@ public static class CacheManager
 				default:
 					break;
 			}
+			}
+			catch (Exception)
+			{
+				i.LoadState = LoadState.Error;
+				continue;
+			}
 
 			// This is reached only when Deserialize did not throw.
 			i.LoadState = LoadState.Loaded;
@@ -1388,14 +1397,16 @@ public static class CacheManager
 	private static T Deserialize<T>(State state)
 	{
 		string value = Singleton<GameMasterManager>.Instance.LoadFile(state.MasterName);
-		return LitJson.JsonMapper.ToObject<T>(value);
+		T result = LitJson.JsonMapper.ToObject<T>(value);
+		state.Cache = result;
+		return result;
 	}
 
 
 	/// <summary>
 	/// Names of the tables needed before the home screen can be shown, meant to be passed to
 	/// IsAllMasterLoaded(List&lt;string&gt;). Each name is resolved through the registry, so an
-	/// entry is null if its field no longer holds the registered instance.
+	/// entry is null if its field holds neither the registered instance nor the one Load last read.
 	/// </summary>
 	public static List<string> GetMypageMasterList()
 	{
@@ -1442,9 +1453,23 @@ public static class CacheManager
 	/// </summary>
 	private static string GetMasterName<T>(T e) where T : ICollection
 	{
-		if (!loadStates.ContainsKey(e))
+		var found = FindState(e);
+		if (found == null)
 			return null;
-		return loadStates[e].MasterName;
+		return found.MasterName;
+	}
+
+	private static State FindState(ICollection e)
+	{
+		State state;
+		if (loadStates.TryGetValue(e, out state))
+			return state;
+		foreach (var i in loadStates.Values)
+		{
+			if (ReferenceEquals(i.Cache, e))
+				return i;
+		}
+		return null;
 	}
 
 	/// <summary>
@@ -1471,8 +1496,8 @@ public static class CacheManager
 		loadStates.Add(SkillMasterData, new State() { MasterName = "skill", Cache = SkillMasterData });
 
 		SkillAtkMasterData.Clear();
-		// The Cache object stored for each entry is kept as given here and is never read elsewhere
-		// in this class.
+		// The Cache object stored for each entry is kept as given here until Load reads the table,
+		// which replaces it with the collection it read.
 		loadStates.Add(SkillAtkMasterData, new State() { MasterName = "skill_atk", Cache = MonsterSkillAtkMasterData });
 
 		MonsterSkillAtkMasterData.Clear();
