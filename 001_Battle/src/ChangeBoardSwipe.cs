@@ -133,6 +133,7 @@ public class ChangeBoardSwipe : MonoBehaviour ,IDragHandler,IEndDragHandler,IBeg
 					// Horizontal drag distance scaled by speedReg: a 100-unit move shifts
 					// targetBoardId by 1.
 					ctrlChangeBoardUI.targetBoardId = ctrlChangeBoardUI.targetBoardId + (globalMousePos - OffsetPosition [CurrentPointerId]).x * speedReg;
+					OffsetPosition [CurrentPointerId] = globalMousePos;
 				}
 			}
 		}
