@@ -54,7 +54,7 @@ public class ChatSetting : IStorageBaseClass{
 
 	/// <summary>
 	/// Items are appended, so loading into a non-empty instance adds duplicates. The last block,
-	/// groupInvitePushOn, is not read, so stream data after groupPushOn is left unconsumed.
+	/// groupInvitePushOn, is read after groupPushOn.
 	/// </summary>
 	public void load(BinaryReader reader)
 	{
@@ -80,6 +80,12 @@ public class ChatSetting : IStorageBaseClass{
 		for (int i = 0; i < length; i ++)
 		{
 			this.groupPushOn.Add(reader.ReadBoolean());
+		}
+
+		length = reader.ReadInt32();
+		for (int i = 0; i < length; i ++)
+		{
+			this.groupInvitePushOn.Add(reader.ReadBoolean());
 		}
 		
 	}
@@ -153,7 +159,7 @@ public class MessageStorageData : IStorageBaseClass
 			str += updatedTime[i].ToString() + string.Empty;
 			strList.Add(str);
 		}
-		// With an empty reader the loop never runs, so the new messages are not written at all.
+		// With an empty reader the loop never runs, so the new messages are written after it.
 		while(reader.Peek() >= 0){
 			readStr = reader.ReadLine();
 			if(count == 0){
@@ -164,6 +170,12 @@ public class MessageStorageData : IStorageBaseClass
 			}
 			writer.WriteLine(readStr);
 			count++;
+		}
+		if(count == 0){
+			strList.ForEach(x => {
+				writer.WriteLine(x);
+				}
+			);
 		}
 	}
 
