@@ -28,7 +28,7 @@ public class ChatUIBase : MonoBehaviourCustom
 		OnDestroyImage damageImage = IconImg.GetComponent<OnDestroyImage>();
 		if (damageImage == null) IconImg.gameObject.AddComponent<OnDestroyImage>();
 
-		StartCoroutine(SetUserIconCoroutine(iconId));
+		StartCoroutine("SetUserIconCoroutine", iconId);
 	}
 
 	/// <summary>
