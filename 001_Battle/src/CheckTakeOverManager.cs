@@ -40,13 +40,11 @@ public class CheckTakeOverManager : MonoBehaviourCustom {
             .TakeUntilDestroy(this)
             .SelectMany(() => SetTakeOverData())
             .Subscribe(_ => {
-                Singleton<BackButtonManager>.Instance.DeleteLastEvent();
             });
 
         // キャンセルボタンのクリックイベント取得
         negativeBtn
             .OnClickAsObservable()
-            .TakeUntil(positiveBtn.OnClickAsObservable())
             .TakeUntilDestroy(this)
             .Subscribe(_ => {
                 Singleton<BackButtonManager>.Instance.DeleteLastEvent();
@@ -112,6 +110,7 @@ public class CheckTakeOverManager : MonoBehaviourCustom {
             GMSingleton<GameManager>.Instance.TakeOverLogin();
 
             // Removed only after a successful transfer; on failure it stays open.
+            Singleton<BackButtonManager>.Instance.DeleteLastEvent();
             Destroy(gameObject);
         }
     }
