@@ -176,7 +176,7 @@ public class Model3Dbehavior : MonoBehaviour
 			state=State.Drag;
 		}
 		// On release with no hit object the state falls back to None. With a hit object whose
-		// handler fits no case, the state stays as it was.
+		// handler fits no case, the release goes through PressRelease back to None.
 		if(singleTouch.phase == TouchPhase.Ended){
 			Pointer.dragEndPosition = singleTouch.position;
 			
@@ -187,7 +187,7 @@ public class Model3Dbehavior : MonoBehaviour
 					state=State.DragRelease;
 				}else if(getCom3!=null && state == State.Press) {
 					state=State.Release;
-				}else if(state == State.PressWait) {
+				}else {
 					state=State.PressRelease;
 				}
 			}else{
