@@ -29,10 +29,13 @@ public class CriMovieInstaller : Singleton<CriMovieInstaller>
 		// present, so a path is installed by at most one caller at a time.
 		DownloadingDic.Add(filePath, false);
 		yield return StartCoroutine(install(Singleton<GameDataManager>.Instance.GetMovieAssetPath(), filePath, 0, type, (string error) => {
-			// The callback always removes the key and saves the version, even when an error came
+			// The callback always removes the key, and saves the version only when no error came
 			// back.
 			DownloadingDic.Remove(filePath);
-			saveFileVersion(filePath);
+			if (error == null)
+			{
+				saveFileVersion(filePath);
+			}
 			if (callback != null)
 			{
 				callback(error);
