@@ -172,9 +172,8 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
 			));
 		}
 
-		// This runs synchronously through AddCueSheet, unlike the queued loop above. It expects
-		// the Battle list for this unit to exist already; it is created earlier in this method
-		// only when the type is Battle.
+		// This runs synchronously through AddCueSheet, unlike the queued loop above. It creates
+		// the Battle list for this unit when that list does not exist yet.
 		loadUnitSpecialBattleVoice (unitId, unitType, partyUnitIds);
 
 		// Waits until every queued sheet has reported back, whether or not its ACB loaded. The
@@ -208,6 +207,10 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
 					isPartner = true;
 				}
 			});
+
+			if (LoadUnitVoiceDic [unitId].ContainsKey ((int)UnitVoiceType.Battle) == false) {
+				LoadUnitVoiceDic [unitId].Add ((int)UnitVoiceType.Battle, new List<CriAtomCueSheet>());
+			}
 
 			// CueSheetの書式設定
 			string cueSheetName = GetCueSheetBaseName (UnitVoiceType.Battle);
@@ -653,7 +656,7 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
       // 読み込む
       var sheet = AddCueSheet(cueName, cueName + ".acb", cueName + ".awb");
       if (sheet.acb != null) {
-        LoadEnemyVoiceDic.Add(monsterBaseId, sheet);
+        LoadEnemyVoiceDic[monsterBaseId] = sheet;
       }
     }
 
@@ -1379,15 +1382,17 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
 			yield break;
 		}
 
+		LoadJobSkillDic.Add (job, null);
 		Singleton<CriSheetQueue>.Instance.Enqueue(new CriSheetQueue.Request(
 			cue,
 			cue + ".acb",
 			cue + ".awb",
 			delegate(CriSheetQueue.Response response) {
-				// Unlike the other skill dictionaries there is no placeholder, so two calls for
-				// the same job made before the first response arrives both enqueue, and the second
-				// Add throws on the duplicate key.
-				LoadJobSkillDic.Add (job, response.sheet);
+				// As with the other skill dictionaries, the null placeholder marks the job as in
+				// flight, so a second call for the same job returns early instead of enqueueing.
+				if (LoadJobSkillDic.ContainsKey (job)) {
+					LoadJobSkillDic [job] = response.sheet;
+				}
 				callback ();
 			}
 		));
@@ -1397,10 +1402,11 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
 	/// ジョブSkillcueシートのアンロード(現在読み込んでるもの)
 	/// </summary>
 	public void UnloadJobSkillSE(){
-		// This loop has no null check; it relies on every stored value being a sheet, which is the
-		// case because entries are added only from the queue response.
+		// Null values are placeholders whose queue response has not arrived yet.
 		foreach (KeyValuePair<Job, CriAtomCueSheet> item in LoadJobSkillDic) {
-			RemoveCueSheet (item.Value.name);
+			if (item.Value != null) {
+				RemoveCueSheet (item.Value.name);
+			}
 		}
 
 		LoadJobSkillDic.Clear();
@@ -2152,11 +2158,11 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
 		if (cacheSheetList == null)
 			return;
 
-		// The cache list is left as is after this loop, so AddCueSheet will keep treating these
-		// names as loaded until the list is replaced through InitRegister.
+		// The cache list is emptied after this loop, so AddCueSheet loads these names again.
 		foreach (CriAtomCueSheet item in cacheSheetList) {
 			CriAtom.RemoveCueSheet (item.name);
 		}
+		cacheSheetList.Clear ();
 	}
 
 	/// <summary>
@@ -2241,6 +2247,11 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
 			// RemoveCueSheet ignores names that are not in the cache, so voices that were never
 			// loaded need no check.
 			RemoveCueSheet (cueSheet);
+			if (loadDic.ContainsKey (unitId)) {
+				foreach (var list in loadDic[unitId].Values) {
+					list.RemoveAll (x => x.name == cueSheet);
+				}
+			}
 		}
 	}
 }
