@@ -145,12 +145,13 @@ public class DailyMissionUIController : MonoBehaviourCustom
 		
 		foreach (MissionData dd in dailyDic.Values)
 		{
-			if (dd == null)
+			MissionUIData uiData = GetMissionInstanceData(dd);
+			if (uiData == null)
 			{
 				continue;
 			}
 
-			rewardDataList.Add(GetMissionInstanceData(dd));
+			rewardDataList.Add(uiData);
 		}
 
 		//リスト並び変え作業
