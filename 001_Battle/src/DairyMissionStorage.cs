@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Persists the daily mission ids and a timestamp; save and load must keep the same field order,
@@ -24,7 +25,7 @@ public class DairyMissionStorage : IStorageBaseClass
         // The date is written as text in this fixed format, so load only reads it back correctly
         // while DateTimeConvert.FromString accepts it.
         string format = "yyyy-MM-dd HH:mm:ss";
-        date = dateTime.ToString(format);
+        date = dateTime.ToString(format, CultureInfo.InvariantCulture);
         writer.Write(date);
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Guild missions use the same count, ids, date-string layout as the daily and weekly storages.
@@ -23,7 +24,7 @@ public class GuildMissionStorage : IStorageBaseClass
         // The date goes out as formatted text; load depends on DateTimeConvert.FromString parsing
         // this exact pattern.
         string format = "yyyy-MM-dd HH:mm:ss";
-        date = dateTime.ToString(format);
+        date = dateTime.ToString(format, CultureInfo.InvariantCulture);
         writer.Write(date);
     }
 

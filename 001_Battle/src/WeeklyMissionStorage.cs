@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Same layout as the daily storage: an id count, the ids, then a formatted date string.
@@ -23,7 +24,7 @@ public class WeeklyMissionStorage : IStorageBaseClass
         // Changing this format changes the file layout for already saved data, which load parses
         // through DateTimeConvert.FromString.
         string format = "yyyy-MM-dd HH:mm:ss";
-        date = dateTime.ToString(format);
+        date = dateTime.ToString(format, CultureInfo.InvariantCulture);
         writer.Write(date);
     }
 
