@@ -145,13 +145,11 @@ public class EventMissionDetailUIController : MonoBehaviour
             // 達成していない場合、TwitterのURLを開いた直後に達成済みとして報酬を受取る
             if (data.status == 0)
             {
+                isConnecting = true;
 				Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow(LoadingController.LoadType.Connect);
 
-                StartCoroutine(GetRewardConnect(data.id, data.MissionType, (bonusFlg, isOver, message) =>
+                StartCoroutine(RunThen(GetRewardConnect(data.id, data.MissionType, (bonusFlg, isOver, message) =>
                 {
-                    // The flag is only set inside the response callback and cleared again at its
-                    // end, so it does not block clicks while the request is still pending.
-                    isConnecting = true;
                     Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
                     string text = data.missionName + "の達成報酬\n";
                     if (!isOver)
@@ -168,9 +166,23 @@ public class EventMissionDetailUIController : MonoBehaviour
 
                     MakeReceiveMissionReward((MISSION_TYPE)data.MissionType, text, ctrlMissionUI, data);
                     isConnecting = false;
+                }), () =>
+                {
+                    // Closes the loading window when the request ended without a response.
+                    if (isConnecting)
+                    {
+                        Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+                        isConnecting = false;
+                    }
                 }));
             }
         }).AddTo(this);
+    }
+
+    private IEnumerator RunThen(IEnumerator routine, System.Action onFinish)
+    {
+        yield return StartCoroutine(routine);
+        onFinish();
     }
 
     /// <summary>
