@@ -267,6 +267,10 @@ public class EventMissionUIBase : MonoBehaviourCustom
                 }
                 endAction (rateFlg, isOver, message);
             }
+            else
+            {
+                Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+            }
         }
 
         Singleton<BackButtonManager>.Instance.SetEneble(true);
