@@ -138,6 +138,7 @@ public class EventQuestChallengeListObjectController : MonoBehaviourCustom
       if (nr.Error != null)
       {
         GameUIManager.Instance.ctrlLoading.DestroyLoadingWindow();
+        GameDataManager.Instance.isConnect = false;
         Destroy(controller.gameObject);
 
         yield break;
