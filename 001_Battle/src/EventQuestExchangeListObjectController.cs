@@ -217,8 +217,8 @@ public class EventQuestExchangeListObjectController : MonoBehaviourCustom
 
 	/// <summary>
 	/// Sends one claim of `count` units for reward data.id. isConnect is set true here and cleared
-	/// only when the confirmation popup closes, so it stays true for the whole round trip plus the
-	/// popup.
+	/// on a request error or when the confirmation popup closes, so on success it stays true for the
+	/// whole round trip plus the popup.
 	/// </summary>
 	private IEnumerator Receive(EventPointDataModel data, EventQuestExchangeController controller, int count)
 	{
@@ -237,9 +237,10 @@ public class EventQuestExchangeListObjectController : MonoBehaviourCustom
 			{ yield return 0; }
 
 			// On error the whole list screen (controller) is destroyed rather than this row alone.
-			// isConnect is not reset on this path.
+			// isConnect is reset on this path.
 			if (nr.Error != null)
 			{
+				Singleton<GameDataManager>.Instance.isConnect = false;
 				Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
 				Destroy(controller.gameObject);
 				

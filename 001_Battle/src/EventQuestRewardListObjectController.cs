@@ -113,9 +113,10 @@ public class EventQuestRewardListObjectController : MonoBehaviourCustom
 			{ yield return 0; }
 
 			// On error the whole reward list is destroyed and the loading window closed. isConnect
-			// remains true on this path.
+			// is reset on this path.
 			if (nr.Error != null)
 			{
+				Singleton<GameDataManager>.Instance.isConnect = false;
 				Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
 				Destroy(controller.gameObject);
 			}
