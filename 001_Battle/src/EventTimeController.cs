@@ -34,6 +34,7 @@ public class EventTimeController : MonoBehaviourCustom {
         time = setTime;
         isEnd = false;
         start = Time.realtimeSinceStartup;//スタートの時間を記録する
+        isTimeOut = false;
         // start was set just above, so (int)elapsed is 0 and remaining equals setTime.
         float elapsed = Time.realtimeSinceStartup - start;
         int remaining = (int)time - (int)elapsed;
@@ -63,7 +64,7 @@ public class EventTimeController : MonoBehaviourCustom {
                         // turned on and then off again in the same call.
                         if(ExCangeCover != null)
                         {
-                            Cover.SetActive(false);
+                            if (Cover != null) Cover.SetActive(false);
                             ExCangeCover.SetActive(true);
                         }
                         // Clamped so that a negative remainder shows as 0.
@@ -122,7 +123,7 @@ public class EventTimeController : MonoBehaviourCustom {
                               }
                               if (ExCangeCover != null)
                               {
-                                  Cover.SetActive(false);
+                                  if (Cover != null) Cover.SetActive(false);
                                   ExCangeCover.SetActive(true);
                               }
                               setTime = 0;
@@ -262,6 +263,7 @@ public class EventTimeController : MonoBehaviourCustom {
     public void InitExpEvent()
     {
         time = setTime;
+        isTimeOut = false;
         isEnd = false;
         start = Time.realtimeSinceStartup;//スタートの時間を記録する
         float elapsed = Time.realtimeSinceStartup - start;
@@ -289,7 +291,7 @@ public class EventTimeController : MonoBehaviourCustom {
                         }
                         if (ExCangeCover != null)
                         {
-                            Cover.SetActive(false);
+                            if (Cover != null) Cover.SetActive(false);
                             ExCangeCover.SetActive(true);
                         }
                         remaining = 0;
@@ -349,7 +351,7 @@ public class EventTimeController : MonoBehaviourCustom {
                               }
                               if (ExCangeCover != null)
                               {
-                                  Cover.SetActive(false);
+                                  if (Cover != null) Cover.SetActive(false);
                                   ExCangeCover.SetActive(true);
                               }
                               setTime = 0;
