@@ -704,7 +704,7 @@ public class EventTimeManager : MonoBehaviourCustom
 				eTimeCon.setTime = Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value03 - ((int)nowTime);
 				break;
 			case 2:
-				if (GetDayofWeek (now.DayOfWeek.ToString ()) != Singleton<GameDataManager>.Instance.eventData.collectEventData [eventID].schedule_value01) {
+				if (GetDayofWeek (now.DayOfWeek.ToString ()) != Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value01) {
 					text.text = "0";
 					dateText.text = "秒";
 					if (obj.GetComponent<EventTimeController> ())
@@ -840,7 +840,7 @@ public class EventTimeManager : MonoBehaviourCustom
 					eTimeCon.setTime = setTime24 - (now.Hour * 60 * 60 + now.Minute * 60 + now.Second);
 					break;
 				case 3:
-					eTimeCon.setTime = (Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value02 - Singleton<GameDataManager>.Instance.eventData.collectEventData [eventID].schedule_value01) - (now.Hour * 60 * 60 + now.Minute * 60 + now.Second);
+					eTimeCon.setTime = (Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value02 - Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value01) - (now.Hour * 60 * 60 + now.Minute * 60 + now.Second);
 					break;
 				}
 				break;
@@ -890,7 +890,7 @@ public class EventTimeManager : MonoBehaviourCustom
 					eTimeCon.setTime = setTime24 - (now.Hour * 60 * 60 + now.Minute * 60 + now.Second);
 					break;
 				case 3:
-					eTimeCon.setTime = (Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value02 - Singleton<GameDataManager>.Instance.eventData.collectEventData [eventID].schedule_value01) - (now.Hour * 60 * 60 + now.Minute * 60 + now.Second);
+					eTimeCon.setTime = (Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value02 - Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value01) - (now.Hour * 60 * 60 + now.Minute * 60 + now.Second);
 					break;
 				}
 				break;
@@ -939,7 +939,7 @@ public class EventTimeManager : MonoBehaviourCustom
 					eTimeCon.setTime = setTime24 - (now.Hour * 60 * 60 + now.Minute * 60 + now.Second);
 					break;
 				case 3:
-					eTimeCon.setTime = (Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value03 - Singleton<GameDataManager>.Instance.eventData.collectEventData [eventID].schedule_value02) - (now.Hour * 60 * 60 + now.Minute * 60 + now.Second);
+					eTimeCon.setTime = (Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value03 - Singleton<GameDataManager>.Instance.eventData.raidEventData [eventID].schedule_value02) - (now.Hour * 60 * 60 + now.Minute * 60 + now.Second);
 					break;
 				}
 				break;
