@@ -24,7 +24,8 @@ public class FadeController : MonoBehaviourCustom
         fadeTex.transform.localScale = Vector3.one;
 
         Image image = fadeTex.GetComponent<Image>();
-        Material mat = image.material;
+        Material mat = new Material(image.material);
+        image.material = mat;
         if (sprite != null)
         {
             mat.SetTexture("_MaskTex", sprite.texture);
@@ -58,6 +59,7 @@ public class FadeController : MonoBehaviourCustom
 
         Destroy(fadeTex);
         fadeTex = null;
+        Destroy(mat);
     }
 
     /// <summary>
