@@ -713,7 +713,7 @@ public class FirstAssetLoadController : MonoBehaviourCustom
 
     /// <summary>
     /// Loads one bundle path and tracks its response. On success it raises loadedCount. On failure
-    /// it flags the whole batch as failed and, for a timeout, asks the player to retry or go back.
+    /// it flags the whole batch as failed and asks the player to retry or go back.
     /// </summary>
     private IEnumerator LoadCoroutine(string path)
     {
@@ -744,7 +744,7 @@ public class FirstAssetLoadController : MonoBehaviourCustom
                 }
             }
 
-            // Any non-null Error counts as a failure, whatever its kind. Only timeouts lead to the
+            // Any non-null Error counts as a failure, whatever its kind. Every failure leads to the
             // popup below.
             if (res.Error != null)
             {
@@ -756,7 +756,7 @@ public class FirstAssetLoadController : MonoBehaviourCustom
                 Singleton<AssetBundleManager>.Instance.CancelLoad();
 
                 // 再開通信時に処理がはやすぎるので修正
-                if (res.isTimeout)
+                if (res.isTimeout || res.Error != null)
                 {
                     // This coroutine waits on isEnd until one of the two popup buttons has run its
                     // callback.
