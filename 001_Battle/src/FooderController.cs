@@ -525,7 +525,7 @@ public class FooderController : SingletonMonoBehaviour<FooderController>
 		// Only one unlock sequence runs at a time; isProducting guards this. On the home screen,
 		// the sequence is also skipped while gacha movie ids are queued, so it does not overlap
 		// their playback.
-		if (isProducting || (Singleton<GameSceneManager>.Instance.nowSceneName == SCENE_NAME.Mypage && Singleton<GameDataManager>.Instance.userMovieData.GachaMovieIds.Count != 0)) { yield break; }
+		if (isProducting || (Singleton<GameSceneManager>.Instance.nowSceneName == SCENE_NAME.Mypage && Singleton<GameDataManager>.Instance.userMovieData.GachaMovieIds.Count != 0)) { isGuildProduct = false; yield break; }
 		// Set before the first yield so a second call in the same frame also exits early.
 		isProducting = true;
 
