@@ -106,6 +106,7 @@ public class FriendChatUIController : MonoBehaviour
 
 		scrollBar.value = 0;
 		DeleteMessageObj();
+		messageBaseList.Clear();
 		ctrlChatUI = this.gameObject.GetComponent<ChatUIController>();
         Singleton<GameChatManager>.Instance.ctrlFriend.closeFriendChatCheck = (id) => CheckCloseChatUI(id);
         Singleton<ChatDataBase>.Instance.friendMessageUIUpdate = () => UpdateMessageUI();
