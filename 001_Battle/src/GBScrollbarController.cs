@@ -58,7 +58,7 @@ public class GBScrollbarController : MonoBehaviourCustom
 		{
 			num4 = rtYSize;
 		}
-		float num5 = rtYSize / num3;
+		float num5 = rtYSize / num4;
 		// The visible fraction is capped at 1 so a short span never overfills the bar.
 		if (num5 > 1f)
 		{
