@@ -1578,6 +1578,7 @@ public class Gacha10Controller : GachaControllerBase
 		ctrlMainUI.ProductionEnd();
 		Singleton<GameSceneManager>.Instance.SetEventSystemEneble(false);
 		yield return new WaitForSeconds(0.1f);
+		Singleton<GameSceneManager>.Instance.SetEventSystemEneble(true);
 
 		if(backObj != null)
 		{
