@@ -1218,10 +1218,10 @@ public class GachaAssetLoader : SingletonMonoBehaviour<GachaAssetLoader>
                 yield return 0;
             }
 
-            if (!FairyUnitModelDic.ContainsKey(rarity))
+            if (res.Error == null && res.AssetBundle != null && !FairyUnitModelDic.ContainsKey(rarity))
             {
-                // The result is stored whatever the response's error state, possibly as null, and
-                // the flag is set afterward.
+                // The result is stored only when it loaded without an error, and the flag is set
+                // afterward.
                 FairyUnitModelDic.Add(rarity, res.AssetBundle);
             }
         }
@@ -1359,7 +1359,7 @@ public class GachaAssetLoader : SingletonMonoBehaviour<GachaAssetLoader>
 
             // The first clip loaded for a type is kept. The slot is marked whether or not the clip
             // loaded.
-            if (!FairyAnimDic.ContainsKey((FairyAnimType)type))
+            if (res.Error == null && res.AssetBundle != null && !FairyAnimDic.ContainsKey((FairyAnimType)type))
             {
                 FairyAnimDic.Add((FairyAnimType)type, (AnimationClip)res.AssetBundle);
             }
