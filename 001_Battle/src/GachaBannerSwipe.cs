@@ -90,6 +90,7 @@ public class GachaBannerSwipe :  MonoBehaviourCustom, IPointerExitHandler, IDrag
 					// Moving up from the press point shows the next banner, down shows the
 					// previous one.
 					bool top = localPos.y - OffsetPosition[CurrentPointerId].y > 0 ? true : false;
+					isSwipe = true;
 
 					if(top){
 						gachaBannerController.NextBanner();
@@ -106,6 +107,7 @@ public class GachaBannerSwipe :  MonoBehaviourCustom, IPointerExitHandler, IDrag
     // ドラッグおわり
     public void OnEndDrag(PointerEventData ped){
 		if (CurrentPointerId != ped.pointerId) {
+			if(tapCount > 0)tapCount --;
 			return;
 		}
 
