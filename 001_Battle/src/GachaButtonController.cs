@@ -263,6 +263,7 @@ public class GachaButtonController : MonoBehaviourCustom
     // The stream emits once only when LimitedText01 is assigned, so every subscriber below is
     // skipped for a null label. Publish lets the single value reach all five subscribers before
     // Connect fires it.
+    if (LimitedText01 == null) return;
     IConnectableObservable<bool> o = Observable.Return(LimitedText01 != null).Where(x => x).Publish();
     o.Subscribe(_ => LimitedText01.SetActive(data.resetFlg != 0));
     o.Where(_ => data.resetFlg == 1).Select(_ => "1日1回限定!").SubscribeToText(LimitedText01.GetComponent<Text>());
@@ -607,7 +608,6 @@ public class GachaButtonController : MonoBehaviourCustom
 												MakeDontHaveMoney();
 												return;
 										}
-										return;
 								}
 
 								if( IsHaveMoney( data.usePoint ) ){
@@ -669,7 +669,6 @@ public class GachaButtonController : MonoBehaviourCustom
 												MakeDontHavePayMoney();
 												return;
 										}
-										return;
 								}
 
 								if( IsHavePayMoney( data.usePoint ) ){
