@@ -580,7 +580,7 @@ public class GachaDataModel
     {
         var model = new GachaDataModel();
         model.id = id;
-        // weaponGachaFlg is not copied, so a clone always has it false.
+        model.weaponGachaFlg = weaponGachaFlg;
         model.stepFlg = stepFlg;
         model.endFlg = endFlg;
         model.gachaName = gachaName;
