@@ -296,6 +296,8 @@ namespace GachaItem
 
 			model.Skills[skillID] = skill;
 
+			LoadEffects(skill);
+
 			loadingCount++;
 			
 			string path = ZalviNixExtensions.Composite(new string[]{skillEffectFilePath, "ua", skillID.Complete(4), "_eff"});
