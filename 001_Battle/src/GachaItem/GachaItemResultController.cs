@@ -378,6 +378,7 @@ namespace GachaItem
                         // The back key stays locked during the request. EndAction leaves the
                         // scene; ErrorAction unlocks it again.
                         BackButtonManager.Instance.SetEneble(false);
+                        isDown = true;
                         // Request fields: eid is the event, draw_type 1 is one draw and 2 is ten,
                         // use_type 2 marks gem payment.
                         Dictionary<string, string> postData = new Dictionary<string, string>()
@@ -393,6 +394,7 @@ namespace GachaItem
                         StartCoroutine(GameDataManager.Instance.gachaItemConnectData.Load(postData, EndAction, ErrorAction));
                         pc.closeAnim.WaitBooleanEndEvent("PopupFlag", false, () =>
                         {
+                            BackButtonManager.Instance.DeleteLastEvent();
                             Destroy(pop);
                         });
                     }
@@ -451,6 +453,7 @@ namespace GachaItem
                     if (EventTimeManager.CheckEventExChangeTime(model.EventID, (GameDataManager.EventType)GameDataManager.Instance.eventData.collectEventData[model.EventID].event_type))
                     {
                         BackButtonManager.Instance.SetEneble(false);
+                        isDown = true;
                         Dictionary<string, string> postData = new Dictionary<string, string>()
                         {
                             { "eid",model.EventID.ToString()},
@@ -462,6 +465,7 @@ namespace GachaItem
 
                         pc.closeAnim.WaitBooleanEndEvent("PopupFlag", false, () =>
                         {
+                            BackButtonManager.Instance.DeleteLastEvent();
                             Destroy(pop);
                         });
 
