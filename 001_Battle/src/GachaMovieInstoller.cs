@@ -35,6 +35,16 @@ public class GachaMovieInstoller : SingletonMonoBehaviour<GachaMovieInstoller>
 
     private bool isBindEnd = false;
     private bool isBindMiss = false;
+    private bool isButtonLocked = false;
+
+    private void ReleaseButtonLock()
+    {
+        if (isButtonLocked)
+        {
+            isButtonLocked = false;
+            GameUIManager.Instance.IsButtonOn = true;
+        }
+    }
 
     public void DestroyPlayer()
     {
@@ -56,6 +66,7 @@ public class GachaMovieInstoller : SingletonMonoBehaviour<GachaMovieInstoller>
         // id ends here before the new one starts.
         StopCoroutine("CtrlMovie");
         StopCoroutine("BindCpk");
+        ReleaseButtonLock();
 
         SetMaterial();
 
@@ -78,6 +89,7 @@ public class GachaMovieInstoller : SingletonMonoBehaviour<GachaMovieInstoller>
         MovieBannerAnim.SetBool("LoadMovieFlag", false);
         StopCoroutine("CtrlMovie");
         StopCoroutine("BindCpk");
+        ReleaseButtonLock();
     }
 
 
@@ -160,10 +172,10 @@ public class GachaMovieInstoller : SingletonMonoBehaviour<GachaMovieInstoller>
             
             string path = "/Gacha/Image/gt" + id.ToString().PadLeft(4, '0') + "_tex";
 
-            var loader = MovieBannerImage.GetComponent<UIAssetLoadController>();
+            var loader = MovieStepImage.GetComponent<UIAssetLoadController>();
             if (!loader)
             {
-                loader = MovieBannerImage.gameObject.AddComponent<UIAssetLoadController>();
+                loader = MovieStepImage.gameObject.AddComponent<UIAssetLoadController>();
             }
             loader.Load(path, false, true);
 
@@ -263,8 +275,9 @@ public class GachaMovieInstoller : SingletonMonoBehaviour<GachaMovieInstoller>
         if (isDestroy)
             yield break;
 
-		// Buttons stay locked while binding and unlock only after a successful bind.
+		// Buttons stay locked while binding.
 		GameUIManager.Instance.IsButtonOn = false;
+		isButtonLocked = true;
 
         string CpkFilename = "dg" + id.ToString().PadLeft(4, '0') + "_cpk.cpk";
 
@@ -294,6 +307,7 @@ public class GachaMovieInstoller : SingletonMonoBehaviour<GachaMovieInstoller>
         {
             request.Dispose();
             isBindMiss = true;
+            ReleaseButtonLock();
             // A failed bind sets isBindMiss, so the restarted setup downloads the package again
             // instead of binding the same file.
             StartCoroutine(SetUp(id, isStep));
@@ -303,7 +317,7 @@ public class GachaMovieInstoller : SingletonMonoBehaviour<GachaMovieInstoller>
         // バインドリクエストを破棄
         request.Dispose();
 
-		GameUIManager.Instance.IsButtonOn = true;
+		ReleaseButtonLock();
 
         //ヌルのチェックはロードの完了前に呼んでいるとエラーとなるためここでやる
         isBindEnd = true;
@@ -384,6 +398,7 @@ public class GachaMovieInstoller : SingletonMonoBehaviour<GachaMovieInstoller>
         // Set first so coroutines still running see the flag and stop touching the player or the
         // binder.
         isDestroy = true;
+        ReleaseButtonLock();
         // シーン遷移した場合、バインダ等をDisposeする
         if (this != null)
         {
