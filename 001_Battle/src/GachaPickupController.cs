@@ -76,8 +76,13 @@ public class GachaPickupController : MonoBehaviour {
 		currentPickupIndex = 0;
 
 		//0枚以下なら終了
-		if (data.Pickups.Count <= 0)
+		if (data.Pickups.Count <= 0) {
+			if(pickupLeft != null)pickupLeft.gameObject.SetActive(false);
+			if(pickupRight != null)pickupRight.gameObject.SetActive(false);
+			pickupSwipe.enabled = false;
+			movieButton.gameObject.SetActive(false);
 			yield break;
+		}
 
 		// Clears the busy flag so Right, Left and scroll are not blocked by a switch that was cut
 		// off when the object was deactivated.
@@ -387,9 +392,9 @@ public class GachaPickupController : MonoBehaviour {
 		this.gameObject.SetActive(isActive);
 		pickupSwipe.enabled = isActive;
 		movieButton.gameObject.SetActive(isActive && Singleton<Config>.Instance.serverConfig.isGachaMovieActive);
-		// These are used without null checks here, although Set checks the buttons for null.
-		pickupLeft.gameObject.SetActive(isActive);
-		pickupRight.gameObject.SetActive(isActive);
+		// The arrow buttons are optional, as in Set.
+		if(pickupLeft != null)pickupLeft.gameObject.SetActive(isActive);
+		if(pickupRight != null)pickupRight.gameObject.SetActive(isActive);
 		pickupView.BaseUnitParent.SetActive(isActive);
 	}
 
