@@ -406,10 +406,9 @@ public class GachaPickupView : MonoBehaviour
 		yield return unitCoroutine;
 
 		// The body's own weapon and sub-weapon children are removed so only the prize weapon
-		// shows. FindChild returns null when a child is missing, and .gameObject would then throw
-		// before the null check.
-		GameObject currentMainWeapon = unitModel.transform.FindChild("weapon").gameObject as GameObject;
-		GameObject currentSubWeapon = unitModel.transform.FindChild("sub_weapon").gameObject as GameObject;
+		// shows. FindChild returns null when a child is missing, and that child is then skipped.
+		GameObject currentMainWeapon = unitModel.transform.FindChild("weapon") != null ? unitModel.transform.FindChild("weapon").gameObject : null;
+		GameObject currentSubWeapon = unitModel.transform.FindChild("sub_weapon") != null ? unitModel.transform.FindChild("sub_weapon").gameObject : null;
 		if (currentMainWeapon != null)
 		{
 			Destroy(currentMainWeapon);
