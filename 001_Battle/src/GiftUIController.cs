@@ -273,6 +273,7 @@ public class GiftUIController : MonoBehaviour {
     }
     
 	private IEnumerator ChangePageCoroutine() {
+		isChangingPage = true;
 		Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow (LoadingController.LoadType.Connect);
 
 		bool isEnd = false;
@@ -291,6 +292,7 @@ public class GiftUIController : MonoBehaviour {
 
         //スライダーを戻す
         EndChangePage();
+		isChangingPage = false;
     }
 
     /// <summary>
