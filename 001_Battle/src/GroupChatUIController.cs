@@ -1352,6 +1352,12 @@ public class GroupChatUIController : MonoBehaviourCustom
     {
         for (int i = 0; i < messageBaseList.Count; i++)
         {
+            if (messageBaseList[i] == null)
+            {
+                messageBaseList.RemoveAt(i);
+                i--;
+                continue;
+            }
             messageBaseList[i].UpdateUserInfo();
         }
     }
