@@ -26,8 +26,8 @@ public class GroupController : ChatControllerBase
 	private string groupListTs = "0";
 
 	/// <summary>
-	/// Group ids already sent to "join_group" in this session. Ids are never removed, so a second
-	/// join request for the same id is never sent.
+	/// Group ids already sent to "join_group" in this session. An id is removed when the local
+	/// player leaves that group, so a second join request is not sent while the id is listed.
 	/// </summary>
 	private List<string> JoinedGroupList = new List<string>();
 
@@ -226,6 +226,7 @@ public class GroupController : ChatControllerBase
 		if(playerId == Singleton<GameDataManager>.Instance.userData.Id.ToString()) {
 			Singleton<ChatDataBase>.Instance.RemoveMessage (CHAT_TYPE.GROUP, args [0].ToString ());
 			Singleton<ChatDataBase>.Instance.RemoveGroupMenberData (groupId, playerId);
+			JoinedGroupList.Remove (groupId);
 			if (deleteChatLog != null) {
 				deleteChatLog (CHAT_TYPE.GROUP, groupId);
 			}
