@@ -50,6 +50,10 @@ public class GroupInviteMessageController : MonoBehaviourCustom
         userData = _userData;
 
         BattleInviteData battleData = UpdateBattleEventValue(data.message);
+        if (battleData == null)
+        {
+            return;
+        }
 
 		// Only this exact pair of questType and eventType shows the level block. Every other pair
 		// shows the MR block.
@@ -335,7 +339,7 @@ public class GroupInviteMessageController : MonoBehaviourCustom
                         uint codePoint;
                         if (!(success = UInt32.TryParse(new string(json, index, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out codePoint)))
                             return "";
-                        s.Append(Char.ConvertFromUtf32((int)codePoint));
+                        s.Append((char)codePoint);
                         index += 4;
                     }
                     else
