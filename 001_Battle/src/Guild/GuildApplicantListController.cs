@@ -519,7 +519,7 @@ namespace Guild
                 if (nr.Error == null)
                 {
                     // The completion popup appears only on success. On error, no message is shown
-                    // here, but the list is still rebuilt from the response below.
+                    // here, but the list is still rebuilt from the response's data below.
                     switch (type)
                     {
                         case (int)GuildRequestStatus.Approve:
@@ -542,7 +542,10 @@ namespace Guild
                 Singleton<GuildObjects>.Instance.GuildTopObj.GetComponent<GuildTopController>().Set();
 
                 // リストを更新.
-                this.UpdateList(nr.JsonData);
+                if (nr.JsonData != null && nr.JsonData.KeyExists("data"))
+                {
+                    this.UpdateList(nr.JsonData);
+                }
                 // The list is rebuilt from the server's response rather than by removing only the
                 // handled entry locally.
                 this.MakeList();
