@@ -38,6 +38,7 @@ namespace Guild
                     // Back handling stays off until the object is destroyed, so a second close
                     // cannot start mid-animation.
                     Singleton<BackButtonManager>.Instance.SetEneble(false);
+                    Singleton<BackButtonManager>.Instance.DeleteLastEvent();
                     // The caller gets the id before the closing animation starts, not after it.
                     action.Invoke(now_id);
                     closeAnim.WaitBooleanEndEvent("PopupFlag", false, () =>

@@ -122,6 +122,7 @@ namespace Guild
         .Subscribe(_ =>
         {
           Singleton<BackButtonManager>.Instance.SetEneble(false);
+          Singleton<BackButtonManager>.Instance.DeleteLastEvent();
           // now_id is only written by the toggle handlers; confirming with no change sends its
           // default 0, not the stored value.
           action.Invoke(now_id);

@@ -33,6 +33,7 @@ namespace Guild
                 .Subscribe(_ =>
                 {
                     Singleton<BackButtonManager>.Instance.SetEneble(false);
+                    Singleton<BackButtonManager>.Instance.DeleteLastEvent();
                     // The caller gets the id before the closing animation starts.
                     action.Invoke(now_id);
                     closeAnim.WaitBooleanEndEvent("PopupFlag", false, () =>
