@@ -208,6 +208,7 @@ namespace Guild
 			int nowLv = before_data.level;
 			float nowPoint = before_data.contribute_point;
 			float maxPoint = before_data.next_contribute_point;
+			bool isLvUpShown = false;
 			float addPoint = 0;
 
 			addPoint = after_point - before_point;
@@ -230,8 +231,9 @@ namespace Guild
 
 				// Level-up effects play only when the server reported a level change, even if the
 				// gauge passes its max locally.
-				if (nowPoint >= maxPoint && jsonData["data"]["level_up"].ToInt32() != 0)
+				if (!isLvUpShown && nowPoint >= maxPoint && jsonData["data"]["level_up"].ToInt32() != 0)
 				{
+					isLvUpShown = true;
 					nowLv++;
 					if (nowLv < Singleton<GameDataManager>.Instance.userGuildData.Data.facility[before_data.id].max_level)
 					{
