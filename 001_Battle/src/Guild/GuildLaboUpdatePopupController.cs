@@ -244,6 +244,7 @@ namespace Guild {
 						Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 						closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate {
 							GameObject.Destroy(this.gameObject);
+							Singleton<BackButtonManager>.Instance.SetEneble(true);
 						});
 					});
 				} else {
