@@ -294,7 +294,7 @@ public class MypageConnectController : MonoBehaviour
             {
                 yield return 0;
             }
-            // On error, endAction is never called and the back button stays disabled.
+            // On error, endAction is never called; the loading window is closed and back enabled.
             if(data.Error == null)
             {
                 // データ処理
@@ -315,6 +315,11 @@ public class MypageConnectController : MonoBehaviour
                 }
 
                 endAction(rateFlg, isOver, message);
+                Singleton<BackButtonManager>.Instance.SetEneble(true);
+            }
+            else
+            {
+                Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
                 Singleton<BackButtonManager>.Instance.SetEneble(true);
             }
         }

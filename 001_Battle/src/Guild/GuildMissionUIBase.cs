@@ -35,6 +35,8 @@ public class GuildMissionUIBase : MonoBehaviourCustom
 
     private IDisposable rewardDis;
 
+    private IDisposable urlDis;
+
     /// <summary>
     /// Counts of 100000 or more show as "99999+", so values from 99999 to 99999 exactly and
     /// anything above keep the text short.
@@ -234,8 +236,8 @@ public class GuildMissionUIBase : MonoBehaviourCustom
         {
             return;
         }
-        // This subscription is not disposed on re-setup, so each Setup call adds one more click
-        // handler to the same button.
+        // The previous subscription is disposed on re-setup, so the button keeps a single click
+        // handler.
         urlButton.gameObject.SetActive(true);
 
         urlText.text = data.schemeStr;
@@ -245,7 +247,11 @@ public class GuildMissionUIBase : MonoBehaviourCustom
             urlButton.OnClick = new LimitingDistanceClick.LimitClick();
         }
 
-        urlButton
+        if (urlDis != null)
+        {
+            urlDis.Dispose();
+        }
+        urlDis = urlButton
             .OnClick
             .AsObservable()
             .Subscribe(
@@ -277,8 +283,8 @@ public class GuildMissionUIBase : MonoBehaviourCustom
     }
 
     /// <summary>
-    /// The back key stays disabled for the whole request. It is only enabled again on success, so
-    /// after an error it stays off and the loading window stays open.
+    /// The back key stays disabled for the whole request. It is enabled again when the request
+    /// ends, and after an error the loading window is closed.
     /// </summary>
     public IEnumerator GetRewardConnect(long id, int type, Action<int, bool, string> endAction)
     {
@@ -337,6 +343,11 @@ public class GuildMissionUIBase : MonoBehaviourCustom
                     message = data.JsonData["data"]["receive_message"].ToString();
                 }
                 endAction.Invoke(rateFlg, isOver, message);
+                Singleton<BackButtonManager>.Instance.SetEneble(true);
+            }
+            else
+            {
+                Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
                 Singleton<BackButtonManager>.Instance.SetEneble(true);
             }
         }
