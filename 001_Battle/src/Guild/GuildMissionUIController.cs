@@ -220,7 +220,7 @@ namespace Guild
         private List<MissionUIData> SortList( List<MissionUIData> list )
         {
             //  表示IDを0以上と0以下(取得不可の物)に分け、IDでソートする
-            List<MissionUIData> firstList = list.Where( x => x.id != 0 )
+            List<MissionUIData> firstList = list.Where( x => x != null && x.id != 0 )
                                                 .Select( d => ( d ) )
                                                 .OrderBy( x => x.id )
                                                 .Select( x => x )
@@ -377,8 +377,8 @@ namespace Guild
         }
 
         /// <summary>
-        /// This returns null for missing data or a negative status. InitList and SetReward would
-        /// then fail on the null in SortList. Init passes it to the special banner, which falls
+        /// This returns null for missing data or a negative status. InitList and SetReward pass
+        /// the null to SortList, which drops it. Init passes it to the special banner, which falls
         /// back to NullSetup.
         /// </summary>
         MissionUIData GetMissionInstanceData( MissionData data )
