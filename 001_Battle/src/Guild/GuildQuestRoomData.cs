@@ -102,6 +102,7 @@ namespace Guild
             zone_id = 0;
             story_id = 0;
             facility_id = 0;
+            boss_difficulty_id = 0;
             solo = false;
             room_key = room.name;
             // Uses the live player count from Photon, not a stored property.
@@ -162,6 +163,9 @@ namespace Guild
             }
             if( jsonData.KeyExists( "facility_id" ) ) {
                 facility_id = Convert.ToInt32( jsonData["facility_id"].ToString() );
+            }
+            if( jsonData.KeyExists( "boss_difficulty_id" ) ) {
+                boss_difficulty_id = Convert.ToInt32( jsonData["boss_difficulty_id"].ToString() );
             }
             if( jsonData.KeyExists( "solo" ) ) {
                 // Only the value 1 means solo; any other number is false.
