@@ -676,6 +676,7 @@ namespace Guild
 						// below covers a popup that has already been destroyed.
 						if (NowListType == GuildRequestListType.Search)
 						{
+							Singleton<BackButtonManager>.Instance.SetEvent(this, () => { });
 							StartCoroutine (GetSearchData (search_data, pop));
 						}
 						else
@@ -711,7 +712,7 @@ namespace Guild
 			{
 				while (!nr.IsDone) yield return 0;
 				{
-					if (nr.Error == null)
+					if (nr.Error == null && NowListType != GuildRequestListType.Search)
 					{
 						Make01MidPopup("確認", data.name + "に加入申請を行いました。", null);
 					}
@@ -720,7 +721,9 @@ namespace Guild
 					// removes the loading window, so this branch skips those steps.
 					if (NowListType == GuildRequestListType.Search)
 					{
-						StartCoroutine (GetSearchData (search_data, pop));
+						Singleton<BackButtonManager>.Instance.SetEvent(this, () => { });
+						yield return StartCoroutine (GetSearchData (search_data, pop));
+						if (nr.Error == null) Make01MidPopup("確認", data.name + "に加入申請を行いました。", null);
 					}
 					else
 					{
