@@ -121,9 +121,10 @@ namespace Guild
                 yield return 0;
             }
 
-            var updateRoomList = new List<RoomInfo>();
+            var updateRoomList = GetRoomList();
 
             yield return StartCoroutine(UpdateRoomList(updateRoomList));
+            IsReceivedRoomListUpdate = false;
 
             if (PhotonNetwork.connectionState == ConnectionState.Connected)
             {
@@ -229,7 +230,7 @@ namespace Guild
                             OnPhotonJoinRoomFailed(new object[] { 99998, "Event END" });
                             yield break;
                         }
-                        else if (EventTimeManager.CheckEventTime(lobbyStr.GetRoomQuestID(roomInfo.customProperties), lobbyStr.GetRoomEventType(roomInfo.customProperties)))
+                        else if (!EventTimeManager.CheckEventTime(lobbyStr.GetRoomQuestID(roomInfo.customProperties), lobbyStr.GetRoomEventType(roomInfo.customProperties)))
                         {
                             OnPhotonJoinRoomFailed(new object[] { 99997, "Raid END" });
                             yield break;
@@ -275,7 +276,7 @@ namespace Guild
             if (
             (int)hash[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.STATUS)] != 0 ||
             room.playerCount >= 4 ||
-            CheckReleaseQuest(
+            !CheckReleaseQuest(
                 (GameDataManager.QuestType)(int)hash[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.QUEST_TYPE)],
                 Convert.ToInt32(hash[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.QUEST_ID)].ToString()),
                 Convert.ToInt32(hash[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.DIFFICULTY_ID)].ToString()),
