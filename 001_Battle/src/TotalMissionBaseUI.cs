@@ -47,10 +47,10 @@ public class TotalMissionBaseUI : MonoBehaviourCustom {
 
         int tmpNum = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
 
-        // Asset type 10 hides the count text, and it is never turned back on, so a reused row
-        // keeps it hidden.
+        // Asset type 10 hides the count text; other types turn it back on for a reused row.
         if (SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data) != 10)
         {
+            numText.gameObject.SetActive(true);
             numText.text = GetNumString( tmpNum );
         }
         else
@@ -81,6 +81,7 @@ public class TotalMissionBaseUI : MonoBehaviourCustom {
 
         if (SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data) != 10)
         {
+            numText.gameObject.SetActive(true);
             numText.text = GetNumString(tmpNum);
         }
         else
@@ -143,6 +144,8 @@ public class TotalMissionBaseUI : MonoBehaviourCustom {
             && data.AchievementType != 35
             && data.AchievementType != 32 )
         {
+            valueText.gameObject.SetActive(true);
+            valueSlider.gameObject.SetActive(true);
             if ( data.maxNum.ToInt32() != 0)
             {
                 // 7 of 10 shows "70%"; progress over the maximum can go above 100% in the text.

@@ -51,6 +51,7 @@ public class GuildTotalMissionBaseUIController : MonoBehaviourCustom
         // OFFER_GP rewards hide the count label rather than show a number.
         if ( GetMissionAssetType( data ) != (int)ASSET_TYPE.OFFER_GP )
         {
+            numText.gameObject.SetActive( true );
             numText.text = GetNumString( num ).ToString();
         }
         else
@@ -87,6 +88,7 @@ public class GuildTotalMissionBaseUIController : MonoBehaviourCustom
         int num = GetMissionAssetNum( data );
         if ( GetMissionAssetType( data ) != (int)ASSET_TYPE.OFFER_GP )
         {
+            numText.gameObject.SetActive( true );
             numText.text = GetNumString( num ).ToString();
         }
         else
@@ -139,6 +141,8 @@ public class GuildTotalMissionBaseUIController : MonoBehaviourCustom
         // are hidden. A target of 0 shows 0% instead of dividing by zero.
         if ( !string.IsNullOrEmpty( data.maxNum ) && data.AchievementType != (int)MISSION_ACHIEVEMENT_TYPE.MISSION_ACHIEVEMENT_NO43 && data.AchievementType != (int)MISSION_ACHIEVEMENT_TYPE.MISSION_ACHIEVEMENT_NO44 && data.AchievementType != (int)MISSION_ACHIEVEMENT_TYPE.MISSION_ACHIEVEMENT_NO35 && data.AchievementType != (int)MISSION_ACHIEVEMENT_TYPE.MISSION_ACHIEVEMENT_NO32 )
         {
+            valueText.gameObject.SetActive( true );
+            valueSlider.gameObject.SetActive( true );
             if ( data.maxNum.ToInt32() != 0 )
             {
                 // For example, 3 of 8 gives 0.375, which shows as "38%" after rounding.
@@ -280,8 +284,8 @@ public class GuildTotalMissionBaseUIController : MonoBehaviourCustom
                 yield return 0;
             }
 
-            // If there is an error, endAction never runs. The loading window then stays up and the
-            // back button stays disabled.
+            // If there is an error, endAction never runs. The loading window is then closed and the
+            // back button is enabled again.
             if ( data.Error == null )
             {
                 Singleton<BackButtonManager>.Instance.SetEneble( false );
@@ -304,6 +308,11 @@ public class GuildTotalMissionBaseUIController : MonoBehaviourCustom
 
                 endAction( rateFlg, isOver, message );
 
+                Singleton<BackButtonManager>.Instance.SetEneble( true );
+            }
+            else
+            {
+                Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
                 Singleton<BackButtonManager>.Instance.SetEneble( true );
             }
         }
