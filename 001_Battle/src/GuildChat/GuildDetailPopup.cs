@@ -126,10 +126,15 @@ namespace GuildChat
 		}
 
 		/// <summary>
-		/// With no null check, a null model from a failed fetch throws here on model.popupObj.
+		/// A null model from a failed fetch passes through as null.
 		/// </summary>
 		private IObservable<Model> setDetailNone(Model model)
 		{
+			if(model == null)
+			{
+				return Observable.Return<Model>(null);
+			}
+			
 			return Observable.Create<Model>(
 				(observer) =>
 				{
