@@ -33,6 +33,7 @@ public class GuildInviteBase : MonoBehaviour
 			       && new LobbyString ().CheckPlayerReady () == false).
 			Select (x => new GuildChat.GuildDetailPopup (guildDetailPre)).
 			SelectMany (x => x.CreateInviteRequestPopupAsObservable (model.friend.id)).
+			OnErrorRetry ((Exception e) => GuildChat.GuildDetailPopup.DestroyLoading ()).
 			Subscribe (guild => {
 				GuildChat.GuildDetailPopup.DestroyLoading ();
 		},

@@ -60,6 +60,8 @@ namespace UniRx
 		public static IObservable<T> First<T>(this IObservable<T> source) => Rx.FirstAsync(source);
 		public static IObservable<T> First<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.FirstAsync(source, predicate);
 		public static IObservable<T> Repeat<T>(this IObservable<T> source) => Rx.Repeat(source);
+		public static IObservable<T> OnErrorRetry<T, TException>(this IObservable<T> source, Action<TException> onError) where TException : Exception
+			=> Rx.Catch(source, (TException e) => { onError(e); return source.OnErrorRetry(onError); });
 		public static IObservable<T> DistinctUntilChanged<T>(this IObservable<T> source) => Rx.DistinctUntilChanged(source);
 		public static IObservable<T> Do<T>(this IObservable<T> source, Action<T> onNext) => Rx.Do(source, onNext);
 		public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime) => Rx.Timeout(source, dueTime, FrameScheduler.Instance);
