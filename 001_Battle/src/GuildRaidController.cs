@@ -153,9 +153,9 @@ public class GuildRaidController : Singleton<GuildRaidController>
             }
             else
             {
-                // On error the request is retried in a new coroutine, but this call still returns,
-                // so InitCoroutine continues without waiting for the retry.
-                StartCoroutine("GetDataCoroutine");
+                // On error the request is retried in a new coroutine, and this call waits for the
+                // retry to finish.
+                yield return StartCoroutine("GetDataCoroutine");
             }
 
             Singleton<GameDataManager>.Instance.isConnect = false;
@@ -179,9 +179,8 @@ public class GuildRaidController : Singleton<GuildRaidController>
             if (res.Error != null || Singleton<Config>.Instance.isFristLoadTimeout)
             {
                 Singleton<AssetBundleManager>.Instance.CancelLoad();
-                // Only timeouts show the retry popup; other errors fall through, leaving
-                // loadedCount short.
-                if (res.isTimeout || Singleton<Config>.Instance.isFristLoadTimeout)
+                // Timeouts and other errors show the retry popup.
+                if (res.Error != null || res.isTimeout || Singleton<Config>.Instance.isFristLoadTimeout)
                 {
                     bool isEnd = false;
                     Singleton<GameUIManager>.Instance.ctrlPopup.MakeTimeoutPopup("いいえ",
@@ -228,7 +227,7 @@ public class GuildRaidController : Singleton<GuildRaidController>
             if (res.Error != null || Singleton<Config>.Instance.isFristLoadTimeout)
             {
                 Singleton<AssetBundleManager>.Instance.CancelLoad();
-                if (res.isTimeout || Singleton<Config>.Instance.isFristLoadTimeout)
+                if (res.Error != null || res.isTimeout || Singleton<Config>.Instance.isFristLoadTimeout)
                 {
                     bool isEnd = false;
                     Singleton<GameUIManager>.Instance.ctrlPopup.MakeTimeoutPopup("いいえ",
@@ -273,7 +272,7 @@ public class GuildRaidController : Singleton<GuildRaidController>
             if (res.Error != null || Singleton<Config>.Instance.isFristLoadTimeout)
             {
                 Singleton<AssetBundleManager>.Instance.CancelLoad();
-                if (res.isTimeout || Singleton<Config>.Instance.isFristLoadTimeout)
+                if (res.Error != null || res.isTimeout || Singleton<Config>.Instance.isFristLoadTimeout)
                 {
                     bool isEnd = false;
                     Singleton<GameUIManager>.Instance.ctrlPopup.MakeTimeoutPopup("いいえ",
