@@ -339,6 +339,7 @@ public class GuildRaidPhotonErrorManager : MonoBehaviour
 						POP.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate ()
 						{
 							Singleton<BackButtonManager>.Instance.SetEneble(true);
+							Singleton<GuildRaidButtonManager>.Instance.isDown = false;
 							Object.Destroy(pop);
 						});
 					}
@@ -404,6 +405,7 @@ public class GuildRaidPhotonErrorManager : MonoBehaviour
 		{
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
 			Singleton<GuildRaidButtonManager>.Instance.isDown = true;
+			RoomSetingStatus.IsFailedConnect = false;
 			POP.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate ()
 			{
 				Singleton<BackButtonManager>.Instance.SetEneble(true);

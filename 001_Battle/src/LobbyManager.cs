@@ -903,6 +903,7 @@ public class LobbyManager : Singleton<LobbyManager>
 			{
 				Singleton<BackButtonManager>.Instance.SetEneble(false);
 				Singleton<LobbyButtonManager>.Instance.isDown = true;
+				IsFailedConnect = false;
 				popup_script.closeAnim.
 					WaitBooleanEndEvent("PopupFlag", false, () =>
 						{

@@ -352,6 +352,7 @@ public class MypagePhotonErrorManager : MonoBehaviourCustom
 #region BackButton
                     Singleton<BackButtonManager>.Instance.SetEneble(true);
 #endregion
+                    Singleton<MypageMultiButtonManager>.Instance.isDown = false;
                     Destroy(pop);
 
                 });
@@ -432,6 +433,7 @@ public class MypagePhotonErrorManager : MonoBehaviourCustom
         {
             Singleton<BackButtonManager>.Instance.SetEneble(false);
             Singleton<MypageMultiButtonManager>.Instance.isDown = true;
+            RoomSetingStatus.IsFailedConnect = false;
             popup.closeAnim.WaitBooleanEndEvent("PopupFlag", false, () =>
             {
 #region BackButton
