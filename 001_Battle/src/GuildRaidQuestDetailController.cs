@@ -441,60 +441,60 @@ public class GuildRaidQuestDetailController : MonoBehaviour
 				boss01TargetObj.SetActive (false);
 				boss02TargetObj.SetActive (true);
 				
-				boss02TargetText[1].gameObject.SetActive (true);
-				boss02BossIcon[1].gameObject.SetActive (true);
+				boss02TargetText[0].gameObject.SetActive (true);
+				boss02BossIcon[0].gameObject.SetActive (true);
 				
-				boss02TargetText[1].text += CacheManager.MonsterBaseMasterData [CacheManager.MonsterMasterData [data.boss02_id.ToString ()].base_id.ToString ()].name;
+				boss02TargetText[0].text += CacheManager.MonsterBaseMasterData [CacheManager.MonsterMasterData [data.boss01_id.ToString ()].base_id.ToString ()].name;
 				
-				StartCoroutine(Singleton<LobbyAssetBundleController>.Instance.GetSpriteAssetBundle("/Image/icon/Monster/mm" + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData [CacheManager.MonsterMasterData [data.boss02_id.ToString ()].base_id.ToString ()].id) + "_tex"
+				StartCoroutine(Singleton<LobbyAssetBundleController>.Instance.GetSpriteAssetBundle("/Image/icon/Monster/mm" + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData [CacheManager.MonsterMasterData [data.boss01_id.ToString ()].base_id.ToString ()].id) + "_tex"
 				                                                                                   , boss02BossIcon[0]));
 				
-				GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon (boss02EnemyTypeInfoElementIconTarget1 [0], CacheManager.MonsterMasterData [data.boss02_id.ToString ()].use_element1);
+				GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon (boss02EnemyTypeInfoElementIconTarget1 [0], CacheManager.MonsterMasterData [data.boss01_id.ToString ()].use_element1);
 				
-				if(CacheManager.MonsterMasterData [data.boss02_id.ToString ()].use_element1 > 0 && CacheManager.MonsterMasterData [data.boss02_id.ToString ()].use_element2 > 0 )
+				if(CacheManager.MonsterMasterData [data.boss01_id.ToString ()].use_element1 > 0 && CacheManager.MonsterMasterData [data.boss01_id.ToString ()].use_element2 > 0 )
 				{
 					boss02EnemyTypeInfoElementIconTarget1 [1].gameObject.SetActive (true);
-					GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon (boss02EnemyTypeInfoElementIconTarget1 [1], CacheManager.MonsterMasterData [data.boss02_id.ToString ()].use_element2);
+					GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon (boss02EnemyTypeInfoElementIconTarget1 [1], CacheManager.MonsterMasterData [data.boss01_id.ToString ()].use_element2);
 				}
 				
-				if(CacheManager.MonsterMasterData [data.boss02_id.ToString ()].use_debuff1 > 0 )
+				if(CacheManager.MonsterMasterData [data.boss01_id.ToString ()].use_debuff1 > 0 )
 				{
 					boss02EnemyTypeInfoDebuffIconTarget1 [0].gameObject.SetActive (true);
 					
-					GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon (boss02EnemyTypeInfoDebuffIconTarget1 [0], CacheManager.MonsterMasterData [data.boss02_id.ToString ()].use_debuff1);
+					GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon (boss02EnemyTypeInfoDebuffIconTarget1 [0], CacheManager.MonsterMasterData [data.boss01_id.ToString ()].use_debuff1);
 				}
 				
-				if(CacheManager.MonsterMasterData [data.boss02_id.ToString ()].use_debuff2 > 0 )
+				if(CacheManager.MonsterMasterData [data.boss01_id.ToString ()].use_debuff2 > 0 )
 				{
 					boss02EnemyTypeInfoDebuffIconTarget1 [1].gameObject.SetActive (true);
 					
-					GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon (boss02EnemyTypeInfoDebuffIconTarget1 [1], CacheManager.MonsterMasterData [data.boss02_id.ToString ()].use_debuff2);
+					GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon (boss02EnemyTypeInfoDebuffIconTarget1 [1], CacheManager.MonsterMasterData [data.boss01_id.ToString ()].use_debuff2);
 				}
 				
-				if(CacheManager.MonsterMasterData [data.boss02_id.ToString ()].weak_element1 > 0 )
+				if(CacheManager.MonsterMasterData [data.boss01_id.ToString ()].weak_element1 > 0 )
 				{
 					boss02EnemyWeekTypeElementInfoIconTarget1 [0].gameObject.SetActive (true);
-					GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon (boss02EnemyWeekTypeElementInfoIconTarget1 [0], CacheManager.MonsterMasterData [data.boss02_id.ToString ()].weak_element1);
+					GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon (boss02EnemyWeekTypeElementInfoIconTarget1 [0], CacheManager.MonsterMasterData [data.boss01_id.ToString ()].weak_element1);
 				}
 				
-				if(CacheManager.MonsterMasterData [data.boss02_id.ToString ()].weak_element2 > 0 )
+				if(CacheManager.MonsterMasterData [data.boss01_id.ToString ()].weak_element2 > 0 )
 				{
 					boss02EnemyWeekTypeElementInfoIconTarget1 [1].gameObject.SetActive (true);
-					GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon (boss02EnemyWeekTypeElementInfoIconTarget1 [1], CacheManager.MonsterMasterData [data.boss02_id.ToString ()].weak_element2);
+					GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon (boss02EnemyWeekTypeElementInfoIconTarget1 [1], CacheManager.MonsterMasterData [data.boss01_id.ToString ()].weak_element2);
 				}
 				
-				if(CacheManager.MonsterMasterData [data.boss02_id.ToString ()].weak_debuff1 > 0 )
+				if(CacheManager.MonsterMasterData [data.boss01_id.ToString ()].weak_debuff1 > 0 )
 				{
 					boss02EnemyWeekTypeDebuffInfoIconTarget1 [0].gameObject.SetActive (true);
 					
-					GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon (boss02EnemyWeekTypeDebuffInfoIconTarget1[0], CacheManager.MonsterMasterData [data.boss02_id.ToString ()].weak_debuff1);
+					GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon (boss02EnemyWeekTypeDebuffInfoIconTarget1[0], CacheManager.MonsterMasterData [data.boss01_id.ToString ()].weak_debuff1);
 				}
 				
-				if(CacheManager.MonsterMasterData [data.boss02_id.ToString ()].weak_debuff2 > 0 )
+				if(CacheManager.MonsterMasterData [data.boss01_id.ToString ()].weak_debuff2 > 0 )
 				{
 					boss02EnemyWeekTypeDebuffInfoIconTarget1 [1].gameObject.SetActive (true);
 					
-					GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon (boss02EnemyWeekTypeDebuffInfoIconTarget1[1], CacheManager.MonsterMasterData [data.boss02_id.ToString ()].weak_debuff2);
+					GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon (boss02EnemyWeekTypeDebuffInfoIconTarget1[1], CacheManager.MonsterMasterData [data.boss01_id.ToString ()].weak_debuff2);
 				}
 				
 				boss02TargetText[1].gameObject.SetActive (true);

@@ -339,8 +339,8 @@ public class MypageMultiQuestDetailController : MonoBehaviour
             //ボスがいるかいないかのチェック
             if (CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id != 0)
             {
-                // When boss02_id is set, the two-target layout is used, and both of its slots are
-                // filled from boss02's monster data.
+                // When boss02_id is set, the two-target layout is used: its first slot shows boss01
+                // and its second slot boss02.
                 if (CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id == 0)
                 {
                     boss01TargetObj.SetActive(true);
@@ -410,63 +410,63 @@ public class MypageMultiQuestDetailController : MonoBehaviour
                     boss02TargetText[0].gameObject.SetActive(true);
                     boss02BossIcon[0].gameObject.SetActive(true);
                     // ターゲットのNPC名表示
-                    boss02TargetText[0].text = CacheManager.MonsterBaseMasterData[CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].base_id.ToString()].name;
+                    boss02TargetText[0].text = CacheManager.MonsterBaseMasterData[CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].base_id.ToString()].name;
 
                     //ボスの顔アイコン
-                    StartCoroutine(Singleton<LobbyAssetBundleController>.Instance.GetSpriteAssetBundle("/Image/icon/Monster/mm" + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].base_id.ToString()].id) + "_tex", boss02BossIcon[0]));
+                    StartCoroutine(Singleton<LobbyAssetBundleController>.Instance.GetSpriteAssetBundle("/Image/icon/Monster/mm" + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].base_id.ToString()].id) + "_tex", boss02BossIcon[0]));
 
-                    GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyTypeInfoElementIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].use_element1);
+                    GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyTypeInfoElementIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].use_element1);
 
-                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].use_element1 > 0 && CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].use_element2 > 0)
+                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].use_element1 > 0 && CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].use_element2 > 0)
                     {
                         boss02EnemyTypeInfoElementIconTarget1[1].gameObject.SetActive(true);
 
-                        GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyTypeInfoElementIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].use_element2);
+                        GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyTypeInfoElementIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].use_element2);
                     }
 
                     // デバフ
-                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].use_debuff1 > 0)
+                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].use_debuff1 > 0)
                     {
                         boss02EnemyTypeInfoDebuffIconTarget1[0].gameObject.SetActive(true);
 
-                        GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyTypeInfoDebuffIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].use_debuff1);
+                        GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyTypeInfoDebuffIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].use_debuff1);
                     }
 
-                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].use_debuff2 > 0)
+                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].use_debuff2 > 0)
                     {
                         boss02EnemyTypeInfoDebuffIconTarget1[1].gameObject.SetActive(true);
 
-                        GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyTypeInfoDebuffIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].use_debuff2);
+                        GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyTypeInfoDebuffIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].use_debuff2);
                     }
                     // デバフここまで
 
-                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].weak_element1 > 0)
+                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].weak_element1 > 0)
                     {
                         boss02EnemyWeekTypeElementInfoIconTarget1[0].gameObject.SetActive(true);
 
-                        GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyWeekTypeElementInfoIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].weak_element1);
+                        GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyWeekTypeElementInfoIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].weak_element1);
                     }
 
-                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].weak_element2 > 0)
+                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].weak_element2 > 0)
                     {
                         boss02EnemyWeekTypeElementInfoIconTarget1[1].gameObject.SetActive(true);
 
-                        GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyWeekTypeElementInfoIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].weak_element2);
+                        GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyWeekTypeElementInfoIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].weak_element2);
                     }
 
                     // デバフ
-                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].weak_debuff1 > 0)
+                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].weak_debuff1 > 0)
                     {
                         boss02EnemyWeekTypeDebuffInfoIconTarget1[0].gameObject.SetActive(true);
 
-                        GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyWeekTypeDebuffInfoIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].weak_debuff1);
+                        GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyWeekTypeDebuffInfoIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].weak_debuff1);
                     }
 
-                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].weak_debuff2 > 0)
+                    if (CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].weak_debuff2 > 0)
                     {
                         boss02EnemyWeekTypeDebuffInfoIconTarget1[1].gameObject.SetActive(true);
 
-                        GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyWeekTypeDebuffInfoIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss02_id.ToString()].weak_debuff2);
+                        GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyWeekTypeDebuffInfoIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.MultiQuestMasterData[difficultyID.ToString()][questID.ToString()].boss01_id.ToString()].weak_debuff2);
                     }
 
                     boss02TargetText[1].gameObject.SetActive(true);
@@ -1456,63 +1456,63 @@ public class MypageMultiQuestDetailController : MonoBehaviour
                 boss02TargetText[0].gameObject.SetActive(true);
                 boss02BossIcon[0].gameObject.SetActive(true);
                 // ターゲットのNPC名表示
-                boss02TargetText[0].text += CacheManager.MonsterBaseMasterData[CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].base_id.ToString()].name;
+                boss02TargetText[0].text += CacheManager.MonsterBaseMasterData[CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].base_id.ToString()].name;
 
                 //ボスの顔アイコン
-                StartCoroutine(Singleton<LobbyAssetBundleController>.Instance.GetSpriteAssetBundle("/Image/icon/Monster/mm" + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].base_id.ToString()].id) + "_tex", boss02BossIcon[0]));
+                StartCoroutine(Singleton<LobbyAssetBundleController>.Instance.GetSpriteAssetBundle("/Image/icon/Monster/mm" + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].base_id.ToString()].id) + "_tex", boss02BossIcon[0]));
 
-                GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyTypeInfoElementIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].use_element1);
+                GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyTypeInfoElementIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].use_element1);
 
-                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].use_element1 > 0 && CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].use_element2 > 0)
+                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].use_element1 > 0 && CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].use_element2 > 0)
                 {
                     boss02EnemyTypeInfoElementIconTarget1[1].gameObject.SetActive(true);
 
-                    GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyTypeInfoElementIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].use_element2);
+                    GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyTypeInfoElementIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].use_element2);
                 }
 
                 // デバフ
-                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].use_debuff1 > 0)
+                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].use_debuff1 > 0)
                 {
                     boss02EnemyTypeInfoDebuffIconTarget1[0].gameObject.SetActive(true);
 
-                    GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyTypeInfoDebuffIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].use_debuff1);
+                    GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyTypeInfoDebuffIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].use_debuff1);
                 }
 
-                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].use_debuff2 > 0)
+                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].use_debuff2 > 0)
                 {
                     boss02EnemyTypeInfoDebuffIconTarget1[1].gameObject.SetActive(true);
 
-                    GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyTypeInfoDebuffIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].use_debuff2);
+                    GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyTypeInfoDebuffIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].use_debuff2);
                 }
                 // デバフここまで
 
-                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].weak_element1 > 0)
+                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].weak_element1 > 0)
                 {
                     boss02EnemyWeekTypeElementInfoIconTarget1[0].gameObject.SetActive(true);
 
-                    GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyWeekTypeElementInfoIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].weak_element1);
+                    GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyWeekTypeElementInfoIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].weak_element1);
                 }
 
-                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].weak_element2 > 0)
+                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].weak_element2 > 0)
                 {
                     boss02EnemyWeekTypeElementInfoIconTarget1[1].gameObject.SetActive(true);
 
-                    GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyWeekTypeElementInfoIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].weak_element2);
+                    GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(boss02EnemyWeekTypeElementInfoIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].weak_element2);
                 }
 
                 // デバフ
-                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].weak_debuff1 > 0)
+                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].weak_debuff1 > 0)
                 {
                     boss02EnemyWeekTypeDebuffInfoIconTarget1[0].gameObject.SetActive(true);
 
-                    GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyWeekTypeDebuffInfoIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].weak_debuff1);
+                    GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyWeekTypeDebuffInfoIconTarget1[0], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].weak_debuff1);
                 }
 
-                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].weak_debuff2 > 0)
+                if (CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].weak_debuff2 > 0)
                 {
                     boss02EnemyWeekTypeDebuffInfoIconTarget1[1].gameObject.SetActive(true);
 
-                    GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyWeekTypeDebuffInfoIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss02_id.ToString()].weak_debuff2);
+                    GMSingleton<GameManager>.Instance.IconLoader.LoadDebuffIcon(boss02EnemyWeekTypeDebuffInfoIconTarget1[1], CacheManager.MonsterMasterData[CacheManager.EventMultiQuestMasterData[questID.ToString()][difficultyID.ToString()].boss01_id.ToString()].weak_debuff2);
                 }
 
                 boss02TargetText[1].gameObject.SetActive(true);
