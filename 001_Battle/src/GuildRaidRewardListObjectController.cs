@@ -25,12 +25,15 @@ public class GuildRaidRewardListObjectController : MonoBehaviour
     public Button ReceiveBtn;
 	//闇
 	public GameObject BlackImage;
+	//イベントID
+	private int currentEventID;
 
     /// <summary>
     /// 初期化
     /// </summary>
     public void Init(int eventID, GuildRaidData.GuildRaidRewardData data, GuildRaidRewardController controller)
     {
+        currentEventID = eventID;
         ItemNameText.text = !data.isFloor ? GMSingleton<GameManager>.Instance.IconLoader.GetItemName(data.item_type, data.item_id) : data.quest_name;
 		// The #,# format groups thousands, e.g. 12000 shows as "12,000". A point value of 0 shows
 		// as an empty string.
@@ -89,6 +92,7 @@ public class GuildRaidRewardListObjectController : MonoBehaviour
 
 			if (nr.Error != null) {
 				Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+				Singleton<GameDataManager>.Instance.isConnect = false;
 				// On a network error the whole reward screen is closed and no popup is shown.
 				Destroy(controller.gameObject);
 				yield break;
@@ -98,10 +102,10 @@ public class GuildRaidRewardListObjectController : MonoBehaviour
 			MakeReceivePopup(nr.JsonData["data"].KeyExists("receive_title") ? nr.JsonData["data"]["receive_title"].ToString() : "確認", nr.JsonData["data"].KeyExists("receive_message") ? nr.JsonData["data"]["receive_message"].ToString() : "報酬を受け取りました。");
             // The scroll position is saved before the rebuild so WaitInstance can restore it.
             controller.now_scroll_value = controller.scroll_bar.value;
-			controller.SetUI(data.id);
-			// The rebuild passes data.id in place of the event id and replaces every row,
+			controller.SetUI(currentEventID);
+			// The rebuild passes the event id and replaces every row,
 			// including this one.
-			controller.MakeList(data.id, true);
+			controller.MakeList(currentEventID, true);
             controller.UpdateScrollIcon();
 			Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
 		}
