@@ -271,7 +271,7 @@ public class GuildRaidRoomSearchController : MonoBehaviourCustom
 				switch ((GameDataManager.EventType)hash[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)])
 				{
 					case GameDataManager.EventType.Raid:
-						if ((CacheManager.RaidQuestMasterData[filterQuestId.ToString()][questId.ToString()].required_minrank == 0) && (CacheManager.RaidQuestMasterData[questId.ToString()][filterQuestId].required_maxrank == 0))
+						if ((CacheManager.RaidQuestMasterData[filterQuestId.ToString()][questId.ToString()].required_minrank == 0) && (CacheManager.RaidQuestMasterData[filterQuestId.ToString()][questId.ToString()].required_maxrank == 0))
 						{
 						}
 						else
@@ -286,7 +286,7 @@ public class GuildRaidRoomSearchController : MonoBehaviourCustom
 							}
 							else
 							{
-								if (CacheManager.RaidQuestMasterData[filterQuestId][questId.ToString()].required_minrank > Singleton<UserDataController>.Instance.MultiRankId || CacheManager.RaidQuestMasterData[questId.ToString()][filterQuestId].required_maxrank < Singleton<UserDataController>.Instance.MultiRankId) continue;
+								if (CacheManager.RaidQuestMasterData[filterQuestId][questId.ToString()].required_minrank > Singleton<UserDataController>.Instance.MultiRankId || CacheManager.RaidQuestMasterData[filterQuestId][questId.ToString()].required_maxrank < Singleton<UserDataController>.Instance.MultiRankId) continue;
 							}
 						}
 						break;
