@@ -217,9 +217,8 @@ public class InfoController : MonoBehaviourCustom
 			Singleton<BackButtonManager>.Instance.PushBackButton();
 			if (x.args.ContainsKey("id"))
 			{
-				// The id argument is cast directly, so it must already be boxed as an int; a
-				// string value throws.
-				Singleton<GameDataManager>.Instance.prefsData.GachaPrefs.seletedGachaId = (int)x.args["id"];
+				// The id argument arrives as a string and is parsed to an int.
+				Singleton<GameDataManager>.Instance.prefsData.GachaPrefs.seletedGachaId = int.Parse(x.args["id"] as string);
 			}
 			Singleton<GameSceneManager>.Instance.ChangeScene(SCENE_NAME.Gacha);
 		}
@@ -230,7 +229,7 @@ public class InfoController : MonoBehaviourCustom
 		}
 		if (x.path == "/user" && x.args.ContainsKey("id"))
 		{
-			long userId = (long)x.args["id"];
+			long userId = long.Parse(x.args["id"] as string);
 			Singleton<BackButtonManager>.Instance.PushBackButton();
 			Singleton<GameChatManager>.Instance.ctrlUserDetail.GetUserDetail(userId, PROFIEL_TYPE.NORMAL, string.Empty);
 		}

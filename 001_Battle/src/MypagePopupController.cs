@@ -379,9 +379,8 @@ public class MypagePopupController : MonoBehaviourCustom {
 				return;
 			else if (x.path == "/gacha") {
 				if(x.args.ContainsKey("id")) {
-					// A direct cast, so it throws if the id argument is not a boxed int; /user
-					// expects a boxed long instead.
-					var id = (int)x.args["id"];
+					// The id argument arrives as a string and is parsed.
+					var id = int.Parse(x.args["id"] as string);
 					Singleton<GameDataManager>.Instance.prefsData.GachaPrefs.seletedGachaId = id;
 
 				}
@@ -396,7 +395,7 @@ public class MypagePopupController : MonoBehaviourCustom {
 					Application.OpenURL(url2);
 				}
 			} else if(x.path == "/user" && x.args.ContainsKey("id")) {
-				var id = (long)x.args["id"];
+				var id = long.Parse(x.args["id"] as string);
 				Singleton<BackButtonManager>.Instance.PushBackButton();
 				Singleton<GameChatManager>.Instance.ctrlUserDetail.GetUserDetail(id, PROFIEL_TYPE.NORMAL, string.Empty);
 			} else if(x.path == "/bbs"){

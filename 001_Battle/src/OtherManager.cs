@@ -298,9 +298,8 @@ public class OtherManager : MonoBehaviourCustom
 					
 					if (x.args.ContainsKey("id"))
 					{
-						// This is an unboxing cast, so the boxed value must already be an int. Any
-						// other boxed type throws.
-						GameDataManager.Instance.prefsData.GachaPrefs.seletedGachaId = (int)x.args["id"];
+						// The id argument arrives as a string and is parsed to an int.
+						GameDataManager.Instance.prefsData.GachaPrefs.seletedGachaId = int.Parse(x.args["id"] as string);
 					}
 					
 					GameSceneManager.Instance.ChangeScene(SCENE_NAME.Gacha);
@@ -316,8 +315,7 @@ public class OtherManager : MonoBehaviourCustom
 				{
 					if (x.args.ContainsKey("id"))
 					{
-						// Same rule as above: the value must be boxed as a long.
-						long user_id = (long)x.args["id"];
+						long user_id = long.Parse(x.args["id"] as string);
 						Singleton<BackButtonManager>.Instance.PushBackButton();
 						GameChatManager.Instance.ctrlUserDetail.GetUserDetail(user_id, PROFIEL_TYPE.NORMAL, string.Empty);
 					}
@@ -456,7 +454,7 @@ public class OtherManager : MonoBehaviourCustom
 				
 				if (x.args.ContainsKey("id"))
 				{
-					GameDataManager.Instance.prefsData.GachaPrefs.seletedGachaId = (int)x.args["id"];
+					GameDataManager.Instance.prefsData.GachaPrefs.seletedGachaId = int.Parse(x.args["id"] as string);
 				}
 				
 				Singleton<BackButtonManager>.Instance.PushBackButton();
@@ -473,7 +471,7 @@ public class OtherManager : MonoBehaviourCustom
 			{
 				if (x.args.ContainsKey("id"))
 				{
-					long user_id = (long)x.args["id"];
+					long user_id = long.Parse(x.args["id"] as string);
 					Singleton<BackButtonManager>.Instance.PushBackButton();
 					GameChatManager.Instance.ctrlUserDetail.GetUserDetail(user_id, PROFIEL_TYPE.NORMAL, string.Empty);
 				}
@@ -701,7 +699,7 @@ public class OtherManager : MonoBehaviourCustom
 			{
 				if (x.args.ContainsKey("id"))
 				{
-					GameDataManager.Instance.prefsData.GachaPrefs.seletedGachaId = (int)x.args["id"];
+					GameDataManager.Instance.prefsData.GachaPrefs.seletedGachaId = int.Parse(x.args["id"] as string);
 				}
 				
 				Singleton<BackButtonManager>.Instance.PushBackButton();
@@ -718,7 +716,7 @@ public class OtherManager : MonoBehaviourCustom
 			{
 				if (x.args.ContainsKey("id"))
 				{
-					long user_id = (long)x.args["id"];
+					long user_id = long.Parse(x.args["id"] as string);
 					Singleton<BackButtonManager>.Instance.PushBackButton();
 					GameChatManager.Instance.ctrlUserDetail.GetUserDetail(user_id, PROFIEL_TYPE.NORMAL, string.Empty);
 				}
