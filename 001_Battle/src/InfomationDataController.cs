@@ -33,9 +33,8 @@ public class InfomationDataController : SuperDataController
     /// <param name="json">Json.</param>
     public override void SetData(JsonData json)
     {
-        // Rejecting anything that is not an object here means the array check below can never
-        // pass, so the list is not reloaded through this path.
-        if (json == null || !json.IsObject)
+        // Anything that is not an array is rejected here, since the list is loaded from an array.
+        if (json == null || !json.IsArray)
         {
             return;
         }
