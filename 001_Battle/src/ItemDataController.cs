@@ -36,7 +36,7 @@ public class ItemDataController : MonoBehaviourCustom
 #region INIT
             // An object is indexed by position, so its member names are ignored and each value's
             // own id becomes the key; a duplicate id throws.
-            if (!json.IsObject)
+            if (!json.IsObject && !json.IsArray)
             {
                 return;
             }
