@@ -105,6 +105,7 @@ public class JCPopupController : MonoBehaviourCustom
 		}
 		else
 		{
+			SingletonMonoBehaviour<JobcraftDataManager>.Instance.isCanSwipe = true;
 			MakeDontHaveMoney();
 		}
 	}
