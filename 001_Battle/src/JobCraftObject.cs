@@ -199,7 +199,7 @@ public class JobcraftObject : SingletonMonoBehaviour<JobcraftObject>{
 			break;
 
 		case CraftJobData.ICON_STATUS.UNDER_BLANK://解放済み空白アイコン
-			prefab = SingletonMonoBehaviour<JobcraftObject>.Instance.ClosePre;
+			prefab = SingletonMonoBehaviour<JobcraftObject>.Instance.BrankPre;
 			prefab = Instantiate(prefab);
 			prefab.transform.SetParent(parent.transform);
 			prefab.transform.localPosition = Vector3.zero;
