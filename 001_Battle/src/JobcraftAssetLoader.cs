@@ -482,6 +482,7 @@ public class JobcraftAssetLoader : SingletonMonoBehaviour<JobcraftAssetLoader>
     public IEnumerator LoadBGCoroutine()
     {
         string fullPath = "/Image/Ui_bg/bu0010_tex";
+        bool isFailed = false;
 
         using (NetworkManager.NetworkResponse nr = Singleton<NetworkManager>.Instance.LoadAssetBundle(fullPath, true, false, 0, string.Empty))
         {
@@ -499,8 +500,35 @@ public class JobcraftAssetLoader : SingletonMonoBehaviour<JobcraftAssetLoader>
             }
             else
             {
-                // On failure this starts itself again and waits on that nested run, so the caller
-                // resumes only after a run has set BackgroundTex.
+                // On failure the response is released first, and the load runs again only when
+                // the retry popup is accepted.
+                isFailed = true;
+            }
+        }
+
+        if (isFailed)
+        {
+            var isEnd = false;
+            var isRetry = false;
+
+            //リトライ
+            GameUIManager.Instance.ctrlPopup.MakeTimeoutPopup("いいえ", () =>
+            {
+                isRetry = true;
+                isEnd = true;
+            }, () =>
+            {
+                Singleton<GameSceneManager>.Instance.ChangeScene(SCENE_NAME.Mypage);
+                isEnd = true;
+            });
+
+            while (!isEnd)
+            {
+                yield return 0;
+            }
+
+            if (isRetry)
+            {
                 yield return StartCoroutine(LoadBGCoroutine());
             }
         }

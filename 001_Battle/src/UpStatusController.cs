@@ -82,6 +82,7 @@ public class UpStatusController : MonoBehaviourCustom
     /// <returns>IEnumerator</returns>
     public IEnumerator LoadBGCoroutine()
     {
+        bool isFailed = false;
         using (NetworkManager.NetworkResponse nr = Singleton<NetworkManager>.Instance.LoadAssetBundle(
         "/Image/Ui_bg/bu0010_tex",
         cache: true,
@@ -102,8 +103,32 @@ public class UpStatusController : MonoBehaviourCustom
             }
             else
             {
-                // A failed load retries at once through a nested coroutine with no limit, so it
-                // keeps retrying as long as the bundle fails.
+                // On failure the response is released first, and the load runs again only when
+                // the retry popup is accepted.
+                isFailed = true;
+            }
+        }
+
+        if (isFailed)
+        {
+            var isRetry = false;
+            var isEnd = false;
+            Singleton<GameUIManager>.Instance.ctrlPopup.MakeTimeoutPopup("いいえ", () =>
+            {
+                isRetry = true;
+                isEnd = true;
+            }, () =>
+            {
+                isEnd = true;
+            });
+
+            while (!isEnd)
+            {
+                yield return 0;
+            }
+
+            if (isRetry)
+            {
                 yield return StartCoroutine(LoadBGCoroutine());
             }
         }
