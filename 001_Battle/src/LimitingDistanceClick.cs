@@ -246,6 +246,8 @@ public class LimitingDistanceClick : MonoBehaviour ,
         if(TintColorImage != null)
         {
             TintColorImage.enabled = false;
+            if(image != null)
+                image.color = NormalColor;
             return;
         }
         if(image == null)
@@ -267,6 +269,10 @@ public class LimitingDistanceClick : MonoBehaviour ,
             return;
         }
         if(image == null)
+        {
+            return;
+        }
+        if(image.sprite == null)
         {
             return;
         }
