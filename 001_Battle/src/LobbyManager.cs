@@ -495,7 +495,8 @@ public class LobbyManager : Singleton<LobbyManager>
 				yield return 0;
 			}
 
-			// Unlike the other loaders, this one does not check for a null bundle.
+			// If the bundle is null, no background object is created.
+			if (nr.AssetBundle == null) { yield break; }
 			LobbyObject.Instance.BattleTowerBackGround = Instantiate(nr.AssetBundle) as GameObject;
 			LobbyObject.Instance.BattleTowerBackGround.transform.SetParent(pre.GetComponent<BattleTower.BattleTowerManager>().BGPreParent.transform);
 
