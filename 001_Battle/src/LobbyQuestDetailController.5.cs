@@ -214,10 +214,10 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
         }
 
         // Remaining HP is the maximum HP minus the damage dealt, both read from part "1" of the
-        // raid instance. This lookup is keyed by questID, while the time limit uses the event_id
-        // of the quest row.
-        long HpValueLong = Singleton<GameDataManager>.Instance.eventData.raidEventData[questID].raid_instance["parts"]["1"]["hp"].ToInt64() -
-                                                Singleton<GameDataManager>.Instance.eventData.raidEventData[questID].raid_instance["parts"]["1"]["damage"].ToInt64();
+        // raid instance. This lookup is keyed by the event_id of the quest row, like the time
+        // limit.
+        long HpValueLong = Singleton<GameDataManager>.Instance.eventData.raidEventData[CacheManager.RaidQuestMasterData[questID.ToString()][difficultyID.ToString()].event_id].raid_instance["parts"]["1"]["hp"].ToInt64() -
+                                                Singleton<GameDataManager>.Instance.eventData.raidEventData[CacheManager.RaidQuestMasterData[questID.ToString()][difficultyID.ToString()].event_id].raid_instance["parts"]["1"]["damage"].ToInt64();
 
         // Whole gauges left: remaining HP divided by the HP one gauge holds. Example: with 1000
         // per gauge and 2500 left, this gives 2 full gauges.
