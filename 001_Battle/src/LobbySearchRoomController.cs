@@ -471,12 +471,16 @@ public class LobbySearchRoomController : MonoBehaviourCustom
                     {
                         code = new object[2] { 99994, "Guild Raid Season END" };
                         OnPhotonJoinRoomFailed(code);
+                        Singleton<LobbyButtonManager>.Instance.isDown = false;
+                        yield break;
                     }
 
                     else if (!EventTimeManager.CheckEventTime(lobbyStr.GetRoomDifficultID(roominfo.customProperties), lobbyStr.GetRoomEventType(roominfo.customProperties)))
                     {
                         code = new object[2] { 99993, "Guild Raid Quarter END" };
                         OnPhotonJoinRoomFailed(code);
+                        Singleton<LobbyButtonManager>.Instance.isDown = false;
+                        yield break;
                     }
                     break;
                 case GameDataManager.EventType.Normal:
@@ -1953,7 +1957,7 @@ public class LobbySearchRoomController : MonoBehaviourCustom
                 switch ((GameDataManager.EventType)(int)hash[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)])
                 {
                     case GameDataManager.EventType.Raid:
-                        if (CacheManager.RaidQuestMasterData[questDifficultyID.ToString()][questId.ToString()].required_minrank == 0 && CacheManager.RaidQuestMasterData[questId.ToString()][questDifficultyID].required_maxrank == 0)
+                        if (CacheManager.RaidQuestMasterData[questDifficultyID.ToString()][questId.ToString()].required_minrank == 0 && CacheManager.RaidQuestMasterData[questDifficultyID.ToString()][questId.ToString()].required_maxrank == 0)
                         {
                         }
                         else if (CacheManager.RaidQuestMasterData[questDifficultyID.ToString()][questId.ToString()].required_minrank == 0)
@@ -1970,7 +1974,7 @@ public class LobbySearchRoomController : MonoBehaviourCustom
                                 continue;
                             }
                         }
-                        else if (CacheManager.RaidQuestMasterData[questDifficultyID][questId.ToString()].required_minrank > Singleton<UserDataController>.Instance.MultiRankId || CacheManager.RaidQuestMasterData[questId.ToString()][questDifficultyID].required_maxrank < Singleton<UserDataController>.Instance.MultiRankId)
+                        else if (CacheManager.RaidQuestMasterData[questDifficultyID][questId.ToString()].required_minrank > Singleton<UserDataController>.Instance.MultiRankId || CacheManager.RaidQuestMasterData[questDifficultyID][questId.ToString()].required_maxrank < Singleton<UserDataController>.Instance.MultiRankId)
                         {
                             continue;
                         }
