@@ -150,7 +150,7 @@ public class LoginBonusDataController : MonoBehaviourCustom {
 		productData.isProducted = false;
 		// Joins the asset fields into comma lists with no trailing comma. For example, two assets
 		// with type ids 3 and 5 give "3,5".
-		for (int i = 0; i < data.bonusAssets.Count; i++) {
+		for (int i = 0; data.bonusAssets != null && i < data.bonusAssets.Count; i++) {
 			var comma = (i == data.bonusAssets.Count -1 ? string.Empty : ",");
 			productData.assetsTypeIds += data.bonusAssets [i].assetsTypeId.ToString() + comma;
 			productData.assetsIds += data.bonusAssets [i].assetsId.ToString () + comma;
