@@ -27,6 +27,7 @@ public class LoginMissionBaseUIController : MonoBehaviourCustom
 
     Action receivedAction;
     IDisposable rewardDis = null;
+    IDisposable urlDis = null;
 
 	public LoginMissionBaseUIController()
 	{
@@ -90,6 +91,11 @@ public class LoginMissionBaseUIController : MonoBehaviourCustom
     private void CheckUrlButton(MissionUIData data)
     {
         urlButton.gameObject.SetActive(false);
+        if (urlDis != null)
+        {
+            urlDis.Dispose();
+        }
+        urlDis = null;
 
         // twitter
         if (data.AchievementType == (int)ACHIEVEMENT_TYPE.TWITTER)
@@ -248,7 +254,7 @@ public class LoginMissionBaseUIController : MonoBehaviourCustom
                     urlButton.OnClick = new LimitingDistanceClick.LimitClick();
                 }
 
-                urlButton.OnClick.AsObservable().Subscribe(_ =>
+                urlDis = urlButton.OnClick.AsObservable().Subscribe(_ =>
                 {
                     // An empty url skips opening, but the claim still runs.
                     if (!string.IsNullOrEmpty(url))
@@ -288,7 +294,7 @@ public class LoginMissionBaseUIController : MonoBehaviourCustom
                     urlButton.OnClick = new LimitingDistanceClick.LimitClick();
                 }
 
-                urlButton.OnClick.AsObservable().Subscribe(_ =>
+                urlDis = urlButton.OnClick.AsObservable().Subscribe(_ =>
                 {
                     if (!string.IsNullOrEmpty(url))
                     {
