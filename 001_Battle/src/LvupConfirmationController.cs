@@ -48,6 +48,7 @@ public class LvupConfirmationController : MonoBehaviour
 				.Repeat()
 				.Subscribe(_ =>
 		{
+			OkButton.interactable = false;
 			GetUnlockData();
 			// Subtracts locally to keep the remaining crystal count in step before LvUpConnection
 			// runs.
@@ -73,6 +74,7 @@ public class LvupConfirmationController : MonoBehaviour
 					.Repeat()
 					.Subscribe(_ =>
 		{
+			CancelButton.interactable = false;
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
 			Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 			CloseAnim.WaitBooleanEndEvent("PopupFlag", false, () =>
