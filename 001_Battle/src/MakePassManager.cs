@@ -74,10 +74,9 @@ public class MakePassManager : MonoBehaviourCustom
                 yield return 0;
             }
 
-            // ToJson writes the JSON form of the value, so a string value is shown with its
-            // quotes.
-            IdText.text = nr.JsonData["data"]["take_over_id"].ToJson();
-            PassText.text = nr.JsonData["data"]["password"].ToJson();
+            // ToString gives the plain value, so a string value is shown without quotes.
+            IdText.text = nr.JsonData["data"]["take_over_id"].ToString();
+            PassText.text = nr.JsonData["data"]["password"].ToString();
         }
     }
 }
