@@ -33,6 +33,7 @@ public class MissionBaseUIController : MonoBehaviourCustom
     [SerializeField] public GameObject Disabled = null;
 
     IDisposable rewardDis = null;
+    IDisposable urlDis = null;
 
 	/// <summary>
 	/// Caps the shown count at five digits. For example, 100000 shows as "99999+" and 42 shows as
@@ -117,6 +118,13 @@ public class MissionBaseUIController : MonoBehaviourCustom
     /// </summary>
     private void CheckUrlButton(MissionUIData data)
     {
+        // Drops the previous link subscription, so a row set up again reacts only once per click.
+        if (urlDis != null)
+        {
+            urlDis.Dispose();
+        }
+        urlDis = null;
+
         urlButton.gameObject.SetActive(false);
 
         // twitter
@@ -267,7 +275,7 @@ public class MissionBaseUIController : MonoBehaviourCustom
                     urlButton.OnClick = new LimitingDistanceClick.LimitClick();
                 }
 
-                urlButton.OnClick.AsObservable().Subscribe(_ =>
+                urlDis = urlButton.OnClick.AsObservable().Subscribe(_ =>
                 {
                     // An empty url skips opening, but the claim still runs.
                     if (!string.IsNullOrEmpty(url))
@@ -307,7 +315,7 @@ public class MissionBaseUIController : MonoBehaviourCustom
                     urlButton.OnClick = new LimitingDistanceClick.LimitClick();
                 }
 
-                urlButton.OnClick.AsObservable().Subscribe(_ =>
+                urlDis = urlButton.OnClick.AsObservable().Subscribe(_ =>
                 {
                     if (!string.IsNullOrEmpty(url))
                     {
