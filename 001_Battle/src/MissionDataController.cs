@@ -465,13 +465,15 @@ public class MissionDataController : SuperDataController
 				if (Data.Value [i].id == mData.id) {
 					Data.Value [i].UpdateData (mData);
 				}
-				// Counts only status 1 in the reward list, so compCount here leaves out daily,
-				// weekly and guild missions.
+				// Counts only status 1 in the reward list; CountCompleate below recomputes the
+				// full count including daily, weekly and guild missions.
 				if (Data.Value [i].status == 1) {
 					compCount++;
 				}
 			}
 		}
+
+		CountCompleate ();
 
 		if (text != null) {
 			// Each call adds another subscription to the same text.
