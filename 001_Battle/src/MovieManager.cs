@@ -57,8 +57,9 @@ public class MovieManager : MonoBehaviour
         // Kept hidden until playback starts so no empty frame shows.
         movieTexture.enabled = false;
 
-        yield return StartCoroutine(ctrlMovie.Load(null));
+        // Set before Load, which closes the player on a prepare error.
         ctrlMovie.EndCallback = EndMovie;
+        yield return StartCoroutine(ctrlMovie.Load(null));
 
         ctrlMovie.SkipTapArea.onClick.AddListener(() =>
         {
@@ -93,7 +94,10 @@ public class MovieManager : MonoBehaviour
 
         //CriFsBinderクラスのインスタンスを作る
         //解放時にCriFsBinderが保持するバインダーID群を破棄する
-        CriBinder = new CriFsBinder();
+        if (CriBinder == null)
+        {
+            CriBinder = new CriFsBinder();
+        }
 
         Singleton<GameUIManager>.Instance.ctrlLoading.MakeMidlleLoadingWindow();
 
@@ -193,6 +197,16 @@ public class MovieManager : MonoBehaviour
             }
         }
         bindId.Clear();
+    }
+
+    void OnDestroy()
+    {
+        UnbindCpk();
+        if (CriBinder != null)
+        {
+            CriBinder.Dispose();
+            CriBinder = null;
+        }
     }
 
     /// <summary>
