@@ -44,8 +44,8 @@ public class MoviePlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Waits for the queued bind, then sets the file and waits until the player is Ready. The
-    /// callback argument is not used.
+    /// Waits for the queued bind, then sets the file and waits until the player is Ready; on an
+    /// error it closes the player instead. The callback argument is not used.
     /// </summary>
     public IEnumerator Load(UnityAction<uint> callback)
     {
@@ -71,6 +71,11 @@ public class MoviePlayerController : MonoBehaviour
 
         while (this.status != CriManaPlayer.Status.Ready)
         {
+            if (this.status == CriManaPlayer.Status.Error)
+            {
+                StartCoroutine(Close());
+                yield break;
+            }
             yield return null;
         }
     }
