@@ -370,6 +370,7 @@ public partial class MultiPropertyManager : Singleton<MultiPropertyManager> {
 			hash.Add(lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.NPC_UNIQUE_ID_A),0);    
 			hash.Add(lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.NPC_ID_A),0);	          
 			hash.Add(lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.NPC_LV_A),0);	          
+			hash.Add(lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.NPC_JOB_ID_A),0);
 			hash.Add(lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.NPC_LIMIT_OVER_NUM_A),0);
 			hash.Add(lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.NPC_EXP_A),0);
 			hash.Add(lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.NPC_COMMAND_A),string.Empty);

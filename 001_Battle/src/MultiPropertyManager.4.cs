@@ -19,7 +19,7 @@ public partial class MultiPropertyManager : Singleton<MultiPropertyManager>
 	{
 		// Every key below is added in both branches, so a reader always finds the same set of
 		// property names whether or not a helper is present. The null branch writes 0 or an empty
-		// string per key. Note that it never writes NPC_JOB_ID_B.
+		// string per key.
 		if( uuData != null )
 		{
 			string strCommand = string.Empty;
@@ -199,6 +199,7 @@ public partial class MultiPropertyManager : Singleton<MultiPropertyManager>
 			// therefore sees an int here but a comma string when a helper is present.
 			hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_ID_B ), 0 );
 			hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_LV_B ), 0 );
+			hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_JOB_ID_B ), 0 );
 			hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_LIMIT_OVER_NUM_B ), 0 );
 			hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_EXP_B ), 0 );
 			hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_COMMAND_B ), string.Empty );
