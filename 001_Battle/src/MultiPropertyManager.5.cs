@@ -167,6 +167,7 @@ public partial class MultiPropertyManager : Singleton<MultiPropertyManager>{
             // empty strings.
             hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_UNIQUE_ID_C ), 0 );
             hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_ID_C ), 0 );
+            hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_JOB_ID_C ), 0 );
             hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_LV_C ), 0 );
             hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_LIMIT_OVER_NUM_C ), 0 );
             hash.Add( lobbyStr.GetPlayerPropaty( LobbyString.PLAYER_PROPATY.NPC_EXP_C ), 0 );
