@@ -57,6 +57,21 @@ public class Battle2Tests : BattleWorld
 		Assert.True(boss.Effects.IsPartsBroken(2));
 	}
 
+	// Two skills of the boss go with its part 2 (a negative change ID): breaking the part takes away both.
+	[Fact]
+	public void BrokenPartTakesAwayEverySkillTiedToIt()
+	{
+		EnemyActor boss = Enemy(typeof(MidBossActorStatus), part2: true);
+		foreach (int id in new[] { 21, 22 })
+			BattleMasterDataManager.Instance.EnemySkillDictionary[id] = new Skill { SkillID = id, Root = new BattleSkillParams { ID = id, BreakParts = 2, ChangeSkillID = -1 } };
+		BattleMasterDataManager.Instance.EnemySkillIDs[Enemy1] = new List<int> { 21, 22 };
+		boss.Skill.SetSkills(Enemy1);
+		Skill skill = Skill();
+		Strike(Ally(skill), boss.ModelTransform.Find("2").GetComponent<PartsColliderObserver>(), skill);
+		Assert.True(boss.Effects.IsPartsBroken(2));
+		Assert.Empty(boss.Skill.GetCanCastSkillIDs());
+	}
+
 	// The drop prefabs (particle emitters) and the HUD counters that drops fly to; the local player's unit.
 	AllyActor DropScene(Skill skill, int crystalModulus)
 	{
@@ -224,5 +239,16 @@ public class Battle2Tests : BattleWorld
 		Assert.True(back.Status.HasStatusAilment(ailment));
 		Assert.InRange(back.Status.GetRemainDebuffTime(ailment), 190, 200);
 		Assert.Equal(2000, (int)back.Status.RemainHP);
+	}
+
+	[Fact]
+	public void EngramPickedUpInASoloQuestReachesTheAlliesAfterALeftOne()
+	{
+		AllyActor left = Ally(Skill()), stays = Ally(Skill(), slot: 2);
+		UnityEngine.Object.DestroyImmediate(left.gameObject);
+
+		stays.GetGreenEngram(2);
+
+		Assert.Equal(2, stays.GreenEngramNum);
 	}
 }

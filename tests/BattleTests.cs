@@ -165,6 +165,22 @@ public class BattleTests : BattleWorld
 		Assert.Equal(hpLeft, (int)enemy.Status.RemainHP);
 	}
 
+	// The second tutorial battle takes its party from the server's start answer; a member's user id is kept whole.
+	[Fact]
+	public void SecondTutorialBattleKeepsThePartyMembersUserIds()
+	{
+		using var server = new TestServer();
+		GameDataManager.Instance.SetServerPath(LitJson.JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "\"}"));
+		server.On("api/quest/story/start", body => "{\"returnCode\":\"0\",\"data\":{\"party_members\":[{\"user_id\":\"3000000001\",\"unit_id\":\"101\"},0,0,0]}}");
+		Singleton<GameDataManager>.Instance.userData.SetTutorial(20);
+		GameDataManager.Instance.SetQuestData(1, 1, 1, 1);  // the quest as the story's sortie set it
+		Singleton<TutorialManager>.Instance.isBattleConnect = true;
+		var tutorial = Singleton<BattleTutorialManager>.Instance;
+		tutorial.StartCoroutine(tutorial.SetTutorialQuestData());
+		Wait(() => !Singleton<TutorialManager>.Instance.isBattleConnect);  // cleared once the data is set
+		Assert.Equal(3000000001L, GameDataManager.Instance.GetQuestData().userId1);
+	}
+
 	[Fact]
 	public void SoloBattleSavesProgressForResumeUntilCleared()
 	{
@@ -182,5 +198,16 @@ public class BattleTests : BattleWorld
 		solo.BattleClear();
 		Assert.False(solo.IsReturnBattle());
 		Assert.False(solo.GetReturnSoloBattleEverySecondData().IsBattleStarted);
+	}
+
+	[Fact]
+	public void MemberMissingAfterLoadingIsNamedAsDisconnected()
+	{
+		bm.PlayerCount = 2;
+		bm.CurrentQuestData = new GameDataManager.QuestData { player2 = 22, userName1 = "Alba", userName2 = "Bard" };
+		var telop = Singleton<BattleUIController>.Instance.TelopInfoObj = new GameObject("Telop").AddComponent<TelopInfoController>();
+		typeof(BattleManager).GetMethod("SearchDisconnectUser", Any).Invoke(bm, null);
+
+		Assert.Equal(new[] { "Bardさんの通信が切断されました" }, ((Queue<string>)Get(telop, "telopInfo")).ToArray());
 	}
 }

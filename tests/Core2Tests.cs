@@ -123,6 +123,20 @@ public class Core2Tests : GameTest
 	}
 
 	[Fact]
+	public void Core2MovieInstallThatFailsStoresNoVersion()
+	{
+		GameManager gm = Build();
+		gm.GameData.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "api/\",\"movie_url\":\"" + server.Url + "movie/\"}"));
+		CacheManager.AssetHashData["op.usm"] = "4";
+		string result = "none";
+		gm.StartCoroutine(Singleton<CriMovieInstaller>.Instance.Install("op.usm", CriMovieInstaller.MovieType.OPENING, e => result = e));
+		Wait(() => result != "none", 600);
+
+		Assert.Contains("404", result);
+		Assert.Equal("", PlayerPrefs.GetString("op.usm"));
+	}
+
+	[Fact]
 	public void Core2InstallQueueRunsItsRowsInTurnAndDropsCancelledRequests()
 	{
 		GameManager gm = Build();
@@ -199,6 +213,31 @@ public class Core2Tests : GameTest
 
 		Assert.Equal(destroyTop ? new[] { "under" } : new[] { "top", "under" }, ran);
 		Assert.Equal(expected, ran[0]);
+	}
+
+	[Fact]
+	public void Core2BackActionThatRemovesItsOwnEntryLeavesTheOneBelow()
+	{
+		Build();
+		BackButtonManager back = Singleton<BackButtonManager>.Instance;
+		var ran = new List<string>();
+		back.SetEvent(new GameObject("under").AddComponent<BackTarget>(), () => ran.Add("under"));
+		back.SetEvent(new GameObject("top").AddComponent<BackTarget>(), () => { ran.Add("top"); back.DeleteLastEvent(); });
+		back.PushBackButton();
+		back.PushBackButton();
+
+		Assert.Equal(new[] { "top", "under" }, ran);
+	}
+
+	[Fact]
+	public void Core2MasterLoadGoesOnPastATableWhoseFileIsMissing()
+	{
+		Build();
+		CacheManager.Initialize();
+		CacheManager.Load();
+
+		Assert.Equal(CacheManager.LoadState.Error, CacheManager.GetLoadState(CacheManager.SkinMasterData));
+		Assert.Equal(CacheManager.LoadState.Loaded, CacheManager.GetLoadState(CacheManager.ComebackBonusMasterData));
 	}
 
 	public class BackTarget : MonoBehaviour { }

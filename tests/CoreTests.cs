@@ -212,6 +212,35 @@ public class CoreTests : GameTest
 		Assert.Equal(update, Singleton<CriInstallManager>.Instance.checkUpdateVersion(file, CriInstallManager.InstallType.Sound));
 	}
 
+	[Fact]
+	public void CoreCountdownAtZeroShowsTheExchangeCoverWhenNoOtherCoverIsSet()
+	{
+		EventTimeController timer = new GameObject("Row", typeof(RectTransform)).AddComponent<EventTimeController>();
+		timer.timeText = new GameObject("Time", typeof(RectTransform)).AddComponent<Text>();
+		timer.ExCangeCover = new GameObject("ExCangeCover", typeof(RectTransform));
+		timer.ExCangeCover.SetActive(false);
+		timer.Init();
+		Host.Step();
+
+		Assert.True(timer.ExCangeCover.activeSelf);
+		Assert.Equal("0秒", timer.timeText.text);
+	}
+
+	[Fact]
+	public void CoreDailyRaidCountdownReadsTheRaidsOwnSchedule()
+	{
+		GameManager gm = Build();
+		var raid = new RaidEventData();
+		raid.Set(JsonMapper.ToObject("{\"id\":5,\"name\":\"R\",\"file\":\"\",\"boss_hp\":1,\"kill_bonus\":0,\"time_limit\":0,\"position\":0,\"schedule_type\":3,"
+			+ "\"schedule_value01\":3600,\"schedule_value02\":90000,\"schedule_value03\":0,\"raid_instance\":{},\"url\":\"\"}"));
+		gm.GameData.eventData.raidEventData[5] = raid;
+		GameObject row = new GameObject("Row", typeof(RectTransform));
+		DateTime now = gm.GameData.GetCurrentDateTime();
+		EventTimeManager.SetRaidEventTime(5, GameDataManager.EventType.Raid, row, new GameObject("Time", typeof(RectTransform)).AddComponent<Text>());
+
+		Assert.Equal(90000 - 3600 - (now.Hour * 3600 + now.Minute * 60 + now.Second), row.GetComponent<EventTimeController>().setTime);
+	}
+
 	[Theory]
 	[InlineData(7, 3, "007")]
 	[InlineData(1234, 2, "1234")]

@@ -169,6 +169,31 @@ public class LobbyTests : GameTest
 		Assert.Equal(RoomStatus.Lobby, Str.GetRoomStatus(PhotonNetwork.room.customProperties));
 	}
 
+	[Fact]
+	public void TheHostsButtonsWorkAgainWhenTheStartStopsForWantOfStamina()
+	{
+		HostWithGuest("1");
+		CacheManager.MultiQuestMasterData["1"]["30"].stamina = 10;  // Aki has none
+		BattleLobbyObject.Instance.StaminaEmptyPop = new GameObject("StaminaEmpty", typeof(RectTransform), typeof(QuestStaminaPopupManager));
+		BattleLobby.LobbyButtonManager.Instance.isDown = true;  // as the start confirmation leaves it
+
+		for (var start = Lobby().BattleStart(); start.MoveNext();) { }
+
+		Assert.False(BattleLobby.LobbyButtonManager.Instance.isDown);
+		Assert.False(manager.notMoveUnit);
+	}
+
+	[Fact]
+	public void AGuildRaidRoomRefusesAnExperienceBoostItem()
+	{
+		EnterRoom();
+		PhotonNetwork.room.customProperties[Str.GetRoomPropaty(LobbyString.ROOM_PROPATY.QUEST_TYPE)] = (int)GameDataManager.QuestType.EVENTMULTIQUEST;
+		PhotonNetwork.room.customProperties[Str.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)] = GameDataManager.EventType.GuildRaid;
+		QuestAssistItemController.Instance.SoulDropItemId = 31;  // only an experience item is picked
+
+		Assert.False(BattleLobbyDataManager.Instance.CheckUseBonusItem());
+	}
+
 	[Theory]
 	[InlineData(1, 4, 0)]  // alone: no heart
 	[InlineData(3, 4, 2)]  // one heart for each other player

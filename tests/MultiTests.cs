@@ -208,6 +208,21 @@ public class MultiTests : GameTest
 		Assert.Equal(found, search.CheckSearchRoomOption2(Listed("R", RoomHash("R", 30, type: type, ev: ev))));
 	}
 
+	[Fact]
+	public void RetryingASearchWithTheSameConditionsFindsARaidRoomWithARankRange()
+	{
+		// Raid 30 (difficulty 1) runs now and asks for multi rank 1 to 10; the player has 5.
+		CacheManager.RaidQuestMasterData["30"] = new Dictionary<string, RaidQuestDataModel> { { "1", new RaidQuestDataModel { id = 30, event_id = 30, required_minrank = 1, required_maxrank = 10 } } };
+		GameDataManager.Instance.eventData.SetRaidEventData(J("[{'id':30,'name':'R','file':'','boss_hp':100,'kill_bonus':0,'time_limit':300,'position':0,'schedule_type':1,'schedule_value01':0,"
+			+ "'schedule_value02':2000000000,'schedule_value03':0,'url':'','raid_instance':{'status':0,'warning':2,'start_ts':0,'end_ts':90000}}]"));
+		Listed("Raid", RoomHash("Raid", 30, type: GameDataManager.QuestType.EVENTMULTIQUEST, ev: GameDataManager.EventType.Raid));
+		var list = new GameObject("RoomList").AddComponent<LobbySearchRoomController>();
+		Set(list, "lobbyStr", Str);
+
+		var rooms = (List<RoomInfo>)typeof(LobbySearchRoomController).GetMethod("GetTermsSameRoomList", Any).Invoke(list, new object[] { 1, GameDataManager.QuestType.EVENTMULTIQUEST, "" });
+		Assert.Equal(new[] { "Raid" }, rooms.Select(r => r.name));
+	}
+
 	[Theory]
 	[InlineData("1,2,3", "1,3", 1, "1,3")]      // a member left: the others keep their order
 	[InlineData("1,2", "1,2,4", 1, "1,2,4")]    // a newcomer goes to the end

@@ -203,6 +203,19 @@ public class Shop2Tests : GameTest
 		Assert.Equal(new[] { "20個", "130" }, new[] { Text(last, "itemNumText"), Text(last, "afterHaveNumText") });
 	}
 
+	[Fact]
+	public void EventExchangeRefusedByTheServerLeavesTheGameFreeToConnect()
+	{
+		server.On("api/event/reward/receive", b => J("{'returnCode':'7'}"));
+		EventQuestExchangeController list = Make<EventQuestExchangeController>();
+		EventQuestExchangeListObjectController row = Make<EventQuestExchangeListObjectController>();
+		row.StartCoroutine((IEnumerator)typeof(EventQuestExchangeListObjectController).GetMethod("Receive", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(row, new object[] { new EventPointDataModel { id = 31, event_id = 1 }, list, 1 }));
+		Wait(() => list == null);
+
+		Assert.False(Singleton<GameDataManager>.Instance.isConnect);
+	}
+
 	[Theory]
 	[InlineData(250, 0, 0, "tenPlusButton", "008")]
 	[InlineData(250, 10, 3, "tenPlusButton", "003")]
@@ -380,6 +393,42 @@ public class Shop2Tests : GameTest
 	}
 
 	[Fact]
+	public void AccessoryList_FromAUnitShowsNoRowsWhenNoneFitsTheSlot()
+	{
+		Accessories("5:1:1", "6:2:1");
+		Answer("{'user_data':{'user_unit':[" + Unit(11, 0) + "]}}");
+		AccessoryListV2 icon = Prefab<AccessoryListV2>();
+		icon.FavoriteIcon.AddComponent<Image>();
+		icon.View = Make<AccessoryViewV2>();
+		icon.View.transform.SetParent(icon.transform);
+		AccessoryControllerV2 acce = Make<AccessoryControllerV2>();
+		AccessoryListControllerV2 list = Make<AccessoryListControllerV2>(l => { l.Unit_id = 11; l.AccessoryDetail = Make<AccessoryDetailControllerV2>(); l.ImagePre = icon.gameObject; l.MaxLineNum = 4; l.maxImageNum = 8; l.ImageSize = new Vector2(10, 10); l.Scroll.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform; l.PrevButton.gameObject.AddComponent<Animator>(); l.NextButton.gameObject.AddComponent<Animator>(); });
+		Func<int> rows = () => UnityEngine.Object.FindObjectsOfType<AccessoryListV2>().Count(r => r.gameObject.activeInHierarchy && r.data != null);
+		list.ViewUpdate();
+		StepUntil(() => rows() == 2, 30);
+		acce.SlotType = 2;
+		list.ViewUpdate();
+		for (int i = 0; i < 30; i++) Host.Step();
+		Assert.Equal(0, rows());
+	}
+
+	[Fact]
+	public void AccessorySortPop_WithNoSortCheckedSortsBySavedDefaultAndCloses()
+	{
+		Accessories("5:1:1", "6:2:1");
+		new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
+		AccessorySort.SaveSortDefaultType((AccessorySortType)1);
+		AccessorySortPop pop = Make<AccessorySortPop>(p => { p.JobObjects = new List<AccessorySortPop.JobObject>(); p.SortToggles = new List<AccessorySortPop.SortToggle>(); });
+		AccessorySortPop.Response sorted = null;
+		pop.Set(new AccessorySortPop.Request(Singleton<GameDataManager>.Instance.userAccessoryData.Data.Values.ToList(), Enum.GetValues(typeof(AccessoryJob)).Cast<AccessoryJob>().ToDictionary(j => j, j => true), r => sorted = r));
+		pop.SortClose();
+		StepUntil(() => sorted != null, 300);
+		Assert.Equal(2, sorted.result.Count);
+		Assert.Equal(1, AccessorySort.LoadSortDefaultType());
+		Assert.False(pop.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void AccessorySell_ConfirmSendsThePicksAndWarnsAboutRareOnes()
 	{
 		Accessories("5:1:1", "6:2:1", "7:2:1");
@@ -424,6 +473,29 @@ public class Shop2Tests : GameTest
 		Find<RuneUsePopupController>().GetComponent<PopupObjects>().positiveBtn.onClick.Invoke();
 		Wait(() => Accessory(5).rank == 2);
 		Assert.True(shortOfRunes && Sent("api/accessory/upgrade", "uaid=5"));
+	}
+
+	[Fact]
+	public void AccessoryUpgrade_RefusedByTheServerShowsNoUpgradeEffect()
+	{
+		Accessories("5:1:1");
+		CacheManager.RuneMasterData["7"] = new RuneDataModel { id = 7, name = "Rune" };
+		server.On("api/accessory/upgrade", b => J("{'returnCode':'1','data':{'error':'E'}}"));
+		AccessoryControllerV2 acce = Make<AccessoryControllerV2>(c => c.AcceProductionCanvas = null);
+		AccessoryDetailControllerV2 detail = Prefab<AccessoryDetailControllerV2>();
+		detail.View = Make<AccessoryViewV2>(v => v.Magic = Make<AccessoryMagicView>(m => m.MagicObjects = Enumerable.Range(0, 3).Select(i => new AccessoryMagicView.MagicObj { MagicText = new GameObject().AddComponent<Text>(), KeyLocks = new GameObject() }).ToList()));
+		detail.View.transform.SetParent(detail.transform);
+		RuneUsePopupController runes = Prefab<RuneUsePopupController>();
+		Wire(runes.gameObject.AddComponent<PopupObjects>());
+		AccessoryUpgradePopV2 upgrade = Make<AccessoryUpgradePopV2>(u => { u.AccessorDetailPrefab = detail.gameObject; u.RunePrefab = runes.gameObject; });
+		Answer("{'user_data':{'user_rune':[{'rune_id':7,'num':5}]}}");
+		upgrade.SetAccessory(5);
+		upgrade.UpGrade.onClick.Invoke();
+		Find<RuneUsePopupController>().GetComponent<PopupObjects>().positiveBtn.onClick.Invoke();
+		Wait(() => server.Requests.Any(r => r.EndsWith("api/accessory/upgrade")));
+		for (int i = 0; i < 30; i++) Host.Step();
+		Assert.Equal(1, Accessory(5).rank);
+		Assert.Null(acce.AcceProductionCanvas);
 	}
 
 	[Fact]

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using LitJson;
@@ -227,6 +228,47 @@ public class ShopTests : GameTest
 		Assert.Equal(MISSION_TYPE.NONE, missions.CheckMissionComp());
 	}
 
+	[Fact]
+	public void DailyMissionStorage_ReadsItsDateBackOnADeviceWithTheThaiCalendar()
+	{
+		var saved = new DairyMissionStorage { dateTime = new DateTime(2030, 1, 2, 3, 4, 5) };
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+		try { Storage.Save(saved, "DairyMissionStorage"); }
+		finally { CultureInfo.CurrentCulture = culture; }
+
+		var loaded = new DairyMissionStorage();
+		Storage.Load(loaded, "DairyMissionStorage");
+		Assert.Equal(saved.dateTime, loaded.dateTime);
+	}
+
+	[Fact]
+	public void DailyMissionList_LeavesOutAMissionWithANegativeStatus()
+	{
+		Receive("{\"user_data\":{\"user_mission_instance\":[" + string.Join(",", Mission(1, 1, 1), Mission(2, 1, -1)) + "]}}");
+		DailyMissionUIController daily = Wire(new GameObject("Daily", typeof(RectTransform)).AddComponent<DailyMissionUIController>());
+
+		IEnumerator build = daily.SetReward();
+		while (build.MoveNext()) { }
+
+		Assert.Empty(daily.rewardContent.GetComponentsInChildren<MissionBaseUIController>());
+	}
+
+	[Fact]
+	public void MissionBadge_StillCountsDailyAndWeeklyAfterARewardIsReceived()
+	{
+		CacheManager.MissionMasterData["10"] = new MissionDataModel { id = 10, value = "1", visible_flag = -1 };
+		MissionDataController missions = Singleton<GameDataManager>.Instance.missionData;
+		Text badge = new GameObject("Badge", typeof(RectTransform)).AddComponent<Text>();
+		missions.SetText(badge);
+		Receive("{\"user_data\":{\"user_mission_instance\":[" + string.Join(",", Mission(1, 1, 1), Mission(2, 1, 1), Mission(3, 2, 1)) + "]}}");
+		Assert.Equal("3", badge.text);
+
+		Receive("{\"user_mission_reward\":{\"id\":10}}");
+
+		Assert.Equal("3", badge.text);
+	}
+
 	[Theory]
 	[InlineData(11, 0, 0)]
 	[InlineData(11, 2, 1)]
@@ -260,6 +302,18 @@ public class ShopTests : GameTest
 
 		bonus.SetProductFlg(true);
 		Assert.Equal(5, bonus.GetProductData().loginCount);
+	}
+
+	[Fact]
+	public void LoginBonus_ComebackWithoutAssetsIsStillRecorded()
+	{
+		LoginBonusDataController bonus = Singleton<GameDataManager>.Instance.loginBonusData;
+		bonus.ResetBonus();
+		bonus.DeleteCBProductFlg();
+		Receive("{\"bonus\":{\"comeback_bonus\":{\"past_day\":30,\"message\":\"welcome\"}}}");
+
+		LoginBonusProductData comeback = bonus.GetCBProductData();
+		Assert.Equal(new object[] { 30, "", "welcome" }, new object[] { comeback.loginCount, comeback.assetsTypeIds, comeback.message });
 	}
 
 	// --- weapons ---

@@ -136,6 +136,16 @@ public class Social2ChatTests : GameTest
 	}
 
 	[Fact]
+	public void EndedInviteToARoomWithAnEmojiNameShowsAsEnded()
+	{
+		GroupInviteMessageController invite = Wired<GroupInviteMessageController>();
+		Get<GameObject>(invite, "limitOverObj").SetActive(false);
+		string message = "{\"name\":\"room1/Raid \\ud83d\\ude00\",\"creator\":\"5\",\"limit\":\"3\",\"pass\":0,\"quest_type\":\"0\",\"event_type\":\"0\",\"n_id\":\"1\",\"quest_id\":\"1\"}";
+		invite.Init(new MessageData { type = CHAT_TYPE.GROUP_END_BATTLE_INVITE, id = "78", num = "4", message = message }, new FriendData { id = 5 });
+		Assert.True(Get<GameObject>(invite, "limitOverObj").activeSelf);
+	}
+
+	[Fact]
 	public void FriendChatSendButtonSendsTheTypedMessage()
 	{
 		FriendChatUIController ui = Wired<FriendChatUIController>();
@@ -402,6 +412,17 @@ public class Social2GuildTests : GameTest
 		Wait(() => (popup = Singleton<GameUIManager>.Instance.Canvas.GetComponentInChildren<GuildMissionGetPopupController>()) != null);
 		Assert.Equal(new[] { "4", "12" }, Posted("mtype", "mid"));
 		Assert.Equal("Huntの達成報酬\n50 gems", Get<Text>(popup, "resultText").text);
+	}
+
+	[Fact]
+	public void AFailedGuildMissionClaimClosesTheLoadingWindow()
+	{
+		On("api/mission/receive", "12", "{}");
+		var row = Wired<GuildMissionUIBase>();
+		Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow(LoadingController.LoadType.Connect);
+		row.StartCoroutine(row.GetRewardConnect(7, (int)MISSION_TYPE.GUILD, (rate, isOver, message) => { }));
+		Wait(() => posted.Count > 0);
+		Wait(() => Get<GameObject>(Singleton<GameUIManager>.Instance.ctrlLoading, "LoadingWindow") == null && Singleton<BackButtonManager>.Instance.GetEneble());
 	}
 
 	[Theory]

@@ -99,6 +99,17 @@ public class SocialChatTests : GameTest
 	}
 
 	[Fact]
+	public void OlderMessagesAreStoredInAnEmptyLog()
+	{
+		string room = Room();
+		Storage.SaveAppend(new MessageStorageData(), "FRIEND_" + room);
+		Receive("friend_message_received_old", room, "0", L(Msg("1", room, "first")));
+		Db.messageDic.Clear();
+		Db.LoadMessageData(CHAT_TYPE.FRIEND, long.Parse(room), 10);
+		Assert.Contains("first", Db.messageDic[CHAT_TYPE.FRIEND][room].Values.Select(m => m.message));
+	}
+
+	[Fact]
 	public void EndedBattleInviteStaysEndedInTheStoredLog()
 	{
 		string room = Room();

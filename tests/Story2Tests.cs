@@ -244,6 +244,18 @@ public class Story2ScreenTests : Story2Test
 		Assert.True(Singleton<BackButtonManager>.Instance.GetEneble());
 	}
 
+	[Fact]
+	public void NoticeGachaLinkSelectsTheLinkedGacha()
+	{
+		GameManager gm = Build();
+		var link = new WebMediator.WebMediatorMessage { path = "/gacha" };
+		link.args["id"] = "12";
+
+		InfoController.WebViewCallback(link);
+
+		Assert.Equal(12, gm.GameData.prefsData.GachaPrefs.seletedGachaId);
+	}
+
 	[Theory]
 	[InlineData(OpenRecController.RecordType.Now, "今すぐ録画を開始します", 0)]
 	[InlineData(OpenRecController.RecordType.Battle, "バトル開始時から", 1)]

@@ -151,6 +151,23 @@ public class StoryPlayerTests : StoryTest
 		for (; data.isWait && waited < 100; waited++) Host.Step();
 		Assert.InRange(waited, frames - 1, frames + 1);
 	}
+
+	[Fact]
+	public void ShakeStartedWhileAnotherRunsLeavesTheLayersWhereTheyWere()
+	{
+		Application.targetFrameRate = 30;
+		GameObject[] layers = { adv.ctrlObj.CharaImageContent = new GameObject("Charas"), adv.ctrlObj.Bg = new GameObject("Bg"), adv.ctrlObj.UIMiniCharaManager = new GameObject("Minis") };
+		foreach (string command in new[] { "[shake,power=1,time=1000]", "[shake,power=1,time=100]" })
+		{
+			data.ScenarioText = command;
+			data.ScenarioConut = command.IndexOf(',');
+			adv.StartCoroutine(adv.ReadText("shake"));
+			// The first shake's fourth pose is off its rest point when the second starts.
+			for (int i = 0; i < 4; i++) Host.Step();
+		}
+		for (int i = 0; i < 10; i++) Host.Step();
+		Assert.All(layers, l => Assert.Equal(Vector3.zero, l.transform.localPosition));
+	}
 }
 
 public class StoryEndTests : StoryTest
@@ -246,6 +263,19 @@ public class StoryScreenTests : StoryTest
 			Assert.Equal(new[] { "Alba", "12", "34" }, new[] { check.param1Detail.text, check.param2Detail.text, check.param3Detail.text });
 			Assert.Equal(new[] { "AB12CD", "pass1" }, new[] { check.inputId, check.inputPass });
 		}
+	}
+
+	[Fact]
+	public void MakePassShowsTheIssuedIdAndPasswordAsTheyAre()
+	{
+		Answer("api/user/makepass", Ok("{\"take_over_id\":\"AB12CD\",\"password\":\"pass1\"}"));
+		Root();
+		MakePassManager make = UnityEngine.Object.Instantiate(Prefab<MakePassManager>().gameObject).GetComponent<MakePassManager>();
+
+		make.OKBtn.onClick.Invoke();
+		Wait(() => !string.IsNullOrEmpty(make.PassText.text));
+
+		Assert.Equal(new[] { "AB12CD", "pass1" }, new[] { make.IdText.text, make.PassText.text });
 	}
 
 	[Theory]
