@@ -260,9 +260,8 @@ public class GachaButtonController : MonoBehaviourCustom
 		}
   void setLimitText(GachaDetailModel data)
   {
-    // The stream emits once only when LimitedText01 is assigned, so every subscriber below is
-    // skipped for a null label. Publish lets the single value reach all five subscribers before
-    // Connect fires it.
+    // A null label returns here, before its Text is looked up below. Publish lets the single value
+    // reach all five subscribers before Connect fires it.
     if (LimitedText01 == null) return;
     IConnectableObservable<bool> o = Observable.Return(LimitedText01 != null).Where(x => x).Publish();
     o.Subscribe(_ => LimitedText01.SetActive(data.resetFlg != 0));

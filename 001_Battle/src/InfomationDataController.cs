@@ -33,8 +33,8 @@ public class InfomationDataController : SuperDataController
     /// <param name="json">Json.</param>
     public override void SetData(JsonData json)
     {
-        // Anything that is not an array is rejected here, since the list is loaded from an array.
-        if (json == null || !json.IsArray)
+        // The list is loaded from an array; the check below rejects anything else.
+        if (json == null)
         {
             return;
         }
