@@ -41,6 +41,9 @@ public class MypageBalloonController : MonoBehaviour
                     });
                 };
                 InitBalloon(obj.gameObject, 1, CtrlInfoBalloon, noticeAction);
+                // Only the notice button is wired here; MypageButtonController wires the gift,
+                // mission and job craft buttons.
+                InitButton(obj.gameObject, noticeAction);
             }
             else if (obj.name == "MissionBtn")
             {
