@@ -99,6 +99,10 @@ public class MypageButtonController : MonoBehaviour
 
 	private IDisposable twitterDis;
 
+	private CompositeDisposable buttonDis = new CompositeDisposable();
+
+	private IDisposable widgetDis;
+
 	/// <summary>
 	/// Each image gets its own Material copy so that setting textures does not change the shared
 	/// PipiMat. Indices beyond 15 keep their sprite but still get the material.
@@ -223,6 +227,7 @@ public class MypageButtonController : MonoBehaviour
 			miniRaidButton.GetComponent<RectTransform>().anchoredPosition = anchoredPosition3;
 			twitterButton.GetComponent<RectTransform>().anchoredPosition = anchoredPosition4;
 		}
+		buttonDis.Clear();
 		InitButton(giftButton, CtrlGiftButton);
 		InitButton(missionButton, CtrlMissionButton);
 		InitButton(jobcraftButton, CheckJobcraftButton);
@@ -313,6 +318,7 @@ public class MypageButtonController : MonoBehaviour
 			{
 				ctrlPopup.MakeGiftPopup();
 			})
+			.AddTo(buttonDis)
 			.AddTo(base.gameObject);
 	}
 
@@ -335,6 +341,7 @@ public class MypageButtonController : MonoBehaviour
 			{
 				ctrlPopup.MakeMissionPopup();
 			})
+			.AddTo(buttonDis)
 			.AddTo(base.gameObject);
 	}
 
@@ -441,6 +448,7 @@ public class MypageButtonController : MonoBehaviour
 			{
 				gameSceneManager.ChangeScene(SCENE_NAME.JobCraft);
 			})
+			.AddTo(buttonDis)
 			.AddTo(base.gameObject);
 	}
 
@@ -724,9 +732,14 @@ public class MypageButtonController : MonoBehaviour
 	{
 		bool widgetFlg = Singleton<Config>.Instance.serverConfig.widgetFlg;
 		widgetButton.SetActive(widgetFlg);
+		if (widgetDis != null)
+		{
+			widgetDis.Dispose();
+		}
+		widgetDis = null;
 		if (widgetFlg)
 		{
-			widgetButton.GetComponent<Button>().OnClickAsObservable().Where((Unit _) => gameUIManager.IsButtonPushOk())
+			widgetDis = widgetButton.GetComponent<Button>().OnClickAsObservable().Where((Unit _) => gameUIManager.IsButtonPushOk())
 				.First()
 				.Repeat()
 				.Subscribe(delegate
