@@ -1901,8 +1901,10 @@ public class MypageMultiQuestDetailController : MonoBehaviour
 
         //レイドボスのHPの処理.
         // 残存HP%の処理を追加
-        long hpCount = Singleton<GameDataManager>.Instance.eventData.raidEventData[questID].raid_instance["parts"]["1"]["hp"].ToInt64() -
-                       Singleton<GameDataManager>.Instance.eventData.raidEventData[questID].raid_instance["parts"]["1"]["damage"].ToInt64();
+        long hpCount = 0;
+        if (Singleton<GameDataManager>.Instance.eventData.raidEventData[questID].raid_instance.KeyExists("parts"))
+            hpCount = Singleton<GameDataManager>.Instance.eventData.raidEventData[questID].raid_instance["parts"]["1"]["hp"].ToInt64() -
+                      Singleton<GameDataManager>.Instance.eventData.raidEventData[questID].raid_instance["parts"]["1"]["damage"].ToInt64();
 
         // HP is shown as 100000-point bars: the slider shows the current bar and GCCount the
         // number of bars left behind it. For example, 250000 gives 2 bars and a half-full slider.
