@@ -434,9 +434,9 @@ public class MypageRoomListObjectController : MonoBehaviour
                         {
                             DropRareIcon[2].SetActive(true);
                         }
-						// The gauge is only computed when this raid has instance data. Otherwise
+						// The gauge is only computed when this raid's instance has parts. Otherwise
 						// the else branch shows an empty slider and "0" gauges.
-						if(Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(questId.ToInt32()) && Singleton<GameDataManager>.Instance.eventData.raidEventData[questId.ToInt32()].raid_instance.Count > 0)
+						if(Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(questId.ToInt32()) && Singleton<GameDataManager>.Instance.eventData.raidEventData[questId.ToInt32()].raid_instance.KeyExists("parts"))
 						{
 							// The remaining raid HP is split into full 100,000-point gauges plus a
 							// partial one. For example, 250,000 left gives gcCount 2 and hpRest
