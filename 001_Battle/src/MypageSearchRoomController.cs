@@ -832,7 +832,11 @@ public class MypageSearchRoomController : MonoBehaviour
 					}
 					break;
 				default:
-					continue;
+					if(CacheManager.EventMultiQuestMasterData[QuestId.ToString()][DifficultyId].required_lv > Singleton<UserDataController>.Instance.MultiRankId)
+					{
+						continue;
+					}
+					break;
 				}
 
 				//ランク制限なしだったら制限を見ない
