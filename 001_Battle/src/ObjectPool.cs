@@ -23,25 +23,16 @@ public class ObjectPool : Singleton<ObjectPool>
 		
 		IList<GameObject> list = pooledObjects[prefab.name];
 		GameObject instance = null;
-		// At 20 entries the oldest one is destroyed and a fresh instance is made, even if an
-		// inactive one could have been reused. Objects are keyed by prefab name, so two prefabs
+		// An inactive entry is reused first; when all are in use a fresh instance is added, so the
+		// list grows to the most used at once. Objects are keyed by prefab name, so two prefabs
 		// with the same name share a list.
-		if ( 20 <= list.Count )
-		{
-			GameObject item = list[ 0 ];
-			list.Remove( item );
-			MonoBehaviourCustom.Destroy( item );
-		}
-		else
-		{
-			foreach(GameObject item in list) {
-				instance = item;
-				if(!instance.activeInHierarchy) {
-					instance.transform.position = position;
-					instance.transform.rotation = rotation;
-					instance.SetActive(true);
-					return instance;
-				}
+		foreach(GameObject item in list) {
+			instance = item;
+			if(!instance.activeInHierarchy) {
+				instance.transform.position = position;
+				instance.transform.rotation = rotation;
+				instance.SetActive(true);
+				return instance;
 			}
 		}
 		
@@ -81,10 +72,12 @@ public class ObjectPool : Singleton<ObjectPool>
 	IEnumerator ClearCoroutine()
 	{
 		int interval = 0;
-		foreach(Transform child in GetComponentsInChildren<Transform>()) {
-			// Passes the Transform component, so it goes through the base Destroy, and it includes
-			// the pool's own transform. The frame is yielded every six objects to spread the cost.
-			Destroy(child);
+		foreach(Transform child in GetComponentsInChildren<Transform>(true)) {
+			// Destroys the GameObject of each direct child, inactive ones included, skipping the
+			// pool's own transform.
+			// The frame is yielded every six objects to spread the cost.
+			if ( child == null || child.parent != transform ) continue;
+			Object.Destroy(child.gameObject);
 			if ( 5 <= interval++ )
 			{
 				yield return 0;
