@@ -68,7 +68,7 @@ public class OpMoviePlayer : MonoBehaviour
 		moviePlayer.movieMaterial = new Material(moviePlayer.movieMaterial);
 		((Graphic)TargetTexture).material = moviePlayer.movieMaterial;
 		moviePlayer.Prepare();
-		while (status != CriManaPlayer.Status.Ready)
+		while (status != CriManaPlayer.Status.Ready && status != CriManaPlayer.Status.Error)
 		{
 			yield return null;
 		}
@@ -98,8 +98,8 @@ public class OpMoviePlayer : MonoBehaviour
 		{
 			moviePlayer.Play();
 		}
-		// Ends only on PlayEnd; the Playing test adds nothing.
-		while (status == CriManaPlayer.Status.Playing || status != CriManaPlayer.Status.PlayEnd)
+		// Ends on PlayEnd or Error; the Playing test adds nothing.
+		while (status == CriManaPlayer.Status.Playing || (status != CriManaPlayer.Status.PlayEnd && status != CriManaPlayer.Status.Error))
 		{
 			yield return null;
 		}

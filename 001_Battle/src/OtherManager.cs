@@ -980,8 +980,9 @@ public class OtherManager : MonoBehaviourCustom
 		yield return StartCoroutine(player.Load());
 		StartCoroutine(player.Play());
 
-		// The texture scale can only be read once playback has started.
-		while (player.status != CriManaPlayer.Status.Playing)
+		// The texture scale can only be read once playback has started; a movie in error has
+		// already ended through EndCallback.
+		while (player.status != CriManaPlayer.Status.Playing && player.status != CriManaPlayer.Status.Error)
 		{
 			yield return null;
 		}

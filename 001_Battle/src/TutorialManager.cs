@@ -484,6 +484,8 @@ public class TutorialManager : Singleton<TutorialManager> {
         StartCoroutine(op.Play());
         while (op.status != CriManaPlayer.Status.Playing)
         {
+            // A movie in error has already ended through EndCallback.
+            if (op.status == CriManaPlayer.Status.Error) yield break;
             yield return 0;
         }
         rawImage.enabled = true;
