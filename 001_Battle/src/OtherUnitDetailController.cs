@@ -167,10 +167,14 @@ public class OtherUnitDetailController : MonoBehaviour
 			EndAction();
 		}
 
-		// Cameras destroyed in the meantime are not skipped here, unlike in
+		// Cameras destroyed in the meantime are skipped here, as in
 		// SetBackButtonCoroutine2 and OnDestroy.
 		for (int i = 0; i < CtrlData.OtherCameraList.Count; i++)
 		{
+			if(CtrlData.OtherCameraList[i] == null)
+			{
+				continue;
+			}
 			CtrlData.OtherCameraList[i].enabled = true;
 		}
 		CtrlData.OtherCameraList.Clear();
