@@ -654,7 +654,7 @@ public class OtherUnitDetailData : MonoBehaviour
         }
 
         //  アクセサリー
-        if (0 < uud.accessories_id || userAccessory[0] != null)
+        if (0 < uud.accessories_id && userAccessory[0] != null)
         {
             var ua = userAccessory[0];
 
@@ -683,7 +683,7 @@ public class OtherUnitDetailData : MonoBehaviour
         }
 
         //  アクセサリー2
-        if (0 < uud.accessories_id_2 || userAccessory[1] != null)
+        if (0 < uud.accessories_id_2 && userAccessory[1] != null)
         {
             var ua = userAccessory[1];
 
