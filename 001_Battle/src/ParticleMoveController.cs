@@ -94,6 +94,7 @@ public class ParticleMoveController : MonoBehaviourCustom
         }
         this.target = target;
         this.action = action;
+        int aliveBefore = GetAlivePaticleNum();
         ParticleSystemObj.Emit(EmitNum);                                            //以上カメラが移動しても位置がずれないように同じものにかぶせる
 
         if (particleObj == null)
@@ -102,9 +103,9 @@ public class ParticleMoveController : MonoBehaviourCustom
         }
         int particleCount = ParticleSystemObj.GetParticles(particleObj);                        //パーティクル数の取得
 
-        // Only indices past the current list get fresh state. For example, 10 tracked and 15 alive
-        // adds entries 10 to 14; existing entries keep their old state.
-        for (int i = particleList.Count; i < particleCount; i++)
+        // Newly emitted particles get fresh state. For example, 10 alive before the emit and 15
+        // after sets entries 10 to 14, reusing or adding them; earlier entries keep their state.
+        for (int i = Mathf.Min(aliveBefore, particleList.Count); i < particleCount; i++)
         {
             var tmpData = new SetStatus();
             tmpData.type = type;
@@ -114,7 +115,14 @@ public class ParticleMoveController : MonoBehaviourCustom
             // one line.
             tmpData.floorHeight = Random.Range(-0.2f, 0.2f) + floorHeight;
             tmpData.fastforward = fastforward;
-            particleList.Add(tmpData);
+            if (i < particleList.Count)
+            {
+                particleList[i] = tmpData;
+            }
+            else
+            {
+                particleList.Add(tmpData);
+            }
         }
     }
 

@@ -19,6 +19,7 @@ namespace UnityEngine
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static int Max(int a, int b) => a > b ? a : b;
 		public static float Min(float a, float b) => a < b ? a : b;
+		public static int Min(int a, int b) => a < b ? a : b;
 		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
 		public static float Log10(float f) => (float)Math.Log10(f);
 		public static float Ceil(float f) => (float)Math.Ceiling(f);
