@@ -144,6 +144,7 @@ public class PartyChangePopV2 : MonoBehaviourCustom
 		}
 		Singleton<GameSceneManager>.Instance.SetHeaderName(Singleton<UnitListControllerV2>.Instance.prevName);
 		Singleton<BackButtonManager>.Instance.DeleteLastEvent();
+		Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 		UnitListControllerV2.Response back = new UnitListControllerV2.Response(this.request);
 		back.priv = Singleton<UnitListDataV2>.Instance.CurrentUnitData;
 		back.change = this.changedata;
