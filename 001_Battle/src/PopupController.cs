@@ -2690,8 +2690,10 @@ public class PopupController : MonoBehaviourCustom
             //Continueクエストのとき
             if (url == string.Empty)
             {
+                Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
                 //通信エラーでリターンバトルにて失敗
                 Singleton<GameUIManager>.Instance.ctrlPopup.MakeBattleReturnErrorPopup();
+                Destroy(popup);
                 yield break;
             }
 
@@ -2970,11 +2972,12 @@ public class PopupController : MonoBehaviourCustom
     }
 
     /// <summary>
-    /// The close animation is given 0.3 seconds before Destroy. A new window made during that wait
-    /// can be destroyed by this coroutine, since it reads the field afterwards.
+    /// The close animation is given 0.3 seconds before Destroy. Only the window present when the
+    /// call starts is destroyed; a window made during that wait is kept.
     /// </summary>
     IEnumerator DeleteTutoWindowCoroutine()
     {
+        var window = tutoWindow;
         if (tutoWindowAnim != null)
         {
             tutoWindowAnim.SetBool("TutoWindowFlag", false);
@@ -2982,12 +2985,15 @@ public class PopupController : MonoBehaviourCustom
 
         yield return new WaitForSeconds(0.3f);
 
-        if (tutoWindow != null)
+        if (window != null)
         {
-            Destroy(tutoWindow);
+            Destroy(window);
         }
 
-        tutoWindow = null;
+        if (tutoWindow == window)
+        {
+            tutoWindow = null;
+        }
     }
 
     public void MakeTutoAlert(string message)
@@ -3032,6 +3038,7 @@ public class PopupController : MonoBehaviourCustom
     /// </summary>
     IEnumerator DeleteTutoAlertCoroutine()
     {
+        var alert = tutoAlert;
         if (tutoAlertAnim != null)
         {
             tutoAlertAnim.SetBool("AlertFlag", false);
@@ -3039,12 +3046,15 @@ public class PopupController : MonoBehaviourCustom
 
         yield return new WaitForSeconds(0.3f);
 
-        if (tutoAlert != null)
+        if (alert != null)
         {
-            Destroy(tutoAlert);
+            Destroy(alert);
         }
 
-        tutoAlert = null;
+        if (tutoAlert == alert)
+        {
+            tutoAlert = null;
+        }
     }
 
     /// <summary>
