@@ -88,8 +88,8 @@ public class PopupItemSelectController : MonoBehaviour
 		}
 		UserItemData userItemData = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.StaminaItem, 1);
 		UserItemData userItemData2 = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.StaminaItem, 2);
-		DisableFilter[0].SetActive(userItemData == null || userItemData.num <= 0);
-		DisableFilter[1].SetActive(userItemData2 == null || userItemData2.num <= 0);
+		DisableFilter[0].SetActive(userItemData2 == null || userItemData2.num <= 0);
+		DisableFilter[1].SetActive(userItemData == null || userItemData.num <= 0);
 		// Text slot 1 shows item 1 and slot 0 shows item 2, matching the icons in SetItemIcons,
 		// where ItemImages[0] loads item 2 and ItemImages[1] loads item 1.
 		HaveItemValueText[1].text = ((userItemData != null && userItemData.num > 0) ? userItemData.num.ToString() : "0");
@@ -196,8 +196,8 @@ public class PopupItemSelectController : MonoBehaviour
 
 	private void InitSoloExp()
 	{
-		UserItemData userItemData = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 14);
-		UserItemData userItemData2 = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 18);
+		UserItemData userItemData = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 19);
+		UserItemData userItemData2 = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 20);
 		ItemNameText[0].text = Singleton<GameDataManager>.Instance.itemData.itemData[19].name;
 		ItemNameText[1].text = Singleton<GameDataManager>.Instance.itemData.itemData[20].name;
 		HaveItemValueText[0].text = ((userItemData != null) ? userItemData.num.ToString() : "0");
