@@ -253,7 +253,8 @@ public class PopupStaminaItem : MonoBehaviour
                 yield return 0;
             }
 
-            // On error the loading window and isConnect stay set; only input is re-enabled below.
+            // On error the loading window and isConnect are cleared, and the confirm popup's buttons
+            // work again.
             if (data.Error == null) {
                 Singleton<GameDataManager>.Instance.isConnect = false;
                 Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
@@ -297,13 +298,17 @@ public class PopupStaminaItem : MonoBehaviour
                     yield return 0;
                 }
 
+                // EndNextAction runs only on success, as in StaminaHealPoint.
+                endAction();
 
+            }
+            else {
+                Singleton<GameDataManager>.Instance.isConnect = false;
+                Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+                isButton = false;
             }
 
         }
-        // EndNextAction runs here even after an error, unlike StaminaHealPoint, where it runs only
-        // on success.
-        endAction();
         Singleton<BackButtonManager>.Instance.SetEneble(true);
         Singleton<GameUIManager>.Instance.isCanSwipe = true;
     }
