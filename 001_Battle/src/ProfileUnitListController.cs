@@ -45,6 +45,8 @@ public class ProfileUnitListController : MonoBehaviour {
     /// focused units.
     /// </summary>
     private List<ProfileUnitListView.Data> focusOutData;
+    private List<bool> focusElements;
+    private List<bool> focusJobs;
 
     private PageList<ProfileUnitListView.Data> pageData;
     private Data data;
@@ -251,8 +253,8 @@ public class ProfileUnitListController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Rebuilds from new data while reusing the icons made by Create; focusOutData is not cleared
-    /// here.
+    /// Rebuilds from new data while reusing the icons made by Create; the last focus is applied
+    /// again to the new units.
     /// </summary>
     public void Init(Data data)
     {
@@ -260,6 +262,7 @@ public class ProfileUnitListController : MonoBehaviour {
         //メンバリスト
         unitData.Clear();
         unitData = new List<ProfileUnitListView.Data>();
+        focusOutData.Clear();
 
         //アクティブ化
         foreach (KeyValuePair<long, UserUnitData> pair in data.userUnitDic)
@@ -300,6 +303,10 @@ public class ProfileUnitListController : MonoBehaviour {
         pageData = new PageList<ProfileUnitListView.Data>(unitData, 30);
         Creator.Set(pageData.GetCurrentPage());
         pageTextUpdate();
+        if (focusElements != null && focusJobs != null)
+        {
+            setFocusActive(focusElements, focusJobs);
+        }
     }
 
     //ページセットの監視(毎フレーム)
@@ -451,6 +458,8 @@ public class ProfileUnitListController : MonoBehaviour {
 
     private void setFocusActive(List<bool> elementActiveList,List<bool> jobActiveList)
     {
+        focusElements = elementActiveList;
+        focusJobs = jobActiveList;
         List<ProfileUnitListView.Data> nonElements = getElementDisActiveList(elementActiveList);
         List<ProfileUnitListView.Data> nonJobs = getJobDisActiveList(jobActiveList);
 
