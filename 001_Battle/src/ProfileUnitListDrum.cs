@@ -112,9 +112,8 @@ public class ProfileUnitListDrum : MonoBehaviour {
         float nowY = controllerRt.localPosition.y;
         float nextY = controllerRt.localPosition.y + length;
 
-        // Distance per frame assumes the target frame rate; with a -1 frame rate the sign flips
-        // and the loop ends on max_count.
-        float dis = length * 2 / ctrlDramRoll.ReturnTime / Application.targetFrameRate;
+        // Distance per second; each frame moves by this scaled with the frame's delta time.
+        float dis = length * 2 / ctrlDramRoll.ReturnTime;
 
         if (nowY != nextY)
         {
@@ -123,7 +122,7 @@ public class ProfileUnitListDrum : MonoBehaviour {
             int max_count = (int)(Mathf.Abs(length) / ctrlDramRoll.ReturnTime);
             while (true)
             {
-                controllerRt.localPosition = new Vector3(controllerRt.localPosition.x, controllerRt.localPosition.y + dis, controllerRt.localPosition.z);
+                controllerRt.localPosition = new Vector3(controllerRt.localPosition.x, controllerRt.localPosition.y + dis * Time.deltaTime, controllerRt.localPosition.z);
                 //ターゲットに到達したら終了
                 if ((isAdd && (controllerRt.localPosition.y >= nextY)) || (!isAdd && (controllerRt.localPosition.y <= nextY)))
                 {
