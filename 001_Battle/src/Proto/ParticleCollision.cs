@@ -34,6 +34,7 @@ namespace Proto
             public void Init()
             {
                 isHit = false;
+                bound = false;
                 state = State.None;
                 floorHeight = Random.Range(-0.1f, 0.1f);
             }
@@ -168,14 +169,13 @@ namespace Proto
                                 coins[i].isHit = true;
                             }
 
-                            // Each frame covers 1/lifetime of the remaining gap, and the step is
-                            // zero once lifetime drops below 1, so the coin can stall short of the
-                            // target.
+                            // Each frame covers 1/lifetime of the remaining gap, and the whole
+                            // gap once lifetime drops below 1.
                             pixelPosition[i] += ( Vector2 )getVelocity( GetmovePosition( ItemType )
                                 , pixelPosition[i]
                                 , coinParticles[i].lifetime);
 
-                            coinParticles[i].position = Camera.main.ScreenToWorldPoint(pixelPosition[i]);
+                            coinParticles[i].position = Camera.main.ScreenToWorldPoint(new Vector3(pixelPosition[i].x, pixelPosition[i].y, Camera.main.WorldToScreenPoint(coinParticles[i].position).z));
 
                             // A coin counts as collected within 10 pixels of the target. It is
                             // parked at (-100, -100, -100) rather than killed, so its slot index
@@ -256,7 +256,7 @@ namespace Proto
             // Also guards against dividing by a tiny remaining lifetime.
             if (time < 1)
             {
-                return Vector3.zero;
+                time = 1f;
             }
 
             var length = getDistance(target, obj);
