@@ -689,7 +689,7 @@ public class ProvidesPercentagePopupController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Any rarity that has a pickup swaps its content list for the empty text. Rarities with no
+	/// Any rarity that has no pickup swaps its content list for the empty text. Rarities with a
 	/// pickup keep their content object as it is.
 	/// </summary>
 	private void SetUnitName( GachaDataModel data)
@@ -699,22 +699,22 @@ public class ProvidesPercentagePopupController : MonoBehaviour
 		rarity3EmptyText.SetActive( false );
 		rarity4EmptyText.SetActive( false );
 
-		if(data.pickups.Find( x => x.rarity == 1 ) != null)
+		if(data.pickups.Find( x => x.rarity == 1 ) == null)
 		{
 			rarity1EmptyText.SetActive( true );
 			rarity1Content.SetActive( false );
 		}
-		if(data.pickups.Find( x => x.rarity == 2 ) != null)
+		if(data.pickups.Find( x => x.rarity == 2 ) == null)
 		{
 			rarity2EmptyText.SetActive( true );
 			rarity2Content.SetActive( false );
 		}
-		if(data.pickups.Find( x => x.rarity == 3 ) != null)
+		if(data.pickups.Find( x => x.rarity == 3 ) == null)
 		{
 			rarity3EmptyText.SetActive( true );
 			rarity3Content.SetActive( false );
 		}
-		if(data.pickups.Find( x => x.rarity == 4 ) != null)
+		if(data.pickups.Find( x => x.rarity == 4 ) == null)
 		{
 			rarity4EmptyText.SetActive( true );
 			rarity4Content.SetActive( false );
