@@ -20,7 +20,7 @@ public class QuestGimmickInfoPopupController : MonoBehaviour
         {
             if (i >= gimmickObj.Length)
             {
-                return;
+                break;
             }
 
             gimmickObj[i].SetActive(true);
