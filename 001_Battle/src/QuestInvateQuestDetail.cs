@@ -111,7 +111,7 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 					if (CacheManager.MultiQuestMasterData[CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id.ToString()].ContainsKey(CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].unlock_quest.ToString())) {
 						QuestLimitNameText.text = CacheManager.MultiQuestMasterData[CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id.ToString()][CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].unlock_quest.ToString()].name.ToString() + "をクリア";
 					}
-					else if (CacheManager.MultiQuestMasterData.ContainsKey((CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id - 1).ToString())) {
+					else if (CacheManager.MultiQuestMasterData.ContainsKey((CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id - 1).ToString()) && CacheManager.MultiQuestMasterData[(CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id - 1).ToString()].ContainsKey(CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].unlock_quest.ToString())) {
 						QuestLimitNameText.text = CacheManager.MultiQuestMasterData[(CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id - 1).ToString()][CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].unlock_quest.ToString()].name.ToString() + "をクリア";
 					}
 					else {
@@ -577,11 +577,11 @@ public class QuestInvateQuestDetail : MonoBehaviour {
 			}
 			
 			// Remaining health is part "1" hp minus damage from the live raid instance. It is 0
-			// when the event entry or its instance is missing. This lookup is keyed by nId, while
-			// the time lookup above uses event_id.
+			// when the event entry, its instance or the instance's parts are missing. This lookup
+			// is keyed by nId, while the time lookup above uses event_id.
 			long raidBossHealth = 0;
 			if (Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(nId)) {
-				if (Singleton<GameDataManager>.Instance.eventData.raidEventData[nId].raid_instance != null) {
+				if (Singleton<GameDataManager>.Instance.eventData.raidEventData[nId].raid_instance.KeyExists("parts")) {
 					raidBossHealth = Singleton<GameDataManager>.Instance.eventData.raidEventData[nId].raid_instance["parts"]["1"]["hp"].ToInt64() 
 						- Singleton<GameDataManager>.Instance.eventData.raidEventData[nId].raid_instance["parts"]["1"]["damage"].ToInt64();
 				} else {

@@ -292,7 +292,7 @@ namespace BattleLobby
 
                     text += CacheManager.MultiQuestMasterData[GetMultiQuestDataModel().mrcate_id.ToString()][GetMultiQuestDataModel().unlock_quest.ToString()].name + "をクリア";
                 }
-                else if(CacheManager.MultiQuestMasterData.ContainsKey((GetMultiQuestDataModel().mrcate_id - 1).ToString()))
+                else if(CacheManager.MultiQuestMasterData.ContainsKey((GetMultiQuestDataModel().mrcate_id - 1).ToString()) && CacheManager.MultiQuestMasterData[(GetMultiQuestDataModel().mrcate_id - 1).ToString()].ContainsKey(GetMultiQuestDataModel().unlock_quest.ToString()))
                 {
 
                     text += CacheManager.MultiQuestMasterData[(GetMultiQuestDataModel().mrcate_id - 1).ToString()][GetMultiQuestDataModel().unlock_quest.ToString()].name + "をクリア";
