@@ -82,7 +82,8 @@ public class QuestInvitePopup : MonoBehaviourCustom
             iconImg.material = null;
         }
 
-        var loader = iconImg.gameObject.GetComponent<UIAssetLoadController>() ?? iconImg.gameObject.AddComponent<UIAssetLoadController>();
+        var loader = iconImg.gameObject.GetComponent<UIAssetLoadController>();
+        if (loader == null) loader = iconImg.gameObject.AddComponent<UIAssetLoadController>();
         // PadLeft already makes the id at least four characters, so {0:D4} on a string has no
         // further effect; icon id 7 gives "pe0007_tex", while 12345 stays five digits.
         string loadingFileName = string.Format("/Image/icon/User2/pe{0:D4}_tex", _data.actionUserData.iconId.ToString().PadLeft(4, '0'));
@@ -139,7 +140,8 @@ public class QuestInvitePopup : MonoBehaviourCustom
             iconImg.material = null;
         }
 
-        var loader = iconImg.gameObject.GetComponent<UIAssetLoadController>() ?? iconImg.gameObject.AddComponent<UIAssetLoadController>();
+        var loader = iconImg.gameObject.GetComponent<UIAssetLoadController>();
+        if (loader == null) loader = iconImg.gameObject.AddComponent<UIAssetLoadController>();
         string loadingFileName = string.Format("/Image/icon/User2/pe{0:D4}_tex", senderIconId.ToString().PadLeft(4, '0'));
         loader.Load(loadingFileName, false);
 
@@ -283,7 +285,7 @@ public class QuestInvitePopup : MonoBehaviourCustom
 
                 isPush = true;
                 Singleton<GameChatManager>.Instance.IsBattleJoinFromChat = true;
-                if (messData != null)
+                if (messData != null && groupInviteData != null)
                 {
                     // Only group and guild battle invites can be joined; any other message type is
                     // treated as a recruitment that has already ended, and the join flag is reset.
