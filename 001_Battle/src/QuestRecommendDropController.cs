@@ -1336,9 +1336,9 @@ public class QuestRecommendDropController : MonoBehaviourCustom
                                 {
                                     case (int)RaidDropType.Normal:
                                         // For slot 1, the Normal group maps recommend_drop_id1
-                                        // values 1 and 2 only. Any other value reads dropitem1,
-                                        // including 3. Example: Normal with number 3 gives the
-                                        // dropitem1 pair here.
+                                        // values 1, 2 and 3. Any other value reads dropitem1.
+                                        // Example: Normal with number 3 gives the dropitem3 pair
+                                        // here.
                                         switch (CacheManager.RaidDropMasterData[id.ToString()].recommend_drop_id1)
                                         {
                                             case 1:
@@ -1348,6 +1348,10 @@ public class QuestRecommendDropController : MonoBehaviourCustom
                                             case 2:
                                                 DropItemTypeID[0] = CacheManager.RaidDropMasterData[id.ToString()].dropitem2_type;
                                                 DropItemTypeID[1] = CacheManager.RaidDropMasterData[id.ToString()].dropitem2_id;
+                                                return DropItemTypeID;
+                                            case 3:
+                                                DropItemTypeID[0] = CacheManager.RaidDropMasterData[id.ToString()].dropitem3_type;
+                                                DropItemTypeID[1] = CacheManager.RaidDropMasterData[id.ToString()].dropitem3_id;
                                                 return DropItemTypeID;
                                             default:
                                                 DropItemTypeID[0] = CacheManager.RaidDropMasterData[id.ToString()].dropitem1_type;
@@ -1612,7 +1616,7 @@ public class QuestRecommendDropController : MonoBehaviourCustom
                                 {
                                     case (int)RaidDropType.Normal:
                                         // An out-of-range recNum reads slot 1 exactly as case 0
-                                        // does, including mapping only 1 and 2 for the Normal
+                                        // does, including mapping 1, 2 and 3 for the Normal
                                         // group.
                                         switch (CacheManager.RaidDropMasterData[id.ToString()].recommend_drop_id1)
                                         {
@@ -1623,6 +1627,10 @@ public class QuestRecommendDropController : MonoBehaviourCustom
                                             case 2:
                                                 DropItemTypeID[0] = CacheManager.RaidDropMasterData[id.ToString()].dropitem2_type;
                                                 DropItemTypeID[1] = CacheManager.RaidDropMasterData[id.ToString()].dropitem2_id;
+                                                return DropItemTypeID;
+                                            case 3:
+                                                DropItemTypeID[0] = CacheManager.RaidDropMasterData[id.ToString()].dropitem3_type;
+                                                DropItemTypeID[1] = CacheManager.RaidDropMasterData[id.ToString()].dropitem3_id;
                                                 return DropItemTypeID;
                                             default:
                                                 DropItemTypeID[0] = CacheManager.RaidDropMasterData[id.ToString()].dropitem1_type;
