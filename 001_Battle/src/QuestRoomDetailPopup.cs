@@ -347,7 +347,7 @@ public class QuestRoomDetailPopup : MonoBehaviour
                 SetDropButtonEvent(DropItems[2].GetComponent<Button>(), recommendIds);
 
                 //達成率の処理
-                list.Clear();
+                list = null;
                 list = Singleton<GameDataManager>.Instance.userZoneMissionData.GetData(questZd.id.ToString());
                 if (list != null)
                 {
@@ -542,7 +542,7 @@ public class QuestRoomDetailPopup : MonoBehaviour
                 SetDropButtonEvent(DropItems[2].GetComponent<Button>(), recommendIdss);
 
                 //進捗の処理
-                list.Clear();
+                list = null;
                 list = Singleton<GameDataManager>.Instance.userExperienceZoneMissionData.GetData(expzd.id.ToString());
                 if (list != null)
                 {
@@ -598,7 +598,7 @@ public class QuestRoomDetailPopup : MonoBehaviour
                         {
                             QuestLimitNameText.text = CacheManager.MultiQuestMasterData[CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id.ToString()][CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].unlock_quest.ToString()].name.ToString() + "をクリア";
                         }
-                        else if (CacheManager.MultiQuestMasterData.ContainsKey((CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id - 1).ToString()))
+                        else if (CacheManager.MultiQuestMasterData.ContainsKey((CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id - 1).ToString()) && CacheManager.MultiQuestMasterData[(CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id - 1).ToString()].ContainsKey(CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].unlock_quest.ToString()))
                         {
                             QuestLimitNameText.text = CacheManager.MultiQuestMasterData[(CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].mrcate_id - 1).ToString()][CacheManager.MultiQuestMasterData[nId.ToString()][qId.ToString()].unlock_quest.ToString()].name.ToString() + "をクリア";
                         }
@@ -689,7 +689,7 @@ public class QuestRoomDetailPopup : MonoBehaviour
                         break;
                 }
 
-                list.Clear();
+                list = null;
                 list = Singleton<GameDataManager>.Instance.userMultiQuestMissionData.GetData(qId);
                 if (list != null)
                 {
@@ -848,9 +848,9 @@ public class QuestRoomDetailPopup : MonoBehaviour
                         //レイドイベントであれば下記の処理を行う。
                         long hp = 0;
                         // The instance lookup is keyed by qId here, but the time limit above is
-                        // keyed by the quest's event_id. When the event is absent or has no
-                        // instance, HP falls back to 0, which shows an empty bar and a count of 0.
-                        if (Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(qId) && Singleton<GameDataManager>.Instance.eventData.raidEventData[qId].raid_instance != null)
+                        // keyed by the quest's event_id. When the event is absent or its instance
+                        // has no parts, HP falls back to 0, which shows an empty bar and a count of 0.
+                        if (Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(qId) && Singleton<GameDataManager>.Instance.eventData.raidEventData[qId].raid_instance.KeyExists("parts"))
                         {
                             // The value is HP minus damage for part "1" only, read from the raid
                             // instance data. If damage exceeds HP, the result is negative, and so
@@ -981,7 +981,7 @@ public class QuestRoomDetailPopup : MonoBehaviour
                                 break;
                         }
 
-                        list.Clear();
+                        list = null;
                         list = Singleton<GameDataManager>.Instance.userEventMultiQuestMissionData.GetData(nId);
                         if (list != null)
                         {
@@ -1123,7 +1123,7 @@ public class QuestRoomDetailPopup : MonoBehaviour
                             QuestLimitNameText.text = releaseString;
                         }
 
-                        list.Clear();
+                        list = null;
                         list = Singleton<GameDataManager>.Instance.userGuildRaidMissionData.GetData(nId);
                         if (list != null)
                         {
@@ -1215,7 +1215,7 @@ public class QuestRoomDetailPopup : MonoBehaviour
                                 break;
                         }
 
-                        list.Clear();
+                        list = null;
                         list = Singleton<GameDataManager>.Instance.userEventMultiQuestMissionData.GetData(nId);
                         if (list != null)
                         {
@@ -1547,7 +1547,7 @@ public class QuestRoomDetailPopup : MonoBehaviour
                                 break;
                         }
 
-                        list.Clear();
+                        list = null;
                         list = Singleton<GameDataManager>.Instance.userEventMultiQuestMissionData.GetData(nId);
                         if (list != null)
                         {
