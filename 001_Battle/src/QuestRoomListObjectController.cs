@@ -419,11 +419,9 @@ public class QuestRoomListObjectController : MonoBehaviourCustom
                 {
                     switch (sClearData.status)
                     {
-                        // Status 0 returns from Init, not from the switch. The join state,
-                        // MemberStatusText, the Disabled overlay and the DetailBtn subscription
-                        // below are then never set for this entry.
+                        // Status 0 shows no clear mark and leaves only this inner switch.
                         case 0:
-                            return;
+                            break;
                         case 1:
                             storyClearIcon.SetActive(true);
                             break;
@@ -511,10 +509,10 @@ public class QuestRoomListObjectController : MonoBehaviourCustom
                 {
                     switch (mapData.status)
                     {
-                        // Status 0 returns from Init here as well. In this branch the boss icons
-                        // below are also left unset, because they come after this switch.
+                        // Status 0 shows no clear mark here as well, and the boss icons below are
+                        // still set.
                         case 0:
-                            return;
+                            break;
                         case 1:
                             storyClearIcon.SetActive(true);
                             break;
@@ -617,10 +615,10 @@ public class QuestRoomListObjectController : MonoBehaviourCustom
                 {
                     switch (zClearData.status)
                     {
-                        // Status 0 returns from Init before the drop icons below are filled. It
-                        // also skips the join state and DetailBtn setup.
+                        // Status 0 shows no clear mark, and the drop icons below are still
+                        // filled.
                         case 0:
-                            return;
+                            break;
                         case 1:
                             storyClearIcon.SetActive(true);
                             break;
@@ -639,9 +637,9 @@ public class QuestRoomListObjectController : MonoBehaviourCustom
                 GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(storyDropIcon[1], expDropId2[0], expDropId2[1], false);
                 DropRareIcon[1].SetActive(QuestRecommendDropController.CheckRareDrop(1, eqmData.id, GameDataManager.QuestType.SOLOEXPERIENCEQUEST, eqmData.id));
                 SetDropButtonEvent(storyDropIcon[1].GetComponent<Button>(), expDropId2);
-                // Unlike the first two slots, the third drop passes 0 as the last argument, while
-                // its rare check still passes eqmData.id.
-                var expDropId3 = QuestRecommendDropController.GetRecommendDropItemID(2, eqmData.id, GameDataManager.QuestType.SOLOEXPERIENCEQUEST, 0);
+                // Like the first two slots, the third drop and its rare check pass eqmData.id as
+                // the last argument.
+                var expDropId3 = QuestRecommendDropController.GetRecommendDropItemID(2, eqmData.id, GameDataManager.QuestType.SOLOEXPERIENCEQUEST, eqmData.id);
                 GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(storyDropIcon[2], expDropId3[0], expDropId3[1], false);
                 DropRareIcon[2].SetActive(QuestRecommendDropController.CheckRareDrop(2, eqmData.id, GameDataManager.QuestType.SOLOEXPERIENCEQUEST, eqmData.id));
                 SetDropButtonEvent(storyDropIcon[2].GetComponent<Button>(), expDropId3);
@@ -832,13 +830,13 @@ public class QuestRoomListObjectController : MonoBehaviourCustom
                         }
 
                         // ボスゲージ
-                        if (Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(ZalviNixExtensions.ToInt32(questId)) && Singleton<GameDataManager>.Instance.eventData.raidEventData[ZalviNixExtensions.ToInt32(questId)].raid_instance.Count > 0)
+                        if (Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(ZalviNixExtensions.ToInt32(questId)) && Singleton<GameDataManager>.Instance.eventData.raidEventData[ZalviNixExtensions.ToInt32(questId)].raid_instance.KeyExists("parts"))
                         {
                             // The boss's remaining HP is the hp of part "1" minus its damage, both
                             // read from raid_instance, which comes from the raid event data keyed
                             // by questId. The containment check above is only on questId and on
-                            // the instance being non-empty. The "parts", "1", "hp" and "damage"
-                            // keys are used without further checks.
+                            // the instance having parts. The "1", "hp" and "damage" keys are used
+                            // without further checks.
                             var curHp = ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[ZalviNixExtensions.ToInt32(questId)].raid_instance["parts"]["1"]["hp"]) - ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[ZalviNixExtensions.ToInt32(questId)].raid_instance["parts"]["1"]["damage"]);
                             // HP is shown as whole gauges plus a partial one. With
                             // RaidBossHealthPer1Gauge = 1000 and curHp = 2500, the gauge count is
@@ -1200,10 +1198,9 @@ public class QuestRoomListObjectController : MonoBehaviourCustom
                         {
                             switch (emClearData.status)
                             {
-                                // Status 0 returns from Init. The join state and DetailBtn setup
-                                // below are skipped for this entry.
+                                // Status 0 shows no clear mark and leaves only this inner switch.
                                 case 0:
-                                    return;
+                                    break;
                                 case 1:
                                     storyClearIcon.SetActive(true);
                                     break;
