@@ -63,7 +63,8 @@ public class AgeCheckSwipe : MonoBehaviourCustom, IDragHandler, IEndDragHandler,
         this.basePosY = GameUIManager.Instance.Canvas.transform.position.y;
 
         //クリックイベントの設定
-        LimitingDistanceClick setting = this.gameObject.GetComponent<LimitingDistanceClick>() ?? this.gameObject.AddComponent<LimitingDistanceClick>();
+        LimitingDistanceClick setting = this.gameObject.GetComponent<LimitingDistanceClick>();
+        if (setting == null) setting = this.gameObject.AddComponent<LimitingDistanceClick>();
         if (setting.OnClick == null) { setting.OnClick = new LimitingDistanceClick.LimitClick(); }
 
         Color32 nonColor = Color.white; nonColor.a = 0;

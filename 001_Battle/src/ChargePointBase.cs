@@ -210,7 +210,8 @@ public class ChargePointBase : MonoBehaviourCustom {
 		itemIconImg.GetComponent<RawImage>().texture = null;
 
 		// The loader is added on first use and reused on later calls.
-		AssetIconLoader loader = itemIconImg.GetComponent<AssetIconLoader>() ?? itemIconImg.gameObject.AddComponent<AssetIconLoader>();
+		AssetIconLoader loader = itemIconImg.GetComponent<AssetIconLoader>();
+		if (loader == null) loader = itemIconImg.gameObject.AddComponent<AssetIconLoader>();
 		loader.DownLoadRawImage(itemIconImg.GetComponent<RawImage>(), data.discount.asset_type_id, data.discount.asset_id);
 	}
 
@@ -225,7 +226,8 @@ public class ChargePointBase : MonoBehaviourCustom {
 				itemBonusNumText.text = a.count.ToString();
 				itemIconImg.GetComponent<RawImage>().texture = null;
 				
-				AssetIconLoader loader = itemIconImg.GetComponent<AssetIconLoader>() ?? itemIconImg.gameObject.AddComponent<AssetIconLoader>();
+				AssetIconLoader loader = itemIconImg.GetComponent<AssetIconLoader>();
+				if (loader == null) loader = itemIconImg.gameObject.AddComponent<AssetIconLoader>();
 				loader.DownLoadRawImage(itemIconImg.GetComponent<RawImage>(), a.typeId, a.id);
 				break;
 			}

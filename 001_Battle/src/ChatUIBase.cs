@@ -44,7 +44,8 @@ public class ChatUIBase : MonoBehaviourCustom
 		IconImg.material = null;
 		// The icon is kept fully transparent until the texture arrives.
 		IconImg.color = new Color(1f, 1f, 1f, 0f);
-		var loader = IconImg.gameObject.GetComponent<UIAssetLoadController>() ?? IconImg.gameObject.AddComponent<UIAssetLoadController>();
+		var loader = IconImg.gameObject.GetComponent<UIAssetLoadController>();
+		if (loader == null) loader = IconImg.gameObject.AddComponent<UIAssetLoadController>();
 		loadObj = loader.MakeAssetLoadingObj(LoadingController.LOAD_UI_SIZE.L48x48, IconImg.gameObject.transform, null);
 		// Ids shorter than four characters are left-padded with zeros, so 7 becomes 0007.
 		string iconPath = string.Format("/Image/icon/User2/pe{0:D4}_tex", iconId.PadLeft(4, '0'));

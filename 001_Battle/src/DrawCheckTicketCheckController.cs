@@ -26,7 +26,8 @@ public class DrawCheckTicketCheckController  : MonoBehaviourCustom {
 		string assetName = string.Format ("/Image/icon/Item/ci{0:D4}_tex", ticket.itemId.ToString ().PadLeft (4, '0'));
 
 		// アセットを非同期で読み込み
-		UIAssetLoadController ctrlUIAsset = iconObj.GetComponent <UIAssetLoadController> () ?? iconObj.AddComponent <UIAssetLoadController> ();
+		UIAssetLoadController ctrlUIAsset = iconObj.GetComponent <UIAssetLoadController> ();
+		if (ctrlUIAsset == null) ctrlUIAsset = iconObj.AddComponent <UIAssetLoadController> ();
 		ctrlUIAsset.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
 		// The previously loaded icon is removed before the new one loads, so reused popups do not
 		// stack icons.

@@ -984,7 +984,8 @@ public class Gacha10Controller : GachaControllerBase
 				UnitAssetPath assetPath = new UnitAssetPath(id, 0);
 				string path = GMSingleton<GameManager>.Instance.IconLoader.GetUnitIconPath(assetPath);
 
-				UIAssetLoadController ctrlAssetLoad = t.gameObject.GetComponent<UIAssetLoadController>() ?? t.gameObject.AddComponent<UIAssetLoadController>();
+				UIAssetLoadController ctrlAssetLoad = t.gameObject.GetComponent<UIAssetLoadController>();
+				if (ctrlAssetLoad == null) ctrlAssetLoad = t.gameObject.AddComponent<UIAssetLoadController>();
 				ctrlAssetLoad.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
 				ctrlAssetLoad.DestroyAssetLoadParentObj();
 
@@ -1038,7 +1039,8 @@ public class Gacha10Controller : GachaControllerBase
 			UnitAssetPath assetPath = new UnitAssetPath(iconImgList[i].id, 0);
 			string path = GMSingleton<GameManager>.Instance.IconLoader.GetUnitIconPath(assetPath);
 
-			UIAssetLoadController ctrlAssetLoad = iconImgList[i].img.gameObject.GetComponent<UIAssetLoadController>() ?? iconImgList[i].img.gameObject.AddComponent<UIAssetLoadController>();
+			UIAssetLoadController ctrlAssetLoad = iconImgList[i].img.gameObject.GetComponent<UIAssetLoadController>();
+			if (ctrlAssetLoad == null) ctrlAssetLoad = iconImgList[i].img.gameObject.AddComponent<UIAssetLoadController>();
 			ctrlAssetLoad.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
 			ctrlAssetLoad.DestroyAssetLoadParentObj();
 

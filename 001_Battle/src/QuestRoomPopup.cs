@@ -73,8 +73,8 @@ public class QuestRoomPopup : MonoBehaviour
         // Reuses a loader already on the icon object so that repeated Init calls do not stack
         // extra loader components.
         UIAssetLoadController AssetLoader =
-            iconImg.gameObject.GetComponent<UIAssetLoadController>()
-                  ?? iconImg.gameObject.AddComponent<UIAssetLoadController>();
+            iconImg.gameObject.GetComponent<UIAssetLoadController>();
+        if (AssetLoader == null) AssetLoader = iconImg.gameObject.AddComponent<UIAssetLoadController>();
 
         AssetLoader.Load(path, false, true);
 
@@ -197,7 +197,6 @@ public class QuestRoomPopup : MonoBehaviour
                 {
                     isPush = true;
 
-                    isPush = false;
                     Close();
 
                     // The unit list is built from the room data after the close has been

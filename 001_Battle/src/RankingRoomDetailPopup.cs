@@ -52,7 +52,8 @@ public class RankingRoomDetailPopup : MonoBehaviour
                         userInfos[j].gameObject.SetActive(false);
                         continue;
                     }
-                    RawImage image = userInfos[j].gameObject.GetComponent<RawImage>() ?? userInfos[j].gameObject.AddComponent<RawImage>();
+                    RawImage image = userInfos[j].gameObject.GetComponent<RawImage>();
+                    if (image == null) image = userInfos[j].gameObject.AddComponent<RawImage>();
                     if (userInfos[j].name == "UnitIcon") { GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(image, (int)AssetIconLoader.ASSET_TYPE.UNIT_ICON, data.roomUsers[i].unitId, false); }
                     if (userInfos[j].name == "UserIcon") { GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(image, (int)AssetIconLoader.ASSET_TYPE.EVENT_PROFILE_ICON, data.roomUsers[i].userIconId, false); }
                     // The job icon looks up unit master data by unitId as a string key, so a

@@ -28,7 +28,8 @@ public class TicketListBase : MonoBehaviourCustom
         // The id is zero-padded to four digits, so id 7 gives ci0007_tex.
         string assetPath = string.Format("/Image/icon/Item/ci{0:D4}_tex", masterId.ToString().PadLeft(4, '0'));
 
-        var uiAssetLoadController = iconObj.GetComponent<UIAssetLoadController>() ?? iconObj.AddComponent<UIAssetLoadController>();
+        var uiAssetLoadController = iconObj.GetComponent<UIAssetLoadController>();
+        if (uiAssetLoadController == null) uiAssetLoadController = iconObj.AddComponent<UIAssetLoadController>();
         uiAssetLoadController.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
         // Clears any previously loaded icon before loading the new one, for a reused row.
         uiAssetLoadController.DestroyAssetLoadParentObj();

@@ -123,7 +123,8 @@ public class UnitProfielInfoController : MonoBehaviourCustom
 		string path = string.Format("/Image/icon/job_mini/jo{0:D4}_mini_tex", jobId);
 		// An existing loader component is reused, and its previous loading object is cleared
 		// before the new load.
-		UIAssetLoadController workLoad = jobIconImg.gameObject.GetComponent<UIAssetLoadController>() ?? jobIconImg.gameObject.AddComponent<UIAssetLoadController>();
+		UIAssetLoadController workLoad = jobIconImg.gameObject.GetComponent<UIAssetLoadController>();
+		if (workLoad == null) workLoad = jobIconImg.gameObject.AddComponent<UIAssetLoadController>();
 		workLoad.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
 		workLoad.DestroyAssetLoadParentObj();
 		workLoad.Load(path, false, true);
@@ -142,7 +143,8 @@ public class UnitProfielInfoController : MonoBehaviourCustom
 		UnitAssetPath tmpassetPath = new UnitAssetPath(id, data.unit.skin_id);
 		string path = GMSingleton<GameManager>.Instance.IconLoader.GetUnitIconPath(tmpassetPath);
 
-		UIAssetLoadController workLoad = iconImg.gameObject.GetComponent<UIAssetLoadController>() ?? iconImg.gameObject.AddComponent<UIAssetLoadController>();
+		UIAssetLoadController workLoad = iconImg.gameObject.GetComponent<UIAssetLoadController>();
+		if (workLoad == null) workLoad = iconImg.gameObject.AddComponent<UIAssetLoadController>();
 		workLoad.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
 		workLoad.DestroyAssetLoadParentObj();
 		workLoad.Load(path, false, true);

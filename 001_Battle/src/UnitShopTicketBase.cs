@@ -69,7 +69,8 @@ public class UnitShopTicketBase : MonoBehaviour
     {
         // The id is padded to four digits before formatting, so an id of 7 gives "ci0007_tex".
         string path = string.Format("/Image/icon/Item/ci{0:D4}_tex", itemId.ToString().PadLeft(4, '0'));
-        var loadCtrl = iconObj.GetComponent<UIAssetLoadController>() ?? iconObj.AddComponent<UIAssetLoadController>();
+        var loadCtrl = iconObj.GetComponent<UIAssetLoadController>();
+        if (loadCtrl == null) loadCtrl = iconObj.AddComponent<UIAssetLoadController>();
         loadCtrl.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
         // Clears the previously loaded icon so reusing this row does not stack images.
         loadCtrl.DestroyAssetLoadParentObj();

@@ -274,7 +274,8 @@ public class UnitShopTicketController : MonoBehaviour
     private void loadIcon(int itemId, RawImage icon)
     {
         string path = string.Format("/Image/icon/Item/ci{0:D4}_tex", itemId.ToString().PadLeft(4, '0'));
-        var loadCtrl = icon.GetComponent<UIAssetLoadController>() ?? icon.gameObject.AddComponent<UIAssetLoadController>();
+        var loadCtrl = icon.GetComponent<UIAssetLoadController>();
+        if (loadCtrl == null) loadCtrl = icon.gameObject.AddComponent<UIAssetLoadController>();
         loadCtrl.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
         loadCtrl.DestroyAssetLoadParentObj();
         loadCtrl.Load(path);

@@ -214,7 +214,8 @@ public class UserProfielInfoController:ChatUIBase
 		// favoriteType is zero-padded to four digits, e.g. 7 gives "jo0007_mini_tex".
 		string iconPath = String.Format ("/Image/icon/job_mini/jo{0:D4}_mini_tex", data.favoriteType);
 		// Reuses an existing loader on the image rather than adding one per call.
-		var ctrl = jobTypeImg.gameObject.GetComponent<UIAssetLoadController>() ?? jobTypeImg.gameObject.AddComponent<UIAssetLoadController>();
+		var ctrl = jobTypeImg.gameObject.GetComponent<UIAssetLoadController>();
+		if (ctrl == null) ctrl = jobTypeImg.gameObject.AddComponent<UIAssetLoadController>();
 		ctrl.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
 		ctrl.DestroyAssetLoadParentObj ();
 		ctrl.Load (iconPath, false);
