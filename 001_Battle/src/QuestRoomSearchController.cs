@@ -793,7 +793,11 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
 
         for (int i = 0; i < user_ids.Length; ++i)
         {
-            if (GuildMember.Exists(x => x.user_id == System.Convert.ToInt64(user_ids[i])))
+            long res = 0;
+            if (!long.TryParse(user_ids[i], out res))
+                continue;
+
+            if (GuildMember.Exists(x => x.user_id == res))
                 ret++;
         }
 
@@ -810,6 +814,10 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
 
         for (int i = 0; i < user_ids.Length; ++i) 
         {
+            long res = 0;
+            if (!long.TryParse(user_ids[i], out res))
+                continue;
+
             if (GuildMember.Exists(x => x.user_id == System.Convert.ToInt64(user_ids[i])) &&
                 !setMemberName.ContainsKey(System.Convert.ToInt64(user_ids[i]))) {
 
