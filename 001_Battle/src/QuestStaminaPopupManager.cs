@@ -548,8 +548,8 @@ public class QuestStaminaPopupManager : MonoBehaviour {
 	}
 
 	IEnumerator StaminaHeal(Action endAction, int id){
-        // A loading window and isConnect are set while the request is open. Both are cleared only
-        // on the success path shown here.
+        // A loading window and isConnect are set while the request is open. Both are cleared when
+        // the request ends.
         Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow(LoadingController.LoadType.Connect);
 
         Dictionary<string ,string> QueryParams = new Dictionary<string, string>();
@@ -615,6 +615,10 @@ public class QuestStaminaPopupManager : MonoBehaviour {
 				while(popup != null){
 					yield return 0;
 				}
+			} else {
+				Singleton<GameDataManager>.Instance.isConnect = false;
+				Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+				isButton = false;
 			}
 		}
 	}
