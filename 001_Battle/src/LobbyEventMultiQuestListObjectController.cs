@@ -249,7 +249,7 @@ public class LobbyEventMultiQuestListObjectController : MonoBehaviourCustom
         }
         //GCゲージ
         long Damage = 0;
-        if (Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(eventID))
+        if (Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(eventID) && Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance.KeyExists("parts"))
         {
             // Remaining HP is part "1"'s hp minus its damage.
             Damage = Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance["parts"]["1"]["hp"].ToInt64() - Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance["parts"]["1"]["damage"].ToInt64();
@@ -471,7 +471,7 @@ public class LobbyEventMultiQuestListObjectController : MonoBehaviourCustom
 
         //GCゲージ
         long Damage = 0;
-        if (Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(eventID))
+        if (Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(eventID) && Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance.KeyExists("parts"))
         {
             Damage = Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance["parts"]["1"]["hp"].ToInt64() - Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance["parts"]["1"]["damage"].ToInt64();
         }

@@ -210,7 +210,7 @@ public class MypageEventListObjectController : MonoBehaviour
 		// bar instead of failing.
 		long raidBossHp = 0;
 
-		if(Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(eventID))
+		if(Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey(eventID) && Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance.KeyExists("parts"))
 		{
 			// Remaining HP is part "1"'s hp minus the damage dealt so far, read from the live raid
 			// instance rather than from master data.

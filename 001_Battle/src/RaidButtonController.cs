@@ -67,19 +67,19 @@ public class RaidButtonController : MonoBehaviour
             }).AddTo(this);
 
         long hpConst = 100000;
-        // This read happens before the null check below. raid_instance and parts["1"] are
-        // dereferenced here regardless.
-        long remainingHp = ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance["parts"]["1"]["hp"]);
+        // remainingHp stays 0 unless raid_instance and parts exist; it is read inside the check below.
+        long remainingHp = 0;
         
         if (Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance != null && Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance.KeyExists("parts"))
         {            
             // This runs only when parts exists, and it turns remainingHp into hp minus damage.
+            remainingHp = ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance["parts"]["1"]["hp"]);
             long damage = System.Convert.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance["parts"]["1"]["damage"].ToString());
             //最大Hp - Hp(端末で計算)
             remainingHp -= damage;
         }
         //最大HP - ダメージ
-        long beforHp = ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance["parts"]["1"]["hp"]) - ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance["parts"]["1"]["damage"]);
+        long beforHp = remainingHp;
         //残りGC = 最大Hpで割る
         long gc = beforHp / hpConst;
         //余ったHPを取得
@@ -100,7 +100,7 @@ public class RaidButtonController : MonoBehaviour
 
 
         //参加人数があったら表示する
-        if (Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance.KeyExists("join_num"))
+        if (Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance != null && Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance.KeyExists("join_num"))
         {
             RaidJoinNumText.text = Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance["join_num"].ToString();     //参加人数
         }

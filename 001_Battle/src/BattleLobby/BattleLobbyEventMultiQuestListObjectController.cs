@@ -512,7 +512,9 @@ namespace BattleLobby
             RecommendedText.text = RecommendedTextData;
 
             //HPゲージ
-            long leftHpNum = ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance["parts"]["1"]["hp"]) - ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance["parts"]["1"]["damage"]);
+            long leftHpNum = 0;
+            if (Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance.KeyExists("parts"))
+                leftHpNum = ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance["parts"]["1"]["hp"]) - ZalviNixExtensions.ToInt64(Singleton<GameDataManager>.Instance.eventData.raidEventData[eventID].raid_instance["parts"]["1"]["damage"]);
             // Whole gauges are split off first, so gcCount is the number of full gauges and
             // leftHpNum is what remains in the current bar. For example, with 1000 per gauge, hp
             // 3500 and damage 1000, 2500 is left, giving gcCount 2 with 500 in the bar.

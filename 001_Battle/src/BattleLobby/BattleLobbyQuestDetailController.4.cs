@@ -332,7 +332,7 @@ namespace BattleLobby
 
 			// ゲージ設定
 			long hp = 0;
-			if (GameDataManager.Instance.eventData.raidEventData.ContainsKey(BattleLobbyDataManager.Instance.GetRaidMultiQuestDataModel().event_id))
+			if (GameDataManager.Instance.eventData.raidEventData.ContainsKey(BattleLobbyDataManager.Instance.GetRaidMultiQuestDataModel().event_id) && GameDataManager.Instance.eventData.raidEventData[BattleLobbyDataManager.Instance.GetRaidMultiQuestDataModel().event_id].raid_instance.KeyExists("parts"))
 			{
 				// Remaining boss health is the hp of part "1" minus its recorded damage. When the
 				// event is missing from raidEventData, hp stays 0 and the panel shows 0 gauges

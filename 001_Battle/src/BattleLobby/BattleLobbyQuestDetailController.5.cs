@@ -312,7 +312,7 @@ namespace BattleLobby
 
 			// hpバー
 			long handlingnum = 0;
-			if( Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey( difficultyID ) )
+			if( Singleton<GameDataManager>.Instance.eventData.raidEventData.ContainsKey( difficultyID ) && Singleton<GameDataManager>.Instance.eventData.raidEventData[difficultyID].raid_instance.KeyExists( "parts" ) )
 			{
 				handlingnum = Singleton<GameDataManager>.Instance.eventData.raidEventData[difficultyID].raid_instance["parts"]["1"]["hp"].ToInt64() - Singleton<GameDataManager>.Instance.eventData.raidEventData[difficultyID].raid_instance["parts"]["1"]["damage"].ToInt64();
 			}
