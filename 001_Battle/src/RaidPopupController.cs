@@ -37,6 +37,8 @@ public class RaidPopupController : MonoBehaviour
 	[SerializeField]
 	private Animator anim;
 
+	private bool isClosing;
+
 	public void InitSuccess (RaidResultData data, Action endAction)
 	{
 		this.titleText.text = "レイドボス討伐成功！！";
@@ -54,11 +56,15 @@ public class RaidPopupController : MonoBehaviour
 		this.pointText.text = data.point.ToString ();
 		this.CtrlButton (endAction);
 		Singleton<BackButtonManager>.Instance.SetEvent (this, delegate {
+			if (this.isClosing) {
+				return;
+			}
+			this.isClosing = true;
 			Singleton<GameUIManager>.Instance.ctrlPopup.DeletePopupAfterAnim (this.anim, delegate {
 				SingletonMonoBehaviour<MypageData>.Instance.ResetRaidResult ();
 				endAction ();
-				// Checked because the popup may already have been destroyed by the other close
-				// path (button or back key) by the time this callback runs.
+				// Checked because the popup may already have been destroyed by the time this
+				// callback runs.
 				if (this != null && base.gameObject != null) {
 					UnityEngine.Object.Destroy (base.gameObject);
 				}
@@ -79,6 +85,10 @@ public class RaidPopupController : MonoBehaviour
 		this.successObj.SetActive (false);
 		this.CtrlButton (endAction);
 		Singleton<BackButtonManager>.Instance.SetEvent (this, delegate {
+			if (this.isClosing) {
+				return;
+			}
+			this.isClosing = true;
 			Singleton<GameUIManager>.Instance.ctrlPopup.DeletePopupAfterAnim (this.anim, delegate {
 				SingletonMonoBehaviour<MypageData>.Instance.ResetRaidResult ();
 				endAction ();
@@ -91,9 +101,13 @@ public class RaidPopupController : MonoBehaviour
 
 	private void CtrlButton (Action endAction)
 	{
-		// This has no First() or input filter, so repeated taps can queue several closes, each
-		// calling endAction and clearing the result again.
+		// Only the first close (button or back key) runs; later taps are ignored while closing.
+		this.isClosing = false;
 		this.okButton.OnClickAsObservable ().Subscribe (delegate (UniRx.Unit _) {
+			if (this.isClosing) {
+				return;
+			}
+			this.isClosing = true;
 			Singleton<GameUIManager>.Instance.ctrlPopup.DeletePopupAfterAnim (this.anim, delegate {
 				SingletonMonoBehaviour<MypageData>.Instance.ResetRaidResult ();
 				endAction ();
