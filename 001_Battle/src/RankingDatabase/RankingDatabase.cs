@@ -88,8 +88,11 @@ namespace RankingDatabase
             if (json.KeyExists("user_best") && !json["user_best"].IsString)
             {
                 soloData.myDaily = new SoloBestRecord();
-                // expected_order is read without a key check, so a daily record without it throws.
-                soloData.myDaily.expected_order = Convert.ToInt32(json["expected_order"].ToString());
+                // expected_order is optional; without it the field stays at its default.
+                if (json.KeyExists("expected_order"))
+                {
+                    soloData.myDaily.expected_order = Convert.ToInt32(json["expected_order"].ToString());
+                }
                 var clearTimeDouble = Convert.ToDouble(json["user_best"]["clear_time"].ToString());
                 soloData.myDaily.clear_time = TimeSpan.FromSeconds(clearTimeDouble);
 
@@ -323,7 +326,10 @@ namespace RankingDatabase
             if (json.KeyExists("user_best") && !json["user_best"].IsString)
             {
                 multiData.myDaily = new MultiBestRecord();
-                multiData.myDaily.expected_order = Convert.ToInt32(json["expected_order"].ToString());
+                if (json.KeyExists("expected_order"))
+                {
+                    multiData.myDaily.expected_order = Convert.ToInt32(json["expected_order"].ToString());
+                }
                 multiData.myDaily.record = MultiRankingUser.DeSerialize(json["user_best"]);
 
                 if (json.KeyExists("expected_order_flag"))
@@ -498,9 +504,12 @@ namespace RankingDatabase
         {
             get
             {
-                // A null name does not match the empty string, so a member whose name key is
-                // missing counts as User. Only an empty name counts as None or NPC: None when
-                // user_id is 0, NPC otherwise.
+                // A null name with user_id 0 is an empty slot and counts as None. An empty name
+                // counts as None or NPC: None when user_id is 0, NPC otherwise.
+                if (user_name == null && user_id == 0)
+                {
+                    return UserType.None;
+                }
                 if (user_name == string.Empty)
                 {
                     return user_id == 0 ? UserType.None : UserType.Npc;
