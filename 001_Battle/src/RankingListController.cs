@@ -85,6 +85,9 @@ public class RankingListController : MonoBehaviour {
     //マルチのデータキャッシュ
     private RankingDatabase.MultiRankingData multiData;
 
+    //直近のランキング取得が失敗したか
+    private bool loadFailed;
+
 
     //ランキング表示のカテゴリ
     public enum Category
@@ -345,6 +348,7 @@ public class RankingListController : MonoBehaviour {
             }
             //ソロとマルチでデータ形式が異なるので
             //それぞれのDeSerializeで変換する
+            loadFailed = responce.Error != null;
             if (responce.Error == null)
             {
                 if (category == Category.Solo)
@@ -432,6 +436,11 @@ public class RankingListController : MonoBehaviour {
 
         //ランキングデータの取得開始
         yield return StartCoroutine(getRankingData(data.eventId, category, rankOffset));
+        if (loadFailed)
+        {
+            Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+            yield break;
+        }
 
          
         setText(category);
