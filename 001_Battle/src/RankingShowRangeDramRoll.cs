@@ -32,9 +32,9 @@ public class RankingShowRangeDramRoll : MonoBehaviourCustom
 
         this.onePageCount = onePageCount;
 
-        // Integer division drops a partial last page: 95 entries with 10 per page give 9 buttons
-        // covering ranks 1-90.
-        for (int i = 0; i < allCount / onePageCount; ++i)
+        // Rounds up so a partial last page still gets a button: 95 entries with 10 per page give 10 buttons
+        // covering ranks 1-95.
+        for (int i = 0; i < (allCount + onePageCount - 1) / onePageCount; ++i)
         {
             MakeBase(i, buttonAction);
         }
