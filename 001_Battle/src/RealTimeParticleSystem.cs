@@ -28,7 +28,7 @@ public class RealTimeParticleSystem : MonoBehaviour
 		deltaTime = Time.realtimeSinceStartup - lastTime;
 		foreach(ParticleSystem pss in ps)
 		{
-			pss.Simulate (deltaTime, true, false);
+			pss.Simulate (deltaTime, false, false);
 		}
 		
 		lastTime = Time.realtimeSinceStartup;
