@@ -215,13 +215,12 @@ public class ReportPopupController : MonoBehaviourCustom
             {
                 comment = inputFieldText.text;
             }
-            // Group battle invite messages are accepted by Init but match no branch here, so
-            // nothing is sent for them while the popup is still destroyed.
+            // Each chat type accepted by Init is sent through the controller for its chat.
             if (messageData.type == CHAT_TYPE.FRIEND)
             {
                 Singleton<GameChatManager>.Instance.ctrlFriend.SendReport(messageData.id.ToString(), reportType.ToString(), messageData.num, comment);
             }
-            else if (messageData.type == CHAT_TYPE.GROUP)
+            else if (messageData.type == CHAT_TYPE.GROUP || messageData.type == CHAT_TYPE.GROUP_BATTLE_INVITE || messageData.type == CHAT_TYPE.GROUP_END_BATTLE_INVITE)
             {
                 Singleton<GameChatManager>.Instance.ctrlGroup.SendReport(messageData.id.ToString(), reportType.ToString(), messageData.num, comment);
             }
