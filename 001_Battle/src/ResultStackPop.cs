@@ -23,9 +23,9 @@ public class ResultStackPop : MonoBehaviour
         StackText.text = "+" + value;
         StackIconObj = GameObject.Instantiate(Image) as GameObject;
         StackIconObj.transform.SetParent(StackImgBase.transform);
-        // The x matches the base's own local x, so the icon moves with wherever the base sits in
+        // The icon sits at the base's own origin, so it moves with wherever the base sits in
         // its parent.
-        StackIconObj.transform.localPosition = new Vector3(StackImgBase.transform.localPosition.x,0f,0f);
+        StackIconObj.transform.localPosition = new Vector3(0f,0f,0f);
         StackIconObj.transform.localScale = new Vector3(1.5f,1.5f,1f);
     }
 }
