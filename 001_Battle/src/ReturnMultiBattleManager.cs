@@ -138,7 +138,7 @@ public class ReturnMultiBattleManager : PhotonSingleton<ReturnMultiBattleManager
     /// </summary>
     public void ReturnLastRoom()
     {
-        StartCoroutine(ReturnLastRoomCoroutine());
+        StartCoroutine("ReturnLastRoomCoroutine");
     }
 
     /// <summary>
@@ -468,6 +468,7 @@ public class ReturnMultiBattleManager : PhotonSingleton<ReturnMultiBattleManager
 
         if (isError)
         {
+            PhotonNetwork.isMessageQueueRunning = true;
             PhotonNetwork.Disconnect();
             IsReturnBattle = false;
             Singleton<GameUIManager>.Instance.ctrlPopup.MakeBattleReturnErrorPopup();
@@ -476,6 +477,7 @@ public class ReturnMultiBattleManager : PhotonSingleton<ReturnMultiBattleManager
 
         if (isRaidEnd)
         {
+            PhotonNetwork.isMessageQueueRunning = true;
             PhotonNetwork.Disconnect();
             IsReturnBattle = false;
             Singleton<GameUIManager>.Instance.ctrlPopup.MakeBattleReturnErrorPopup();
