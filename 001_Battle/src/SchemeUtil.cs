@@ -7,7 +7,7 @@ public static class SchemeUtil
     {
         // Subject and body are escaped separately so that spaces or '&' in them do not break the
         // query string.
-        Application.OpenURL("mailto:?subject=" + WWW.EscapeURL(subject) + "&body=" + WWW.EscapeURL(body));
+        Application.OpenURL("mailto:?subject=" + WWW.EscapeURL(subject).Replace("+", "%20") + "&body=" + WWW.EscapeURL(body).Replace("+", "%20"));
     }
 
     // Twitterアプリで編集中ツイート作成
