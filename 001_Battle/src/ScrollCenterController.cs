@@ -391,6 +391,7 @@ public class ScrollCenterController : MonoBehaviour ,
             // Automatic steps move the content right by one pitch, the same direction as
             // MoveRight.
             MovePosition = new Vector2(PanelRect.localPosition.x + (ButtonSize.x + Pitch), 0);
+            ObjNum = (ObjNum - 1 + ItemCount) % ItemCount;
             MoveTime = Time.time + ONMoveTime;
             Moveflag = true;
         }
@@ -399,8 +400,8 @@ public class ScrollCenterController : MonoBehaviour ,
     //ボタン押下時の動き　左方向へ
     public void MoveLeft()
     {
-        // Input is disabled even when the step is refused below, and stays so until a move or snap
-        // finishes.
+        // Input is disabled before the checks below and stays so until a move or snap finishes,
+        // unless the step is refused at an end.
         Singleton<GameSceneManager>.Instance.SetEventSystemEneble(false);
         if (Moveflag)
         {
@@ -411,6 +412,7 @@ public class ScrollCenterController : MonoBehaviour ,
         {
             if(ObjNum == ItemCount - 1)
             {
+                Singleton<GameSceneManager>.Instance.SetEventSystemEneble(true);
                 return;
             }
         }
@@ -435,7 +437,10 @@ public class ScrollCenterController : MonoBehaviour ,
         if(ScrollObj.movementType != ScrollRect.MovementType.Unrestricted)
         {
             if (ObjNum == 0)
+            {
+                Singleton<GameSceneManager>.Instance.SetEventSystemEneble(true);
                 return;
+            }
         }
         MovePosition     = new Vector2(PanelRect.localPosition.x + SETScrollpos.x + (ButtonSize.x +Pitch), 0);
         SETScrollpos = Vector2.zero;
