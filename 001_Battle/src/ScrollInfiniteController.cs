@@ -125,17 +125,18 @@ public class ScrollInfiniteController : MonoBehaviour
 
 	void ButtonUpdate(){ 
 		//ドラッグ方向に対し、常に一番後ろの座標を取得し、再配置を実行します
-		float position = (ButtonSize.x + Pitch) * ItemLengthHalf + (ButtonSize.x + Pitch) / 2f;
+		float step = ScrollObj.horizontal ? ButtonSize.x + Pitch : ButtonSize.y + Pitch;
+		float position = step * ItemLengthHalf + step / 2f;
 		//rに代入されているのはアイテム参照です
 		foreach (GameObject c in Banner) {
 			RectTransform r = c.GetComponent<RectTransform> ();
 
-			float itemPos = PanelRect.localPosition.x + r.localPosition.x;
+			float itemPos = ScrollObj.horizontal ? PanelRect.localPosition.x + r.localPosition.x : PanelRect.localPosition.y + r.localPosition.y;
 
 			//マイナス方向にドラッグされていた場合
 			if (itemPos > position) {
-				// Each tile past the edge adds one shift in the opposite direction; only the x
-				// axis is checked.
+				// Each tile past the edge adds one shift in the opposite direction; the axis
+				// checked follows the scroll direction.
 				maus--;
 			}
 			//プラス方向にドラッグされていた場合
@@ -168,7 +169,8 @@ public class ScrollInfiniteController : MonoBehaviour
 			Banner.RemoveAt (0);
 			// Puts the moved tile one step past the current last tile, which keeps the spacing
 			// unbroken.
-			temp.transform.localPosition = new Vector3 (Banner[Banner.Count-1].transform.localPosition.x + ButtonSize.x + Pitch, 0f, 0f);
+			Vector3 last = Banner[Banner.Count-1].transform.localPosition;
+			temp.transform.localPosition = ScrollObj.horizontal ? new Vector3 (last.x + ButtonSize.x + Pitch, 0f, 0f) : new Vector3 (0f, last.y + ButtonSize.y + Pitch, 0f);
 			Banner.Add (temp);
 		}
 	}
@@ -177,7 +179,8 @@ public class ScrollInfiniteController : MonoBehaviour
 		for (int cnt = -1; maus <= cnt; cnt--) {
 			GameObject temp = Banner [Banner.Count - 1];
 			Banner.RemoveAt (Banner.Count - 1);
-			temp.transform.localPosition = new Vector3 (Banner[0].transform.localPosition.x - (ButtonSize.x + Pitch), 0f, 0f);
+			Vector3 first = Banner[0].transform.localPosition;
+			temp.transform.localPosition = ScrollObj.horizontal ? new Vector3 (first.x - (ButtonSize.x + Pitch), 0f, 0f) : new Vector3 (0f, first.y - (ButtonSize.y + Pitch), 0f);
 			Banner.Insert (0, temp);
 		}
 	}
