@@ -287,9 +287,9 @@ public class ScrollVirtualObjLineUpBase : MonoBehaviourCustom
     {
         int maus = 0;
 
-        // Threshold is half the tile block height, taking 5 tiles per row; the PanelSize terms
+        // Threshold is half the tile block height, taking MaxLineNum tiles per row; the PanelSize terms
         // cancel out.
-        float position = (PanelSize.sizeDelta.y / 2) + ImageSize.y * (GetObjectListCount() / 5f) / 2 - PanelSize.sizeDelta.y / 2;
+        float position = (PanelSize.sizeDelta.y / 2) + ImageSize.y * (GetObjectListCount() / (float)MaxLineNum) / 2 - PanelSize.sizeDelta.y / 2;
 
         foreach (GameObject c in objectList)
         {
