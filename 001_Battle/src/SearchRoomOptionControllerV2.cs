@@ -189,7 +189,7 @@ public class SearchRoomOptionControllerV2 : MonoBehaviourCustom
 				text3 += searchRoomEventLevelListObjectController.MyLevel;
 			}
 		}
-		// What is saved is the set of unticked IDs. Make* reads the same keys and ticks the rows
+		// What is saved is the set of unticked IDs. Make* reads the same keys and unticks the rows
 		// whose IDs are found there.
 		PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_raid_id", text2);
 		PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_event_id", text);
@@ -237,8 +237,8 @@ public class SearchRoomOptionControllerV2 : MonoBehaviourCustom
 				SearchRoomEventListObjectController component2 = gameObject.GetComponent<SearchRoomEventListObjectController>();
 				component2.MyEventID = list[i].Value.event_id;
 				component2.MyEventType = (GameDataManager.EventType)list[i].Value.event_type;
-				// A saved ID ticks the row. An unsaved or empty key splits into a single entry
-				// that matches no ID, so the row starts unticked.
+				// A saved ID unticks the row. An unsaved or empty key splits into a single entry
+				// that matches no ID, so the row starts ticked.
 				string[] array = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_event_id").Split(',');
 				bool attribute = false;
 				string[] array2 = array;
@@ -335,7 +335,7 @@ public class SearchRoomOptionControllerV2 : MonoBehaviourCustom
 
 	/// <summary>
 	/// Adds one level row for each entry in the level master data, in dictionary order. Each row
-	/// starts ticked if its id was saved.
+	/// starts unticked if its id was saved.
 	/// </summary>
 	private void MakeEventLeveList()
 	{
