@@ -595,7 +595,8 @@ public class ShopController : MonoBehaviourCustom
     {
         // webObj and com are shared by both web view popups, so closing either one releases the
         // single shared web view.
-        com.Reflesh();
+        if (com != null)
+            com.Reflesh();
         com = null;
         Destroy(webObj);
         webObj = null;
@@ -621,7 +622,8 @@ public class ShopController : MonoBehaviourCustom
     }
     void CloseExplainSmileBox()
     {
-        com.Reflesh();
+        if (com != null)
+            com.Reflesh();
         com = null;
         Destroy(webObj);
         webObj = null;
