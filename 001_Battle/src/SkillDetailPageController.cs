@@ -60,31 +60,6 @@ public class SkillDetailPageController : MonoBehaviourCustom
         //合成値
         SynthesisValueText.text = "+" + upGradeData.light_lv;
 
-        //効果情報表記
-        //スキルが付与する効果がない場合
-        if (skill.Details == null)
-        {
-            // Alpha 0 hides the icons but keeps the layout. StopLoadImageIcon stops a pending load
-            // from showing an icon from an earlier call.
-            SkillTypeIcon.color = new Color(1f, 1f, 1f, 0f);
-            TypeIcon.color = new Color(1f, 1f, 1f, 0f);
-            StatusIcon.color = new Color(1f, 1f, 1f, 0f);
-            StatusIcon.color = new Color(1f, 1f, 1f, 0f);
-            StatusIcon.GetComponent<GetRawImageIcon>().StopLoadImageIcon();
-
-
-            for (int SkillEfectCount = 0; SkillEfectCount < SkillEfectImage.Length; SkillEfectCount++)
-            {
-                SkillEfectImage[SkillEfectCount].color = new Color(1f, 1f, 1f, 0f);
-                SkillEfectImage[SkillEfectCount].GetComponent<GetRawImageIcon>().StopLoadImageIcon();
-            }
-
-            NoIconObj.SetActive(true);
-            // This early return leaves SkillStatusInfo and the effect slots' active state as they
-            // were from the previous call.
-            return;
-        }
-
         //変化
         //一度にすべてを表示する
 
@@ -113,6 +88,31 @@ public class SkillDetailPageController : MonoBehaviourCustom
             {
                 SkillStatusInfo[i].gameObject.SetActive(true);
             }
+        }
+
+        //効果情報表記
+        //スキルが付与する効果がない場合
+        if (skill.Details == null)
+        {
+            // Alpha 0 hides the icons but keeps the layout. StopLoadImageIcon stops a pending load
+            // from showing an icon from an earlier call.
+            SkillTypeIcon.color = new Color(1f, 1f, 1f, 0f);
+            TypeIcon.color = new Color(1f, 1f, 1f, 0f);
+            StatusIcon.color = new Color(1f, 1f, 1f, 0f);
+            StatusIcon.color = new Color(1f, 1f, 1f, 0f);
+            StatusIcon.GetComponent<GetRawImageIcon>().StopLoadImageIcon();
+
+
+            for (int SkillEfectCount = 0; SkillEfectCount < SkillEfectImage.Length; SkillEfectCount++)
+            {
+                SkillEfectImage[SkillEfectCount].color = new Color(1f, 1f, 1f, 0f);
+                SkillEfectImage[SkillEfectCount].GetComponent<GetRawImageIcon>().StopLoadImageIcon();
+            }
+
+            NoIconObj.SetActive(true);
+            // This early return leaves the effect slots' active state as it was from the previous
+            // call.
+            return;
         }
 
             AtkElement tmpAtk = AtkElement.Slash;
