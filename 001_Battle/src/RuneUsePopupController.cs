@@ -13,13 +13,15 @@ public class RuneUsePopupController : MonoBehaviourCustom
 
 	/// <summary>
 	/// Copies into as many slots as exist on this popup. Extra URLs or texts are ignored.
+	/// runeUrls holds only the used runes, so each goes to the next shown slot.
 	/// </summary>
 	private void setData(List<string> runeUrls, Text[] need, Text[] have)
 	{
-		for(int i=0; i < runeUrls.Count; i++ )
+		for(int i=0, slot=0; i < runeUrls.Count; i++, slot++ )
 		{
-			if (runeLoader.Length > i) {
-				runeLoader[i].Load(runeUrls[i], false, true);
+			while (slot < RuneImage.Length && !RuneImage[slot].gameObject.activeSelf) slot++;
+			if (runeLoader.Length > slot) {
+				runeLoader[slot].Load(runeUrls[i], false, true);
 			}
 		}
 

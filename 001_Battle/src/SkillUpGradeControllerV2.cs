@@ -955,9 +955,9 @@ public class SkillUpGradeControllerV2 : MonoBehaviourCustom
 			urls.Add (string.Format ("/Image/icon/Rune/ru{0:D4}_tex", nextUpGradeData.upgrade_rune3));
 		}
 
-		// urls holds only the non-zero rune slots in order, while this loop indexes by image slot,
-		// so urls[i] lines up with RuneImage[i] only when the active slots are a leading run (for
-		// example 1 and 2, not 1 and 3).
+		// urls holds only the non-zero rune slots in order, so a separate counter advances through
+		// it as each active image slot is loaded.
+		int urlIndex = 0;
 		for (int i = 0; i < RuneImage.Length; i++) 
 		{
 			UIAssetLoadController loader = RuneImage[i].gameObject.GetComponent<UIAssetLoadController>();
@@ -965,7 +965,7 @@ public class SkillUpGradeControllerV2 : MonoBehaviourCustom
 			// Only active images are loaded, and DrawRuneData activates exactly the slots whose
 			// rune id is non-zero, so DrawRuneData must run before this coroutine.
 			if (RuneImage[i].gameObject.GetActive () == true) {
-				loader.Load (urls [i], false, true);
+				loader.Load (urls [urlIndex++], false, true);
 			}
 		}
 
