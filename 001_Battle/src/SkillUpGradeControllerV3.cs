@@ -1557,14 +1557,16 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 							global::SkillIconController skillIconController2 = null;
 							if (j == 0)
 							{
+								int lineSIdx = current4.Key;
 								if (flag11 && current4.Key != 0)
 								{
+									lineSIdx = 0;
 									flag11 = (!this.CtrlData.SkillLineDic.ContainsKey(current3.Key) || !this.CtrlData.SkillLineDic[current3.Key].ContainsKey(0) || !this.CtrlData.SkillLineDic[current3.Key][0].ContainsKey(j));
 								}
 								if (!flag11)
 								{
-									this.CtrlData.SkillLineDic[current3.Key][0][j].GetComponent<SkillIconController>().SetDefaultLine(skillRank2);
-									this.CtrlData.SkillLineDic[current3.Key][0][j].SetActive(true);
+									this.CtrlData.SkillLineDic[current3.Key][lineSIdx][j].GetComponent<SkillIconController>().SetDefaultLine(skillRank2);
+									this.CtrlData.SkillLineDic[current3.Key][lineSIdx][j].SetActive(true);
 								}
 								if (!flag12)
 								{
