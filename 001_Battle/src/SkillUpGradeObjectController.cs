@@ -219,6 +219,7 @@ public class SkillUpGradeObjectController : MonoBehaviourCustom
         }
 
         // Only slots whose image is active get a load call.
+        int u = 0;
         for (int i = 0; i < RuneImage.Length; i++)
         {
             UIAssetLoadController loader = RuneImage[i].gameObject.GetComponent<UIAssetLoadController>();
@@ -226,7 +227,7 @@ public class SkillUpGradeObjectController : MonoBehaviourCustom
             loader.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
             if (RuneImage[i].gameObject.GetActive())
             {
-                loader.Load(urls[i], false, true);
+                loader.Load(urls[u++], false, true);
             }
         }
 
