@@ -622,8 +622,8 @@ public class SkillUpGradeUIController : MonoBehaviour
 			textureList.Add( "/Image/icon/Rune/ru" + UpGradeData.upgrade_rune3.ToString("D4") + "_tex" );
 		}
 
-		// textureList leaves out zero ids, so entry i matches RuneImage[i] only while the non-zero
-		// ids fill the slots from the first one.
+		// textureList leaves out zero ids, so entries are taken in order by the shown slots only.
+		int texIdx = 0;
 		for( int i = 0; i < RuneImage.Length; i++ )
 		{
 			var Load = RuneImage[i].gameObject.GetComponent<UIAssetLoadController>();
@@ -633,7 +633,7 @@ public class SkillUpGradeUIController : MonoBehaviour
 			{
 				// Only shown slots load a texture. Hidden slots keep the size setting but load
 				// nothing.
-				Load.Load( textureList[i] );
+				Load.Load( textureList[texIdx++] );
 			}
 		}
 	}
@@ -881,6 +881,13 @@ public class SkillUpGradeUIController : MonoBehaviour
 				UnitStrengthController.Instance.EndAction = () => Result();
 
 			}
+			else
+			{
+				SkillUpGradeControllerV3.Instance.CtrlInstance.DestroyCollider();
+				BackButtonManager.Instance.SetEneble(true);
+				GameUIManager.Instance.isCanSwipe = true;
+				GameDataManager.Instance.isConnect = false;
+			}
 		}
 	}
 
@@ -1123,7 +1130,7 @@ public class SkillUpGradeUIController : MonoBehaviour
 			{
 				CriSoundManager.Instance.PlaySystemSE(CriSoundModel.SystemSE.SkillChange);
 				
-				// isConnect and the loading window are cleared only on success.
+				// isConnect and the loading window are cleared here on success.
 				GameDataManager.Instance.isConnect = false;
 				// ローディング表示終了
 				GameUIManager.Instance.ctrlLoading.DestroyLoadingWindow();
@@ -1160,6 +1167,12 @@ public class SkillUpGradeUIController : MonoBehaviour
 				StartCoroutine("CloseAnimation");
 
 				if(EndAction!=null) EndAction();
+			}
+			else
+			{
+				GameDataManager.Instance.isConnect = false;
+				GameUIManager.Instance.ctrlLoading.DestroyLoadingWindow();
+				GameUIManager.Instance.isCanSwipe = true;
 			}
 		}
 	}
