@@ -56,6 +56,7 @@ public class SmileExchangeItemBase : MonoBehaviourCustom {
 		// A limit of 0 means unlimited, so the remaining count and reset label are hidden.
 		if(tdata.limit != 0){	//交換回数制限有り
 			remaindText.text = tdata.remaining.ToString();
+			SetResetLabel();
 			if(tdata.remaining == 0){ //上限まで交換したら文字を赤くする
 				remaindText.color = Color.red;
 			}
