@@ -61,9 +61,12 @@ public class FairyTearExchangePopup : MonoBehaviourCustom
 			{
 				yield return 0;
 			}
-			// Runs only after the request finishes; rows are built from whatever SetGoodsData
-			// stored.
-			SetGoodsData(data.JsonData["data"]["exchangeItems"]);
+			// Runs only after the request finishes and reports no error; rows are built from
+			// whatever SetGoodsData stored.
+			if (data.Error == null)
+			{
+				SetGoodsData(data.JsonData["data"]["exchangeItems"]);
+			}
 		}
 		StartCoroutine(MakeList());
 	}

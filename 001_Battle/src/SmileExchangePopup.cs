@@ -74,9 +74,11 @@ public class SmileExchangePopup : MonoBehaviourCustom
 		))
 		{
 			while( !data.IsDone ) { yield return 0; }
-			// The response is read with no error check; a failed request leaves this path without
+			// Read only when the request reports no error; a failed request leaves this path without
 			// a "data" field.
-			SetGoodsData( data.JsonData["data"]["smiles_exchange_items"] );
+			if( data.Error == null ) {
+				SetGoodsData( data.JsonData["data"]["smiles_exchange_items"] );
+			}
 		}
 		
 		StartCoroutine( MakeList() );
@@ -202,6 +204,8 @@ public class SmileExchangePopup : MonoBehaviourCustom
 				if( isLoad ) { 
 					StopCoroutine( "SmileExchangeConnect" ); 
 					Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+					Singleton<BackButtonManager>.Instance.SetPrevData();
+					Singleton<BackButtonManager>.Instance.SetEneble(true);
 				}
 				Destroy(this.gameObject);
 			});
