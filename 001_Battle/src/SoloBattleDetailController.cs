@@ -239,9 +239,10 @@ public class SoloBattleDetailController : MonoBehaviourCustom
             TargetNum01.SetActive(true);
             TargetNum02.SetActive(false);
             EmptyLabel.SetActive(false);
+            if (MainEnemey == null) MainEnemey = SubEnemy;
 
             Target00Text.text = CacheManager.MonsterBaseMasterData[MainEnemey.base_id.ToString()].name;
-            Target00Image.gameObject.AddComponent<LoadUnitIconController>().id = CacheManager.MonsterBaseMasterData[CacheManager.MonsterMasterData[data.boss01_id.ToString()].base_id.ToString()].id;
+            Target00Image.gameObject.AddComponent<LoadUnitIconController>().id = CacheManager.MonsterBaseMasterData[MainEnemey.base_id.ToString()].id;
             GMSingleton<GameManager>.Instance.IconLoader.SetElementIcon(ElementType00[0], MainEnemey.use_element1);
             if (MainEnemey.use_element1 > 0 && MainEnemey.use_element2 > 0)
             {
