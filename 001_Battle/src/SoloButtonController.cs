@@ -808,10 +808,10 @@ public class SoloButtonController : MonoBehaviour
 
 	public void CtrlSortieButton(Button button, MonoBehaviour mono)
 	{
-		// Unlike the other binds, TakeUntilDestroy sits before Repeat here. After the owner is
-		// destroyed, Repeat re-subscribes to a completed source.
-		button.OnClickAsObservable().Where(_ => !isButton && Singleton<GameUIManager>.Instance.IsButtonPushOk()).First()
-			.TakeUntilDestroy(mono).Repeat().Subscribe(_ =>
+		// As in the other binds, TakeUntilDestroy sits after Repeat, so the subscription ends
+		// when the owner is destroyed.
+		button.OnClickAsObservable().Where(_ => !isButton && Singleton<GameUIManager>.Instance.IsButtonPushOk()).First().Repeat()
+			.TakeUntilDestroy(mono).Subscribe(_ =>
 		{
 			this.isButton = true;
 			Singleton<BackButtonManager>.Instance.ButtonListClear();
