@@ -2290,9 +2290,9 @@ public class SoloPreparationQuestController : MonoBehaviour
         Singleton<UnitMainV2Object>.Instance.TelopBaseSolo = this.TelopBase;
 
         UnitMainV2Controller CtrlUnitMain = Singleton<UnitMainV2Controller>.Instance;
-        // The time-up action is the lobby's CheckChangePartyTimeUp, which rebuilds the lobby top
-        // screen.
-        Singleton<UnitMainV2Data>.Instance.SoloMultiAction = () => { StartCoroutine("CheckChangePartyTimeUp", CtrlUnitMain); };
+        // The time-up action is CheckChangePartyTimeUpGuildRaid, which puts back the header saved
+        // in Start.
+        Singleton<UnitMainV2Data>.Instance.SoloMultiAction = () => { StartCoroutine("CheckChangePartyTimeUpGuildRaid", CtrlUnitMain); };
         Singleton<BackButtonManager>.Instance.SetEvent(this, () => { StartCoroutine("CheckChangePartyGuildRaid", CtrlUnitMain); });
     }
 
