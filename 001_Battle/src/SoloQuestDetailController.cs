@@ -632,8 +632,8 @@ public class SoloQuestDetailController : MonoBehaviourCustom
 
 	/// <summary>
 	/// Lays out the boss panel for zero, one or two bosses. The single-boss layout (TargetNum01
-	/// with the 00 widgets) is used whenever exactly one boss is present, and it reads mData01. So
-	/// a quest whose only valid boss is in the second slot leaves mData01 null at that point.
+	/// with the 00 widgets) is used whenever exactly one boss is present, and it reads mData01. When
+	/// the only valid boss is in the second slot, mData01 takes that boss before the layout is filled.
 	/// </summary>
 	private void SetTargetEnemy(MonsterDataModel mData01, MonsterDataModel mData02, int bossId01, int bossId02)
 	{
@@ -746,6 +746,11 @@ public class SoloQuestDetailController : MonoBehaviourCustom
 		}
 		else
 		{
+			if(mData01 == null)
+			{
+				mData01 = mData02;
+				bossId01 = bossId02;
+			}
 			TargetNum01.SetActive(true);
 			TargetNum02.SetActive(false);
 			EmptyEnemy.gameObject.SetActive(false);
