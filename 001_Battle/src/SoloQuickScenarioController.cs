@@ -83,16 +83,19 @@ public class SoloQuickScenarioController : Singleton<SoloQuickScenarioController
             
             // Keeps the unlocked facility with the highest type_id. rNo is the player's progress
             // on that facility's route, and maxRootNo is the facility point's own position.
+            if (!fMapData.ContainsKey(map.Value.type_id))
+            {
+                Solo.SoloData.FacilityMapData fData = new Solo.SoloData.FacilityMapData();
+                fData.rootId = map.Value.root_id;
+                fData.rootNo = map.Value.root_no;
+                fMapData.Add(map.Value.type_id, fData);
+            }
             if(fId < map.Value.type_id)
             {
                 fId = map.Value.type_id;
                 rId = map.Value.root_id;
                 rNo = System.Convert.ToInt32(root.rootNo);
                 maxRootNo = map.Value.root_no;
-                Solo.SoloData.FacilityMapData fData = new Solo.SoloData.FacilityMapData();
-                fData.rootId = map.Value.root_id;
-                fData.rootNo = map.Value.root_no;
-                fMapData.Add(fId, fData);
             }
         }
         
@@ -111,7 +114,7 @@ public class SoloQuickScenarioController : Singleton<SoloQuickScenarioController
                     if(story.Value.type == (int)Solo.SoloData.UNLOCK_STORY_TYPE.FACILITY)
                     {
                         if (GameDataManager.Instance.userQuestData.GetData(story.Value.unlock_quest_id.ToString(), dif) == null) continue;        
-                        if (sId < story.Value.id && GameDataManager.Instance.userQuestData.GetData(story.Value.unlock_quest_id.ToString(), dif).status != (int)Solo.SoloData.QUEST_STAUTS.NONE)
+                        if (sId < story.Value.id && fMapData.ContainsKey(story.Value.facility_id) && GameDataManager.Instance.userQuestData.GetData(story.Value.unlock_quest_id.ToString(), dif).status != (int)Solo.SoloData.QUEST_STAUTS.NONE)
                         {
                             sId = story.Value.id;
                             fId = story.Value.facility_id;
