@@ -20,7 +20,7 @@ public class SoloWorldController : MonoBehaviour
     
     /// <summary>
     /// loadingCount is raised once per area icon whose asset load is started. loadedCount is raised
-    /// only when that icon has finished building. init waits until the two are equal before it
+    /// when that icon has finished building, or when an area icon load has failed for good. init waits until the two are equal before it
     /// draws lines or reads FacilityDic.
     /// </summary>
     private int loadingCount = 0;
@@ -401,7 +401,8 @@ public class SoloWorldController : MonoBehaviour
             }
         }
 
-        // Each loader raises loadedCount only when it finishes building its icon. A timeout that
+        // Each loader raises loadedCount when it finishes building its icon, and also when its
+        // load fails without a retry. A timeout that
         // is retried through the popup raises it from the new coroutine instead.
         while (loadingCount != loadedCount)
         {
@@ -939,6 +940,8 @@ public class SoloWorldController : MonoBehaviour
 
                     yield break;
                 }
+
+                loadedCount++;
             }
             else
             {
@@ -946,6 +949,7 @@ public class SoloWorldController : MonoBehaviour
 
                 if (area == null)
                 {
+                    loadedCount++;
                     yield break;
                 }
 
@@ -1162,6 +1166,8 @@ public class SoloWorldController : MonoBehaviour
 
                     yield break;
                 }
+
+                loadedCount++;
             }
             else
             {
@@ -1169,6 +1175,7 @@ public class SoloWorldController : MonoBehaviour
 
                 if (area == null)
                 {
+                    loadedCount++;
                     yield break;
                 }
 
@@ -1257,6 +1264,8 @@ public class SoloWorldController : MonoBehaviour
 
                     yield break;
                 }
+
+                loadedCount++;
             }
             else
             {
@@ -1264,6 +1273,7 @@ public class SoloWorldController : MonoBehaviour
 
                 if (area == null)
                 {
+                    loadedCount++;
                     yield break;
                 }
 
