@@ -21,6 +21,7 @@ public class SortToggleController : MonoBehaviourCustom
     public Job Job2;
 
     private bool changeFlag;
+    private CompositeDisposable eventDisposables = new CompositeDisposable();
 
 
 
@@ -60,6 +61,7 @@ public class SortToggleController : MonoBehaviourCustom
 
     public void SetEvent()
     {
+        eventDisposables.Clear();
         // Class toggle is on whenever at least one job is on.
         if (jobToggle1.isOn == false && jobToggle2.isOn == false)
         {
@@ -105,7 +107,7 @@ public class SortToggleController : MonoBehaviourCustom
             {
                 jobToggle2.isOn = a;
             }
-        });
+        }).AddTo(eventDisposables);
 
         jobToggle1.OnValueChangedAsObservable().Subscribe(a =>
         {
@@ -125,7 +127,7 @@ public class SortToggleController : MonoBehaviourCustom
                 changeFlag = true;
                 classToggle.isOn = true;
             }
-        });
+        }).AddTo(eventDisposables);
 
         jobToggle2.OnValueChangedAsObservable().Subscribe(a =>
         {
@@ -143,6 +145,6 @@ public class SortToggleController : MonoBehaviourCustom
                 changeFlag = true;
                 classToggle.isOn = true;
             }
-        });
+        }).AddTo(eventDisposables);
     }
 }
