@@ -127,6 +127,7 @@ public class GimmickIconController : MonoBehaviour {
 		pop.positiveBtn
 			.OnClickAsObservable ()
 			.Where(_ => Input.touchCount < 2 && !Input.GetKey (KeyCode.Escape))
+			.First()
 			.Subscribe (_ => {
 				// Back is disabled while the close animation runs so it cannot fire a second close
 				// on the same popup.

@@ -318,6 +318,7 @@ public class StackIconController : MonoBehaviour {
 		// OK
 		pop.positiveBtn.OnClickAsObservable()
 			.Where(_ => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape))
+			.First()
 			.Subscribe(_ => {
 				// Back input is disabled while the close animation plays so a second close cannot
 				// start. The handler registered for the back button is removed here because
