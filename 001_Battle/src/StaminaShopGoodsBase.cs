@@ -206,6 +206,7 @@ public class StaminaShopGoodsBase : MonoBehaviourCustom
 	{
 		//buygoods
 		CtrlBuyButton();
+		CtrlSetButton();
 	}
 
 	private void CtrlBuyButton()
