@@ -59,9 +59,11 @@ public class StaminaShopPopupController : MonoBehaviourCustom
             {
                 yield return 0;
             }
-            // Reads data.shopItems without checking data.Error, so a failed request surfaces here
-            // when the JSON is indexed.
-            SetGoodsData(data.JsonData["data"]["shopItems"]);
+            // Reads data.shopItems only when the request reports no error.
+            if (data.Error == null)
+            {
+                SetGoodsData(data.JsonData["data"]["shopItems"]);
+            }
         }
         Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
     }
