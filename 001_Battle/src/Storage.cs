@@ -212,7 +212,10 @@ public static class Storage
 		// moves it over first.
 		dataPath = Singleton<GameDataManager>.Instance.GetPersistentDataPath();
 
-		CheckAndroidDirectory();
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			CheckAndroidDirectory();
+		}
 
 		// A missing file or a read error leaves cData in whatever state it had, with no error
 		// reported.
