@@ -654,7 +654,7 @@ public class SoloSwipeMap : MonoBehaviour, IDragHandler, IEndDragHandler, IBegin
     //  カメラ位置がマップマウス範囲内ならズームの制限をスムーズに戻す処理
     private IEnumerator FixZoom()
     {
-        // isZoom is set while the zoom eases back and cleared only when the loop completes.
+        // isZoom is set while the zoom eases back and cleared when it ends.
         Singleton<SoloData>.Instance.isZoom = true;
 
         float value = 0;
@@ -677,6 +677,7 @@ public class SoloSwipeMap : MonoBehaviour, IDragHandler, IEndDragHandler, IBegin
         {
             Singleton<SoloData>.Instance.CurrentCameraSize = Singleton<SoloData>.Instance.BgCamera.orthographicSize;
             // Already within range: just record the size, with no animation.
+            Singleton<SoloData>.Instance.isZoom = false;
             yield break;
         }
 

@@ -522,9 +522,10 @@ public class SwipeSkillBoard : MonoBehaviour, IDragHandler, IEndDragHandler, IBe
         }
         else
         {
-            // Already within range: only the current size is recorded, and isZoom stays true
-            // because the reset at the end is skipped.
+            // Already within range: only the current size is recorded and isZoom is cleared
+            // before leaving.
             Singleton<SkillUpGradeControllerV3>.Instance.CtrlData.CurrentCameraSize = Singleton<SkillUpGradeControllerV3>.Instance.CtrlData.BoardCamera.orthographicSize;
+            Singleton<SkillUpGradeControllerV3>.Instance.CtrlData.isZoom = false;
             yield break;
         }
 
