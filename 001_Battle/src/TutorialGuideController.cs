@@ -1277,7 +1277,6 @@ public class TutorialGuideController : MonoBehaviourCustom {
 				Destroy (button);
 				Destroy(TargetArrow);
 				Singleton<BackButtonManager>.Instance.DeleteLastEvent();
-				SetBattleStepGuide02 (Com);
 
 					Destroy (Com.gameObject);
 					Singleton<GameDataManager>.Instance.userData.SaveEachTutorial(TutorialController.EachTutorialType.ROOT, 2, 
@@ -1292,7 +1291,6 @@ public class TutorialGuideController : MonoBehaviourCustom {
 		Singleton<BackButtonManager>.Instance.SetEvent (this, () => {
 			Destroy (button);
 			Destroy(TargetArrow);
-			SetBattleStepGuide02 (Com);
 
 				Destroy (Com.gameObject);
 				Singleton<GameDataManager>.Instance.userData.SaveEachTutorial(TutorialController.EachTutorialType.ROOT, 2,
@@ -1957,6 +1955,7 @@ public class TutorialGuideController : MonoBehaviourCustom {
 		EventSystem es = EventSystem.current;
 		while(es == null){
 			yield return 0;
+			es = EventSystem.current;
 		}
 		// The event system and the global menu buttons are turned back on here, one frame apart.
 		// That is why every guide ending routes through this coroutine instead of calling
