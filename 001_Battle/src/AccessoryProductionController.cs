@@ -250,7 +250,7 @@ public class AccessoryProductionController : MonoBehaviourCustom
             }
 
             // A failed load is retried with no limit, by recursion, until it succeeds. Each retry
-            // passes a null callback, so only the outer call reports.
+            // passes the callback on, so the retry that succeeds reports.
             if (nr.Error == null && nr.AssetBundle != null)
             {
                 SetTex(nr.AssetBundle, isAlpha, loader);
@@ -259,13 +259,12 @@ public class AccessoryProductionController : MonoBehaviourCustom
             else
             {
                 // エラーの場合はリトライ
-                yield return StartCoroutine(LoadCoroutine(loader, filePath, isAlpha, null));
+                yield return StartCoroutine(LoadCoroutine(loader, filePath, isAlpha, endAction));
+                yield break;
             }
 
             if (endAction != null)
             {
-                // The callback uses the first attempt's error, so after a retry that succeeds it
-                // reports false and the icon stays transparent.
                 endAction(nr.Error == null);
             }
         }

@@ -232,9 +232,8 @@ public class UIAssetLoadController : MonoBehaviourCustom
 	}
 
 	/// <summary>
-	/// On failure this restarts itself with no callback and waits for it, so it keeps retrying
-	/// until a load succeeds. endAction still gets the first attempt's result, which is false after
-	/// a retry.
+	/// On failure this restarts itself with the same callback and waits for it, so it keeps retrying
+	/// until a load succeeds. endAction gets the result of the retry that ends the chain.
 	/// </summary>
 	IEnumerator LoadCoroutine(string filePath, bool isAlpha, System.Action<bool> endAction)
 	{
@@ -251,7 +250,8 @@ public class UIAssetLoadController : MonoBehaviourCustom
 				yield return 0;		//危ないので一呼吸おく
 			} else {
 				// 失敗した場合はリトライ
-				yield return StartCoroutine(LoadCoroutine(filePath, isAlpha,null));
+				yield return StartCoroutine(LoadCoroutine(filePath, isAlpha,endAction));
+				yield break;
 			}
 
 			if( endAction != null )
@@ -278,7 +278,8 @@ public class UIAssetLoadController : MonoBehaviourCustom
 				yield return 0;		//危ないので一呼吸おく
 			} else {
 				// 失敗した場合はリトライ
-				yield return StartCoroutine(LoadCoroutine(filePath, isAlpha,null));
+				yield return StartCoroutine(LoadCoroutine(filePath, isAlpha,endAction));
+				yield break;
 			}
 
 			if( endAction != null )
