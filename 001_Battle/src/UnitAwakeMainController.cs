@@ -226,7 +226,7 @@ public class UnitAwakeMainController : MonoBehaviourCustom
         abilityId[1] = UnitData.unitDM.ability02;
         abilityId[2] = UnitData.unitDM.ability03;
         abilityId[3] = UnitData.unitDM.ability04;
-        oldAbilityId = abilityId;
+        Array.Copy(abilityId, oldAbilityId, abilityId.Length);
         // awakeNum is the next awakening to perform: current awakening plus one, or 1 when the
         // unit has no awakening data.
         awakeNum = UnitData.AwakeDM != null ? UnitData.AwakeDM.awakening + 1 : 1;
@@ -997,7 +997,7 @@ public class UnitAwakeMainController : MonoBehaviourCustom
             }
             // Hidden slots are skipped by slot index i, while cnt walks the requirement lists.
             // When the requirement at cnt is empty, cnt moves past it before the type is read.
-            if (awakeItemType[cnt] <= 0 || awakeItemId[cnt] <= 0)
+            while (awakeItemType[cnt] <= 0 || awakeItemId[cnt] <= 0)
             {
                 cnt++;
             }
@@ -1096,7 +1096,7 @@ public class UnitAwakeMainController : MonoBehaviourCustom
             // This is the same slot-to-requirement walk as ItemButtonSet. The button is locked and
             // UnLockObj shown at the first visible requirement whose owned count is below the
             // required amount.
-            if (awakeItemType[cnt] <= 0 || awakeItemId[cnt] <= 0)
+            while (awakeItemType[cnt] <= 0 || awakeItemId[cnt] <= 0)
             {
                 cnt++;
             }
