@@ -497,16 +497,16 @@ namespace UnitDetail
 
 		public void CalcLvUp()
 		{
-			if (CacheManager.UnitExpMasterData[(userUnit.level + ExpectationLvText.text.ToInt32()).ToString()].exp > 
+			if (CacheManager.UnitExpMasterData[ExpectationLvText.text.ToInt32().ToString()].exp > 
 			    Singleton<UserDataController>.Instance.SoulCristal - lvUpItemChoiser.ChoiseNum.Value)
 			{
 				return;
 			}
 			
-			int tempLv = userUnit.level + ExpectationLvText.text.ToInt32();
+			int tempLv = ExpectationLvText.text.ToInt32();
 			UnitExpDataModel expDM = CacheManager.UnitExpMasterData[tempLv.ToString()] as UnitExpDataModel;
 			long addNum = 0;
-			if (ExpectationLvText.text.ToInt32() < 1)
+			if (ExpectationLvText.text.ToInt32() <= userUnit.level)
 			{
 				addNum = expDM.exp - userUnit.exp - lvUpItemChoiser.ChoiseNum.Value;
 			}
@@ -519,17 +519,17 @@ namespace UnitDetail
 			tempLv++;
 			expDM = CacheManager.UnitExpMasterData.ContainsKey(tempLv.ToString()) ? 
 				CacheManager.UnitExpMasterData[tempLv.ToString()] as UnitExpDataModel : null;
-			ExpectationLvText.text = (tempLv - userUnit.level).ToString();
-			ExpectationExpText.text = (userUnit.level + ExpectationLvText.text.ToInt32() >= userUnit.max_lv ? "0" : expDM.exp.ToString());
-			ExpSlider.value = (userUnit.level + ExpectationLvText.text.ToInt32() >= userUnit.max_lv ? 1 : 0);
+			ExpectationLvText.text = tempLv.ToString();
+			ExpectationExpText.text = (ExpectationLvText.text.ToInt32() >= userUnit.max_lv ? "0" : expDM.exp.ToString());
+			ExpSlider.value = (ExpectationLvText.text.ToInt32() >= userUnit.max_lv ? 1 : 0);
 		}
 
 		public void CalcLvDown()
 		{
-			int tempLv = userUnit.level + ExpectationLvText.text.ToInt32() - 1;
+			int tempLv = ExpectationLvText.text.ToInt32() - 1;
 
 			long addNum = 0;
-			if (ExpectationLvText.text.ToInt32() > 0)
+			if (ExpectationLvText.text.ToInt32() > userUnit.level)
 			{
 				addNum = (long)(CacheManager.UnitExpMasterData[tempLv.ToString()].exp + 
 					(lvUpItemChoiser.ChoiseNum.Value - beforeNecessaryExp));
@@ -538,7 +538,7 @@ namespace UnitDetail
 			{
 				addNum = lvUpItemChoiser.ChoiseNum.Value;
 			}
-			lvUpItemChoiser.ChoiseNum.Value -= (ExpectationLvText.text.ToInt32() == 1 ? addNum - userUnit.exp : addNum);
+			lvUpItemChoiser.ChoiseNum.Value -= (ExpectationLvText.text.ToInt32() == userUnit.level + 1 ? addNum - userUnit.exp : addNum);
 		}
 
 		private void CreateCheckPopUp()
