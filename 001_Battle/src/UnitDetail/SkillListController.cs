@@ -91,8 +91,7 @@ namespace UnitDetail
 			// at the top instead of where the player left off.
 			RectTransform component = ContentsObject.GetComponent<RectTransform>();
 			component.localPosition = new Vector3(component.localPosition.x, contentsPosY);
-			AttackCommand.Clear();
-			SpAttackCommand.Clear();
+			ResetSkillData();
 		}
 
 		/// <summary>
@@ -109,6 +108,11 @@ namespace UnitDetail
 		{
 			AttackCommand.Clear();
 			SpAttackCommand.Clear();
+			foreach (GameObject row in skillList)
+			{
+				UnityEngine.Object.Destroy(row);
+			}
+			skillList.Clear();
 		}
 
 		/// <summary>
