@@ -252,7 +252,7 @@ namespace UnitDetail
 				{
 					// Moves to the evolved skill at the rank the server now reports for this slot,
 					// ready for the next upgrade.
-					SetUpGradeData(upGradeData.skill_evolve, unitSkillController.userUnit.commandList[_commandIndex], _commandIndex);
+					SetUpGradeData(skillData.base_id.GetSkillUpgradeDataModel(unitSkillController.userUnit.commandList[_commandIndex]).skill_evolve, unitSkillController.userUnit.commandList[_commandIndex], _commandIndex);
 					// Back handler set to Result so closing the OK popup redraws the window for
 					// the new rank.
 					Singleton<BackButtonManager>.Instance.SetEvent(this, Result);
