@@ -254,7 +254,7 @@ namespace UnitDetail
 
                 if (count > timeOut) yield break; 
 
-                yield break;
+                yield return 0;
             }
             
 
@@ -348,7 +348,7 @@ namespace UnitDetail
         void SetAbilityButton(int index, bool intaractable)
         {
             AbilityLockIocnObjects[index].SetActive(!intaractable);
-            AbilityIocnObjects[index].SetActive(false);
+            AbilityIocnObjects[index].SetActive(intaractable);
         }
 
         void SetNoAbility(int index)
