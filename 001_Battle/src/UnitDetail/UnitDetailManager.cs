@@ -104,7 +104,8 @@ namespace UnitDetail
             Init();
             // Moves the large unit image under the header's parent so it is not clipped or hidden
             // with this window. RecaptureObject moves it back on disable.
-            UDC.BigUnitImageObject.transform.SetParent(SingletonMonoBehaviour<HeaderController>.Instance.gameObject.transform.parent);
+            if (SingletonMonoBehaviour<HeaderController>.Instance != null)
+                UDC.BigUnitImageObject.transform.SetParent(SingletonMonoBehaviour<HeaderController>.Instance.gameObject.transform.parent);
             // Resets the transform after reparenting so the image sits at the new parent's origin
             // at unit scale.
             UDC.BigUnitImageObject.transform.localPosition = Vector3.zero;
