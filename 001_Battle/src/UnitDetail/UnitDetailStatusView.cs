@@ -287,10 +287,9 @@ namespace UnitDetail
                         allTrait.AddRange(userUnit.GetAbilityTrait(userUnit.unitDM.ability04));
             }
 
-            // The condition also passes when the unit has an id but the request slot is null, and
-            // target is then null; callers must pass the accessory whenever the unit has one
-            // equipped.
-            if (userUnit.accessories_id > 0 || userAccessory[0] != null)
+            // A slot counts only when the request holds an accessory; a null entry is treated as
+            // an empty slot even when the unit has one equipped.
+            if (userAccessory[0] != null)
             {// アクセサリの特性
                 UserAccessoryData target = userAccessory[0];
                 // Rank n unlocks magic1 through magicN, so rank 3 adds three traits and rank 0
@@ -316,7 +315,7 @@ namespace UnitDetail
                     allTrait.Add(target.accessoryDM.magic5);
                 }
             }
-            if (userUnit.accessories_id_2 > 0 || userAccessory[1] != null)
+            if (userAccessory[1] != null)
             {// アクセサリの特性
                 UserAccessoryData target = userAccessory[1];
                 if (target.rank >= 1)
