@@ -512,7 +512,7 @@ public class UnitDetailDataV2 : Singleton<UnitDetailDataV2>
 			traitIDs.AddRange(data.GetAbilityTrait(data.unitDM.ability03));
 		if (xUnlockData.ability04 != 0 && data.unitDM.ability04 != 0)
 			traitIDs.AddRange(data.GetAbilityTrait(data.unitDM.ability04));
-		if (0 < data.accessories_id || userAccessory[0] != null)
+		if (userAccessory[0] != null)
 		{
 			UserAccessoryData xuad = userAccessory[0];
 			// An accessory contributes magic1 up to magicN, where N is its rank. Ranks above 5 add
@@ -528,7 +528,7 @@ public class UnitDetailDataV2 : Singleton<UnitDetailDataV2>
 			if (5 <= xuad.rank)
 				traitIDs.Add(xuad.accessoryDM.magic5);
 		}
-		if (0 < data.accessories_id_2 || userAccessory[1] != null)
+		if (userAccessory[1] != null)
 		{
 			UserAccessoryData xuad = userAccessory[1];
 			if (1 <= xuad.rank)
