@@ -325,6 +325,7 @@ public class UnitDetailInstanceV2 : Singleton<UnitDetailInstanceV2>
 		GameObject RetObj = GameObject.Instantiate(Singleton<UnitDetailObjectV2>.Instance.TutorialGuidePre) as GameObject;
 		RetObj.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
 		Singleton<GameUIManager>.Instance.InitRectTransform(RetObj, Vector3.one);
+		Singleton<UnitDetailObjectV2>.Instance.TutorialGuide = RetObj;
 		return RetObj;
 	}
 
