@@ -77,11 +77,16 @@ public class UnitDetailVoiceController : Singleton<UnitDetailVoiceController>
 
         Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow(LoadingController.LoadType.Connect);
         Singleton<GameDataManager>.Instance.isConnect = true;
-        // A unit with no voice master data leaves an empty gallery. isConnect is left true on this
-        // path, because only the normal end clears it.
+        // A unit with no voice master data leaves an empty gallery. This path also registers the
+        // back button and clears isConnect.
         if (!CacheManager.UnitVoiceListMasterData.ContainsKey(unit_id.ToString()))
         {
             Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+            Singleton<BackButtonManager>.Instance.SetEvent(this, () =>
+            {
+                StartCoroutine("BackButtonCoroutine");
+            });
+            Singleton<GameDataManager>.Instance.isConnect = false;
             yield break;
         }
 
