@@ -432,11 +432,9 @@ public class UnitListControllerV2 : Singleton<UnitListControllerV2>
         RemoveButton.interactable = false; 
         RemoveButton.gameObject.SetActive(false);
 
+        // The mode is the one the caller set before this call (SORTIE for the sortie lists, LV_UP
+        // for the level-up list), so SetInitItem sorts and binds the taps under it.
         SetInitItem();
-
-        // The mode is set after SetInitItem has already sorted. This means the sort is not grouped
-        // by LV_UP or SKILL_UP_GRADE here.
-        type = ListType.SORTIE;
 
         SetGimmickArea();
 
@@ -458,7 +456,7 @@ public class UnitListControllerV2 : Singleton<UnitListControllerV2>
             int instanceCount = 0;
 
             {
-                Item.Clear();
+                if (createTanzaku) Item.Clear();
                 // This loop ends when the producer clears createTanzaku. If the build has already
                 // finished before this point, nothing is bound here, and SetInitItem has already
                 // bound the banners.
@@ -542,7 +540,7 @@ public class UnitListControllerV2 : Singleton<UnitListControllerV2>
             int instanceCount = 0;
 
             {
-                Item.Clear();
+                if (createTanzaku) Item.Clear();
                 while (createTanzaku)
                 {
                     scrollcenter.initBanner(UnitCount);
@@ -619,7 +617,7 @@ public class UnitListControllerV2 : Singleton<UnitListControllerV2>
             int instanceCount = 0;
 
             {
-                Item.Clear();
+                if (createTanzaku) Item.Clear();
                 while (createTanzaku)
                 {
                     scrollcenter.initBanner(UnitCount);
