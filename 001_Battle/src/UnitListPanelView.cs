@@ -26,6 +26,8 @@ public class UnitListPanelView : UnitStatusView
 
     long[] Accessory_ID = new long[2];
 
+    private int loadGeneration;
+
     private void ImageCat(string FilePath)
     {
         // The loader object and its loading icon are created once and reused on later loads.
@@ -47,6 +49,7 @@ public class UnitListPanelView : UnitStatusView
 
     IEnumerator LoadCoroutine(string filePath, bool isAlpha, System.Action endAction)
     {
+        int generation = ++loadGeneration;
 
         // The halves stay black until the texture arrives and turns them white.
         UpTarget.color = Color.black;
@@ -60,14 +63,14 @@ public class UnitListPanelView : UnitStatusView
             }
 
             // 回避ローカルではネットワークのエラー
-            if (nr.Error == null)
+            if (nr.Error == null && generation == loadGeneration)
             {
                 var asset = (Texture2D)nr.AssetBundle;
                 SetCutImage(asset);
             }
         }
 
-        if (endAction != null) endAction();
+        if (endAction != null && generation == loadGeneration) endAction();
     }
 
     void SetCutImage(Texture2D asset)
