@@ -589,7 +589,7 @@ public class UnitLvUpMainControllerV2 : MonoBehaviourCustom
     IEnumerator WaitAnimCoroutine(bool button)
     {
         // isWait blocks new holds in the tap handler until the send path finishes. It is cleared
-        // only by the early return below.
+        // by the early return below or when the request completes.
         isWait = true;
         while (PopList.Count != 0)
         {
@@ -943,6 +943,7 @@ public class UnitLvUpMainControllerV2 : MonoBehaviourCustom
         {//なかったら初期化
             skillList = GetSkillIDList(Singleton<UnitLvUpControllerV2>.Instance.UnitData.unitDM.id);
         }
+        if (skillList.Count < (num + 1)) return;
         PopupStatus status = new PopupStatus();
         status.kind = POPKind.SimpleSkillRelease;
         status.name = CacheManager.SkillMasterData[skillList[num].ToString()].name;
@@ -985,6 +986,7 @@ public class UnitLvUpMainControllerV2 : MonoBehaviourCustom
             {
                 //コネクション終了
                 isConnect = false;
+                isWait = false;
 
                 Singleton<UnitLvUpControllerV2>.Instance.UnitData = Singleton<GameDataManager>.Instance.userUnitData.GetData(Singleton<UnitLvUpControllerV2>.Instance.UnitData.id);
 
