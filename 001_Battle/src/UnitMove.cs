@@ -95,6 +95,7 @@ public class UnitMove : MonoBehaviour, IPointerExitHandler, IPointerDownHandler,
 				yield return new WaitForFixedUpdate();
 				PressCount++;
 			}
+			status = ButtonStatus.Longpress;
 			Press.Invoke();
 		}
 	}
@@ -106,7 +107,10 @@ public class UnitMove : MonoBehaviour, IPointerExitHandler, IPointerDownHandler,
 			return;
 		
 		// Leaving the handle resets the gesture only when dragging is switched off.
-		if(target.GetActive()&&DragTriger==false) DefaultStatus();
+		if(target.GetActive()&&DragTriger==false){
+			StopCoroutine("PressCoroutine");
+			DefaultStatus();
+		}
 	}
 
 	//pointer up
@@ -115,6 +119,9 @@ public class UnitMove : MonoBehaviour, IPointerExitHandler, IPointerDownHandler,
 		if(current != this)
 			return;
 		
+		if(status == ButtonStatus.Longpress){
+			current = null;
+		}
 		if(status == ButtonStatus.Down){
 				// PressCount is -1 after a drag, so a pointer-up after a drag is not treated as a
 				// click.
@@ -141,7 +148,7 @@ public class UnitMove : MonoBehaviour, IPointerExitHandler, IPointerDownHandler,
 			// Marks that a drag happened so OnPointerUp will not send a click.
 			PressCount = -1;
 
-			Vector2 _pos = Subcamera.ScreenToWorldPoint(Input.GetTouch (0).position);
+			Vector2 _pos = Subcamera.ScreenToWorldPoint(eventData.position);
 			target.transform.position = new Vector3( _pos.x, _pos.y, target.transform.position.z );
 
 			Drag.Invoke ();
