@@ -201,6 +201,11 @@ public class UnitShopController : MonoBehaviour {
             while (!data.IsDone) {
                 yield return 0;
             }
+            if (data.Error != null) {
+                Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
+                observer.OnError(new System.Exception(data.Error));
+                yield break;
+            }
             // Each list and flag is read only when its key is present; otherwise the Model
             // defaults remain, meaning empty lists and disabled tabs.
             if (data.JsonData["data"].KeyExists("unit_shop_items")) {
