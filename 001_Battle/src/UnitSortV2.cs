@@ -133,16 +133,20 @@ public class UnitSortV2
 		}
 		else
 		{
-			Comparison<UserUnitData>[] array = new Comparison<UserUnitData>[6]
+			Comparison<UserUnitData>[] array = new Comparison<UserUnitData>[10]
 			{
+				ComprehensiveUpper,
+				null,
 				RarityUpper,
 				LevelUpper,
 				HpUpper,
 				ATKUpper,
 				AGLUpper,
-				GetUpper
+				GetUpper,
+				NameUpper,
+				NameDown
 			};
-			userUnit.Sort(array[(int)type - 1]);
+			userUnit.Sort(array[(int)type]);
 		}
 		return userUnit.ConvertAll((UserUnitData x) => new Result(x));
 	}
