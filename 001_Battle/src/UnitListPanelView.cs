@@ -127,13 +127,13 @@ public class UnitListPanelView : UnitStatusView
     }
 
     /// <summary>
-    /// Polled every frame: refreshes accessories only when an id changes and both slots are active.
+    /// Polled every frame: refreshes accessories only when an id changes and every slot is active.
     /// </summary>
     void observeAccessory()
     {
         if (this.AccessoryView.Length <= 0) return;
         if (AccessoryView[0].gameObject.GetActive() == false) return;
-        if (AccessoryView[1].gameObject.GetActive() == false) return;
+        if (AccessoryView.Length > 1 && AccessoryView[1].gameObject.GetActive() == false) return;
         if (Accessory_ID[0] == data.accessories_id && Accessory_ID[1] == data.accessories_id_2) return;
         Accessory_ID[0] = data.accessories_id;
         Accessory_ID[1] = data.accessories_id_2;

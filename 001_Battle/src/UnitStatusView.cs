@@ -148,10 +148,10 @@ public class UnitStatusView : MonoBehaviourCustom
 
 						// Slot 1 is gated on slot 0's active state, so it is cleared whenever slot
 						// 0 is inactive.
-						if (data.accessories_id_2 != 0 && AccessoryView [0].gameObject.GetActive ()) {
+						if (AccessoryView.Length > 1 && data.accessories_id_2 != 0 && AccessoryView [0].gameObject.GetActive ()) {
 								AccessoryView [1].Set (GameDataManager.Instance.userAccessoryData.Data [data.accessories_id_2]);
 								AccessoryView [1].Observe ();
-						} else {
+						} else if (AccessoryView.Length > 1) {
 								AccessoryView [1].SetNull ();
 						}
 				}
