@@ -12,6 +12,7 @@ public class UnitySoundController : MonoBehaviour, ISoundController {
     public AudioSource[] audios = new AudioSource[3];
     UnityEngine.Object SePrefab;
     AudioClip preClip;
+    Coroutine bgmCoroutine;
 
     float bgmVolume;
     float seVolume;
@@ -24,11 +25,11 @@ public class UnitySoundController : MonoBehaviour, ISoundController {
 
     public void PlayBGM(AudioClip audio1, AudioClip audio2)
     {
-        // This stops only the new enumerator, which has not started, so an earlier music coroutine
-        // keeps running until its sources are stopped.
+        // Stops the earlier music coroutine, if any, before the new one starts.
         var audioControl = PlayBgmCoroutine(audio1, audio2);
-        StopCoroutine(audioControl);
-        StartCoroutine(audioControl);
+        if (bgmCoroutine != null)
+            StopCoroutine(bgmCoroutine);
+        bgmCoroutine = StartCoroutine(audioControl);
     }
 
     IEnumerator PlayBgmCoroutine(AudioClip audio1, AudioClip audio2)
@@ -51,9 +52,9 @@ public class UnitySoundController : MonoBehaviour, ISoundController {
         audios[2].volume = bgmVolume * defVolume;
         audios[0].Play();
 
-        // Assumes a 22050 Hz clip; the next part starts half a second before the end of this one.
-        // For example, 441000 samples give 19.5 s.
-        float delayedTime = audios[0].clip.samples / 22050f - 0.5f;
+        // Uses the clip's own sample rate; the next part starts half a second before the end of this one.
+        // For example, 441000 samples at 22050 Hz give 19.5 s.
+        float delayedTime = audios[0].clip.samples / (float)audios[0].clip.frequency - 0.5f;
 
         //ループになっていないと再生時間を取得できない
         while (audios[0].time <= delayedTime)
@@ -63,7 +64,7 @@ public class UnitySoundController : MonoBehaviour, ISoundController {
 
         // The loop part uses its own length for both alternating sources.
         if (audios[1].clip != null)
-            delayedTime = audios[1].clip.samples / 22050f - 0.5f;
+            delayedTime = audios[1].clip.samples / (float)audios[1].clip.frequency - 0.5f;
 
         while (audios[1].clip != null && audios[2].clip != null)
         {

@@ -60,6 +60,7 @@ namespace UnityEngine
 	{
 		public float length => 0f;
 		public int samples => 0;
+		public int frequency => 44100;
 	}
 
 	public class TextAsset : Object
