@@ -22,6 +22,8 @@ public class UseTicketBase : MonoBehaviour
     [SerializeField]
     private GameObject iconObj;
 
+    private IDisposable clickSubscription;
+
     public void Init(int ticketId, ItemCategory itemCategory, Action<UserItemData> selectAction)
     {
         var master = Singleton<GameDataManager>.Instance.itemData.itemData[ticketId];
@@ -40,7 +42,8 @@ public class UseTicketBase : MonoBehaviour
 
         // Four-digit zero-padded icon name, e.g. id 42 gives ci0042_tex.
         string assetPath = string.Format("/Image/icon/Item/ci{0:D4}_tex", ticketId.ToString().PadLeft(4, '0'));
-        var uiAssetLoadController = iconObj.GetComponent<UIAssetLoadController>() ?? iconObj.AddComponent<UIAssetLoadController>();
+        var uiAssetLoadController = iconObj.GetComponent<UIAssetLoadController>();
+        if (uiAssetLoadController == null) uiAssetLoadController = iconObj.AddComponent<UIAssetLoadController>();
         uiAssetLoadController.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
         uiAssetLoadController.DestroyAssetLoadParentObj();
         uiAssetLoadController.Load(assetPath, false, true);
@@ -52,6 +55,12 @@ public class UseTicketBase : MonoBehaviour
     {
         // Reset first so a row reused for an owned ticket is not left darkened.
         BlackPanel.SetActive(false);
+        button.Interactible = true;
+        if (clickSubscription != null)
+        {
+            clickSubscription.Dispose();
+            clickSubscription = null;
+        }
 
         // No data or a zero count disables the button and shows the black panel, and no click
         // handler is attached.
@@ -75,7 +84,7 @@ public class UseTicketBase : MonoBehaviour
         }
 
         // The callback receives the same UserItemData read at Init time, not a fresh lookup.
-        button.OnClick
+        clickSubscription = button.OnClick
             .AsObservable()
             .Subscribe(_ =>
             {
