@@ -561,9 +561,8 @@ public class UserDataController : Singleton<UserDataController> {
         }
         isJobcraftOpen = json["release_craft"].ToInt32() == 0 ? false : true;
         isMultiOpening = json["release_multi"].ToInt32() == 0 ? false : true;
-        // This flag becomes true on 0, the same way as the tutorial flags. The other release_
-        // flags are true on non-zero.
-        isReleaseEventQuest = json["release_event"].ToInt32() == 0 ? true : false;
+        // This flag becomes true on non-zero, the same way as the other release_ flags.
+        isReleaseEventQuest = json["release_event"].ToInt32() == 0 ? false : true;
         isReleaseSoloEvent = json["release_solo_event"].ToInt32() == 0 ? false : true;
         isReleaseSoloEventProduction = json["release_solo_event_production"].ToInt32() == 0 ? false : true;
 
