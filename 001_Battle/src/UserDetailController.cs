@@ -91,6 +91,7 @@ public partial class UserDetailController : MonoBehaviourCustom
         // Once handles only the next reply. Each request registers its own handler, and the
         // reply's id selects the matching timeout entry.
         socket.Once("receive_user_detail", OnUserDetail); // 返り値が帰ってきた時
+        guildEvent = null;
 
         StartCoroutine(CheckTimeout(id));
     }
@@ -103,11 +104,11 @@ public partial class UserDetailController : MonoBehaviourCustom
     /// <param name="guild"></param>
     public void GetUserDetail(long id, PROFIEL_TYPE _type, GuildInviteEvent guild)
     {
-        // The guild event is kept across later calls until it is replaced, so later plain requests
-        // also open the invite-style popup.
+        // The guild event is set after the plain request, which clears it, so it applies only to
+        // this request.
+        GetUserDetail(id, _type, string.Empty);
         if (guild != null)
             this.guildEvent = guild;
-        GetUserDetail(id, _type, string.Empty);
     }
 
     /// <summary>
@@ -139,6 +140,7 @@ public partial class UserDetailController : MonoBehaviourCustom
 
         socket.Emit("get_user_detail", id); // 処理依頼を送信
         socket.Once("receive_user_detail", OnUserDetail); // 返り値が帰ってきた時
+        guildEvent = null;
 
         StartCoroutine(CheckTimeout(id));
     }
