@@ -33,8 +33,10 @@ public class UserGuildDataController : SuperDataController {
 	/// is not listed.
 	/// </summary>
 	public GuildMemberData GetMyMemberData() {
-		// Data.member is only assigned in UserGuildData.Set, so calling this before a successful
-		// SetData would dereference a null list.
+		// Data.member is only assigned in UserGuildData.Set, so before a successful SetData the
+		// list is null and no member is found.
+		if (Data == null || Data.member == null)
+			return null;
 		for (int i = 0; i < Data.member.Count; i++) {
 			if (Data.member [i].user_id == Singleton<GameDataManager>.Instance.userData.Id)
 				return Data.member [i];
