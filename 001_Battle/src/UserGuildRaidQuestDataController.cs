@@ -242,7 +242,7 @@ public class UserGuildRaidQuestDataController : SuperDataController {
                     if (SeasonData.ContainsKey(raid_id) && SeasonData[raid_id].ContainsKey(dimension_data[quest_data.hard_flag][quest_data.floor - 1].id) && SeasonData[raid_id][dimension_data[quest_data.hard_flag][quest_data.floor - 1].id].status > 0)
                     {
                         // On a season clear of floor N-1 with unlock_floor 0, the result comes
-                        // from the production list only; plevUnlock is not consulted on this path.
+                        // from plevUnlock and the production list.
                         if (quest_data.unlock_floor != 0)
                         {
                             if (QuarterData.ContainsKey(raid_id) && QuarterData[raid_id].ContainsKey(dimension_data[quest_data.hard_flag][quest_data.unlock_floor].id) && QuarterData[raid_id][dimension_data[quest_data.hard_flag][quest_data.unlock_floor].id].status > 0)
@@ -264,6 +264,10 @@ public class UserGuildRaidQuestDataController : SuperDataController {
                         }
                         else
                         {
+                            if (!plevUnlock)
+                            {
+                                return UnLockType.NOT_CLEAR;
+                            }
                             if (gameDataManager.guildRaidData.dimensionData[raid_id].quest_production_list.Contains(quest_id))
                             {
                                 return UnLockType.OPEN;
@@ -425,9 +429,11 @@ public class UserGuildRaidQuestDataController : SuperDataController {
                         }
                         else
                         {
-                            // This path returns empty even when plevUnlock is false, matching
-                            // CheckUnlockType, which ignores it on the same path.
-                            return string.Empty;
+                            if (plevUnlock)
+                            {
+                                return string.Empty;
+                            }
+                            conditonList.Add("・<color=#00ff3c>" + dimension_data[quest_data.hard_flag][quest_data.floor - 1].name + "をクリア</color>");
                         }
                     }
                     else if (QuarterData.ContainsKey(raid_id) && QuarterData[raid_id].ContainsKey(dimension_data[quest_data.hard_flag][quest_data.floor - 1].id) && QuarterData[raid_id][dimension_data[quest_data.hard_flag][quest_data.floor - 1].id].status > 0)
