@@ -279,7 +279,7 @@ public class UserJobCategoryDataController : SuperDataController
             foreach (var item in startJobGiftNodeIds)
             {
                 var id = item.Key;
-                var data = giftMapMasterData[id.ToString()];
+                var data = giftMapMasterData[item.Value.ToString()];
                 CheckIsOpened(id, data.connect_id1);
                 CheckIsOpened(id, data.connect_id2);
                 CheckIsOpened(id, data.connect_id3);
@@ -353,32 +353,32 @@ public class UserJobCategoryDataController : SuperDataController
                 else
                 {
                     if (nodeData.connect_id1 != 0
-                           && openedDivision.Contains(CacheManager.GiftMapMasterData[nodeData.connect_id1.ToString()].division))
+                           && openedDivision.Contains(CacheManager.GiftMapMasterData[CacheManager.GiftMasterData[checkingBoraderId.ToString()][nodeData.connect_id1.ToString()].id.ToString()].division))
                     {
                         CheckIsOpened(startJob, nodeData.connect_id1);
                     }
                     if (nodeData.connect_id2 != 0
-                           && openedDivision.Contains(CacheManager.GiftMapMasterData[nodeData.connect_id2.ToString()].division))
+                           && openedDivision.Contains(CacheManager.GiftMapMasterData[CacheManager.GiftMasterData[checkingBoraderId.ToString()][nodeData.connect_id2.ToString()].id.ToString()].division))
                     {
                         CheckIsOpened(startJob, nodeData.connect_id2);
                     }
                     if (nodeData.connect_id3 != 0
-                           && openedDivision.Contains(CacheManager.GiftMapMasterData[nodeData.connect_id3.ToString()].division))
+                           && openedDivision.Contains(CacheManager.GiftMapMasterData[CacheManager.GiftMasterData[checkingBoraderId.ToString()][nodeData.connect_id3.ToString()].id.ToString()].division))
                     {
                         CheckIsOpened(startJob, nodeData.connect_id3);
                     }
                     if (nodeData.connect_id4 != 0
-                           && openedDivision.Contains(CacheManager.GiftMapMasterData[nodeData.connect_id4.ToString()].division))
+                           && openedDivision.Contains(CacheManager.GiftMapMasterData[CacheManager.GiftMasterData[checkingBoraderId.ToString()][nodeData.connect_id4.ToString()].id.ToString()].division))
                     {
                         CheckIsOpened(startJob, nodeData.connect_id4);
                     }
                     if (nodeData.connect_id5 != 0
-                           && openedDivision.Contains(CacheManager.GiftMapMasterData[nodeData.connect_id5.ToString()].division))
+                           && openedDivision.Contains(CacheManager.GiftMapMasterData[CacheManager.GiftMasterData[checkingBoraderId.ToString()][nodeData.connect_id5.ToString()].id.ToString()].division))
                     {
                         CheckIsOpened(startJob, nodeData.connect_id5);
                     }
                     if (nodeData.connect_id6 != 0
-                           && openedDivision.Contains(CacheManager.GiftMapMasterData[nodeData.connect_id6.ToString()].division))
+                           && openedDivision.Contains(CacheManager.GiftMapMasterData[CacheManager.GiftMasterData[checkingBoraderId.ToString()][nodeData.connect_id6.ToString()].id.ToString()].division))
                     {
                         CheckIsOpened(startJob, nodeData.connect_id6);
                     }
