@@ -99,19 +99,19 @@ public class UserMapRootDataController : SuperDataController
     /// <returns>マップルートデータ</returns>
     public UserMapRoot GetData(string AreaId, string Difficulty, string RootId)
     {
-        if (!Data.ContainsKey(AreaId))
+        if (!Data.ContainsKey(Difficulty))
         {
             return null;
         }
-        if (!Data[AreaId].ContainsKey(Difficulty))
+        if (!Data[Difficulty].ContainsKey(AreaId))
         {
             return null;
         }
-        if (!Data[AreaId][Difficulty].ContainsKey(RootId))
+        if (!Data[Difficulty][AreaId].ContainsKey(RootId))
         {
             return null;
         }
 
-        return Data[AreaId][Difficulty][RootId];
+        return Data[Difficulty][AreaId][RootId];
     }
 }
