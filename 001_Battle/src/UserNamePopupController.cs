@@ -25,6 +25,8 @@ public class UserNamePopupController : MonoBehaviourCustom
         "ゼノン"
     };
 
+    private bool isSaving;
+
     private void Start()
     {
         Animator anim = GetComponent<Animator>();
@@ -37,17 +39,19 @@ public class UserNamePopupController : MonoBehaviourCustom
         obj.inputFieldFix.text = DefaultNames[random.Next(10)];
 
 
-        // First().Repeat() keeps one click in flight at a time; multi-touch, Escape and empty or
+        // A save in flight blocks further clicks until it fails; multi-touch, Escape and empty or
         // newline-led input are filtered out before the save starts.
         obj.positiveBtn.OnClickAsObservable()
             .Where(_ => UnityEngine.Input.touchCount < 2)
             .Where(_ => !UnityEngine.Input.GetKey(KeyCode.Escape))
             .Where(_ => obj.inputFieldFix.text.Length > 0)
             .Where(_ => obj.inputFieldFix.text[0] != '\n')
+            .Where(_ => !isSaving)
             .First()
             .Repeat()
             .Subscribe(_ => 
             {
+                isSaving = true;
                 SaveUserName(obj.inputFieldFix.text, () =>
                 {
                     // Tutorial progress is saved only after the name save succeeds, and the popup
@@ -119,7 +123,7 @@ public class UserNamePopupController : MonoBehaviourCustom
                 yield return null;
             }
 
-            // On error the loading window stays open and the callback never runs.
+            // On error the loading window closes and the name can be submitted again.
             if (response.Error == null)
             {
                 Singleton<AdventureController>.Instance.DestroyLoadingWindow();
@@ -127,6 +131,11 @@ public class UserNamePopupController : MonoBehaviourCustom
                 {
                     callback();
                 }
+            }
+            else
+            {
+                Singleton<AdventureController>.Instance.DestroyLoadingWindow();
+                isSaving = false;
             }
         }
     }
