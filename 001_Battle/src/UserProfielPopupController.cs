@@ -480,6 +480,11 @@ public class UserProfielPopupController : MonoBehaviourCustom
 		)
 			.Subscribe(_ =>
 			{
+				if (data == null)
+				{
+					return;
+				}
+
 				//委譲ポップアップ生成
 				PhotonSingleton<BattleLobbyManager>.Instance.MakeAppointmentLeaderPopup(data.id, Close);
 			})
@@ -491,6 +496,11 @@ public class UserProfielPopupController : MonoBehaviourCustom
 		)
 			.Subscribe(_ =>
 			{
+				if (data == null)
+				{
+					return;
+				}
+
 				//キックポップアップ生成
 				PhotonSingleton<BattleLobbyManager>.Instance.MakeUserKickPopup(data.id, Close);
 			})
@@ -848,7 +858,10 @@ public class UserProfielPopupController : MonoBehaviourCustom
 	public void Close()
 	{
 		// Hides the camera at once, before the close animation plays.
-		unitCamera.depth = -50;
+		if (unitCamera != null)
+		{
+			unitCamera.depth = -50;
+		}
 
 		ctrlUnitInfo.Close();
 
