@@ -259,6 +259,7 @@ public class UserUnitData : BaseGameData
 		OutData.accessories_id = this.accessories_id;
 		OutData.accessories_id_2 = this.accessories_id_2;
 		OutData.limit_over_num = this.limit_over_num;
+		OutData.exp = this.exp;
 
 		OutData.commandList = new List<int>();
 		for (int i=0;i<this.commandList.Count;i++) {
@@ -304,6 +305,7 @@ public class UserUnitData : BaseGameData
 		this.accessories_id = origin.accessories_id;
 		this.accessories_id_2 = origin.accessories_id_2;
 		this.limit_over_num = origin.limit_over_num;
+		this.exp = origin.exp;
 
 		// Copy shares the command lists and weapon arrays with origin, so later edits to either
 		// object show in both.
