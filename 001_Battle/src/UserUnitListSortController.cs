@@ -84,6 +84,7 @@ public class UserUnitListSortController : MonoBehaviour {
             .Where(_=>Singleton<GameUIManager>.Instance.IsButtonPushOk())
             .Subscribe(x=>{
                 close(request.focusCallback);
+                Singleton<BackButtonManager>.Instance.DeleteLastEvent();
             });
     }
 
