@@ -277,6 +277,7 @@ public class VipGetPopupController : MonoBehaviour
         {
             // The back button event is removed before closing so it cannot fire again on this
             // popup.
+            okBtn.interactable = false;
             Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 
 			if(closeAnim != null)
