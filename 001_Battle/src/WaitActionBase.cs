@@ -30,8 +30,8 @@ public abstract class WaitActionBase<T> : MonoBehaviourCustom where T:class
 		{
 			return;
 		}
-		// Pending items are dropped, but targetCoroutine keeps its entry, so Add sees a non-null
-		// entry and queues instead of starting.
+		// Pending items are dropped and the targetCoroutine entry is set to null, so the next Add
+		// starts right away.
 		wait[key].Clear();
 		if(!targetCoroutine.ContainsKey(key))
 		{
@@ -40,6 +40,7 @@ public abstract class WaitActionBase<T> : MonoBehaviourCustom where T:class
 		if(targetCoroutine[key] != null)
 		{
 			StopCoroutine(targetCoroutine[key]);
+			targetCoroutine[key] = null;
 		}
 
 		if(!WaitAction.ContainsKey(key))
@@ -103,7 +104,7 @@ public abstract class WaitActionBase<T> : MonoBehaviourCustom where T:class
 			return;
 		}
 		// A null entry marks the key as idle so the next Add starts right away.
-		if(wait[key].Count == 0)
+		if(!wait.ContainsKey(key) || wait[key].Count == 0)
 		{
 			targetCoroutine[key] = null;
 		}
