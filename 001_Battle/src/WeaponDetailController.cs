@@ -58,6 +58,7 @@ public class WeaponDetailController : MonoBehaviour
 	/// </summary>
 	private const string favoriteUrl = "api/weapon/favorite";
 	private UserWeaponData uwData;
+	private IDisposable favoriteSubscription;
 	public GameObject MaterialInfo;
 	public Text MaterialInfoText;
 	public void InitUserWeapon(UserWeaponData data, bool isSub = false, bool isFavorite = false, Action<UserWeaponData> action = null)
@@ -93,14 +94,15 @@ public class WeaponDetailController : MonoBehaviour
 			this.AtkValueText.text = "+" + AllParam.sub_parameters.Atk;
 			this.AgiValueText.text = "+" + AllParam.sub_parameters.Agi;
 		}
-		// AwakeObjs has 4 slots, so awakening must be between 0 and 4. This only turns markers on
-		// and never turns earlier ones off.
-		for (int awakeIndex = 0; awakeIndex < data.awakening; awakeIndex++)
+		// AwakeObjs has 4 slots, so awakening must be between 0 and 4. Markers past the awakening
+		// count are turned off.
+		for (int awakeIndex = 0; awakeIndex < this.AwakeObjs.Length; awakeIndex++)
 		{
-			this.AwakeObjs[awakeIndex].SetActive(true);
+			this.AwakeObjs[awakeIndex].SetActive(awakeIndex < data.awakening);
 		}
 		if (weaponData.job != -1)
 		{
+			this.MaterialInfo.SetActive(false);
 			if (data.level < CacheManager.WeaponRarityMasterData[weaponData.rarity.ToString()].maxlv)
 			{
 				// This is the fraction of the way to the next level. For example, exp 150 with
@@ -292,7 +294,11 @@ public class WeaponDetailController : MonoBehaviour
 			// The status is refreshed before the button is shown, so it never appears with a stale
 			// state.
 			this.FavoriteBtn.gameObject.SetActive(true);
-			this.FavoriteBtn.OnClickAsObservable().Where((Unit x) => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(delegate(Unit _)
+			if (this.favoriteSubscription != null)
+			{
+				this.favoriteSubscription.Dispose();
+			}
+			this.favoriteSubscription = this.FavoriteBtn.OnClickAsObservable().Where((Unit x) => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(delegate(Unit _)
 			{
 				// Toggles between 0 and 1. Any nonzero favorite counts as on, matching
 				// UpdateFavoriteStatus.
@@ -940,6 +946,7 @@ public class WeaponDetailController : MonoBehaviour
 	{
 		// Resets the icon to opaque white, so it shows untinted.
 		this.MainWeaponSkillElementIcon.color = new Color(1f, 1f, 1f, 1f);
+		this.MainWeaponSkillElementIcon.gameObject.SetActive(true);
 		if (atk_element == Element.None)
 		{
 			// Elements map to icon indexes None 0, Fire 1, Water 2, Earth 3, Light 4 and Dark 5.
