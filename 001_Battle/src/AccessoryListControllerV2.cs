@@ -253,8 +253,8 @@ public class AccessoryListControllerV2 : ScrollVirtualObjLineUpBase
         }
         else
         {
-            // Saved data is a comma-separated list of booleans in enum order; it must hold at
-            // least as many entries as AccessoryJob has names, or boolData[count] throws.
+            // Saved data is a comma-separated list of booleans in enum order; AccessoryJob names
+            // past the last entry are included.
             string[] splitData = saveData.Split(',');
 
             List<bool> boolData = new List<bool>();
@@ -267,7 +267,7 @@ public class AccessoryListControllerV2 : ScrollVirtualObjLineUpBase
             int count = 0;
             foreach (string accessory in Enum.GetNames(typeof(AccessoryJob)))
             {
-                JobSortDic.Add((AccessoryJob)Enum.Parse(typeof(AccessoryJob), accessory), boolData[count]);
+                JobSortDic.Add((AccessoryJob)Enum.Parse(typeof(AccessoryJob), accessory), count < boolData.Count ? boolData[count] : true);
                 count++;
             }
 

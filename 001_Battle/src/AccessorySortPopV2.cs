@@ -138,15 +138,15 @@ public class AccessorySortPopV2 : MonoBehaviourCustom
             foreach (string sort in jobSort)
             {
                 // The saved string is a comma list of booleans indexed by the AccessoryJob value,
-                // such as "True,False,True". A missing or malformed entry throws here or when it
-                // is indexed.
+                // such as "True,False,True". A malformed entry throws here; a value past the end of
+                // the list is turned on.
                 jobToggles.Add(Convert.ToBoolean(sort));
             }
 
             foreach (var classes in ClassObjects)
             {
                 // Classes and jobs share one saved list and are indexed by their enum value.
-                classes.Toggle.isOn = jobToggles[(int)classes.JobType];
+                classes.Toggle.isOn = (int)classes.JobType < jobToggles.Count ? jobToggles[(int)classes.JobType] : true;
             }
             foreach (var job in JobObjects)
             {
@@ -160,7 +160,7 @@ public class AccessorySortPopV2 : MonoBehaviourCustom
                 var path = string.Format("/Image/icon/job_mini/jo{0:D4}_mini_tex", (int)AccessorySortV2.GetJob(job.JobType));
                 jobLoader.Load(path, false, true);
 
-                job.Toggle.isOn = jobToggles[(int)job.JobType];
+                job.Toggle.isOn = (int)job.JobType < jobToggles.Count ? jobToggles[(int)job.JobType] : true;
             }
         }
 

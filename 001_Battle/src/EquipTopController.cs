@@ -1703,8 +1703,8 @@ public class EquipTopController : MonoBehaviour
         {
             // The saved value is a comma-separated list of booleans in the order the WeaponJob
             // names are declared. Each entry must parse with Convert.ToBoolean ("True"/"False",
-            // case-insensitive) or a FormatException is thrown. Fewer entries than jobs gives an
-            // index-out-of-range error, and extra entries are ignored.
+            // case-insensitive) or a FormatException is thrown. Jobs past the last entry are
+            // enabled, and extra entries are ignored.
             string[] booleans = jobValue.Split(new char[] { ',' });
             List<bool> jobFlgs = new List<bool>();
             foreach (string bol in booleans)
@@ -1714,7 +1714,7 @@ public class EquipTopController : MonoBehaviour
             string[] weaponJobNames = Enum.GetNames(typeof(WeaponJob));
             for (int i = 0; i < weaponJobNames.Length; i++)
             {
-                JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), weaponJobNames[i]), jobFlgs[index]);
+                JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), weaponJobNames[i]), index < jobFlgs.Count ? jobFlgs[index] : true);
                 ++index;
             }
         }

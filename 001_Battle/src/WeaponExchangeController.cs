@@ -650,8 +650,8 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
             }
         }else{
             // The saved value is comma-separated booleans in WeaponJob declaration order.
-            // Convert.ToBoolean throws on any other text, and fewer entries than enum names throws
-            // when indexing boolData.
+            // Convert.ToBoolean throws on any other text, and enum names past the last entry are
+            // enabled.
             string[] array = readData.Split(',');
             List<bool> boolData = new List<bool>();
             for(int i = 0; i < array.Length; i++){
@@ -661,7 +661,7 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
             var job_values = Enum.GetNames(typeof(WeaponJob));
             foreach (string name in job_values)
             {
-                JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), name), boolData[num]);
+                JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), name), num < boolData.Count ? boolData[num] : true);
                 num++;
             }
         }

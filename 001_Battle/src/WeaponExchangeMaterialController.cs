@@ -494,7 +494,7 @@ public class WeaponExchangeMaterialController : MonoBehaviour {
 			var jobs = Enum.GetNames( typeof( WeaponJob ) );
 			int i = 0;
 			foreach (string job in jobs) {
-				JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), job), bools[i]);
+				JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), job), i < bools.Count ? bools[i] : true);
 				i++;
 			}
 		}

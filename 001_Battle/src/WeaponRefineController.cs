@@ -71,10 +71,9 @@ public class WeaponRefineController : MonoBehaviourCustom {
 				decodeSortData.Add(Convert.ToBoolean(item));
 			}
 			foreach (JobObject item in this.ClassObjects) {
-				// The saved string is indexed by the numeric JobType value, so it must hold at
-				// least as many entries as the largest JobType in either list; a shorter string
-				// throws here or in the job loop below.
-				item.Toggle.isOn = decodeSortData[(int)item.JobType];
+				// The saved string is indexed by the numeric JobType value; a JobType past the end
+				// of a shorter string is turned on, here and in the job loop below.
+				item.Toggle.isOn = (int)item.JobType < decodeSortData.Count ? decodeSortData[(int)item.JobType] : true;
 			}
 			foreach (JobObject item in this.JobObjects) {
 				UIAssetLoadController icon = item.Toggle.gameObject.GetComponent<UIAssetLoadController>();
@@ -84,7 +83,7 @@ public class WeaponRefineController : MonoBehaviourCustom {
 				icon.LoadUIsize = LoadingController.LOAD_UI_SIZE.L32x32;
 				string iconPath = string.Format("/Image/icon/job_mini/jo{0:D4}_mini_tex", (int)WeaponSort.GetJob(item.JobType));
 				icon.Load(iconPath, false, true);
-				item.Toggle.isOn = decodeSortData[(int)item.JobType];
+				item.Toggle.isOn = (int)item.JobType < decodeSortData.Count ? decodeSortData[(int)item.JobType] : true;
 			}
 		}
 		this.CancelButton.OnClickAsObservable().Subscribe(_ => { this.Close(); });
