@@ -60,6 +60,9 @@ public class WeaponIconController : MonoBehaviour {
 				}
 			}
 			if (setEquip) {
+				if (EquipObj != null) {
+					EquipObj.SetActive (false);
+				}
 				SetEquip (uwData);
 			} else {
 				if (EquipObj != null) {
