@@ -86,6 +86,6 @@ using System.Collections.Generic;
 		
 		public int HugeKnockback;
 		public bool IsSpecialEffects {
-			get { return IsAirAtk + IsDownAtk + IsBoundAtk + IsDaisharinAtk + IsKirimomiAtk + IsHaritsukeAtk + IsHaritsukeAtk + IsHaritsukeAtk > 1; }
+			get { return IsAirAtk + IsDownAtk + IsBoundAtk + IsDaisharinAtk + IsKirimomiAtk + IsHaritsukeAtk > 0; }
 		}
 	}
