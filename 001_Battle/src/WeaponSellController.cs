@@ -589,12 +589,12 @@ public class WeaponSellController : MonoBehaviour
                 strElements.Add(Convert.ToBoolean(sortElement));
             }
 
-            // Saved booleans are matched to WeaponJob names by position, so the saved list must
-            // have at least as many entries as the enum.
+            // Saved booleans are matched to WeaponJob names by position; a job past the end of the
+            // saved list is enabled.
             int i = 0;
             foreach (var job in Enum.GetNames(typeof(WeaponJob)))
             {
-                JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), job), strElements[i]);
+                JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), job), i < strElements.Count ? strElements[i] : true);
                 i += 1;
             }
         }
@@ -606,9 +606,10 @@ public class WeaponSellController : MonoBehaviour
         List<UserWeaponData> userWeaponDataList = WeaponSort.returnUserWeaponSortDataList(sortResult);
 
         WeaponDataList.Clear();
-        // The list is replaced, not filled, so the sorted result is used as is; MaxPageNum is not
-        // recalculated here.
+        // The list is replaced, not filled, so the sorted result is used as is; MaxPageNum is
+        // recalculated here with the same ceiling page count as Init, with a minimum of one page.
         WeaponDataList = userWeaponDataList;
+        MaxPageNum = Math.Max(1, (WeaponDataList.Count + MaxCountNum - 1) / MaxCountNum);
 
         if (CoroutineList != null)
         {
