@@ -70,8 +70,10 @@ public class WeaponSellPopupController : MonoBehaviour
            
 
         //ポジティブボタンで売る
-        popUpObjects.positiveBtn.OnClickAsObservable().Where(x =>Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
+        var selling = false;
+        popUpObjects.positiveBtn.OnClickAsObservable().Where(x =>!selling && Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
         {
+            selling = true;
             // Removes the back-button event registered at the end of Init so it cannot fire again
             // once this popup is closing.
             Singleton<BackButtonManager>.Instance.DeleteLastEvent();
