@@ -1217,9 +1217,9 @@ public class WeaponStrengtheningController : MonoBehaviour
 		int upLv = GetLevelUpValue (uwData);
 
 		// 残りマテリアルで上がる経験値
-		int MaxExp = CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [uwData.weapon_id.ToString ()].rarity.ToString ()].next_exp % TotalExp ();
+		int MaxExp = TotalExp () % CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [uwData.weapon_id.ToString ()].rarity.ToString ()].next_exp;
 
-		ExpSlider.value = MaxExp / CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [uwData.weapon_id.ToString ()].rarity.ToString ()].next_exp;
+		ExpSlider.value = (float)MaxExp / (float)CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [uwData.weapon_id.ToString ()].rarity.ToString ()].next_exp;
 
 		return upLv;
 	}
@@ -1252,8 +1252,8 @@ public class WeaponStrengtheningController : MonoBehaviour
 
 			foreach (string x in Jobs) 
 			{
-				// Flags are stored comma separated in WeaponJob declaration order, one per job. A
-				// stored list shorter than the enum throws, and a value that is not "True" or
+				// Flags are stored comma separated in WeaponJob declaration order, one per job. A job
+				// past the end of a shorter stored list is enabled, and a value that is not "True" or
 				// "False" makes Convert.ToBoolean throw.
 				boolFlagList.Add (System.Convert.ToBoolean (x));
 			}
@@ -1262,7 +1262,7 @@ public class WeaponStrengtheningController : MonoBehaviour
 
 			foreach (string x in System.Enum.GetNames (typeof(WeaponJob))) 
 			{
-				JobSortDic.Add ((WeaponJob)System.Enum.Parse (typeof(WeaponJob), x), boolFlagList [cnt]);
+				JobSortDic.Add ((WeaponJob)System.Enum.Parse (typeof(WeaponJob), x), cnt < boolFlagList.Count ? boolFlagList [cnt] : true);
 				cnt++;
 			}
 		}
