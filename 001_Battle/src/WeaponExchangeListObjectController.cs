@@ -97,7 +97,7 @@ public class WeaponExchangeListObjectController : WeaponListObjectController
                 else
                 {
                     thisBtn.Interactible = true;
-                    Disabled.SetActive(false);
+                    Disabled.SetActive(MaxSelectNumFlag || my_weapon_data.refine_disabled);
                 }
                 
             })

@@ -67,7 +67,7 @@ public class WeaponStrengtheningMaterialListObjectController : WeaponListObjectC
 				else
 				{
 					thisBtn.Interactible = true;
-					Disabled.SetActive(value: false);
+					Disabled.SetActive(MaxSelectNumFlag || base.my_weapon_data.refine_disabled);
 				}
 			}
 		}).AddTo(this);
