@@ -1,4 +1,5 @@
-// Tests of the core part's loaders and data: asset bundles, sound installs, the row queue, user data, the master registry and the back button.
+// Tests of the core part's loaders and data: asset bundles, sound installs, the row queue, user data, the master registry, the back button,
+// the wait queue, the carousel, the job gift board and guild raid unlocks.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +17,11 @@ public class Core2Tests : GameTest
 		server.Dispose();
 		CacheManager.AssetHashData.Clear();
 		CacheManager.SoundVersionData.Clear();
+		CacheManager.GiftMasterData.Clear();
+		CacheManager.GiftMapMasterData.Clear();
+		CacheManager.DimensionQuestMasterData.Clear();
+		CacheManager.DimensionCategoryMasterData.Clear();
+		CacheManager.DimensionKeyMasterData.Clear();
 		base.Dispose();
 	}
 
@@ -240,5 +246,87 @@ public class Core2Tests : GameTest
 		Assert.Equal(CacheManager.LoadState.Loaded, CacheManager.GetLoadState(CacheManager.ComebackBonusMasterData));
 	}
 
+	static System.Collections.IEnumerator Frames(int frames, Action done)
+	{
+		for (int i = 0; i < frames; i++) yield return null;
+		done();
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void Core2WaitQueueRunsTheNextActionAfterAStopOrAClear(bool clear)
+	{
+		NameQueue queue = new GameObject("Queue").AddComponent<NameQueue>();
+		var ran = new List<string>();
+		queue.Add("hero", Frames(3, () => ran.Add("first")));
+		Host.Step();
+		if (clear) queue.Clear(); else queue.Stop("hero");
+		for (int i = 0; i < 10; i++) Host.Step();
+		queue.Add("hero", Frames(1, () => ran.Add("second")));
+		for (int i = 0; i < 10; i++) Host.Step();
+
+		Assert.Equal(clear ? new[] { "first", "second" } : new[] { "second" }, ran);
+	}
+
+	[Fact]
+	public void Core2CarouselStepRefusedAtItsLastItemGivesInputBack()
+	{
+		Build();
+		InputModule input = UnityEngine.EventSystems.EventSystem.current.gameObject.AddComponent<InputModule>();
+		UnityEngine.UI.ScrollRect view = new GameObject("Carousel", typeof(RectTransform)).AddComponent<UnityEngine.UI.ScrollRect>();
+		view.content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
+		view.content.SetParent(view.transform);
+		for (int i = 0; i < 3; i++)
+		{
+			RectTransform item = new GameObject("Item" + i, typeof(RectTransform)).GetComponent<RectTransform>();
+			item.sizeDelta = new Vector2(100, 100);
+			item.SetParent(view.content);
+		}
+		ScrollCenterController carousel = view.gameObject.AddComponent<ScrollCenterController>();
+		StepUntil(carousel.GetMoveFlag, 60);
+		carousel.MoveImmediate(2, -100f);
+		carousel.MoveLeft();
+		for (int i = 0; i < 30; i++) Host.Step();
+
+		Assert.Equal(2, carousel.ObjNum);
+		Assert.True(input.enabled);
+	}
+
+	[Theory]
+	[InlineData(5, true)]
+	[InlineData(4, false)]
+	public void Core2JobGiftNextToTheJobsStartNodeCanBeOpenedWithItsPoints(int points, bool expected)
+	{
+		GameManager gm = Build();
+		CacheManager.GiftMasterData["1"] = new Dictionary<string, GiftDataModel> { { "1", new GiftDataModel { id = 101, index = 1 } }, { "2", new GiftDataModel { id = 102, index = 2, unlock_jp = 5 } } };
+		CacheManager.GiftMapMasterData["101"] = new GiftMapDataModel { id = 101, gift_index = 1, start = 3, division = 1, connect_id1 = 2 };
+		CacheManager.GiftMapMasterData["102"] = new GiftMapDataModel { id = 102, gift_index = 2, division = 1 };
+		gm.GameData.jobcraftData.OpenBoardData.Add(1);
+		gm.GameData.jobCategoryData.SetData(JsonMapper.ToObject("[{\"job_category_id\":\"3\",\"level\":\"1\",\"exp\":\"0\",\"point\":\"" + points + "\"}]"));
+
+		Assert.Equal(expected, gm.GameData.jobCategoryData.CheckCanOpenJobGift());
+	}
+
+	[Fact]
+	public void Core2HardRaidFloorStaysLockedUntilItsNormalFloorIsCleared()
+	{
+		GameManager gm = Build();
+		CacheManager.DimensionQuestMasterData["3"] = new Dictionary<string, DimensionQuestDataModel> {
+			{ "11", new DimensionQuestDataModel { id = 11, floor = 1, name = "Normal 1" } }, { "12", new DimensionQuestDataModel { id = 12, floor = 2, name = "Normal 2" } },
+			{ "21", new DimensionQuestDataModel { id = 21, hard_flag = 1, floor = 1, name = "Hard 1" } }, { "22", new DimensionQuestDataModel { id = 22, hard_flag = 1, floor = 2, name = "Hard 2" } } };
+		CacheManager.DimensionCategoryMasterData["3"] = new DimensionCategoryDataModel { unlockitem_id = 1 };
+		CacheManager.DimensionKeyMasterData["1"] = new DimensionKeyDataModel { name = "Key" };
+		Singleton<Config>.Instance.serverConfig.dimension_hard_release_flag = true;
+		gm.GameData.userGuildData.SetData(JsonMapper.ToObject("{\"id\":\"9\",\"name\":\"Union\",\"icon_id\":\"1\",\"introduction\":\"\",\"master_user\":\"7\",\"master_user_name\":\"Aki\",\"user_num\":\"1\"," +
+			"\"user_max\":\"30\",\"policy\":\"0\",\"active_time\":\"0\",\"approve\":\"0\",\"guild_base_id\":\"1\",\"created_time\":\"\",\"dimension_quest_release\":{\"3\":[11,12,21,22]}}"));
+		gm.GameData.userGuildRaidQuestData.SetSeasonData(JsonMapper.ToObject("{\"3\":{\"11\":\"1\",\"21\":\"1\"}}"));
+
+		Assert.Equal(UserGuildRaidQuestDataController.UnLockType.NOT_CLEAR, gm.GameData.userGuildRaidQuestData.CheckUnlockType(3, 22, 1));
+		Assert.Equal("・<color=#ff3c00>Normal 2をクリア</color>\n・<color=#00ff3c>Hard 1をクリア</color>", gm.GameData.userGuildRaidQuestData.RequiredConditions(3, 22));
+	}
+
 	public class BackTarget : MonoBehaviour { }
+	public class NameQueue : WaitActionBase<string> { }
+	public class InputModule : UnityEngine.EventSystems.BaseInputModule { public override void Process() { } }
 }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,6 +24,7 @@ public class CoreTests : GameTest
 		Application.logMessageReceived -= Log;
 		server.Dispose();
 		CacheManager.SoundVersionData.Clear();
+		CacheManager.RaidDropMasterData.Clear();
 		base.Dispose();
 	}
 
@@ -239,6 +241,72 @@ public class CoreTests : GameTest
 		EventTimeManager.SetRaidEventTime(5, GameDataManager.EventType.Raid, row, new GameObject("Time", typeof(RectTransform)).AddComponent<Text>());
 
 		Assert.Equal(90000 - 3600 - (now.Hour * 3600 + now.Minute * 60 + now.Second), row.GetComponent<EventTimeController>().setTime);
+	}
+
+	[Fact]
+	public void CorePoolHandsBackAFreedEffectOnceTwentyAreMade()
+	{
+		GameObject prefab = Resources.Load<GameObject>("DashEffect");
+		ObjectPool pool = Singleton<ObjectPool>.Instance;
+		List<GameObject> made = Enumerable.Range(0, 20).Select(i => pool.Instantiate(prefab)).ToList();
+		pool.Destroy(made[5], 0f);  // its clip has ended
+		StepUntil(() => !made[5].activeSelf, 5);
+
+		Assert.Same(made[5], pool.Instantiate(prefab));
+		Assert.All(made, o => Assert.True(o.activeSelf));  // none of those still playing is cut off
+	}
+
+	[Fact]
+	public void CoreTutorialHintShownRightAfterTheLastOneClosesStaysUp()
+	{
+		GameManager gm = Build();
+		PopupController popups = gm.GameUI.ctrlPopup;
+		Set(popups, "TutoWindow2", new GameObject("TutoWindow2", typeof(RectTransform)));
+		popups.MakeTutoWindow2("1", "first", Vector3.zero);
+
+		popups.DeleteTutoWindow();
+		popups.MakeTutoWindow2("2", "second", Vector3.zero);
+		GameObject second = (GameObject)Get(popups, "tutoWindow");
+		Host.Step(60);  // past the first one's 0.3 second close
+
+		Assert.False(second == null);
+	}
+
+	// The stamina recovery list (item 2 held, stamina 0 of 100) and its confirm popup; the server refuses the item's use.
+	[Fact]
+	public void CoreStaminaItemRefusedByTheServerLeavesItsConfirmPopupWorking()
+	{
+		GameManager gm = Build();
+		gm.GameData.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"http://api.example/\"}"));
+		int asked = 0;
+		server.On("api/item/stamina/use", b => { Interlocked.Increment(ref asked); return "{\"returnCode\":\"3\",\"data\":{\"error\":\"E3\"}}"; });
+		gm.GameData.itemData.SetItemData(JsonMapper.ToObject("[{\"id\":2,\"active\":1,\"category_id\":0,\"name\":\"Heart\",\"comment\":\"\",\"value1\":0,\"value2\":0}]"));
+		gm.GameData.userItemData.SetData(JsonMapper.ToObject("[{\"user_id\":\"7\",\"item_id\":\"2\",\"num\":\"1\",\"category_id\":\"0\",\"created_time\":\"\",\"updated_time\":\"\"}]"));
+		Set(gm.GameData.userData, "staminaMax", 100);
+		PopupItemSelectController list = Fill(new GameObject("ItemSelect", typeof(RectTransform)).AddComponent<PopupItemSelectController>());
+		list.enabled = false;  // its counts and icons are not what this test looks at
+		list.UseButton = Enumerable.Range(0, 3).Select(i => new GameObject("Use" + i, typeof(RectTransform), typeof(Button))).ToArray();
+		GameObject confirm = Resources.Load<GameObject>("CheckPopup");
+		PopupObjects parts = Fill(confirm.AddComponent<PopupObjects>());
+		parts.rawImage.gameObject.AddComponent<GetRawImageIcon>();
+		list.CheckPopup = confirm;
+		list.gameObject.AddComponent<PopupStaminaItem>().SetStaminaItem();
+		list.UseButton[0].GetComponent<Button>().onClick.Invoke();
+		Button yes = UnityEngine.Object.FindObjectsOfType<PopupObjects>().Single(p => p.gameObject != confirm).positiveBtn;
+
+		yes.onClick.Invoke();
+		Wait(() => asked == 1 && !gm.GameData.isConnect);
+		Assert.True((GameObject)Get(gm.GameUI.ctrlLoading, "LoadingWindow") == null);
+		yes.onClick.Invoke();  // the player tries again
+		Wait(() => asked == 2);
+	}
+
+	[Fact]
+	public void CoreRaidRecommendsTheThirdNormalDropItsFirstSlotNames()
+	{
+		CacheManager.RaidDropMasterData["8"] = new RaidDropDataModel { recommend_drop_type1 = 1, recommend_drop_id1 = 3, dropitem1_type = 2, dropitem1_id = 10, dropitem3_type = 4, dropitem3_id = 30 };
+
+		Assert.Equal(new[] { 4, 30 }, QuestRecommendDropController.GetRecommendDropItemID(0, 8, GameDataManager.QuestType.EVENTMULTIQUEST, 0, GameDataManager.EventType.Raid));
 	}
 
 	[Theory]

@@ -1,4 +1,4 @@
-// Tests of multiplayer: creating and joining rooms, room lists and search options, a room's party list, the battle lobby's guild raid and rejoin rules, rankings and the battle tower.
+// Tests of multiplayer: creating and joining rooms, room lists and search options, a room's party list, the battle lobby's guild raid and rejoin rules, rankings, the home raid button and the battle tower.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -208,6 +208,22 @@ public class MultiTests : GameTest
 		Assert.Equal(found, search.CheckSearchRoomOption2(Listed("R", RoomHash("R", 30, type: type, ev: ev))));
 	}
 
+	[Theory]
+	[InlineData(1, true)]   // a room of the running regular event 51
+	[InlineData(6, false)]  // ...whose quest asks for multi rank 6, the player has 5
+	public void HomeRoomListShowsRoomsOfARegularEvent(int requiredRank, bool listed)
+	{
+		GameDataManager.Instance.eventData.SetCollectEventData(J("[{'id':1,'event_id':51,'priority':1,'name':'Festival','file':'','event_type':1,'schedule_type':1,'schedule_value01':0,"
+			+ "'schedule_value02':2000000000,'schedule_value03':0,'schedule_value04':0,'schedule_value05':0,'url':''}]"));
+		CacheManager.EventMultiQuestMasterData["51"] = new Dictionary<string, EventMultiQuestDataModel> { { "1", new EventMultiQuestDataModel { id = 1, event_id = 51, required_lv = requiredRank } } };
+		Listed("Fest", RoomHash("Fest", 51, type: GameDataManager.QuestType.EVENTMULTIQUEST, ev: GameDataManager.EventType.Normal));
+		var list = new GameObject("RoomList").AddComponent<MypageSearchRoomController>();
+		Set(list, "lobbyStr", Str);
+
+		var rooms = (List<RoomInfo>)typeof(MypageSearchRoomController).GetMethod("GetRoomList", Any).Invoke(list, new object[] { 51, GameDataManager.EventType.Normal });
+		Assert.Equal(listed ? new[] { "Fest" } : new string[0], rooms.Select(r => r.name));
+	}
+
 	[Fact]
 	public void RetryingASearchWithTheSameConditionsFindsARaidRoomWithARankRange()
 	{
@@ -340,6 +356,55 @@ public class MultiTests : GameTest
 
 		Assert.Contains(offset, asked[1]);
 		Assert.Equal(shown, ((Text)Get(board, "ShowRangeTextMulti")).text);
+	}
+
+	[Fact]
+	public void RankingThatFailsToDownloadClosesItsLoadingWindow()
+	{
+		using var server = new TestServer();
+		GameDataManager.Instance.SetServerPath(J("{'api_url':'" + server.Url + "'}"));
+		CacheManager.EventMasterData["5"] = new EventDataModel { id = 5, event_type = (int)GameDataManager.EventType.Normal };
+		server.On("api/ranking/event/multi/sort", body => "{\"returnCode\":\"1\",\"data\":{}}");
+		var board = Wire(new GameObject("Ranking", typeof(RectTransform)).AddComponent<RankingListController>());
+		board.MultiController.scroll.transform.SetParent(board.MultiController.scrollRect.transform);
+
+		board.Init(new RankingListController.Data(5, 1, 2));
+		Wait(() => server.Requests.Count > 0);
+
+		Wait(() => (UnityEngine.Object)Get(Singleton<GameUIManager>.Instance.ctrlLoading, "LoadingWindow") == null);
+		Assert.True(Singleton<BackButtonManager>.Instance.GetEneble());
+	}
+
+	[Fact]
+	public void RankRangeDrumRollOffersThePartialLastPage()
+	{
+		// 450 ranked rooms, 100 a page.
+		var roll = Wire(new GameObject("DramRoll", typeof(RectTransform)).AddComponent<RankingShowRangeDramRoll>());
+		Fill(roll.gameObject.AddComponent<ScrollDramRollController>());
+		var button = (GameObject)Get(roll, "ButtonPre");
+		button.AddComponent<LimitingDistanceClick>();
+		new GameObject("Text", typeof(RectTransform), typeof(Text)).transform.SetParent(button.transform);
+
+		roll.Init((text, index) => { }, 450, 100);
+
+		var pages = roll.GetComponent<ScrollDramRollController>().ContentsList;
+		Assert.Equal(5, pages.Count);
+		Assert.Equal("401位-500位", pages[4].GetComponentInChildren<Text>().text);
+	}
+
+	[Fact]
+	public void HomeRaidButtonShowsAnEmptyGaugeBeforeTheBossAppears()
+	{
+		// Raid 30 runs now; its instance has no boss parts yet.
+		GameDataManager.Instance.eventData.SetRaidEventData(J("[{'id':30,'name':'R','file':'','boss_hp':100,'kill_bonus':0,'time_limit':300,'position':0,'schedule_type':1,'schedule_value01':0,"
+			+ "'schedule_value02':2000000000,'schedule_value03':0,'url':'','raid_instance':{'status':0,'warning':2,'start_ts':0,'end_ts':90000}}]"));
+		new GameObject("Mypage").AddComponent<MypageObject>();
+		var button = Wire(new GameObject("RaidButton", typeof(RectTransform), typeof(Button)).AddComponent<RaidButtonController>());
+
+		button.Init(30);
+
+		Assert.Equal("0", ((Text)Get(button, "GCText")).text);
+		Assert.Equal(0f, ((Slider)Get(button, "raidHpSlider")).value);
 	}
 
 	[Fact]

@@ -113,6 +113,26 @@ public class Shop2Tests : GameTest
 		Assert.Equal(1, rows());
 	}
 
+	// A finger's tap: the event system's click, which a button that is not interactable ignores.
+	static void Tap(Button b) => b.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+
+	[Fact]
+	public void VipBonusPopup_DoubleTapOnOkClosesItOnceAndLeavesTheShopsBackEvent()
+	{
+		Answer("{'user_data':{'user_vip':{}}}");
+		IList backEvents = (IList)Get(Singleton<BackButtonManager>.Instance, "backButtonEventList");
+		int before = backEvents.Count;
+		int shopActions = 0;
+		VipGetPopupController popup = Make<VipGetPopupController>(v => { ((GameObject)Get(v, "PipiImage")).AddComponent<RawImage>(); ((GameObject)Get(v, "pipiBalloon")).AddComponent<Animator>(); });
+		popup.SetShopActionAfterClose(() => shopActions++);
+		Tap((Button)Get(popup, "okBtn"));
+		Tap((Button)Get(popup, "okBtn"));
+		StepUntil(() => Find<VipGetPopupController>() == null, 120);
+		for (int i = 0; i < 30; i++) Host.Step();
+		Assert.Equal(1, shopActions);
+		Assert.Equal(before, backEvents.Count);
+	}
+
 	static string Charge(int id, int type) => "{'purchase_item_data_id':" + id + ",'item_identifier':'vip" + id + "','name':'VIP','currency_symbol':'Y','price':'980','asset_type_id':1,'asset_id':1,'asset_count':0,'item_type':" + type + "}";
 
 	[Fact]
@@ -360,6 +380,74 @@ public class Shop2Tests : GameTest
 		Wait(() => Weapon(28) != null);
 		Assert.Equal(new long[] { 21, 22, 23, 24, 25 }, offered.Select(w => w.uwData.id).OrderBy(i => i));
 		Assert.True(Sent("api/weapon/exchange", new[] { "get_wid=1002" }.Concat(Enumerable.Range(0, 5).Select(i => "uwids[" + i + "]=" + (21 + i))).ToArray()));
+	}
+
+	[Fact]
+	public void WeaponSellConfirm_DoubleTapSendsOneSale()
+	{
+		Weapons("21:1001:1:0", "22:1002:1:0");
+		string left = UserWeapons("22:1002:1:0");
+		On("api/weapon/sell", left.Remove(left.Length - 1) + ",'title':'t','detail':'d'}");
+		GameObject screen = new GameObject("WeaponSell", typeof(RectTransform));
+		screen.SetActive(false);
+		WeaponSellController sell = screen.AddComponent<WeaponSellController>();
+		sell.SellList.Add(21);
+		WeaponSellPopupController popup = Make<WeaponSellPopupController>(p => p.WeaponIconObj = Prefab<WeaponIconController>().gameObject);
+		bool sold = false;
+		popup.Init(sell, () => sold = true);
+		Tap(popup.popUpObjects.positiveBtn);
+		Tap(popup.popUpObjects.positiveBtn);
+		Wait(() => sold);
+		for (int i = 0; i < 30; i++) { System.Threading.Thread.Sleep(2); Host.Step(); }
+		Assert.Equal(1, server.Requests.Count(r => r.EndsWith("api/weapon/sell")));
+		Assert.Equal(new long[] { 22 }, Singleton<GameDataManager>.Instance.userWeaponData.Data.Keys);
+	}
+
+	[Fact]
+	public void WeaponDetailPanel_ShownForAnotherWeaponDropsOldAwakeningsAndSendsOneFavoritePerTap()
+	{
+		Weapons("21:1001:1:2", "22:1002:1:0");
+		On("api/weapon/favorite", UserWeapons("22:1002:1:0"));
+		WeaponDetailController detail = UnityEngine.Object.Instantiate(DetailPanel()).GetComponent<WeaponDetailController>();
+		List<string> told = new List<string>();
+		detail.InitUserWeapon(Weapon(21), false, true, w => told.Add("21"));
+		detail.InitUserWeapon(Weapon(22), false, true, w => told.Add("22"));
+		Tap(detail.FavoriteBtn);
+		Wait(() => told.Count > 0);
+		for (int i = 0; i < 30; i++) { System.Threading.Thread.Sleep(2); Host.Step(); }
+		Assert.Equal(new[] { "22" }, told);
+		Assert.Equal(1, server.Requests.Count(r => r.EndsWith("api/weapon/favorite")));
+		Assert.True(Sent("api/weapon/favorite", "uwid=22", "val=1"));
+		Assert.DoesNotContain(detail.AwakeObjs, o => o.activeSelf);
+	}
+
+	[Fact]
+	public void WeaponExchangeMaterials_OpenWithAJobFilterSavedBeforeTheLastJobWasAdded()
+	{
+		Weapons("21:1001:1:0", "22:1002:1:0", "23:1001:2:0");
+		// Saved by a build whose job list ended before Healer: every job shown but Magician.
+		PlayerPrefs.SetString("WeaponExchangeMaterialJobSort", string.Join(",", Enum.GetValues(typeof(WeaponJob)).Cast<WeaponJob>().Where(j => j != WeaponJob.Healer).Select(j => j != WeaponJob.Magician)));
+		WeaponExchangeListObjectController row = Prefab<WeaponExchangeListObjectController>();
+		row.weaponIconController = Make<WeaponIconController>();
+		row.weaponIconController.transform.SetParent(row.transform);
+		WeaponExchangeMaterialController materials = Make<WeaponExchangeMaterialController>(m => { m.WeaponIconObj = Prefab<WeaponIconController>().gameObject; m.ListObj = row.gameObject; });
+		materials.Init(new SelectWeaponData { weaponID = 1002 });
+		Func<WeaponExchangeListObjectController[]> rows = () => materials.Content.GetComponentsInChildren<WeaponExchangeListObjectController>();
+		StepUntil(() => !materials.IsMakeList && rows().Length == 3, 60);
+		Host.Step();
+		Assert.Equal(new[] { "23", "21", "22*" }, rows().Select(r => r.my_weapon_data.id + (r.Disabled.activeSelf ? "*" : "")));
+	}
+
+	[Fact]
+	public void WeaponStrengthenMaterialRow_OfAHiddenJobStaysGreyed()
+	{
+		Weapons("21:1001:1:0", "22:1002:1:0");
+		WeaponStrengtheningController screen = Strengthening();
+		Weapon(22).refine_disabled = true;
+		WeaponStrengtheningMaterialListObjectController row = Make<WeaponStrengtheningMaterialListObjectController>(r => r.weaponIconController = Make<WeaponIconController>());
+		row.Init(Weapon(22), screen);
+		Host.Step();
+		Assert.True(row.Disabled.activeSelf);
 	}
 
 	// User accessories as "id:accessory_id:rank".

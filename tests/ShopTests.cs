@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using LitJson;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -108,6 +109,26 @@ public class ShopTests : GameTest
 		Assert.Equal(total, ((Text)Get(Tile(data), "TotalNumText")).text);
 	}
 
+	[Fact]
+	public void CommerceNotice_BackPressedWhileItFadesOutAfterCloseDoesNotThrow()
+	{
+		ShopController shop = Singleton<GameUIManager>.Instance.ctrlShop;
+		shop.webViewPref = Resources.Load<GameObject>("WebViewPopup");
+		new GameObject("CloseBtn", typeof(RectTransform), typeof(Button)).transform.SetParent(shop.webViewPref.transform);
+		new GameObject("Root", typeof(RectTransform), typeof(OnEventWaitAnimator)).transform.SetParent(shop.webViewPref.transform);
+		new GameObject("WebViewArea", typeof(RectTransform)).transform.SetParent(shop.webViewPref.transform);
+		shop.WebObject = Resources.Load<GameObject>("WebObject");
+		shop.WebObject.AddComponent<WebViewManager>();
+		typeof(ShopController).GetMethod("MakeTorihikiPopup", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(shop, null);
+		Host.Step(2);
+
+		((GameObject)Get(shop, "LawObj")).GetComponentInChildren<Button>().onClick.Invoke();
+		Singleton<BackButtonManager>.Instance.PushBackButton();
+		StepUntil(() => (GameObject)Get(shop, "LawObj") == null, 60);
+
+		Assert.False(Singleton<GameDataManager>.Instance.isConnect);
+	}
+
 	// --- stamina shop ---
 
 	[Theory]
@@ -142,6 +163,60 @@ public class ShopTests : GameTest
 		Host.Step(20);
 
 		Assert.Equal(bought, Sent("api/shop/buy", "bid=21"));
+	}
+
+	[Theory]
+	[InlineData(5, true)]
+	[InlineData(0, false)]
+	public void StaminaShopTile_BundleShowsItsContentsAndASingleItemHidesTheButton(int item2Value, bool bundle)
+	{
+		GameObject contents = Resources.Load<GameObject>("ShopSetPopup");
+		ShopSetPopupController popup = Wire(contents.AddComponent<ShopSetPopupController>());
+		((RawImage)Get(popup, "iconImg")).gameObject.AddComponent<AssetIconLoader>();
+		StaminaShopGoodsBase tile = Wire(new GameObject("StaminaGoods", typeof(RectTransform)).AddComponent<StaminaShopGoodsBase>());
+		((RawImage)Get(tile, "iconImg")).gameObject.AddComponent<AssetIconLoader>();
+		((GameObject)Get(tile, "itemCommentObj")).AddComponent<Text>();
+		foreach (string button in new[] { "setButton", "buyButton" }) Set(tile, button, new GameObject(button, typeof(RectTransform)).AddComponent<LimitingDistanceClick>());
+		Set(tile, "setPopupPre", contents);
+		tile.Init(new ItemShopGoods { id = 21, itemName = "Pack", price = 50, assetType1 = (int)ASSET_TYPE.EXP_ITEM, item1Id = 1, item1Value = 3000, assetType2 = (int)ASSET_TYPE.EXP_ITEM, item2Id = 2, item2Value = item2Value }, null);
+		LimitingDistanceClick set = (LimitingDistanceClick)Get(tile, "setButton");
+
+		if (set.gameObject.activeSelf) set.OnClick.Invoke();
+		ShopSetPopupController shown = Singleton<GameUIManager>.Instance.Canvas.GetComponentInChildren<ShopSetPopupController>();
+
+		Assert.Equal(bundle, set.gameObject.activeSelf);
+		Assert.Equal(bundle ? "Pack" : null, shown == null ? null : ((Text)Get(shown, "setNameText")).text);
+	}
+
+	// --- shop lists refused by the server ---
+
+	[Fact]
+	public void SmileExchangeList_RefusedByTheServerClosesTheLoadingWindowAndFreesTheBackButton()
+	{
+		server.On("api/shop/smiles/list", b => "{\"returnCode\":\"7\"}");
+		GameObject go = new GameObject("SmileExchange", typeof(RectTransform));
+		go.SetActive(false);
+		SmileExchangePopup popup = Wire(go.AddComponent<SmileExchangePopup>());
+		((GameObject)Get(popup, "smileIcon")).AddComponent<RawImage>().gameObject.AddComponent<AssetIconLoader>();
+		go.SetActive(true);
+		LoadingController loading = Singleton<GameUIManager>.Instance.ctrlLoading;
+
+		popup.Init(5);
+		Wait(() => Get(loading, "LoadingWindow") as GameObject == null);
+
+		Assert.True(Singleton<BackButtonManager>.Instance.GetEneble());
+	}
+
+	[Fact]
+	public void UnitShopList_RefusedByTheServerReportsTheErrorAndClosesTheLoadingWindow()
+	{
+		server.On("api/shop/unit/list", b => "{\"returnCode\":\"7\"}");
+		Exception error = null;
+
+		UnitShopController.GetUnitShopGoods().Subscribe(m => { }, e => error = e);
+		Wait(() => error != null);
+
+		Assert.Null(Get(Singleton<GameUIManager>.Instance.ctrlLoading, "LoadingWindow") as GameObject);
 	}
 
 	// --- gacha ---

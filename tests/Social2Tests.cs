@@ -175,6 +175,7 @@ public class Social2ChatTests : GameTest
 	[Theory]
 	[InlineData(CHAT_TYPE.FRIEND, "5", "[\"send_report\",1,\"5\",\"12\",\"3\",\"rude\"]")]
 	[InlineData(CHAT_TYPE.GROUP, "78", "[\"send_report\",2,\"78\",\"12\",\"3\",\"rude\"]")]
+	[InlineData(CHAT_TYPE.GROUP_BATTLE_INVITE, "78", "[\"send_report\",2,\"78\",\"12\",\"3\",\"rude\"]")]
 	[InlineData(CHAT_TYPE.GUILD, "90", "[\"send_report\",3,\"90\",\"12\",\"3\",\"rude\"]")]
 	public void ReportingAMessageSendsItsRoomAndReason(CHAT_TYPE room, string roomId, string expected)
 	{
@@ -241,6 +242,24 @@ public class Social2ChatTests : GameTest
 		for (int i = 0; i < 30; i++) { Host.Step(); Thread.Sleep(5); }
 		lock (server.Received) Assert.Equal(expected, server.Received.FirstOrDefault(r => r.Contains("set_event_status")));
 		Assert.Equal(expected == null, profile != null);
+	}
+
+	[Fact]
+	public void ProfileBuiltWithoutAUnitCameraClosesWithItsCloseButton()
+	{
+		UserProfielPopupController profile = Wired<UserProfielPopupController>();
+		Wired<UserProfielInfoController>(profile.gameObject);
+		Wired<UnitProfielInfoController>(profile.gameObject);
+		profile.unitCamera = null;
+		CacheManager.UnitMasterData["9101"] = new UnitDataModel { id = 9101, name = "Ann", job_id = 1, rarity = 3 };
+		CacheManager.UnitCommandMasterData["9101"] = new Dictionary<string, UnitCommandDataModel>();
+		var aki = new UserDetailData { id = 5, userName = "Aki" };
+		aki.unit.unitId = 9101;
+		profile.Init(aki, PROFIEL_TYPE.NORMAL);
+		Host.Step();
+
+		Get<Button>(profile, "closeButton").onClick.Invoke();
+		StepUntil(() => profile == null, 120);
 	}
 }
 

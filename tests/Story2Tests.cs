@@ -405,4 +405,29 @@ public class Story2HomeTests : Story2Test
 		Assert.Same(background, SingletonMonoBehaviour<MypageAssetLoader>.Instance.GetBackgroundObj());
 		Assert.NotNull(SingletonMonoBehaviour<MypageObject>.Instance.UnitBgSprite);
 	}
+
+	// The home screen's buttons are set up again on each refresh; a tap on the gift button still opens one gift list.
+	[Fact]
+	public void GiftButtonOpensOneGiftListAfterTheHomeIsRefreshed()
+	{
+		On("api/present/list", "{\"present_count\":0,\"user_data\":{\"user_present_box\":[]}}");
+		Build();
+		GameObject home = new GameObject("Mypage");
+		foreach (Type t in new[] { typeof(MypageData), typeof(MypageConnectController), typeof(GiftPopupController), typeof(MypagePopupController) }) home.AddComponent(t);
+		MypageObject objects = home.AddComponent<MypageObject>();
+		objects.Controller = home;
+		objects.GiftPopup = Prefab<GiftUIController>().gameObject;
+		objects.GiftBasePopup = Prefab<GiftBaseUIController>().gameObject;
+		MypageButtonController buttons = Fill(new GameObject("SceneUI", typeof(RectTransform)).AddComponent<MypageButtonController>());
+		Host.Step();
+
+		buttons.Init();
+		buttons.Init();
+		Singleton<GameUIManager>.Instance.IsButtonOn = true;
+		((Button)Get(buttons, "giftButton")).onClick.Invoke();
+		Wait(() => Sent("api/present/list"));
+		for (int i = 0; i < 20; i++) { Thread.Sleep(5); Host.Step(); }
+
+		lock (server.Requests) Assert.Single(server.Requests.FindAll(p => p.EndsWith("api/present/list")));
+	}
 }

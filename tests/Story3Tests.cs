@@ -104,3 +104,55 @@ public class Story3StageTests : Story2Test
 		Assert.True(Data.SetChara.ContainsKey(0));
 	}
 }
+
+public class Story3NameTests : Story2Test
+{
+	// The tutorial story's name-entry popup as its prefab holds it, with the player's name typed in.
+	PopupObjects NamePopup()
+	{
+		Build();
+		GameObject popup = new GameObject("UserNamePopup", typeof(RectTransform), typeof(Animator));
+		PopupObjects parts = Fill(popup.AddComponent<PopupObjects>());
+		popup.AddComponent<UserNamePopupController>();
+		Host.Step();
+		parts.inputFieldFix.text = "Alba";
+		return parts;
+	}
+
+	int NameSaves() { lock (server.Requests) return server.Requests.FindAll(p => p.EndsWith("api/user/profile/set")).Count; }
+
+	GameObject LoadingWindow => Get(Singleton<GameUIManager>.Instance.ctrlLoading, "LoadingWindow") as GameObject;
+
+	[Fact]
+	public void SecondTapWhileTheNameIsSavingSendsNothingMore()
+	{
+		On("api/user/profile/set");
+		On("api/user/tutorial/set");
+		PopupObjects popup = NamePopup();
+
+		popup.positiveBtn.onClick.Invoke();
+		popup.positiveBtn.onClick.Invoke();
+		Wait(() => Sent("api/user/tutorial/set"));
+		Host.Step(10);
+
+		Assert.Equal(1, NameSaves());
+		Assert.True(Sent("api/user/profile/set", "name=Alba"));
+	}
+
+	[Fact]
+	public void RefusedNameClosesTheLoadingWindowAndCanBeSentAgain()
+	{
+		server.On("api/user/profile/set", b => NameSaves() == 1 ? "{\"returnCode\":\"1\",\"data\":{}}" : Ok("{}"));
+		On("api/user/tutorial/set");
+		PopupObjects popup = NamePopup();
+
+		popup.positiveBtn.onClick.Invoke();
+		Wait(() => NameSaves() == 1 && LoadingWindow == null);
+		popup.inputFieldFix.text = "Ren";
+		popup.positiveBtn.onClick.Invoke();
+		Wait(() => Sent("api/user/tutorial/set"));
+
+		Assert.Equal(2, NameSaves());
+		Assert.Null(LoadingWindow);
+	}
+}

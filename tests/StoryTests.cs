@@ -380,3 +380,47 @@ public class StorySoloMapTests : StoryTest
 		Assert.Equal(open, solo.ctrlButton.DegreeButton.gameObject.activeSelf);
 	}
 }
+
+public class StorySoloQuestListTests : StoryTest
+{
+	public override void Dispose()
+	{
+		CacheManager.MapMasterData.Remove("93");
+		CacheManager.StoryMasterData.Remove("931");
+		CacheManager.QuestMasterData.Remove("940");
+		CacheManager.ZoneWaveMasterData.Remove("401");
+		if (CacheManager.ZoneMasterData.ContainsKey("1")) CacheManager.ZoneMasterData["1"].Remove("401");
+		base.Dispose();
+	}
+
+	// Area 93 has one town on route 2 (its first point) with one story of one quest; the routes the player reached come from the login, by difficulty, then area.
+	[Theory]
+	[InlineData("{\"1\":{\"93\":{\"r2\":\"0\"}}}", 1)]
+	[InlineData("{\"2\":{\"93\":{\"r2\":\"0\"}}}", 0)]
+	public void QuestListShowsTheQuestsOfTownsTheRouteHasReached(string routes, int rows)
+	{
+		Root();
+		CacheManager.MapMasterData["93"] = new Dictionary<string, MapDataModel> { ["9301"] = new MapDataModel { id = 9301, area_id = 93, type = 1, type_id = 931, root_id = 2, root_no = 1 } };
+		CacheManager.StoryMasterData["931"] = new Dictionary<string, StoryDataModel> { ["940"] = new StoryDataModel { id = 940, facility_id = 931, type = 1 } };
+		CacheManager.QuestMasterData["940"] = new Dictionary<string, QuestDataModel> { ["401"] = new QuestDataModel { id = 401, story_id = 940, name = "First" } };
+		if (!CacheManager.ZoneMasterData.ContainsKey("1")) CacheManager.ZoneMasterData["1"] = new Dictionary<string, ZoneDataModel>();
+		CacheManager.ZoneMasterData["1"]["401"] = new ZoneDataModel { id = 401, quest_id = 401, difficulty = 1, Recom_lv = 3 };
+		CacheManager.ZoneWaveMasterData["401"] = new Dictionary<string, ZoneWaveDataModel>();
+		Singleton<GameDataManager>.Instance.userMapRootData.SetData(JsonMapper.ToObject(routes));
+		SoloData solo = Singleton<SoloData>.Instance;
+		solo.CurrentAreaId = 93;
+		solo.SarchDifficulty = solo.QuestDifficulty = SoloData.DIFFICULTY.NORMAL;
+		solo.MaxListCount = 10;
+		solo.ctrlButton = Fill(new GameObject("SoloButtons", typeof(RectTransform)).AddComponent<SoloButtonController>());
+		SoloObject objects = Fill(Singleton<SoloObject>.Instance);
+		objects.QuestNameBasePre = Prefab<SoloQuestButton>().gameObject;
+		objects.Root = Prefab<SoloContentObject>().gameObject;
+
+		SoloQuestListController list = Singleton<SoloQuestListController>.Instance;
+		list.StartCoroutine(list.CreateQuestList(true, false));
+		Host.Step();
+
+		Assert.Equal(rows, objects.QuestListContent.transform.childCount);
+		Assert.Equal(rows == 0, objects.SarchErrorObject.activeSelf);
+	}
+}

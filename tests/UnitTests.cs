@@ -317,3 +317,64 @@ public class UnitRuleTests : UnitWorld
 		Assert.Equal(new[] { name, bonus }, new[] { button.SkinNameText.text, button.HpBonusValueText.text });
 	}
 }
+
+public class UnitScreenTests : UnitWorld
+{
+	[Fact]
+	public void AnotherPlayersUnitShowsItsStatsWhenAnAccessoryOfTheUnitIsNotSent()
+	{
+		Load("'user_unit':[" + Unit(11, 101, 5).Replace("'accessory01_id':'0'", "'accessory01_id':'7'") + "]");
+		OtherUnitDetailData detail = new GameObject("OtherUnitDetail").AddComponent<OtherUnitDetailData>();
+		detail.Data = Owned(11);
+		detail.AccessoryData = new UserAccessoryData[2];
+		UnitParameter stats = detail.GetUnitParameter();
+		Assert.Equal(new[] { 140, 70, 10 }, new[] { stats.HP, stats.Atk, stats.Agi });
+	}
+
+	[Fact]
+	public void AddingOneLevelChoosesTheCrystalsForTheNextLevelOnly()
+	{
+		CacheManager.UnitExpMasterData = M<UnitExpDataModel>("{" + string.Join(",", Enumerable.Range(1, 60).Select(l => "'" + l + "':{'lv':" + l + ",'exp':" + l * 10 + "}")) + "}");
+		Load("'user_unit':[" + Unit(11, 101, 5) + "]");
+		Own("soulCristal", 1000L);
+		GameObject go = new GameObject("LvUp");
+		go.SetActive(false);
+		UnitDetail.LvUpController lvup = go.AddComponent<UnitDetail.LvUpController>();
+		lvup.userUnit = Owned(11);
+		lvup.ExpectationLvText = new GameObject("Lv").AddComponent<UnityEngine.UI.Text>();
+		lvup.ExpectationExpText = new GameObject("Exp").AddComponent<UnityEngine.UI.Text>();
+		lvup.ExpSlider = new GameObject("Slider").AddComponent<UnityEngine.UI.Slider>();
+		lvup.lvUpItemChoiser = go.AddComponent<UnitDetail.LvUpItemChoiser>();
+		lvup.lvUpItemChoiser.ChoiseNum = new UniRx.LongReactiveProperty();
+		lvup.ExpectationLvText.text = "5";
+		lvup.CalcLvUp();
+		Assert.Equal(50, lvup.lvUpItemChoiser.ChoiseNum.Value);
+		Assert.Equal(new[] { "6", "60" }, new[] { lvup.ExpectationLvText.text, lvup.ExpectationExpText.text });
+	}
+
+	[Fact]
+	public void SwappingAUnitIntoAFilledSlotClosesTheListsBackHandlerToo()
+	{
+		Load("'user_unit':[" + Unit(11, 101, 5) + "," + Unit(12, 102, 5) + "]");
+		GameSceneManager.Instance.SetSceneNameText(new GameObject("Header").AddComponent<UnityEngine.UI.Text>());
+		GameObject list = new GameObject("UnitList");
+		list.SetActive(false);
+		list.AddComponent<UnitListControllerV2>();
+		PartyData party = new PartyData().SetPhotonPartyData(1, "A", 1, 11, 0, 0, 0);
+		UnitListDataV2.Instance.CurrentPartyData = party;
+		UnitListDataV2.Instance.CurrentUnitData = Owned(11);
+		IList<BackButtonManager.BackButtonDelegate> backs = (IList<BackButtonManager.BackButtonDelegate>)Get(BackButtonManager.Instance, "backButtonEventList");
+		int before = backs.Count;
+		bool changed = false;
+		UnitListControllerV2.Request request = new UnitListControllerV2.Request(GameDataManager.Instance.userUnitData.Data, party) { ChangeCallback = _ => changed = true };
+		BackButtonManager.Instance.SetEvent(UnitListDataV2.Instance, () => { });
+		PartyChangePopV2 pop = Screen<PopupObjects>().gameObject.AddComponent<PartyChangePopV2>();
+		pop.request = request;
+		Set(pop, "changedata", Owned(12));
+		BackButtonManager.Instance.SetEvent(pop, () => { });
+		pop.ChangeUnit();
+		StepUntil(() => changed, 100);
+		Assert.Equal(12, party.unit01_id);
+		Assert.Equal(before, backs.Count);
+	}
+}
