@@ -57,6 +57,16 @@ public class Battle2Tests : BattleWorld
 		Assert.True(boss.Effects.IsPartsBroken(2));
 	}
 
+	[Fact]
+	public void BossInRageFlashesTheRageColour()
+	{
+		EnemyActor boss = Enemy(typeof(MidBossActorStatus));
+		boss.Status.SetState(State.Rage);
+		boss.Rage();
+		Host.Step();
+		Assert.Equal((Color)Colors.RageColor1, (Color)Get(boss.Effects, "nowColor"));
+	}
+
 	// Two skills of the boss go with its part 2 (a negative change ID): breaking the part takes away both.
 	[Fact]
 	public void BrokenPartTakesAwayEverySkillTiedToIt()

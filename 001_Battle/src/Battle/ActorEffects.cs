@@ -497,6 +497,9 @@ namespace Battle
 		/* RAGE */
 		public void RageColor()
 		{
+			// Each client already runs Rage through the status change, so the flash starts here.
+			base.StopCoroutine("RageRPC");
+			base.StartCoroutine("RageRPC");
         }
 		[PunRPC]
 		IEnumerator RageRPC()
