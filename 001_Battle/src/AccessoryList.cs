@@ -34,12 +34,6 @@ public class AccessoryList : MonoBehaviourCustom
     /// <summary> 精練かクリックか </summary>
     bool NoClick = false;
 
-    // Use this for initialization
-    void Start()
-    {
-        // A count already given by SetRemoveNum before Start is kept.
-        if (!ExChangeNum.activeSelf) num = 0;
-    }
     /// <summary>
     /// クックしたときの処理
     /// </summary>

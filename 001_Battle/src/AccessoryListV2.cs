@@ -34,12 +34,6 @@ public class AccessoryListV2 : MonoBehaviourCustom
 		Icon.material = new Material(Icon.material);
 	}
 
-    void Start()
-    {
-        // A count already given by SetRemoveNum before Start is kept.
-        if (!ExChangeNum.activeSelf) num = 0;
-    }
-
     /// <summary>
     /// クリック
     /// </summary>

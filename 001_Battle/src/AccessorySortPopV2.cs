@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -259,18 +260,7 @@ public class AccessorySortPopV2 : MonoBehaviourCustom
     {
         Response response = new Response(request);
         // ユーザーデータの読み込みを行う
-        foreach (var item in ClassObjects)
-        {
-            if (request.JobCategory.ContainsKey(item.JobType))
-            {
-                request.JobCategory[item.JobType] = item.isOn;
-            }
-            else
-            {
-                request.JobCategory.Add(item.JobType, item.isOn);
-            }
-        }
-        foreach (var item in JobObjects)
+        foreach (var item in ClassObjects.Concat(JobObjects))
         {
             // Filter dictionaries belong to the caller and are changed in place, so the caller
             // sees the new selections even without using the response.

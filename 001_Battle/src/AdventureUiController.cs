@@ -358,12 +358,7 @@ public class AdventureUIController : MonoBehaviourCustom
         // Rest positions are only recaptured when a new shake starts. A stop request (both zero)
         // must keep the earlier positions so CtrlShake can restore them. A previous shake that is
         // still running is stopped and its layers put back first, so positions are sampled at rest.
-        if (oldShake != null)
-        {
-            StopCoroutine(oldShake);
-            RestoreShakePos();
-            oldShake = null;
-        }
+        StopSceneShake();
         if (power != 0 || time != 0)
         {
             CurrentImagePos = Singleton<AdventureController>.Instance.ctrlObj.CharaImageContent.transform.localPosition;
@@ -373,10 +368,6 @@ public class AdventureUIController : MonoBehaviourCustom
         // A stop request still goes through CtrlShake, which restores the positions and ends
         // immediately.
         IEnumerator shake = CtrlShake(power, time, maxTime);
-        if (oldShake != null)
-        {
-            StopCoroutine(oldShake);
-        }
         // Also cancels a camera-strength shake so the two shake paths never move layers at the
         // same time.
         if (shakeCoroutine != null)
@@ -446,8 +437,8 @@ public class AdventureUIController : MonoBehaviourCustom
             {
                 seed = 10;
             }
-            // Only grows while below maxPower. When max_time made mainPower larger, this never
-            // runs.
+            // Only grows while below maxPower, so a start lowered by max_time ramps back up to
+            // full strength.
             if (mainPower < maxPower)
             {
                 mainPower += rate;
@@ -462,8 +453,17 @@ public class AdventureUIController : MonoBehaviourCustom
         oldShake = null;
     }
 
-    private void RestoreShakePos()
+    /// <summary>
+    /// Stops a running scene shake and puts its layers back at their rest positions.
+    /// </summary>
+    private void StopSceneShake()
     {
+        if (oldShake == null)
+        {
+            return;
+        }
+        StopCoroutine(oldShake);
+        oldShake = null;
         Singleton<AdventureController>.Instance.ctrlObj.CharaImageContent.transform.localPosition = CurrentImagePos;
         Singleton<AdventureController>.Instance.ctrlObj.Bg.transform.localPosition = CurrentBgPos;
         Singleton<AdventureController>.Instance.ctrlObj.UIMiniCharaManager.transform.localPosition = CurrentMiniPos;
@@ -1205,12 +1205,7 @@ public class AdventureUIController : MonoBehaviourCustom
             time = 1;
         if (shakeCoroutine != null)
             StopCoroutine(shakeCoroutine);
-        if (oldShake != null)
-        {
-            StopCoroutine(oldShake);
-            RestoreShakePos();
-            oldShake = null;
-        }
+        StopSceneShake();
         power *= shakePowerFactor;
         shakeCoroutine = ShakeCoroutine(power, time);
         StartCoroutine(shakeCoroutine);

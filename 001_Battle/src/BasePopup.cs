@@ -69,7 +69,6 @@ public class BasePopup : PopupObjects
     {
         // Holds the model until the next instance of the loaded prefab wakes up.
         UnityEngine.GameObject obj = UnityEngine.Resources.Load<UnityEngine.GameObject>( resourcePath );
-        BasePopup popup = obj.GetComponent<BasePopup>();
         pendingModel = model;
 
         return obj;

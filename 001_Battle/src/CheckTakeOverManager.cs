@@ -39,8 +39,7 @@ public class CheckTakeOverManager : MonoBehaviourCustom {
             .TakeUntil(negativeBtn.OnClickAsObservable())
             .TakeUntilDestroy(this)
             .SelectMany(() => SetTakeOverData())
-            .Subscribe(_ => {
-            });
+            .Subscribe();
 
         // キャンセルボタンのクリックイベント取得
         negativeBtn

@@ -106,13 +106,12 @@ public class GachaBannerSwipe :  MonoBehaviourCustom, IPointerExitHandler, IDrag
 
     // ドラッグおわり
     public void OnEndDrag(PointerEventData ped){
+		// Guarded so the count never goes below zero when exit and end-drag both fire.
+		if(tapCount > 0)tapCount --;
 		if (CurrentPointerId != ped.pointerId) {
-			if(tapCount > 0)tapCount --;
 			return;
 		}
 
-		// Guarded so the count never goes below zero when exit and end-drag both fire.
-		if(tapCount > 0)tapCount --;
 		if (OnMousePosition.ContainsKey (ped.pointerId)) {
 			OnMousePosition.Remove (ped.pointerId);
 			OffsetPosition.Remove (ped.pointerId);

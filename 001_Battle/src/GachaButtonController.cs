@@ -263,7 +263,7 @@ public class GachaButtonController : MonoBehaviourCustom
     // A null label returns here, before its Text is looked up below. Publish lets the single value
     // reach all five subscribers before Connect fires it.
     if (LimitedText01 == null) return;
-    IConnectableObservable<bool> o = Observable.Return(LimitedText01 != null).Where(x => x).Publish();
+    IConnectableObservable<bool> o = Observable.Return(true).Publish();
     o.Subscribe(_ => LimitedText01.SetActive(data.resetFlg != 0));
     o.Where(_ => data.resetFlg == 1).Select(_ => "1日1回限定!").SubscribeToText(LimitedText01.GetComponent<Text>());
     o.Where(_ => data.resetFlg == 2).Select(_ => "週1回限定!").SubscribeToText(LimitedText01.GetComponent<Text>());

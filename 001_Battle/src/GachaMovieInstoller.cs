@@ -307,7 +307,6 @@ public class GachaMovieInstoller : SingletonMonoBehaviour<GachaMovieInstoller>
         {
             request.Dispose();
             isBindMiss = true;
-            ReleaseButtonLock();
             // A failed bind sets isBindMiss, so the restarted setup downloads the package again
             // instead of binding the same file.
             StartCoroutine(SetUp(id, isStep));

@@ -237,8 +237,8 @@ public class LimitingDistanceClick : MonoBehaviour ,
     }
 
     /// <summary>
-    /// With a tint overlay, hiding the overlay restores the normal look; otherwise the image colour
-    /// is reset, but only when it has a sprite.
+    /// With a tint overlay, the overlay is hidden and the image colour reset; otherwise the image
+    /// colour is reset, but only when it has a sprite.
     /// </summary>
     private void SetNormalColor()
     {

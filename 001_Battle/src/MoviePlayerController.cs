@@ -89,7 +89,7 @@ public class MoviePlayerController : MonoBehaviour
     }
 
     /// <summary>
-    /// Reads as Error when no player is set, so wait loops for other states keep waiting.
+    /// Reads as Error when no player is set, so Load closes; the other wait loops keep waiting.
     /// </summary>
     public CriManaPlayer.Status status
     {

@@ -826,11 +826,6 @@ public class MypageSearchRoomController : MonoBehaviour
 					}
 					break;
 				case GameDataManager.EventType.SmallRaid:
-					if(CacheManager.EventMultiQuestMasterData[QuestId.ToString()][DifficultyId].required_lv > Singleton<UserDataController>.Instance.MultiRankId)
-					{
-						continue;
-					}
-					break;
 				default:
 					if(CacheManager.EventMultiQuestMasterData[QuestId.ToString()][DifficultyId].required_lv > Singleton<UserDataController>.Instance.MultiRankId)
 					{

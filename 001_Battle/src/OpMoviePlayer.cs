@@ -86,8 +86,7 @@ public class OpMoviePlayer : MonoBehaviour
 	{
 		get
 		{
-			// A missing player reads as Error, so wait loops on status do not stop on a null
-			// player.
+			// A missing player reads as Error, so the wait loops on status end on a null player.
 			return (!(moviePlayer != null)) ? CriManaPlayer.Status.Error : moviePlayer.GetStatus();
 		}
 	}

@@ -347,7 +347,6 @@ public class QuestRoomDetailPopup : MonoBehaviour
                 SetDropButtonEvent(DropItems[2].GetComponent<Button>(), recommendIds);
 
                 //達成率の処理
-                list = null;
                 list = Singleton<GameDataManager>.Instance.userZoneMissionData.GetData(questZd.id.ToString());
                 if (list != null)
                 {
@@ -542,7 +541,6 @@ public class QuestRoomDetailPopup : MonoBehaviour
                 SetDropButtonEvent(DropItems[2].GetComponent<Button>(), recommendIdss);
 
                 //進捗の処理
-                list = null;
                 list = Singleton<GameDataManager>.Instance.userExperienceZoneMissionData.GetData(expzd.id.ToString());
                 if (list != null)
                 {
@@ -689,7 +687,6 @@ public class QuestRoomDetailPopup : MonoBehaviour
                         break;
                 }
 
-                list = null;
                 list = Singleton<GameDataManager>.Instance.userMultiQuestMissionData.GetData(qId);
                 if (list != null)
                 {
@@ -981,7 +978,6 @@ public class QuestRoomDetailPopup : MonoBehaviour
                                 break;
                         }
 
-                        list = null;
                         list = Singleton<GameDataManager>.Instance.userEventMultiQuestMissionData.GetData(nId);
                         if (list != null)
                         {
@@ -1123,7 +1119,6 @@ public class QuestRoomDetailPopup : MonoBehaviour
                             QuestLimitNameText.text = releaseString;
                         }
 
-                        list = null;
                         list = Singleton<GameDataManager>.Instance.userGuildRaidMissionData.GetData(nId);
                         if (list != null)
                         {
@@ -1215,7 +1210,6 @@ public class QuestRoomDetailPopup : MonoBehaviour
                                 break;
                         }
 
-                        list = null;
                         list = Singleton<GameDataManager>.Instance.userEventMultiQuestMissionData.GetData(nId);
                         if (list != null)
                         {
@@ -1547,7 +1541,6 @@ public class QuestRoomDetailPopup : MonoBehaviour
                                 break;
                         }
 
-                        list = null;
                         list = Singleton<GameDataManager>.Instance.userEventMultiQuestMissionData.GetData(nId);
                         if (list != null)
                         {

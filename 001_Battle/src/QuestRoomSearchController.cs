@@ -818,10 +818,10 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
             if (!long.TryParse(user_ids[i], out res))
                 continue;
 
-            if (GuildMember.Exists(x => x.user_id == System.Convert.ToInt64(user_ids[i])) &&
-                !setMemberName.ContainsKey(System.Convert.ToInt64(user_ids[i]))) {
+            if (GuildMember.Exists(x => x.user_id == res) &&
+                !setMemberName.ContainsKey(res)) {
 
-                GuildMemberData data = GuildMember.Find(x => x.user_id == System.Convert.ToInt64(user_ids[i]));
+                GuildMemberData data = GuildMember.Find(x => x.user_id == res);
 
                 name = data.user_name;
                 setMemberName.Add(data.user_id, data.user_name);

@@ -100,7 +100,7 @@ public class RaidButtonController : MonoBehaviour
 
 
         //参加人数があったら表示する
-        if (Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance != null && Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance.KeyExists("join_num"))
+        if (Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance.KeyExists("join_num"))
         {
             RaidJoinNumText.text = Singleton<GameDataManager>.Instance.eventData.raidEventData[key].raid_instance["join_num"].ToString();     //参加人数
         }

@@ -205,7 +205,6 @@ public class SmileExchangePopup : MonoBehaviourCustom
 					StopCoroutine( "SmileExchangeConnect" ); 
 					Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
 					Singleton<BackButtonManager>.Instance.SetPrevData();
-					Singleton<BackButtonManager>.Instance.SetEneble(true);
 				}
 				Destroy(this.gameObject);
 			});

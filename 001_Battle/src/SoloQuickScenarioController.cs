@@ -81,8 +81,6 @@ public class SoloQuickScenarioController : Singleton<SoloQuickScenarioController
             UserMapRoot root = GameDataManager.Instance.userMapRootData.GetData(sAreaId, dif, map.Value.root_id.ToString());
             if(root == null) continue;
             
-            // Keeps the unlocked facility with the highest type_id. rNo is the player's progress
-            // on that facility's route, and maxRootNo is the facility point's own position.
             if (!fMapData.ContainsKey(map.Value.type_id))
             {
                 Solo.SoloData.FacilityMapData fData = new Solo.SoloData.FacilityMapData();
@@ -90,6 +88,8 @@ public class SoloQuickScenarioController : Singleton<SoloQuickScenarioController
                 fData.rootNo = map.Value.root_no;
                 fMapData.Add(map.Value.type_id, fData);
             }
+            // Keeps the unlocked facility with the highest type_id. rNo is the player's progress
+            // on that facility's route, and maxRootNo is the facility point's own position.
             if(fId < map.Value.type_id)
             {
                 fId = map.Value.type_id;

@@ -20,8 +20,8 @@ public class SoloWorldController : MonoBehaviour
     
     /// <summary>
     /// loadingCount is raised once per area icon whose asset load is started. loadedCount is raised
-    /// when that icon has finished building, or when an area icon load has failed for good. init waits until the two are equal before it
-    /// draws lines or reads FacilityDic.
+    /// when that icon has finished building, or when an area icon load has failed for good. init
+    /// waits until the two are equal before it draws lines or reads FacilityDic.
     /// </summary>
     private int loadingCount = 0;
     private int loadedCount = 0;
@@ -402,8 +402,8 @@ public class SoloWorldController : MonoBehaviour
         }
 
         // Each loader raises loadedCount when it finishes building its icon, and also when its
-        // load fails without a retry. A timeout that
-        // is retried through the popup raises it from the new coroutine instead.
+        // load fails without a retry. A timeout that is retried through the popup raises it from
+        // the new coroutine instead.
         while (loadingCount != loadedCount)
         {
             yield return 0;

@@ -323,7 +323,7 @@ public class StackIconController : MonoBehaviour {
 				// Back input is disabled while the close animation plays so a second close cannot
 				// start. The handler registered for the back button is removed here because
 				// closing with OK never runs it. This subscription is added to the icon, not the
-				// popup, so it lives as long as the icon.
+				// popup; First() ends it after the first tap.
 				Singleton<BackButtonManager>.Instance.SetEneble(false);
 				Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 				pop.closeAnim.WaitBooleanEndEvent("PopupFlag", false,() => {

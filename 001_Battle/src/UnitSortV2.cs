@@ -127,27 +127,7 @@ public class UnitSortV2
 	/// </summary>
 	public static List<Result> SortToResult(SortType type, List<UserUnitData> userUnit, PartyData party)
 	{
-		if (type == SortType.PARTY)
-		{
-			PartySort(ref userUnit, party);
-		}
-		else
-		{
-			Comparison<UserUnitData>[] array = new Comparison<UserUnitData>[10]
-			{
-				ComprehensiveUpper,
-				null,
-				RarityUpper,
-				LevelUpper,
-				HpUpper,
-				ATKUpper,
-				AGLUpper,
-				GetUpper,
-				NameUpper,
-				NameDown
-			};
-			userUnit.Sort(array[(int)type]);
-		}
+		Sort(type, userUnit, party);
 		return userUnit.ConvertAll((UserUnitData x) => new Result(x));
 	}
 

@@ -150,8 +150,8 @@ public class UpStatusController : MonoBehaviourCustom
         string cUrl = string.Format("/Image/icon/User2/pe{0:D4}_tex", iconId.PadLeft(4, '0'));
 
         // Reuses an existing loader component so opening the popup again does not stack loaders.
-        var LoadController = userIcon.gameObject.GetComponent<UIAssetLoadController>() ??
-                    userIcon.gameObject.AddComponent<UIAssetLoadController>();
+        var LoadController = userIcon.gameObject.GetComponent<UIAssetLoadController>();
+        if (LoadController == null) LoadController = userIcon.gameObject.AddComponent<UIAssetLoadController>();
         LoadController.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48;
         LoadController.DestroyAssetLoadParentObj();
         LoadController.Load(cUrl, false, true);

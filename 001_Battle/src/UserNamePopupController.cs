@@ -123,10 +123,10 @@ public class UserNamePopupController : MonoBehaviourCustom
                 yield return null;
             }
 
-            // On error the loading window closes and the name can be submitted again.
+            // The loading window closes either way; on error the name can be submitted again.
+            Singleton<AdventureController>.Instance.DestroyLoadingWindow();
             if (response.Error == null)
             {
-                Singleton<AdventureController>.Instance.DestroyLoadingWindow();
                 if (callback != null)
                 {
                     callback();
@@ -134,7 +134,6 @@ public class UserNamePopupController : MonoBehaviourCustom
             }
             else
             {
-                Singleton<AdventureController>.Instance.DestroyLoadingWindow();
                 isSaving = false;
             }
         }

@@ -239,7 +239,7 @@ public class UserProfielPopupController : MonoBehaviourCustom
 		//マルチ
 		multiButtonObj.SetActive(true);
 
-		// The leader handover and kick handlers read data.id, which this path never sets.
+		// This path sets no data, so the leader handover and kick handlers do nothing here.
 		CtrlMultiButton();
 
 		//バックボタン

@@ -275,9 +275,9 @@ public class VipGetPopupController : MonoBehaviour
 
 		okBtn.OnClickAsObservable ().Where (x => (UnityEngine.Input.touchCount < 2) && !UnityEngine.Input.GetKey(KeyCode.Escape)).Subscribe (_ => 
         {
+            okBtn.interactable = false;
             // The back button event is removed before closing so it cannot fire again on this
             // popup.
-            okBtn.interactable = false;
             Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 
 			if(closeAnim != null)

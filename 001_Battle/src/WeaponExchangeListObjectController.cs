@@ -79,8 +79,8 @@ public class WeaponExchangeListObjectController : WeaponListObjectController
                     MaxSelectNumFlag = false;
                 }
 
-                // Each block below overwrites Disabled, so the favorite check at the end decides
-                // the final visible state; MaxSelectNumFlag itself is left unchanged.
+                // The next block decides the final Disabled state and the favorite check after it
+                // decides the taps; MaxSelectNumFlag itself is left unchanged.
                 if(MaxSelectNumFlag || my_weapon_data.refine_disabled || my_weapon_data.favorite == 1)
                 {
                     Disabled.SetActive(true);
@@ -97,7 +97,6 @@ public class WeaponExchangeListObjectController : WeaponListObjectController
                 else
                 {
                     thisBtn.Interactible = true;
-                    Disabled.SetActive(MaxSelectNumFlag || my_weapon_data.refine_disabled);
                 }
                 
             })

@@ -59,15 +59,11 @@ public class WeaponIconController : MonoBehaviour {
 					AwakeNumText.text = string.Empty;
 				}
 			}
+			if (EquipObj != null) {
+				EquipObj.SetActive (false);
+			}
 			if (setEquip) {
-				if (EquipObj != null) {
-					EquipObj.SetActive (false);
-				}
 				SetEquip (uwData);
-			} else {
-				if (EquipObj != null) {
-					EquipObj.SetActive (false);
-				}
 			}
 			SetFavoriteIcon (uwData);
 			UpdateColor (uwData);

@@ -142,16 +142,12 @@ public class WeaponRefineController : MonoBehaviourCustom {
 	private Response executeSort(Request request) {
 		//結果
 		var response = new Response(request);
+		// Class and job toggles are both written, so the saved filter restores what the user left
+		// checked.
 		foreach (JobObject item in this.ClassObjects) {
-			if (request.JobCategory.ContainsKey(item.JobType)) {
-				request.JobCategory[item.JobType] = item.isOn;
-			} else {
-				request.JobCategory.Add(item.JobType, item.isOn);
-			}
+			request.JobCategory[item.JobType] = item.isOn;
 		}
 		foreach (JobObject item in this.JobObjects) {
-			// Class and job toggles are both written, so the saved filter restores what the user
-			// left checked.
 			if (request.JobCategory.ContainsKey(item.JobType)) {
 				request.JobCategory[item.JobType] = item.isOn;
 			} else {

@@ -57,8 +57,8 @@ public class WeaponStrengtheningMaterialListObjectController : WeaponListObjectC
 				{
 					Disabled.SetActive(value: false);
 				}
-				// This block runs last each frame, so it decides the final Disabled state and the
-				// button's interactivity. Favorite weapons can never be tapped.
+				// This block runs last each frame and decides the button's interactivity; the
+				// Disabled state set just above stays. Favorite weapons can never be tapped.
 				if (base.my_weapon_data.favorite == 1)
 				{
 					thisBtn.Interactible = false;
@@ -67,7 +67,6 @@ public class WeaponStrengtheningMaterialListObjectController : WeaponListObjectC
 				else
 				{
 					thisBtn.Interactible = true;
-					Disabled.SetActive(MaxSelectNumFlag || base.my_weapon_data.refine_disabled);
 				}
 			}
 		}).AddTo(this);

@@ -652,13 +652,10 @@ namespace Battle
 
 		public void Focus(float focusPositionX, bool isBoss = true)
 		{
-			if (this.IsFocusing == true)
+			// The running focus routine is stopped through its handle.
+			if (this.IsFocusing == true && this.focusCoroutine != null)
 			{
-				// The running focus routine is stopped through its handle.
-				if (this.focusCoroutine != null)
-				{
-					this.StopCoroutine(this.focusCoroutine);
-				}
+				this.StopCoroutine(this.focusCoroutine);
 			}
 			this.focusCoroutine = this.StartCoroutine(this.FocusCoroutine(focusPositionX, isBoss));
 		}
@@ -701,12 +698,9 @@ namespace Battle
 		}
 		public void Gimmickfocus(float focusPositionX, bool isBoss, List<Actor> GimmickBossPosition, float sizeXMax, float sizeXMin, int gimmickCount)
 		{
-			if (this.IsFocusing == true)
+			if (this.IsFocusing == true && this.focusCoroutine != null)
 			{
-				if (this.focusCoroutine != null)
-				{
-					this.StopCoroutine(this.focusCoroutine);
-				}
+				this.StopCoroutine(this.focusCoroutine);
 			}
 			this.focusCoroutine = this.StartCoroutine(this.GimmickfocusCoroutine(focusPositionX, isBoss, GimmickBossPosition, sizeXMax, sizeXMin, gimmickCount));
 		}

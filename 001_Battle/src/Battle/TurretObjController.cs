@@ -309,8 +309,8 @@ namespace Battle
 		/// </summary>
 		public void Action()
 		{
-			// Triggering a second time, or after death or vanish begins, is ignored.
-			if (Status == TurretStatus.Action || Status == TurretStatus.Destruction || Status == TurretStatus.AfterInvocationDestruction) { return; }
+			// Only an idle turret triggers; repeats and triggers after death or vanish are ignored.
+			if (Status != TurretStatus.Idle) { return; }
 			status = TurretStatus.Action;
 			if (Type == TurretType.Decoy)
 			{

@@ -170,8 +170,7 @@ namespace BattleLobby
 		public void UnitDataUpdateAction()
 		{
 			// Each UpdateUnitHash call builds on the previous hash, so every slot's change is
-			// sent together. NPC slots with a unique ID of
-			// 0 are empty and are not updated.
+			// sent together. NPC slots with a unique ID of 0 are empty and are not updated.
 			var hash = Singleton<MultiPropertyManager>.Instance.UpdateUnitHash( PhotonNetwork.player.customProperties, PartyType.LeaderUnit, Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.LeaderUnit ) );
 			if( Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_A ) != 0 )
 				hash = Singleton<MultiPropertyManager>.Instance.UpdateUnitHash( hash, PartyType.NPC_A, Singleton<BattleLobbyDataManager>.Instance.GetUserPartyUniqueID( PartyType.NPC_A ) );

@@ -92,7 +92,6 @@ namespace BattleLobby
 			// Clears an icon child left from an earlier Init before loading new icons.
 			if(UnitIcon.transform.childCount > 0)
 			{
-				// Takes the first child directly, so the icon's own transform is never returned.
 				Transform deleteTrans = UnitIcon.transform.GetChild (0);
 				if(deleteTrans != null)
 				{

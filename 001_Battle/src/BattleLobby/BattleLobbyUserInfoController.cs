@@ -109,8 +109,6 @@ namespace BattleLobby
 
                     // An empty slot, or one not yet given a player through Init, stops here. The
                     // visibility rules above still apply to it.
-                    if (MyType == PartyType.None && MyPlayer == null) return;
-
                     if (MyPlayer == null)
                     {
                         return;

@@ -519,7 +519,7 @@ namespace Guild
                 if (nr.Error == null)
                 {
                     // The completion popup appears only on success. On error, no message is shown
-                    // here, but the list is still rebuilt from the response's data below.
+                    // here, but the list is still rebuilt below, from the response's data if any.
                     switch (type)
                     {
                         case (int)GuildRequestStatus.Approve:
