@@ -83,10 +83,9 @@ public class AspectCameraController : MonoBehaviourCustom
 	}
 
 	//比率が変わったかの確認
-	bool IsChangeAspect()
+	bool IsSameAspect()
 	{
-		// This is true when the camera aspect equals the target, which is the opposite of what the
-		// name says.
+		// True while the camera aspect still equals the target.
 		return _camera.aspect == aspectRate;
 	}
 }

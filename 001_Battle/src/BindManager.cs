@@ -182,8 +182,7 @@ public class BindManager : Singleton<BindManager> {
 	}
 
 	BindResponse containsBindPath(string path) {
-		var index = cacheBindList.Find(x => x.request.Path == path);
-		return index;
+		return cacheBindList.Find(x => x.request.Path == path);
 	}
 
 	/// <summary>

@@ -49,26 +49,25 @@ public static class ComprehensiveExtensions
 			// including any flag added to the enum later.
 			option = (PointOption)(-1);
 		}
-		int num = 0;
-		// Bit 1 selects the unit's own points; the odd "(true ? 1u : 0u)" is just the constant 1.
-		if (((uint)option & (true ? 1u : 0u)) != 0)
+		int point = 0;
+		if ((option & PointOption.UNIT) != 0)
 		{
-			num += GetUnitPoint(unitData);
+			point += GetUnitPoint(unitData);
 		}
-		if (((uint)option & 2u) != 0)
+		if ((option & PointOption.ACCE) != 0)
 		{
 			if (unitData.accessories_id > 0)
 			{
 				// Accessory and weapon ids here are keys into the user's owned-item tables, not
 				// master ids; a positive id missing from the table throws KeyNotFoundException.
-				num += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id], unitData.unitDM.use_element);
+				point += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id], unitData.unitDM.use_element);
 			}
 			if (unitData.accessories_id_2 > 0)
 			{
-				num += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2], unitData.unitDM.use_element);
+				point += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2], unitData.unitDM.use_element);
 			}
 		}
-		if (((uint)option & 4u) != 0)
+		if ((option & PointOption.WEAPON) != 0)
 		{
 			for (int i = 0; i < unitData.main_weapon_ids.Length; i++)
 			{
@@ -76,19 +75,19 @@ public static class ComprehensiveExtensions
 				{
 					continue;
 				}
-				num += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.main_weapon_ids[i]], unitData.unitDM.use_element);
+				point += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.main_weapon_ids[i]], unitData.unitDM.use_element);
 			}
 			for (int j = 0; j < unitData.sub_weapon_ids.Length; j++)
 			{
 				if (unitData.sub_weapon_ids[j] > 0)
 				{
-					num += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.sub_weapon_ids[j]], unitData.unitDM.use_element);
+					point += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.sub_weapon_ids[j]], unitData.unitDM.use_element);
 				}
 			}
 		}
 		// Stack bonuses come last because they depend on which parts were included: the full set
 		// takes the combined path, any subset rebuilds stacks from the selected parts only.
-		return num + GetStackPoint(unitData, null, option);
+		return point + GetStackPoint(unitData, null, option);
 	}
 
 	/// <summary>
@@ -97,28 +96,28 @@ public static class ComprehensiveExtensions
 	/// </summary>
 	public static int GetPoint(this UserUnitData unitData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
 	{
-		QuestInfo questInfo3 = new QuestInfo(questType, eventType, questInfo1, questInfo2);
+		QuestInfo questInfo = new QuestInfo(questType, eventType, questInfo1, questInfo2);
 		if (option == PointOption.ALL)
 		{
 			option = (PointOption)(-1);
 		}
-		int num = 0;
-		if (((uint)option & (true ? 1u : 0u)) != 0)
+		int point = 0;
+		if ((option & PointOption.UNIT) != 0)
 		{
-			num += GetUnitPoint(unitData, questInfo3);
+			point += GetUnitPoint(unitData, questInfo);
 		}
-		if (((uint)option & 2u) != 0)
+		if ((option & PointOption.ACCE) != 0)
 		{
 			if (unitData.accessories_id > 0)
 			{
-				num += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id], unitData.unitDM.use_element, questInfo3);
+				point += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id], unitData.unitDM.use_element, questInfo);
 			}
 			if (unitData.accessories_id_2 > 0)
 			{
-				num += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2], unitData.unitDM.use_element, questInfo3);
+				point += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2], unitData.unitDM.use_element, questInfo);
 			}
 		}
-		if (((uint)option & 4u) != 0)
+		if ((option & PointOption.WEAPON) != 0)
 		{
 			for (int i = 0; i < unitData.main_weapon_ids.Length; i++)
 			{
@@ -126,17 +125,17 @@ public static class ComprehensiveExtensions
 				{
 					continue;
 				}
-				num += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.main_weapon_ids[i]], unitData.unitDM.use_element, questInfo3);
+				point += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.main_weapon_ids[i]], unitData.unitDM.use_element, questInfo);
 			}
 			for (int j = 0; j < unitData.sub_weapon_ids.Length; j++)
 			{
 				if (unitData.sub_weapon_ids[j] > 0)
 				{
-					num += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.sub_weapon_ids[j]], unitData.unitDM.use_element, questInfo3);
+					point += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.sub_weapon_ids[j]], unitData.unitDM.use_element, questInfo);
 				}
 			}
 		}
-		return num + GetStackPoint(unitData, questInfo3, option);
+		return point + GetStackPoint(unitData, questInfo, option);
 	}
 
 	/// <summary>
@@ -162,23 +161,23 @@ public static class ComprehensiveExtensions
 		{
 			option = (PointOption)(-1);
 		}
-		int num = 0;
-		if (((uint)option & (true ? 1u : 0u)) != 0)
+		int point = 0;
+		if ((option & PointOption.UNIT) != 0)
 		{
-			num += GetUnitPoint(unitData);
+			point += GetUnitPoint(unitData);
 		}
 		// Unlike the stored-loadout overload, every entry in the array counts, not just two slots.
-		if (((uint)option & 2u) != 0 && accessoryData != null)
+		if ((option & PointOption.ACCE) != 0 && accessoryData != null)
 		{
 			for (int i = 0; i < accessoryData.Length; i++)
 			{
 				if (accessoryData[i] != null)
 				{
-					num += GetAccePoint(accessoryData[i], unitData.unitDM.use_element);
+					point += GetAccePoint(accessoryData[i], unitData.unitDM.use_element);
 				}
 			}
 		}
-		if (((uint)option & 4u) != 0)
+		if ((option & PointOption.WEAPON) != 0)
 		{
 			if (mainWeaponData != null)
 			{
@@ -186,7 +185,7 @@ public static class ComprehensiveExtensions
 				{
 					if (mainWeaponData[j] != null)
 					{
-						num += GetWeaponPoint(mainWeaponData[j], unitData.unitDM.use_element);
+						point += GetWeaponPoint(mainWeaponData[j], unitData.unitDM.use_element);
 					}
 				}
 			}
@@ -196,37 +195,37 @@ public static class ComprehensiveExtensions
 				{
 					if (subWeaponData[k] != null)
 					{
-						num += GetWeaponPoint(subWeaponData[k], unitData.unitDM.use_element);
+						point += GetWeaponPoint(subWeaponData[k], unitData.unitDM.use_element);
 					}
 				}
 			}
 		}
-		return num + GetStackPoint(unitData, accessoryData, mainWeaponData, subWeaponData, null, option);
+		return point + GetStackPoint(unitData, accessoryData, mainWeaponData, subWeaponData, null, option);
 	}
 
 	public static int GetPoint(this UserUnitData unitData, UserAccessoryData[] accessoryData, UserWeaponData[] mainWeaponData, UserWeaponData[] subWeaponData, GameDataManager.QuestType questType, GameDataManager.EventType eventType, int questInfo1, int questInfo2, PointOption option = PointOption.ALL)
 	{
-		QuestInfo questInfo3 = new QuestInfo(questType, eventType, questInfo1, questInfo2);
+		QuestInfo questInfo = new QuestInfo(questType, eventType, questInfo1, questInfo2);
 		if (option == PointOption.ALL)
 		{
 			option = (PointOption)(-1);
 		}
-		int num = 0;
-		if (((uint)option & (true ? 1u : 0u)) != 0)
+		int point = 0;
+		if ((option & PointOption.UNIT) != 0)
 		{
-			num += GetUnitPoint(unitData, questInfo3);
+			point += GetUnitPoint(unitData, questInfo);
 		}
-		if (((uint)option & 2u) != 0 && accessoryData != null)
+		if ((option & PointOption.ACCE) != 0 && accessoryData != null)
 		{
 			for (int i = 0; i < accessoryData.Length; i++)
 			{
 				if (accessoryData[i] != null)
 				{
-					num += GetAccePoint(accessoryData[i], unitData.unitDM.use_element, questInfo3);
+					point += GetAccePoint(accessoryData[i], unitData.unitDM.use_element, questInfo);
 				}
 			}
 		}
-		if (((uint)option & 4u) != 0)
+		if ((option & PointOption.WEAPON) != 0)
 		{
 			if (mainWeaponData != null)
 			{
@@ -234,7 +233,7 @@ public static class ComprehensiveExtensions
 				{
 					if (mainWeaponData[j] != null)
 					{
-						num += GetWeaponPoint(mainWeaponData[j], unitData.unitDM.use_element, questInfo3);
+						point += GetWeaponPoint(mainWeaponData[j], unitData.unitDM.use_element, questInfo);
 					}
 				}
 			}
@@ -244,12 +243,12 @@ public static class ComprehensiveExtensions
 				{
 					if (subWeaponData[k] != null)
 					{
-						num += GetWeaponPoint(subWeaponData[k], unitData.unitDM.use_element, questInfo3);
+						point += GetWeaponPoint(subWeaponData[k], unitData.unitDM.use_element, questInfo);
 					}
 				}
 			}
 		}
-		return num + GetStackPoint(unitData, accessoryData, mainWeaponData, subWeaponData, questInfo3, option);
+		return point + GetStackPoint(unitData, accessoryData, mainWeaponData, subWeaponData, questInfo, option);
 	}
 
 	/// <summary>
@@ -264,31 +263,31 @@ public static class ComprehensiveExtensions
 		{
 			return 0;
 		}
-		int num = 0;
-		num += GetNoEnchantUnitPoint(unitData);
+		int point = 0;
+		point += GetNoEnchantUnitPoint(unitData);
 		if (unitData.accessories_id > 0)
 		{
-			num += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id], unitData.unitDM.use_element, null, noEnchant: true);
+			point += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id], unitData.unitDM.use_element, null, noEnchant: true);
 		}
 		if (unitData.accessories_id_2 > 0)
 		{
-			num += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2], unitData.unitDM.use_element, null, noEnchant: true);
+			point += GetAccePoint(Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2], unitData.unitDM.use_element, null, noEnchant: true);
 		}
 		for (int i = 0; i < unitData.main_weapon_ids.Length; i++)
 		{
 			if (unitData.main_weapon_ids[i] > 0)
 			{
-				num += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.main_weapon_ids[i]], unitData.unitDM.use_element, null, noEnchant: true);
+				point += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.main_weapon_ids[i]], unitData.unitDM.use_element, null, noEnchant: true);
 			}
 		}
 		for (int j = 0; j < unitData.sub_weapon_ids.Length; j++)
 		{
 			if (unitData.sub_weapon_ids[j] > 0)
 			{
-				num += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.sub_weapon_ids[j]], unitData.unitDM.use_element, null, noEnchant: true);
+				point += GetWeaponPoint(Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.sub_weapon_ids[j]], unitData.unitDM.use_element, null, noEnchant: true);
 			}
 		}
-		return num;
+		return point;
 	}
 
 	/// <summary>
@@ -306,8 +305,8 @@ public static class ComprehensiveExtensions
 		int accessory_rank = 0;
 		int accessory_id2 = 0;
 		int accessory_rank2 = 0;
-		List<ComboExtensions.IDAndRank> list = new List<ComboExtensions.IDAndRank>();
-		List<int> list2 = new List<int>();
+		List<ComboExtensions.IDAndRank> weapons = new List<ComboExtensions.IDAndRank>();
+		List<int> weaponLevels = new List<int>();
 		for (int i = 0; i < partyMembers.Count; i++)
 		{
 			if (!partyMembers[i].IsObject)
@@ -341,15 +340,15 @@ public static class ComprehensiveExtensions
 					{
 						if (partyMembers[i]["weapon"]["main"][k].IsObject)
 						{
-							ComboExtensions.IDAndRank item = default(ComboExtensions.IDAndRank);
-							item.id = partyMembers[i]["weapon"]["main"][k]["weapon_id"].ToInt32();
+							ComboExtensions.IDAndRank mainWeapon = default(ComboExtensions.IDAndRank);
+							mainWeapon.id = partyMembers[i]["weapon"]["main"][k]["weapon_id"].ToInt32();
 							// Levels are kept in a parallel list indexed the same as the id/rank
 							// list; both are appended only together so the indices stay aligned.
-							list2.Add(partyMembers[i]["weapon"]["main"][k]["level"].ToInt32());
+							weaponLevels.Add(partyMembers[i]["weapon"]["main"][k]["level"].ToInt32());
 							// Rank is stored one-based (awakening 0 becomes rank 1); the weapon
 							// scorer subtracts 1 again before the table lookup.
-							item.rank = partyMembers[i]["weapon"]["main"][k]["awakening"].ToInt32() + 1;
-							list.Add(item);
+							mainWeapon.rank = partyMembers[i]["weapon"]["main"][k]["awakening"].ToInt32() + 1;
+							weapons.Add(mainWeapon);
 						}
 					}
 				}
@@ -363,36 +362,36 @@ public static class ComprehensiveExtensions
 				{
 					if (partyMembers[i]["weapon"]["sub"][l].IsObject)
 					{
-						ComboExtensions.IDAndRank item2 = default(ComboExtensions.IDAndRank);
-						item2.id = partyMembers[i]["weapon"]["sub"][l]["weapon_id"].ToInt32();
-						list2.Add(partyMembers[i]["weapon"]["sub"][l]["level"].ToInt32());
-						item2.rank = partyMembers[i]["weapon"]["sub"][l]["awakening"].ToInt32() + 1;
-						list.Add(item2);
+						ComboExtensions.IDAndRank subWeapon = default(ComboExtensions.IDAndRank);
+						subWeapon.id = partyMembers[i]["weapon"]["sub"][l]["weapon_id"].ToInt32();
+						weaponLevels.Add(partyMembers[i]["weapon"]["sub"][l]["level"].ToInt32());
+						subWeapon.rank = partyMembers[i]["weapon"]["sub"][l]["awakening"].ToInt32() + 1;
+						weapons.Add(subWeapon);
 					}
 				}
 			}
 		}
-		int num = 0;
+		int point = 0;
 		// The "level" read from the JSON is not used here; exp_light_lv is what enters the score.
-		num += GetNoEnchantUnitPoint(unitID, exp_light_lv, awake, skillIDList, skillRanks);
+		point += GetNoEnchantUnitPoint(unitID, exp_light_lv, awake, skillIDList, skillRanks);
 		if (accessory_id > 0)
 		{
-			num += GetAccePoint(accessory_id, accessory_rank, noEnchant: true);
+			point += GetAccePoint(accessory_id, accessory_rank, noEnchant: true);
 		}
 		if (accessory_id2 > 0)
 		{
-			num += GetAccePoint(accessory_id2, accessory_rank2, noEnchant: true);
+			point += GetAccePoint(accessory_id2, accessory_rank2, noEnchant: true);
 		}
-		for (int m = 0; m < list.Count; m++)
+		for (int m = 0; m < weapons.Count; m++)
 		{
-			if (list[m].id > 0)
+			if (weapons[m].id > 0)
 			{
 				// The unit's element comes from master data because no UserUnitData exists for
 				// another player's unit.
-				num += GetWeaponPoint(list[m], list2[m], CacheManager.UnitMasterData[unitID.ToString()].use_element, null, noEnchant: true);
+				point += GetWeaponPoint(weapons[m], weaponLevels[m], CacheManager.UnitMasterData[unitID.ToString()].use_element, null, noEnchant: true);
 			}
 		}
-		return num;
+		return point;
 	}
 
 	/// <summary>
@@ -405,24 +404,24 @@ public static class ComprehensiveExtensions
 		{
 			option = (UnitPointOption)(-1);
 		}
-		int num = 0;
-		if (((uint)option & (true ? 1u : 0u)) != 0)
+		int point = 0;
+		if ((option & UnitPointOption.LEVEL) != 0)
 		{
-			num += userUnit.exp_light_lv;
+			point += userUnit.exp_light_lv;
 		}
-		if (((uint)option & 2u) != 0)
+		if ((option & UnitPointOption.AWAKE) != 0)
 		{
-			num += GetUnitAwakePoint(userUnit);
+			point += GetUnitAwakePoint(userUnit);
 		}
-		if (((uint)option & 4u) != 0)
+		if ((option & UnitPointOption.SKILL) != 0)
 		{
-			num += GetUnitSkillsUGPoint(userUnit);
+			point += GetUnitSkillsUGPoint(userUnit);
 		}
-		if (((uint)option & 8u) != 0)
+		if ((option & UnitPointOption.ABILITY) != 0)
 		{
-			num += GetAbilityPoint(userUnit);
+			point += GetAbilityPoint(userUnit);
 		}
-		return num;
+		return point;
 	}
 
 	/// <summary>
@@ -435,24 +434,24 @@ public static class ComprehensiveExtensions
 		{
 			option = (UnitPointOption)(-1);
 		}
-		int num = 0;
-		if (((uint)option & (true ? 1u : 0u)) != 0)
+		int point = 0;
+		if ((option & UnitPointOption.LEVEL) != 0)
 		{
-			num += userUnit.exp_light_lv;
+			point += userUnit.exp_light_lv;
 		}
-		if (((uint)option & 2u) != 0)
+		if ((option & UnitPointOption.AWAKE) != 0)
 		{
-			num += GetUnitAwakePoint(userUnit);
+			point += GetUnitAwakePoint(userUnit);
 		}
-		if (((uint)option & 4u) != 0)
+		if ((option & UnitPointOption.SKILL) != 0)
 		{
-			num += GetUnitSkillsUGPoint(userUnit);
+			point += GetUnitSkillsUGPoint(userUnit);
 		}
-		if (((uint)option & 8u) != 0)
+		if ((option & UnitPointOption.ABILITY) != 0)
 		{
-			num += GetAbilityPoint(userUnit, questInfo);
+			point += GetAbilityPoint(userUnit, questInfo);
 		}
-		return num;
+		return point;
 	}
 
 	/// <summary>
@@ -461,18 +460,18 @@ public static class ComprehensiveExtensions
 	/// </summary>
 	public static int GetNoEnchantUnitPoint(UserUnitData userUnit)
 	{
-		int num = 0;
-		num += userUnit.exp_light_lv;
-		num += GetUnitAwakePoint(userUnit);
-		return num + GetUnitSkillsUGPoint(userUnit);
+		int point = 0;
+		point += userUnit.exp_light_lv;
+		point += GetUnitAwakePoint(userUnit);
+		return point + GetUnitSkillsUGPoint(userUnit);
 	}
 
 	public static int GetNoEnchantUnitPoint(int unit_id, int expLightLv, int awake, List<int> skillIDs, List<int> skillRanks)
 	{
-		int num = 0;
-		num += expLightLv;
-		num += GetUnitAwakePoint(unit_id, awake);
-		return num + GetUnitSkillsUGPoint(skillIDs, skillRanks);
+		int point = 0;
+		point += expLightLv;
+		point += GetUnitAwakePoint(unit_id, awake);
+		return point + GetUnitSkillsUGPoint(skillIDs, skillRanks);
 	}
 
 	private static int GetUnitAwakePoint(UserUnitData userUnit)
@@ -498,12 +497,12 @@ public static class ComprehensiveExtensions
 
 	private static int GetUnitSkillsUGPoint(UserUnitData userUnit)
 	{
-		int num = 0;
+		int point = 0;
 		List<int> commandList = userUnit.commandList;
-		Dictionary<string, UnitCommandDataModel> dictionary = CacheManager.UnitCommandMasterData[userUnit.unitDM.id.ToString()];
+		Dictionary<string, UnitCommandDataModel> unitCommands = CacheManager.UnitCommandMasterData[userUnit.unitDM.id.ToString()];
 		// Iterates over the unit's command master entries; commandList and commandIndexList must
 		// be at least that long, and the dictionary keys must be "0", "1", ... in order.
-		for (int i = 0; i < dictionary.Count; i++)
+		for (int i = 0; i < unitCommands.Count; i++)
 		{
 			// A rank of 0 means the skill is not upgraded and adds nothing.
 			if (commandList[i] != 0)
@@ -512,30 +511,30 @@ public static class ComprehensiveExtensions
 				// currently selected skill variant first.
 				if (userUnit.commandIndexList[i] == 0)
 				{
-					num += CacheManager.SkillUpgradeMasterData[dictionary[i.ToString()].skill_id.ToString()][commandList[i].ToString()].light_lv;
+					point += CacheManager.SkillUpgradeMasterData[unitCommands[i.ToString()].skill_id.ToString()][commandList[i].ToString()].light_lv;
 				}
 				else
 				{
-					num += CacheManager.SkillUpgradeMasterData[userUnit.GetCurrentSkillId(i, userUnit.unitDM).ToString()][commandList[i].ToString()].light_lv;
+					point += CacheManager.SkillUpgradeMasterData[userUnit.GetCurrentSkillId(i, userUnit.unitDM).ToString()][commandList[i].ToString()].light_lv;
 				}
 			}
 		}
-		return num;
+		return point;
 	}
 
 	private static int GetUnitSkillsUGPoint(List<int> skillIDs, List<int> skillRanks)
 	{
-		int num = 0;
+		int point = 0;
 		for (int i = 0; i < skillIDs.Count; i++)
 		{
 			if (skillRanks[i] != 0)
 			{
 				// Upgrade data is keyed by the skill's base id, so variants share one upgrade
 				// table. skillRanks must be at least as long as skillIDs.
-				num += CacheManager.SkillUpgradeMasterData[CacheManager.SkillMasterData[skillIDs[i].ToString()].base_id.ToString()][skillRanks[i].ToString()].light_lv;
+				point += CacheManager.SkillUpgradeMasterData[CacheManager.SkillMasterData[skillIDs[i].ToString()].base_id.ToString()][skillRanks[i].ToString()].light_lv;
 			}
 		}
-		return num;
+		return point;
 	}
 
 	private static int GetAbilityPoint(UserUnitData userUnit, QuestInfo questInfo = null)
@@ -570,7 +569,7 @@ public static class ComprehensiveExtensions
 
 	public static int GetWeaponPoint(this UserWeaponData weaponData, int unit_element = -1, QuestInfo questInfo = null, bool noEnchant = false)
 	{
-		int num = 0;
+		int point = 0;
 		WeaponDataModel weaponDataModel = CacheManager.WeaponMasterData[weaponData.weapon_id.ToString()];
 		// Weapons whose job is -1 score 0 and skip enchants entirely.
 		if (weaponDataModel.job == -1)
@@ -579,19 +578,19 @@ public static class ComprehensiveExtensions
 		}
 		// Base value comes from a four-level table keyed by rarity, awakening, level and event
 		// flag, all as strings; any missing combination throws.
-		num = CacheManager.WeapnLightLvMasterData[weaponDataModel.rarity.ToString()][weaponData.awakening.ToString()][weaponData.level.ToString()][weaponDataModel.event_.ToString()].light_lv;
+		point = CacheManager.WeapnLightLvMasterData[weaponDataModel.rarity.ToString()][weaponData.awakening.ToString()][weaponData.level.ToString()][weaponDataModel.event_.ToString()].light_lv;
 		if (noEnchant)
 		{
-			return num;
+			return point;
 		}
 		List<int> list = new List<int>();
 		ComboExtensions.GetWeaponSubSkillEnchantIDs(list, weaponData.weapon_id, weaponData.upgrade_rank);
-		return num + GetEnchantPoint(list, unit_element, questInfo);
+		return point + GetEnchantPoint(list, unit_element, questInfo);
 	}
 
 	public static int GetWeaponPoint(ComboExtensions.IDAndRank weaponIDAndRank, int weaponLevels, int unit_element = -1, QuestInfo questInfo = null, bool noEnchant = false)
 	{
-		int num = 0;
+		int point = 0;
 		WeaponDataModel weaponDataModel = CacheManager.WeaponMasterData[weaponIDAndRank.id.ToString()];
 		if (weaponDataModel.job == -1)
 		{
@@ -599,14 +598,14 @@ public static class ComprehensiveExtensions
 		}
 		// rank - 1 turns the one-based rank from the party JSON back into the awakening key, yet
 		// the same one-based rank is passed unchanged to the enchant lookup below.
-		num = CacheManager.WeapnLightLvMasterData[weaponDataModel.rarity.ToString()][(weaponIDAndRank.rank - 1).ToString()][weaponLevels.ToString()][weaponDataModel.event_.ToString()].light_lv;
+		point = CacheManager.WeapnLightLvMasterData[weaponDataModel.rarity.ToString()][(weaponIDAndRank.rank - 1).ToString()][weaponLevels.ToString()][weaponDataModel.event_.ToString()].light_lv;
 		if (noEnchant)
 		{
-			return num;
+			return point;
 		}
 		List<int> list = new List<int>();
 		ComboExtensions.GetWeaponSubSkillEnchantIDs(list, weaponIDAndRank.id, weaponIDAndRank.rank);
-		return num + GetEnchantPoint(list, unit_element, questInfo);
+		return point + GetEnchantPoint(list, unit_element, questInfo);
 	}
 
 	/// <summary>
@@ -615,7 +614,6 @@ public static class ComprehensiveExtensions
 	/// </summary>
 	public static int GetWeaponPoint(this int weaponID, int level, int awakening)
 	{
-		int num = 0;
 		if (!CacheManager.WeaponMasterData.ContainsKey(weaponID.ToString()))
 		{
 			return 0;
@@ -635,7 +633,7 @@ public static class ComprehensiveExtensions
 	private static int GetStackPoint(UserUnitData unitData, QuestInfo questInfo, PointOption option)
 	{
 		List<int> list = new List<int>();
-		if (((uint)option & (true ? 1u : 0u)) != 0 && ((uint)option & 2u) != 0 && ((uint)option & 4u) != 0)
+		if ((option & PointOption.UNIT) != 0 && (option & PointOption.ACCE) != 0 && (option & PointOption.WEAPON) != 0)
 		{
 			List<ComboExtensions.StackAbility> dataList = ComboExtensions.GetStackAbilityAll(unitData).GetDataList(true);
 			for (int i = 0; i < dataList.Count; i++)
@@ -659,9 +657,9 @@ public static class ComprehensiveExtensions
 			}
 			return GetEnchantPoint(list, unitData.unitDM.use_element, questInfo);
 		}
-		List<int> list2 = new List<int>();
+		List<int> enchantIDs = new List<int>();
 		ComboExtensions.StackAbilityData stackAbilityData = new ComboExtensions.StackAbilityData();
-		if (((uint)option & (true ? 1u : 0u)) != 0)
+		if ((option & PointOption.UNIT) != 0)
 		{
 			if (unitData.awake > 0 && unitData.AwakeDM != null)
 			{
@@ -670,37 +668,37 @@ public static class ComprehensiveExtensions
 				stackAbilityData.AddData(unitData.AwakeDM.stack01_id, unitData.AwakeDM.stack01_number);
 				stackAbilityData.AddData(unitData.AwakeDM.stack02_id, unitData.AwakeDM.stack02_number);
 			}
-			// Ability, accessory and sub-skill enchant ids go into list2 only so that stack-up
+			// Ability, accessory and sub-skill enchant ids go into enchantIDs only so that stack-up
 			// enchants can be picked from them; they are not scored here, because GetPoint already
 			// scores them.
-			ComboExtensions.GetUnitAbilityEnchantIDs(list2, unitData.unitDM, unitData.level, unitData.awake);
+			ComboExtensions.GetUnitAbilityEnchantIDs(enchantIDs, unitData.unitDM, unitData.level, unitData.awake);
 		}
-		if (((uint)option & 2u) != 0)
+		if ((option & PointOption.ACCE) != 0)
 		{
 			if (unitData.accessories_id > 0)
 			{
-				ComboExtensions.GetAccessoryMagicIDs(list2, Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id].accessory_id, Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id].rank);
+				ComboExtensions.GetAccessoryMagicIDs(enchantIDs, Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id].accessory_id, Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id].rank);
 			}
 			if (unitData.accessories_id_2 > 0)
 			{
-				ComboExtensions.GetAccessoryMagicIDs(list2, Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2].accessory_id, Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2].rank);
+				ComboExtensions.GetAccessoryMagicIDs(enchantIDs, Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2].accessory_id, Singleton<GameDataManager>.Instance.userAccessoryData.Data[unitData.accessories_id_2].rank);
 			}
 		}
-		if (((uint)option & 4u) != 0)
+		if ((option & PointOption.WEAPON) != 0)
 		{
 			for (int j = 0; j < unitData.main_weapon_ids.Length; j++)
 			{
 				if (0 < unitData.main_weapon_ids[j])
 				{
-					UserWeaponData userWeaponData = Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.main_weapon_ids[j]];
-					if (userWeaponData.weapon_id > 0)
+					UserWeaponData mainWeaponData = Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.main_weapon_ids[j]];
+					if (mainWeaponData.weapon_id > 0)
 					{
-						if (CacheManager.WeaponMasterData[userWeaponData.weapon_id.ToString()].stack_id != 0)
+						if (CacheManager.WeaponMasterData[mainWeaponData.weapon_id.ToString()].stack_id != 0)
 						{
 							// A weapon adds 1 + awakening stacks, so awakening 2 adds 3.
-							stackAbilityData.AddData(CacheManager.WeaponMasterData[userWeaponData.weapon_id.ToString()].stack_id, 1 + userWeaponData.awakening);
+							stackAbilityData.AddData(CacheManager.WeaponMasterData[mainWeaponData.weapon_id.ToString()].stack_id, 1 + mainWeaponData.awakening);
 						}
-						ComboExtensions.GetWeaponSubSkillEnchantIDs(list2, userWeaponData.weapon_id, userWeaponData.upgrade_rank);
+						ComboExtensions.GetWeaponSubSkillEnchantIDs(enchantIDs, mainWeaponData.weapon_id, mainWeaponData.upgrade_rank);
 					}
 				}
 			}
@@ -710,20 +708,20 @@ public static class ComprehensiveExtensions
 				{
 					continue;
 				}
-				UserWeaponData userWeaponData2 = Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.sub_weapon_ids[k]];
-				if (userWeaponData2.weapon_id > 0)
+				UserWeaponData subWeaponData = Singleton<GameDataManager>.Instance.userWeaponData.Data[unitData.sub_weapon_ids[k]];
+				if (subWeaponData.weapon_id > 0)
 				{
-					if (CacheManager.WeaponMasterData[userWeaponData2.weapon_id.ToString()].stack_id != 0)
+					if (CacheManager.WeaponMasterData[subWeaponData.weapon_id.ToString()].stack_id != 0)
 					{
-						stackAbilityData.AddData(CacheManager.WeaponMasterData[userWeaponData2.weapon_id.ToString()].stack_id, 1 + userWeaponData2.awakening);
+						stackAbilityData.AddData(CacheManager.WeaponMasterData[subWeaponData.weapon_id.ToString()].stack_id, 1 + subWeaponData.awakening);
 					}
-					ComboExtensions.GetWeaponSubSkillEnchantIDs(list2, userWeaponData2.weapon_id, userWeaponData2.upgrade_rank);
+					ComboExtensions.GetWeaponSubSkillEnchantIDs(enchantIDs, subWeaponData.weapon_id, subWeaponData.upgrade_rank);
 				}
 			}
 		}
 		// Stack-up enchants must be applied after every stack source is added, or the raised stack
 		// counts would be read too early.
-		ComboExtensions.ReflectStackUpEnchant(stackAbilityData, ComboExtensions.GetStackUpEnchantIDs(list2), null);
+		ComboExtensions.ReflectStackUpEnchant(stackAbilityData, ComboExtensions.GetStackUpEnchantIDs(enchantIDs), null);
 		List<ComboExtensions.StackAbility> dataList2 = stackAbilityData.GetDataList(true);
 		for (int l = 0; l < dataList2.Count; l++)
 		{
@@ -753,7 +751,7 @@ public static class ComprehensiveExtensions
 	private static int GetStackPoint(UserUnitData unitData, UserAccessoryData[] accessoryData, UserWeaponData[] mainWeaponData, UserWeaponData[] subWeaponData, QuestInfo questInfo, PointOption option)
 	{
 		List<int> list = new List<int>();
-		if (((uint)option & (true ? 1u : 0u)) != 0 && ((uint)option & 2u) != 0 && ((uint)option & 4u) != 0)
+		if ((option & PointOption.UNIT) != 0 && (option & PointOption.ACCE) != 0 && (option & PointOption.WEAPON) != 0)
 		{
 			List<ComboExtensions.StackAbility> dataList = ComboExtensions.GetStackAbilityAll(unitData, accessoryData, mainWeaponData, subWeaponData).GetDataList(true);
 			for (int i = 0; i < dataList.Count; i++)
@@ -777,28 +775,28 @@ public static class ComprehensiveExtensions
 			}
 			return GetEnchantPoint(list, unitData.unitDM.use_element, questInfo);
 		}
-		List<int> list2 = new List<int>();
+		List<int> enchantIDs = new List<int>();
 		ComboExtensions.StackAbilityData stackAbilityData = new ComboExtensions.StackAbilityData();
-		if (((uint)option & (true ? 1u : 0u)) != 0)
+		if ((option & PointOption.UNIT) != 0)
 		{
 			if (unitData.awake > 0 && unitData.AwakeDM != null)
 			{
 				stackAbilityData.AddData(unitData.AwakeDM.stack01_id, unitData.AwakeDM.stack01_number);
 				stackAbilityData.AddData(unitData.AwakeDM.stack02_id, unitData.AwakeDM.stack02_number);
 			}
-			ComboExtensions.GetUnitAbilityEnchantIDs(list2, unitData.unitDM, unitData.level, unitData.awake);
+			ComboExtensions.GetUnitAbilityEnchantIDs(enchantIDs, unitData.unitDM, unitData.level, unitData.awake);
 		}
-		if (((uint)option & 2u) != 0 && accessoryData != null)
+		if ((option & PointOption.ACCE) != 0 && accessoryData != null)
 		{
 			for (int j = 0; j < accessoryData.Length; j++)
 			{
 				if (accessoryData[j] != null)
 				{
-					ComboExtensions.GetAccessoryMagicIDs(list2, accessoryData[j].accessory_id, accessoryData[j].rank);
+					ComboExtensions.GetAccessoryMagicIDs(enchantIDs, accessoryData[j].accessory_id, accessoryData[j].rank);
 				}
 			}
 		}
-		if (((uint)option & 4u) != 0)
+		if ((option & PointOption.WEAPON) != 0)
 		{
 			if (mainWeaponData != null)
 			{
@@ -810,7 +808,7 @@ public static class ComprehensiveExtensions
 						{
 							stackAbilityData.AddData(CacheManager.WeaponMasterData[mainWeaponData[k].weapon_id.ToString()].stack_id, 1 + mainWeaponData[k].awakening);
 						}
-						ComboExtensions.GetWeaponSubSkillEnchantIDs(list2, mainWeaponData[k].weapon_id, mainWeaponData[k].upgrade_rank);
+						ComboExtensions.GetWeaponSubSkillEnchantIDs(enchantIDs, mainWeaponData[k].weapon_id, mainWeaponData[k].upgrade_rank);
 					}
 				}
 			}
@@ -824,12 +822,12 @@ public static class ComprehensiveExtensions
 						{
 							stackAbilityData.AddData(CacheManager.WeaponMasterData[subWeaponData[l].weapon_id.ToString()].stack_id, 1 + subWeaponData[l].awakening);
 						}
-						ComboExtensions.GetWeaponSubSkillEnchantIDs(list2, subWeaponData[l].weapon_id, subWeaponData[l].upgrade_rank);
+						ComboExtensions.GetWeaponSubSkillEnchantIDs(enchantIDs, subWeaponData[l].weapon_id, subWeaponData[l].upgrade_rank);
 					}
 				}
 			}
 		}
-		ComboExtensions.ReflectStackUpEnchant(stackAbilityData, ComboExtensions.GetStackUpEnchantIDs(list2), null);
+		ComboExtensions.ReflectStackUpEnchant(stackAbilityData, ComboExtensions.GetStackUpEnchantIDs(enchantIDs), null);
 		List<ComboExtensions.StackAbility> dataList2 = stackAbilityData.GetDataList(true);
 		for (int m = 0; m < dataList2.Count; m++)
 		{
@@ -872,7 +870,7 @@ public static class ComprehensiveExtensions
 	/// </summary>
 	private static int GetEnchantPoint(List<int> IDs, int unit_element, QuestInfo questInfo)
 	{
-		int num = 0;
+		int point = 0;
 		if (IDs == null)
 		{
 			return 0;
@@ -887,15 +885,15 @@ public static class ComprehensiveExtensions
 			// Enchant 48 is the general bonus: enchant_value2 of 0 applies to any element,
 			// otherwise it must match the unit's element. A unit element of 0 matches every
 			// element.
-			if (enchantMasterDataModel.enchant_id == 48)
+			if (enchantMasterDataModel.enchant_id == (int)EnchantExtensions.EnchantType.ComprehensiveUPElement)
 			{
 				if (enchantMasterDataModel.enchant_value2 == 0)
 				{
-					num += enchantMasterDataModel.enchant_value1;
+					point += enchantMasterDataModel.enchant_value1;
 				}
 				else if (enchantMasterDataModel.enchant_value2 == unit_element || unit_element == 0)
 				{
-					num += enchantMasterDataModel.enchant_value1;
+					point += enchantMasterDataModel.enchant_value1;
 				}
 			}
 			if (questInfo == null)
@@ -907,109 +905,109 @@ public static class ComprehensiveExtensions
 			case GameDataManager.QuestType.QUEST:
 				// In the quest branches, -1 in the compared field means it applies to all quests
 				// of that type; otherwise Info1 must match.
-				if (enchantMasterDataModel.enchant_id != 49)
+				if (enchantMasterDataModel.enchant_id != (int)EnchantExtensions.EnchantType.ComprehensiveUpStory)
 				{
 					break;
 				}
 				if (enchantMasterDataModel.enchant_value2 == -1)
 				{
-					num += enchantMasterDataModel.enchant_value1;
+					point += enchantMasterDataModel.enchant_value1;
 				}
 				else if (questInfo.Info1 == enchantMasterDataModel.enchant_value2)
 				{
-					num += enchantMasterDataModel.enchant_value1;
+					point += enchantMasterDataModel.enchant_value1;
 				}
 				break;
 			case GameDataManager.QuestType.BATTLESTEP:
-				if (enchantMasterDataModel.enchant_id != 49)
+				if (enchantMasterDataModel.enchant_id != (int)EnchantExtensions.EnchantType.ComprehensiveUpStory)
 				{
 					break;
 				}
 				// Battle steps match Info1 against enchant_value3 rather than enchant_value2.
 				if (enchantMasterDataModel.enchant_value3 == -1)
 				{
-					num += enchantMasterDataModel.enchant_value1;
+					point += enchantMasterDataModel.enchant_value1;
 				}
 				else if (questInfo.Info1 == enchantMasterDataModel.enchant_value3)
 				{
-					num += enchantMasterDataModel.enchant_value1;
+					point += enchantMasterDataModel.enchant_value1;
 				}
 				break;
 			case GameDataManager.QuestType.MULTIQUEST:
-				if (enchantMasterDataModel.enchant_id != 51)
+				if (enchantMasterDataModel.enchant_id != (int)EnchantExtensions.EnchantType.ComprehensiveUpMulti)
 				{
 					break;
 				}
 				if (enchantMasterDataModel.enchant_value2 == -1)
 				{
-					num += enchantMasterDataModel.enchant_value1;
+					point += enchantMasterDataModel.enchant_value1;
 				}
 				else if (enchantMasterDataModel.enchant_value2 == questInfo.Info1 && enchantMasterDataModel.enchant_value3 == -1)
 				{
-					num += enchantMasterDataModel.enchant_value1;
+					point += enchantMasterDataModel.enchant_value1;
 				}
 				else if (enchantMasterDataModel.enchant_value2 == questInfo.Info1 && enchantMasterDataModel.enchant_value3 == questInfo.Info2)
 				{
-					num += enchantMasterDataModel.enchant_value1;
+					point += enchantMasterDataModel.enchant_value1;
 				}
 				break;
 			case GameDataManager.QuestType.EVENTMULTIQUEST:
 				switch (questInfo.EventType)
 				{
 				case GameDataManager.EventType.TrialTower:
-					if (enchantMasterDataModel.enchant_id != 52)
+					if (enchantMasterDataModel.enchant_id != (int)EnchantExtensions.EnchantType.ComprehensiveUpTower)
 					{
 						break;
 					}
 					if (enchantMasterDataModel.enchant_value2 == -1)
 					{
-						num += enchantMasterDataModel.enchant_value1;
+						point += enchantMasterDataModel.enchant_value1;
 					}
 					else if (enchantMasterDataModel.enchant_value2 == questInfo.Info1 && enchantMasterDataModel.enchant_value3 == -1)
 					{
-						num += enchantMasterDataModel.enchant_value1;
+						point += enchantMasterDataModel.enchant_value1;
 					}
 					else if (enchantMasterDataModel.enchant_value2 == questInfo.Info1 && enchantMasterDataModel.enchant_value3 == questInfo.Info2)
 					{
-						num += enchantMasterDataModel.enchant_value1;
+						point += enchantMasterDataModel.enchant_value1;
 					}
 					break;
 				case GameDataManager.EventType.GuildRaid:
-					if (enchantMasterDataModel.enchant_id != 53)
+					if (enchantMasterDataModel.enchant_id != (int)EnchantExtensions.EnchantType.ComprehensiveUpdimension)
 					{
 						break;
 					}
 					if (enchantMasterDataModel.enchant_value2 == -1)
 					{
-						num += enchantMasterDataModel.enchant_value1;
+						point += enchantMasterDataModel.enchant_value1;
 					}
 					else if (enchantMasterDataModel.enchant_value2 == questInfo.Info1 && enchantMasterDataModel.enchant_value3 == -1)
 					{
-						num += enchantMasterDataModel.enchant_value1;
+						point += enchantMasterDataModel.enchant_value1;
 					}
 					else if (enchantMasterDataModel.enchant_value2 == questInfo.Info1 && enchantMasterDataModel.enchant_value3 == questInfo.Info2)
 					{
-						num += enchantMasterDataModel.enchant_value1;
+						point += enchantMasterDataModel.enchant_value1;
 					}
 					break;
 				// Events other than TrialTower, GuildRaid and Raid use enchant 50; Raid gets no
 				// quest bonus.
 				default:
-					if (enchantMasterDataModel.enchant_id != 50)
+					if (enchantMasterDataModel.enchant_id != (int)EnchantExtensions.EnchantType.ComprehensiveUpEvent)
 					{
 						break;
 					}
 					if (enchantMasterDataModel.enchant_value2 == -1)
 					{
-						num += enchantMasterDataModel.enchant_value1;
+						point += enchantMasterDataModel.enchant_value1;
 					}
 					else if (enchantMasterDataModel.enchant_value2 == questInfo.Info1 && enchantMasterDataModel.enchant_value3 == -1)
 					{
-						num += enchantMasterDataModel.enchant_value1;
+						point += enchantMasterDataModel.enchant_value1;
 					}
 					else if (enchantMasterDataModel.enchant_value2 == questInfo.Info1 && enchantMasterDataModel.enchant_value3 == questInfo.Info2)
 					{
-						num += enchantMasterDataModel.enchant_value1;
+						point += enchantMasterDataModel.enchant_value1;
 					}
 					break;
 				case GameDataManager.EventType.Raid:
@@ -1018,7 +1016,7 @@ public static class ComprehensiveExtensions
 				break;
 			}
 		}
-		return num;
+		return point;
 	}
 
 	/// <summary>
@@ -1078,12 +1076,12 @@ public static class ComprehensiveExtensions
 			return new float[2];
 		}
 		double buffRevision = GetBuffRevision(overPoint, baseCoefficient, curve, needMinPoint);
-		float[] array = new float[2];
+		float[] buff = new float[2];
 		// Attack grows faster than linearly, as r*atk/(100-r). For r=20 and atk=50: 1000/80 =
 		// 12.5. Defense grows linearly: 20*50/100 = 10.
-		array[0] = (float)ToRoundDown(buffRevision * (double)atkRate / (100.0 - buffRevision), 2);
-		array[1] = (float)ToRoundDown(buffRevision * (double)defRate / 100.0, 2);
-		return array;
+		buff[0] = (float)ToRoundDown(buffRevision * (double)atkRate / (100.0 - buffRevision), 2);
+		buff[1] = (float)ToRoundDown(buffRevision * (double)defRate / 100.0, 2);
+		return buff;
 	}
 
 	public static float[] GetBuff(int overPoint, double baseCoefficient, int atkRate, int defRate, double buffPow)
@@ -1093,10 +1091,10 @@ public static class ComprehensiveExtensions
 			return new float[2];
 		}
 		double buffRevision = GetBuffRevision(overPoint, baseCoefficient, buffPow);
-		float[] array = new float[2];
-		array[0] = (float)ToRoundDown(buffRevision * (double)atkRate / (100.0 - buffRevision), 2);
-		array[1] = (float)ToRoundDown(buffRevision * (double)defRate / 100.0, 2);
-		return array;
+		float[] buff = new float[2];
+		buff[0] = (float)ToRoundDown(buffRevision * (double)atkRate / (100.0 - buffRevision), 2);
+		buff[1] = (float)ToRoundDown(buffRevision * (double)defRate / 100.0, 2);
+		return buff;
 	}
 
 	public static double GetBuffRevision(int overPoint, double baseCoefficient, double curve, int needMinPoint)
@@ -1113,12 +1111,12 @@ public static class ComprehensiveExtensions
 		}
 		// Example: over=200, base=0.5, pow=10 gives 10, then capped at revision_max from the
 		// server.
-		double num = (double)overPoint * baseCoefficient / buffPow;
-		if (num > (double)Singleton<Config>.Instance.serverConfig.revision_max)
+		double revision = (double)overPoint * baseCoefficient / buffPow;
+		if (revision > (double)Singleton<Config>.Instance.serverConfig.revision_max)
 		{
-			num = Singleton<Config>.Instance.serverConfig.revision_max;
+			revision = Singleton<Config>.Instance.serverConfig.revision_max;
 		}
-		return num;
+		return revision;
 	}
 
 	/// <summary>
@@ -1131,17 +1129,17 @@ public static class ComprehensiveExtensions
 		{
 			return 0.0;
 		}
-		double num = 1.0;
+		double result = 1.0;
 		while (y > 0)
 		{
 			if ((y & 1) == 1)
 			{
-				num *= x;
+				result *= x;
 			}
 			x *= x;
 			y >>= 1;
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -1153,17 +1151,17 @@ public static class ComprehensiveExtensions
 		{
 			return 0;
 		}
-		int num = 1;
+		int result = 1;
 		while (y > 0)
 		{
 			if ((y & 1) == 1)
 			{
-				num *= x;
+				result *= x;
 			}
 			x *= x;
 			y >>= 1;
 		}
-		return num;
+		return result;
 	}
 
 	/// <summary>
@@ -1172,21 +1170,21 @@ public static class ComprehensiveExtensions
 	/// </summary>
 	public static double ToRoundDown(this double val, int digits)
 	{
-		int num = Pow(10, digits);
+		int scale = Pow(10, digits);
 		if (val > 0.0)
 		{
-			return Math.Floor(val * (double)num) / (double)num;
+			return Math.Floor(val * (double)scale) / (double)scale;
 		}
-		return Math.Ceiling(val * (double)num) / (double)num;
+		return Math.Ceiling(val * (double)scale) / (double)scale;
 	}
 
 	public static float ToRoundDownF(this float val, int digits)
 	{
-		int num = Pow(10, digits);
+		int scale = Pow(10, digits);
 		if (val > 0f)
 		{
-			return Mathf.Floor(val * (float)num) / (float)num;
+			return Mathf.Floor(val * (float)scale) / (float)scale;
 		}
-		return Mathf.Ceil(val * (float)num) / (float)num;
+		return Mathf.Ceil(val * (float)scale) / (float)scale;
 	}
 }

@@ -126,7 +126,7 @@ public class CriSoundLoader : Singleton<CriSoundLoader> {
 		int readVoiceCount = CriSoundModel.GetReadVoiceCount(unitType);
 
 		if (LoadUnitVoiceDic.ContainsKey(unitId) == false) {
-			LoadUnitVoiceDic.Add ((int)unitId, new Dictionary<int, List<CriAtomCueSheet>>());
+			LoadUnitVoiceDic.Add (unitId, new Dictionary<int, List<CriAtomCueSheet>>());
 		}
 
 		if (LoadUnitVoiceDic [unitId].ContainsKey ((int)type) == false) {

@@ -106,7 +106,7 @@ public class CriSoundManager : Singleton<CriSoundManager>
 			writer.Write((double)seVolume);
 			writer.Write((double)bgmVolume);
             writer.Write((double)voiceVolume);
-            writer.Write((bool)isLoadVoice);
+            writer.Write(isLoadVoice);
 		}
 		
 		/// <summary>
@@ -121,7 +121,7 @@ public class CriSoundManager : Singleton<CriSoundManager>
 			seVolume = (float)reader.ReadDouble();		
 			bgmVolume = (float)reader.ReadDouble();
             voiceVolume = (float)reader.ReadDouble();
-            isLoadVoice = (bool)reader.ReadBoolean();
+            isLoadVoice = reader.ReadBoolean();
         }
 	}
 
@@ -200,8 +200,7 @@ public class CriSoundManager : Singleton<CriSoundManager>
     {
         var soundObject = GameObject.Instantiate(SoundPrefab) as GameObject;
         soundObject.transform.SetParent(SoundContainer.transform);
-        var source = soundObject.GetComponent<CriAtomSource>();
-        return source;
+        return soundObject.GetComponent<CriAtomSource>();
     }
 
     /// <summary>
@@ -244,8 +243,7 @@ public class CriSoundManager : Singleton<CriSoundManager>
 
         // CRI reports cue length in milliseconds. For example, 2500 becomes 2.5 seconds. An
         // unknown cue gives 0.
-        var tiks = ret ? cueInfo.length / 1000.0f : 0;
-        return tiks;
+        return ret ? cueInfo.length / 1000.0f : 0;
     }
     /// <summary>
     /// キューシートにキューが読み込まれているかを返す

@@ -609,14 +609,14 @@ public class FirstAssetLoadController : MonoBehaviourCustom
         List<string> referencekey = new List<string>();
         // The count starts at one per listed path and grows by the reference count of each listed
         // bundle, so the total also covers the bundles each listed one pulls in.
-        int num = firstLoadPath.Count;
+        int count = firstLoadPath.Count;
         for (int i = 0; i < firstLoadPath.Count; i++)
         {
             // The lookup key is only the file name after the last '/'. Two paths that share a file
             // name in different folders therefore share one key, and that key's references are
             // counted once.
-            string[] array = firstLoadPath[i].Split('/');
-            string key = array[array.Length - 1];
+            string[] pathParts = firstLoadPath[i].Split('/');
+            string key = pathParts[pathParts.Length - 1];
             // With no ReferenceList loaded, only the listed paths are counted. A path whose file
             // name is not a key adds nothing beyond its own one.
             if (CacheManager.ReferenceList != null && CacheManager.ReferenceList.ContainsKey(key))
@@ -625,7 +625,7 @@ public class FirstAssetLoadController : MonoBehaviourCustom
                 // more than once in the list.
                 if(!referencekey.Contains(key))
                 {
-                    num += CacheManager.ReferenceList[key].Count;
+                    count += CacheManager.ReferenceList[key].Count;
                     referencekey.Add(key);
                 }
             }
@@ -634,11 +634,11 @@ public class FirstAssetLoadController : MonoBehaviourCustom
         // recounts from scratch.
         referencekey.Clear();
         // The unscaled total is kept for AllLoadCoroutine, which reports it once all loads finish.
-        loadNum = num;
+        loadNum = count;
 
         // The total is scaled by 100 to match the units Progress reports. For example, 3 paths
         // where one key has 2 references give 5, so this returns 500.
-        return num * 100;
+        return count * 100;
     }
 
 
@@ -783,7 +783,7 @@ public class FirstAssetLoadController : MonoBehaviourCustom
                             // The name-and-argument form of StartCoroutine is used so that
                             // StopCoroutine("Retry") can find it later. The index 0 restarts from
                             // the first path.
-                            StartCoroutine("Retry", (object)0);
+                            StartCoroutine("Retry", 0);
 
                             isEnd = true;
                         },

@@ -48,23 +48,23 @@ public class GBScrollbarController : MonoBehaviourCustom
 		scale = Singleton<GameUIManager>.Instance.Canvas.transform.localScale.y;
 		// Top and bottom are clamped to the centre icon, so the span covers the centre even when
 		// it lies outside the ends.
-		float num = ((!(leftObj.transform.position.y >= centerObj.transform.position.y)) ? centerObj.transform.position.y : leftObj.transform.position.y);
-		float num2 = ((!(rightObj.transform.position.y <= centerObj.transform.position.y)) ? centerObj.transform.position.y : rightObj.transform.position.y);
-		float num3 = num - num2;
+		float top = ((!(leftObj.transform.position.y >= centerObj.transform.position.y)) ? centerObj.transform.position.y : leftObj.transform.position.y);
+		float bottom = ((!(rightObj.transform.position.y <= centerObj.transform.position.y)) ? centerObj.transform.position.y : rightObj.transform.position.y);
+		float span = top - bottom;
 		distance = Vector2.Distance(leftObj.transform.position, rightObj.transform.position);
 		// Guards the division when the canvas scale is zero.
-		float num4 = distance / ((scale != 0f) ? scale : 1f);
-		if (num4 == 0f)
+		float canvasDistance = distance / ((scale != 0f) ? scale : 1f);
+		if (canvasDistance == 0f)
 		{
-			num4 = rtYSize;
+			canvasDistance = rtYSize;
 		}
-		float num5 = rtYSize / num4;
+		float visibleRate = rtYSize / canvasDistance;
 		// The visible fraction is capped at 1 so a short span never overfills the bar.
-		if (num5 > 1f)
+		if (visibleRate > 1f)
 		{
-			num5 = 1f;
+			visibleRate = 1f;
 		}
-		bar.size = num5 - (1f - distance / num3);
+		bar.size = visibleRate - (1f - distance / span);
 	}
 
 	private void Update()

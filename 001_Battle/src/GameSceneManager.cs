@@ -982,7 +982,7 @@ public class GameSceneManager :Singleton<GameSceneManager> {
 	public string GetHeaderName (){
 		// Throws if SetSceneNameText was never called, since text is null. ChangeHeaderName, by
 		// contrast, checks for null.
-		return (string)text.text;
+		return text.text;
 	}
 
 	public string SetHeaderName(string name){

@@ -43,8 +43,8 @@ public class GimmickEffectController : MonoBehaviour
 
 			if (myAnimation != null)
 			{
-				noRoll = ((GameObject)myAnimation.gameObject).name.HasString("r");
-				ground = ((GameObject)myAnimation.gameObject).name.HasString("g");
+				noRoll = myAnimation.gameObject.name.HasString("r");
+				ground = myAnimation.gameObject.name.HasString("g");
 				break;
 			}
 		}

@@ -32,16 +32,16 @@ public class ImageNumChanger : MonoBehaviourCustom {
 
 		// Rarity 1 maps to Sprites[0]; rarity 0 or less clamps to 0, and a rarity beyond the array
 		// leaves the sprite unchanged.
-		int num = data.unitDM.rarity - 1;
+		int spriteIndex = data.unitDM.rarity - 1;
 
-		if (num < 0) {
-			num = 0;
+		if (spriteIndex < 0) {
+			spriteIndex = 0;
 		}
 
 		if (AwakeFlag) {
 			Target.sprite = AwakeSprite;
-		} else if (num < Sprites.Length) {
-			Target.sprite = Sprites[num];
+		} else if (spriteIndex < Sprites.Length) {
+			Target.sprite = Sprites[spriteIndex];
 		}
 	}
 }

@@ -112,11 +112,11 @@ public class JCButtonController : MonoBehaviourCustom
 		JobButtonDic.Clear();
 		for (int i = 0; i < JobButtonList.Count; i++)
 		{
-			JobButtonController component = JobButtonList[i].GetComponent<JobButtonController>();
-			component.Init(this);
+			JobButtonController jobButton = JobButtonList[i].GetComponent<JobButtonController>();
+			jobButton.Init(this);
 			// Job type keys start at 1, matching the list order. Key 0 is used as "no job
 			// selected".
-			JobButtonDic.Add(i + 1, component);
+			JobButtonDic.Add(i + 1, jobButton);
 		}
 		ResetButtonAnim();
 	}

@@ -9,12 +9,12 @@ public class JCPopupController : MonoBehaviourCustom
 
 	public void MakeUpStatusPopup()
 	{
-		GameObject gameObject = Object.Instantiate(SingletonMonoBehaviour<JobcraftObject>.Instance.UpStatusPopupPre);
-		gameObject.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.GetComponent<UIController>().contentLayer.transform);
-		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
-		UpStatusController component = gameObject.GetComponent<UpStatusController>();
-		Singleton<BackButtonManager>.Instance.SetEvent(component, component.Close, null);
-		component.Init();
+		GameObject popup = Object.Instantiate(SingletonMonoBehaviour<JobcraftObject>.Instance.UpStatusPopupPre);
+		popup.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.GetComponent<UIController>().contentLayer.transform);
+		Singleton<GameUIManager>.Instance.InitRectTransform(popup, Vector3.one);
+		UpStatusController upStatusController = popup.GetComponent<UpStatusController>();
+		Singleton<BackButtonManager>.Instance.SetEvent(upStatusController, upStatusController.Close, null);
+		upStatusController.Init();
 	}
 
 	public void ChangeBoardPopup()
@@ -24,21 +24,21 @@ public class JCPopupController : MonoBehaviourCustom
 
 	private void MakeChangeBoardBase()
 	{
-		GameObject gameObject = Object.Instantiate(SingletonMonoBehaviour<JobcraftObject>.Instance.changeBoardPre);
-		gameObject.transform.SetParent(base.gameObject.transform);
-		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
-		ChangeBoardUIController component = gameObject.GetComponent<ChangeBoardUIController>();
-		component.ctrlPopup = this;
-		Singleton<BackButtonManager>.Instance.SetEvent(component, component.CloseBoard, null);
-		component.MakeChangeCraftBoard();
+		GameObject changeBoard = Object.Instantiate(SingletonMonoBehaviour<JobcraftObject>.Instance.changeBoardPre);
+		changeBoard.transform.SetParent(base.gameObject.transform);
+		Singleton<GameUIManager>.Instance.InitRectTransform(changeBoard, Vector3.one);
+		ChangeBoardUIController changeBoardUIController = changeBoard.GetComponent<ChangeBoardUIController>();
+		changeBoardUIController.ctrlPopup = this;
+		Singleton<BackButtonManager>.Instance.SetEvent(changeBoardUIController, changeBoardUIController.CloseBoard, null);
+		changeBoardUIController.MakeChangeCraftBoard();
 	}
 
 	public void MakeResetPopup()
 	{
-		string text = "リセット確認";
+		string title = "リセット確認";
 		// The two callbacks run on OK and on Cancel. Cancel re-enables swiping.
-		string text2 = "ジェム50個を消費し、\n全てのジョブクラフトボードで解放されている\n全てのギフトをリセットしＪＰの\n還元を行いますか？\n（スタミナやステータスが\n全て初期値に戻ります。）\n";
-		Singleton<GameUIManager>.Instance.ctrlPopup.MakeTwoButtonPopup(text, text2, "OK", "キャンセル", CheckOpenChip, delegate
+		string message = "ジェム50個を消費し、\n全てのジョブクラフトボードで解放されている\n全てのギフトをリセットしＪＰの\n還元を行いますか？\n（スタミナやステータスが\n全て初期値に戻ります。）\n";
+		Singleton<GameUIManager>.Instance.ctrlPopup.MakeTwoButtonPopup(title, message, "OK", "キャンセル", CheckOpenChip, delegate
 		{
 			SingletonMonoBehaviour<JobcraftDataManager>.Instance.isCanSwipe = true;
 		});
@@ -50,16 +50,16 @@ public class JCPopupController : MonoBehaviourCustom
 	/// </summary>
 	private void CheckOpenChip()
 	{
-		bool flag = false;
+		bool hasOpenChip = false;
 		foreach (List<JobcraftData> value in Singleton<GameDataManager>.Instance.jobcraftData.Data.Values)
 		{
 			if (value.Count > 0)
 			{
-				flag = true;
+				hasOpenChip = true;
 				break;
 			}
 		}
-		if (flag)
+		if (hasOpenChip)
 		{
 			MakeConsumptionCheckPopup();
 		}
@@ -71,9 +71,9 @@ public class JCPopupController : MonoBehaviourCustom
 
 	private void MakeNoOpenPopup()
 	{
-		string text = "確認";
-		string text2 = "開放しているギフトがありません。";
-		Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup(text, text2, delegate
+		string title = "確認";
+		string message = "開放しているギフトがありません。";
+		Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup(title, message, delegate
 		{
 			SingletonMonoBehaviour<JobcraftDataManager>.Instance.isCanSwipe = true;
 		});
@@ -81,9 +81,9 @@ public class JCPopupController : MonoBehaviourCustom
 
 	private void MakeConsumptionCheckPopup()
 	{
-		string text = "ジェム消費確認";
-		string text2 = "ジェム50個を消費します。\nよろしいですか？";
-		Singleton<GameUIManager>.Instance.ctrlPopup.MakeTwoButtonPopup(text, text2, "はい", "いいえ", CheckJem, delegate
+		string title = "ジェム消費確認";
+		string message = "ジェム50個を消費します。\nよろしいですか？";
+		Singleton<GameUIManager>.Instance.ctrlPopup.MakeTwoButtonPopup(title, message, "はい", "いいえ", CheckJem, delegate
 		{
 			SingletonMonoBehaviour<JobcraftDataManager>.Instance.isCanSwipe = true;
 		});
@@ -95,8 +95,8 @@ public class JCPopupController : MonoBehaviourCustom
 		long purchasePaid = Singleton<UserDataController>.Instance.PurchasePaid;
 		// Free and paid gems are added together for the 50-gem check. Which pool is charged is not
 		// decided here.
-		long num = purchaseFree + purchasePaid;
-		if (num >= 50)
+		long totalGems = purchaseFree + purchasePaid;
+		if (totalGems >= 50)
 		{
 			Singleton<JobcraftConnectController>.Instance.ResetConnect(delegate
 			{
@@ -112,19 +112,19 @@ public class JCPopupController : MonoBehaviourCustom
 
 	private void MakeResetCompletePopup()
 	{
-		string text = "リセット完了";
-		string text2 = "すべてのジョブクラフトボードをリセットし\nジョブポイントを還元しました。";
-		Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup(text, text2, delegate
+		string title = "リセット完了";
+		string message = "すべてのジョブクラフトボードをリセットし\nジョブポイントを還元しました。";
+		Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup(title, message, delegate
 		{
 			// After a reset, parameters are refreshed, any job selection is cancelled, and board 1
 			// is rebuilt with no job. Swiping is re-enabled last.
-			JCButtonController component = SingletonMonoBehaviour<JobcraftObject>.Instance.SceneObjRoot.GetComponent<JCButtonController>();
-			component.UpdateParam();
-			component.CancelAction();
-			JobcraftBoardMaker component2 = SingletonMonoBehaviour<JobcraftObject>.Instance.Controller.GetComponent<JobcraftBoardMaker>();
-			int num = 1;
-			SingletonMonoBehaviour<JobcraftDataManager>.Instance.SetSelectBoardType(num);
-			component2.MakeBoard(num, 0, delegate
+			JCButtonController jcButtonController = SingletonMonoBehaviour<JobcraftObject>.Instance.SceneObjRoot.GetComponent<JCButtonController>();
+			jcButtonController.UpdateParam();
+			jcButtonController.CancelAction();
+			JobcraftBoardMaker boardMaker = SingletonMonoBehaviour<JobcraftObject>.Instance.Controller.GetComponent<JobcraftBoardMaker>();
+			int boardType = 1;
+			SingletonMonoBehaviour<JobcraftDataManager>.Instance.SetSelectBoardType(boardType);
+			boardMaker.MakeBoard(boardType, 0, delegate
 			{
 			});
 			SingletonMonoBehaviour<JobcraftDataManager>.Instance.isCanSwipe = true;

@@ -176,10 +176,10 @@ public class OtherManager : MonoBehaviourCustom
                 // Copies Info's sizeDelta. This is read even when Info's parent has been hidden,
                 // since an inactive object still keeps its RectTransform.
                 rect.sizeDelta = ButtonEvent.ButtonList[(int)ButtonType.Info].GetComponent<RectTransform>().sizeDelta;
-				Transform obj1 = ButtonEvent.ButtonList[(int)ButtonType.Strategy].transform.FindChild("Label");
-				if (obj1 != null)
+				Transform labelTransform = ButtonEvent.ButtonList[(int)ButtonType.Strategy].transform.FindChild("Label");
+				if (labelTransform != null)
 				{
-					Text label = obj1.GetComponent<Text>();
+					Text label = labelTransform.GetComponent<Text>();
 					if (label != null)
 					{
 						label.fontSize = 24;
@@ -197,10 +197,10 @@ public class OtherManager : MonoBehaviourCustom
 
 				RectTransform rect = ButtonEvent.ButtonList[(int)ButtonType.OpeningMovie].GetComponent<RectTransform>();
 				rect.sizeDelta = ButtonEvent.ButtonList[(int)ButtonType.Info].GetComponent<RectTransform>().sizeDelta;
-		    	Transform obj1 = ButtonEvent.ButtonList[(int)ButtonType.OpeningMovie].transform.FindChild("Label");
-				if (obj1 != null)
+		    	Transform labelTransform = ButtonEvent.ButtonList[(int)ButtonType.OpeningMovie].transform.FindChild("Label");
+				if (labelTransform != null)
 				{
-					Text label = obj1.GetComponent<Text>();
+					Text label = labelTransform.GetComponent<Text>();
 					if (label != null)
 					{
 					    label.fontSize = 18;
@@ -219,10 +219,10 @@ public class OtherManager : MonoBehaviourCustom
 
 		 	   	RectTransform rect = ButtonEvent.ButtonList[(int)ButtonType.Title].GetComponent<RectTransform>();
 				rect.sizeDelta = ButtonEvent.ButtonList[(int)ButtonType.Info].GetComponent<RectTransform>().sizeDelta;
-				Transform obj1 = ButtonEvent.ButtonList[(int)ButtonType.Title].transform.FindChild("Label");
-				if (obj1 != null)
+				Transform labelTransform = ButtonEvent.ButtonList[(int)ButtonType.Title].transform.FindChild("Label");
+				if (labelTransform != null)
 				{
-					Text label = obj1.GetComponent<Text>();
+					Text label = labelTransform.GetComponent<Text>();
 					if (label != null)
 					{
 						label.fontSize = 22;

@@ -72,8 +72,8 @@ public class PopupItemSelectController : MonoBehaviour
 		else
 		{
 			// A missing user entry means the player owns none, so "0" is shown.
-			UserItemData userItemData = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 14);
-			UserItemData userItemData2 = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 18);
+			UserItemData userItemData = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, (int)ItemType.ITEM_DROP);
+			UserItemData userItemData2 = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, (int)ItemType.ITEM_DROP_FIVEFOLD);
 			HaveItemValueText[0].text = ((userItemData != null) ? userItemData.num.ToString() : "0");
 			HaveItemValueText[1].text = ((userItemData2 != null) ? userItemData2.num.ToString() : "0");
 		}
@@ -105,10 +105,10 @@ public class PopupItemSelectController : MonoBehaviour
 
 	private void InitItemDrop()
 	{
-		UserItemData userItemData = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 14);
-		UserItemData userItemData2 = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 18);
-		ItemNameText[0].text = Singleton<GameDataManager>.Instance.itemData.itemData[14].name;
-		ItemNameText[1].text = Singleton<GameDataManager>.Instance.itemData.itemData[18].name;
+		UserItemData userItemData = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, (int)ItemType.ITEM_DROP);
+		UserItemData userItemData2 = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, (int)ItemType.ITEM_DROP_FIVEFOLD);
+		ItemNameText[0].text = Singleton<GameDataManager>.Instance.itemData.itemData[(int)ItemType.ITEM_DROP].name;
+		ItemNameText[1].text = Singleton<GameDataManager>.Instance.itemData.itemData[(int)ItemType.ITEM_DROP_FIVEFOLD].name;
 		HaveItemValueText[0].text = ((userItemData != null) ? userItemData.num.ToString() : "0");
 		HaveItemValueText[1].text = ((userItemData2 != null) ? userItemData2.num.ToString() : "0");
 		SetDropItemIcons();
@@ -135,7 +135,7 @@ public class PopupItemSelectController : MonoBehaviour
 			.Repeat()
 			.Subscribe(delegate
 			{
-				ItemData item = Singleton<GameDataManager>.Instance.itemData.itemData[14];
+				ItemData item = Singleton<GameDataManager>.Instance.itemData.itemData[(int)ItemType.ITEM_DROP];
 				string detail = item.name + "を1つ使って、\nドロップアイテムを2倍にしますか？";
 				// The callback passed here runs after the assist popup finishes; it closes this
 				// selector and turns the back button on again once the animation ends.
@@ -152,7 +152,7 @@ public class PopupItemSelectController : MonoBehaviour
 			.Repeat()
 			.Subscribe(delegate
 			{
-				ItemData item = Singleton<GameDataManager>.Instance.itemData.itemData[18];
+				ItemData item = Singleton<GameDataManager>.Instance.itemData.itemData[(int)ItemType.ITEM_DROP_FIVEFOLD];
 				string detail = item.name + "を1つ使って、\nドロップアイテムを5倍にしますか？";
 				Singleton<QuestAssistItemController>.Instance.CreateAssistPopup(title, detail, ItemType.ITEM_DROP_FIVEFOLD, item, delegate
 				{
@@ -196,10 +196,10 @@ public class PopupItemSelectController : MonoBehaviour
 
 	private void InitSoloExp()
 	{
-		UserItemData userItemData = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 19);
-		UserItemData userItemData2 = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, 20);
-		ItemNameText[0].text = Singleton<GameDataManager>.Instance.itemData.itemData[19].name;
-		ItemNameText[1].text = Singleton<GameDataManager>.Instance.itemData.itemData[20].name;
+		UserItemData userItemData = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, (int)ItemType.EXP_QUEST_TICKET_NUMBER);
+		UserItemData userItemData2 = Singleton<GameDataManager>.Instance.userItemData.GetUserItemData(ItemCategory.ItemDrop, (int)ItemType.EXP_QUEST_TICKET_TIME);
+		ItemNameText[0].text = Singleton<GameDataManager>.Instance.itemData.itemData[(int)ItemType.EXP_QUEST_TICKET_NUMBER].name;
+		ItemNameText[1].text = Singleton<GameDataManager>.Instance.itemData.itemData[(int)ItemType.EXP_QUEST_TICKET_TIME].name;
 		HaveItemValueText[0].text = ((userItemData != null) ? userItemData.num.ToString() : "0");
 		HaveItemValueText[1].text = ((userItemData2 != null) ? userItemData2.num.ToString() : "0");
 		// The third slot shows gems, which are spent instead of an item.
@@ -228,7 +228,7 @@ public class PopupItemSelectController : MonoBehaviour
 			.Repeat()
 			.Subscribe(delegate
 			{
-				ItemData item = Singleton<GameDataManager>.Instance.itemData.itemData[19];
+				ItemData item = Singleton<GameDataManager>.Instance.itemData.itemData[(int)ItemType.EXP_QUEST_TICKET_NUMBER];
 				// The red note says a count ticket is spent on quest clear, while the time ticket
 				// and gems are spent right away.
 				string detail = item.name + "を使用して\n1回分を解放しますか？\n<color=red>（このチケットはクエストクリア時に消費されます）</color>";
@@ -245,7 +245,7 @@ public class PopupItemSelectController : MonoBehaviour
 			.Repeat()
 			.Subscribe(delegate
 			{
-				ItemData item = Singleton<GameDataManager>.Instance.itemData.itemData[20];
+				ItemData item = Singleton<GameDataManager>.Instance.itemData.itemData[(int)ItemType.EXP_QUEST_TICKET_TIME];
 				string detail = item.name + "を使用して\n15分解放しますか？\n<color=red>（このチケットは使用と同時に消費されます）</color>";
 				ReleaseSoloQuestPopup(title, detail, ItemType.EXP_QUEST_TICKET_TIME, item, delegate
 				{
@@ -386,7 +386,7 @@ public class PopupItemSelectController : MonoBehaviour
 				{
 					// The confirmation is closed only after the server call succeeds, inside the
 					// coroutine's endAction.
-					IEnumerator enumerator2 = ConnectSoloExpJem(delegate
+					IEnumerator releaseByGems = ConnectSoloExpJem(delegate
 					{
 						Singleton<BackButtonManager>.Instance.SetEneble(false);
 						popupObj.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
@@ -399,11 +399,11 @@ public class PopupItemSelectController : MonoBehaviour
 					});
 					// StartCoroutine runs on this selector, so the request stops if the selector
 					// is destroyed.
-					StartCoroutine(enumerator2);
+					StartCoroutine(releaseByGems);
 				}
 				else if (type == ItemType.EXP_QUEST_TICKET_NUMBER || type == ItemType.EXP_QUEST_TICKET_TIME)
 				{
-					IEnumerator enumerator = ConnectSoloExpTicket(type, delegate
+					IEnumerator releaseByTicket = ConnectSoloExpTicket(type, delegate
 					{
 						Singleton<BackButtonManager>.Instance.SetEneble(false);
 						popupObj.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
@@ -414,7 +414,7 @@ public class PopupItemSelectController : MonoBehaviour
 							popup = null;
 						});
 					});
-					StartCoroutine(enumerator);
+					StartCoroutine(releaseByTicket);
 				}
 			});
 		// The negative button only closes the confirmation; nothing is sent.
@@ -453,23 +453,23 @@ public class PopupItemSelectController : MonoBehaviour
 	/// </summary>
 	public void MakeNotMoneyPopup()
 	{
-		GameObject obj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Popup02Medium"));
-		obj.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-		Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
-		PopupObjects component = obj.GetComponent<PopupObjects>();
-		Button positiveBtn = component.positiveBtn;
-		Button negativeBtn = component.negativeBtn;
-		component.positiveText.text = "はい";
-		component.negativeText.text = "いいえ";
+		GameObject popup = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Popup02Medium"));
+		popup.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+		Singleton<GameUIManager>.Instance.InitRectTransform(popup, Vector3.one);
+		PopupObjects popupObj = popup.GetComponent<PopupObjects>();
+		Button positiveBtn = popupObj.positiveBtn;
+		Button negativeBtn = popupObj.negativeBtn;
+		popupObj.positiveText.text = "はい";
+		popupObj.negativeText.text = "いいえ";
 		positiveBtn.OnClickAsObservable().Where((UniRx.Unit _) => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).First()
 			.Subscribe(delegate
 			{
 				Singleton<BackButtonManager>.Instance.SetEneble(false);
-				component.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
+				popupObj.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
 				{
 					Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 					Singleton<BackButtonManager>.Instance.SetEneble(true);
-					UnityEngine.Object.Destroy(obj);
+					UnityEngine.Object.Destroy(popup);
 					// The shop opens only after this popup's close animation has finished and the
 					// popup has been destroyed.
 					Singleton<GameUIManager>.Instance.ctrlShop.MakeShopUI(delegate
@@ -481,27 +481,27 @@ public class PopupItemSelectController : MonoBehaviour
 			.Subscribe(delegate
 			{
 				Singleton<BackButtonManager>.Instance.SetEneble(false);
-				component.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
+				popupObj.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
 				{
 					Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 					Singleton<BackButtonManager>.Instance.SetEneble(true);
-					UnityEngine.Object.Destroy(obj);
+					UnityEngine.Object.Destroy(popup);
 				});
 			});
 		Singleton<BackButtonManager>.Instance.SetEvent(this, delegate
 		{
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
-			component.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
+			popupObj.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
 			{
 				Singleton<BackButtonManager>.Instance.SetEneble(true);
-				UnityEngine.Object.Destroy(obj);
+				UnityEngine.Object.Destroy(popup);
 			});
 		}, delegate
 		{
 		});
 		// The title and detail text are set after the handlers are wired. All of this runs in the
 		// same call, so it happens before the popup is drawn.
-		component.titleText.text = "ジェム不足";
-		component.detailText.text = "ジェムが足りません。\nジェムを購入しますか？";
+		popupObj.titleText.text = "ジェム不足";
+		popupObj.detailText.text = "ジェムが足りません。\nジェムを購入しますか？";
 	}
 }

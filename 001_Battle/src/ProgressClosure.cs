@@ -9,10 +9,9 @@ public class ProgressClosure
     /// </summary>
     public Func<int, Func<float, float>> closure = (int id) =>
     {
-		int loadedId = id;
 		float pre = (float)0;
 		return (float p) => {
-			float ret = p - (float)pre;
+			float ret = p - pre;
 			pre = p;
 			return ret;
 		};

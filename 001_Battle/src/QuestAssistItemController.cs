@@ -75,7 +75,7 @@ public class QuestAssistItemController : Singleton<QuestAssistItemController>
 				{
 					return;
 				}
-				ItemData itemData = Singleton<GameDataManager>.Instance.itemData.itemData[0xf];
+				ItemData itemData = Singleton<GameDataManager>.Instance.itemData.itemData[(int)ItemType.AUTO_BATTLE];
 				detail = itemData.name + "を1個消費することで\n次のバトル中に\nオートバトルを使用可能にします。";
 				this.CreateAssistPopup(title, detail, ItemType.AUTO_BATTLE, itemData, null);
 			});
@@ -349,24 +349,24 @@ public class QuestAssistItemController : Singleton<QuestAssistItemController>
 			MonoBehaviourCustom.Destroy(this.AssistPopup);
 			this.AssistPopup = null;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.DropItemPopupPre);
-		gameObject.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
-		PopupItemListSelectController component = gameObject.GetComponent<PopupItemListSelectController>();
+		GameObject popup = UnityEngine.Object.Instantiate<GameObject>(this.DropItemPopupPre);
+		popup.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+		Singleton<GameUIManager>.Instance.InitRectTransform(popup, Vector3.one);
+		PopupItemListSelectController itemListSelect = popup.GetComponent<PopupItemListSelectController>();
 		if (category == ItemCategory.AutoBsttle)
 		{
-			component.isAuto = true;
+			itemListSelect.isAuto = true;
 		}
 		else if (category == ItemCategory.ExpDrop)
 		{
-			component.isExp = true;
+			itemListSelect.isExp = true;
 		}
 		else if (category == ItemCategory.ItemDrop)
 		{
-			component.isItemDrop = true;
+			itemListSelect.isItemDrop = true;
 		}
-		component.LockItemFlag = this.LockItemFlag;
-		return gameObject;
+		itemListSelect.LockItemFlag = this.LockItemFlag;
+		return popup;
 	}
 
 	/// <summary>
@@ -421,14 +421,14 @@ public class QuestAssistItemController : Singleton<QuestAssistItemController>
 	/// <summary>
 	/// Only AUTO_BATTLE has an effect. The stored id is the enum value itself, not an item data id.
 	/// </summary>
-	public void SetUseItemState(ItemType type, bool flag)
+	public void SetUseItemState(ItemType type, bool isUse)
 	{
 		if (type == ItemType.AUTO_BATTLE)
 		{
-			this.AddJobButton.gameObject.SetActive(!flag);
-			this.AddJobIcon.SetActive(flag);
-			this.IsUseAutoBattleItem = flag;
-			if (flag)
+			this.AddJobButton.gameObject.SetActive(!isUse);
+			this.AddJobIcon.SetActive(isUse);
+			this.IsUseAutoBattleItem = isUse;
+			if (isUse)
 			{
 				this.AutoBattleItemId = (int)type;
 			}
@@ -444,19 +444,19 @@ public class QuestAssistItemController : Singleton<QuestAssistItemController>
 	/// id must exist in itemData or the lookup throws. Categories other than ExpDrop and ItemDrop
 	/// are ignored.
 	/// </summary>
-	public void SetUseAssistItemState(int id, bool flag)
+	public void SetUseAssistItemState(int id, bool isUse)
 	{
 		ItemData itemData = Singleton<GameDataManager>.Instance.itemData.itemData[id];
 		ItemCategory itemCategoryId = (ItemCategory)itemData.category_id;
 		if (itemCategoryId == ItemCategory.ExpDrop)
 		{
-			this.AddSoulButton.gameObject.SetActive(!flag);
-			this.AddSoulIcon.SetActive(flag);
-			if (flag)
+			this.AddSoulButton.gameObject.SetActive(!isUse);
+			this.AddSoulIcon.SetActive(isUse);
+			if (isUse)
 			{
 				// value1 is shown divided by 100 with integer division. For example, 250 shows as
 				// 2 and 99 shows as 0.
-				int num = itemData.value1 / 100;
+				int rate = itemData.value1 / 100;
 				// The in-use check for locks 4 and 5 runs after the icon is switched on, so under
 				// those locks both the button and the icon end up hidden while the item id is
 				// still recorded.
@@ -465,7 +465,7 @@ public class QuestAssistItemController : Singleton<QuestAssistItemController>
 					this.AddSoulButton.gameObject.SetActive(false);
 					this.AddSoulIcon.SetActive(false);
 				}
-				this.SoulDropRate.text = num.ToString();
+				this.SoulDropRate.text = rate.ToString();
 				this.SoulDropItemId = id;
 			}
 			else
@@ -475,11 +475,11 @@ public class QuestAssistItemController : Singleton<QuestAssistItemController>
 		}
 		else if (itemCategoryId == ItemCategory.ItemDrop)
 		{
-			this.AddItemButton.gameObject.SetActive(!flag);
-			this.AddItemIcon.SetActive(flag);
-			if (flag)
+			this.AddItemButton.gameObject.SetActive(!isUse);
+			this.AddItemIcon.SetActive(isUse);
+			if (isUse)
 			{
-				int num2 = itemData.value1 / 100;
+				int rate = itemData.value1 / 100;
 				// Locks 2 and 5 hide the drop button and icon the same way, after the flag-driven
 				// switch above.
 				if (this.LockItemFlag == 5 || this.LockItemFlag == 2)
@@ -487,7 +487,7 @@ public class QuestAssistItemController : Singleton<QuestAssistItemController>
 					this.AddItemButton.gameObject.SetActive(false);
 					this.AddItemIcon.SetActive(false);
 				}
-				this.ItemDropRate.text = num2.ToString();
+				this.ItemDropRate.text = rate.ToString();
 				this.DropItemItemId = id;
 			}
 			else
@@ -508,20 +508,19 @@ public class QuestAssistItemController : Singleton<QuestAssistItemController>
 		// so the Init call does not add to stale entries.
 		if (this.AssistPopup != null)
 		{
-			PopupItemListSelectController component = this.AssistPopup.GetComponent<PopupItemListSelectController>();
-			foreach (object obj in component.Parent)
+			PopupItemListSelectController itemListSelect = this.AssistPopup.GetComponent<PopupItemListSelectController>();
+			foreach (Transform child in itemListSelect.Parent)
 			{
-				Transform transform = (Transform)obj;
-				UnityEngine.Object.Destroy(transform.gameObject);
+				UnityEngine.Object.Destroy(child.gameObject);
 			}
-			component.LockItemFlag = this.LockItemFlag;
-			if (component.isItemDrop)
+			itemListSelect.LockItemFlag = this.LockItemFlag;
+			if (itemListSelect.isItemDrop)
 			{
-				component.InitItemDrop();
+				itemListSelect.InitItemDrop();
 			}
-			else if (component.isExp)
+			else if (itemListSelect.isExp)
 			{
-				component.InitExp();
+				itemListSelect.InitExp();
 			}
 		}
 		// Lock values 0, 1 and 3 leave both kinds usable. An add button is brought back only while

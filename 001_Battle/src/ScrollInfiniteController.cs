@@ -115,8 +115,7 @@ public class ScrollInfiniteController : MonoBehaviour
 	/// </summary>
 	void ScrollItem(){ 
 		
-		int num = PanelRect.gameObject.transform.childCount;
-		if (num != Banner.Count) {
+		if (PanelRect.gameObject.transform.childCount != Banner.Count) {
 			Banner.Clear ();
 			initBanner ();
 		}

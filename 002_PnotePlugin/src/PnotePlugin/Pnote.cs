@@ -63,8 +63,7 @@ namespace PnotePlugin
         /// </summary>
         public string GetRegistId()
         {
-            string regist_id = string.Empty;
-            return regist_id;
+            return string.Empty;
         }
 
         /// <summary>
