@@ -401,16 +401,16 @@ public class GuildRaidRoomSearchController : MonoBehaviourCustom
 		foreach (RoomInfo room in roomArray)
 		{
 			if (count >= roomLimit) break;
-			bool f = false;
+			bool alreadyListed = false;
 			for (int j = 0; j < list.Count; j++)
 			{
 				if (list[j].name == room.name)
 				{
-					f = true;
+					alreadyListed = true;
 					break;
 				}
 			}
-			if (f) continue;
+			if (alreadyListed) continue;
 
 			if (isSearchOption) if (!this.gameObject.GetComponent<SearchRoomFunction>().CheckSearchRoomOption2(room)) continue;
 			ExitGames.Client.Photon.Hashtable hash = room.customProperties;
@@ -519,16 +519,16 @@ public class GuildRaidRoomSearchController : MonoBehaviourCustom
 		{
 			if (count >= roomLimit) break;
 			//重複チェック
-			bool f = false;
+			bool alreadyListed = false;
 			for (int j = 0; j < getRoomInfoList.Count; j++)
 			{
 				if (getRoomInfoList[j].name == room.name)
 				{
-					f = true;
+					alreadyListed = true;
 					break;
 				}
 			}
-			if (f) continue;
+			if (alreadyListed) continue;
 
 			ExitGames.Client.Photon.Hashtable hash = room.customProperties;
 			if (!CheckRequiredHash(hash)) continue;
@@ -878,35 +878,35 @@ public class GuildRaidRoomSearchController : MonoBehaviourCustom
 		com.inputFieldFix.onEndEdit.AsObservable()
 			.TakeUntilDestroy(input)
 			.Subscribe(pass => {
-				bool f = true;
+				bool isInt = true;
 				for (int j = 0; j < pass.Length; j++)
 				{
 					if (!int.TryParse(pass[j].ToString(), out test))
 					{
-						f = false;
+						isInt = false;
 						break;
 					}
 				}
-				if (pass.Length < 4 || f == false)
+				if (pass.Length < 4 || isInt == false)
 				{
-					string str = pass.ConvertToHankaku();
-					f = true;
-					for (int j = 0; j < str.Length; j++)
+					string half = pass.ConvertToHankaku();
+					isInt = true;
+					for (int j = 0; j < half.Length; j++)
 					{
-						if (!int.TryParse(str[j].ToString(), out test))
+						if (!int.TryParse(half[j].ToString(), out test))
 						{
-							f = false;
+							isInt = false;
 							break;
 						}
 					}
-					if (str.Length < 4 || f == false)
+					if (half.Length < 4 || isInt == false)
 					{
 						Singleton<GuildRaidController>.Instance.CtrlManager.MakePasswardErrorPopup();
 						com.inputFieldFix.text = string.Empty;
 					}
 					else
 					{
-						com.inputFieldFix.text = str.ToString();
+						com.inputFieldFix.text = half.ToString();
 					}
 				}
 				else

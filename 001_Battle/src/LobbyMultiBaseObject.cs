@@ -134,13 +134,13 @@ public class LobbyMultiBaseObject : MonoBehaviourCustom
         // A new Random per tap; side 0 or 1 is chosen with r.Next(0, 2), whose upper bound is
         // exclusive.
         System.Random r = new System.Random();
-        int num = r.Next(0, 2);
+        int side = r.Next(0, 2);
 
         // Once either side reaches MaxTap nothing runs and IsPlaying stays true, so later taps are
         // filtered out and the contest is locked.
         if (Singleton<LobbyManager>.Instance.LoranCnt < MaxTap && Singleton<LobbyManager>.Instance.PipiCnt < MaxTap)
         {
-            switch (num)
+            switch (side)
             {
                 case 0:
                     ++Singleton<LobbyManager>.Instance.LoranCnt;

@@ -1096,16 +1096,16 @@ public class LobbySearchRoomController : MonoBehaviourCustom
             if (roomNum >= roomLimit)
                 break;
 
-            bool flag = false;
+            bool alreadyListed = false;
             for (int i = 0; i < list.Count; i++)
             {
                 if (list[i].name == rooms.name)
                 {
-                    flag = true;
+                    alreadyListed = true;
                     break;
                 }
             }
-            if (flag)
+            if (alreadyListed)
             {
                 continue;
             }
@@ -1809,16 +1809,16 @@ public class LobbySearchRoomController : MonoBehaviourCustom
             if (roomNum >= roomLimit)
                 break;
 
-            bool flag = false;
+            bool alreadyListed = false;
             for (int i = 0; i < getRoomInfoList.Count; i++)
             {
                 if (getRoomInfoList[i].name == rooms.name)
                 {
-                    flag = true;
+                    alreadyListed = true;
                     break;
                 }
             }
-            if (flag)
+            if (alreadyListed)
             {
                 continue;
             }

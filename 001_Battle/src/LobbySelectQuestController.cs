@@ -1020,7 +1020,7 @@ public class LobbySelectQuestController : MonoBehaviourCustom
 		// Event type 4 goes into a separate list that is not sorted by priority. Those events are
 		// moved to the top only while both time checks pass.
 		foreach (var record in Singleton<GameDataManager>.Instance.eventData.collectEventData) {
-			if (record.Value.event_type == 4) {
+			if (record.Value.event_type == (int)GameDataManager.EventType.SmallRaid) {
 				SmallRaidEventItems.Add (record);
 			} else {
 				EventItems.Add (record);

@@ -80,67 +80,67 @@ public class LobbySelectQuestControllerV2 : MonoBehaviourCustom
 		case GameDataManager.EventType.Raid:
 		{
 			EventTimeManager.SetTimeEventList(eventID, eventType, EventBannerImage.gameObject, RemainTimeText, DateText);
-			List<KeyValuePair<string, RaidQuestDataModel>> list7 = new List<KeyValuePair<string, RaidQuestDataModel>>();
-			List<KeyValuePair<string, RaidQuestDataModel>> list8 = new List<KeyValuePair<string, RaidQuestDataModel>>();
-			foreach (KeyValuePair<string, RaidQuestDataModel> item7 in CacheManager.RaidQuestMasterData[eventID.ToString()])
+			List<KeyValuePair<string, RaidQuestDataModel>> openQuests = new List<KeyValuePair<string, RaidQuestDataModel>>();
+			List<KeyValuePair<string, RaidQuestDataModel>> lockedQuests = new List<KeyValuePair<string, RaidQuestDataModel>>();
+			foreach (KeyValuePair<string, RaidQuestDataModel> quest in CacheManager.RaidQuestMasterData[eventID.ToString()])
 			{
-				if (!CheckRaidRequiredLevel(item7.Value.required_minrank, item7.Value.required_maxrank))
+				if (!CheckRaidRequiredLevel(quest.Value.required_minrank, quest.Value.required_maxrank))
 				{
-					list8.Add(item7);
+					lockedQuests.Add(quest);
 				}
 				else
 				{
-					list7.Add(item7);
+					openQuests.Add(quest);
 				}
 			}
 			// Each group is sorted by ascending priority, and unlocked quests are listed before
 			// locked ones. List.Sort is unstable, so rows with equal priority may come out in any
 			// order.
-			list8.Sort(priorityRaidSort);
-			list7.Sort(priorityRaidSort);
-			List<KeyValuePair<string, RaidQuestDataModel>> list9 = new List<KeyValuePair<string, RaidQuestDataModel>>();
-			foreach (KeyValuePair<string, RaidQuestDataModel> item8 in list7)
+			lockedQuests.Sort(priorityRaidSort);
+			openQuests.Sort(priorityRaidSort);
+			List<KeyValuePair<string, RaidQuestDataModel>> sortedQuests = new List<KeyValuePair<string, RaidQuestDataModel>>();
+			foreach (KeyValuePair<string, RaidQuestDataModel> quest in openQuests)
 			{
-				list9.Add(item8);
+				sortedQuests.Add(quest);
 			}
-			foreach (KeyValuePair<string, RaidQuestDataModel> item9 in list8)
+			foreach (KeyValuePair<string, RaidQuestDataModel> quest in lockedQuests)
 			{
-				list9.Add(item9);
+				sortedQuests.Add(quest);
 			}
 			{
-				foreach (KeyValuePair<string, RaidQuestDataModel> item10 in list9)
+				foreach (KeyValuePair<string, RaidQuestDataModel> quest in sortedQuests)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate(EventMultiQuestListObject);
-					RectTransform component = gameObject.GetComponent<RectTransform>();
+					GameObject rowObj = UnityEngine.Object.Instantiate(EventMultiQuestListObject);
+					RectTransform rowRect = rowObj.GetComponent<RectTransform>();
 					// Raid rows keep their insertion order because there is no SetSiblingIndex
 					// call. The before-scenario entry is appended right after its quest.
-					component.SetParent(Content.transform);
-					component.localPosition = Vector3.zero;
-					component.localScale = Vector3.one;
-					LobbyEventMultiQuestListObjectController component2 = gameObject.GetComponent<LobbyEventMultiQuestListObjectController>();
-					component2.Init(item10.Value.id, eventID, this, eventType);
-					if (!CheckRaidRequiredLevel(item10.Value.required_minrank, item10.Value.required_maxrank))
+					rowRect.SetParent(Content.transform);
+					rowRect.localPosition = Vector3.zero;
+					rowRect.localScale = Vector3.one;
+					LobbyEventMultiQuestListObjectController row = rowObj.GetComponent<LobbyEventMultiQuestListObjectController>();
+					row.Init(quest.Value.id, eventID, this, eventType);
+					if (!CheckRaidRequiredLevel(quest.Value.required_minrank, quest.Value.required_maxrank))
 					{
-						component2.thisBtn.interactable = false;
+						row.thisBtn.interactable = false;
 						string text = string.Empty;
 						// A 0 bound means no limit. For example, min 10 and max 0 gives "必要MR10",
 						// min 10 and max 20 gives "必要MR10～20", and min 0 and max 30 gives
 						// "必要MR30". The both-zero case gives "必要MR0", although
 						// CheckRaidRequiredLevel always passes that case.
-						text = ((item10.Value.required_minrank != 0 || item10.Value.required_maxrank != 0) ? ((item10.Value.required_minrank != 0) ? ((item10.Value.required_maxrank == 0) ? ("必要MR" + item10.Value.required_minrank) : ("必要MR" + item10.Value.required_minrank + "～" + item10.Value.required_maxrank)) : ("必要MR" + item10.Value.required_maxrank)) : "必要MR0");
-						component2.CoverText.text = text;
-						component2.Cover.SetActive(value: true);
+						text = ((quest.Value.required_minrank != 0 || quest.Value.required_maxrank != 0) ? ((quest.Value.required_minrank != 0) ? ((quest.Value.required_maxrank == 0) ? ("必要MR" + quest.Value.required_minrank) : ("必要MR" + quest.Value.required_minrank + "～" + quest.Value.required_maxrank)) : ("必要MR" + quest.Value.required_maxrank)) : "必要MR0");
+						row.CoverText.text = text;
+						row.Cover.SetActive(value: true);
 					}
-					else if (CheckEvenBeforeScenario(item10.Value.id, eventType))
+					else if (CheckEvenBeforeScenario(quest.Value.id, eventType))
 					{
-						GameObject gameObject2 = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
-						RectTransform component3 = gameObject2.GetComponent<RectTransform>();
-						component3.SetParent(Content.transform);
-						component3.localPosition = Vector3.zero;
-						component3.localScale = Vector3.one;
-						component3.sizeDelta = Vector3.zero;
-						LobbyEventAdvController component4 = gameObject2.GetComponent<LobbyEventAdvController>();
-						component4.Init(GetEventBeforeScenarioID(item10.Value.id, eventType), GetEventBeforeScenarioName(item10.Value.id, eventType), item10.Value.event_id, eventType, this);
+						GameObject advObj = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
+						RectTransform advRect = advObj.GetComponent<RectTransform>();
+						advRect.SetParent(Content.transform);
+						advRect.localPosition = Vector3.zero;
+						advRect.localScale = Vector3.one;
+						advRect.sizeDelta = Vector3.zero;
+						LobbyEventAdvController adv = advObj.GetComponent<LobbyEventAdvController>();
+						adv.Init(GetEventBeforeScenarioID(quest.Value.id, eventType), GetEventBeforeScenarioName(quest.Value.id, eventType), quest.Value.event_id, eventType, this);
 					}
 				}
 				break;
@@ -148,173 +148,173 @@ public class LobbySelectQuestControllerV2 : MonoBehaviourCustom
 		}
 		case GameDataManager.EventType.Challenge:
 		{
-			List<KeyValuePair<string, EventMultiQuestDataModel>> list2 = new List<KeyValuePair<string, EventMultiQuestDataModel>>();
-			foreach (KeyValuePair<string, EventMultiQuestDataModel> item14 in CacheManager.EventMultiQuestMasterData[eventID.ToString()])
+			List<KeyValuePair<string, EventMultiQuestDataModel>> quests = new List<KeyValuePair<string, EventMultiQuestDataModel>>();
+			foreach (KeyValuePair<string, EventMultiQuestDataModel> quest in CacheManager.EventMultiQuestMasterData[eventID.ToString()])
 			{
-				list2.Add(item14);
+				quests.Add(quest);
 			}
-			list2.Sort(PrioritySort);
+			quests.Sort(PrioritySort);
 			EventTimeManager.SetTimeEventList(eventID, eventType, EventBannerImage.gameObject, RemainTimeText, DateText);
-			Dictionary<int, GameObject> dictionary = new Dictionary<int, GameObject>();
-			foreach (KeyValuePair<string, EventMultiQuestDataModel> item15 in list2)
+			Dictionary<int, GameObject> levelHeaders = new Dictionary<int, GameObject>();
+			foreach (KeyValuePair<string, EventMultiQuestDataModel> quest in quests)
 			{
 				// Quests hidden by CheckQuestActive get neither a row nor a difficulty header.
-				if (!CheckQuestActive(item15.Value))
+				if (!CheckQuestActive(quest.Value))
 				{
 					continue;
 				}
-				if (!dictionary.ContainsKey(item15.Value.level))
+				if (!levelHeaders.ContainsKey(quest.Value.level))
 				{
-					GameObject gameObject3 = UnityEngine.Object.Instantiate(EventQuestDifficulty);
-					RectTransform component5 = gameObject3.GetComponent<RectTransform>();
-					component5.SetParent(Content.transform);
-					component5.localScale = Vector3.one;
-					component5.localPosition = Vector3.zero;
-					component5.sizeDelta = Vector3.zero;
+					GameObject headerObj = UnityEngine.Object.Instantiate(EventQuestDifficulty);
+					RectTransform headerRect = headerObj.GetComponent<RectTransform>();
+					headerRect.SetParent(Content.transform);
+					headerRect.localScale = Vector3.one;
+					headerRect.localPosition = Vector3.zero;
+					headerRect.sizeDelta = Vector3.zero;
 					// Headers are inserted at index 0, so the level met first in the sorted list
 					// ends up lowest on screen.
-					component5.SetSiblingIndex(0);
-					EventQuestDifficultyObject component6 = gameObject3.GetComponent<EventQuestDifficultyObject>();
-					component6.DifficultyText.text = CacheManager.EventLevelMasterData[item15.Value.level.ToString()].name;
+					headerRect.SetSiblingIndex(0);
+					EventQuestDifficultyObject header = headerObj.GetComponent<EventQuestDifficultyObject>();
+					header.DifficultyText.text = CacheManager.EventLevelMasterData[quest.Value.level.ToString()].name;
 					// The header is created hidden and only shown once a quest row is placed under
 					// it.
-					gameObject3.SetActive(value: false);
-					dictionary.Add(item15.Value.level, gameObject3);
+					headerObj.SetActive(value: false);
+					levelHeaders.Add(quest.Value.level, headerObj);
 				}
-				if (CheckEvenBeforeScenario(item15.Value.id, eventType))
+				if (CheckEvenBeforeScenario(quest.Value.id, eventType))
 				{
-					GameObject gameObject4 = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
-					RectTransform component7 = gameObject4.GetComponent<RectTransform>();
-					component7.SetParent(dictionary[item15.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
-					component7.localPosition = Vector3.zero;
-					component7.localScale = Vector3.one;
-					component7.sizeDelta = Vector3.zero;
-					component7.SetSiblingIndex(0);
-					LobbyEventAdvController component8 = gameObject4.GetComponent<LobbyEventAdvController>();
-					component8.Init(GetEventBeforeScenarioID(item15.Value.id, eventType), GetEventBeforeScenarioName(item15.Value.id, eventType), item15.Value.event_id, eventType, this);
+					GameObject beforeAdvObj = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
+					RectTransform beforeAdvRect = beforeAdvObj.GetComponent<RectTransform>();
+					beforeAdvRect.SetParent(levelHeaders[quest.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
+					beforeAdvRect.localPosition = Vector3.zero;
+					beforeAdvRect.localScale = Vector3.one;
+					beforeAdvRect.sizeDelta = Vector3.zero;
+					beforeAdvRect.SetSiblingIndex(0);
+					LobbyEventAdvController beforeAdv = beforeAdvObj.GetComponent<LobbyEventAdvController>();
+					beforeAdv.Init(GetEventBeforeScenarioID(quest.Value.id, eventType), GetEventBeforeScenarioName(quest.Value.id, eventType), quest.Value.event_id, eventType, this);
 				}
-				GameObject gameObject5 = UnityEngine.Object.Instantiate(EventMultiQuestListObject);
-				RectTransform component9 = gameObject5.GetComponent<RectTransform>();
-				dictionary[item15.Value.level].SetActive(value: true);
-				component9.SetParent(dictionary[item15.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
-				component9.localPosition = Vector3.zero;
-				component9.localScale = Vector3.one;
-				LobbyEventMultiQuestListObjectController component10 = gameObject5.GetComponent<LobbyEventMultiQuestListObjectController>();
+				GameObject rowObj = UnityEngine.Object.Instantiate(EventMultiQuestListObject);
+				RectTransform rowRect = rowObj.GetComponent<RectTransform>();
+				levelHeaders[quest.Value.level].SetActive(value: true);
+				rowRect.SetParent(levelHeaders[quest.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
+				rowRect.localPosition = Vector3.zero;
+				rowRect.localScale = Vector3.one;
+				LobbyEventMultiQuestListObjectController row = rowObj.GetComponent<LobbyEventMultiQuestListObjectController>();
 				// The row stores its priority shifted down by one, so a priority of 1 becomes 0.
-				component10.Priority = item15.Value.priority - 1;
-				component10.Init(item15.Value.id, eventID, this, GameDataManager.EventType.Challenge);
+				row.Priority = quest.Value.priority - 1;
+				row.Init(quest.Value.id, eventID, this, GameDataManager.EventType.Challenge);
 				// Each row goes to index 0, which reverses the descending sort, so the lowest
 				// priority is shown at the top. Within one quest, the before entry is placed
 				// first, then the quest above it, then the after entry above both. On screen that
 				// reads after, quest, before.
-				component9.SetSiblingIndex(0);
-				GameObject gameObject6 = CheckQuestStatus(component10, item15);
-				if (!CheckRequiredLevel(item15.Value.required_lv))
+				rowRect.SetSiblingIndex(0);
+				GameObject statusObj = CheckQuestStatus(row, quest);
+				if (!CheckRequiredLevel(quest.Value.required_lv))
 				{
-					component10.thisBtn.interactable = false;
-					if (item15.Value.unlock_quest_id != 0)
+					row.thisBtn.interactable = false;
+					if (quest.Value.unlock_quest_id != 0)
 					{
 						// The unlock quest is looked up in this same event's quest table. If its
 						// id is not there, the indexer throws.
-						component10.CoverText.text = "必要MR:" + item15.Value.required_lv + "\n" + CacheManager.EventMultiQuestMasterData[eventID.ToString()][item15.Value.unlock_quest_id.ToString()].name + "をクリア";
+						row.CoverText.text = "必要MR:" + quest.Value.required_lv + "\n" + CacheManager.EventMultiQuestMasterData[eventID.ToString()][quest.Value.unlock_quest_id.ToString()].name + "をクリア";
 					}
 					else
 					{
-						component10.CoverText.text = "必要MR:" + item15.Value.required_lv;
+						row.CoverText.text = "必要MR:" + quest.Value.required_lv;
 					}
-					component10.Cover.SetActive(value: true);
+					row.Cover.SetActive(value: true);
 				}
-				if (gameObject6 != null)
+				if (statusObj != null)
 				{
-					gameObject6.SetActive(value: true);
+					statusObj.SetActive(value: true);
 				}
-				if (CheckEvenAfterScenario(item15.Value.id, eventType))
+				if (CheckEvenAfterScenario(quest.Value.id, eventType))
 				{
-					GameObject gameObject7 = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
-					RectTransform component11 = gameObject7.GetComponent<RectTransform>();
-					component11.SetParent(dictionary[item15.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
-					component11.localPosition = Vector3.zero;
-					component11.localScale = Vector3.one;
-					component11.sizeDelta = Vector3.zero;
-					component11.SetSiblingIndex(0);
-					LobbyEventAdvController component12 = gameObject7.GetComponent<LobbyEventAdvController>();
-					component12.Init(GetEventAfterScenarioID(item15.Value.id, eventType), GetEventAfterScenarioName(item15.Value.id, eventType), item15.Value.event_id, eventType, this);
+					GameObject afterAdvObj = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
+					RectTransform afterAdvRect = afterAdvObj.GetComponent<RectTransform>();
+					afterAdvRect.SetParent(levelHeaders[quest.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
+					afterAdvRect.localPosition = Vector3.zero;
+					afterAdvRect.localScale = Vector3.one;
+					afterAdvRect.sizeDelta = Vector3.zero;
+					afterAdvRect.SetSiblingIndex(0);
+					LobbyEventAdvController afterAdv = afterAdvObj.GetComponent<LobbyEventAdvController>();
+					afterAdv.Init(GetEventAfterScenarioID(quest.Value.id, eventType), GetEventAfterScenarioName(quest.Value.id, eventType), quest.Value.event_id, eventType, this);
 				}
 			}
 			break;
 		}
 		default:
 		{
-			List<KeyValuePair<string, EventMultiQuestDataModel>> list = new List<KeyValuePair<string, EventMultiQuestDataModel>>();
-			foreach (KeyValuePair<string, EventMultiQuestDataModel> item16 in CacheManager.EventMultiQuestMasterData[eventID.ToString()])
+			List<KeyValuePair<string, EventMultiQuestDataModel>> quests = new List<KeyValuePair<string, EventMultiQuestDataModel>>();
+			foreach (KeyValuePair<string, EventMultiQuestDataModel> quest in CacheManager.EventMultiQuestMasterData[eventID.ToString()])
 			{
-				list.Add(item16);
+				quests.Add(quest);
 			}
-			list.Sort(PrioritySort);
+			quests.Sort(PrioritySort);
 			EventTimeManager.SetTimeEventList(eventID, eventType, EventBannerImage.gameObject, RemainTimeText, DateText);
 			{
-				foreach (KeyValuePair<string, EventMultiQuestDataModel> item17 in list)
+				foreach (KeyValuePair<string, EventMultiQuestDataModel> quest in quests)
 				{
-					if (!CheckQuestActive(item17.Value))
+					if (!CheckQuestActive(quest.Value))
 					{
 						continue;
 					}
-					if (CheckEvenBeforeScenario(item17.Value.id, eventType))
+					if (CheckEvenBeforeScenario(quest.Value.id, eventType))
 					{
-						GameObject gameObject8 = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
-						RectTransform component13 = gameObject8.GetComponent<RectTransform>();
-						component13.SetParent(Content.transform);
-						component13.localPosition = Vector3.zero;
-						component13.localScale = Vector3.one;
-						component13.sizeDelta = Vector3.zero;
-						component13.SetSiblingIndex(0);
-						LobbyEventAdvController component14 = gameObject8.GetComponent<LobbyEventAdvController>();
-						component14.Init(GetEventBeforeScenarioID(item17.Value.id, eventType), GetEventBeforeScenarioName(item17.Value.id, eventType), item17.Value.event_id, eventType, this);
+						GameObject beforeAdvObj = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
+						RectTransform beforeAdvRect = beforeAdvObj.GetComponent<RectTransform>();
+						beforeAdvRect.SetParent(Content.transform);
+						beforeAdvRect.localPosition = Vector3.zero;
+						beforeAdvRect.localScale = Vector3.one;
+						beforeAdvRect.sizeDelta = Vector3.zero;
+						beforeAdvRect.SetSiblingIndex(0);
+						LobbyEventAdvController beforeAdv = beforeAdvObj.GetComponent<LobbyEventAdvController>();
+						beforeAdv.Init(GetEventBeforeScenarioID(quest.Value.id, eventType), GetEventBeforeScenarioName(quest.Value.id, eventType), quest.Value.event_id, eventType, this);
 					}
-					GameObject gameObject9 = UnityEngine.Object.Instantiate(EventMultiQuestListObject);
-					RectTransform component15 = gameObject9.GetComponent<RectTransform>();
-					component15.SetParent(Content.transform);
-					component15.localPosition = Vector3.zero;
-					component15.localScale = Vector3.one;
-					LobbyEventMultiQuestListObjectController component16 = gameObject9.GetComponent<LobbyEventMultiQuestListObjectController>();
-					component16.Priority = item17.Value.priority - 1;
-					component16.Init(item17.Value.id, eventID, this, eventType);
+					GameObject rowObj = UnityEngine.Object.Instantiate(EventMultiQuestListObject);
+					RectTransform rowRect = rowObj.GetComponent<RectTransform>();
+					rowRect.SetParent(Content.transform);
+					rowRect.localPosition = Vector3.zero;
+					rowRect.localScale = Vector3.one;
+					LobbyEventMultiQuestListObjectController row = rowObj.GetComponent<LobbyEventMultiQuestListObjectController>();
+					row.Priority = quest.Value.priority - 1;
+					row.Init(quest.Value.id, eventID, this, eventType);
 					// This is the same index-0 insertion as the grouped branch. It reverses the
 					// sort order and stacks the after entry above the quest and the before entry
 					// below it.
-					component15.SetSiblingIndex(0);
-					GameObject gameObject10 = CheckQuestStatus(component16, item17);
-					if (!CheckRequiredLevel(item17.Value.required_lv))
+					rowRect.SetSiblingIndex(0);
+					GameObject statusObj = CheckQuestStatus(row, quest);
+					if (!CheckRequiredLevel(quest.Value.required_lv))
 					{
-						component16.thisBtn.interactable = false;
-						if (item17.Value.unlock_quest_id != 0)
+						row.thisBtn.interactable = false;
+						if (quest.Value.unlock_quest_id != 0)
 						{
-							component16.CoverText.text = "必要MR:" + item17.Value.required_lv + "\n" + CacheManager.EventMultiQuestMasterData[eventID.ToString()][item17.Value.unlock_quest_id.ToString()].name + "をクリア";
+							row.CoverText.text = "必要MR:" + quest.Value.required_lv + "\n" + CacheManager.EventMultiQuestMasterData[eventID.ToString()][quest.Value.unlock_quest_id.ToString()].name + "をクリア";
 						}
 						else
 						{
-							component16.CoverText.text = "必要MR:" + item17.Value.required_lv;
+							row.CoverText.text = "必要MR:" + quest.Value.required_lv;
 						}
-						component16.Cover.SetActive(value: true);
+						row.Cover.SetActive(value: true);
 						// Locked quests stop here, so in this branch they never get a status badge
 						// or an after-scenario entry. The grouped branch above still adds both.
 						continue;
 					}
-					if (gameObject10 != null)
+					if (statusObj != null)
 					{
-						gameObject10.SetActive(value: true);
+						statusObj.SetActive(value: true);
 					}
-					if (CheckEvenAfterScenario(item17.Value.id, eventType))
+					if (CheckEvenAfterScenario(quest.Value.id, eventType))
 					{
-						GameObject gameObject11 = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
-						RectTransform component17 = gameObject11.GetComponent<RectTransform>();
-						component17.SetParent(Content.transform);
-						component17.localPosition = Vector3.zero;
-						component17.localScale = Vector3.one;
-						component17.sizeDelta = Vector3.zero;
-						component17.SetSiblingIndex(0);
-						LobbyEventAdvController component18 = gameObject11.GetComponent<LobbyEventAdvController>();
-						component18.Init(GetEventAfterScenarioID(item17.Value.id, eventType), GetEventAfterScenarioName(item17.Value.id, eventType), item17.Value.event_id, eventType, this);
+						GameObject afterAdvObj = UnityEngine.Object.Instantiate(Singleton<LobbyObject>.Instance.AdvListObj);
+						RectTransform afterAdvRect = afterAdvObj.GetComponent<RectTransform>();
+						afterAdvRect.SetParent(Content.transform);
+						afterAdvRect.localPosition = Vector3.zero;
+						afterAdvRect.localScale = Vector3.one;
+						afterAdvRect.sizeDelta = Vector3.zero;
+						afterAdvRect.SetSiblingIndex(0);
+						LobbyEventAdvController afterAdv = afterAdvObj.GetComponent<LobbyEventAdvController>();
+						afterAdv.Init(GetEventAfterScenarioID(quest.Value.id, eventType), GetEventAfterScenarioName(quest.Value.id, eventType), quest.Value.event_id, eventType, this);
 					}
 				}
 				break;

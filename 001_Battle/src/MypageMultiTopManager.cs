@@ -227,14 +227,14 @@ public class MypageMultiTopManager : MonoBehaviour
 			{
 			case GameDataManager.EventType.Raid:
 			{
-				GameObject gameObject3 = Singleton<MypageMultiDataManager>.Instance.MakeSceneObjectInCanvas(Singleton<MypageMultiObject>.Instance.EventMission);
-				gameObject3.GetComponent<EventMissionUIController>().Init(1, eventID);
+				GameObject missionObj = Singleton<MypageMultiDataManager>.Instance.MakeSceneObjectInCanvas(Singleton<MypageMultiObject>.Instance.EventMission);
+				missionObj.GetComponent<EventMissionUIController>().Init(1, eventID);
 				break;
 			}
 			default:
 			{
-				GameObject gameObject2 = Singleton<MypageMultiDataManager>.Instance.MakeSceneObjectInCanvas(Singleton<MypageMultiObject>.Instance.EventMission);
-				gameObject2.GetComponent<EventMissionUIController>().Init(0, eventID);
+				GameObject missionObj = Singleton<MypageMultiDataManager>.Instance.MakeSceneObjectInCanvas(Singleton<MypageMultiObject>.Instance.EventMission);
+				missionObj.GetComponent<EventMissionUIController>().Init(0, eventID);
 				break;
 			}
 			}
@@ -264,19 +264,19 @@ public class MypageMultiTopManager : MonoBehaviour
 		{
 		case GameDataManager.EventType.SmallRaid:
 		case GameDataManager.EventType.Raid:
-			foreach (KeyValuePair<string, RaidEventPointDataModel> item2 in CacheManager.RaidEventPointMasterData[eventID.ToString()])
+			foreach (KeyValuePair<string, RaidEventPointDataModel> reward in CacheManager.RaidEventPointMasterData[eventID.ToString()])
 			{
 				// A reward record with status below 1 counts as claimable. Without a record, the
 				// reward is claimable once the user's raid point for the event reaches the
 				// reward's points.
-				if (Singleton<GameDataManager>.Instance.userRaidEventRewardData.Data.ContainsKey(item2.Value.id))
+				if (Singleton<GameDataManager>.Instance.userRaidEventRewardData.Data.ContainsKey(reward.Value.id))
 				{
-					if (Singleton<GameDataManager>.Instance.userRaidEventRewardData.Data[item2.Value.id].status < 1)
+					if (Singleton<GameDataManager>.Instance.userRaidEventRewardData.Data[reward.Value.id].status < 1)
 					{
 						return true;
 					}
 				}
-				else if (Singleton<GameDataManager>.Instance.userRaidEventData.Data.ContainsKey(eventID.ToString()) && Singleton<GameDataManager>.Instance.userRaidEventData.Data[eventID.ToString()].point >= item2.Value.points)
+				else if (Singleton<GameDataManager>.Instance.userRaidEventData.Data.ContainsKey(eventID.ToString()) && Singleton<GameDataManager>.Instance.userRaidEventData.Data[eventID.ToString()].point >= reward.Value.points)
 				{
 					return true;
 				}
@@ -285,16 +285,16 @@ public class MypageMultiTopManager : MonoBehaviour
 		case GameDataManager.EventType.Normal:
 			return false;
 		case GameDataManager.EventType.CollectionChange:
-			foreach (KeyValuePair<string, EventPointDataModel> item3 in CacheManager.EventPointMasterData[eventID.ToString()])
+			foreach (KeyValuePair<string, EventPointDataModel> reward in CacheManager.EventPointMasterData[eventID.ToString()])
 			{
-				if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(item3.Value.id))
+				if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(reward.Value.id))
 				{
 					// An exchange_limit of 0 means there is no limit, so any existing record
 					// counts as claimable. Otherwise there must be room left under the limit and
 					// enough of the requested item.
-					if (item3.Value.exchange_limit != 0)
+					if (reward.Value.exchange_limit != 0)
 					{
-						if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[item3.Value.id].count < item3.Value.exchange_limit && Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(item3.Value.event_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[item3.Value.event_id].ContainsKey(item3.Value.request_item_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[item3.Value.event_id][item3.Value.request_item_id].num >= item3.Value.points)
+						if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[reward.Value.id].count < reward.Value.exchange_limit && Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(reward.Value.event_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[reward.Value.event_id].ContainsKey(reward.Value.request_item_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[reward.Value.event_id][reward.Value.request_item_id].num >= reward.Value.points)
 						{
 							return true;
 						}
@@ -304,25 +304,25 @@ public class MypageMultiTopManager : MonoBehaviour
 						return true;
 					}
 				}
-				else if (Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(item3.Value.event_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[item3.Value.event_id].ContainsKey(item3.Value.request_item_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[item3.Value.event_id][item3.Value.request_item_id].num >= item3.Value.points)
+				else if (Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(reward.Value.event_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[reward.Value.event_id].ContainsKey(reward.Value.request_item_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[reward.Value.event_id][reward.Value.request_item_id].num >= reward.Value.points)
 				{
 					return true;
 				}
 			}
 			return false;
 		case GameDataManager.EventType.CollectionAchievement:
-			foreach (KeyValuePair<string, EventPointDataModel> item4 in CacheManager.EventPointMasterData[eventID.ToString()])
+			foreach (KeyValuePair<string, EventPointDataModel> reward in CacheManager.EventPointMasterData[eventID.ToString()])
 			{
-				if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(item4.Value.id))
+				if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(reward.Value.id))
 				{
 					// Achievement rewards are claimed once, so a record with count below 1 is
 					// still claimable.
-					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[item4.Value.id].count < 1)
+					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[reward.Value.id].count < 1)
 					{
 						return true;
 					}
 				}
-				else if (Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(item4.Value.event_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[item4.Value.event_id].ContainsKey(item4.Value.request_item_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[item4.Value.event_id][item4.Value.request_item_id].num >= item4.Value.points)
+				else if (Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(reward.Value.event_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[reward.Value.event_id].ContainsKey(reward.Value.request_item_id) && Singleton<GameDataManager>.Instance.userEventItemData.Data[reward.Value.event_id][reward.Value.request_item_id].num >= reward.Value.points)
 				{
 					return true;
 				}
@@ -331,19 +331,19 @@ public class MypageMultiTopManager : MonoBehaviour
 		case GameDataManager.EventType.Challenge:
 		{
 			// Counts the multi quests whose status is at least 1.
-			int num = 0;
-			foreach (KeyValuePair<string, EventMultiQuestDataModel> item5 in CacheManager.EventMultiQuestMasterData[eventID.ToString()])
+			int clearedQuests = 0;
+			foreach (KeyValuePair<string, EventMultiQuestDataModel> quest in CacheManager.EventMultiQuestMasterData[eventID.ToString()])
 			{
-				if (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data.ContainsKey(item5.Value.id.ToString()) && Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data[item5.Value.id.ToString()].status >= 1)
+				if (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data.ContainsKey(quest.Value.id.ToString()) && Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data[quest.Value.id.ToString()].status >= 1)
 				{
-					num++;
+					clearedQuests++;
 				}
 			}
-			foreach (KeyValuePair<string, EventPointDataModel> item6 in CacheManager.EventPointMasterData[eventID.ToString()])
+			foreach (KeyValuePair<string, EventPointDataModel> reward in CacheManager.EventPointMasterData[eventID.ToString()])
 			{
-				if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(item6.Value.id))
+				if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(reward.Value.id))
 				{
-					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[item6.Value.id].count < 1)
+					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[reward.Value.id].count < 1)
 					{
 						return true;
 					}
@@ -352,8 +352,8 @@ public class MypageMultiTopManager : MonoBehaviour
 				// Compares the percentage of cleared quests with the reward's points. For example,
 				// 3 of 12 cleared gives 25, which reaches a 25-point reward. If the quest list is
 				// empty, the float division gives NaN and no reward qualifies.
-				float num2 = (float)num / (float)CacheManager.EventMultiQuestMasterData[eventID.ToString()].Count * 100f;
-				if (num2 >= item6.Value.points)
+				float clearedPercent = (float)clearedQuests / (float)CacheManager.EventMultiQuestMasterData[eventID.ToString()].Count * 100f;
+				if (clearedPercent >= reward.Value.points)
 				{
 					return true;
 				}
@@ -461,9 +461,9 @@ public class MypageMultiTopManager : MonoBehaviour
 		}
 	}
 
-	private IEnumerator InitPopup(GameObject obj)
+	private IEnumerator InitPopup(GameObject popup)
 	{
-		UnityEngine.Transform[] componentsInChildren = obj.GetComponentsInChildren<UnityEngine.Transform>(includeInactive: true);
+		UnityEngine.Transform[] componentsInChildren = popup.GetComponentsInChildren<UnityEngine.Transform>(includeInactive: true);
 		foreach (UnityEngine.Transform transform in componentsInChildren)
 		{
 			if (transform.name == "CloseBtn")
@@ -611,10 +611,9 @@ public class MypageMultiTopManager : MonoBehaviour
 				break;
 			case 2:
 			{
-				int num = 86400;
 				// Schedule type 2 counts down to the end of the current day. For example, at
 				// 23:00:00 the 86400 - 82800 leaves 3600 seconds.
-				eventTimeController.setTime = num - (currentDateTime.Hour * 60 * 60 + currentDateTime.Minute * 60 + currentDateTime.Second);
+				eventTimeController.setTime = 86400 - (currentDateTime.Hour * 60 * 60 + currentDateTime.Minute * 60 + currentDateTime.Second);
 				break;
 			}
 			case 3:
@@ -637,66 +636,66 @@ public class MypageMultiTopManager : MonoBehaviour
 			{
 			case GameDataManager.EventType.Raid:
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.RaidEventPointPopup);
-				RectTransform component2 = gameObject2.GetComponent<RectTransform>();
-				component2.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-				component2.localScale = Vector3.one;
-				component2.localPosition = Vector3.zero;
+				GameObject popupObj = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.RaidEventPointPopup);
+				RectTransform popupRect = popupObj.GetComponent<RectTransform>();
+				popupRect.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+				popupRect.localScale = Vector3.one;
+				popupRect.localPosition = Vector3.zero;
 				// A zero sizeDelta makes the popup fill its anchors on the canvas. The other
 				// popups below are placed the same way.
-				component2.sizeDelta = Vector3.zero;
-				SubjugationPointController component5 = gameObject2.GetComponent<SubjugationPointController>();
-				component5.Init(eventID);
+				popupRect.sizeDelta = Vector3.zero;
+				SubjugationPointController popup = popupObj.GetComponent<SubjugationPointController>();
+				popup.Init(eventID);
 				break;
 			}
 			case GameDataManager.EventType.CollectionAchievement:
 			{
-				GameObject gameObject5 = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.EventQuestRewardPopup);
-				RectTransform component6 = gameObject5.GetComponent<RectTransform>();
-				component6.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-				component6.localScale = Vector3.one;
-				component6.localPosition = Vector3.zero;
-				component6.sizeDelta = Vector3.zero;
-				EventQuestRewardController component9 = gameObject5.GetComponent<EventQuestRewardController>();
-				component9.Init(eventID);
+				GameObject popupObj = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.EventQuestRewardPopup);
+				RectTransform popupRect = popupObj.GetComponent<RectTransform>();
+				popupRect.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+				popupRect.localScale = Vector3.one;
+				popupRect.localPosition = Vector3.zero;
+				popupRect.sizeDelta = Vector3.zero;
+				EventQuestRewardController popup = popupObj.GetComponent<EventQuestRewardController>();
+				popup.Init(eventID);
 				break;
 			}
 			case GameDataManager.EventType.SmallRaid:
 			{
-				GameObject gameObject3 = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.RaidEventPointPopup);
-				RectTransform component3 = gameObject3.GetComponent<RectTransform>();
-				component3.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-				component3.localScale = Vector3.one;
-				component3.localPosition = Vector3.zero;
-				component3.sizeDelta = Vector3.zero;
-				SubjugationPointController component7 = gameObject3.GetComponent<SubjugationPointController>();
+				GameObject popupObj = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.RaidEventPointPopup);
+				RectTransform popupRect = popupObj.GetComponent<RectTransform>();
+				popupRect.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+				popupRect.localScale = Vector3.one;
+				popupRect.localPosition = Vector3.zero;
+				popupRect.sizeDelta = Vector3.zero;
+				SubjugationPointController popup = popupObj.GetComponent<SubjugationPointController>();
 				// Small raid events open the raid point popup with the raid_id from their master
 				// data, not their own eventID.
-				component7.Init(CacheManager.EventMasterData[eventID.ToString()].raid_id);
+				popup.Init(CacheManager.EventMasterData[eventID.ToString()].raid_id);
 				break;
 			}
 			case GameDataManager.EventType.Challenge:
 			{
-				GameObject gameObject4 = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.EventQuestChallengePopup);
-				RectTransform component4 = gameObject4.GetComponent<RectTransform>();
-				component4.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-				component4.localScale = Vector3.one;
-				component4.localPosition = Vector3.zero;
-				component4.sizeDelta = Vector3.zero;
-				EventQuestChallengeController component8 = gameObject4.GetComponent<EventQuestChallengeController>();
-				component8.Init(eventID);
+				GameObject popupObj = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.EventQuestChallengePopup);
+				RectTransform popupRect = popupObj.GetComponent<RectTransform>();
+				popupRect.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+				popupRect.localScale = Vector3.one;
+				popupRect.localPosition = Vector3.zero;
+				popupRect.sizeDelta = Vector3.zero;
+				EventQuestChallengeController popup = popupObj.GetComponent<EventQuestChallengeController>();
+				popup.Init(eventID);
 				break;
 			}
 			case GameDataManager.EventType.CollectionChange:
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.EventQuestExchangePopup);
-				RectTransform component = gameObject.GetComponent<RectTransform>();
-				component.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-				component.localScale = Vector3.one;
-				component.localPosition = Vector3.zero;
-				component.sizeDelta = Vector3.zero;
-				EventQuestExchangeController component10 = gameObject.GetComponent<EventQuestExchangeController>();
-				component10.Init(eventID);
+				GameObject popupObj = UnityEngine.Object.Instantiate(Singleton<MypageMultiObject>.Instance.EventQuestExchangePopup);
+				RectTransform popupRect = popupObj.GetComponent<RectTransform>();
+				popupRect.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+				popupRect.localScale = Vector3.one;
+				popupRect.localPosition = Vector3.zero;
+				popupRect.sizeDelta = Vector3.zero;
+				EventQuestExchangeController popup = popupObj.GetComponent<EventQuestExchangeController>();
+				popup.Init(eventID);
 				break;
 			}
 			default:

@@ -281,7 +281,7 @@ public class MypageRoomListObjectController : MonoBehaviour
                     // list must not be longer than the three icons.
                     for (int j = 0; j < multiQuestMissionData.Count; j++)
                     {
-                        if (multiQuestMissionData[j] == (int)1)
+                        if (multiQuestMissionData[j] == 1)
                         {
                             multiMissionCheckIcon[j].SetActive(true);
                         }
@@ -620,7 +620,7 @@ public class MypageRoomListObjectController : MonoBehaviour
                         // at most three entries.
                         for (int j = 0; j < smallRaidMissionData.Count; j++)
                         {
-                            if (smallRaidMissionData[j] == (int)1)
+                            if (smallRaidMissionData[j] == 1)
                             {
                                 eventMissionCheckIcon[j].SetActive(true);
                             }
@@ -785,7 +785,7 @@ public class MypageRoomListObjectController : MonoBehaviour
                         // at most three entries.
                         for (int j = 0; j < eventMultiQuestMissionData.Count; j++)
                         {
-                            if (eventMultiQuestMissionData[j] == (int)1)
+                            if (eventMultiQuestMissionData[j] == 1)
                             {
                                 eventMissionCheckIcon[j].SetActive(true);
                             }

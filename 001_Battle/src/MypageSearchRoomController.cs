@@ -1101,33 +1101,33 @@ public class MypageSearchRoomController : MonoBehaviour
 		com.inputFieldFix.onEndEdit.AsObservable().TakeUntilDestroy(input).Subscribe(pass =>
 			{
 				int num = 0;
-				bool temp = true;
+				bool isInt = true;
 				//全部同じだったら４桁
 				for(int i = 0; i < pass.Length; i++)
 				{
 					if(!int.TryParse(pass[i].ToString(),out num))
 					{
-						temp = false;
+						isInt = false;
 						break;
 					}
 				}
 
-				if(pass.Length < 4 || !temp)
+				if(pass.Length < 4 || !isInt)
 				{
 					//半角に直す
 					string half = pass.ConvertToHankaku();
-					temp = true;
+					isInt = true;
 					for(int i = 0; i < half.Length; i++)
 					{
 						if(!int.TryParse(half[i].ToString(),out num))
 						{
-							temp = false;
+							isInt = false;
 							break;
 						}
 					}
 
 					//だめだったら打ち直し
-					if(half.Length < 4 || !temp)
+					if(half.Length < 4 || !isInt)
 					{
 						Singleton<MypageMultiDataManager>.Instance.MakePasswardErrorPopup();
 						com.inputFieldFix.text = string.Empty;

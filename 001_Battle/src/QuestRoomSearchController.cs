@@ -901,7 +901,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
             StartCoroutine(ConnectRoom(roomList[random].name, roomList[random], string.Empty));
         else {
             object[] code = new object[2];
-            code[0] = (int)32760;
+            code[0] = 32760;
             code[1] = "No Match Room";
             OnPhotonJoinRoomFailed(code);
         }
@@ -922,7 +922,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
             {
                 if ((int)lobbyStr.GetRoomStatus(room.customProperties) == (int)RoomStatus.Battle && Singleton<GameSceneManager>.Instance.nowSceneName != SCENE_NAME.BattleLobby) {
                     object[] code = new object[2];
-                    code[0] = (int)99995;
+                    code[0] = 99995;
                     code[1] = "Battle Now";
                     OnPhotonJoinRoomFailed(code);
                     yield break;
@@ -931,7 +931,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
                 if (!CheckInRoom(room, pass)) 
                 {
                     object[] code = new object[2];
-                    code[0] = (int)99999;
+                    code[0] = 99999;
                     code[1] = "Not In Lobby";
                     OnPhotonJoinRoomFailed(code);
                     yield break;
@@ -947,7 +947,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
                     if(!EventTimeManager.CheckRaidEventTime(lobbyStr.GetRoomQuestID(roominfo.customProperties), lobbyStr.GetRoomEventType(roominfo.customProperties)))
                     {
                         object[] code = new object[2];
-                        code[0] = (int)99998;
+                        code[0] = 99998;
                         code[1] = "Event END";
                         OnPhotonJoinRoomFailed(code);
                         yield break;
@@ -955,7 +955,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
                     if(!EventTimeManager.CheckEventTime(lobbyStr.GetRoomQuestID(roominfo.customProperties), lobbyStr.GetRoomEventType(roominfo.customProperties)))
                     {
                         object[] code = new object[2];
-                        code[0] = (int)99997;
+                        code[0] = 99997;
                         code[1] = "Raid END";
                         OnPhotonJoinRoomFailed(code);
                         yield break;
@@ -965,7 +965,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
                     if(!EventTimeManager.CheckRaidEventTime(lobbyStr.GetRoomQuestID(roominfo.customProperties), lobbyStr.GetRoomEventType(roominfo.customProperties)))
                     {
                         object[] code = new object[2];
-                        code[0] = (int)99998;
+                        code[0] = 99998;
                         code[1] = "Event END";
                         OnPhotonJoinRoomFailed(code);
                         yield break;
@@ -973,7 +973,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
                     if(!EventTimeManager.CheckEventTime(lobbyStr.GetRoomQuestID(roominfo.customProperties), lobbyStr.GetRoomEventType(roominfo.customProperties)))
                     {
                         object[] code = new object[2];
-                        code[0] = (int)99996;
+                        code[0] = 99996;
                         code[1] = "Small Raid END";
                         OnPhotonJoinRoomFailed(code);
                         yield break;
@@ -983,7 +983,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
                     if (!EventTimeManager.CheckRaidEventTime(lobbyStr.GetRoomDifficultID(roominfo.customProperties), lobbyStr.GetRoomEventType(roominfo.customProperties)))
                     {
                         object[] code = new object[2];
-                        code[0] = (int)99994;
+                        code[0] = 99994;
                         code[1] = "Guild Raid Season END";
                         OnPhotonJoinRoomFailed(code);
                         yield break;
@@ -991,7 +991,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
                     else if (!EventTimeManager.CheckEventTime(lobbyStr.GetRoomDifficultID(roominfo.customProperties), lobbyStr.GetRoomEventType(roominfo.customProperties)))
                     {
                         object[] code = new object[2];
-                        code[0] = (int)99993;
+                        code[0] = 99993;
                         code[1] = "Guild Raid Quarter END";
                         OnPhotonJoinRoomFailed(code);
                         yield break;
@@ -1005,7 +1005,7 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
                     if(!EventTimeManager.CheckEventTime(lobbyStr.GetRoomQuestID(roominfo.customProperties), lobbyStr.GetRoomEventType(roominfo.customProperties)))
                     {
                         object[] code = new object[2];
-                        code[0] = (int)99998;
+                        code[0] = 99998;
                         code[1] = "Event END";
                         OnPhotonJoinRoomFailed(code);
                         yield break;
@@ -1308,9 +1308,9 @@ public class QuestRoomSearchController : MonoBehaviourCustom {
         for (int i = 0; i < deck.Length; ++i)
         {
             var value = deck[i];
-            int num = UnityEngine.Random.Range(0, deck.Length);
-            deck[i] = deck[num];
-            deck[num] = value;
+            int swapIndex = UnityEngine.Random.Range(0, deck.Length);
+            deck[i] = deck[swapIndex];
+            deck[swapIndex] = value;
         }
         return deck;
     }

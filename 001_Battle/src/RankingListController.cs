@@ -393,11 +393,11 @@ public class RankingListController : MonoBehaviour {
     private void SetTab(Category category)
     {
         // Exactly one of the two lists and its on-tab is active at a time.
-        var b = category == Category.Multi;
-        MultiOnButton.gameObject.SetActive(b);
-        MultiController.gameObject.SetActive(b);
-        SoloOnButton.gameObject.SetActive(!b);
-        SoloController.gameObject.SetActive(!b);
+        var isMulti = category == Category.Multi;
+        MultiOnButton.gameObject.SetActive(isMulti);
+        MultiController.gameObject.SetActive(isMulti);
+        SoloOnButton.gameObject.SetActive(!isMulti);
+        SoloController.gameObject.SetActive(!isMulti);
     }
 
     private IEnumerator loadRanking(Category category)

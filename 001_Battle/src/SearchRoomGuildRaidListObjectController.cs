@@ -51,18 +51,18 @@ public class SearchRoomGuildRaidListObjectController : MonoBehaviour
 		// slot in dictionary order, so more than four gimmicks run past the array and throw.
 		if (CacheManager.DimensionGimmickMasterData.ContainsKey(data.id.ToString()))
 		{
-			int num = 0;
+			int slot = 0;
 			foreach (KeyValuePair<string, DimensionGimmickDataModel> item in CacheManager.DimensionGimmickMasterData[data.id.ToString()])
 			{
-				GameObject gameObject = Object.Instantiate(GimmickIconPre);
-				gameObject.transform.SetParent(GimmickObj[num].transform);
-				Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
-				GimmickIconController component = gameObject.GetComponent<GimmickIconController>();
-				component.ActiveGimmickIcon();
-				component.GimmickLv = item.Value.gimmick_lv;
-				component.GimmickId = item.Value.gimmick_id;
-				component.Init();
-				num++;
+				GameObject iconObj = Object.Instantiate(GimmickIconPre);
+				iconObj.transform.SetParent(GimmickObj[slot].transform);
+				Singleton<GameUIManager>.Instance.InitRectTransform(iconObj, Vector3.one);
+				GimmickIconController gimmickIcon = iconObj.GetComponent<GimmickIconController>();
+				gimmickIcon.ActiveGimmickIcon();
+				gimmickIcon.GimmickLv = item.Value.gimmick_lv;
+				gimmickIcon.GimmickId = item.Value.gimmick_id;
+				gimmickIcon.Init();
+				slot++;
 			}
 		}
 		QuestNameText.text = data.name;
@@ -81,38 +81,36 @@ public class SearchRoomGuildRaidListObjectController : MonoBehaviour
 		{
 			LightLvText.text = data.required_light.ToString();
 		}
-		UIAssetLoadController uIAssetLoadController = BossIconImage[0].GetComponent<UIAssetLoadController>();
-		string text = "/Image/icon/Monster/mm";
+		UIAssetLoadController boss1Loader = BossIconImage[0].GetComponent<UIAssetLoadController>();
 		// The icon path uses the base monster's id, not the boss id itself.
-		MonsterDataModel monsterMasterDataModel = CacheManager.MonsterMasterData[data.boss01_id.ToString()];
-		uIAssetLoadController.Load(text + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[monsterMasterDataModel.base_id.ToString()].id) + "_tex", false, true);
+		MonsterDataModel boss1 = CacheManager.MonsterMasterData[data.boss01_id.ToString()];
+		boss1Loader.Load("/Image/icon/Monster/mm" + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[boss1.base_id.ToString()].id) + "_tex", false, true);
 		// A boss02_id of 0 means a single-boss quest, so the second icon stays in whatever state
 		// the prefab gives it.
 		if (data.boss02_id != 0)
 		{
 			BossIconImage[1].gameObject.SetActive(true);
-			UIAssetLoadController uIAssetLoadController2 = BossIconImage[1].GetComponent<UIAssetLoadController>();
-			string text2 = "/Image/icon/Monster/mm";
-			MonsterDataModel monsterMasterDataModel2 = CacheManager.MonsterMasterData[data.boss02_id.ToString()];
-			uIAssetLoadController2.Load(text2 + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[monsterMasterDataModel2.base_id.ToString()].id) + "_tex", false, true);
+			UIAssetLoadController boss2Loader = BossIconImage[1].GetComponent<UIAssetLoadController>();
+			MonsterDataModel boss2 = CacheManager.MonsterMasterData[data.boss02_id.ToString()];
+			boss2Loader.Load("/Image/icon/Monster/mm" + Singleton<LobbyAssetBundleController>.Instance.ConvertID(CacheManager.MonsterBaseMasterData[boss2.base_id.ToString()].id) + "_tex", false, true);
 		}
-		List<int> data2 = Singleton<GameDataManager>.Instance.userGuildRaidMissionData.GetData(data.id);
-		if (data2 != null)
+		List<int> missionFlags = Singleton<GameDataManager>.Instance.userGuildRaidMissionData.GetData(data.id);
+		if (missionFlags != null)
 		{
 			// Each value of 1 lights the mission icon at the same index; more than three entries
 			// would run past MissionIcon.
-			for (int i = 0; i < data2.Count; i++)
+			for (int i = 0; i < missionFlags.Count; i++)
 			{
-				if (data2[i] == 1)
+				if (missionFlags[i] == 1)
 				{
 					MissionIcon[i].SetActive(true);
 				}
 			}
 		}
-		GameObject gameObject2 = CheckGuildRaidQuestStatus(data.dimension_id, data.id);
-		if (gameObject2 != null)
+		GameObject statusIcon = CheckGuildRaidQuestStatus(data.dimension_id, data.id);
+		if (statusIcon != null)
 		{
-			gameObject2.SetActive(true);
+			statusIcon.SetActive(true);
 		}
 		if (isOff)
 		{

@@ -93,25 +93,25 @@ public class SearchRoomOptionControllerV2 : MonoBehaviourCustom
 	//チェックしてるリストの中が0の確認
 	private bool CheckSearch()
 	{
-		bool flag = false;
-		bool flag2 = false;
-		SearchRoomEventListObjectController[] array = this.EventBannerContent.GetComponentsInChildren<SearchRoomEventListObjectController>();
-		foreach (SearchRoomEventListObjectController searchRoomEventListObjectController in array)
+		bool anyEventTicked = false;
+		bool anyLevelTicked = false;
+		SearchRoomEventListObjectController[] eventRows = this.EventBannerContent.GetComponentsInChildren<SearchRoomEventListObjectController>();
+		foreach (SearchRoomEventListObjectController searchRoomEventListObjectController in eventRows)
 		{
 			if (searchRoomEventListObjectController.MyAttribute)
 			{
-				flag = true;
+				anyEventTicked = true;
 			}
 		}
-		SearchRoomEventLevelListObjectController[] array2 = this.EventLevelContent.GetComponentsInChildren<SearchRoomEventLevelListObjectController>();
-		foreach (SearchRoomEventLevelListObjectController searchRoomEventLevelListObjectController in array2)
+		SearchRoomEventLevelListObjectController[] levelRows = this.EventLevelContent.GetComponentsInChildren<SearchRoomEventLevelListObjectController>();
+		foreach (SearchRoomEventLevelListObjectController searchRoomEventLevelListObjectController in levelRows)
 		{
 			if (searchRoomEventLevelListObjectController.MyAttribute)
 			{
-				flag2 = true;
+				anyLevelTicked = true;
 			}
 		}
-		if (!flag || !flag2)
+		if (!anyEventTicked || !anyLevelTicked)
 		{
 			return false;
 		}
@@ -124,12 +124,12 @@ public class SearchRoomOptionControllerV2 : MonoBehaviourCustom
 		function.EventIDRefineList.Clear();
 		function.RaidIDRefineList.Clear();
 		function.LevelIDRefineList.Clear();
-		SearchRoomEventListObjectController[] componentsInChildren = this.EventBannerContent.GetComponentsInChildren<SearchRoomEventListObjectController>();
-		string text = string.Empty;
-		string text2 = string.Empty;
+		SearchRoomEventListObjectController[] eventRows = this.EventBannerContent.GetComponentsInChildren<SearchRoomEventListObjectController>();
+		string uncheckedEventIds = string.Empty;
+		string uncheckedRaidIds = string.Empty;
 		// Raid rows go to the raid list and the raid key. Every other event type shares the event
 		// list and the event key.
-		foreach (SearchRoomEventListObjectController searchRoomEventListObjectController in componentsInChildren)
+		foreach (SearchRoomEventListObjectController searchRoomEventListObjectController in eventRows)
 		{
 			if (searchRoomEventListObjectController.MyAttribute)
 			{
@@ -150,50 +150,50 @@ public class SearchRoomOptionControllerV2 : MonoBehaviourCustom
 				case GameDataManager.EventType.Raid:
 					// A comma goes before every ID but the first. For example, unticked IDs 12 and
 					// 15 are saved as "12,15".
-					if (text2.Length > 0)
+					if (uncheckedRaidIds.Length > 0)
 					{
-						text2 = text2 + "," + searchRoomEventListObjectController.MyEventID;
+						uncheckedRaidIds = uncheckedRaidIds + "," + searchRoomEventListObjectController.MyEventID;
 					}
 					else
 					{
-						text2 += searchRoomEventListObjectController.MyEventID;
+						uncheckedRaidIds += searchRoomEventListObjectController.MyEventID;
 					}
 					break;
 				default:
-					if (text.Length > 0)
+					if (uncheckedEventIds.Length > 0)
 					{
-						text = text + "," + searchRoomEventListObjectController.MyEventID;
+						uncheckedEventIds = uncheckedEventIds + "," + searchRoomEventListObjectController.MyEventID;
 					}
 					else
 					{
-						text += searchRoomEventListObjectController.MyEventID;
+						uncheckedEventIds += searchRoomEventListObjectController.MyEventID;
 					}
 					break;
 				}
 			}
 		}
-		SearchRoomEventLevelListObjectController[] componentsInChildren2 = this.EventLevelContent.GetComponentsInChildren<SearchRoomEventLevelListObjectController>();
-		string text3 = string.Empty;
-		foreach (SearchRoomEventLevelListObjectController searchRoomEventLevelListObjectController in componentsInChildren2)
+		SearchRoomEventLevelListObjectController[] levelRows = this.EventLevelContent.GetComponentsInChildren<SearchRoomEventLevelListObjectController>();
+		string uncheckedLevelIds = string.Empty;
+		foreach (SearchRoomEventLevelListObjectController searchRoomEventLevelListObjectController in levelRows)
 		{
 			if (searchRoomEventLevelListObjectController.MyAttribute)
 			{
 				function.LevelIDRefineList.Add(searchRoomEventLevelListObjectController.MyLevel);
 			}
-			else if (text3.Length > 0)
+			else if (uncheckedLevelIds.Length > 0)
 			{
-				text3 = text3 + "," + searchRoomEventLevelListObjectController.MyLevel;
+				uncheckedLevelIds = uncheckedLevelIds + "," + searchRoomEventLevelListObjectController.MyLevel;
 			}
 			else
 			{
-				text3 += searchRoomEventLevelListObjectController.MyLevel;
+				uncheckedLevelIds += searchRoomEventLevelListObjectController.MyLevel;
 			}
 		}
 		// What is saved is the set of unticked IDs. Make* reads the same keys and unticks the rows
 		// whose IDs are found there.
-		PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_raid_id", text2);
-		PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_event_id", text);
-		PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_level_id", text3);
+		PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_raid_id", uncheckedRaidIds);
+		PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_event_id", uncheckedEventIds);
+		PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_level_id", uncheckedLevelIds);
 		// The list is flagged for refresh before ConnectPhoton, so the new filters take effect.
 		controller.IsUpdateList = true;
 		controller.isPassward = false;
@@ -206,128 +206,125 @@ public class SearchRoomOptionControllerV2 : MonoBehaviourCustom
 	/// </summary>
 	private void MakeEventQuestList()
 	{
-		List<KeyValuePair<int, CollectEventData>> list = new List<KeyValuePair<int, CollectEventData>>();
-		List<KeyValuePair<int, CollectEventData>> list2 = new List<KeyValuePair<int, CollectEventData>>();
+		List<KeyValuePair<int, CollectEventData>> collectEvents = new List<KeyValuePair<int, CollectEventData>>();
+		List<KeyValuePair<int, CollectEventData>> smallRaidEvents = new List<KeyValuePair<int, CollectEventData>>();
 		foreach (KeyValuePair<int, CollectEventData> item in Singleton<GameDataManager>.Instance.eventData.collectEventData)
 		{
 			// event_type 4 entries are kept apart so they are checked with the SmallRaid time
 			// checks below.
-			if (item.Value.event_type == 4)
+			if (item.Value.event_type == (int)GameDataManager.EventType.SmallRaid)
 			{
-				list2.Add(item);
+				smallRaidEvents.Add(item);
 			}
 			else
 			{
-				list.Add(item);
+				collectEvents.Add(item);
 			}
 		}
-		list.Sort(PrioritySort);
-		for (int i = 0; i < list.Count; i++)
+		collectEvents.Sort(PrioritySort);
+		for (int i = 0; i < collectEvents.Count; i++)
 		{
 			// Only events inside their time window are shown. event types 7, 6 and 9 are left out,
 			// and so is any event with multi_flag equal to 1.
-			if (EventTimeManager.CheckEventTime(list[i].Value.event_id, (GameDataManager.EventType)list[i].Value.event_type) && list[i].Value.event_type != 7 && list[i].Value.event_type != 6 && list[i].Value.event_type != 9 && list[i].Value.multi_flag != 1)
+			if (EventTimeManager.CheckEventTime(collectEvents[i].Value.event_id, (GameDataManager.EventType)collectEvents[i].Value.event_type) && collectEvents[i].Value.event_type != (int)GameDataManager.EventType.GlobalCollectionAchievement && collectEvents[i].Value.event_type != (int)GameDataManager.EventType.GlobalCollectionChange && collectEvents[i].Value.event_type != (int)GameDataManager.EventType.TrialTower && collectEvents[i].Value.multi_flag != 1)
 			{
 				//イベント
-				GameObject gameObject = UnityEngine.Object.Instantiate(this.EventBase);
-				RectTransform component = gameObject.GetComponent<RectTransform>();
-				component.SetParent(this.EventBannerContent.transform);
-				component.localPosition = Vector3.zero;
-				component.localScale = Vector3.one;
-				SearchRoomEventListObjectController component2 = gameObject.GetComponent<SearchRoomEventListObjectController>();
-				component2.MyEventID = list[i].Value.event_id;
-				component2.MyEventType = (GameDataManager.EventType)list[i].Value.event_type;
+				GameObject rowObj = UnityEngine.Object.Instantiate(this.EventBase);
+				RectTransform rowRect = rowObj.GetComponent<RectTransform>();
+				rowRect.SetParent(this.EventBannerContent.transform);
+				rowRect.localPosition = Vector3.zero;
+				rowRect.localScale = Vector3.one;
+				SearchRoomEventListObjectController row = rowObj.GetComponent<SearchRoomEventListObjectController>();
+				row.MyEventID = collectEvents[i].Value.event_id;
+				row.MyEventType = (GameDataManager.EventType)collectEvents[i].Value.event_type;
 				// A saved ID unticks the row. An unsaved or empty key splits into a single entry
 				// that matches no ID, so the row starts ticked.
-				string[] array = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_event_id").Split(',');
+				string[] uncheckedIds = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_event_id").Split(',');
 				bool attribute = false;
-				string[] array2 = array;
-				foreach (string text in array2)
+				foreach (string text in uncheckedIds)
 				{
-					if (text == list[i].Value.event_id.ToString())
+					if (text == collectEvents[i].Value.event_id.ToString())
 					{
 						attribute = true;
 					}
 				}
-				component2.Init(attribute);
-				UIAssetLoadController component3 = component2.BannerImage.GetComponent<UIAssetLoadController>();
-				UIAssetLoadController component4 = component2.LogoImage.GetComponent<UIAssetLoadController>();
+				row.Init(attribute);
+				UIAssetLoadController bannerLoader = row.BannerImage.GetComponent<UIAssetLoadController>();
+				UIAssetLoadController logoLoader = row.LogoImage.GetComponent<UIAssetLoadController>();
 				// Banner paths use the ID padded by Complete(4), with "be" for collect events and
 				// "br" for raid events.
-				component3.Load("/Image/Banner/be" + list[i].Value.event_id.Complete(4) + "_mini_tex", false, true);
-				component4.Load("/Image/Banner/be" + list[i].Value.event_id.Complete(4) + "_logo2_tex", false, true);
+				bannerLoader.Load("/Image/Banner/be" + collectEvents[i].Value.event_id.Complete(4) + "_mini_tex", false, true);
+				logoLoader.Load("/Image/Banner/be" + collectEvents[i].Value.event_id.Complete(4) + "_logo2_tex", false, true);
 			}
 		}
-		for (int k = 0; k < list2.Count; k++)
+		for (int k = 0; k < smallRaidEvents.Count; k++)
 		{
-			if (EventTimeManager.CheckRaidEventTime(list2[k].Value.event_id, GameDataManager.EventType.SmallRaid))
+			if (EventTimeManager.CheckRaidEventTime(smallRaidEvents[k].Value.event_id, GameDataManager.EventType.SmallRaid))
 			{
-				if (EventTimeManager.CheckRaidEventTime(list2[k].Value.event_id, GameDataManager.EventType.SmallRaid))
+				if (EventTimeManager.CheckRaidEventTime(smallRaidEvents[k].Value.event_id, GameDataManager.EventType.SmallRaid))
 				{
-					if (EventTimeManager.CheckEventTime(list2[k].Value.event_id, GameDataManager.EventType.SmallRaid))
+					if (EventTimeManager.CheckEventTime(smallRaidEvents[k].Value.event_id, GameDataManager.EventType.SmallRaid))
 					{
 						//イベント
-						GameObject gameObject2 = UnityEngine.Object.Instantiate(this.EventBase);
-						RectTransform component5 = gameObject2.GetComponent<RectTransform>();
-						component5.SetParent(this.EventBannerContent.transform);
-						component5.localPosition = Vector3.zero;
-						component5.localScale = Vector3.one;
-						SearchRoomEventListObjectController component6 = gameObject2.GetComponent<SearchRoomEventListObjectController>();
-						component6.MyEventID = list2[k].Value.event_id;
-						component6.MyEventType = (GameDataManager.EventType)list2[k].Value.event_type;
+						GameObject rowObj = UnityEngine.Object.Instantiate(this.EventBase);
+						RectTransform rowRect = rowObj.GetComponent<RectTransform>();
+						rowRect.SetParent(this.EventBannerContent.transform);
+						rowRect.localPosition = Vector3.zero;
+						rowRect.localScale = Vector3.one;
+						SearchRoomEventListObjectController row = rowObj.GetComponent<SearchRoomEventListObjectController>();
+						row.MyEventID = smallRaidEvents[k].Value.event_id;
+						row.MyEventType = (GameDataManager.EventType)smallRaidEvents[k].Value.event_type;
 						// These rows read the event key even though their type may be SmallRaid.
 						// Search also saves them under the event key, so the two match.
-						string[] array3 = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_event_id").Split(',');
-						bool attribute2 = false;
-						string[] array4 = array3;
-						foreach (string text2 in array4)
+						string[] uncheckedIds = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_event_id").Split(',');
+						bool attribute = false;
+						foreach (string text in uncheckedIds)
 						{
-							if (text2 == list2[k].Value.event_id.ToString())
+							if (text == smallRaidEvents[k].Value.event_id.ToString())
 							{
-								attribute2 = true;
+								attribute = true;
 							}
 						}
-						component6.Init(attribute2);
-						UIAssetLoadController component7 = component6.BannerImage.GetComponent<UIAssetLoadController>();
-						UIAssetLoadController component8 = component6.LogoImage.GetComponent<UIAssetLoadController>();
-						component7.Load("/Image/Banner/be" + list2[k].Value.event_id.Complete(4) + "_mini_tex", false, true);
-						component8.Load("/Image/Banner/be" + list2[k].Value.event_id.Complete(4) + "_logo2_tex", false, true);
+						row.Init(attribute);
+						UIAssetLoadController bannerLoader = row.BannerImage.GetComponent<UIAssetLoadController>();
+						UIAssetLoadController logoLoader = row.LogoImage.GetComponent<UIAssetLoadController>();
+						bannerLoader.Load("/Image/Banner/be" + smallRaidEvents[k].Value.event_id.Complete(4) + "_mini_tex", false, true);
+						logoLoader.Load("/Image/Banner/be" + smallRaidEvents[k].Value.event_id.Complete(4) + "_logo2_tex", false, true);
 					}
 				}
 			}
 		}
-		foreach (KeyValuePair<int, RaidEventData> item2 in Singleton<GameDataManager>.Instance.eventData.raidEventData)
+		foreach (KeyValuePair<int, RaidEventData> raidEvent in Singleton<GameDataManager>.Instance.eventData.raidEventData)
 		{
-			if (EventTimeManager.CheckRaidEventTime(item2.Value.id, GameDataManager.EventType.Raid) && EventTimeManager.CheckRaidEventTime(item2.Value.id, GameDataManager.EventType.Raid))
+			if (EventTimeManager.CheckRaidEventTime(raidEvent.Value.id, GameDataManager.EventType.Raid) && EventTimeManager.CheckRaidEventTime(raidEvent.Value.id, GameDataManager.EventType.Raid))
 			{
-				if (EventTimeManager.CheckEventTime(item2.Value.id, GameDataManager.EventType.Raid))
+				if (EventTimeManager.CheckEventTime(raidEvent.Value.id, GameDataManager.EventType.Raid))
 				{
 					//レイドイベント
-					GameObject gameObject3 = UnityEngine.Object.Instantiate(this.EventBase);
-					RectTransform component9 = gameObject3.GetComponent<RectTransform>();
-					component9.SetParent(this.EventBannerContent.transform);
-					component9.localPosition = Vector3.zero;
-					component9.localScale = Vector3.one;
-					SearchRoomEventListObjectController component10 = gameObject3.GetComponent<SearchRoomEventListObjectController>();
-					component10.MyEventID = item2.Value.id;
-					component10.MyEventType = GameDataManager.EventType.Raid;
+					GameObject rowObj = UnityEngine.Object.Instantiate(this.EventBase);
+					RectTransform rowRect = rowObj.GetComponent<RectTransform>();
+					rowRect.SetParent(this.EventBannerContent.transform);
+					rowRect.localPosition = Vector3.zero;
+					rowRect.localScale = Vector3.one;
+					SearchRoomEventListObjectController row = rowObj.GetComponent<SearchRoomEventListObjectController>();
+					row.MyEventID = raidEvent.Value.id;
+					row.MyEventType = GameDataManager.EventType.Raid;
 					// Raid rows read the raid key, which matches where Search saves Raid-type
 					// rows.
-					string[] array5 = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_raid_id").Split(',');
-					bool attribute3 = false;
-					string[] array6 = array5;
-					foreach (string text3 in array6)
+					string[] uncheckedIds = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_raid_id").Split(',');
+					bool attribute = false;
+					foreach (string text in uncheckedIds)
 					{
-						if (text3 == item2.Value.id.ToString())
+						if (text == raidEvent.Value.id.ToString())
 						{
-							attribute3 = true;
+							attribute = true;
 						}
 					}
-					component10.Init(attribute3);
-					UIAssetLoadController component11 = component10.BannerImage.GetComponent<UIAssetLoadController>();
-					UIAssetLoadController component12 = component10.LogoImage.GetComponent<UIAssetLoadController>();
-					component11.Load("/Image/Banner/br" + item2.Value.id.Complete(4) + "_mini_tex", false, true);
-					component12.Load("/Image/Banner/br" + item2.Value.id.Complete(4) + "_logo_tex", false, true);
+					row.Init(attribute);
+					UIAssetLoadController bannerLoader = row.BannerImage.GetComponent<UIAssetLoadController>();
+					UIAssetLoadController logoLoader = row.LogoImage.GetComponent<UIAssetLoadController>();
+					bannerLoader.Load("/Image/Banner/br" + raidEvent.Value.id.Complete(4) + "_mini_tex", false, true);
+					logoLoader.Load("/Image/Banner/br" + raidEvent.Value.id.Complete(4) + "_logo_tex", false, true);
 				}
 			}
 		}
@@ -341,25 +338,24 @@ public class SearchRoomOptionControllerV2 : MonoBehaviourCustom
 	{
 		foreach (KeyValuePair<string, EventLevelDataModel> item in CacheManager.EventLevelMasterData)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(this.EventLevelBase);
-			RectTransform component = gameObject.GetComponent<RectTransform>();
-			component.SetParent(this.EventLevelContent.transform);
-			component.localPosition = Vector3.zero;
-			component.localScale = Vector3.one;
-			SearchRoomEventLevelListObjectController component2 = gameObject.GetComponent<SearchRoomEventLevelListObjectController>();
-			component2.MyLevel = item.Value.id;
-			component2.MyText.text = item.Value.name;
-			string[] array = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_level_id").Split(',');
+			GameObject rowObj = UnityEngine.Object.Instantiate(this.EventLevelBase);
+			RectTransform rowRect = rowObj.GetComponent<RectTransform>();
+			rowRect.SetParent(this.EventLevelContent.transform);
+			rowRect.localPosition = Vector3.zero;
+			rowRect.localScale = Vector3.one;
+			SearchRoomEventLevelListObjectController row = rowObj.GetComponent<SearchRoomEventLevelListObjectController>();
+			row.MyLevel = item.Value.id;
+			row.MyText.text = item.Value.name;
+			string[] uncheckedIds = PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.GetLoginId() + "serchroom_option_level_id").Split(',');
 			bool attribute = false;
-			string[] array2 = array;
-			foreach (string text in array2)
+			foreach (string text in uncheckedIds)
 			{
 				if (text == item.Value.id.ToString())
 				{
 					attribute = true;
 				}
 			}
-			component2.Init(attribute);
+			row.Init(attribute);
 		}
 	}
 

@@ -139,7 +139,7 @@ namespace BattleTower
 			// The focus goes to the first quest in descending id order that is open, meaning the
 			// highest-numbered unlocked quest. It stays 0, so no entry is focused, only when no
 			// tower quest is open.
-			int num = 0;
+			int focusQuestId = 0;
 
 			// A quest is open when its unlock_quest_id is 0 or when the user's record for that
 			// unlock quest has status 1 or higher. The same rule decides IsOpen further down.
@@ -147,19 +147,19 @@ namespace BattleTower
 			{
 				if (CacheManager.EventMultiQuestMasterData[sortTowerModelList[i].event_id.ToString()][sortTowerModelList[i].id.ToString()].unlock_quest_id == 0)
 				{
-					num = sortTowerModelList[i].id;
+					focusQuestId = sortTowerModelList[i].id;
 					break;
 				}
 				if (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data.ContainsKey(CacheManager.EventMultiQuestMasterData[sortTowerModelList[i].event_id.ToString()][sortTowerModelList[i].id.ToString()].unlock_quest_id.ToString()) &&
 					Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data[CacheManager.EventMultiQuestMasterData[sortTowerModelList[i].event_id.ToString()][sortTowerModelList[i].id.ToString()].unlock_quest_id.ToString()].status >= 1)
 				{
-					num = sortTowerModelList[i].id;
+					focusQuestId = sortTowerModelList[i].id;
 					break;
 				}
 			}
 
 
-			if (num == Quest_ID)
+			if (focusQuestId == Quest_ID)
 			{
 				FocusIcon.SetActive(true);
 			}

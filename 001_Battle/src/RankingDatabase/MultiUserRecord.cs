@@ -19,40 +19,40 @@ namespace RankingDatabase
         /// </summary>
         public static MultiUserRecord DeSerialize(LitJson.JsonData json)
         {
-            MultiUserRecord record1 = new MultiUserRecord();
+            MultiUserRecord record = new MultiUserRecord();
             if (json.KeyExists("room_name"))
             {
-                record1.room_name = json["room_name"].ToString();
+                record.room_name = json["room_name"].ToString();
             }
             if (json.KeyExists("user_icon"))
             {
-                record1.user_icon = Convert.ToInt32(json["user_icon"].ToString());
+                record.user_icon = Convert.ToInt32(json["user_icon"].ToString());
             }
             if (json.KeyExists("user_name"))
             {
-                record1.user_name = json["user_name"].ToString();
+                record.user_name = json["user_name"].ToString();
             }
             if (json.KeyExists("user_id"))
             {
-                record1.user_id = Convert.ToInt64(json["user_id"].ToString());
+                record.user_id = Convert.ToInt64(json["user_id"].ToString());
             }
             // The same key is read twice; the second read writes the same value again.
             if (json.KeyExists("user_icon"))
             {
-                record1.user_icon = Convert.ToInt32(json["user_icon"].ToString());
+                record.user_icon = Convert.ToInt32(json["user_icon"].ToString());
             }
             if (json.KeyExists("ranking"))
             {
-                record1.ranking = Convert.ToInt32(json["ranking"].ToString());
+                record.ranking = Convert.ToInt32(json["ranking"].ToString());
             }
             if (json.KeyExists("clear_time"))
             {
                 // clear_time is in seconds and may be fractional, for example 95.5 becomes 1
                 // minute 35.5 seconds.
-                double num = Convert.ToDouble(json["clear_time"].ToString());
-                record1.clear_time = TimeSpan.FromSeconds(num);
+                double seconds = Convert.ToDouble(json["clear_time"].ToString());
+                record.clear_time = TimeSpan.FromSeconds(seconds);
             }
-            return record1;
+            return record;
         }
     }
 }
