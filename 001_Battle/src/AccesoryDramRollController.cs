@@ -75,12 +75,10 @@ public class AccesoryDramRollController : MonoBehaviourCustom
 			Destroy(base.gameObject);
 		});
 		controller.Init(20f, 0.175f);
-		List<GameObject> contentsList = controller.ContentsList;
-		foreach (GameObject item in contentsList)
+		foreach (GameObject item in controller.ContentsList)
 		{
 			GameObject ia = item;
-			LimitingDistanceClick component = ia.GetComponent<LimitingDistanceClick>();
-			component.OnClick.AddListener(delegate
+			ia.GetComponent<LimitingDistanceClick>().OnClick.AddListener(delegate
 			{
 				GameObject nearObject = controller.GetNearObject();
 				// Tapping the entry already centred commits that sort. Tapping any other entry
@@ -129,9 +127,9 @@ public class AccesoryDramRollController : MonoBehaviourCustom
 		float length = controller.ContentsList[focusIndex].GetComponent<RectTransform>().localPosition.y - controller.ContentsList[0].GetComponent<RectTransform>().localPosition.y;
 		RectTransform rt = controller.Content.GetComponent<RectTransform>();
 		rt.localPosition = new Vector3(rt.localPosition.x, rt.localPosition.y - length, rt.localPosition.z);
-		foreach (GameObject item2 in controller.ContentsList)
+		foreach (GameObject item in controller.ContentsList)
 		{
-			item2.transform.GetChild(0).GetComponent<Text>().enabled = true;
+			item.transform.GetChild(0).GetComponent<Text>().enabled = true;
 		}
 		controller.MyScrollRect.verticalScrollbar.targetGraphic.enabled = true;
 		Singleton<GameSceneManager>.Instance.SetEventSystemEneble(true);

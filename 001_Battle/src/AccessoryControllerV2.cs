@@ -157,7 +157,7 @@ public class AccessoryControllerV2 : MonoBehaviour
 		CtrlList.SetAccessory(unit_id, action);
 		AcceList = gameObject;
 		// Tutorial values 2 and 3 lock the sort picker.
-		if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2 || Singleton<GameDataManager>.Instance.userData.tutoArtifact == 3)
+		if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1 || Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_2)
 		{
 			CtrlList.SortDramRollButton.interactable = false;
 		}
@@ -204,7 +204,7 @@ public class AccessoryControllerV2 : MonoBehaviour
 		CtrlList = gameObject.GetComponent<AccessoryListControllerV2>();
 		CtrlList.SetAccessory(unit_id, this.action);
 		AcceList = gameObject;
-		if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2 || Singleton<GameDataManager>.Instance.userData.tutoArtifact == 3)
+		if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1 || Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_2)
 		{
 			CtrlList.SortDramRollButton.interactable = false;
 		}
@@ -250,7 +250,7 @@ public class AccessoryControllerV2 : MonoBehaviour
 		CtrlList = gameObject.GetComponent<AccessoryListControllerV2>();
 		CtrlList.SetAccessory(unit_id, this.action);
 		AcceList = gameObject;
-		if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2 || Singleton<GameDataManager>.Instance.userData.tutoArtifact == 3)
+		if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1 || Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_2)
 		{
 			CtrlList.SortDramRollButton.interactable = false;
 		}

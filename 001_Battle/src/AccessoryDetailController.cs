@@ -154,7 +154,7 @@ public class AccessoryDetailController : MonoBehaviourCustom
     {
         if (CacheManager.AccessoryUpgradeMasterData[accessory.accessory_id.ToString()].ContainsKey((accessory.rank + 1).ToString()))
         {
-            bool flag = true;
+            bool canUpgrade = true;
             var custom_rune = CacheManager.AccessoryUpgradeMasterData[accessory.accessory_id.ToString()][(accessory.rank + 1).ToString()];
             if (custom_rune.upgrade_rune1 != 0)
             {
@@ -162,7 +162,7 @@ public class AccessoryDetailController : MonoBehaviourCustom
                 {
                     if (GameDataManager.Instance.runeData.Data[custom_rune.upgrade_rune1].num < custom_rune.upgrade_rune_value1)
                     {
-                        flag = false;
+                        canUpgrade = false;
                     }
                 }
                 else
@@ -177,7 +177,7 @@ public class AccessoryDetailController : MonoBehaviourCustom
                 {
                     if (GameDataManager.Instance.runeData.Data[custom_rune.upgrade_rune2].num < custom_rune.upgrade_rune_value2)
                     {
-                        flag = false;
+                        canUpgrade = false;
                     }
                 }
                 else
@@ -192,7 +192,7 @@ public class AccessoryDetailController : MonoBehaviourCustom
                 {
                     if (GameDataManager.Instance.runeData.Data[custom_rune.upgrade_rune3].num < custom_rune.upgrade_rune_value3)
                     {
-                        flag = false;
+                        canUpgrade = false;
                     }
                 }
                 else
@@ -201,7 +201,7 @@ public class AccessoryDetailController : MonoBehaviourCustom
                     return;
                 }
             }
-            GradeUpButton.interactable = flag;
+            GradeUpButton.interactable = canUpgrade;
         }
         else
         {
@@ -270,15 +270,15 @@ public class AccessoryDetailController : MonoBehaviourCustom
         {
             return;
         }
-        bool flag = Favorite > 0;
-        FavoriteButton.isOn = flag;
+        bool isFavorite = Favorite > 0;
+        FavoriteButton.isOn = isFavorite;
         if (FavoriteText != null)
         {
-            FavoriteText.gameObject.SetActive(!flag);
+            FavoriteText.gameObject.SetActive(!isFavorite);
         }
         if (CancelFavoriteText != null)
         {
-            CancelFavoriteText.gameObject.SetActive(flag);
+            CancelFavoriteText.gameObject.SetActive(isFavorite);
         }
     }
 

@@ -101,7 +101,7 @@ public class AccessoryDetailControllerV2 : MonoBehaviourCustom
         Singleton<BackButtonManager>.Instance.SetEneble(false);
 
         //矢印削除
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1)
         {
             // When tutoArtifact is 2 the guide cursor is removed before the popup covers the
             // button.
@@ -127,7 +127,7 @@ public class AccessoryDetailControllerV2 : MonoBehaviourCustom
         AccessoryControllerV2.Instance.DestroyAcceCollider();
 
         //ボタン生成
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact != 2 && Singleton<GameDataManager>.Instance.userData.tutoArtifact != 3)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact != (int)TutorialController.TutorialTransStep.ARTIFACT_1 && Singleton<GameDataManager>.Instance.userData.tutoArtifact != (int)TutorialController.TutorialTransStep.ARTIFACT_2)
         {
             // Outside tutorial steps 2 and 3 the back button comes back. During those steps a
             // guide is shown in its place.
@@ -249,7 +249,7 @@ public class AccessoryDetailControllerV2 : MonoBehaviourCustom
         // Tutorial states, keyed by tutoArtifact and type. Step 2 with type 1 leaves only the
         // upgrade button active. Step 3 from the list leaves only equip active. Step 2 with type 2
         // locks every button.
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2 && type == 1)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1 && type == 1)
         {
             GradeUpButton.interactable = true;
             AccessoryEquipButton.interactable = false;
@@ -264,7 +264,7 @@ public class AccessoryDetailControllerV2 : MonoBehaviourCustom
             //強化ポップアップのタップエリアだけ追加する
             AccessoryControllerV2.Instance.TutorialArtifactObj.GetComponent<LimitingDistanceClick>().Interactible = false;
         }
-        else if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 3 && type == 0 && isList)
+        else if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_2 && type == 0 && isList)
         {
             GradeUpButton.interactable = false;
             AccessoryEquipButton.interactable = true;
@@ -274,7 +274,7 @@ public class AccessoryDetailControllerV2 : MonoBehaviourCustom
             tutorialCursol.localScale = Vector3.one;
             tutorialCursol.localPosition = new Vector3(0, 76, 0);
         }
-        else if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2 && type == 2)
+        else if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1 && type == 2)
         {
             GradeUpButton.interactable = false;
             AccessoryEquipButton.interactable = false;

@@ -37,17 +37,17 @@ public class AccessoryEquipPop : MonoBehaviourCustom {
         gameObject.transform.localPosition = Vector3.zero;
         gameObject.transform.localScale = Vector3.one;
         gameObject.name = "01";
-        AccessoryDetailController component = gameObject.GetComponent<AccessoryDetailController>();
+        AccessoryDetailController detail = gameObject.GetComponent<AccessoryDetailController>();
         // Passing 0 as the equipped id makes this panel treat the shown accessory as not equipped.
-        component.Set(accessory, 0L);
-        component.AccessoryActiveObj.SetActive(true);
-        component.UpGradeMode();
+        detail.Set(accessory, 0L);
+        detail.AccessoryActiveObj.SetActive(true);
+        detail.UpGradeMode();
         gameObject = (GameObject)Instantiate(AccessoryDetailPrefab, Vector3.zero, Quaternion.identity);
         accessory = GameDataManager.Instance.userAccessoryData.Data[useraccessory_id];
-        component = gameObject.GetComponent<AccessoryDetailController>();
-        component.Set(accessory, 0L);
-        component.AccessoryActiveObj.SetActive(true);
-        component.UpGradeMode();
+        detail = gameObject.GetComponent<AccessoryDetailController>();
+        detail.Set(accessory, 0L);
+        detail.AccessoryActiveObj.SetActive(true);
+        detail.UpGradeMode();
         gameObject.transform.SetParent(AcceDetail02.transform);
         gameObject.transform.localPosition = Vector3.zero;
         gameObject.transform.localScale = Vector3.one;

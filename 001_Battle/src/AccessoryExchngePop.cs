@@ -72,9 +72,9 @@ public class AccessoryExchngePop : MonoBehaviourCustom {
             GameObject gameObject = (GameObject)Instantiate(Item[i].gameObject, Vector3.zero, Quaternion.identity);
             gameObject.GetComponent<AccessoryList>().SetNoClick();
             gameObject.transform.SetParent(Icon[i]);
-            RectTransform component = gameObject.GetComponent<RectTransform>();
-            component.anchoredPosition = Vector3.zero;
-            component.localScale = Vector3.one;
+            RectTransform iconRect = gameObject.GetComponent<RectTransform>();
+            iconRect.anchoredPosition = Vector3.zero;
+            iconRect.localScale = Vector3.one;
         }
         text.text = change;
         // The caution text shows when any chosen accessory has rarity 3 or higher.

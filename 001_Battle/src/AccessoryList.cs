@@ -55,12 +55,12 @@ public class AccessoryList : MonoBehaviourCustom
         data = sortResult;
         EquipIcon.SetActive(Equip);
         // A favourite value above 0 counts as favourite.
-        bool flag = sortResult.favorite > 0;
-        FavoriteIcon.SetActive(flag);
+        bool isFavorite = sortResult.favorite > 0;
+        FavoriteIcon.SetActive(isFavorite);
         ExChangeflag = Equip;
         if (!Equip)
         {
-            ExChangeflag = flag;
+            ExChangeflag = isFavorite;
         }
         // Stops an earlier icon load so a slower older load cannot overwrite the new icon.
         StopCoroutine("ImageSet");

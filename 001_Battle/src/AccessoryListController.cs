@@ -514,7 +514,7 @@ public class AccessoryListController : MonoBehaviourCustom
     /// </summary>
     private void SetAccessoryPosition()
     {
-        int num = 0;
+        int index = 0;
         foreach (var obj in accessoryList)
         {
             RectTransform accessoryCell = obj.GetComponent<RectTransform>();
@@ -526,11 +526,11 @@ public class AccessoryListController : MonoBehaviourCustom
             // The column is the index modulo MaxLineNum and the row is the index divided by it;
             // rows go downward. With 5 per row, index 7 is at column 2, row 1, giving (2 * x, -1 *
             // y) minus Offset.
-            accessoryCell.anchoredPosition = new Vector2(num % MaxLineNum * AccessoryPosition.x, num / MaxLineNum * -AccessoryPosition.y) - Offset;
+            accessoryCell.anchoredPosition = new Vector2(index % MaxLineNum * AccessoryPosition.x, index / MaxLineNum * -AccessoryPosition.y) - Offset;
             // This shifts by half a cell so each cell sits centred in its grid slot instead of at
             // its corner.
             accessoryCell.anchoredPosition += new Vector2(AccessoryPosition.x / 2f, -AccessoryPosition.y / 2f);
-            num++;
+            index++;
         }
     }
 
@@ -589,8 +589,7 @@ public class AccessoryListController : MonoBehaviourCustom
             // ExChangeflag cells cannot be picked or unpicked.
             if (!target.ExChangeflag)
             {
-                bool flag = accessoryComp.Contains(target);
-                if (!flag)
+                if (!accessoryComp.Contains(target))
                 {
                     // No more than ten accessories can be picked at once; further taps are
                     // ignored.

@@ -495,7 +495,7 @@ public class AccessoryListControllerV2 : ScrollVirtualObjLineUpBase
         }
 
         //チュートリアル処理
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1)
         {
             if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1 ||
                 Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_2)

@@ -64,13 +64,13 @@ public class AccessoryProductionController : MonoBehaviourCustom
         nowTime = 0.0f;
         
         // エフェクトを切り替え
-        int num = 0;
+        int index = 0;
         foreach (GameObject effect in RuneEffects)
         {
             // Only the effect whose index is runeNum minus 1 is shown. A runeNum of 0, or one
             // larger than the array, shows no effect.
-            effect.SetActive(num == runeNum - 1);
-            ++num;
+            effect.SetActive(index == runeNum - 1);
+            ++index;
         }
 
         // Icon表示
@@ -85,7 +85,7 @@ public class AccessoryProductionController : MonoBehaviourCustom
 
         // During tutorial step 3 the next-label and cursor start hidden and only appear once the
         // animation has fully played.
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 3)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_2)
         {
             NextLabel.SetActive(false);
             CursolImage.SetActive(false);
@@ -124,7 +124,7 @@ public class AccessoryProductionController : MonoBehaviourCustom
                 }
                 else
                 {
-                    if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 3)
+                    if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_2)
                     {
                         // The tutorial cannot skip the animation. Taps only count after
                         // ProductionTime has passed.
@@ -196,7 +196,7 @@ public class AccessoryProductionController : MonoBehaviourCustom
     {
         // The label only needs to appear when it was hidden at start, that is, in tutorial step 3.
         // Otherwise isActive starts true and nothing changes.
-        bool isActive = Singleton<GameDataManager>.Instance.userData.tutoArtifact != 3;
+        bool isActive = Singleton<GameDataManager>.Instance.userData.tutoArtifact != (int)TutorialController.TutorialTransStep.ARTIFACT_2;
         while (!tapFlag)
         {
             nowTime += Time.deltaTime;

@@ -93,7 +93,7 @@ public static class AccessorySortV2
     /// </summary>
     public static int LoadSortDefaultType()
     {
-        return PlayerPrefs.GetInt("AccessorySortDefault", (int)0);
+        return PlayerPrefs.GetInt("AccessorySortDefault", 0);
     }
 
     public static void DeleteSortDefaultType()

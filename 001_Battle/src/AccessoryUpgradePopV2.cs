@@ -149,7 +149,7 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
         int[] runeNeedNums = { updatemodel.upgrade_rune_value1, updatemodel.upgrade_rune_value2, updatemodel.upgrade_rune_value3 };
         NeedJobRunes.Clear();
 
-        bool flag = true;
+        bool canUpgrade = true;
 
         for (int i = 0; i < runeIds.Length; i++)
         {
@@ -175,21 +175,21 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
                 // against a cost of 5 gives red and disables the button.
                 Runes[i].numText.color = rune.num >= runeNeedNums[i] ? Color.black : Color.red;
                 if (rune.num < runeNeedNums[i])
-                    flag = false;
+                    canUpgrade = false;
 
                 NeedJobRunes.Add(new RuneExtension.NeedJobRuneModel(rune, runeIds[i], runeNeedNums[i]));
                 Need[i].text = runeNeedNums[i].ToString();
 
                 // アーティファクトチュートリアル時はルーンのボタンを無効化
-                if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2 ||
-                    Singleton<GameDataManager>.Instance.userData.tutoArtifact == 3)
+                if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1 ||
+                    Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_2)
                 {
                     Runes[i].GetComponent<Button>().enabled = false;
                 }
             }
 
         }
-        UpGrade.interactable = flag;
+        UpGrade.interactable = canUpgrade;
     }
 
     private UserJobRuneData getNullRune(int rune_id)
@@ -264,7 +264,7 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
         status = Status.RUNE_POP;
 
         // アーティファクトチュートリアル時はキャンセルボタンの機能を停止
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1)
         {
             com.negativeBtn.interactable = false;
 
@@ -314,7 +314,7 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
 
         // In tutorial step 2 the step is saved as 3 first, and the effect runs only in the save
         // callback; the other branch does the same work right away.
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 2)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_1)
         {
             Singleton<BackButtonManager>.Instance.SetEneble(false);
 
@@ -451,7 +451,7 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
         AccessoryControllerV2.Instance.InstanceAcceCollider();
         Singleton<BackButtonManager>.Instance.SetEneble(false);
 
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == 3)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact == (int)TutorialController.TutorialTransStep.ARTIFACT_2)
         {
             SingletonMonoBehaviour<GlobalMenuController>.Instance.uiBackButton.interactable = false;
             AccessoryControllerV2.Instance.DestroyTutorialCursol();
@@ -489,7 +489,7 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
 
                     // In tutorial step 3 back stays disabled and the guide moves on to the next
                     // tutorial unit.
-                    if (Singleton<GameDataManager>.Instance.userData.tutoArtifact != 3)
+                    if (Singleton<GameDataManager>.Instance.userData.tutoArtifact != (int)TutorialController.TutorialTransStep.ARTIFACT_2)
                     {
                         Singleton<BackButtonManager>.Instance.SetEneble(true);
                     }
@@ -525,7 +525,7 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
 
         AccessoryControllerV2.Instance.DestroyAcceCollider();
 
-        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact != 3)
+        if (Singleton<GameDataManager>.Instance.userData.tutoArtifact != (int)TutorialController.TutorialTransStep.ARTIFACT_2)
         {
             Singleton<BackButtonManager>.Instance.SetEneble(true);
         }

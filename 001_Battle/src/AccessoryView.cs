@@ -47,8 +47,7 @@ public class AccessoryView : MonoBehaviourCustom
         {
             // Name and flavor come from the upgrade entry for the current rank, so they change as
             // the accessory is upgraded.
-            var str = CacheManager.AccessoryUpgradeMasterData [ this.userAccessory.accessory_id.ToString() ] [ this.userAccessory.rank.ToString() ].name;
-            Name.text = str;
+            Name.text = CacheManager.AccessoryUpgradeMasterData [ this.userAccessory.accessory_id.ToString() ] [ this.userAccessory.rank.ToString() ].name;
         }
 
         if ( Rarity != null )

@@ -215,13 +215,13 @@ public class DailyMissionUIController : MonoBehaviourCustom
 		{
 			// Missions with no max or achievement type 43, 44 or 35 sort on the raw count; for
 			// example, a count of 3 outranks a ratio of 0.9.
-			if (string.IsNullOrEmpty(x.d.maxNum) || x.d.maxNum == "0" || x.d.AchievementType == 43 || x.d.AchievementType == 44 || x.d.AchievementType == 35)
+			if (string.IsNullOrEmpty(x.d.maxNum) || x.d.maxNum == "0" || x.d.AchievementType == (int)ACHIEVEMENT_TYPE.TWITTER || x.d.AchievementType == (int)ACHIEVEMENT_TYPE.TUTORIAL2BTN || x.d.AchievementType == (int)ACHIEVEMENT_TYPE.TUTORIAL)
 			{
 				return Convert.ToSingle(x.d.num);
 			}
 			if (x.d.status == 2)
 			{
-				// Status 2 is sent to the end of this ordering, though list1 then regroups these
+				// Status 2 is sent to the end of this ordering, though achievedList then regroups these
 				// by status anyway.
 				return -1f;
 			}
@@ -232,15 +232,15 @@ public class DailyMissionUIController : MonoBehaviourCustom
 			return 1f;
 		}).Select(x => x.d).ToList();
 		
-		List<MissionUIData> list1 = new List<MissionUIData>();
+		List<MissionUIData> achievedList = new List<MissionUIData>();
 		
-		List<MissionUIData> list2 = new List<MissionUIData>();
+		List<MissionUIData> notPerformedList = new List<MissionUIData>();
 		
-		List<MissionUIData> list3 = new List<MissionUIData>();
+		List<MissionUIData> performedList = new List<MissionUIData>();
 		
-		List<MissionUIData> list4 = new List<MissionUIData>();
+		List<MissionUIData> minusOrderList = new List<MissionUIData>();
 		
-		List<MissionUIData> list5 = new List<MissionUIData>();
+		List<MissionUIData> rewardedList = new List<MissionUIData>();
 
 		//情報リストを取得する
 		foreach (MissionUIData m in l2)
@@ -248,29 +248,29 @@ public class DailyMissionUIController : MonoBehaviourCustom
 			//受け取り済み
 			if (m.status == 1)
 			{
-				list5.Add(m);
+				rewardedList.Add(m);
 			}
 			//受け取れる
 			else if (m.status == 2)
 			{
-				list1.Add (m);
+				achievedList.Add (m);
 			}
 			else if ( m.displayOrder == -1)
 			{
-				list4.Add(m);
+				minusOrderList.Add(m);
 			}
 			else
 			{
 				if (string.IsNullOrEmpty(m.num) || m.num == "0")
 				{
-					if (m.AchievementType != 32)
+					if (m.AchievementType != (int)ACHIEVEMENT_TYPE.SUZUKI_TALK)
 					{
-						list2.Add (m);
+						notPerformedList.Add (m);
 						continue;
 					}
 				}
 				
-				list3.Add (m);
+				performedList.Add (m);
 			}
 		}
 
@@ -279,7 +279,7 @@ public class DailyMissionUIController : MonoBehaviourCustom
 
 		List<MissionUIData> listT2 = new List<MissionUIData>();
 
-		foreach (MissionUIData m in list3)
+		foreach (MissionUIData m in performedList)
 		{
 			if (m.displayOrder == 0)
 			{
@@ -294,7 +294,7 @@ public class DailyMissionUIController : MonoBehaviourCustom
 
 		List<MissionUIData> listN2 = new List<MissionUIData>();
 
-		foreach (MissionUIData m in list2)
+		foreach (MissionUIData m in notPerformedList)
 		{
 			if (m.displayOrder == 0)
 			{
@@ -306,44 +306,44 @@ public class DailyMissionUIController : MonoBehaviourCustom
 		}
 
 		// リスト作成
-		List<MissionUIData> list6 = new List<MissionUIData>();
+		List<MissionUIData> sortedList = new List<MissionUIData>();
 
-		for (int i = 0; i < list5.Count; i++)
+		for (int i = 0; i < rewardedList.Count; i++)
 		{
-			list6.Add(list5[i]);
+			sortedList.Add(rewardedList[i]);
 		}
 		
-		for (int i = 0; i < list4.Count; i++)
+		for (int i = 0; i < minusOrderList.Count; i++)
 		{
-			list6.Add(list4[i]);
+			sortedList.Add(minusOrderList[i]);
 		}
 		
 		for (int i = 0; i < listT2.Count; i++)
 		{
-			list6.Add(listT2[i]);
+			sortedList.Add(listT2[i]);
 		}
 
 		for (int i = 0; i < listT1.Count; i++)
 		{
-			list6.Add(listT1[i]);
+			sortedList.Add(listT1[i]);
 		}
 
 		for (int i = 0; i < listN2.Count; i++)
 		{
-			list6.Add(listN2[i]);
+			sortedList.Add(listN2[i]);
 		}
 		
 		for (int i = 0; i < listN1.Count; i++)
 		{
-			list6.Add(listN1[i]);
+			sortedList.Add(listN1[i]);
 		}
 
-		for (int i = 0; i < list1.Count; i++)
+		for (int i = 0; i < achievedList.Count; i++)
 		{
-			list6.Add(list1[i]);
+			sortedList.Add(achievedList[i]);
 		}
 
-		return list6;
+		return sortedList;
 	}
 	
 	/// <summary>

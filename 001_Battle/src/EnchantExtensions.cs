@@ -2082,28 +2082,28 @@ public static class EnchantExtensions
 
         foreach (var model in dic.Values)
         {
-            foreach (var model2 in model)
+            foreach (var entry in model)
             {
-                if (model2.Key != targetAndTriggerKey)
+                if (entry.Key != targetAndTriggerKey)
                 {
                     continue;
                 }
 
-                if (model2.Value.EnchantTypeID != data.enchant_id)
+                if (entry.Value.EnchantTypeID != data.enchant_id)
                 {
                     continue;
                 }
 
-                for (int i = 0; i < model2.Value.EnchantData.Count; i++)
+                for (int i = 0; i < entry.Value.EnchantData.Count; i++)
                 {
-                    if (model2.Value.EnchantData[i].enchant_value1 != data.enchant_value1)
+                    if (entry.Value.EnchantData[i].enchant_value1 != data.enchant_value1)
                     {
                         continue;
                     }
 
                     // GimmickKiller entries are compared only within the same value1 and value2,
                     // which matches its GetKey.
-                    if (type == EnchantType.GimmickKiller && model2.Value.EnchantData[i].enchant_value2 != data.enchant_value2)
+                    if (type == EnchantType.GimmickKiller && entry.Value.EnchantData[i].enchant_value2 != data.enchant_value2)
                     {
                         continue;
                     }
@@ -2112,18 +2112,18 @@ public static class EnchantExtensions
                                                         data.enchant_value1 == (int)StatusChanges.CutDamage ||
                                                         data.enchant_value1 == (int)StatusChanges.CastBoost))
                     {
-                        model2.Value.IsDisableView = model2.Value.EnchantData[i].enchant_value3 > data.enchant_value3;
+                        entry.Value.IsDisableView = entry.Value.EnchantData[i].enchant_value3 > data.enchant_value3;
                         if (!isDisable)
                         {
-                            isDisable = model2.Value.EnchantData[i].enchant_value3 < data.enchant_value3;
+                            isDisable = entry.Value.EnchantData[i].enchant_value3 < data.enchant_value3;
                         }
                         continue;
                     }
 
-                    model2.Value.IsDisableView = model2.Value.EnchantData[i].enchant_value3 < data.enchant_value3;
+                    entry.Value.IsDisableView = entry.Value.EnchantData[i].enchant_value3 < data.enchant_value3;
                     if (!isDisable)
                     {
-                        isDisable = model2.Value.EnchantData[i].enchant_value3 > data.enchant_value3;
+                        isDisable = entry.Value.EnchantData[i].enchant_value3 > data.enchant_value3;
                     }
                 }
             }

@@ -56,7 +56,7 @@ public class EventMissionDetailUIController : MonoBehaviour
         if (!string.IsNullOrEmpty(data.maxNum) && data.AchievementType != GlobalDefine.AchievementMissionType.ADDICT_FRIENT
             && data.AchievementType != GlobalDefine.AchievementMissionType.SEARCH_FRIENT 
             && data.AchievementType != GlobalDefine.AchievementMissionType.LINEGIFT_EVENT
-            && data.AchievementType != 32
+            && data.AchievementType != (int)ACHIEVEMENT_TYPE.SUZUKI_TALK
             )
         {
             valueText.text = data.num.ToString() + "/" + data.maxNum.ToString();

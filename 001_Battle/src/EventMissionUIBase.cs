@@ -49,7 +49,7 @@ public class EventMissionUIBase : MonoBehaviourCustom
         var masterData = CacheManager.EventMissionMasterData[data.id.ToString()];
         int value = masterData.asset_value;
         // Asset type 10 shows no reward count.
-        if (masterData.asset_type != 10)
+        if (masterData.asset_type != (int)ASSET_TYPE.USER_ICON)
             numText.text = GetNumString(value).ToString();
         else
             numText.gameObject.SetActive(false);
@@ -71,7 +71,7 @@ public class EventMissionUIBase : MonoBehaviourCustom
             && data.AchievementType != GlobalDefine.AchievementMissionType.ADDICT_FRIENT
             && data.AchievementType != GlobalDefine.AchievementMissionType.SEARCH_FRIENT
             && data.AchievementType != GlobalDefine.AchievementMissionType.LINEGIFT_EVENT
-            && data.AchievementType != 32)
+            && data.AchievementType != (int)ACHIEVEMENT_TYPE.SUZUKI_TALK)
         {
             valueText.text = data.num.ToString() + "/" + data.maxNum.ToString();
             valueSlider.value = (data.maxNum.ToInt32() != 0)? ((float)data.num.ToInt32() / (float)data.maxNum.ToInt32()) : 0;

@@ -41,31 +41,31 @@ public class EventPointInfoController : MonoBehaviour
         // The item id is padded with Complete(4) to form the icon asset path.
         EventPointIconAssetLoadController.Load("/Image/icon/EventItem/ei" + CacheManager.EventItemMasterData[itemId.ToString()].id.Complete(4) + "_tex", false, true);
 
-        long num = 0;
-        int tmp = 0;
+        long ownedNum = 0;
+        int requestItemId = 0;
         foreach (var dic in CacheManager.EventPointMasterData[QuestID.ToString()])
         {
-            tmp = dic.Value.request_item_id;
+            requestItemId = dic.Value.request_item_id;
             break;
         }
-        // A quest or item missing from the player's data leaves num at 0.
+        // A quest or item missing from the player's data leaves ownedNum at 0.
         if (Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey((long)QuestID))
         {
-            if (Singleton<GameDataManager>.Instance.userEventItemData.Data[(long)QuestID].ContainsKey((long)tmp))
+            if (Singleton<GameDataManager>.Instance.userEventItemData.Data[(long)QuestID].ContainsKey((long)requestItemId))
             {
-                num = Singleton<GameDataManager>.Instance.userEventItemData.Data[(long)QuestID][(long)tmp].num;
+                ownedNum = Singleton<GameDataManager>.Instance.userEventItemData.Data[(long)QuestID][(long)requestItemId].num;
             }
             else
             {
-                num = 0;
+                ownedNum = 0;
             }
         }
 
         // "{0:#,#}" prints nothing for 0, so zero is written explicitly; e.g. 12345 shows as
         // "12,345".
-        if (num != 0)
+        if (ownedNum != 0)
         {
-            eventPointText.text = string.Format("{0:#,#}", num);
+            eventPointText.text = string.Format("{0:#,#}", ownedNum);
         }
         else
         {

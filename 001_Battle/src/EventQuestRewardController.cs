@@ -79,25 +79,25 @@ public class EventQuestRewardController : ScrollVirtualObjLineUpBase
 			break;
 		}
 
-		// num stays 0 when the user has no entry for this event or item.
-		long num = 0;
+		// ownedNum stays 0 when the user has no entry for this event or item.
+		long ownedNum = 0;
 		if(Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey((long)eventID))
 		{
 			if(Singleton<GameDataManager>.Instance.userEventItemData.Data[(long)eventID].ContainsKey((long)itemid))
 			{
-				num = Singleton<GameDataManager>.Instance.userEventItemData.Data[(long)eventID][(long)itemid].num;
+				ownedNum = Singleton<GameDataManager>.Instance.userEventItemData.Data[(long)eventID][(long)itemid].num;
 			}
 			else
 			{
-				num = 0;
+				ownedNum = 0;
 			}
 		}
 
 		// The "#,#" format prints nothing for zero, so 0 is written explicitly. 12345 prints as
 		// "12,345".
-		if(num != 0)
+		if(ownedNum != 0)
 		{
-			HaveValueText.text = string.Format("{0:#,#}\r\n", num);
+			HaveValueText.text = string.Format("{0:#,#}\r\n", ownedNum);
 		}
 		else
 		{

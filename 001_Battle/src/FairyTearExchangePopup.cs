@@ -92,12 +92,12 @@ public class FairyTearExchangePopup : MonoBehaviourCustom
 		}
 		objList.Clear();
 		baseConDic.Clear();
-		int num = 0;
+		int index = 0;
 		foreach (ExchangeGoods value in exchangeGoodsDic.Values)
 		{
 			MakeBase(value);
 			// Yields after the 1st, 6th, 11th row and so on, spreading instantiation over frames.
-			if (num++ % 5 == 0)
+			if (index++ % 5 == 0)
 			{
 				yield return 0;
 			}
@@ -115,9 +115,9 @@ public class FairyTearExchangePopup : MonoBehaviourCustom
 		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
 		// Hidden until SetListActive so a half-built list is never shown.
 		gameObject.SetActive(false);
-		ExchangeItemBase component = gameObject.GetComponent<ExchangeItemBase>();
-		component.Init(this, data);
-		baseConDic.Add(data.id, component);
+		ExchangeItemBase itemBase = gameObject.GetComponent<ExchangeItemBase>();
+		itemBase.Init(this, data);
+		baseConDic.Add(data.id, itemBase);
 		objList.Add(gameObject);
 	}
 

@@ -131,8 +131,8 @@ public class GachaAreaController : MonoBehaviourCustom
 				}
 				UserGachaData gachaData = Singleton<GameDataManager>.Instance.userGachaData.GetGachaData(data.id, stepupDrawType);
 				// No user record counts as zero challenges.
-				int num = ((gachaData != null) ? gachaData.challengeCount : 0);
-				if (num >= 3)
+				int challengeCount = ((gachaData != null) ? gachaData.challengeCount : 0);
+				if (challengeCount >= 3)
 				{
 					return false;
 				}
@@ -193,43 +193,42 @@ public class GachaAreaController : MonoBehaviourCustom
 		// Parent rows are hidden when none of their buttons survived.
 		PayButtonParent.SetActive(payOneButton.activeInHierarchy || payTenButton.activeInHierarchy);
 		FreeButtonParent.SetActive(oneButton.activeInHierarchy || tenButton.activeInHierarchy);
-		// Two free buttons give 2, one gives 1, none gives 0; num is 1 for exactly one free
+		// Two free buttons give 2, one gives 1, none gives 0; freeButtonCount is 1 for exactly one free
 		// button.
-		int num = ((!oneButton.activeInHierarchy) ? 1 : 2) - ((!tenButton.activeInHierarchy) ? 1 : 0);
-		int num2 = (payOneButton.activeInHierarchy ? 1 : 0) + (payTenButton.activeInHierarchy ? 1 : 0);
+		int freeButtonCount = ((!oneButton.activeInHierarchy) ? 1 : 2) - ((!tenButton.activeInHierarchy) ? 1 : 0);
+		int paidButtonCount = (payOneButton.activeInHierarchy ? 1 : 0) + (payTenButton.activeInHierarchy ? 1 : 0);
 		// Exactly one free and one paid button share a two-column row; other mixes stack in one
 		// column.
-		NormalButtonGrid.constraintCount = ((num == 1 && num2 == 1) ? 2 : 1);
-		GachaButtonController component = oneButton.GetComponent<GachaButtonController>();
-		GachaButtonController component2 = tenButton.GetComponent<GachaButtonController>();
-		bool flag = component.isDiscount || component2.isDiscount;
-		bool flag2 = component.isCountLimit || component2.isCountLimit;
-		NormalButtonGrid.spacing = ((!flag && !flag2) ? Vector2.zero : new Vector2(0f, 12f));
+		NormalButtonGrid.constraintCount = ((freeButtonCount == 1 && paidButtonCount == 1) ? 2 : 1);
+		GachaButtonController oneButtonController = oneButton.GetComponent<GachaButtonController>();
+		GachaButtonController tenButtonController = tenButton.GetComponent<GachaButtonController>();
+		bool hasDiscount = oneButtonController.isDiscount || tenButtonController.isDiscount;
+		bool hasCountLimit = oneButtonController.isCountLimit || tenButtonController.isCountLimit;
+		NormalButtonGrid.spacing = ((!hasDiscount && !hasCountLimit) ? Vector2.zero : new Vector2(0f, 12f));
 		Vector3 localPosition = NormalButtonGrid.transform.localPosition;
 		// Discount or limit labels need extra spacing and sit the grid 6 units higher.
-		float y = ((flag || flag2) ? (-142f) : (-148f));
+		float y = ((hasDiscount || hasCountLimit) ? (-142f) : (-148f));
 		NormalButtonGrid.transform.localPosition = new Vector3(localPosition.x, y, localPosition.z);
 	}
 
 	private void SetPayOneButton()
 	{
-		GachaButtonController component = payOneButton.GetComponent<GachaButtonController>();
-		component.ButtonDispose();
+		payOneButton.GetComponent<GachaButtonController>().ButtonDispose();
 		// Detail key "3" is the paid single draw and "4" the paid ten draw.
 		string key = 3.ToString();
 		if (data.details.ContainsKey(key))
 		{
 			payOneButton.transform.parent.gameObject.SetActive(true);
 			payOneButton.SetActive(true);
-			GachaButtonController component2 = payOneButton.GetComponent<GachaButtonController>();
+			GachaButtonController buttonController = payOneButton.GetComponent<GachaButtonController>();
 			// A "1" entry takes priority; "default" is then also passed in.
 			if (!data.details[key].ContainsKey("1"))
 			{
-				component2.InitPayOne(data.details[key]["default"], data.isCompensationOnceEnd, data.compensationOnceResetTime, false, null, false, data.weaponGachaFlg);
+				buttonController.InitPayOne(data.details[key]["default"], data.isCompensationOnceEnd, data.compensationOnceResetTime, false, null, false, data.weaponGachaFlg);
 			}
 			else
 			{
-				component2.InitPayOne(data.details[key]["1"], data.isCompensationOnceEnd, data.compensationOnceResetTime, false, data.details[key]["default"], false, data.weaponGachaFlg);
+				buttonController.InitPayOne(data.details[key]["1"], data.isCompensationOnceEnd, data.compensationOnceResetTime, false, data.details[key]["default"], false, data.weaponGachaFlg);
 			}
 		}
 		else
@@ -240,21 +239,20 @@ public class GachaAreaController : MonoBehaviourCustom
 
 	private void SetPayTenButton()
 	{
-		GachaButtonController component = payTenButton.GetComponent<GachaButtonController>();
-		component.ButtonDispose();
+		payTenButton.GetComponent<GachaButtonController>().ButtonDispose();
 		string key = 4.ToString();
 		if (data.details.ContainsKey(key))
 		{
 			payTenButton.transform.parent.gameObject.SetActive(true);
 			payTenButton.SetActive(true);
-			GachaButtonController component2 = payTenButton.GetComponent<GachaButtonController>();
+			GachaButtonController buttonController = payTenButton.GetComponent<GachaButtonController>();
 			if (!data.details[key].ContainsKey("1"))
 			{
-				component2.InitPayTen(data.details[key]["default"], data.isCompensationTenthEnd, data.compensationTenthResetTime, false, null, false, data.weaponGachaFlg);
+				buttonController.InitPayTen(data.details[key]["default"], data.isCompensationTenthEnd, data.compensationTenthResetTime, false, null, false, data.weaponGachaFlg);
 			}
 			else
 			{
-				component2.InitPayTen(data.details[key]["1"], data.isCompensationTenthEnd, data.compensationTenthResetTime, false, data.details[key]["default"], false, data.weaponGachaFlg);
+				buttonController.InitPayTen(data.details[key]["1"], data.isCompensationTenthEnd, data.compensationTenthResetTime, false, data.details[key]["default"], false, data.weaponGachaFlg);
 			}
 		}
 		else
@@ -265,8 +263,7 @@ public class GachaAreaController : MonoBehaviourCustom
 
 	private void SetOneButton()
 	{
-		GachaButtonController component = oneButton.GetComponent<GachaButtonController>();
-		component.ButtonDispose();
+		oneButton.GetComponent<GachaButtonController>().ButtonDispose();
 		// Without a campaign the regular detail is used; with one, only the campaign entry shows,
 		// with "default" passed in as well.
 		if (data.campaign.Count == 0)
@@ -275,14 +272,14 @@ public class GachaAreaController : MonoBehaviourCustom
 			{
 				oneButton.transform.parent.gameObject.SetActive(true);
 				oneButton.SetActive(true);
-				GachaButtonController component2 = oneButton.GetComponent<GachaButtonController>();
+				GachaButtonController buttonController = oneButton.GetComponent<GachaButtonController>();
 				if (!data.details["1"].ContainsKey("1"))
 				{
-					component2.InitOne(data.details["1"]["default"], false, null, false, data.weaponGachaFlg);
+					buttonController.InitOne(data.details["1"]["default"], false, null, false, data.weaponGachaFlg);
 				}
 				else
 				{
-					component2.InitOne(data.details["1"]["1"], false, data.details["1"]["default"], false, data.weaponGachaFlg);
+					buttonController.InitOne(data.details["1"]["1"], false, data.details["1"]["default"], false, data.weaponGachaFlg);
 				}
 			}
 		}
@@ -290,31 +287,29 @@ public class GachaAreaController : MonoBehaviourCustom
 		{
 			oneButton.transform.parent.gameObject.SetActive(true);
 			oneButton.SetActive(true);
-			GachaButtonController component3 = oneButton.GetComponent<GachaButtonController>();
 			// Reads details["1"]["default"] directly, so that entry must exist whenever campaign
 			// "1" does.
-			component3.InitOne(data.campaign["1"], false, data.details["1"]["default"], true, data.weaponGachaFlg);
+			oneButton.GetComponent<GachaButtonController>().InitOne(data.campaign["1"], false, data.details["1"]["default"], true, data.weaponGachaFlg);
 		}
 	}
 
 	private void SetTenButton()
 	{
-		GachaButtonController component = tenButton.GetComponent<GachaButtonController>();
-		component.ButtonDispose();
+		tenButton.GetComponent<GachaButtonController>().ButtonDispose();
 		if (data.campaign.Count == 0)
 		{
 			if (data.details.ContainsKey("2"))
 			{
 				tenButton.transform.parent.gameObject.SetActive(true);
 				tenButton.SetActive(true);
-				GachaButtonController component2 = tenButton.GetComponent<GachaButtonController>();
+				GachaButtonController buttonController = tenButton.GetComponent<GachaButtonController>();
 				if (!data.details["2"].ContainsKey("1"))
 				{
-					component2.InitTen(data.details["2"]["default"], false, null, false, data.weaponGachaFlg);
+					buttonController.InitTen(data.details["2"]["default"], false, null, false, data.weaponGachaFlg);
 				}
 				else
 				{
-					component2.InitTen(data.details["2"]["1"], false, data.details["2"]["default"], false, data.weaponGachaFlg);
+					buttonController.InitTen(data.details["2"]["1"], false, data.details["2"]["default"], false, data.weaponGachaFlg);
 				}
 			}
 		}
@@ -322,8 +317,7 @@ public class GachaAreaController : MonoBehaviourCustom
 		{
 			tenButton.transform.parent.gameObject.SetActive(true);
 			tenButton.SetActive(true);
-			GachaButtonController component3 = tenButton.GetComponent<GachaButtonController>();
-			component3.InitTen(data.campaign["2"], false, data.details["2"]["default"], true, data.weaponGachaFlg);
+			tenButton.GetComponent<GachaButtonController>().InitTen(data.campaign["2"], false, data.details["2"]["default"], true, data.weaponGachaFlg);
 		}
 	}
 
@@ -332,12 +326,10 @@ public class GachaAreaController : MonoBehaviourCustom
 		// Shows the ticket button only when ticketIds has no 0 entry; otherwise it is left off.
 		Observable.Return(!data.ticketIds.Contains(0)).Where((bool x) => x).Subscribe(delegate
 		{
-			GachaStepButtonController component = ticketButton.GetComponent<GachaStepButtonController>();
-			component.ButtonDispose();
+			ticketButton.GetComponent<GachaStepButtonController>().ButtonDispose();
 			ticketButton.SetActive(true);
 			GachaDetailModel ticketModel = GachaDetailModel.GetTicketModel(data);
-			GachaButtonController component2 = ticketButton.GetComponent<GachaButtonController>();
-			component2.InitTicket(data.ticketIds, ticketModel, null);
+			ticketButton.GetComponent<GachaButtonController>().InitTicket(data.ticketIds, ticketModel, null);
 		});
 	}
 
@@ -347,7 +339,7 @@ public class GachaAreaController : MonoBehaviourCustom
 		step1Button.transform.parent.gameObject.SetActive(true);
 		int stepupDrawType = data.GetStepupDrawType();
 		UserGachaData gachaData = Singleton<GameDataManager>.Instance.userGachaData.GetGachaData(data.id, stepupDrawType);
-		int num = ((gachaData != null) ? gachaData.challengeCount : 0);
+		int challengeCount = ((gachaData != null) ? gachaData.challengeCount : 0);
 		// The challenge count picks which of the three steps is current.
 		if (data.campaign.Count == 0)
 		{
@@ -356,13 +348,12 @@ public class GachaAreaController : MonoBehaviourCustom
 			// count is used, so later rounds are never the current step.
 			if (data.endFlg == 0)
 			{
-				int num2 = num % 3;
-				if (num2 != 0)
+				if (challengeCount % 3 != 0)
 				{
 					isChallengeLast = false;
 				}
 			}
-			else if (num != 0)
+			else if (challengeCount != 0)
 			{
 				isChallengeLast = false;
 			}
@@ -380,26 +371,22 @@ public class GachaAreaController : MonoBehaviourCustom
 			if (gachaDetailModel != null)
 			{
 				// Step 1 stays visible only while count % 3 is 0.
-				step1Button.transform.parent.gameObject.SetActive(num % 3 < 1);
-				GachaStepButtonController component = step1Button.GetComponent<GachaStepButtonController>();
-				component.ButtonDispose();
+				step1Button.transform.parent.gameObject.SetActive(challengeCount % 3 < 1);
+				step1Button.GetComponent<GachaStepButtonController>().ButtonDispose();
 				step1Button.SetActive(true);
-				GachaStepButtonController component2 = step1Button.GetComponent<GachaStepButtonController>();
-				component2.InitStep1(isChallengeLast, gachaDetailModel);
+				step1Button.GetComponent<GachaStepButtonController>().InitStep1(isChallengeLast, gachaDetailModel);
 			}
 		}
 		else
 		{
 			// Campaign mode reuses the step slots: step 1 is a ticket draw, step 2 a single draw,
 			// step 3 a ten draw.
-			GachaDetailModel gachaDetailModel2 = data.campaign["1"];
-			if (gachaDetailModel2 != null)
+			GachaDetailModel campaignDetailModel = data.campaign["1"];
+			if (campaignDetailModel != null)
 			{
-				GachaButtonController component3 = step1Button.GetComponent<GachaButtonController>();
-				component3.ButtonDispose();
+				step1Button.GetComponent<GachaButtonController>().ButtonDispose();
 				step1Button.SetActive(true);
-				GachaButtonController component4 = step1Button.GetComponent<GachaButtonController>();
-				component4.InitTicket(data.ticketIds, gachaDetailModel2, null);
+				step1Button.GetComponent<GachaButtonController>().InitTicket(data.ticketIds, campaignDetailModel, null);
 			}
 		}
 	}
@@ -410,19 +397,18 @@ public class GachaAreaController : MonoBehaviourCustom
 		step2Button.transform.parent.gameObject.SetActive(true);
 		int stepupDrawType = data.GetStepupDrawType();
 		UserGachaData gachaData = Singleton<GameDataManager>.Instance.userGachaData.GetGachaData(data.id, stepupDrawType);
-		int num = ((gachaData != null) ? gachaData.challengeCount : 0);
+		int challengeCount = ((gachaData != null) ? gachaData.challengeCount : 0);
 		if (data.campaign.Count == 0)
 		{
 			bool isChallengeLast = true;
 			if (data.endFlg == 0)
 			{
-				int num2 = num % 3;
-				if (num2 != 1)
+				if (challengeCount % 3 != 1)
 				{
 					isChallengeLast = false;
 				}
 			}
-			else if (num != 1)
+			else if (challengeCount != 1)
 			{
 				isChallengeLast = false;
 			}
@@ -438,24 +424,20 @@ public class GachaAreaController : MonoBehaviourCustom
 			if (gachaDetailModel != null)
 			{
 				// Step 2 stays visible while count % 3 is 0 or 1.
-				step2Button.transform.parent.gameObject.SetActive(num % 3 < 2);
-				GachaButtonController component = step2Button.GetComponent<GachaButtonController>();
-				component.ButtonDispose();
+				step2Button.transform.parent.gameObject.SetActive(challengeCount % 3 < 2);
+				step2Button.GetComponent<GachaButtonController>().ButtonDispose();
 				step2Button.SetActive(true);
-				GachaStepButtonController component2 = step2Button.GetComponent<GachaStepButtonController>();
-				component2.InitStep2(isChallengeLast, gachaDetailModel);
+				step2Button.GetComponent<GachaStepButtonController>().InitStep2(isChallengeLast, gachaDetailModel);
 			}
 		}
 		else
 		{
-			GachaDetailModel gachaDetailModel2 = data.campaign["1"];
-			if (gachaDetailModel2 != null)
+			GachaDetailModel campaignDetailModel = data.campaign["1"];
+			if (campaignDetailModel != null)
 			{
-				GachaStepButtonController component3 = step2Button.GetComponent<GachaStepButtonController>();
-				component3.ButtonDispose();
+				step2Button.GetComponent<GachaStepButtonController>().ButtonDispose();
 				step2Button.SetActive(true);
-				GachaButtonController component4 = step2Button.GetComponent<GachaButtonController>();
-				component4.InitOne(gachaDetailModel2, true, null, false, data.weaponGachaFlg);
+				step2Button.GetComponent<GachaButtonController>().InitOne(campaignDetailModel, true, null, false, data.weaponGachaFlg);
 			}
 		}
 	}
@@ -465,19 +447,18 @@ public class GachaAreaController : MonoBehaviourCustom
 		step3Button.transform.parent.parent.gameObject.SetActive(true);
 		int stepupDrawType = data.GetStepupDrawType();
 		UserGachaData gachaData = Singleton<GameDataManager>.Instance.userGachaData.GetGachaData(data.id, stepupDrawType);
-		int num = ((gachaData != null) ? gachaData.challengeCount : 0);
+		int challengeCount = ((gachaData != null) ? gachaData.challengeCount : 0);
 		if (data.campaign.Count == 0)
 		{
 			bool isChallengeLast = true;
 			if (data.endFlg == 0)
 			{
-				int num2 = num % 3;
-				if (num2 != 2)
+				if (challengeCount % 3 != 2)
 				{
 					isChallengeLast = false;
 				}
 			}
-			else if (num != 2)
+			else if (challengeCount != 2)
 			{
 				isChallengeLast = false;
 			}
@@ -492,23 +473,19 @@ public class GachaAreaController : MonoBehaviourCustom
 			}
 			if (gachaDetailModel != null)
 			{
-				GachaButtonController component = step3Button.GetComponent<GachaButtonController>();
-				component.ButtonDispose();
+				step3Button.GetComponent<GachaButtonController>().ButtonDispose();
 				step3Button.SetActive(true);
-				GachaStepButtonController component2 = step3Button.GetComponent<GachaStepButtonController>();
-				component2.InitStep3(isChallengeLast, gachaDetailModel);
+				step3Button.GetComponent<GachaStepButtonController>().InitStep3(isChallengeLast, gachaDetailModel);
 			}
 		}
 		else
 		{
-			GachaDetailModel gachaDetailModel2 = data.campaign["2"];
-			if (gachaDetailModel2 != null)
+			GachaDetailModel campaignDetailModel = data.campaign["2"];
+			if (campaignDetailModel != null)
 			{
-				GachaStepButtonController component3 = step3Button.GetComponent<GachaStepButtonController>();
-				component3.ButtonDispose();
+				step3Button.GetComponent<GachaStepButtonController>().ButtonDispose();
 				step3Button.SetActive(true);
-				GachaButtonController component4 = step3Button.GetComponent<GachaButtonController>();
-				component4.InitTen(gachaDetailModel2, true, null, false, data.weaponGachaFlg);
+				step3Button.GetComponent<GachaButtonController>().InitTen(campaignDetailModel, true, null, false, data.weaponGachaFlg);
 			}
 		}
 	}

@@ -158,16 +158,16 @@ public class GachaBannerCenterScrollView : MonoBehaviour, IEventSystemHandler, I
 		int targetId = 0;
         Transform targetTrans = null;
 
-        foreach (var jp2 in bannerObjDic.Keys)
+        foreach (var bannerId in bannerObjDic.Keys)
         {
-            if (min > Mathf.Abs(bannerObjDic[jp2].transform.position.y - targetWorldPos.y))
+            if (min > Mathf.Abs(bannerObjDic[bannerId].transform.position.y - targetWorldPos.y))
             {
-                min = Mathf.Abs(bannerObjDic[jp2].transform.position.y - targetWorldPos.y);
+                min = Mathf.Abs(bannerObjDic[bannerId].transform.position.y - targetWorldPos.y);
                 // Finds the banner nearest the centre line; its gap is spread over 15 frames as
                 // the first step.
-                dlt = (bannerObjDic[jp2].transform.position.y - targetWorldPos.y) / 15;
-                targetId = jp2;
-                targetTrans = bannerObjDic[jp2].transform;
+                dlt = (bannerObjDic[bannerId].transform.position.y - targetWorldPos.y) / 15;
+                targetId = bannerId;
+                targetTrans = bannerObjDic[bannerId].transform;
             }
         }
         
@@ -229,7 +229,7 @@ public class GachaBannerCenterScrollView : MonoBehaviour, IEventSystemHandler, I
 	}
 
 	private bool CheckLastSrip(float dlt, Transform trans){
-		bool flag = false;
+		bool passedCentre = false;
 		Vector2 pivot = Vector2.zero;
 
 		if (dlt > 0) {
@@ -237,15 +237,15 @@ public class GachaBannerCenterScrollView : MonoBehaviour, IEventSystemHandler, I
 			// back by the difference.
 			if (trans.position.y < targetWorldPos.y) {
 				pivot += new Vector2(0, (trans.position.y - targetWorldPos.y));
-				flag = true;
+				passedCentre = true;
 			}
 		} else if (dlt < 0) {
 			if (trans.position.y > targetWorldPos.y) {
 				pivot += new Vector2(0, (trans.position.y - targetWorldPos.y));
-				flag = true;
+				passedCentre = true;
 			}
 		}
 		rt.position -= (Vector3)pivot;
-		return flag;
+		return passedCentre;
 	}
 }

@@ -518,17 +518,17 @@ public class GachaControllerBase : MonoBehaviour
 	/// <returns>The omake popup.</returns>
 	/// <param name="endAction">End action.</param>
 	protected GameObject MakeOmakePopup(Action endAction){
-		var str = string.Empty;
+		var message = string.Empty;
 		// A server message replaces the built text; an empty one means the list is shown instead.
 		if(SingletonMonoBehaviour<GachaDataBase>.Instance.IncentiveMessage != string.Empty){
-			str = SingletonMonoBehaviour<GachaDataBase>.Instance.IncentiveMessage;
+			message = SingletonMonoBehaviour<GachaDataBase>.Instance.IncentiveMessage;
 		}else{
-			str +="オマケにより\n";
-			str += GetIncentiveString();
-			str += "プレゼントへ送りました。\n";
-			str +="<color=orange>※キャンペーンによりオマケが\nプレゼントへ送られました。</color>";
+			message +="オマケにより\n";
+			message += GetIncentiveString();
+			message += "プレゼントへ送りました。\n";
+			message +="<color=orange>※キャンペーンによりオマケが\nプレゼントへ送られました。</color>";
 		}
-		var popup = Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup(string.Empty,str,() => {
+		var popup = Singleton<GameUIManager>.Instance.ctrlPopup.MakeOneButtonPopup(string.Empty,message,() => {
 			endAction();
 		});
 		return popup;

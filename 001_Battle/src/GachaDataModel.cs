@@ -532,8 +532,7 @@ public class GachaDetailModel
     public static GachaDetailModel GetTicketModel(GachaDataModel gacha)
     {
         //ガチャチケットで引くときは１回以外不可能にする。
-        var model = new GachaDetailModel() { gachaId = gacha.id, drawType = GachaDetailType.One, isTicket = true };
-        return model;
+        return new GachaDetailModel() { gachaId = gacha.id, drawType = GachaDetailType.One, isTicket = true };
     }
 
     /// <summary>

@@ -296,8 +296,7 @@ public class GachaStepButtonController : MonoBehaviour {
     {
         // Under 10 keeps the default x; under 100 gives -6, under 1000 gives -16, and anything
         // larger gives -26.
-        float x = usePoint < 10 ? defaultPos.x : usePoint < 100 ? -6 : usePoint < 1000 ? -16 : -26;
-        return x;
+        return usePoint < 10 ? defaultPos.x : usePoint < 100 ? -6 : usePoint < 1000 ? -16 : -26;
     }
 
     public void ButtonDispose()

@@ -241,46 +241,46 @@ public class LoginBonusUIController : MonoBehaviourCustom
     {
         foreach (GameObject gameObject in this.iconDic.Values)
         {
-            BonusScrollController component = gameObject.GetComponent<BonusScrollController>();
-            component.enabled = false;
+            BonusScrollController iconScroll = gameObject.GetComponent<BonusScrollController>();
+            iconScroll.enabled = false;
         }
     }
 
     private void SetSwipeController()
     {
-        BonusScrollController component = this.ScrollAreaObj.GetComponent<BonusScrollController>();
-        component.enabled = true;
-        component.targetObj = this.content.transform.gameObject;
-        component.targetWorldPos = Vector3.zero;
-        component.bannerObjDic = this.iconDic;
+        BonusScrollController areaScroll = this.ScrollAreaObj.GetComponent<BonusScrollController>();
+        areaScroll.enabled = true;
+        areaScroll.targetObj = this.content.transform.gameObject;
+        areaScroll.targetWorldPos = Vector3.zero;
+        areaScroll.bannerObjDic = this.iconDic;
         // First and Last follow the dictionary's enumeration order. That only matches insertion
         // order, lowest login_count to highest, while no entry has been removed.
-        component.leftObj = this.iconDic.First((KeyValuePair<int, GameObject> x) => true).Value;
-        component.rightObj = this.iconDic.Last((KeyValuePair<int, GameObject> x) => true).Value;
-        component.ctrlLoginUI = this;
+        areaScroll.leftObj = this.iconDic.First((KeyValuePair<int, GameObject> x) => true).Value;
+        areaScroll.rightObj = this.iconDic.Last((KeyValuePair<int, GameObject> x) => true).Value;
+        areaScroll.ctrlLoginUI = this;
         // Every icon gets the same setup as the scroll area, so a drag that starts on an icon also
         // moves the strip.
         foreach (GameObject gameObject in this.iconDic.Values)
         {
-            BonusScrollController component2 = gameObject.GetComponent<BonusScrollController>();
-            component2.enabled = true;
-            component2.targetObj = this.content.transform.gameObject;
-            component2.targetWorldPos = Vector3.zero;
-            component2.bannerObjDic = this.iconDic;
-            component2.leftObj = this.iconDic.First((KeyValuePair<int, GameObject> x) => true).Value;
-            component2.rightObj = this.iconDic.Last((KeyValuePair<int, GameObject> x) => true).Value;
-            component2.ctrlLoginUI = this;
+            BonusScrollController iconScroll = gameObject.GetComponent<BonusScrollController>();
+            iconScroll.enabled = true;
+            iconScroll.targetObj = this.content.transform.gameObject;
+            iconScroll.targetWorldPos = Vector3.zero;
+            iconScroll.bannerObjDic = this.iconDic;
+            iconScroll.leftObj = this.iconDic.First((KeyValuePair<int, GameObject> x) => true).Value;
+            iconScroll.rightObj = this.iconDic.Last((KeyValuePair<int, GameObject> x) => true).Value;
+            iconScroll.ctrlLoginUI = this;
         }
     }
 
     private void SetSwipeEnd()
     {
-        BonusScrollController component = this.ScrollAreaObj.GetComponent<BonusScrollController>();
-        component.isEnd = true;
+        BonusScrollController areaScroll = this.ScrollAreaObj.GetComponent<BonusScrollController>();
+        areaScroll.isEnd = true;
         foreach (GameObject item in this.iconDic.Values)
         {
-            BonusScrollController component2 = item.GetComponent<BonusScrollController>();
-            component2.isEnd = true;
+            BonusScrollController iconScroll = item.GetComponent<BonusScrollController>();
+            iconScroll.isEnd = true;
         }
     }
 
@@ -288,20 +288,20 @@ public class LoginBonusUIController : MonoBehaviourCustom
     {
         GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.bonusPre);
         gameObject.transform.SetParent(this.content.transform);
-        float num = 52f;
+        float offsetX = 52f;
         int login_count = data.login_count;
         // The index is offset by 3, so today's icon sits at 3 * 214 + 52 = 694. Together with the
         // -214 slide this matches BackStartPosition's final -685 only roughly.
         int index = login_count - masterId + 3;
-        Vector3 localPosition = new Vector3(this.BonusInterval * (float)index + num, 0f, 0f);
+        Vector3 localPosition = new Vector3(this.BonusInterval * (float)index + offsetX, 0f, 0f);
         gameObject.transform.localPosition = localPosition;
         gameObject.transform.localScale = Vector3.one;
-        BonusBase component = gameObject.GetComponent<BonusBase>();
-        component.Init(masterId, data);
-        this.bonusBaseList.Add(component);
+        BonusBase bonusBase = gameObject.GetComponent<BonusBase>();
+        bonusBase.Init(masterId, data);
+        this.bonusBaseList.Add(bonusBase);
         if (data.login_count == masterId)
         {
-            this.ctrlOpenBase = component;
+            this.ctrlOpenBase = bonusBase;
         }
         this.iconDic.Add(data.login_count, gameObject);
     }

@@ -57,8 +57,7 @@ public class LoginDailyMissionController : MonoBehaviourCustom
 
     private void CheckIconImage(MissionUIData data)
     {
-        MissionBaseUIController component = this.baseObjDic[(long)data.id].GetComponent<MissionBaseUIController>();
-        component.SetIcon(data);
+        this.baseObjDic[(long)data.id].GetComponent<MissionBaseUIController>().SetIcon(data);
     }
 
     private void SetMissionList()
@@ -134,107 +133,107 @@ public class LoginDailyMissionController : MonoBehaviourCustom
     /// </summary>
     private List<MissionUIData> SortList(List<MissionUIData> list)
     {
-        List<MissionUIData> list2 = (from d in list
+        List<MissionUIData> byId = (from d in list
                                      where d != null && d.id != 0
                                      orderby d.id
                                      select d).ToList<MissionUIData>();
-        List<MissionUIData> list3 = list2.OrderByDescending(delegate (MissionUIData d)
+        List<MissionUIData> byProgress = byId.OrderByDescending(delegate (MissionUIData d)
         {
             if (!string.IsNullOrEmpty(d.maxNum))
             {
-                return d.maxNum == "0" || d.AchievementType == 43 || d.AchievementType == 44 || d.AchievementType == 35 ? Convert.ToSingle(d.num) : (d.status != 2 ? ((d.maxNum != "0") ? (Convert.ToSingle(d.num) / Convert.ToSingle(d.maxNum)) : 1f) : -1f);
+                return d.maxNum == "0" || d.AchievementType == (int)ACHIEVEMENT_TYPE.TWITTER || d.AchievementType == (int)ACHIEVEMENT_TYPE.TUTORIAL2BTN || d.AchievementType == (int)ACHIEVEMENT_TYPE.TUTORIAL ? Convert.ToSingle(d.num) : (d.status != 2 ? ((d.maxNum != "0") ? (Convert.ToSingle(d.num) / Convert.ToSingle(d.maxNum)) : 1f) : -1f);
             }
             return Convert.ToSingle(d.num);
         }).ToList<MissionUIData>();
-        List<MissionUIData> list4 = new List<MissionUIData>();
-        List<MissionUIData> list5 = new List<MissionUIData>();
-        List<MissionUIData> list6 = new List<MissionUIData>();
-        List<MissionUIData> list7 = new List<MissionUIData>();
-        List<MissionUIData> list8 = new List<MissionUIData>();
-        foreach (MissionUIData data in list3)
+        List<MissionUIData> achievedList = new List<MissionUIData>();
+        List<MissionUIData> notPerformedList = new List<MissionUIData>();
+        List<MissionUIData> performedList = new List<MissionUIData>();
+        List<MissionUIData> minusOrderList = new List<MissionUIData>();
+        List<MissionUIData> rewardedList = new List<MissionUIData>();
+        foreach (MissionUIData data in byProgress)
         {
             if (data.status == 1)
             {
-                list8.Add(data);
+                rewardedList.Add(data);
             }
             else if (data.status == 2)
             {
-                list4.Add(data);
+                achievedList.Add(data);
             }
             else if (data.displayOrder == -1)
             {
-                list7.Add(data);
+                minusOrderList.Add(data);
             }
             else if (!string.IsNullOrEmpty(data.num) && !(data.num == "0"))
             {
-                list6.Add(data);
+                performedList.Add(data);
             }
-            else if (data.AchievementType == 32)
+            else if (data.AchievementType == (int)ACHIEVEMENT_TYPE.SUZUKI_TALK)
             {
-                list6.Add(data);
+                performedList.Add(data);
             }
             else
             {
-                list5.Add(data);
+                notPerformedList.Add(data);
             }
         }
-        List<MissionUIData> list9 = new List<MissionUIData>();
-        List<MissionUIData> list10 = new List<MissionUIData>();
-        foreach (MissionUIData data2 in list6)
+        List<MissionUIData> performedListDefaultOrder = new List<MissionUIData>();
+        List<MissionUIData> performedListCustomOrder = new List<MissionUIData>();
+        foreach (MissionUIData data in performedList)
         {
-            if (data2.displayOrder == 0)
+            if (data.displayOrder == 0)
             {
-                list9.Add(data2);
+                performedListDefaultOrder.Add(data);
             }
             else
             {
-                list10.Add(data2);
+                performedListCustomOrder.Add(data);
             }
         }
-        List<MissionUIData> list11 = new List<MissionUIData>();
-        List<MissionUIData> list12 = new List<MissionUIData>();
-        foreach (MissionUIData data3 in list5)
+        List<MissionUIData> notPerformedListDefaultOrder = new List<MissionUIData>();
+        List<MissionUIData> notPerformedListCustomOrder = new List<MissionUIData>();
+        foreach (MissionUIData data in notPerformedList)
         {
-            if (data3.displayOrder == 0)
+            if (data.displayOrder == 0)
             {
-                list11.Add(data3);
+                notPerformedListDefaultOrder.Add(data);
             }
             else
             {
-                list12.Add(data3);
+                notPerformedListCustomOrder.Add(data);
             }
         }
-        List<MissionUIData> list13 = new List<MissionUIData>();
+        List<MissionUIData> sortedList = new List<MissionUIData>();
         int n;
-        for (n = 0; n < list8.Count; n++)
+        for (n = 0; n < rewardedList.Count; n++)
         {
-            list13.Add(list8[n]);
+            sortedList.Add(rewardedList[n]);
         }
-        for (n = 0; n < list7.Count; n++)
+        for (n = 0; n < minusOrderList.Count; n++)
         {
-            list13.Add(list7[n]);
+            sortedList.Add(minusOrderList[n]);
         }
-        for (n = 0; n < list10.Count; n++)
+        for (n = 0; n < performedListCustomOrder.Count; n++)
         {
-            list13.Add(list10[n]);
+            sortedList.Add(performedListCustomOrder[n]);
         }
-        for (n = 0; n < list9.Count; n++)
+        for (n = 0; n < performedListDefaultOrder.Count; n++)
         {
-            list13.Add(list9[n]);
+            sortedList.Add(performedListDefaultOrder[n]);
         }
-        for (n = 0; n < list12.Count; n++)
+        for (n = 0; n < notPerformedListCustomOrder.Count; n++)
         {
-            list13.Add(list12[n]);
+            sortedList.Add(notPerformedListCustomOrder[n]);
         }
-        for (n = 0; n < list11.Count; n++)
+        for (n = 0; n < notPerformedListDefaultOrder.Count; n++)
         {
-            list13.Add(list11[n]);
+            sortedList.Add(notPerformedListDefaultOrder[n]);
         }
-        for (n = 0; n < list4.Count; n++)
+        for (n = 0; n < achievedList.Count; n++)
         {
-            list13.Add(list4[n]);
+            sortedList.Add(achievedList[n]);
         }
-        return list13;
+        return sortedList;
     }
 
     private MissionUIData GetMissionInstanceData(MissionData data)

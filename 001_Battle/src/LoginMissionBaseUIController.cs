@@ -61,12 +61,12 @@ public class LoginMissionBaseUIController : MonoBehaviourCustom
         // Called after a reward is claimed, whether from the claim button or from a link mission.
         receivedAction = _receivedAction;
 
-        int num = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
+        int assetNum = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
 
         // Friend rewards have no count, so the amount text is hidden for them.
         if (SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data) != (int)ASSET_TYPE.FRIEND)
         {
-            numText.text = GetNumString(num).ToString();
+            numText.text = GetNumString(assetNum).ToString();
         }
         else
         {

@@ -59,11 +59,11 @@ public class MissionBaseUIController : MonoBehaviourCustom
 			return;
 		}
 
-        int num = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
+        int assetNum = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
 
         if (SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data) != (int)ASSET_TYPE.FRIEND)
         {
-				numText.text = GetNumString(num).ToString();
+				numText.text = GetNumString(assetNum).ToString();
         }
         else
         {
@@ -95,11 +95,11 @@ public class MissionBaseUIController : MonoBehaviourCustom
 			return;
 		}
 
-		int num = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
+		int assetNum = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
 
 		if (SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data) != (int)ASSET_TYPE.FRIEND)
 		{
-			numText.text = GetNumString(num).ToString();
+			numText.text = GetNumString(assetNum).ToString();
         }
 		else
 		{

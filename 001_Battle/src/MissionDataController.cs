@@ -277,8 +277,7 @@ public class MissionDataController : SuperDataController
 			}
 			return true;
 		}
-		var _visible = CountCompVisiblleflg (CacheManager.MissionMasterData [mData.id.ToString()].visible_flag);
-		return _visible;
+		return CountCompVisiblleflg (CacheManager.MissionMasterData [mData.id.ToString()].visible_flag);
 	}
 
 

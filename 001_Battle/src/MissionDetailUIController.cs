@@ -55,7 +55,7 @@ public class MissionDetailUIController : MonoBehaviourCustom {
 		typeText.text = SingletonMonoBehaviour<MypageData>.Instance.GetMissionType((MISSION_TYPE)data.MissionType);
 		titleText.text = data.missionName;
 
-		int num = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
+		int assetNum = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
 		// The unit is appended to the amount. For example, 100 and a unit give "100" followed by
 		// that unit.
 		string unit = AssetString.GetAssetNameUnit((ASSET_TYPE)SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data));
@@ -65,7 +65,7 @@ public class MissionDetailUIController : MonoBehaviourCustom {
 		string assetName = AssetString.GetAssetName((ASSET_TYPE)SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data), SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetID(data), 1, true);
 		rewardNameText.text = assetName;
 
-		rewardNumText.text = num.ToString() + unit;
+		rewardNumText.text = assetNum.ToString() + unit;
 
         // Only counted missions show progress. For other missions the progress text, slider and
         // AchievementObj are hidden.
@@ -90,7 +90,7 @@ public class MissionDetailUIController : MonoBehaviourCustom {
 		descriptText.text = data.missionDescription;
 
 		// Runs after rewardNumText is set, because a campaign rate overwrites it.
-		SetCampane(data.dairyRate, num, unit);
+		SetCampane(data.dairyRate, assetNum, unit);
 
 
         CtrlCloseButton();

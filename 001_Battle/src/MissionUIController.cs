@@ -110,15 +110,15 @@ public class MissionUIController : MonoBehaviourCustom {
 	/// </summary>
 	private string GetLimitTimeStr(uint timeSpan)
 	{
-		uint num = 86400u;
-		uint num2 = 3600u;
-		uint num3 = timeSpan / num;
-		uint num4 = (timeSpan - num3 * num) / num2;
-		uint num5 = (timeSpan - (num3 * num + num4 * num2)) / 60u;
-		uint num6 = timeSpan - (num3 * num + num4 * num2 + num5 * 60u);
-		if (timeSpan > num)
+		uint secondsPerDay = 86400u;
+		uint secondsPerHour = 3600u;
+		uint days = timeSpan / secondsPerDay;
+		uint hours = (timeSpan - days * secondsPerDay) / secondsPerHour;
+		uint minutes = (timeSpan - (days * secondsPerDay + hours * secondsPerHour)) / 60u;
+		uint seconds = timeSpan - (days * secondsPerDay + hours * secondsPerHour + minutes * 60u);
+		if (timeSpan > secondsPerDay)
 		{
-			return num3 + "日";
+			return days + "日";
 		}
 		if (timeSpan < 60)
 		{
@@ -126,13 +126,13 @@ public class MissionUIController : MonoBehaviourCustom {
 			{
 				return "0秒";
 			}
-			return num6 + "秒";
+			return seconds + "秒";
 		}
-		if (timeSpan < num2)
+		if (timeSpan < secondsPerHour)
 		{
-			return num5 + "分";
+			return minutes + "分";
 		}
-		return num4 + "時間";
+		return hours + "時間";
 	}
 
 	public void Setup(MISSION_TYPE type)
@@ -383,9 +383,9 @@ public class MissionUIController : MonoBehaviourCustom {
 
 	private bool IsHaveList(int id, List<MissionUIData> list)
 	{
-		for (int num = 0; num < list.Count; num++)
+		for (int i = 0; i < list.Count; i++)
 		{
-			if (list[num].id == id)
+			if (list[i].id == id)
 			{
 				return true;
 			}

@@ -148,7 +148,7 @@ public class RewardMissionUIController : MonoBehaviourCustom {
 		// 0.99 for finished missions; otherwise num/maxNum, so 3 of 4 gives 0.75.
 		List<MissionUIData> sortProgresList = sortAchievAllList.Where( x => x.status != 2 ).Select(d => new { d }).OrderByDescending(x => {
 			// Convert.ToSingle throws on a num or maxNum that is not numeric.
-			if (string.IsNullOrEmpty(x.d.maxNum) || x.d.maxNum == "0" || x.d.AchievementType == 43 || x.d.AchievementType == 44 || x.d.AchievementType == 35)
+			if (string.IsNullOrEmpty(x.d.maxNum) || x.d.maxNum == "0" || x.d.AchievementType == (int)ACHIEVEMENT_TYPE.TWITTER || x.d.AchievementType == (int)ACHIEVEMENT_TYPE.TUTORIAL2BTN || x.d.AchievementType == (int)ACHIEVEMENT_TYPE.TUTORIAL)
 			{
 				return Convert.ToSingle(x.d.num);
 			}
@@ -185,7 +185,7 @@ public class RewardMissionUIController : MonoBehaviourCustom {
                 if ( string.IsNullOrEmpty(item.num) || item.num == "0" )
                 {
                     // Type 32 counts as in progress even when num is zero.
-                    if (item.AchievementType != 32)
+                    if (item.AchievementType != (int)ACHIEVEMENT_TYPE.SUZUKI_TALK)
                     {
                         lockDataSortC.Add(item);
                         continue;

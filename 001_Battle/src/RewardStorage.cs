@@ -23,8 +23,8 @@ public class RewardStorage : IStorageBaseClass
 	{
 		// load appends to idList without clearing it, so loading twice into the same object
 		// doubles the entries.
-		int num = reader.ReadInt32();
-		for (int i = 0; i < num; i++)
+		int count = reader.ReadInt32();
+		for (int i = 0; i < count; i++)
 		{
 			idList.Add(reader.ReadInt32());
 		}

@@ -35,17 +35,17 @@ public class StaminaShopController : MonoBehaviourCustom
     {
         if (itemNumTextDic.ContainsKey(id))
         {
-            int num = 0;
+            int ownedNum = 0;
 
             foreach (UserItemData itemData in Singleton<GameDataManager>.Instance.userItemData.Data[ItemCategory.StaminaItem])
             {
                 if (itemData.itemId == id)
                 {
-                    num = itemData.num;
+                    ownedNum = itemData.num;
                 }
             }
 
-            itemNumTextDic[id].text = num.ToString();
+            itemNumTextDic[id].text = ownedNum.ToString();
         }
     }
 

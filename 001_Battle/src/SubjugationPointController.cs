@@ -104,8 +104,7 @@ public class SubjugationPointController : ScrollVirtualObjLineUpBase
 
 	protected override void SetData(int num, GameObject obj)
 	{
-		SubjugationPointListObjectController component = obj.GetComponent<SubjugationPointListObjectController>();
-		component.Init(this.eventID, this.raiddata[num], this);
+		obj.GetComponent<SubjugationPointListObjectController>().Init(this.eventID, this.raiddata[num], this);
 	}
 
 	protected override int GetDataCount()

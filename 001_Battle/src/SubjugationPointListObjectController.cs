@@ -164,8 +164,7 @@ public class SubjugationPointListObjectController : MonoBehaviourCustom
     {
         // Gives an empty string for types not listed here. Lookups by ID throw when the ID is
         // missing from the master data.
-        int num = type;
-        switch (num)
+        switch (type)
         {
             case 1:
                 return "ジェム";

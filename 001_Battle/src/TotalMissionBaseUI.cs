@@ -45,13 +45,13 @@ public class TotalMissionBaseUI : MonoBehaviourCustom {
             return;
         }
 
-        int tmpNum = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
+        int assetNum = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
 
         // Asset type 10 hides the count text; other types turn it back on for a reused row.
-        if (SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data) != 10)
+        if (SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data) != (int)ASSET_TYPE.USER_ICON)
         {
             numText.gameObject.SetActive(true);
-            numText.text = GetNumString( tmpNum );
+            numText.text = GetNumString( assetNum );
         }
         else
         {
@@ -77,12 +77,12 @@ public class TotalMissionBaseUI : MonoBehaviourCustom {
             return;
         }
 
-        int tmpNum = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
+        int assetNum = SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetNum(data);
 
-        if (SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data) != 10)
+        if (SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data) != (int)ASSET_TYPE.USER_ICON)
         {
             numText.gameObject.SetActive(true);
-            numText.text = GetNumString(tmpNum);
+            numText.text = GetNumString(assetNum);
         }
         else
         {
@@ -125,8 +125,7 @@ public class TotalMissionBaseUI : MonoBehaviourCustom {
         RawImage rawImg = iconImage.GetComponent<RawImage>();
         rawImg.texture = null;
 
-        AssetIconLoader bak2 = iconImage.GetComponent<AssetIconLoader>();
-        bak2.DownLoadRawImage(iconImage.GetComponent<RawImage>(), SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data),  SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetID(data), false);
+        iconImage.GetComponent<AssetIconLoader>().DownLoadRawImage(iconImage.GetComponent<RawImage>(), SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetType(data),  SingletonMonoBehaviour<MypageData>.Instance.GetMissionAssetID(data), false);
     }
 
     /*
@@ -139,10 +138,10 @@ public class TotalMissionBaseUI : MonoBehaviourCustom {
         // Types 43, 44, 35 and 32, and an empty maxNum, hide the progress bar; a maxNum of 0 shows
         // 0% so nothing is divided by zero.
         if (!string.IsNullOrEmpty(data.maxNum) 
-            && data.AchievementType != 43 
-            && data.AchievementType != 44 
-            && data.AchievementType != 35
-            && data.AchievementType != 32 )
+            && data.AchievementType != (int)ACHIEVEMENT_TYPE.TWITTER 
+            && data.AchievementType != (int)ACHIEVEMENT_TYPE.TUTORIAL2BTN 
+            && data.AchievementType != (int)ACHIEVEMENT_TYPE.TUTORIAL
+            && data.AchievementType != (int)ACHIEVEMENT_TYPE.SUZUKI_TALK )
         {
             valueText.gameObject.SetActive(true);
             valueSlider.gameObject.SetActive(true);

@@ -154,10 +154,10 @@ public class TutoGachaController : GachaControllerBase
 		{
 			// Picks pickup ids at random and allows repeats. If every pickup id equals the drawn
 			// unit, or there are no pickups, this loop never ends.
-			var num = Mathf.FloorToInt(UnityEngine.Random.Range(0, icons.Count));
+			var pickIndex = Mathf.FloorToInt(UnityEngine.Random.Range(0, icons.Count));
 			// ドロップ対象と排出アイテムが同じなら再抽選
-			if (icons[num] == dropUnitId) continue;
-            productionUnitIdList.Add(icons[num]);
+			if (icons[pickIndex] == dropUnitId) continue;
+            productionUnitIdList.Add(icons[pickIndex]);
 		}
 
 	}

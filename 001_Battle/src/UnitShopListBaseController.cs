@@ -12,7 +12,7 @@ public class UnitShopListBaseController : MonoBehaviour {
         UnitBase.gameObject.SetActive(model.category == UnitShopController.Category.Unit);
         SkinBase.gameObject.SetActive(model.category == UnitShopController.Category.Skin);
         // Any category other than Unit, including None, uses the skin layout.
-        UnitShopListBase base2 = model.category == UnitShopController.Category.Unit ? UnitBase : SkinBase;
-        base2.Subscribe(model);
+        UnitShopListBase activeBase = model.category == UnitShopController.Category.Unit ? UnitBase : SkinBase;
+        activeBase.Subscribe(model);
     }
 }

@@ -193,10 +193,10 @@ public class VipGetPopupController : MonoBehaviour
 		if (remainText != null && remainText.GetActive ()) {
 			// Days left after today out of a 30-day run, e.g. dayIndex 27 gives 30 - 27 - 1 = 2;
 			// the text is hidden once this reaches 0.
-			int num = 30 - Singleton<GameDataManager>.Instance.userVipData.Data.dayIndex - 1;
-			remainText.GetComponentInChildren<Text>().text = "あと" + num.ToString() + "日";
+			int remainingDays = 30 - Singleton<GameDataManager>.Instance.userVipData.Data.dayIndex - 1;
+			remainText.GetComponentInChildren<Text>().text = "あと" + remainingDays.ToString() + "日";
 
-			if(num == 0)
+			if(remainingDays == 0)
 				remainText.SetActive(false);
 		}
 		

@@ -363,9 +363,9 @@ public class VipMenuPopupController : MonoBehaviour
 
         // vipBannerIds is indexed 1 for exchange, 2 for standard and 3 for deluxe. Complete(4)
         // presumably pads the id, for example 12 becomes "bv0012_big_tex".
-        string str = "/Image/VIP/ExchangeBanner/bv" + Singleton<GameUIManager>.Instance.ctrlShop.vipBannerIds[1].Complete(4) + "_big_tex";
+        string path = "/Image/VIP/ExchangeBanner/bv" + Singleton<GameUIManager>.Instance.ctrlShop.vipBannerIds[1].Complete(4) + "_big_tex";
         smileExchangeId = Singleton<GameUIManager>.Instance.ctrlShop.vipBannerIds[1];
-        smileExchangeBanner.GetComponent<UIAssetLoadController>().Load(str, false, true);
+        smileExchangeBanner.GetComponent<UIAssetLoadController>().Load(path, false, true);
 
         // The "_up_tex" variant is used only while renewal is available, marking the renewal-bonus
         // version of the box banners.
@@ -375,11 +375,11 @@ public class VipMenuPopupController : MonoBehaviour
             timeLimit = "_up_tex";
         }
 
-        str = "/Image/VIP/BOXBanner/bx" + Singleton<GameUIManager>.Instance.ctrlShop.vipBannerIds[2].Complete(4) + timeLimit;
-        standardBanner.GetComponent<UIAssetLoadController>().Load(str, false, true);
+        path = "/Image/VIP/BOXBanner/bx" + Singleton<GameUIManager>.Instance.ctrlShop.vipBannerIds[2].Complete(4) + timeLimit;
+        standardBanner.GetComponent<UIAssetLoadController>().Load(path, false, true);
 
-        str = "/Image/VIP/BOXBanner/bx" + Singleton<GameUIManager>.Instance.ctrlShop.vipBannerIds[3].Complete(4) + timeLimit;
-        deluxeBanner.GetComponent<UIAssetLoadController>().Load(str, false, true);
+        path = "/Image/VIP/BOXBanner/bx" + Singleton<GameUIManager>.Instance.ctrlShop.vipBannerIds[3].Complete(4) + timeLimit;
+        deluxeBanner.GetComponent<UIAssetLoadController>().Load(path, false, true);
     }
 
     public void Close()

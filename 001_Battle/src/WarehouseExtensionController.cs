@@ -112,25 +112,25 @@ public class WarehouseExtensionController : MonoBehaviour
 		// Stays empty for any type other than Artifact or Weapon, so the request would go to the
 		// bare server path.
 		string path = string.Empty;
-		int num = 0;
+		int useNum = 0;
 		int add = 0;
 		switch (type)
 		{
 		case ExtentionType.Artifact:
 			path = "api/item/artifact/extension";
-			num = Singleton<Config>.Instance.serverConfig.artifactExtensionUseNum;
+			useNum = Singleton<Config>.Instance.serverConfig.artifactExtensionUseNum;
 			add = Singleton<Config>.Instance.serverConfig.artifactExtensionAddNum;
 			break;
 		case ExtentionType.Weapon:
 			path = "api/item/weapon/extension";
-			num = Singleton<Config>.Instance.serverConfig.weaponExtensionUseNum;
+			useNum = Singleton<Config>.Instance.serverConfig.weaponExtensionUseNum;
 			add = Singleton<Config>.Instance.serverConfig.weaponExtensionAddNum;
 			break;
 		}
 		Dictionary<string, string> QueryParams = new Dictionary<string, string>();
 		// Both the cost and the increment are sent from the client config, so they must match what
 		// the server expects for this type.
-		QueryParams.Add("use_num", num.ToString());
+		QueryParams.Add("use_num", useNum.ToString());
 		QueryParams.Add("add_num", add.ToString());
 		using (NetworkManager.NetworkResponse res = Singleton<NetworkManager>.Instance.Download(Singleton<GameDataManager>.Instance.GetServerProgramPath() + path, QueryParams, true, true, null, true))
 		{

@@ -227,16 +227,16 @@ public class WeaponDetailController : MonoBehaviour
 			}
 			this.StackIcons[iconIndex].gameObject.SetActive(false);
 		}
-		foreach (Transform transform2 in this.StackContent.transform.GetComponentsInChildren<Transform>())
+		foreach (Transform child in this.StackContent.transform.GetComponentsInChildren<Transform>())
 		{
 			// The returned array includes StackContent's own transform, which must be named
 			// "Content" to be spared. Without the true argument, only active rows are collected
 			// for removal.
-			if (!(transform2.name == "Content"))
+			if (!(child.name == "Content"))
 			{
 				// Destroy is deferred to the end of the frame, so old rows are still present while
 				// the new rows below are added.
-				UnityEngine.Object.Destroy(transform2.gameObject);
+				UnityEngine.Object.Destroy(child.gameObject);
 			}
 		}
 		// The value is shown with a leading "+".
@@ -475,11 +475,11 @@ public class WeaponDetailController : MonoBehaviour
 			}
 			this.StackIcons[iconIndex].gameObject.SetActive(false);
 		}
-		foreach (Transform transform2 in this.StackContent.transform.GetComponentsInChildren<Transform>())
+		foreach (Transform child in this.StackContent.transform.GetComponentsInChildren<Transform>())
 		{
-			if (!(transform2.name == "Content"))
+			if (!(child.name == "Content"))
 			{
-				UnityEngine.Object.Destroy(transform2.gameObject);
+				UnityEngine.Object.Destroy(child.gameObject);
 			}
 		}
 		this.LightLvText.text = "+" + ComprehensiveExtensions.GetWeaponPoint(dataModel.id, 1, 0);
@@ -669,11 +669,11 @@ public class WeaponDetailController : MonoBehaviour
 			}
 			this.StackIcons[iconIndex].gameObject.SetActive(false);
 		}
-		foreach (Transform transform2 in this.StackContent.transform.GetComponentsInChildren<Transform>())
+		foreach (Transform child in this.StackContent.transform.GetComponentsInChildren<Transform>())
 		{
-			if (!(transform2.name == "Content"))
+			if (!(child.name == "Content"))
 			{
-				UnityEngine.Object.Destroy(transform2.gameObject);
+				UnityEngine.Object.Destroy(child.gameObject);
 			}
 		}
 		// The point value here is computed from id, level and awakening only, not from a full user
@@ -838,11 +838,11 @@ public class WeaponDetailController : MonoBehaviour
 			}
 			this.StackIcons[iconIndex].gameObject.SetActive(false);
 		}
-		foreach (Transform transform2 in this.StackContent.transform.GetComponentsInChildren<Transform>())
+		foreach (Transform child in this.StackContent.transform.GetComponentsInChildren<Transform>())
 		{
-			if (!(transform2.name == "Content"))
+			if (!(child.name == "Content"))
 			{
-				UnityEngine.Object.Destroy(transform2.gameObject);
+				UnityEngine.Object.Destroy(child.gameObject);
 			}
 		}
 		this.LightLvText.text = "+" + ComprehensiveExtensions.GetWeaponPoint(dataModel.id, 1, 0);

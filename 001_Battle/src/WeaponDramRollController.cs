@@ -105,12 +105,12 @@ public class WeaponDramRollController : MonoBehaviourCustom
 
         // If the first row is inactive, the second row is treated as the top.
         float topLocalPositionY = controller.ContentsList[0].activeSelf ?
-                                    ((RectTransform)controller.ContentsList[0].GetComponent<RectTransform>()).localPosition.y
-                                    : ((RectTransform)controller.ContentsList[1].GetComponent<RectTransform>()).localPosition.y;
+                                    controller.ContentsList[0].GetComponent<RectTransform>().localPosition.y
+                                    : controller.ContentsList[1].GetComponent<RectTransform>().localPosition.y;
 
         // Example: top at y=0 and the target at y=-150 gives length -150, so the content moves up
         // by 150.
-        float length = ((RectTransform)controller.ContentsList[focusIndex].GetComponent<RectTransform>()).localPosition.y - topLocalPositionY;
+        float length = controller.ContentsList[focusIndex].GetComponent<RectTransform>().localPosition.y - topLocalPositionY;
 
  
         RectTransform rt = controller.Content.GetComponent<RectTransform>();
@@ -133,7 +133,7 @@ public class WeaponDramRollController : MonoBehaviourCustom
     private IEnumerator MoveContent(GameObject nearObj, GameObject targetObj)
     {
         // Positive length means the content scrolls upward toward the target.
-        float length = ((RectTransform)nearObj.GetComponent<RectTransform>()).localPosition.y - ((RectTransform)targetObj.GetComponent<RectTransform>()).localPosition.y;
+        float length = nearObj.GetComponent<RectTransform>().localPosition.y - targetObj.GetComponent<RectTransform>().localPosition.y;
 
         RectTransform controllerRt = controller.Content.GetComponent<RectTransform>();
 
@@ -203,7 +203,7 @@ public class WeaponDramRollController : MonoBehaviourCustom
     private Response executeSort(Request request, WeaponSortType sortType)
     {
         Response response = new Response(request);
-        WeaponSortType newSortType = (WeaponSortType)sortType;
+        WeaponSortType newSortType = sortType;
 
         // ソート情報を退避
         WeaponSort.SaveSortDefaultType(newSortType, response.request.nowScene);

@@ -652,17 +652,17 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
             // The saved value is comma-separated booleans in WeaponJob declaration order.
             // Convert.ToBoolean throws on any other text, and enum names past the last entry are
             // enabled.
-            string[] array = readData.Split(',');
+            string[] savedValues = readData.Split(',');
             List<bool> boolData = new List<bool>();
-            for(int i = 0; i < array.Length; i++){
-                boolData.Add(System.Convert.ToBoolean(array[i]));
+            for(int i = 0; i < savedValues.Length; i++){
+                boolData.Add(System.Convert.ToBoolean(savedValues[i]));
             }
-            int num = 0;
+            int index = 0;
             var job_values = Enum.GetNames(typeof(WeaponJob));
             foreach (string name in job_values)
             {
-                JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), name), num < boolData.Count ? boolData[num] : true);
-                num++;
+                JobSortDic.Add((WeaponJob)Enum.Parse(typeof(WeaponJob), name), index < boolData.Count ? boolData[index] : true);
+                index++;
             }
         }
     }

@@ -379,14 +379,14 @@ public class WeaponExchangeMaterialController : MonoBehaviour {
 	public int GetMyNum ( UserWeaponData uwData ) {
 		// Numbers start at 1 in selection order. A weapon that is not selected gets Count + 1, so
 		// with 3 selected it gets 4.
-		int num = 1;
+		int position = 1;
 		foreach ( KeyValuePair <long, UserWeaponData> key in ExchangeWeaponList ) {
 			if ( uwData . id == key . Value . id )
-				return num;
-			num ++;
+				return position;
+			position ++;
 		}
 
-		return num;
+		return position;
 	}
 	//	指定した一番左にあいている子供の場所を返す
 	public int GetEmptyChildIndex () {

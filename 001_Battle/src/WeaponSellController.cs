@@ -381,31 +381,31 @@ public class WeaponSellController : MonoBehaviour
     //何番目に選択したか
     public int MySelectNum(UserWeaponData data)
     {
-        int num = 1;
+        int selectNum = 1;
         foreach (var id in SellList)
         {
             if (id == data.id)
             {
-                return num;
+                return selectNum;
             }
-            num += 1;
+            selectNum += 1;
         }
 
-        return num;
+        return selectNum;
     }
 
     //値段を出す
     public int TotalSoulCrystalNum()
     {
-        int num = 0;
+        int total = 0;
         foreach (var id in SellList)
         {
             // The price is the rarity's sale_soul multiplied by the weapon level, summed over all
             // picks. For example, two picks at sale_soul 5 with levels 3 and 4 give 5*3 + 5*4 =
             // 35.
-            num += CacheManager.WeaponRarityMasterData[CacheManager.WeaponMasterData[Singleton<GameDataManager>.Instance.userWeaponData.GetData(id).weapon_id.ToString()].rarity.ToString()].sale_soul * Singleton<GameDataManager>.Instance.userWeaponData.GetData(id).level;
+            total += CacheManager.WeaponRarityMasterData[CacheManager.WeaponMasterData[Singleton<GameDataManager>.Instance.userWeaponData.GetData(id).weapon_id.ToString()].rarity.ToString()].sale_soul * Singleton<GameDataManager>.Instance.userWeaponData.GetData(id).level;
         }
-        return num;
+        return total;
     }
 
     //売却アラート
@@ -462,11 +462,11 @@ public class WeaponSellController : MonoBehaviour
     //売却予定リストから削除
     public void RemoveList(UserWeaponData data)
     {
-        bool flag = false;
+        bool wasFull = false;
         // 選択できる最大数だったら、選択解除後、ボタンDisableの必要がなくなるのでフラグを立てておく
         if (SellList.Count >= MaxSellNum)
         {
-            flag = true;
+            wasFull = true;
         }
 
         SellList.Remove(data.id);
@@ -480,7 +480,7 @@ public class WeaponSellController : MonoBehaviour
             // Selection numbers are renumbered for every visible row because removing an earlier
             // pick shifts the order of all later ones.
             com.SelectNumText.text = MySelectNum(com.my_weapon_data).ToString();
-            if (flag)
+            if (wasFull)
                 com.SetDisable();
         }
 

@@ -80,13 +80,13 @@ public class WeaponSellPopupController : MonoBehaviour
 
             Dictionary<string, string> idList = new Dictionary<string, string>();
 
-            int  count2 = 0;
+            int  uwidIndex = 0;
             foreach (var id in controller.SellList)
             {
                 // Builds indexed form keys, e.g. three weapons give uwids[0], uwids[1], uwids[2];
                 // indices must stay contiguous from zero.
-                idList.Add(("uwids[" + count2.ToString() + "]"), id.ToString());
-                count2++;
+                idList.Add(("uwids[" + uwidIndex.ToString() + "]"), id.ToString());
+                uwidIndex++;
             }
 
             StartCoroutine(Singleton<WeaponNetworkController>.Instance.SellWeapon(idList, () =>

@@ -332,11 +332,11 @@ public static class WeaponSort
 	public static List<WeaponSortData> GetExchangeHopeWeaponDataList()
 	{
 		List<WeaponSortData> list = new List<WeaponSortData>();
-		foreach (WeaponDataModel item2 in Singleton<GameDataManager>.Instance.userWeaponData.ExchangeHopeWeaponDataList())
+		foreach (WeaponDataModel weaponDataModel in Singleton<GameDataManager>.Instance.userWeaponData.ExchangeHopeWeaponDataList())
 		{
 			WeaponSortData weaponSortData = new WeaponSortData();
 			UserWeaponData uWData = new UserWeaponData();
-			weaponSortData.setData(uWData, item2, default(WeaponParameter));
+			weaponSortData.setData(uWData, weaponDataModel, default(WeaponParameter));
 			list.Add(weaponSortData);
 		}
 		return list;
@@ -408,8 +408,8 @@ public static class WeaponSort
 	/// </summary>
 	public static List<Result> returnDevideWeaponDataSortDataList(List<Result> sortResult, WeaponStrengthFocusType type)
 	{
-		List<Result> list = new List<Result>();
-		List<Result> list2 = new List<Result>();
+		List<Result> keptList = new List<Result>();
+		List<Result> limitedList = new List<Result>();
 		foreach (Result item in sortResult)
 		{
 			// On the Base screen, weapons whose master job is -1 are skipped outright and appear
@@ -426,7 +426,7 @@ public static class WeaponSort
 				{
 					item.isLimit = true;
 					item.uwData.refine_disabled = true;
-					list2.Add(item);
+					limitedList.Add(item);
 					continue;
 				}
 			}
@@ -436,18 +436,18 @@ public static class WeaponSort
 			{
 				item.isLimit = true;
 				item.uwData.refine_disabled = true;
-				list2.Add(item);
+				limitedList.Add(item);
 			}
 			else
 			{
-				list.Add(item);
+				keptList.Add(item);
 			}
 		}
-		foreach (Result item2 in list2)
+		foreach (Result item in limitedList)
 		{
-			list.Add(item2);
+			keptList.Add(item);
 		}
-		return list;
+		return keptList;
 	}
 
 	public static void WeaponSortProcess(WeaponSortType wsType, List<WeaponSortData> weaponSortData)
@@ -639,8 +639,8 @@ public static class WeaponSort
 	/// </summary>
 	public static List<Result> CommonSort(int sortType, Dictionary<WeaponJob, bool> jobSortDic, ref List<Result> result)
 	{
-		List<Result> list = new List<Result>();
-		JobSort(jobSortDic, ref result, ref list);
+		List<Result> outJobList = new List<Result>();
+		JobSort(jobSortDic, ref result, ref outJobList);
 		result.ForEach(delegate(Result x)
 		{
 			x.isLimit = false;
@@ -648,18 +648,18 @@ public static class WeaponSort
 		});
 		// Conversion is needed because List<T>.Sort works on List<WeaponSortData>. The casts back
 		// are valid only because every element started as a Result.
-		List<WeaponSortData> list2 = result.ConvertAll<WeaponSortData>((Result x) => x);
-		WeaponSortProcess((WeaponSortType)sortType, list2);
-		result = list2.ConvertAll((WeaponSortData x) => (Result)x);
-		list.ForEach(delegate(Result x)
+		List<WeaponSortData> sortDataList = result.ConvertAll<WeaponSortData>((Result x) => x);
+		WeaponSortProcess((WeaponSortType)sortType, sortDataList);
+		result = sortDataList.ConvertAll((WeaponSortData x) => (Result)x);
+		outJobList.ForEach(delegate(Result x)
 		{
 			x.isLimit = true;
 			x.uwData.refine_disabled = true;
 		});
-		list2 = list.ConvertAll<WeaponSortData>((Result x) => x);
-		WeaponSortProcess((WeaponSortType)sortType, list2);
-		list = list2.ConvertAll((WeaponSortData x) => (Result)x);
-		result.AddRange(list);
+		sortDataList = outJobList.ConvertAll<WeaponSortData>((Result x) => x);
+		WeaponSortProcess((WeaponSortType)sortType, sortDataList);
+		outJobList = sortDataList.ConvertAll((WeaponSortData x) => (Result)x);
+		result.AddRange(outJobList);
 		return result;
 	}
 
@@ -669,19 +669,19 @@ public static class WeaponSort
 	/// </summary>
 	public static List<Result> SortFromUnitDetail(int sortType, Dictionary<WeaponJob, bool> jobSortDic, ref List<Result> result)
 	{
-		List<Result> list = new List<Result>();
-		JobSort(jobSortDic, ref result, ref list);
-		List<WeaponSortData> list2 = result.ConvertAll<WeaponSortData>((Result x) => x);
-		WeaponSortProcess((WeaponSortType)sortType, list2);
-		result = list2.ConvertAll((WeaponSortData x) => (Result)x);
-		list.ForEach(delegate(Result x)
+		List<Result> outJobList = new List<Result>();
+		JobSort(jobSortDic, ref result, ref outJobList);
+		List<WeaponSortData> sortDataList = result.ConvertAll<WeaponSortData>((Result x) => x);
+		WeaponSortProcess((WeaponSortType)sortType, sortDataList);
+		result = sortDataList.ConvertAll((WeaponSortData x) => (Result)x);
+		outJobList.ForEach(delegate(Result x)
 		{
 			x.isLimit = true;
 		});
-		list2 = list.ConvertAll<WeaponSortData>((Result x) => x);
-		WeaponSortProcess((WeaponSortType)sortType, list2);
-		list = list2.ConvertAll((WeaponSortData x) => (Result)x);
-		result.AddRange(list);
+		sortDataList = outJobList.ConvertAll<WeaponSortData>((Result x) => x);
+		WeaponSortProcess((WeaponSortType)sortType, sortDataList);
+		outJobList = sortDataList.ConvertAll((WeaponSortData x) => (Result)x);
+		result.AddRange(outJobList);
 		return result;
 	}
 
@@ -894,19 +894,19 @@ public static class WeaponSort
 	/// </summary>
 	private static void EquipSort(List<WeaponSortData> uwData)
 	{
-		List<long> list = (from x in Singleton<GameDataManager>.Instance.userUnitData.Data
+		List<long> equippedIds = (from x in Singleton<GameDataManager>.Instance.userUnitData.Data
 			where x.Value.main_weapon_ids[0] != 0
 			select x.Value.main_weapon_ids[0]).ToList();
-		list.AddRange(from x in Singleton<GameDataManager>.Instance.userUnitData.Data
-			where x.Value.sub_weapon_ids[0] != 0 && !list.Contains(x.Value.sub_weapon_ids[0])
+		equippedIds.AddRange(from x in Singleton<GameDataManager>.Instance.userUnitData.Data
+			where x.Value.sub_weapon_ids[0] != 0 && !equippedIds.Contains(x.Value.sub_weapon_ids[0])
 			select x.Value.sub_weapon_ids[0]);
-		List<WeaponSortData> list2 = uwData.FindAll((WeaponSortData x) => list.Contains(x.uwData.id));
-		List<WeaponSortData> list3 = uwData.FindAll((WeaponSortData x) => !list.Contains(x.uwData.id));
-		list2.Sort(sortRarity);
-		list3.Sort(sortRarity);
+		List<WeaponSortData> equippedList = uwData.FindAll((WeaponSortData x) => equippedIds.Contains(x.uwData.id));
+		List<WeaponSortData> unequippedList = uwData.FindAll((WeaponSortData x) => !equippedIds.Contains(x.uwData.id));
+		equippedList.Sort(sortRarity);
+		unequippedList.Sort(sortRarity);
 		uwData.Clear();
-		uwData.AddRange(list2);
-		uwData.AddRange(list3);
+		uwData.AddRange(equippedList);
+		uwData.AddRange(unequippedList);
 	}
 
 	/// <summary>

@@ -926,11 +926,11 @@ public class WeaponStrengtheningController : MonoBehaviour
 	{
 		// Gives a 1-based position in insertion order; an id not in the list returns the list
 		// count.
-		int num = 0;
+		int position = 0;
 
 		foreach (KeyValuePair<long, UserWeaponData> dic in StrengtheningList) 
 		{
-			num++;
+			position++;
 
 			if (dic.Value.id == uwData.id) 
 			{
@@ -938,7 +938,7 @@ public class WeaponStrengtheningController : MonoBehaviour
 			}
 		}
 
-		return num;
+		return position;
 	}
 
 	public bool IsSelect(UserWeaponData uwData)
@@ -970,7 +970,7 @@ public class WeaponStrengtheningController : MonoBehaviour
 	// 強化武器欄に上限値以上が選ばれているか
 	public int UpAwakeNum(UserWeaponData uwData)
 	{
-		int num = 0;
+		int awakeUpValue = 0;
 
 		// 選ばれてる武器を一匹ずつ調べる
 		foreach (KeyValuePair<long, UserWeaponData> dic in StrengtheningList) 
@@ -980,11 +980,11 @@ public class WeaponStrengtheningController : MonoBehaviour
 			{
 				// A material of the same weapon_id adds its own awakening plus one, so a copy with
 				// awakening 2 adds 3. The caller clamps the sum to 4.
-				num += dic.Value.awakening+1;
+				awakeUpValue += dic.Value.awakening+1;
 			}
 		}
 
-		return num;
+		return awakeUpValue;
 	}
 
 	public bool IsAlertMaxLv()
@@ -1164,22 +1164,22 @@ public class WeaponStrengtheningController : MonoBehaviour
 	public int GetLevelUpValue( UserWeaponData uwData )
 	{
 
-		int num = 0;
+		int levelUpValue = 0;
 
 		// Levels gained = (material exp + base's current exp) / next_exp, integer division; e.g.
 		// total 250 + exp 30 with next_exp 100 gives 2. The cap below measures against the rarity
 		// of select_weapon_data, not uwData, so both must be the same weapon.
-		num = (TotalExp () + uwData.exp) / CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [uwData.weapon_id.ToString ()].rarity.ToString ()].next_exp ;
+		levelUpValue = (TotalExp () + uwData.exp) / CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [uwData.weapon_id.ToString ()].rarity.ToString ()].next_exp ;
 
 		// 最大レベルが可能レベルを超えていたら可能レベルに変更 
-		if (uwData.level + num >= CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [select_weapon_data.weapon_id.ToString ()].rarity.ToString ()].maxlv) 
+		if (uwData.level + levelUpValue >= CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [select_weapon_data.weapon_id.ToString ()].rarity.ToString ()].maxlv) 
 		{
-			num = CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [select_weapon_data.weapon_id.ToString ()].rarity.ToString ()].maxlv - uwData.level;
+			levelUpValue = CacheManager.WeaponRarityMasterData [CacheManager.WeaponMasterData [select_weapon_data.weapon_id.ToString ()].rarity.ToString ()].maxlv - uwData.level;
 		}
 
 
 
-		return num;
+		return levelUpValue;
 	}
 
 	// 選択可能かを返す

@@ -68,60 +68,59 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 			// of that rarity or higher are among the materials.
 			AlertText.text = "※" + CacheManager.WeaponRarityMasterData[Singleton<Config>.Instance.serverConfig.weaponUpgradeAlertRarity.ToString()].name + "以上の武器が素材に使用されています。";
 		}
-		int num = 0;
+		int slotIndex = 0;
 		// Each material icon goes into the next slot of StrengtheningMaterialParent, in dictionary
 		// enumeration order. The number of slots bounds how many icons can be placed.
 		foreach (KeyValuePair<long, UserWeaponData> strengthening in controller.StrengtheningList)
 		{
-			if (num > controller.MaxSelectNum)
+			if (slotIndex > controller.MaxSelectNum)
 			{
 				break;
 			}
 			GameObject gameObject = UnityEngine.Object.Instantiate(WeaponIcon);
-			gameObject.transform.SetParent(StrengtheningMaterialParent[num].transform);
-			RectTransform component = gameObject.GetComponent<RectTransform>();
-			component.localPosition = Vector3.zero;
-			component.localScale = Vector3.one;
+			gameObject.transform.SetParent(StrengtheningMaterialParent[slotIndex].transform);
+			RectTransform iconRect = gameObject.GetComponent<RectTransform>();
+			iconRect.localPosition = Vector3.zero;
+			iconRect.localScale = Vector3.one;
 			// A zero size delta makes the icon take its size from the slot's anchors.
-			component.sizeDelta = Vector3.zero;
-			WeaponIconController component2 = gameObject.GetComponent<WeaponIconController>();
-			component2.SetAll(CacheManager.WeaponMasterData[strengthening.Value.weapon_id.ToString()], strengthening.Value);
-			component2.UpdateColor();
-			num++;
+			iconRect.sizeDelta = Vector3.zero;
+			WeaponIconController iconController = gameObject.GetComponent<WeaponIconController>();
+			iconController.SetAll(CacheManager.WeaponMasterData[strengthening.Value.weapon_id.ToString()], strengthening.Value);
+			iconController.UpdateColor();
+			slotIndex++;
 		}
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(DetailBase);
-		gameObject2.transform.SetParent(BeforeParent.transform);
-		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject2, Vector3.one);
-		before_weapon_detail = gameObject2.GetComponent<WeaponDetailController>();
+		GameObject beforeDetailObject = UnityEngine.Object.Instantiate(DetailBase);
+		beforeDetailObject.transform.SetParent(BeforeParent.transform);
+		Singleton<GameUIManager>.Instance.InitRectTransform(beforeDetailObject, Vector3.one);
+		before_weapon_detail = beforeDetailObject.GetComponent<WeaponDetailController>();
 		before_weapon_detail.InitUserWeapon(uwData, false, false);
-		GameObject gameObject3 = UnityEngine.Object.Instantiate(DetailBase);
-		gameObject3.transform.SetParent(AfterParent.transform);
-		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject3, Vector3.one);
-		after_weapon_detail = gameObject3.GetComponent<WeaponDetailController>();
+		GameObject afterDetailObject = UnityEngine.Object.Instantiate(DetailBase);
+		afterDetailObject.transform.SetParent(AfterParent.transform);
+		Singleton<GameUIManager>.Instance.InitRectTransform(afterDetailObject, Vector3.one);
+		after_weapon_detail = afterDetailObject.GetComponent<WeaponDetailController>();
 		after_weapon_detail.InitUserWeapon(uwData, false, false);
 		// Stats in the current state, used as the baseline for the up-colour comparisons below.
 		WeaponAllData weaponAllData = ComboExtensions.GetWeaponAllData(uwData.weapon_id, uwData.level, uwData.awakening);
-		int num3 = 0;
-		num3 = controller.GetLevelUpValue(uwData);
-		int num4 = 1;
+		int levelUpValue = 0;
+		levelUpValue = controller.GetLevelUpValue(uwData);
+		int newLevel = 1;
 		// The projected level is the current level plus the gained levels, capped at the rarity's
 		// maxlv. For example, level 38 with a gain of 5 and maxlv 40 gives 40.
-		num4 = ((num3 + uwData.level < CacheManager.WeaponRarityMasterData[CacheManager.WeaponMasterData[uwData.weapon_id.ToString()].rarity.ToString()].maxlv) ? (num3 + uwData.level) : CacheManager.WeaponRarityMasterData[CacheManager.WeaponMasterData[uwData.weapon_id.ToString()].rarity.ToString()].maxlv);
+		newLevel = ((levelUpValue + uwData.level < CacheManager.WeaponRarityMasterData[CacheManager.WeaponMasterData[uwData.weapon_id.ToString()].rarity.ToString()].maxlv) ? (levelUpValue + uwData.level) : CacheManager.WeaponRarityMasterData[CacheManager.WeaponMasterData[uwData.weapon_id.ToString()].rarity.ToString()].maxlv);
 		// The awakening gain is capped so the total never exceeds 4. With awakening 3 and a gain
 		// of 2, the gain becomes 1.
-		int num5 = controller.UpAwakeNum(uwData);
-		if (num5 != 0)
+		int awakeUpValue = controller.UpAwakeNum(uwData);
+		if (awakeUpValue != 0)
 		{
-			int num6 = uwData.awakening;
-			int num7 = 4;
-			if (num6 + num5 >= num7)
+			int maxAwakening = 4;
+			if (uwData.awakening + awakeUpValue >= maxAwakening)
 			{
-				num5 = num7 - uwData.awakening;
+				awakeUpValue = maxAwakening - uwData.awakening;
 			}
 		}
 		// Only the awakening markers from the current count up to the new total are switched on,
 		// marking them as new.
-		for (int i = 0; i < uwData.awakening + num5; i++)
+		for (int i = 0; i < uwData.awakening + awakeUpValue; i++)
 		{
 			if (uwData.awakening <= i)
 			{
@@ -129,33 +128,33 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 			}
 		}
 		// Projected stats at the capped level and capped awakening.
-		WeaponAllData weaponAllData2 = ComboExtensions.GetWeaponAllData(uwData.weapon_id, num4, uwData.awakening + num5);
-		after_weapon_detail.HpValueText.text = "+" + weaponAllData2.parameters.HP.ToString();
-		after_weapon_detail.AtkValueText.text = "+" + weaponAllData2.parameters.Atk.ToString();
-		after_weapon_detail.AgiValueText.text = "+" + weaponAllData2.parameters.Agi.ToString();
-		after_weapon_detail.NowLvText.text = num4.ToString();
+		WeaponAllData afterWeaponAllData = ComboExtensions.GetWeaponAllData(uwData.weapon_id, newLevel, uwData.awakening + awakeUpValue);
+		after_weapon_detail.HpValueText.text = "+" + afterWeaponAllData.parameters.HP.ToString();
+		after_weapon_detail.AtkValueText.text = "+" + afterWeaponAllData.parameters.Atk.ToString();
+		after_weapon_detail.AgiValueText.text = "+" + afterWeaponAllData.parameters.Agi.ToString();
+		after_weapon_detail.NowLvText.text = newLevel.ToString();
 		after_weapon_detail.MaxLvText.text = CacheManager.WeaponRarityMasterData[weaponDataModel.rarity.ToString()].maxlv.ToString();
 		// The experience bar is derived from the total experience of all materials, relative to
 		// the current level.
 		after_weapon_detail.ExpValue.value = controller.SetExpValue(controller.TotalExp(), uwData.level);
-		int weaponPoint2 = ComprehensiveExtensions.GetWeaponPoint(uwData.weapon_id, weaponAllData2.parameters.Level, weaponAllData2.parameters.Awakening);
-		after_weapon_detail.LightLvText.text = "+" + weaponPoint2;
-		if (uwData.level < num4 + num3 || num5 != 0)
+		int afterWeaponPoint = ComprehensiveExtensions.GetWeaponPoint(uwData.weapon_id, afterWeaponAllData.parameters.Level, afterWeaponAllData.parameters.Awakening);
+		after_weapon_detail.LightLvText.text = "+" + afterWeaponPoint;
+		if (uwData.level < newLevel + levelUpValue || awakeUpValue != 0)
 		{
-			if (weaponAllData.parameters.HP < weaponAllData2.parameters.HP)
+			if (weaponAllData.parameters.HP < afterWeaponAllData.parameters.HP)
 			{
 				after_weapon_detail.HpValueText.color = UpColor;
 			}
-			if (weaponAllData.parameters.Atk < weaponAllData2.parameters.Atk)
+			if (weaponAllData.parameters.Atk < afterWeaponAllData.parameters.Atk)
 			{
 				after_weapon_detail.AtkValueText.color = UpColor;
 			}
-			if (weaponAllData.parameters.Agi < weaponAllData2.parameters.Agi)
+			if (weaponAllData.parameters.Agi < afterWeaponAllData.parameters.Agi)
 			{
 				after_weapon_detail.AgiValueText.color = UpColor;
 			}
-			int weaponPoint3 = ComprehensiveExtensions.GetWeaponPoint(uwData);
-			if (weaponPoint3 < weaponPoint2)
+			int currentWeaponPoint = ComprehensiveExtensions.GetWeaponPoint(uwData);
+			if (currentWeaponPoint < afterWeaponPoint)
 			{
 				after_weapon_detail.LightLvText.color = UpPointTextColor;
 				after_weapon_detail.LightLvText.GetComponent<Outline>().effectColor = UpPointOutlineColor;
@@ -163,7 +162,7 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 			if (weaponDataModel.stack_id != 0)
 			{
 				// Stack icons are switched on only for stack counts the weapon does not reach yet.
-				for (int j = 0; j < weaponAllData2.ActiveStackAbility.Stack; j++)
+				for (int j = 0; j < afterWeaponAllData.ActiveStackAbility.Stack; j++)
 				{
 					if (j >= weaponAllData.ActiveStackAbility.Stack)
 					{
@@ -172,29 +171,29 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 				}
 			}
 		}
-		after_weapon_detail.weaponIconController.SetAwakeNum(uwData.awakening + num5);
+		after_weapon_detail.weaponIconController.SetAwakeNum(uwData.awakening + awakeUpValue);
 		if (weaponDataModel.main_weapon_skill_id != 0)
 		{
-			after_weapon_detail.MainWeaponSkillDamageText.text = weaponAllData2.MainSkillDamage.ToString();
-			if (uwData.awakening < uwData.awakening + num5)
+			after_weapon_detail.MainWeaponSkillDamageText.text = afterWeaponAllData.MainSkillDamage.ToString();
+			if (uwData.awakening < uwData.awakening + awakeUpValue)
 			{
 				after_weapon_detail.weaponIconController.AwakeNumText.color = UpColor;
-				if (weaponAllData.MainSkillDamage != weaponAllData2.MainSkillDamage)
+				if (weaponAllData.MainSkillDamage != afterWeaponAllData.MainSkillDamage)
 				{
 					after_weapon_detail.MainWeaponSkillDamageText.color = UpColor;
 				}
 				// Reaching awakening 4 also shows the main skill use count, highlighted.
-				if (uwData.awakening + num5 >= 4)
+				if (uwData.awakening + awakeUpValue >= 4)
 				{
-					after_weapon_detail.MainWeaponSkillUseValueText.text = weaponAllData2.parameters.MainSkillAvailableNum.ToString();
+					after_weapon_detail.MainWeaponSkillUseValueText.text = afterWeaponAllData.parameters.MainSkillAvailableNum.ToString();
 					after_weapon_detail.MainWeaponSkillUseValueText.color = UpColor;
 				}
 			}
 		}
 		if (weaponDataModel.sub_weapon_skill_id != 0)
 		{
-			after_weapon_detail.SubWeaponSkillTipsText.text = weaponAllData2.SubSkill.comment.ToString();
-			if (uwData.awakening < uwData.awakening + num5)
+			after_weapon_detail.SubWeaponSkillTipsText.text = afterWeaponAllData.SubSkill.comment.ToString();
+			if (uwData.awakening < uwData.awakening + awakeUpValue)
 			{
 				after_weapon_detail.SubWeaponSkillTipsText.color = UpColor;
 			}
@@ -212,11 +211,11 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 			// Form fields are base_uwid plus material_uwids[0..n-1], indexed in list enumeration
 			// order.
 			dictionary.Add("base_uwid", uWeaponData.id.ToString());
-			int num8 = 0;
-			foreach (KeyValuePair<long, UserWeaponData> strengthening2 in controller.StrengtheningList)
+			int materialIndex = 0;
+			foreach (KeyValuePair<long, UserWeaponData> material in controller.StrengtheningList)
 			{
-				dictionary.Add("material_uwids[" + num8 + "]", strengthening2.Value.id.ToString());
-				num8++;
+				dictionary.Add("material_uwids[" + materialIndex + "]", material.Value.id.ToString());
+				materialIndex++;
 			}
 			// The effect starts only from the response callback.
 			StartCoroutine(Singleton<WeaponNetworkController>.Instance.StrengtheningWeapon(dictionary, delegate(JsonData json)

@@ -98,7 +98,7 @@ public class WeaponStrengtheningMaterialListObjectController : WeaponListObjectC
 		}
 		WeaponDataModel weaponDataModel = CacheManager.WeaponMasterData[data.weapon_id.ToString()];
 		WeaponParameter weaponParameter = ComboExtensions.GetWeaponParameter(data.weapon_id, data.level, data.awakening);
-		WeaponAllData weaponAllData2 = ComboExtensions.GetWeaponAllData(data.weapon_id, data.level, data.awakening);
+		WeaponAllData weaponAllData = ComboExtensions.GetWeaponAllData(data.weapon_id, data.level, data.awakening);
 		base.weaponIconController.SetAll(weaponDataModel, data);
 		base.weaponIconController.UpdateColor();
 		base.WeaponNameText.text = weaponDataModel.name.ToString();
@@ -118,13 +118,13 @@ public class WeaponStrengtheningMaterialListObjectController : WeaponListObjectC
 		if (weaponDataModel.stack_id != 0)
 		{
 			base.StackNameText.text = CacheManager.StackMasterData[weaponDataModel.stack_id.ToString()].stack_name.ToString();
-			int num = 0;
+			int stackIndex = 0;
 			// One icon per active stack, each loading the same ability icon.
-			for (int i = 0; i < weaponAllData2.ActiveStackAbility.Stack; i++)
+			for (int i = 0; i < weaponAllData.ActiveStackAbility.Stack; i++)
 			{
-				StackIcons[num].gameObject.SetActive(value: true);
-				StackIcons[num].GetComponent<UIAssetLoadController>().Load("/Image/icon/Stack/gs" + weaponAllData2.ActiveStackAbility.ID.Complete(4) + "_tex");
-				num++;
+				StackIcons[stackIndex].gameObject.SetActive(value: true);
+				StackIcons[stackIndex].GetComponent<UIAssetLoadController>().Load("/Image/icon/Stack/gs" + weaponAllData.ActiveStackAbility.ID.Complete(4) + "_tex");
+				stackIndex++;
 			}
 		}
 		else
@@ -153,11 +153,11 @@ public class WeaponStrengtheningMaterialListObjectController : WeaponListObjectC
 			if (!(base.my_weapon_data == null))
 			{
 				GameObject gameObject = UnityEngine.Object.Instantiate(base.WeaponDetailPopup);
-				RectTransform component = gameObject.GetComponent<RectTransform>();
-				component.SetParent(Singleton<GameUIManager>.Instance.Canvas.GetComponent<UIController>().contentLayer.transform);
-				component.localPosition = Vector3.zero;
-				component.localScale = Vector3.one;
-				component.sizeDelta = Vector2.zero;
+				RectTransform popupRect = gameObject.GetComponent<RectTransform>();
+				popupRect.SetParent(Singleton<GameUIManager>.Instance.Canvas.GetComponent<UIController>().contentLayer.transform);
+				popupRect.localPosition = Vector3.zero;
+				popupRect.localScale = Vector3.one;
+				popupRect.sizeDelta = Vector2.zero;
 				gameObject.GetComponent<WeaponDetailPopupController>().InitUserWeapon(base.my_weapon_data, false, true, UpdateListUI);
 			}
 		}).AddTo(this);

@@ -163,7 +163,7 @@ public class WeeklyMissionUIController : MonoBehaviourCustom {
 		List<MissionUIData> sortList2 = sortList1.Select (d => new XElement<MissionUIData> (d)).OrderByDescending (x => {
 			// Without a usable maximum, or for these achievement types, the raw count is the sort
 			// key. For example, num "12" sorts above a ratio of 0.9.
-			if(string.IsNullOrEmpty(x.element.maxNum) || x.element.maxNum == "0" || x.element.AchievementType == 43 || x.element.AchievementType == 44 || x.element.AchievementType == 35){
+			if(string.IsNullOrEmpty(x.element.maxNum) || x.element.maxNum == "0" || x.element.AchievementType == (int)ACHIEVEMENT_TYPE.TWITTER || x.element.AchievementType == (int)ACHIEVEMENT_TYPE.TUTORIAL2BTN || x.element.AchievementType == (int)ACHIEVEMENT_TYPE.TUTORIAL){
 				return System.Convert.ToSingle(x.element.num);
 			}else{
 				if(x.element.status == 2){
@@ -206,7 +206,7 @@ public class WeeklyMissionUIController : MonoBehaviourCustom {
 				minusOrderNarrow.Add (sortList2 [i]);
 			} else if (sortList2 [i].displayOrder == -1) {
 				minusOrderList.Add (sortList2 [i]);
-			} else if ((!string.IsNullOrEmpty (sortList2 [i].num) && sortList2 [i].num != "0") || sortList2 [i].AchievementType == 32) {
+			} else if ((!string.IsNullOrEmpty (sortList2 [i].num) && sortList2 [i].num != "0") || sortList2 [i].AchievementType == (int)ACHIEVEMENT_TYPE.SUZUKI_TALK) {
 				performedList.Add (sortList2 [i]);
 			} else {
 				notPerformedList.Add (sortList2 [i]);
