@@ -85,11 +85,11 @@ public class ChatUIBase : MonoBehaviourCustom
 			{
 				if (!isAlpha)
 				{
-					tex = (Texture2D)(object)nr.AssetBundle;
+					tex = (Texture2D)nr.AssetBundle;
 				}
 				else
 				{
-					alphaTex = (Texture2D)(object)nr.AssetBundle;
+					alphaTex = (Texture2D)nr.AssetBundle;
 				}
 			}
 			if (endAction != null) endAction();

@@ -562,11 +562,11 @@ namespace BBS
 
 			Singleton<CriSoundManager>.Instance.PauseBGM_Voice(true);
 
-			var obj1 = this.InfoPopupObj.GetComponent<UserPolicyManager>();
-			if (obj1 != null)
+			var policyManager = this.InfoPopupObj.GetComponent<UserPolicyManager>();
+			if (policyManager != null)
 			{
-				Destroy(obj1);
-				obj1 = null;
+				Destroy(policyManager);
+				policyManager = null;
 			}
 
 			// InitPopup sets WebViewAreaRect before its first yield, so the size reads below see

@@ -1039,17 +1039,17 @@ namespace BBS
                     switch (questEvent.schedule_type)
                     {
                         case 1://固定時間
-                            eventTimeController.setTime = (int)questEvent.schedule_value02 - (int)currentunixtime;
+                            eventTimeController.setTime = questEvent.schedule_value02 - (int)currentunixtime;
                             break;
                         case 2: //毎日
                             int oneDay = 24 * 60 * 60;
-                            eventTimeController.setTime = (int)oneDay - ((currentTime.Hour * 60 * 60) + (currentTime.Minute * 60) + currentTime.Second);
+                            eventTimeController.setTime = oneDay - ((currentTime.Hour * 60 * 60) + (currentTime.Minute * 60) + currentTime.Second);
                             break;
                         case 3: //毎日(時刻指定)
                             // This case reads its end time from GameDataManager event data rather
                             // than the board event data used above, so both must contain the
                             // event.
-                            eventTimeController.setTime = (int)Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID].schedule_value02 - ((currentTime.Hour * 60 * 60) + (currentTime.Minute * 60) + currentTime.Second);
+                            eventTimeController.setTime = Singleton<GameDataManager>.Instance.eventData.collectEventData[eventID].schedule_value02 - ((currentTime.Hour * 60 * 60) + (currentTime.Minute * 60) + currentTime.Second);
                             break;
                     }
                     break;

@@ -218,13 +218,13 @@ namespace BBS
                 if (m.Success
                     && m.Value.IndexOf("@@bbs@") == 0)
                 {
-                    GameObject ruls = GameObject.Instantiate(ReplyLinkButtonPrefab);
+                    GameObject linkButton = GameObject.Instantiate(ReplyLinkButtonPrefab);
                     // SetParent keeps the world transform, so InitRectTransform resets the clone
                     // to unit scale under the new parent.
-                    ruls.transform.SetParent(DetailText.gameObject.transform.parent);
-                    Singleton<GameUIManager>.Instance.InitRectTransform(ruls, Vector3.one);
-                    ruls.GetComponent<BBSLinkButtonController>().SetData(m.Value, canButtonEvent);
-                    TextAreaObjList.Add(ruls);
+                    linkButton.transform.SetParent(DetailText.gameObject.transform.parent);
+                    Singleton<GameUIManager>.Instance.InitRectTransform(linkButton, Vector3.one);
+                    linkButton.GetComponent<BBSLinkButtonController>().SetData(m.Value, canButtonEvent);
+                    TextAreaObjList.Add(linkButton);
                 }
                 else // 　テキストだった場合
                 {

@@ -168,11 +168,11 @@ namespace BBS
 				if(match.Success && match.Value.IndexOf("@@bbs@") == 0)
 				{
 					
-					GameObject movie = Instantiate(ReplyLinkButtonPrefab);
-					movie.transform.SetParent(DetailText.gameObject.transform.parent);
-					Singleton<GameUIManager>.Instance.InitRectTransform(movie,Vector3.one);
-					movie.GetComponent<BBSLinkButtonController>().SetData(match.Value,canButtonEvent);
-					TextAreaObjList.Add(movie);
+					GameObject linkButton = Instantiate(ReplyLinkButtonPrefab);
+					linkButton.transform.SetParent(DetailText.gameObject.transform.parent);
+					Singleton<GameUIManager>.Instance.InitRectTransform(linkButton,Vector3.one);
+					linkButton.GetComponent<BBSLinkButtonController>().SetData(match.Value,canButtonEvent);
+					TextAreaObjList.Add(linkButton);
 					
 				}else
 				{

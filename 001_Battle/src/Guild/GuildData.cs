@@ -62,11 +62,11 @@ namespace Guild
 			facility = new Dictionary<int, GuildFacilityData>(); 
 			if (json.KeyExists("facility") && json["facility"].IsArray) {
 				for (int i = 0; i < json["facility"].Count; ++i) {
-					GuildFacilityData gmd = new GuildFacilityData();
-					gmd.Set(json["facility"][i]);
+					GuildFacilityData facilityData = new GuildFacilityData();
+					facilityData.Set(json["facility"][i]);
 					// Facilities are keyed by their id; two entries with the same id make
 					// Dictionary.Add throw.
-					facility.Add(gmd.id, gmd);
+					facility.Add(facilityData.id, facilityData);
 				}
 			}
 
@@ -74,9 +74,9 @@ namespace Guild
 			// Icons are read from the "icon" key, not "icons".
 			if (json.KeyExists("icon") && json["icon"].IsArray) {
 				for (int i = 0; i < json["icon"].Count; ++i) {
-					GuildIconData gmd = new GuildIconData();
-					gmd.Set(json["icon"][i]);
-					icons.Add(gmd);
+					GuildIconData iconData = new GuildIconData();
+					iconData.Set(json["icon"][i]);
+					icons.Add(iconData);
 				}
 			}
 		}

@@ -220,9 +220,7 @@ namespace Guild
 			//1ページ20個ずつで表示
 			int num = 0;
 			for (int i = nowPageNum * maxNum; i < messages.Count; i++) {
-				// The literal 20 has to stay equal to maxNum, or pages will overlap or skip
-				// messages.
-				if (num >= 20) {
+				if (num >= maxNum) {
 					break;
 				}
 				GameObject obj = Instantiate (ListBase);

@@ -987,18 +987,18 @@ namespace Guild
         /// </summary>
         private void MakeMemberList(GuildData data)
         {
-            GameObject obj2 = (GameObject)UnityEngine.Object.Instantiate(this.MemberPre);
-            obj2.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-            Singleton<GameUIManager>.Instance.InitRectTransform(obj2, Vector3.one);
-            obj2.GetComponent<GuildMemberDetailPopupController>().Init(data);
+            GameObject memberPopup = (GameObject)UnityEngine.Object.Instantiate(this.MemberPre);
+            memberPopup.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+            Singleton<GameUIManager>.Instance.InitRectTransform(memberPopup, Vector3.one);
+            memberPopup.GetComponent<GuildMemberDetailPopupController>().Init(data);
         }
 
         private void MakeMemberList(UserGuildData data)
         {
-            GameObject obj2 = (GameObject)UnityEngine.Object.Instantiate(this.MemberPre);
-            obj2.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-            Singleton<GameUIManager>.Instance.InitRectTransform(obj2, Vector3.one);
-            obj2.GetComponent<GuildMemberDetailPopupController>().Init(data);
+            GameObject memberPopup = (GameObject)UnityEngine.Object.Instantiate(this.MemberPre);
+            memberPopup.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+            Singleton<GameUIManager>.Instance.InitRectTransform(memberPopup, Vector3.one);
+            memberPopup.GetComponent<GuildMemberDetailPopupController>().Init(data);
         }
         
         /// <summary>
@@ -1007,18 +1007,18 @@ namespace Guild
         /// </summary>
         private void MakeLaboLvList()
         {
-            GameObject obj2 = (GameObject)UnityEngine.Object.Instantiate(this.LaboLvPre);
-            obj2.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-            Singleton<GameUIManager>.Instance.InitRectTransform(obj2, Vector3.one);
-            obj2.GetComponent<GuildLaboDetailPopupController>().Init();
+            GameObject laboPopup = (GameObject)UnityEngine.Object.Instantiate(this.LaboLvPre);
+            laboPopup.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+            Singleton<GameUIManager>.Instance.InitRectTransform(laboPopup, Vector3.one);
+            laboPopup.GetComponent<GuildLaboDetailPopupController>().Init();
         }
 
         private void MakeLaboLvList(GuildData data)
         {
-            GameObject obj2 = (GameObject)UnityEngine.Object.Instantiate(this.LaboLvPre);
-            obj2.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-            Singleton<GameUIManager>.Instance.InitRectTransform(obj2, Vector3.one);
-            obj2.GetComponent<GuildLaboDetailPopupController>().Init(data);
+            GameObject laboPopup = (GameObject)UnityEngine.Object.Instantiate(this.LaboLvPre);
+            laboPopup.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+            Singleton<GameUIManager>.Instance.InitRectTransform(laboPopup, Vector3.one);
+            laboPopup.GetComponent<GuildLaboDetailPopupController>().Init(data);
         }
     }
 }

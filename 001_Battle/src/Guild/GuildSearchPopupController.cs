@@ -68,7 +68,7 @@ namespace Guild
 			input.onValueChange.AsObservable().Subscribe(x => {
 				// This reads requestCtrl.search_data on every change. After Reset() swaps in a new
 				// SearchData, typing still lands in the new object.
-				requestCtrl.search_data.name = (string)x.ToString();
+				requestCtrl.search_data.name = x.ToString();
 			}).AddTo(this);
 
 			//ボタンイベント設定

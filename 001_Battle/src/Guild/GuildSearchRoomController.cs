@@ -981,7 +981,7 @@ namespace Guild
         {
             for (int i = 0; i < deck.Length; i++)
             {
-                RoomInfo temp = (RoomInfo)deck[i];
+                RoomInfo temp = deck[i];
                 // Random.Range with int arguments excludes the upper bound, so the index stays
                 // within 0 to Length-1.
                 int randomIndex = UnityEngine.Random.Range(0, deck.Length);

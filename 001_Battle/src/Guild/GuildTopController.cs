@@ -226,35 +226,35 @@ namespace Guild
 			{
 				if (transform.name == "Laboratory")
 				{
-					foreach (Transform transform2 in transform.GetComponentsInChildren<Transform>(true))
+					foreach (Transform child in transform.GetComponentsInChildren<Transform>(true))
 					{
-						if (transform2.name == "HavePoint")
+						if (child.name == "HavePoint")
 						{
 							// HavePoint may be inactive in the prefab. It is switched on here so
 							// the research point display appears.
-							transform2.gameObject.SetActive(true);
+							child.gameObject.SetActive(true);
 						}
-						else if (transform2.name == "NameText")
+						else if (child.name == "NameText")
 						{
-							transform2.GetComponent<Text>().font = this.TextFont;
-							transform2.GetComponent<Text>().text = "施設研究所";
+							child.GetComponent<Text>().font = this.TextFont;
+							child.GetComponent<Text>().text = "施設研究所";
 						}
-						else if (transform2.name == "PointIcon")
+						else if (child.name == "PointIcon")
 						{
-							this.PointIcon = transform2.GetComponent<RawImage>();
+							this.PointIcon = child.GetComponent<RawImage>();
 							GMSingleton<GameManager>.Instance.IconLoader.DownLoadRawImage(this.PointIcon, 15, 1);
 						}
-						else if (transform2.name == "ValueText")
+						else if (child.name == "ValueText")
 						{
-							this.ServicesPointNumText = transform2.GetComponent<Text>();
+							this.ServicesPointNumText = child.GetComponent<Text>();
 							this.ServicesPointNumText.font = this.TextFont;
 						}
-						else if (transform2.name == "BtnImage")
+						else if (child.name == "BtnImage")
 						{
 							// Taps are ignored during a multi-touch or while Escape is held, so a
 							// pinch or the back key cannot open a popup. AddTo ties the
 							// subscription to this component's lifetime.
-							transform2.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
+							child.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 							{
 								//ボタン音
 								Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
@@ -265,24 +265,24 @@ namespace Guild
 								obj.GetComponent<GuildLaboUIController>().Init();
 							}).AddTo(this);
 						}
-						else if (transform2.name == "Label")
+						else if (child.name == "Label")
 						{
-							transform2.GetComponent<Text>().font = this.TextFont;
+							child.GetComponent<Text>().font = this.TextFont;
 						}
 					}
 				}
 				else if (transform.name == "MemberBoard")
 				{
-					foreach (Transform transform3 in transform.GetComponentsInChildren<Transform>(true))
+					foreach (Transform child in transform.GetComponentsInChildren<Transform>(true))
 					{
-						if (transform3.name == "NameText")
+						if (child.name == "NameText")
 						{
-							this.MemberBoardText = transform3.GetComponent<Text>();
+							this.MemberBoardText = child.GetComponent<Text>();
 							this.MemberBoardText.font = this.TextFont;
 						}
-						else if (transform3.name == "BtnImage")
+						else if (child.name == "BtnImage")
 						{
-							transform3.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !UnityEngine.Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
+							child.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !UnityEngine.Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 							{
 								//ボタン音
 								Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
@@ -294,29 +294,29 @@ namespace Guild
 				}
 				else if (transform.name == "GuildTreasure")
 				{
-					foreach (Transform transform4 in transform.GetComponentsInChildren<Transform>(true))
+					foreach (Transform child in transform.GetComponentsInChildren<Transform>(true))
 					{
-						if (transform4.name == "NameText")
+						if (child.name == "NameText")
 						{
-							transform4.GetComponent<Text>().font = this.TextFont;
-							transform4.GetComponent<Text>().text = "ユニオントレジャー";
+							child.GetComponent<Text>().font = this.TextFont;
+							child.GetComponent<Text>().text = "ユニオントレジャー";
 						}
-						else if (transform4.name == "Balloon")
+						else if (child.name == "Balloon")
 						{
-							GuildTreasureBalloon = transform4.gameObject;
+							GuildTreasureBalloon = child.gameObject;
 						}
-						else if (transform4.name == "ValueBalloon")
+						else if (child.name == "ValueBalloon")
 						{
-							GuildTreasureValueBalloon = transform4.gameObject;
+							GuildTreasureValueBalloon = child.gameObject;
 						}
-						else if (transform4.name == "BalloonText")
+						else if (child.name == "BalloonText")
 						{
-							GuildTreasureValueBalloonText = (transform4.GetComponent<Text>());
+							GuildTreasureValueBalloonText = (child.GetComponent<Text>());
 							GuildTreasureValueBalloonText.font = this.TextFont;
 						}
-						else if (transform4.name == "BtnImage")
+						else if (child.name == "BtnImage")
 						{
-							transform4.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
+							child.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 							{
 								//ボタン音
 								Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
@@ -360,44 +360,44 @@ namespace Guild
 				}
 				else if (transform.name == "GuildBase")
 				{
-					foreach (Transform transform5 in transform.GetComponentsInChildren<Transform>(true))
+					foreach (Transform child in transform.GetComponentsInChildren<Transform>(true))
 					{
-						if (transform5.name == "NameText")
+						if (child.name == "NameText")
 						{
-							this.GuildBaseLvText = transform5.GetComponent<Text>();
+							this.GuildBaseLvText = child.GetComponent<Text>();
 							this.GuildBaseLvText.font = this.TextFont;
 						}
-						else if (transform5.name == "Balloon")
+						else if (child.name == "Balloon")
 						{
-							this.GuildBaseBalloon = transform5.gameObject;
+							this.GuildBaseBalloon = child.gameObject;
 						}
-						else if (transform5.name == "BtnImage")
+						else if (child.name == "BtnImage")
 						{
-							transform5.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
+							child.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 							{
 								//ボタン音
 								Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
 								//ギルド拠点レベル
-								GameObject stampGachaBonus_pre = UnityEngine.Object.Instantiate<GameObject>(Singleton<GuildObjects>.Instance.GuildBasePre);
-								stampGachaBonus_pre.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.GetComponent<UIController>().contentLayer.transform);
-								Singleton<GameUIManager>.Instance.InitRectTransform(stampGachaBonus_pre, Vector3.one);
-								stampGachaBonus_pre.GetComponent<GuildBasePopupController>().Init();
+								GameObject guildBasePopup = UnityEngine.Object.Instantiate<GameObject>(Singleton<GuildObjects>.Instance.GuildBasePre);
+								guildBasePopup.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.GetComponent<UIController>().contentLayer.transform);
+								Singleton<GameUIManager>.Instance.InitRectTransform(guildBasePopup, Vector3.one);
+								guildBasePopup.GetComponent<GuildBasePopupController>().Init();
 							}).AddTo(this);
 						}
 					}
 				}
 				else if (transform.name == "DestinyRaid")
 				{
-					foreach (Transform transform6 in transform.GetComponentsInChildren<Transform>(true))
+					foreach (Transform child in transform.GetComponentsInChildren<Transform>(true))
 					{
-						if (transform6.name == "NameText")
+						if (child.name == "NameText")
 						{
-							transform6.GetComponent<Text>().font = this.TextFont;
-							transform6.GetComponent<Text>().text = "次元の門";
+							child.GetComponent<Text>().font = this.TextFont;
+							child.GetComponent<Text>().text = "次元の門";
 						}
-						else if (transform6.name == "BtnImage")
+						else if (child.name == "BtnImage")
 						{
-							transform6.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
+							child.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 							{
 								//ボタン音
 								Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);
@@ -405,23 +405,23 @@ namespace Guild
 								Singleton<GameSceneManager>.Instance.ChangeScene(SCENE_NAME.GuildRaid);
 							}).AddTo(this);
 						}
-						else if (transform6.name == "LockPanel")
+						else if (child.name == "LockPanel")
 						{
-							this.DimensionLockObj = transform6.gameObject;
+							this.DimensionLockObj = child.gameObject;
 						}
-						else if (transform6.name == "Balloon")
+						else if (child.name == "Balloon")
 						{
 							// The raid balloon is set only here, when the screen is built. Set
 							// does not refresh it.
-							transform6.gameObject.SetActive(Singleton<GameDataManager>.Instance.guildRaidData.IsGuildRaidBalloon());
+							child.gameObject.SetActive(Singleton<GameDataManager>.Instance.guildRaidData.IsGuildRaidBalloon());
 						}
-						else if (transform6.name == "Base")
+						else if (child.name == "Base")
 						{
-							foreach (Transform transform7 in transform6.GetComponentsInChildren<Transform>())
+							foreach (Transform baseChild in child.GetComponentsInChildren<Transform>())
 							{
-								if (transform7.name == "Text")
+								if (baseChild.name == "Text")
 								{
-									transform7.GetComponent<Text>().font = this.TextFont;
+									baseChild.GetComponent<Text>().font = this.TextFont;
 								}
 							}
 						}
@@ -435,16 +435,16 @@ namespace Guild
 				}
 				else if (transform.name == "QuestRoom")
 				{
-					foreach (Transform transform8 in transform.GetComponentsInChildren<Transform>(true))
+					foreach (Transform child in transform.GetComponentsInChildren<Transform>(true))
 					{
-						if (transform8.name == "NameText")
+						if (child.name == "NameText")
 						{
-							transform8.GetComponent<Text>().font = this.TextFont;
-							transform8.GetComponent<Text>().text = "クエストルーム";
+							child.GetComponent<Text>().font = this.TextFont;
+							child.GetComponent<Text>().text = "クエストルーム";
 						}
-						else if (transform8.name == "BtnImage")
+						else if (child.name == "BtnImage")
 						{
-							transform8.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
+							child.GetComponent<Button>().OnClickAsObservable().Where(x => UnityEngine.Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).Subscribe(_ =>
 							{
 								//ボタン音
 								Singleton<CriSoundManager>.Instance.PlaySystemSE("TapSoundSE", CriSoundModel.buttonNameDic[SE_NAME.OK_SMALL]);

@@ -151,8 +151,7 @@ namespace GuildChat{
 			}
 
 			if(dic.ContainsKey("updated_time")){
-				var loc = DateTimeConvert.FromString(dic["updated_time"].ToString());
-				updatedTime = loc;
+				updatedTime = DateTimeConvert.FromString(dic["updated_time"].ToString());
 			}
 		}
 
@@ -199,8 +198,7 @@ namespace GuildChat{
 			}
 
 			if(dic.ContainsKey("updated_time")){
-				var loc = DateTimeConvert.FromString(dic["updated_time"].ToString());
-				info.updatedTime = loc;
+				info.updatedTime = DateTimeConvert.FromString(dic["updated_time"].ToString());
 			}
 
 			return info;
