@@ -1613,7 +1613,7 @@ public class AdventureChangeController : MonoBehaviourCustom {
 		Singleton<AdventureController>.Instance.ctrlData.NextBgm.Play ();
 
 		//フェード時間内で実施するフレーム数を算出(フレーム数をフェード時間で割って拡大率を算出(対象: 1))
-		fade_time = (float)fade_time / 1000;
+		fade_time = fade_time / 1000;
 		float vol = (Singleton<CriSoundManager>.Instance.GetBgmVolume()) / fade_time / Application.targetFrameRate;
 		
 		//音量部分変更

@@ -263,14 +263,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(0))
+				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.BG))
 				{
 					Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { BgPathList[count], asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(0, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.BG, value);
 				}
-				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[0].ContainsKey(BgPathList[count]))
+				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.BG].ContainsKey(BgPathList[count]))
 				{
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[0].Add(BgPathList[count], asset);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.BG].Add(BgPathList[count], asset);
 				}
 				isBgLoad = true;
 			}
@@ -774,10 +774,9 @@ public class AdventureLoadController : MonoBehaviourCustom
         LoadFilePathIds(AdventureData.LoadType.CHARA);
         foreach (string charaPath in CharaPathList)
 		{
-			List<int> list = new List<int> { 0 };
 			// Convert.ToInt32 throws on a non-numeric id. An id that is already a key from
 			// GetLoadUnitSkin throws on Add.
-			PreLoadUnitSkin.Add(Convert.ToInt32(charaPath), list);
+			PreLoadUnitSkin.Add(Convert.ToInt32(charaPath), new List<int> { 0 });
 		}
 		// One item is counted per skin. Example: unit 5 with skins [0,2] plus unit 9 with [0]
 		// gives 3.
@@ -1023,11 +1022,11 @@ public class AdventureLoadController : MonoBehaviourCustom
 	/// </summary>
 	public void GetLoadCharaEmotion()
 	{
-		foreach (KeyValuePair<int, Dictionary<int, List<int>>> item in PreLoadCharaEmoDic)
+		foreach (KeyValuePair<int, Dictionary<int, List<int>>> chara in PreLoadCharaEmoDic)
 		{
-			foreach (KeyValuePair<int, List<int>> item2 in item.Value)
+			foreach (KeyValuePair<int, List<int>> skin in chara.Value)
 			{
-				loadAssetCount += item2.Value.Count;
+				loadAssetCount += skin.Value.Count;
 			}
 		}
 	}
@@ -1066,18 +1065,18 @@ public class AdventureLoadController : MonoBehaviourCustom
 			{
 				if (!Singleton<AdventureController>.Instance.ctrlData.SaveEmotion.ContainsKey(id))
 				{
-					Dictionary<int, UnityEngine.Object> value2 = new Dictionary<int, UnityEngine.Object> { { emo_id, asset } };
-					Dictionary<int, Dictionary<int, UnityEngine.Object>> value = new Dictionary<int, Dictionary<int, UnityEngine.Object>> { 
+					Dictionary<int, UnityEngine.Object> emotionDic = new Dictionary<int, UnityEngine.Object> { { emo_id, asset } };
+					Dictionary<int, Dictionary<int, UnityEngine.Object>> skinDic = new Dictionary<int, Dictionary<int, UnityEngine.Object>> { 
 					{
 						skin_id,
-						value2
+						emotionDic
 					} };
-					Singleton<AdventureController>.Instance.ctrlData.SaveEmotion.Add(id, value);
+					Singleton<AdventureController>.Instance.ctrlData.SaveEmotion.Add(id, skinDic);
 				}
 				else if (!Singleton<AdventureController>.Instance.ctrlData.SaveEmotion[id].ContainsKey(skin_id))
 				{
-					Dictionary<int, UnityEngine.Object> value2 = new Dictionary<int, UnityEngine.Object> { { emo_id, asset } };
-					Singleton<AdventureController>.Instance.ctrlData.SaveEmotion[id].Add(skin_id, value2);
+					Dictionary<int, UnityEngine.Object> emotionDic = new Dictionary<int, UnityEngine.Object> { { emo_id, asset } };
+					Singleton<AdventureController>.Instance.ctrlData.SaveEmotion[id].Add(skin_id, emotionDic);
 				}
 				else if (!Singleton<AdventureController>.Instance.ctrlData.SaveEmotion[id][skin_id].ContainsKey(emo_id))
 				{
@@ -1093,11 +1092,11 @@ public class AdventureLoadController : MonoBehaviourCustom
 	/// </summary>
 	public void GetLoadCharaEmotionAlpha()
 	{
-		foreach (KeyValuePair<int, Dictionary<int, List<int>>> item in PreLoadCharaEmoDic)
+		foreach (KeyValuePair<int, Dictionary<int, List<int>>> chara in PreLoadCharaEmoDic)
 		{
-			foreach (KeyValuePair<int, List<int>> item2 in item.Value)
+			foreach (KeyValuePair<int, List<int>> skin in chara.Value)
 			{
-				loadAssetCount += item2.Value.Count;
+				loadAssetCount += skin.Value.Count;
 			}
 		}
 	}
@@ -1132,18 +1131,18 @@ public class AdventureLoadController : MonoBehaviourCustom
 			{
 				if (!Singleton<AdventureController>.Instance.ctrlData.SaveEmotionAlpha.ContainsKey(id))
 				{
-					Dictionary<int, UnityEngine.Object> value2 = new Dictionary<int, UnityEngine.Object> { { emo_id, asset } };
-					Dictionary<int, Dictionary<int, UnityEngine.Object>> value = new Dictionary<int, Dictionary<int, UnityEngine.Object>> { 
+					Dictionary<int, UnityEngine.Object> emotionDic = new Dictionary<int, UnityEngine.Object> { { emo_id, asset } };
+					Dictionary<int, Dictionary<int, UnityEngine.Object>> skinDic = new Dictionary<int, Dictionary<int, UnityEngine.Object>> { 
 					{
 						skin_id,
-						value2
+						emotionDic
 					} };
-					Singleton<AdventureController>.Instance.ctrlData.SaveEmotionAlpha.Add(id, value);
+					Singleton<AdventureController>.Instance.ctrlData.SaveEmotionAlpha.Add(id, skinDic);
 				}
 				else if (!Singleton<AdventureController>.Instance.ctrlData.SaveEmotionAlpha[id].ContainsKey(skin_id))
 				{
-					Dictionary<int, UnityEngine.Object> value2 = new Dictionary<int, UnityEngine.Object> { { emo_id, asset } };
-					Singleton<AdventureController>.Instance.ctrlData.SaveEmotionAlpha[id].Add(skin_id, value2);
+					Dictionary<int, UnityEngine.Object> emotionDic = new Dictionary<int, UnityEngine.Object> { { emo_id, asset } };
+					Singleton<AdventureController>.Instance.ctrlData.SaveEmotionAlpha[id].Add(skin_id, emotionDic);
 				}
 				else if (!Singleton<AdventureController>.Instance.ctrlData.SaveEmotionAlpha[id][skin_id].ContainsKey(emo_id))
 				{
@@ -1189,17 +1188,17 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(15))
+				if (Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.FEELING_EFFECT))
 				{
-					if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[15].ContainsKey(FeelingEffectPathList[count]))
+					if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.FEELING_EFFECT].ContainsKey(FeelingEffectPathList[count]))
 					{
-						Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[15].Add(FeelingEffectPathList[count], asset);
+						Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.FEELING_EFFECT].Add(FeelingEffectPathList[count], asset);
 					}
 				}
 				else
 				{
 					Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { FeelingEffectPathList[count], asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(15, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.FEELING_EFFECT, value);
 				}
 				isFeelingEffectLoad = true;
 			}
@@ -1378,14 +1377,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadUnitDic.ContainsKey(7))
+				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadUnitDic.ContainsKey((int)AdventureData.LoadType.ENEMY_CHARA))
 				{
 					Dictionary<string, UnitBundle> value = new Dictionary<string, UnitBundle> { { id.ToString(), asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadUnitDic.Add(7, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadUnitDic.Add((int)AdventureData.LoadType.ENEMY_CHARA, value);
 				}
-				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadUnitDic[7].ContainsKey(id.ToString()))
+				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadUnitDic[(int)AdventureData.LoadType.ENEMY_CHARA].ContainsKey(id.ToString()))
 				{
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadUnitDic[7].Add(id.ToString(), asset);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadUnitDic[(int)AdventureData.LoadType.ENEMY_CHARA].Add(id.ToString(), asset);
 				}
 				isECharaLoad = true;
 			}
@@ -1424,14 +1423,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(22))
+				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.WEAPON))
 				{
 					Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { WeaponPathList[count], asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(22, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.WEAPON, value);
 				}
-				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[22].ContainsKey(WeaponPathList[count]))
+				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.WEAPON].ContainsKey(WeaponPathList[count]))
 				{
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[22].Add(WeaponPathList[count], asset);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.WEAPON].Add(WeaponPathList[count], asset);
 				}
 				isWeaponLoad = true;
 			}
@@ -1975,18 +1974,18 @@ public class AdventureLoadController : MonoBehaviourCustom
 							}
 							if (!PreLoadUniqEffectDic.ContainsKey(loadType))
 							{
-								Dictionary<int, int> value2 = new Dictionary<int, int> { { actText.ToInt32(), actText.ToInt32() } };
-								Dictionary<int, Dictionary<int, int>> value = new Dictionary<int, Dictionary<int, int>> { 
+								Dictionary<int, int> actDic = new Dictionary<int, int> { { actText.ToInt32(), actText.ToInt32() } };
+								Dictionary<int, Dictionary<int, int>> targetDic = new Dictionary<int, Dictionary<int, int>> { 
 								{
 									targetId,
-									value2
+									actDic
 								} };
-								PreLoadUniqEffectDic.Add(loadType, value);
+								PreLoadUniqEffectDic.Add(loadType, targetDic);
 							}
 							else if (!PreLoadUniqEffectDic[loadType].ContainsKey(targetId))
 							{
-								Dictionary<int, int> value2 = new Dictionary<int, int> { { actText.ToInt32(), actText.ToInt32() } };
-								PreLoadUniqEffectDic[loadType].Add(targetId, value2);
+								Dictionary<int, int> actDic = new Dictionary<int, int> { { actText.ToInt32(), actText.ToInt32() } };
+								PreLoadUniqEffectDic[loadType].Add(targetId, actDic);
 							}
 							else
 							{
@@ -2018,11 +2017,11 @@ public class AdventureLoadController : MonoBehaviourCustom
 
 	public void GetLoadUniqEffect()
 	{
-		foreach (KeyValuePair<AdventureData.LoadType, Dictionary<int, Dictionary<int, int>>> item in PreLoadUniqEffectDic)
+		foreach (KeyValuePair<AdventureData.LoadType, Dictionary<int, Dictionary<int, int>>> typePair in PreLoadUniqEffectDic)
 		{
-			foreach (KeyValuePair<int, Dictionary<int, int>> item2 in item.Value)
+			foreach (KeyValuePair<int, Dictionary<int, int>> idPair in typePair.Value)
 			{
-				loadAssetCount += item2.Value.Count;
+				loadAssetCount += idPair.Value.Count;
 			}
 		}
 	}
@@ -2075,18 +2074,18 @@ public class AdventureLoadController : MonoBehaviourCustom
 				int key = ((loadType == AdventureData.LoadType.MINI_CHARA) ? 7 : 8);
 				if (!Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect.ContainsKey(key))
 				{
-					Dictionary<int, UnityEngine.Object> value2 = new Dictionary<int, UnityEngine.Object> { { act_id, asset } };
-					Dictionary<int, Dictionary<int, UnityEngine.Object>> value = new Dictionary<int, Dictionary<int, UnityEngine.Object>> { 
+					Dictionary<int, UnityEngine.Object> actDic = new Dictionary<int, UnityEngine.Object> { { act_id, asset } };
+					Dictionary<int, Dictionary<int, UnityEngine.Object>> idDic = new Dictionary<int, Dictionary<int, UnityEngine.Object>> { 
 					{
 						id,
-						value2
+						actDic
 					} };
-					Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect.Add(key, value);
+					Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect.Add(key, idDic);
 				}
 				else if (!Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect[key].ContainsKey(id))
 				{
-					Dictionary<int, UnityEngine.Object> value2 = new Dictionary<int, UnityEngine.Object> { { act_id, asset } };
-					Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect[key].Add(id, value2);
+					Dictionary<int, UnityEngine.Object> actDic = new Dictionary<int, UnityEngine.Object> { { act_id, asset } };
+					Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect[key].Add(id, actDic);
 				}
 				else if (!Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect[key][id].ContainsKey(act_id))
 				{
@@ -2132,14 +2131,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 		}));
 		if (!(asset == null))
 		{
-			if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(9))
+			if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.SKILL))
 			{
 				Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { SkillPathList[count], asset } };
-				Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(9, value);
+				Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.SKILL, value);
 			}
-			else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[9].ContainsKey(SkillPathList[count]))
+			else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.SKILL].ContainsKey(SkillPathList[count]))
 			{
-				Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[9].Add(SkillPathList[count], asset);
+				Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.SKILL].Add(SkillPathList[count], asset);
 			}
 			isSkillLoad = true;
 		}
@@ -2180,14 +2179,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 		}));
 		if (!(asset == null))
 		{
-			if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(10))
+			if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.ENEMY_SKILL))
 			{
 				Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { EnemySkillPathList[count], asset } };
-				Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(10, value);
+				Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.ENEMY_SKILL, value);
 			}
-			else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[10].ContainsKey(EnemySkillPathList[count]))
+			else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.ENEMY_SKILL].ContainsKey(EnemySkillPathList[count]))
 			{
-				Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[10].Add(EnemySkillPathList[count], asset);
+				Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.ENEMY_SKILL].Add(EnemySkillPathList[count], asset);
 			}
 			isESkillLoad = true;
 		}
@@ -2227,14 +2226,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(11))
+				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.ANIMATION))
 				{
 					Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { AnimationPathList[count], asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(11, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.ANIMATION, value);
 				}
-				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[11].ContainsKey(AnimationPathList[count]))
+				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.ANIMATION].ContainsKey(AnimationPathList[count]))
 				{
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[11].Add(AnimationPathList[count], asset);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.ANIMATION].Add(AnimationPathList[count], asset);
 				}
 				isAnimLoad = true;
 			}
@@ -2389,14 +2388,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(13))
+				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.JOB))
 				{
 					Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { JobPathList[count], asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(13, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.JOB, value);
 				}
-				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[13].ContainsKey(JobPathList[count]))
+				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.JOB].ContainsKey(JobPathList[count]))
 				{
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[13].Add(JobPathList[count], asset);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.JOB].Add(JobPathList[count], asset);
 				}
 				isJobAnim = true;
 			}
@@ -2437,14 +2436,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(14))
+				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.STORY_ANIMATION))
 				{
 					Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { StoryPathList[count], asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(14, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.STORY_ANIMATION, value);
 				}
-				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[14].ContainsKey(StoryPathList[count]))
+				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.STORY_ANIMATION].ContainsKey(StoryPathList[count]))
 				{
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[14].Add(StoryPathList[count], asset);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.STORY_ANIMATION].Add(StoryPathList[count], asset);
 				}
 				isStoryAnim = true;
 			}
@@ -2485,14 +2484,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(20))
+				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.CAST_IN_ANIMATION))
 				{
 					Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { CastAnimInPathList[count], asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(20, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.CAST_IN_ANIMATION, value);
 				}
-				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[20].ContainsKey(CastAnimInPathList[count]))
+				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.CAST_IN_ANIMATION].ContainsKey(CastAnimInPathList[count]))
 				{
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[20].Add(CastAnimInPathList[count], asset);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.CAST_IN_ANIMATION].Add(CastAnimInPathList[count], asset);
 				}
 				isCastInAnim = true;
 			}
@@ -2530,14 +2529,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(21))
+				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.CAST_LOOP_ANIMATION))
 				{
 					Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { CastAnimLoopPathList[count], asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(21, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.CAST_LOOP_ANIMATION, value);
 				}
-				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[21].ContainsKey(CastAnimLoopPathList[count]))
+				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.CAST_LOOP_ANIMATION].ContainsKey(CastAnimLoopPathList[count]))
 				{
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[21].Add(CastAnimLoopPathList[count], asset);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.CAST_LOOP_ANIMATION].Add(CastAnimLoopPathList[count], asset);
 				}
 				isCastLoopAnim = true;
 			}
@@ -2847,14 +2846,14 @@ public class AdventureLoadController : MonoBehaviourCustom
 			asset = obj;
 			if (!(asset == null))
 			{
-				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey(24))
+				if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.ContainsKey((int)AdventureData.LoadType.TRAP_EFFECT))
 				{
 					Dictionary<string, UnityEngine.Object> value = new Dictionary<string, UnityEngine.Object> { { TrapPathList[count], asset } };
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add(24, value);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic.Add((int)AdventureData.LoadType.TRAP_EFFECT, value);
 				}
-				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[24].ContainsKey(TrapPathList[count]))
+				else if (!Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.TRAP_EFFECT].ContainsKey(TrapPathList[count]))
 				{
-					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[24].Add(TrapPathList[count], asset);
+					Singleton<AdventureController>.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.TRAP_EFFECT].Add(TrapPathList[count], asset);
 				}
 				isTrapLoad = true;
 			}

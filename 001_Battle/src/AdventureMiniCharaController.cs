@@ -738,7 +738,7 @@ public class AdventureMiniCharaController : MonoBehaviourCustom
 			}
 		}
 
-		SetShadowAlpha((float)currentAlpha);
+		SetShadowAlpha(currentAlpha);
 
 		while(true) {
 			while((chara_type == AdventureData.LoadType.MINI_CHARA && Singleton<AdventureController>.Instance.ctrlData.isStopMini) || (chara_type == AdventureData.LoadType.ENEMY_CHARA && Singleton<AdventureController>.Instance.ctrlData.isStopEnemy)) {
@@ -767,7 +767,7 @@ public class AdventureMiniCharaController : MonoBehaviourCustom
 				}
 			}
 
-			SetShadowAlpha((float)currentAlpha);
+			SetShadowAlpha(currentAlpha);
 			
 			yield return new WaitForFixedUpdate();
 		}
@@ -1517,7 +1517,7 @@ public class AdventureMiniCharaController : MonoBehaviourCustom
 				isJobSkillEffectSe = true;
 				CurrentSkillId = CacheManager.UnitMasterData[Singleton<AdventureController>.Instance.ctrlData.SaveMiniChara[id].miniCharaId.ToString()].job_id;
 				if(actData.effect_id != -1) {
-					CurrentSkillEffect = Singleton<AdventureController>.Instance.ctrlInstance.InstanceEffect(Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect[(int)LoadObjectType.UNIQUE_EFFECT_JOB][CurrentSkillId][actData.effect_id],parent,Vector3.zero,dir);
+					CurrentSkillEffect = Singleton<AdventureController>.Instance.ctrlInstance.InstanceEffect(Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect[LoadObjectType.UNIQUE_EFFECT_JOB][CurrentSkillId][actData.effect_id],parent,Vector3.zero,dir);
 					StartCoroutine(DestroyEffect(CurrentSkillEffect));
 				}
 			}
@@ -1705,7 +1705,7 @@ public class AdventureMiniCharaController : MonoBehaviourCustom
 				isJobSkillEffectSe = true;
 				CurrentSkillId = CacheManager.UnitMasterData[Singleton<AdventureController>.Instance.ctrlData.SaveMiniChara[id].miniCharaId.ToString()].job_id;
 				if(actData.next_effect_id != -1) {
-					CurrentSkillEffect = Singleton<AdventureController>.Instance.ctrlInstance.InstanceEffect(Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect[(int)LoadObjectType.UNIQUE_EFFECT_JOB][CurrentSkillId][actData.next_effect_id],parent,Vector3.zero,dir);
+					CurrentSkillEffect = Singleton<AdventureController>.Instance.ctrlInstance.InstanceEffect(Singleton<AdventureController>.Instance.ctrlData.SaveUniqEffect[LoadObjectType.UNIQUE_EFFECT_JOB][CurrentSkillId][actData.next_effect_id],parent,Vector3.zero,dir);
 					StartCoroutine(DestroyEffect(CurrentSkillEffect));
 				}
 			}
@@ -1904,7 +1904,7 @@ public class AdventureMiniCharaController : MonoBehaviourCustom
 		}
 
 		// AnimationEventを追加
-		if(effectType == (int)LoadObjectType.EFFECT_CASTOFF) {
+		if(effectType == LoadObjectType.EFFECT_CASTOFF) {
 			newEffect.AddComponent<AnimationEventController>();
 			// GetComponentInChildren<Transform> returns the effect's own transform, so the loop
 			// covers its direct children only.

@@ -1013,13 +1013,13 @@ public class AdventureUIController : MonoBehaviourCustom
         SpriteRenderer sr = popup.transform.FindChild("Image").GetComponent<SpriteRenderer>();
         // LiberaObject[0] and [1] must hold Texture2D assets. They are used as the main and alpha
         // textures. The sprite is 1 pixel per unit and centred.
-        Rect rect = new Rect(0f, 0f, ((Texture2D)(object)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[0]).width, ((Texture2D)(object)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[0]).height);
-        sr.sprite = Sprite.Create((Texture2D)(object)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[0], rect, new Vector2(0.5f, 0.5f), 1f);
+        Rect rect = new Rect(0f, 0f, ((Texture2D)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[0]).width, ((Texture2D)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[0]).height);
+        sr.sprite = Sprite.Create((Texture2D)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[0], rect, new Vector2(0.5f, 0.5f), 1f);
         // A fresh material per popup, so setting the textures does not change the shared
         // UserNameMat asset.
         sr.material = new Material(Singleton<AdventureManager>.Instance.ctrlOnlyObject.UserNameMat);
-        sr.material.SetTexture("_MainTex", (Texture2D)(object)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[0]);
-        sr.material.SetTexture("_AlphaTex", (Texture2D)(object)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[1]);
+        sr.material.SetTexture("_MainTex", (Texture2D)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[0]);
+        sr.material.SetTexture("_AlphaTex", (Texture2D)Singleton<AdventureController>.Instance.ctrlData.LiberaObject[1]);
         Singleton<GameUIManager>.Instance.InitRectTransform(popup, Vector3.one);
         //userNameが入力されるまで
         //待つ

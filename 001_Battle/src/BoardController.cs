@@ -294,7 +294,7 @@ public class BoardController : MonoBehaviourCustom
         float dlt2 = (firstPos.y - centerPos.y) * (secondPos.x - centerPos.x) - (centerPos.y - secondPos.y) * (centerPos.x - firstPos.x);
         // A zero denominator gives an offset of 0, so the x centre falls back to the plain
         // midpoint.
-        float dltK = dlt2 == 0 ? 0 : (float)dlt1 / dlt2 * 0.5f;
+        float dltK = dlt2 == 0 ? 0 : dlt1 / dlt2 * 0.5f;
 
         float test = Mathf.Max(fUpDis, Mathf.Max(fLeftDis, fRightDis));
 
@@ -303,7 +303,7 @@ public class BoardController : MonoBehaviourCustom
 
 
         // z is the largest distance from the start icon plus 2, and it is used as the camera size.
-        Vector3 movePos = new Vector3(xPos, yPos, (float)(test + 2));
+        Vector3 movePos = new Vector3(xPos, yPos, test + 2);
 
         return movePos;
     }

@@ -217,19 +217,19 @@ public class ChangeBoardSwipeV2 : MonoBehaviour, IEventSystemHandler, IDragHandl
 		}
 		// Finds the icon nearest screen x 0 and spreads the distance to it over up to 15 frames.
 		// dlt grows by 1.15 each step, so the move speeds up.
-		float num = float.MaxValue;
+		float nearestDistance = float.MaxValue;
 		float dlt = 0f;
-		Transform transform = null;
+		Transform nearestIcon = null;
 		foreach (GameObject current in boardIconObjDic.Values)
 		{
-			if (num > Mathf.Abs(current.transform.position.x))
+			if (nearestDistance > Mathf.Abs(current.transform.position.x))
 			{
-				num = Mathf.Abs(current.transform.position.x);
+				nearestDistance = Mathf.Abs(current.transform.position.x);
 				dlt = current.transform.position.x / 15f;
-				transform = current.transform;
+				nearestIcon = current.transform;
 			}
 		}
-		Vector3 position2 = rt.transform.position;
+		Vector3 boardPos = rt.transform.position;
 		for (int i = 0; i < 15; i++)
 		{
 			if (ctrlChangeBoardUI.swipBoardRt != base.transform)
@@ -237,18 +237,18 @@ public class ChangeBoardSwipeV2 : MonoBehaviour, IEventSystemHandler, IDragHandl
 				yield break;
 			}
 			yield return 0;
-			position2.x -= dlt;
+			boardPos.x -= dlt;
 			dlt *= 1.15f;
-			rt.transform.position = position2;
+			rt.transform.position = boardPos;
 			IsHorizontalOver(rt);
-			if (CheckLastSrip(dlt, transform))
+			if (CheckLastSrip(dlt, nearestIcon))
 			{
 				break;
 			}
 		}
 		// Icon names must parse as integers, since they are used as board ids. If boardIconObjDic
-		// is empty, transform stays null here.
-		ctrlChangeBoardUI.SetButtonInteractable(transform.name.ToInt32());
+		// is empty, nearestIcon stays null here.
+		ctrlChangeBoardUI.SetButtonInteractable(nearestIcon.name.ToInt32());
 	}
 
 	/// <summary>
@@ -319,17 +319,16 @@ public class ChangeBoardSwipeV2 : MonoBehaviour, IEventSystemHandler, IDragHandl
 		bool result = false;
 		Vector2 b = Vector2.zero;
 		Vector2 b2 = Vector2.zero;
-		float num = 1.25f;
+		float overDivisor = 1.25f;
 		if (rightObj.transform.position.x < 0f)
 		{
-			b = new Vector2(rightObj.transform.position.x / num, 0f);
+			b = new Vector2(rightObj.transform.position.x / overDivisor, 0f);
 		}
 		if (leftObj.transform.position.x > 0f)
 		{
-			b = new Vector2(leftObj.transform.position.x / num, 0f);
+			b = new Vector2(leftObj.transform.position.x / overDivisor, 0f);
 		}
-		RectTransform obj = rt;
-		obj.position = obj.position - ((Vector3)b2 + (Vector3)b);
+		rt.position = rt.position - ((Vector3)b2 + (Vector3)b);
 		return result;
 	}
 
@@ -354,8 +353,7 @@ public class ChangeBoardSwipeV2 : MonoBehaviour, IEventSystemHandler, IDragHandl
 			b += new Vector2(trans.position.x, 0f);
 			result = true;
 		}
-		RectTransform obj = rt;
-		obj.position = obj.position - (Vector3)b;
+		rt.position = rt.position - (Vector3)b;
 		return result;
 	}
 }

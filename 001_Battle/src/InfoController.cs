@@ -49,12 +49,12 @@ public class InfoController : MonoBehaviourCustom
 	{
 		infoPopupObj = Object.Instantiate(InfoPopup);
 		infoPopupObj.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-		RectTransform component = infoPopupObj.GetComponent<RectTransform>();
-		component.localScale = Vector2.one;
-		component.anchoredPosition = Vector2.zero;
+		RectTransform popupRect = infoPopupObj.GetComponent<RectTransform>();
+		popupRect.localScale = Vector2.one;
+		popupRect.anchoredPosition = Vector2.zero;
 		// A stretched popup gets zero sizeDelta so it fills its anchors; otherwise it takes the
 		// canvas size.
-		component.sizeDelta = ((!request.isStretch) ? Singleton<GameUIManager>.Instance.Canvas.GetComponent<RectTransform>().sizeDelta : Vector2.zero);
+		popupRect.sizeDelta = ((!request.isStretch) ? Singleton<GameUIManager>.Instance.Canvas.GetComponent<RectTransform>().sizeDelta : Vector2.zero);
 	}
 
 	private void setWebView(Request request)
@@ -62,10 +62,10 @@ public class InfoController : MonoBehaviourCustom
 		string url = Singleton<NetworkManager>.Instance.GetWebviewUrl(request.url, true);
 		// The web view is placed in screen pixels from the size and local position of the
 		// "WebViewArea" rect, so setPopup must have found that rect first.
-		int heightSizeStart = Singleton<GameUIManager>.Instance.GetHeightSize(true, WebViewAreaRect.sizeDelta.y, ((Transform)WebViewAreaRect).localPosition.y);
-		int heightSizeEnd = Singleton<GameUIManager>.Instance.GetHeightSize(false, WebViewAreaRect.sizeDelta.y, ((Transform)WebViewAreaRect).localPosition.y);
-		int widthSizeStart = Singleton<GameUIManager>.Instance.GetWidthSize(true, WebViewAreaRect.sizeDelta.x, ((Transform)WebViewAreaRect).localPosition.x);
-		int widthSizeEnd = Singleton<GameUIManager>.Instance.GetWidthSize(false, WebViewAreaRect.sizeDelta.x, ((Transform)WebViewAreaRect).localPosition.x);
+		int heightSizeStart = Singleton<GameUIManager>.Instance.GetHeightSize(true, WebViewAreaRect.sizeDelta.y, WebViewAreaRect.localPosition.y);
+		int heightSizeEnd = Singleton<GameUIManager>.Instance.GetHeightSize(false, WebViewAreaRect.sizeDelta.y, WebViewAreaRect.localPosition.y);
+		int widthSizeStart = Singleton<GameUIManager>.Instance.GetWidthSize(true, WebViewAreaRect.sizeDelta.x, WebViewAreaRect.localPosition.x);
+		int widthSizeEnd = Singleton<GameUIManager>.Instance.GetWidthSize(false, WebViewAreaRect.sizeDelta.x, WebViewAreaRect.localPosition.x);
 		com.WebSet(url, heightSizeStart, heightSizeEnd, widthSizeStart, widthSizeEnd);
 	}
 
@@ -157,7 +157,7 @@ public class InfoController : MonoBehaviourCustom
 			webObj = null;
 			// Only the "Popup05WebView" prefab plays a close animation; back stays disabled until
 			// it finishes and the object is destroyed.
-			if (((Object)InfoPopup).name.Contains("Popup05WebView") && closeAnim != null)
+			if (InfoPopup.name.Contains("Popup05WebView") && closeAnim != null)
 			{
 				Singleton<BackButtonManager>.Instance.SetEneble(false);
 				Singleton<GameUIManager>.Instance.ctrlPopup.DeletePopupAfterAnim(closeAnim, delegate
@@ -318,12 +318,12 @@ public class InfoController : MonoBehaviourCustom
 
 	private static void initObject(GameObject target, Transform parent)
 	{
-		RectTransform component = target.GetComponent<RectTransform>();
-		((Transform)component).SetParent(parent);
-		((Transform)component).localPosition = Vector3.zero;
-		((Transform)component).localScale = Vector3.one;
-		component.anchoredPosition = Vector2.zero;
-		component.sizeDelta = Vector2.zero;
+		RectTransform rect = target.GetComponent<RectTransform>();
+		rect.SetParent(parent);
+		rect.localPosition = Vector3.zero;
+		rect.localScale = Vector3.one;
+		rect.anchoredPosition = Vector2.zero;
+		rect.sizeDelta = Vector2.zero;
 	}
 
 	public void InitPosition()

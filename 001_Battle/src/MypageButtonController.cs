@@ -85,7 +85,7 @@ public class MypageButtonController : MonoBehaviour
 
 	private int nowEventId = -1;
 
-	private int nowEventId2 = -1;
+	private int shownTwitterEventId = -1;
 
 	private ButtonType buttonType;
 
@@ -214,18 +214,18 @@ public class MypageButtonController : MonoBehaviour
 		// space.
 		if (!recButton.IsActive())
 		{
-			Vector2 anchoredPosition = StepGachaButton.GetComponent<RectTransform>().anchoredPosition;
-			Vector2 anchoredPosition2 = raidButton.GetComponent<RectTransform>().anchoredPosition;
-			Vector2 anchoredPosition3 = miniRaidButton.GetComponent<RectTransform>().anchoredPosition;
-			Vector2 anchoredPosition4 = twitterButton.GetComponent<RectTransform>().anchoredPosition;
-			anchoredPosition.x = -320f;
-			anchoredPosition2.x = -320f;
-			anchoredPosition3.x = -320f;
-			anchoredPosition4.x = -320f;
-			StepGachaButton.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
-			raidButton.GetComponent<RectTransform>().anchoredPosition = anchoredPosition2;
-			miniRaidButton.GetComponent<RectTransform>().anchoredPosition = anchoredPosition3;
-			twitterButton.GetComponent<RectTransform>().anchoredPosition = anchoredPosition4;
+			Vector2 stepGachaPos = StepGachaButton.GetComponent<RectTransform>().anchoredPosition;
+			Vector2 raidPos = raidButton.GetComponent<RectTransform>().anchoredPosition;
+			Vector2 miniRaidPos = miniRaidButton.GetComponent<RectTransform>().anchoredPosition;
+			Vector2 twitterPos = twitterButton.GetComponent<RectTransform>().anchoredPosition;
+			stepGachaPos.x = -320f;
+			raidPos.x = -320f;
+			miniRaidPos.x = -320f;
+			twitterPos.x = -320f;
+			StepGachaButton.GetComponent<RectTransform>().anchoredPosition = stepGachaPos;
+			raidButton.GetComponent<RectTransform>().anchoredPosition = raidPos;
+			miniRaidButton.GetComponent<RectTransform>().anchoredPosition = miniRaidPos;
+			twitterButton.GetComponent<RectTransform>().anchoredPosition = twitterPos;
 		}
 		buttonDis.Clear();
 		InitButton(giftButton, CtrlGiftButton);
@@ -236,24 +236,24 @@ public class MypageButtonController : MonoBehaviour
 		raidButton.SetActive(false);
 		twitterButton.SetActive(false);
 		StepGachaButton.SetActive(false);
-		nowEventId2 = -1;
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
-		bool flag4 = false;
+		shownTwitterEventId = -1;
+		bool isMiniTwitterShown = false;
+		bool isMiniRaidShown = false;
+		bool isTwitterShown = false;
+		bool isRaidShown = false;
 		buttonType = ButtonType.Normal;
 		// Event buttons are considered only at or above the configured multi rank. The call order
 		// matters, because each later success overrides the buttons and buttonType set by earlier
 		// ones.
 		if (Singleton<UserDataController>.Instance.MultiRankId >= Singleton<Config>.Instance.serverConfig.EventMRLimit)
 		{
-			flag = CtrlMiniTwitterButton();
-			flag2 = CtrlMiniRaidButton();
-			flag3 = CtrlTwitterButton();
-			flag4 = CtrlReidButton();
+			isMiniTwitterShown = CtrlMiniTwitterButton();
+			isMiniRaidShown = CtrlMiniRaidButton();
+			isTwitterShown = CtrlTwitterButton();
+			isRaidShown = CtrlReidButton();
 		}
 		// The step-up gacha button only takes the slot when no event button claimed it.
-		if (!flag && !flag2 && !flag3 && !flag4)
+		if (!isMiniTwitterShown && !isMiniRaidShown && !isTwitterShown && !isRaidShown)
 		{
 			CheckStepupGacha();
 		}
@@ -456,8 +456,7 @@ public class MypageButtonController : MonoBehaviour
 	{
 		if (Singleton<Config>.Instance.serverConfig.smile_box_flag != 0)
 		{
-			SmileBoxButtonController component = smileBoxButton.GetComponent<SmileBoxButtonController>();
-			component.Init();
+			smileBoxButton.GetComponent<SmileBoxButtonController>().Init();
 		}
 	}
 
@@ -474,7 +473,7 @@ public class MypageButtonController : MonoBehaviour
 		}
 		if (buttonType == ButtonType.MiniTwitter)
 		{
-			if (!isRefreshEnd && nowEventId2 != -1 && !EventTimeManager.IsTwitterOnTime(nowEventId2) && mypageManager != null)
+			if (!isRefreshEnd && shownTwitterEventId != -1 && !EventTimeManager.IsTwitterOnTime(shownTwitterEventId) && mypageManager != null)
 			{
 				isRefreshEnd = true;
 				buttonType = ButtonType.Normal;
@@ -484,7 +483,7 @@ public class MypageButtonController : MonoBehaviour
 				}, false);
 			}
 		}
-		else if (buttonType == ButtonType.Twitter && !isRefreshEnd && nowEventId2 != -1 && !EventTimeManager.IsTwitterOnTime(nowEventId2) && mypageManager != null)
+		else if (buttonType == ButtonType.Twitter && !isRefreshEnd && shownTwitterEventId != -1 && !EventTimeManager.IsTwitterOnTime(shownTwitterEventId) && mypageManager != null)
 		{
 			isRefreshEnd = true;
 			buttonType = ButtonType.Normal;
@@ -523,16 +522,15 @@ public class MypageButtonController : MonoBehaviour
 				twitterDis.Dispose();
 			}
 			twitterDis = null;
-			nowEventId2 = key;
+			shownTwitterEventId = key;
 			buttonType = ButtonType.MiniTwitter;
 			miniRaidButton.SetActive(false);
 			raidButton.SetActive(false);
 			twitterButton.SetActive(true);
-			Button component = twitterButton.GetComponent<Button>();
 			// The subscription is stored in twitterDis so that running this again can dispose the
 			// previous handler first. Without that, stacked click handlers would each fire on one
 			// tap.
-			twitterDis = component.OnClickAsObservable().Where((Unit _) => gameUIManager.IsButtonPushOk()).Subscribe(delegate
+			twitterDis = twitterButton.GetComponent<Button>().OnClickAsObservable().Where((Unit _) => gameUIManager.IsButtonPushOk()).Subscribe(delegate
 			{
 				// If the raid itself has started by the time of the click, the post button is
 				// swapped for the raid button instead of offering a recovery.
@@ -585,13 +583,12 @@ public class MypageButtonController : MonoBehaviour
 				twitterDis.Dispose();
 			}
 			twitterDis = null;
-			nowEventId2 = key;
+			shownTwitterEventId = key;
 			buttonType = ButtonType.Twitter;
 			miniRaidButton.SetActive(false);
 			raidButton.SetActive(false);
 			twitterButton.SetActive(true);
-			Button component = twitterButton.GetComponent<Button>();
-			twitterDis = component.OnClickAsObservable().Where((Unit _) => gameUIManager.IsButtonPushOk()).Subscribe(delegate
+			twitterDis = twitterButton.GetComponent<Button>().OnClickAsObservable().Where((Unit _) => gameUIManager.IsButtonPushOk()).Subscribe(delegate
 			{
 				if (EventTimeManager.CheckRaidEventTime(key, GameDataManager.EventType.Raid) && EventTimeManager.CheckEventTime(key, GameDataManager.EventType.Raid))
 				{
@@ -628,14 +625,13 @@ public class MypageButtonController : MonoBehaviour
 		Dictionary<int, CollectEventData> collectEventData = gameDataManager.eventData.collectEventData;
 		foreach (int key in collectEventData.Keys)
 		{
-			if (collectEventData[key].event_type == 4 && EventTimeManager.CheckRaidEventTime(key, GameDataManager.EventType.SmallRaid) && EventTimeManager.CheckEventTime(key, GameDataManager.EventType.SmallRaid))
+			if (collectEventData[key].event_type == (int)GameDataManager.EventType.SmallRaid && EventTimeManager.CheckRaidEventTime(key, GameDataManager.EventType.SmallRaid) && EventTimeManager.CheckEventTime(key, GameDataManager.EventType.SmallRaid))
 			{
 				buttonType = ButtonType.Normal;
 				twitterButton.SetActive(false);
 				miniRaidButton.SetActive(true);
 				raidButton.SetActive(false);
-				MiniRaidButtonController component = miniRaidButton.GetComponent<MiniRaidButtonController>();
-				component.Init(key);
+				miniRaidButton.GetComponent<MiniRaidButtonController>().Init(key);
 				result = true;
 				break;
 			}
@@ -663,8 +659,7 @@ public class MypageButtonController : MonoBehaviour
 				miniRaidButton.SetActive(false);
 				twitterButton.SetActive(false);
 				raidButton.SetActive(true);
-				RaidButtonController component = raidButton.GetComponent<RaidButtonController>();
-				component.Init(key);
+				raidButton.GetComponent<RaidButtonController>().Init(key);
 				result = true;
 				break;
 			}
@@ -678,8 +673,7 @@ public class MypageButtonController : MonoBehaviour
 		if (gachaData != null)
 		{
 			StepGachaButton.SetActive(true);
-			StepGachaButtonController component = StepGachaButton.GetComponent<StepGachaButtonController>();
-			component.Init(gachaData);
+			StepGachaButton.GetComponent<StepGachaButtonController>().Init(gachaData);
 		}
 	}
 

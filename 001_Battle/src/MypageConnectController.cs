@@ -170,25 +170,25 @@ public class MypageConnectController : MonoBehaviour
             {
                 SingletonMonoBehaviour<MypageData>.Instance.SetGiftData(data.JsonData);
 
-                List<string> str = new List<string>();
+                List<string> receiveTexts = new List<string>();
                 // receive_text may come as one value or as an array, and both forms are flattened
                 // into a list.
                 if(data.JsonData["data"]["receive_text"].IsArray)
                 {
                     for(int i = 0; i < data.JsonData["data"]["receive_text"].Count; ++i)
                     {
-                        str.Add(data.JsonData["data"]["receive_text"][i].ToString());
+                        receiveTexts.Add(data.JsonData["data"]["receive_text"][i].ToString());
                     }
                 }
                 else
                 {
-                    str.Add(data.JsonData["data"]["receive_text"].ToString());
+                    receiveTexts.Add(data.JsonData["data"]["receive_text"].ToString());
                 }
 
                 var returnCodeFlg = !(data.JsonData["returnCode"].ToString() != "0");
                 var isOver = !(data.JsonData["data"]["over_flag"].ToString() == "0");
 
-                endAction(returnCodeFlg, isOver, str);
+                endAction(returnCodeFlg, isOver, receiveTexts);
             }
             else
             {
@@ -226,23 +226,23 @@ public class MypageConnectController : MonoBehaviour
             {
                 SingletonMonoBehaviour<MypageData>.Instance.SetGiftData(data.JsonData);
 
-                List<string> str = new List<string>();
+                List<string> receiveTexts = new List<string>();
                 if(data.JsonData["data"]["receive_text"].IsArray)
                 {
                     for(int i = 0; i < data.JsonData["data"]["receive_text"].Count; ++i)
                     {
-                        str.Add(data.JsonData["data"]["receive_text"][i].ToString());
+                        receiveTexts.Add(data.JsonData["data"]["receive_text"][i].ToString());
                     }
                 }
                 else
                 {
-                    str.Add(data.JsonData["data"]["receive_text"].ToString());
+                    receiveTexts.Add(data.JsonData["data"]["receive_text"].ToString());
                 }
 
                 var returnCodeFlg = !(data.JsonData["returnCode"].ToString() != "0");
                 var isGet = !(data.JsonData["data"]["over_flag"].ToString() == "0");
 
-                endAction(returnCodeFlg, isGet, str);
+                endAction(returnCodeFlg, isGet, receiveTexts);
             }
             else
             {

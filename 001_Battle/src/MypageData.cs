@@ -270,7 +270,7 @@ public class MypageData : SingletonMonoBehaviour<MypageData>
 		{
 			// Among collect events, only event_type 4 is treated as a small raid, and it counts
 			// only when both time checks pass.
-			if(collectData[key].event_type == 4 &&
+			if(collectData[key].event_type == (int)GameDataManager.EventType.SmallRaid &&
 				EventTimeManager.CheckRaidEventTime(key, GameDataManager.EventType.SmallRaid) &&
 				EventTimeManager.CheckEventTime(key, GameDataManager.EventType.SmallRaid))
 			{

@@ -114,19 +114,19 @@ public class MypageObject : SingletonMonoBehaviour<MypageObject>
 	/// </summary>
 	public void MakeEventEndPopup(Action action)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Popup01Medium")) as GameObject;
-		RectTransform component = gameObject.GetComponent<RectTransform>();
+		GameObject popupObj = UnityEngine.Object.Instantiate(Resources.Load("Popup01Medium")) as GameObject;
+		RectTransform popupRect = popupObj.GetComponent<RectTransform>();
 		// Parent is set before InitRectTransform so the reset applies within the canvas at unit
 		// scale.
-		component.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
-		PopupObjects component2 = gameObject.GetComponent<PopupObjects>();
-		component2.titleText.text = "確認";
-		component2.detailText.text = "イベントが終了しました。";
+		popupRect.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+		Singleton<GameUIManager>.Instance.InitRectTransform(popupObj, Vector3.one);
+		PopupObjects popup = popupObj.GetComponent<PopupObjects>();
+		popup.titleText.text = "確認";
+		popup.detailText.text = "イベントが終了しました。";
 		// First() lets only the first click through, so a double tap cannot queue two close
 		// sequences. TakeUntilDestroy(this) ends it when this holder is destroyed, and AddTo ends
 		// it when the popup is destroyed.
-		component2.positiveBtn.OnClickAsObservable().First().TakeUntilDestroy(this)
+		popup.positiveBtn.OnClickAsObservable().First().TakeUntilDestroy(this)
 			.Subscribe(delegate
 			{
 				// Removes the back button handler registered below, so a later back press cannot
@@ -135,7 +135,7 @@ public class MypageObject : SingletonMonoBehaviour<MypageObject>
 				// Back input stays disabled until the close animation reports the "PopupFlag"
 				// change, and is enabled again before the callback runs.
 				Singleton<BackButtonManager>.Instance.SetEneble(false);
-				component2.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
+				popup.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
 				{
 					Singleton<BackButtonManager>.Instance.SetEneble(true);
 					// action may be null; the popup is destroyed either way, and only after the
@@ -144,23 +144,23 @@ public class MypageObject : SingletonMonoBehaviour<MypageObject>
 					{
 						action();
 					}
-					MonoBehaviourCustom.Destroy(gameObject);
+					MonoBehaviourCustom.Destroy(popupObj);
 				});
 			})
-			.AddTo(gameObject);
+			.AddTo(popupObj);
 		// The back button path skips DeleteLastEvent, unlike the positive button, and otherwise
 		// runs the same close sequence, so the callback and destroy happen on either path.
 		Singleton<BackButtonManager>.Instance.SetEvent(this, delegate
 		{
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
-			component2.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
+			popup.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
 			{
 				Singleton<BackButtonManager>.Instance.SetEneble(true);
 				if (action != null)
 				{
 					action();
 				}
-				MonoBehaviourCustom.Destroy(gameObject);
+				MonoBehaviourCustom.Destroy(popupObj);
 			});
 		}, SE_NAME.OK_SMALL, null);
 	}
@@ -171,40 +171,40 @@ public class MypageObject : SingletonMonoBehaviour<MypageObject>
 	/// </summary>
 	public void MakeSmallRaidEventEndPopup(Action action)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Popup01Medium")) as GameObject;
-		RectTransform component = gameObject.GetComponent<RectTransform>();
-		component.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
-		PopupObjects component2 = gameObject.GetComponent<PopupObjects>();
-		component2.titleText.text = "確認";
-		component2.detailText.text = "現在レイドは出現しておりません。";
-		component2.positiveBtn.OnClickAsObservable().First().TakeUntilDestroy(this)
+		GameObject popupObj = UnityEngine.Object.Instantiate(Resources.Load("Popup01Medium")) as GameObject;
+		RectTransform popupRect = popupObj.GetComponent<RectTransform>();
+		popupRect.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+		Singleton<GameUIManager>.Instance.InitRectTransform(popupObj, Vector3.one);
+		PopupObjects popup = popupObj.GetComponent<PopupObjects>();
+		popup.titleText.text = "確認";
+		popup.detailText.text = "現在レイドは出現しておりません。";
+		popup.positiveBtn.OnClickAsObservable().First().TakeUntilDestroy(this)
 			.Subscribe(delegate
 			{
 				Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 				Singleton<BackButtonManager>.Instance.SetEneble(false);
-				component2.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
+				popup.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
 				{
 					Singleton<BackButtonManager>.Instance.SetEneble(true);
 					if (action != null)
 					{
 						action();
 					}
-					MonoBehaviourCustom.Destroy(gameObject);
+					MonoBehaviourCustom.Destroy(popupObj);
 				});
 			})
-			.AddTo(gameObject);
+			.AddTo(popupObj);
 		Singleton<BackButtonManager>.Instance.SetEvent(this, delegate
 		{
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
-			component2.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
+			popup.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
 			{
 				Singleton<BackButtonManager>.Instance.SetEneble(true);
 				if (action != null)
 				{
 					action();
 				}
-				MonoBehaviourCustom.Destroy(gameObject);
+				MonoBehaviourCustom.Destroy(popupObj);
 			});
 		}, SE_NAME.OK_SMALL, null);
 	}
@@ -214,40 +214,40 @@ public class MypageObject : SingletonMonoBehaviour<MypageObject>
 	/// </summary>
 	public void MakeRaidEventEndPopup(Action action)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Popup01Medium")) as GameObject;
-		RectTransform component = gameObject.GetComponent<RectTransform>();
-		component.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
-		Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
-		PopupObjects component2 = gameObject.GetComponent<PopupObjects>();
-		component2.titleText.text = "確認";
-		component2.detailText.text = "現在レイドボスは出現しておりません。";
-		component2.positiveBtn.OnClickAsObservable().First().TakeUntilDestroy(this)
+		GameObject popupObj = UnityEngine.Object.Instantiate(Resources.Load("Popup01Medium")) as GameObject;
+		RectTransform popupRect = popupObj.GetComponent<RectTransform>();
+		popupRect.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+		Singleton<GameUIManager>.Instance.InitRectTransform(popupObj, Vector3.one);
+		PopupObjects popup = popupObj.GetComponent<PopupObjects>();
+		popup.titleText.text = "確認";
+		popup.detailText.text = "現在レイドボスは出現しておりません。";
+		popup.positiveBtn.OnClickAsObservable().First().TakeUntilDestroy(this)
 			.Subscribe(delegate
 			{
 				Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 				Singleton<BackButtonManager>.Instance.SetEneble(false);
-				component2.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
+				popup.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
 				{
 					Singleton<BackButtonManager>.Instance.SetEneble(true);
 					if (action != null)
 					{
 						action();
 					}
-					MonoBehaviourCustom.Destroy(gameObject);
+					MonoBehaviourCustom.Destroy(popupObj);
 				});
 			})
-			.AddTo(gameObject);
+			.AddTo(popupObj);
 		Singleton<BackButtonManager>.Instance.SetEvent(this, delegate
 		{
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
-			component2.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
+			popup.closeAnim.WaitBooleanEndEvent("PopupFlag", false, delegate
 			{
 				Singleton<BackButtonManager>.Instance.SetEneble(true);
 				if (action != null)
 				{
 					action();
 				}
-				MonoBehaviourCustom.Destroy(gameObject);
+				MonoBehaviourCustom.Destroy(popupObj);
 			});
 		}, SE_NAME.OK_SMALL, null);
 	}

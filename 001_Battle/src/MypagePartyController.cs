@@ -95,9 +95,9 @@ public class MypagePartyController : MonoBehaviourCustom {
 		Singleton<GameUIManager>.Instance.InitRectTransform(backGround, Vector3.one);
 
 		// 背景には触れないように変更
-		Transform[] transList = ((Component)parent).GetComponentsInChildren<Transform>(true);
+		Transform[] transList = parent.GetComponentsInChildren<Transform>(true);
 		foreach (var trans in transList) {
-			((Component)trans).gameObject.layer = 8;
+			trans.gameObject.layer = 8;
 		}
 
 		BackGroundObj = backGround;
@@ -213,20 +213,20 @@ public class MypagePartyController : MonoBehaviourCustom {
 	private void MakeCharaObj(long id, int skin_id, GameObject parent) {
 		// 開花スキンだった場合はApplyActionを無効にします
 		if (skin_id == SuperAwakeSkinId && skin_id != 0) {
-			((Behaviour)charaAnim).enabled = false;
+			charaAnim.enabled = false;
 		}
 		UnitAssetPath path = new UnitAssetPath((int)id,skin_id);
 
 		string picture = GMSingleton<GameManager>.Instance.IconLoader.GetUnitUpperBodyAssetPath (path);
 		string alfaPicture = GMSingleton<GameManager>.Instance.IconLoader.GetAlfaUnitUpperBodyAssetPath (path);
 
-		UIAssetLoadController controller = ((MonoBehaviour)MainCharaImg).gameObject.AddComponent<UIAssetLoadController>();
+		UIAssetLoadController controller = MainCharaImg.gameObject.AddComponent<UIAssetLoadController>();
 		controller.LoadUIsize = LoadingController.LOAD_UI_SIZE.L64x64;
 		controller.LoadWithAlpha (picture, alfaPicture);
 
-		StartCoroutine(StartCharaButton(((MonoBehaviour)MainCharaImg).gameObject.GetComponent<Image>(), ((MonoBehaviour)MainCharaImg).gameObject));
+		StartCoroutine(StartCharaButton(MainCharaImg.gameObject.GetComponent<Image>(), MainCharaImg.gameObject));
 
-		this.charaObjList.Add(((MonoBehaviour)MainCharaImg).gameObject);
+		this.charaObjList.Add(MainCharaImg.gameObject);
 	}
 
 	/// <summary>
@@ -401,7 +401,7 @@ public class MypagePartyController : MonoBehaviourCustom {
 	}
 
 	private bool IsStartVoiceOn() {
-		MypageManager manager = ((MonoBehaviour)SingletonMonoBehaviour<MypageObject>.Instance).gameObject.GetComponent<MypageManager>();
+		MypageManager manager = SingletonMonoBehaviour<MypageObject>.Instance.gameObject.GetComponent<MypageManager>();
 
 		if (Singleton<GameSceneManager>.Instance.preSceneName == SCENE_NAME.Title ||
 			Singleton<GameSceneManager>.Instance.preSceneName == SCENE_NAME.Unknown ||
@@ -528,16 +528,16 @@ public class MypagePartyController : MonoBehaviourCustom {
 
 		StopCoroutine("VoiceEnd");
 
-		// Random.Range with int arguments excludes the upper bound, so num is 1, 2 or 3; the
+		// Random.Range with int arguments excludes the upper bound, so commentNum is 1, 2 or 3; the
 		// FloorToInt has no effect on an int.
-		int num = Mathf.FloorToInt(Random.Range(1, 4));
+		int commentNum = Mathf.FloorToInt(Random.Range(1, 4));
 		// Redraws until the line differs from the previous tap, so the same voiced line never
 		// plays twice in a row; beforeCommentNum starts at 0, so the first tap accepts any draw.
-		while (beforeCommentNum == num) {
-			num = Mathf.FloorToInt(Random.Range(1, 4));
+		while (beforeCommentNum == commentNum) {
+			commentNum = Mathf.FloorToInt(Random.Range(1, 4));
 		}
 
-		switch (num) {
+		switch (commentNum) {
 			case 1:
 			comment = Singleton<GameDataManager>.Instance.unitWords.GetComment((int)GetUnitId(), UnitWordsType.Tap1);
 			voice = Singleton<CriSoundManager>.Instance.PlayEtcVoice(unitId, CriSoundModel.EtcVoice.Greeting1);
@@ -556,7 +556,7 @@ public class MypagePartyController : MonoBehaviourCustom {
 			voiceSeconds = Singleton<CriSoundManager>.Instance.GetEtcVoiceSeconds(unitId, CriSoundModel.EtcVoice.Greeting3);
 				break;
 		}
-		beforeCommentNum = num;
+		beforeCommentNum = commentNum;
 		StartCoroutine("VoiceEnd", voiceSeconds);
 
         //テーブルにない場合は空白に変更

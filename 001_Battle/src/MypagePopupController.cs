@@ -390,9 +390,9 @@ public class MypagePopupController : MonoBehaviourCustom {
 				Singleton<GameSceneManager>.Instance.ChangeScene(SCENE_NAME.MultiLoby);
 				Singleton<BackButtonManager>.Instance.PushBackButton();
 			} else if(x.path == "/openURL" && x.args.ContainsKey("url")) {
-				string url2 = x.args["url"] as string;
-				if(url2 != null) {
-					Application.OpenURL(url2);
+				string openUrl = x.args["url"] as string;
+				if(openUrl != null) {
+					Application.OpenURL(openUrl);
 				}
 			} else if(x.path == "/user" && x.args.ContainsKey("id")) {
 				var id = long.Parse(x.args["id"] as string);
@@ -465,9 +465,9 @@ public class MypagePopupController : MonoBehaviourCustom {
 				Singleton<BackButtonManager>.Instance.PushBackButton();
 				Singleton<GameSceneManager>.Instance.ChangeScene(SCENE_NAME.MultiLoby);
 			} else if(x.path == "/purchase_gem") {
-				LobbyString str = new LobbyString();
+				LobbyString lobbyString = new LobbyString();
 				// If CheckPlayerReady returns true, the shop is not opened.
-				if (str.CheckPlayerReady (null)) {
+				if (lobbyString.CheckPlayerReady (null)) {
 					return;
 				}
 				Singleton<BackButtonManager>.Instance.PushBackButton();

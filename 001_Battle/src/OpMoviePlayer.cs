@@ -66,7 +66,7 @@ public class OpMoviePlayer : MonoBehaviour
 		// A copy of the material is used so that destroying it in Close leaves the shared asset
 		// untouched.
 		moviePlayer.movieMaterial = new Material(moviePlayer.movieMaterial);
-		((Graphic)TargetTexture).material = moviePlayer.movieMaterial;
+		TargetTexture.material = moviePlayer.movieMaterial;
 		moviePlayer.Prepare();
 		while (status != CriManaPlayer.Status.Ready && status != CriManaPlayer.Status.Error)
 		{
@@ -76,10 +76,10 @@ public class OpMoviePlayer : MonoBehaviour
 
 	public void InitRectTransform()
 	{
-		RectTransform component = GetComponent<RectTransform>();
-		component.anchoredPosition = Vector2.zero;
-		((Transform)component).localScale = new Vector3(1f, -1f, 1f);
-		component.sizeDelta = Vector2.zero;
+		RectTransform rect = GetComponent<RectTransform>();
+		rect.anchoredPosition = Vector2.zero;
+		rect.localScale = new Vector3(1f, -1f, 1f);
+		rect.sizeDelta = Vector2.zero;
 	}
 
 	public CriManaPlayer.Status status
@@ -113,7 +113,7 @@ public class OpMoviePlayer : MonoBehaviour
 	public IEnumerator skip()
 	{
 		GameObject obj = Object.Instantiate(SceneFade);
-		obj.transform.SetParent(((Component)this).transform);
+		obj.transform.SetParent(transform);
 		obj.transform.SetAsLastSibling();
 		Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
 		obj.GetComponent<Animator>().SetBool("SceneAnimFlag", false);
@@ -133,11 +133,11 @@ public class OpMoviePlayer : MonoBehaviour
 		}
 		// Destruction waits one frame after EndCallback.
 		yield return null;
-		if (((Graphic)TargetTexture).material != null)
+		if (TargetTexture.material != null)
 		{
-			Object.Destroy(((Graphic)TargetTexture).material);
+			Object.Destroy(TargetTexture.material);
 		}
-		Object.Destroy(((Component)this).gameObject);
+		Object.Destroy(gameObject);
 	}
 
 	private void OnDestroy()

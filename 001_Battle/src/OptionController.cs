@@ -172,8 +172,7 @@ public class OptionController : MonoBehaviourCustom
 			Singleton<ChatDataBase>.Instance.ObserveEveryValueChanged((ChatDataBase x) => x.MyGuild).Select((GuildChat.GuildData guild) => guild != null).Subscribe(delegate (bool isOn)
 			{
 				Toggle toggle = popup.ToggleObjectList[4].toggle;
-				Graphic[] componentsInChildren = toggle.GetComponentsInChildren<Graphic>();
-				foreach (Graphic graphic in componentsInChildren)
+				foreach (Graphic graphic in toggle.GetComponentsInChildren<Graphic>())
 				{
 					graphic.color = ((!isOn) ? Color.gray : Color.white);
 				}
@@ -227,9 +226,9 @@ public class OptionController : MonoBehaviourCustom
 			GameObject obj = Object.Instantiate(BalloonPopupPrefab);
 			initObject(obj, SingletonMonoBehaviour<FooderController>.Instance.transform.root);
 			BalloonPrefs balloonPref = Singleton<GameDataManager>.Instance.prefsData.BalloonPrefs;
-			TogglePopup component = obj.GetComponent<TogglePopup>();
-			component.InitCheck(balloonPref.GetList());
-			component.Callback = delegate (List<Toggle> list)
+			TogglePopup popup = obj.GetComponent<TogglePopup>();
+			popup.InitCheck(balloonPref.GetList());
+			popup.Callback = delegate (List<Toggle> list)
 			{
 				balloonPref.Set(list);
 				balloonPref.Save();
@@ -305,9 +304,9 @@ public class OptionController : MonoBehaviourCustom
 			GameObject obj = Object.Instantiate(BattlePopupPrefab);
 			initObject(obj, SingletonMonoBehaviour<FooderController>.Instance.transform.root);
 			BattlePrefs pref = Singleton<GameDataManager>.Instance.prefsData.BattlePrefs;
-			TogglePopup component = obj.GetComponent<TogglePopup>();
-			component.InitCheck(pref.GetList());
-			component.Callback = delegate (List<Toggle> list)
+			TogglePopup popup = obj.GetComponent<TogglePopup>();
+			popup.InitCheck(pref.GetList());
+			popup.Callback = delegate (List<Toggle> list)
 			{
 				pref.Set(list);
 				pref.Save();
@@ -749,10 +748,10 @@ public class OptionController : MonoBehaviourCustom
 		VOICE.value = 1f;
 		// Set before isOn changes, so the sound player is already configured when the toggle
 		// fires.
-		CriButtonSoundPlayer component = LoadVoice.toggle.GetComponent<CriButtonSoundPlayer>();
-		if ((bool)component)
+		CriButtonSoundPlayer soundPlayer = LoadVoice.toggle.GetComponent<CriButtonSoundPlayer>();
+		if ((bool)soundPlayer)
 		{
-			component.IsWaitForOneFrame = true;
+			soundPlayer.IsWaitForOneFrame = true;
 		}
 		// Changing isOn runs the listener added in Start, which saves the voice-load flag and
 		// re-enables the voice slider. Unity fires that listener only when the value actually
@@ -767,12 +766,12 @@ public class OptionController : MonoBehaviourCustom
 	/// </summary>
 	private void initObject(GameObject target, Transform parent)
 	{
-		RectTransform component = target.GetComponent<RectTransform>();
-		component.SetParent(parent);
-		component.localPosition = Vector3.zero;
-		component.localScale = Vector3.one;
-		component.anchoredPosition = Vector2.zero;
-		component.sizeDelta = Vector2.zero;
+		RectTransform rect = target.GetComponent<RectTransform>();
+		rect.SetParent(parent);
+		rect.localPosition = Vector3.zero;
+		rect.localScale = Vector3.one;
+		rect.anchoredPosition = Vector2.zero;
+		rect.sizeDelta = Vector2.zero;
 	}
 
 	/// <summary>

@@ -63,25 +63,24 @@ public class ServiceEndPopupController : MonoBehaviour
 		Singleton<GameUIManager>.Instance.InitRectTransform(window, Vector3.one);
 		// Child objects are found by name, so renaming one in the prefab quietly drops its text or
 		// handler.
-		Transform[] componentsInChildren = window.GetComponentsInChildren<Transform>();
+		Transform[] children = window.GetComponentsInChildren<Transform>();
 		Text idText = null;
-		Transform[] array = componentsInChildren;
-		foreach (Transform transform in array)
+		foreach (Transform child in children)
 		{
-			if (transform.name == "IDText")
+			if (child.name == "IDText")
 			{
-				idText = transform.GetComponent<Text>();
+				idText = child.GetComponent<Text>();
 				idText.text = TakeOverId;
 				continue;
 			}
-			if (transform.name == "RemainGemText")
+			if (child.name == "RemainGemText")
 			{
-				transform.GetComponent<Text>().text = PurchasePaid;
+				child.GetComponent<Text>().text = PurchasePaid;
 				continue;
 			}
-			if (transform.name == "CopyBtn")
+			if (child.name == "CopyBtn")
 			{
-				transform.GetComponent<Button>().onClick.AsObservable().Where((Unit _) => Singleton<GameUIManager>.Instance.IsButtonPushOk()).First()
+				child.GetComponent<Button>().onClick.AsObservable().Where((Unit _) => Singleton<GameUIManager>.Instance.IsButtonPushOk()).First()
 					.Repeat()
 					.Subscribe(delegate
 					{
@@ -90,9 +89,9 @@ public class ServiceEndPopupController : MonoBehaviour
 					});
 				continue;
 			}
-			if (transform.name == "RefundBtn")
+			if (child.name == "RefundBtn")
 			{
-				transform.GetComponent<Button>().onClick.AsObservable().Where((Unit _) => Singleton<GameUIManager>.Instance.IsButtonPushOk()).First()
+				child.GetComponent<Button>().onClick.AsObservable().Where((Unit _) => Singleton<GameUIManager>.Instance.IsButtonPushOk()).First()
 					.Repeat()
 					.Subscribe(delegate
 					{
@@ -100,10 +99,10 @@ public class ServiceEndPopupController : MonoBehaviour
 					});
 				continue;
 			}
-			if (transform.name == "CloseBtn")
+			if (child.name == "CloseBtn")
 			{
 				PopupObjects com = window.GetComponent<PopupObjects>();
-				transform.GetComponent<Button>().onClick.AsObservable().Where((Unit _) => Singleton<GameUIManager>.Instance.IsButtonPushOk()).First()
+				child.GetComponent<Button>().onClick.AsObservable().Where((Unit _) => Singleton<GameUIManager>.Instance.IsButtonPushOk()).First()
 					.Repeat()
 					.Subscribe(delegate
 					{
@@ -129,9 +128,9 @@ public class ServiceEndPopupController : MonoBehaviour
 					});
 				}, null);
 			}
-			else if (transform.name == "TimeText")
+			else if (child.name == "TimeText")
 			{
-				transform.GetComponent<Text>().text = PayBackTerm;
+				child.GetComponent<Text>().text = PayBackTerm;
 			}
 		}
 	}

@@ -477,10 +477,10 @@ public class SoloBannerController : MonoBehaviour
 
 		// Each page icon covers both copies of its event, so the banner index is folded back into
 		// the event count.
-		var num = bannerNum % Singleton<SoloData>.Instance.MaxBannerCount;
-		if (pageIconList.Count > num)
+		var pageIndex = bannerNum % Singleton<SoloData>.Instance.MaxBannerCount;
+		if (pageIconList.Count > pageIndex)
 		{
-			pageIconList[num].sprite = Singleton<SoloObject>.Instance.PageSprite[1];
+			pageIconList[pageIndex].sprite = Singleton<SoloObject>.Instance.PageSprite[1];
 		}
 	}
 

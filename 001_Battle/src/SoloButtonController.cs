@@ -931,8 +931,8 @@ public class SoloButtonController : MonoBehaviour
 	{
 		// The animator's ListAnimFlag is the only record of whether the list is open, so the same
 		// button toggles it.
-		bool flag = QuickListAnim.GetBool("ListAnimFlag");
-		if (flag)
+		bool isListOpen = QuickListAnim.GetBool("ListAnimFlag");
+		if (isListOpen)
 		{
 			Singleton<SoloQuestListController>.Instance.CloseQuestList();
 		}
@@ -1878,10 +1878,10 @@ public class SoloButtonController : MonoBehaviour
 		if (Singleton<SoloData>.Instance.TresureData != null)
 		{
 			string type = string.Empty;
-			string num = string.Empty;
+			string countText = string.Empty;
 			type = GMSingleton<GameManager>.Instance.IconLoader.GetItemName(Singleton<SoloData>.Instance.TresureData.type_id, Singleton<SoloData>.Instance.TresureData.id);
-			num = Singleton<SoloData>.Instance.TresureData.count.ToString();
-			com.detailText.text = type + "を" + num + "個取得しました。";
+			countText = Singleton<SoloData>.Instance.TresureData.count.ToString();
+			com.detailText.text = type + "を" + countText + "個取得しました。";
         }
 
 		Button button = com.positiveBtn;
@@ -1978,7 +1978,7 @@ public class SoloButtonController : MonoBehaviour
 				{
 					Destroy(s.gameObject);
 				}
-				if (data.type == 1)
+				if (data.type == (int)SoloData.UNLOCK_STORY_TYPE.FACILITY)
 				{
 					GameObject mapTown = obj.GetChild(0).gameObject;
 					// Dictionary.Add throws if this town id is already registered.
@@ -1997,11 +1997,11 @@ public class SoloButtonController : MonoBehaviour
 					stb.text = locationName.transform.GetChild(0).GetComponent<Text>();
 					iconImage.GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
                 }
-				else if (data.type == 2)
+				else if (data.type == (int)SoloData.UNLOCK_STORY_TYPE.BATTLE)
 				{
 					SoloInstance.Instance.CreateStep(Singleton<SoloObject>.Instance.StepBattlePre, obj, SoloData.STEP_TYPE.BATTLE, data).GetComponent<Animator>().SetInteger("StepFlag", 1);
 				}
-				else if (data.type == 3)
+				else if (data.type == (int)SoloData.UNLOCK_STORY_TYPE.TREASURE)
 				{
 					SoloInstance.Instance.CreateStep(Singleton<SoloObject>.Instance.StepBattlePre, obj, SoloData.STEP_TYPE.TRESURE, data).GetComponent<Animator>().SetInteger("StepFlag", 2);
 				}

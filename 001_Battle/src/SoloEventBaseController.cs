@@ -206,10 +206,10 @@ public class SoloEventBaseController : MonoBehaviour {
 
 				// The balloon count is refreshed every frame, so it follows mission progress
 				// without any explicit notification.
-				int num = Singleton<GameDataManager>.Instance.missionData.GetEventMissionBalloonNum (0, eventID);
-				if (num > 0) {
+				int balloonNum = Singleton<GameDataManager>.Instance.missionData.GetEventMissionBalloonNum (0, eventID);
+				if (balloonNum > 0) {
 					MissionBalloon.SetActive (true);
-					MissionBalloonNumText.text = num.ToString ();
+					MissionBalloonNumText.text = balloonNum.ToString ();
 				} else {
 					MissionBalloon.SetActive (false);
 				}

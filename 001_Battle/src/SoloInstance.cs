@@ -64,9 +64,9 @@ public class SoloInstance : Singleton<SoloInstance>
 		// A hidden treasure is greyed to half brightness and ignores raycasts, so it cannot be
 		// tapped.
 		case Solo.SoloData.STEP_TYPE.HIDE_TRESURE:
-			GameObject img2 = newStep.transform.FindChild( "TreasureImage" ).gameObject;
+			GameObject treasureImg = newStep.transform.FindChild( "TreasureImage" ).gameObject;
 			step.SetInteger( "StepFlag", 1 );
-			img2.GetComponent<Image>().color = new Color( 0.5f, 0.5f, 0.5f, 1.0f );
+			treasureImg.GetComponent<Image>().color = new Color( 0.5f, 0.5f, 0.5f, 1.0f );
 			CanvasGroup canvas = newStep.AddComponent<CanvasGroup>();
 			canvas.interactable = true;
 			canvas.blocksRaycasts = false;
@@ -566,15 +566,13 @@ public class SoloInstance : Singleton<SoloInstance>
 	// ラインオブジェ
 	public GameObject InstanceLineObjects()
 	{
-		GameObject newObj = GameObject.Instantiate( Singleton<SoloObject>.Instance.LineObjectsPre );
-		return newObj;
+		return GameObject.Instantiate( Singleton<SoloObject>.Instance.LineObjectsPre );
 	}
 
 	// チュートリアルコンバス
 	public GameObject InstanceTutorialCanvas()
 	{
-		GameObject newObj = GameObject.Instantiate( Singleton<SoloObject>.Instance.TutorialCanvasPre );
-		return newObj;
+		return GameObject.Instantiate( Singleton<SoloObject>.Instance.TutorialCanvasPre );
 	}
 
 	// チュートリアルカーソル
@@ -588,8 +586,7 @@ public class SoloInstance : Singleton<SoloInstance>
 	// チュートリアルクエストコンバス
 	public GameObject InstanceTutoQuestCanvas()
 	{
-		GameObject newObj = GameObject.Instantiate( Singleton<SoloObject>.Instance.TutorialQuestCanvasPre );
-		return newObj;
+		return GameObject.Instantiate( Singleton<SoloObject>.Instance.TutorialQuestCanvasPre );
 	}
 
 	// チュートリアルバック

@@ -220,7 +220,7 @@ public class SoloManager : Singleton<SoloManager>
         //クリア可不可
         Singleton<SoloData>.Instance.SarchClear = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchClear") ? (SoloData.SARCH_CLEAR)PlayerPrefs.GetInt(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchClear") : SoloData.SARCH_CLEAR.ALL;
         //Lv条件
-        Singleton<SoloData>.Instance.SarchLv = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchLv") ? (int)PlayerPrefs.GetInt(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchLv") : 0;
+        Singleton<SoloData>.Instance.SarchLv = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchLv") ? PlayerPrefs.GetInt(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchLv") : 0;
         //名称検索
         Singleton<SoloData>.Instance.SarchText = PlayerPrefs.HasKey(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchText") ? PlayerPrefs.GetString(Singleton<GameDataManager>.Instance.userData.Id + "SoloSarchText") : "----";
         Singleton<SoloData>.Instance.isList = false;

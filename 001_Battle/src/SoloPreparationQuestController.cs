@@ -617,7 +617,7 @@ public class SoloPreparationQuestController : MonoBehaviour
         // GimmickIconList.Add call throw.
         if (CacheManager.MultiQuestGimmickMasterData.ContainsKey(data.id.ToString()))
         {
-            int count2 = 0;
+            int gimmickSlot = 0;
             foreach (var input in CacheManager.MultiQuestGimmickMasterData[data.id.ToString()])
             {
                 QuestGimmickClass qg = new QuestGimmickClass();
@@ -626,7 +626,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 _QuestGimmickList.Add(qg);
 
                 GameObject obj = GameObject.Instantiate(GimmickIconPre);
-                obj.transform.SetParent(GimmickObj[count2].transform);
+                obj.transform.SetParent(GimmickObj[gimmickSlot].transform);
                 Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
 
                 GimmickIconController giCont = obj.GetComponent<GimmickIconController>();
@@ -636,7 +636,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 giCont.ActiveQuestStatus();
 
                 this.GimmickIconList.Add(input.Value.gimmick_id, giCont);
-                count2++;
+                gimmickSlot++;
 
             }
         }
@@ -768,19 +768,19 @@ public class SoloPreparationQuestController : MonoBehaviour
             Singleton<GameDataManager>.Instance.eventData.collectEventData.ContainsKey(data.event_id) &&
             Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag > 0)
         {
-            List<EventMultiQuestDataModel> data1 = new List<EventMultiQuestDataModel>();
+            List<EventMultiQuestDataModel> eventQuests = new List<EventMultiQuestDataModel>();
             // The same EventMultiQuestMasterData is read here with event_id as the first key,
             // whereas quest setup used questId.
             foreach (var input in CacheManager.EventMultiQuestMasterData[data.event_id.ToString()])
             {
-                data1.Add(input.Value);
+                eventQuests.Add(input.Value);
             }
-            data1.Sort(SortPriorityEventMultiQuest);
+            eventQuests.Sort(SortPriorityEventMultiQuest);
 
             // The Count check keeps ranking_flag - 1 inside the list. ranking_flag > 0 was checked
             // above, so the index is never negative.
-            if (data1.Count >= Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag &&
-                data1[Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag - 1].id == data.id)
+            if (eventQuests.Count >= Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag &&
+                eventQuests[Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag - 1].id == data.id)
             {
                 this.InstanceTelopBase();
             }
@@ -788,7 +788,7 @@ public class SoloPreparationQuestController : MonoBehaviour
 
         if (CacheManager.EventQuestGimmickMasterData.ContainsKey(data.id.ToString()))
         {
-            int count2 = 0;
+            int gimmickSlot = 0;
             foreach (var input in CacheManager.EventQuestGimmickMasterData[data.id.ToString()])
             {
                 QuestGimmickClass qg = new QuestGimmickClass();
@@ -797,7 +797,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 _QuestGimmickList.Add(qg);
 
                 GameObject obj = GameObject.Instantiate(GimmickIconPre);
-                obj.transform.SetParent(GimmickObj[count2].transform);
+                obj.transform.SetParent(GimmickObj[gimmickSlot].transform);
                 Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
 
                 GimmickIconController giCont = obj.GetComponent<GimmickIconController>();
@@ -807,7 +807,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 giCont.ActiveQuestStatus();
 
                 this.GimmickIconList.Add(input.Value.gimmick_id, giCont);
-                count2++;
+                gimmickSlot++;
 
             }
         }
@@ -989,15 +989,15 @@ public class SoloPreparationQuestController : MonoBehaviour
             Singleton<GameDataManager>.Instance.eventData.collectEventData.ContainsKey(data.event_id) &&
             Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag > 0)
         {
-            List<EventMultiQuestDataModel> data1 = new List<EventMultiQuestDataModel>();
+            List<EventMultiQuestDataModel> eventQuests = new List<EventMultiQuestDataModel>();
             foreach (var input in CacheManager.EventMultiQuestMasterData[data.event_id.ToString()])
             {
-                data1.Add(input.Value);
+                eventQuests.Add(input.Value);
             }
-            data1.Sort(SortPriorityEventMultiQuest);
+            eventQuests.Sort(SortPriorityEventMultiQuest);
 
-            if (data1.Count >= Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag &&
-                data1[Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag - 1].id == data.id)
+            if (eventQuests.Count >= Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag &&
+                eventQuests[Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag - 1].id == data.id)
             {
                 this.InstanceTelopBase();
             }
@@ -1005,7 +1005,7 @@ public class SoloPreparationQuestController : MonoBehaviour
 
         if (CacheManager.EventQuestGimmickMasterData.ContainsKey(data.id.ToString()))
         {
-            int count2 = 0;
+            int gimmickSlot = 0;
             foreach (var input in CacheManager.EventQuestGimmickMasterData[data.id.ToString()])
             {
                 QuestGimmickClass qg = new QuestGimmickClass();
@@ -1014,7 +1014,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 _QuestGimmickList.Add(qg);
 
                 GameObject obj = GameObject.Instantiate(GimmickIconPre);
-                obj.transform.SetParent(GimmickObj[count2].transform);
+                obj.transform.SetParent(GimmickObj[gimmickSlot].transform);
                 Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
 
                 GimmickIconController giCont = obj.GetComponent<GimmickIconController>();
@@ -1024,7 +1024,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 giCont.ActiveQuestStatus();
 
                 this.GimmickIconList.Add(input.Value.gimmick_id, giCont);
-                count2++;
+                gimmickSlot++;
 
             }
         }
@@ -1286,7 +1286,7 @@ public class SoloPreparationQuestController : MonoBehaviour
 
         if (CacheManager.MultiQuestGimmickMasterData.ContainsKey(data.id.ToString()))
         {
-            int count2 = 0;
+            int gimmickSlot = 0;
             foreach (var input in CacheManager.MultiQuestGimmickMasterData[data.id.ToString()])
             {
                 QuestGimmickClass qg = new QuestGimmickClass();
@@ -1295,7 +1295,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 _QuestGimmickList.Add(qg);
 
                 GameObject obj = GameObject.Instantiate(GimmickIconPre);
-                obj.transform.SetParent(GimmickObj[count2].transform);
+                obj.transform.SetParent(GimmickObj[gimmickSlot].transform);
                 Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
 
                 var giCont = obj.GetComponent<GimmickIconController>();
@@ -1305,7 +1305,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 giCont.ActiveQuestStatus();
 
                 this.GimmickIconList.Add(input.Value.gimmick_id, giCont);
-                count2++;
+                gimmickSlot++;
 
             }
         }
@@ -1425,15 +1425,15 @@ public class SoloPreparationQuestController : MonoBehaviour
             Singleton<GameDataManager>.Instance.eventData.collectEventData.ContainsKey(data.event_id) &&
             Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag > 0)
         {
-            List<EventMultiQuestDataModel> data1 = new List<EventMultiQuestDataModel>();
+            List<EventMultiQuestDataModel> eventQuests = new List<EventMultiQuestDataModel>();
             foreach (var input in CacheManager.EventMultiQuestMasterData[data.event_id.ToString()])
             {
-                data1.Add(input.Value);
+                eventQuests.Add(input.Value);
             }
-            data1.Sort(SortPriorityEventMultiQuest);
+            eventQuests.Sort(SortPriorityEventMultiQuest);
 
-            if (data1.Count >= Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag &&
-                data1[Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag - 1].id == data.id)
+            if (eventQuests.Count >= Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag &&
+                eventQuests[Singleton<GameDataManager>.Instance.eventData.collectEventData[data.event_id].ranking_flag - 1].id == data.id)
             {
                 this.InstanceTelopBase();
             }
@@ -1441,7 +1441,7 @@ public class SoloPreparationQuestController : MonoBehaviour
 
         if (CacheManager.EventQuestGimmickMasterData.ContainsKey(data.id.ToString()))
         {
-            int count2 = 0;
+            int gimmickSlot = 0;
             foreach (var input in CacheManager.EventQuestGimmickMasterData[data.id.ToString()])
             {
                 QuestGimmickClass qg = new QuestGimmickClass();
@@ -1450,7 +1450,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 _QuestGimmickList.Add(qg);
 
                 GameObject obj = GameObject.Instantiate(GimmickIconPre);
-                obj.transform.SetParent(GimmickObj[count2].transform);
+                obj.transform.SetParent(GimmickObj[gimmickSlot].transform);
                 Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
 
                 GimmickIconController giCont = obj.GetComponent<GimmickIconController>();
@@ -1460,7 +1460,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 giCont.ActiveQuestStatus();
 
                 this.GimmickIconList.Add(input.Value.gimmick_id, giCont);
-                count2++;
+                gimmickSlot++;
 
             }
         }
@@ -1708,7 +1708,7 @@ public class SoloPreparationQuestController : MonoBehaviour
 
         if (CacheManager.BattleStepGimmickMasterData.ContainsKey(data.id.ToString()))
         {
-            int count2 = 0;
+            int gimmickSlot = 0;
             foreach (var input in CacheManager.BattleStepGimmickMasterData[data.id.ToString()])
             {
                 QuestGimmickClass qg = new QuestGimmickClass();
@@ -1717,7 +1717,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 _QuestGimmickList.Add(qg);
 
                 GameObject obj = GameObject.Instantiate(GimmickIconPre);
-                obj.transform.SetParent(GimmickObj[count2].transform);
+                obj.transform.SetParent(GimmickObj[gimmickSlot].transform);
                 Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
 
                 GimmickIconController giCont = obj.GetComponent<GimmickIconController>();
@@ -1727,7 +1727,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 giCont.ActiveQuestStatus();
 
                 this.GimmickIconList.Add(input.Value.gimmick_id, giCont);
-                count2++;
+                gimmickSlot++;
 
             }
         }
@@ -1846,15 +1846,15 @@ public class SoloPreparationQuestController : MonoBehaviour
             Singleton<GameDataManager>.Instance.eventData.collectSoloEventData.ContainsKey(data.event_id) &&
             Singleton<GameDataManager>.Instance.eventData.collectSoloEventData[data.event_id].ranking_flag > 0)
         {
-            List<EventMultiQuestDataModel> data1 = new List<EventMultiQuestDataModel>();
+            List<EventMultiQuestDataModel> eventQuests = new List<EventMultiQuestDataModel>();
             foreach (var input in CacheManager.EventMultiQuestMasterData[data.event_id.ToString()])
             {
-                data1.Add(input.Value);
+                eventQuests.Add(input.Value);
             }
-            data1.Sort(SortPriorityEventMultiQuest);
+            eventQuests.Sort(SortPriorityEventMultiQuest);
 
-            if (data1.Count >= Singleton<GameDataManager>.Instance.eventData.collectSoloEventData[data.event_id].ranking_flag &&
-                data1[Singleton<GameDataManager>.Instance.eventData.collectSoloEventData[data.event_id].ranking_flag - 1].id == data.id)
+            if (eventQuests.Count >= Singleton<GameDataManager>.Instance.eventData.collectSoloEventData[data.event_id].ranking_flag &&
+                eventQuests[Singleton<GameDataManager>.Instance.eventData.collectSoloEventData[data.event_id].ranking_flag - 1].id == data.id)
             {
                 this.InstanceTelopBase();
             }
@@ -1862,7 +1862,7 @@ public class SoloPreparationQuestController : MonoBehaviour
 
         if (CacheManager.EventQuestGimmickMasterData.ContainsKey(data.id.ToString()))
         {
-            int count2 = 0;
+            int gimmickSlot = 0;
             foreach (var input in CacheManager.EventQuestGimmickMasterData[data.id.ToString()])
             {
                 QuestGimmickClass qg = new QuestGimmickClass();
@@ -1871,7 +1871,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 _QuestGimmickList.Add(qg);
 
                 GameObject obj = GameObject.Instantiate(GimmickIconPre);
-                obj.transform.SetParent(GimmickObj[count2].transform);
+                obj.transform.SetParent(GimmickObj[gimmickSlot].transform);
                 Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
 
                 GimmickIconController giCont = obj.GetComponent<GimmickIconController>();
@@ -1881,7 +1881,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 giCont.ActiveQuestStatus();
 
                 this.GimmickIconList.Add(input.Value.gimmick_id, giCont);
-                count2++;
+                gimmickSlot++;
 
             }
         }
@@ -2151,7 +2151,7 @@ public class SoloPreparationQuestController : MonoBehaviour
 
         if (CacheManager.ZoneGimmickMasterData.ContainsKey(data.id.ToString()))
         {
-            int count2 = 0;
+            int gimmickSlot = 0;
             foreach (var input in CacheManager.ZoneGimmickMasterData[data.id.ToString()])
             {
                 QuestGimmickClass qg = new QuestGimmickClass();
@@ -2160,7 +2160,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 _QuestGimmickList.Add(qg);
 
                 GameObject obj = GameObject.Instantiate(GimmickIconPre);
-                obj.transform.SetParent(GimmickObj[count2].transform);
+                obj.transform.SetParent(GimmickObj[gimmickSlot].transform);
                 Singleton<GameUIManager>.Instance.InitRectTransform(obj, Vector3.one);
 
                 GimmickIconController giCont = obj.GetComponent<GimmickIconController>();
@@ -2170,7 +2170,7 @@ public class SoloPreparationQuestController : MonoBehaviour
                 giCont.ActiveQuestStatus();
 
                 this.GimmickIconList.Add(input.Value.gimmick_id, giCont);
-                count2++;
+                gimmickSlot++;
 
             }
         }

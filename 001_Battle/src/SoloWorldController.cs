@@ -274,7 +274,7 @@ public class SoloWorldController : MonoBehaviour
 
                 MapData = CacheManager.MapMasterData[Singleton<Solo.SoloData>.Instance.CurrentAreaId.ToString()][int.Parse(child.name).ToString()];
                  
-                if (MapData.type != 1)
+                if (MapData.type != (int)Solo.SoloData.UNLOCK_STORY_TYPE.FACILITY)
                 {
                     continue;
                 }
@@ -340,12 +340,12 @@ public class SoloWorldController : MonoBehaviour
             MapData = CacheManager.MapMasterData[Singleton<Solo.SoloData>.Instance.CurrentAreaId.ToString()][id.ToString()];
             MapRoot = Singleton<GameDataManager>.Instance.userMapRootData.GetData(AreaId, difficulty, MapData.root_id.ToString());
 
-            if (MapData.type == 1)
+            if (MapData.type == (int)Solo.SoloData.UNLOCK_STORY_TYPE.FACILITY)
             {
                 loadingCount++;
                 CheckAreaData(child);
             }
-            else if (MapData.type == 2)
+            else if (MapData.type == (int)Solo.SoloData.UNLOCK_STORY_TYPE.BATTLE)
             {
                 // CheckBattleStep returns null when the user has no data for this route.
                 GameObject battle = CheckBattleStep(child);
@@ -375,7 +375,7 @@ public class SoloWorldController : MonoBehaviour
                     RootStepDic.Add(MapData.root_no, battle);
                 }
             }
-            else if (MapData.type == 3)
+            else if (MapData.type == (int)Solo.SoloData.UNLOCK_STORY_TYPE.TREASURE)
             {
                 GameObject tresure = CheckTresureStep(child);
                 
@@ -761,7 +761,7 @@ public class SoloWorldController : MonoBehaviour
 
         foreach (var facility in CacheManager.MapMasterData[Singleton<Solo.SoloData>.Instance.CurrentAreaId.ToString()])
         {
-            if (facility.Value.type != 1)
+            if (facility.Value.type != (int)Solo.SoloData.UNLOCK_STORY_TYPE.FACILITY)
             {
                 continue;
             }

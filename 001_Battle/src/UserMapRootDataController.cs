@@ -42,23 +42,23 @@ public class UserMapRootDataController : SuperDataController
             }
 
             var dif_dic = json.GetDictionary();
-            foreach (var val1 in dif_dic)
+            foreach (var dif_pair in dif_dic)
             {
-                dif_str = val1.Key.ToString();
-                var area_dic = val1.Value.GetDictionary();
-                foreach (var val2 in area_dic)
+                dif_str = dif_pair.Key.ToString();
+                var area_dic = dif_pair.Value.GetDictionary();
+                foreach (var area_pair in area_dic)
                 {
-                    area_str = val2.Key.ToString();
-                    var root_dic = val2.Value.GetDictionary();
-                    foreach (var val3 in root_dic)
+                    area_str = area_pair.Key.ToString();
+                    var root_dic = area_pair.Value.GetDictionary();
+                    foreach (var root_pair in root_dic)
                     {
                         UserMapRoot userRoot = new UserMapRoot();
-                        userRoot.key = val3.Key;
-                        userRoot.Set(val3.Value);
+                        userRoot.key = root_pair.Key;
+                        userRoot.Set(root_pair.Value);
 
                         // Route keys carry an "r" prefix that is stripped, for example "r2"
                         // becomes "2"; every "r" in the key is removed.
-                        root_str = val3.Key.ToString().Replace("r", string.Empty);
+                        root_str = root_pair.Key.ToString().Replace("r", string.Empty);
 
                         // Fresh wrapper dictionaries are built for each route. They are only used
                         // when their difficulty or area level is new.

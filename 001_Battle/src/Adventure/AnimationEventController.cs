@@ -1254,8 +1254,8 @@ namespace Adventure {
 			// or to the fixed target position, plus the same offsets. With no target and no decoy
 			// it stays at its last position.
 			if (0f < duration) {
-				int i2 = 0;
-				while (i2 < duration) {
+				int frame = 0;
+				while (frame < duration) {
 					// 自分の座標にターゲットを追従させる
 					if (this.CtrlChara.isTagetDecoy) {
 						nextPosition.x = CtrlChara.DecoyPosition.x + durationPosition;
@@ -1274,7 +1274,7 @@ namespace Adventure {
 					CtrlChara.SetShadowPos();
 
 					yield return Waits.Wait;
-					i2++;
+					frame++;
 				}
 			}
 		}
@@ -2557,7 +2557,7 @@ namespace Adventure {
 			} else {
 				// Clones the trap asset for CurrentTrapId from load category 24. The clone is
 				// parked far away with its children off, until one is placed.
-				var clone = (GameObject)UnityEngine.Object.Instantiate(AdventureController.Instance.ctrlData.AllLoadObjDic[24][this.CtrlChara.CurrentTrapId.ToString()], Vector3.zero, Quaternion.identity);
+				var clone = (GameObject)UnityEngine.Object.Instantiate(AdventureController.Instance.ctrlData.AllLoadObjDic[(int)AdventureData.LoadType.TRAP_EFFECT][this.CtrlChara.CurrentTrapId.ToString()], Vector3.zero, Quaternion.identity);
 				if (clone == null) {
 					return null;
 				}
