@@ -51,8 +51,8 @@ public class AwakeItemPopup : PopupObjects
         }
         else
         {
-            int num = text.Length;
-            if (num < 24)
+            int remaining = text.Length;
+            if (remaining < 24)
             {
                 detailText.text = text;
                 return;
@@ -61,7 +61,7 @@ public class AwakeItemPopup : PopupObjects
             int i = 0;
             // Works in 24-character chunks: if a chunk holds a space, a line break is inserted
             // right after it, e.g. a 50-character text gets breaks at 24 and 49.
-            while (num > 24)
+            while (remaining > 24)
             {
                 i++;
                 string str = s.Substring(24 * (i - 1), 24);
@@ -71,7 +71,7 @@ public class AwakeItemPopup : PopupObjects
                 }
                 // Inserted breaks lengthen the string, so the remainder is measured from the new
                 // length.
-                num = s.Length - (24  * i);
+                remaining = s.Length - (24  * i);
             }
             detailText.text = s;
          }

@@ -70,14 +70,14 @@ public class BreakLimitEffect : MonoBehaviourCustom
 		
 		Singleton<BackButtonManager>.Instance.SetEneble(false);
 		yield return new WaitForSeconds(4.2f);
-		int num = 5;
+		int countdown = 5;
 		// Counts 5 down to 1 every 0.07 seconds while the cap climbs to the new value.
-		while(num >= 1){
+		while(countdown >= 1){
 
-			LimitLevelText.text = (limitvalue-num).ToString();
-			BreakLimitLevelText.text = num.ToString();
+			LimitLevelText.text = (limitvalue-countdown).ToString();
+			BreakLimitLevelText.text = countdown.ToString();
 			yield return new WaitForSeconds(0.07f);
-			num--;
+			countdown--;
 		}
 		LimitLevelText.text = (limitvalue).ToString();
 		BreakLimitLevelText.gameObject.SetActive(false);

@@ -1221,8 +1221,8 @@ public class EquipTopController : MonoBehaviour
     /// </summary>
     IEnumerator LoadUnitModel()
     {
-        // Waits briefly before loading the model. Only the lobby pose is requested: the first commit's
-        // AnimID.BattleLobby, defined nowhere, taken as Run (id 2), the one UnitModelV2 loads too.
+        // Waits briefly before loading the model. Only the lobby pose is requested: Run (id 2), the
+        // same animation UnitModelV2 loads.
         yield return new WaitForSeconds(0.1f);
         List<int> basicIds = new List<int>(new int[] { (int)UnitAnimName.Run });
 

@@ -93,10 +93,10 @@ public class PartyChangePop : MonoBehaviourCustom
 	{
         // Must run before ChangeUnit_ID, because after that call the candidate's id is in the
         // selected slot too.
-        bool flag = ChangeUnitInParty ();
+        bool candidateInParty = ChangeUnitInParty ();
 
 		ChangeUnit_ID ();
-        if (flag)
+        if (candidateInParty)
         {
             Party.SetUnitID(UnitPartyNum, privdata.id);
         }

@@ -51,13 +51,13 @@ public class PartyChangePopV2 : MonoBehaviourCustom
 			// party being edited.
 			Singleton<UnitListDataV2>.Instance.CurrentPartyData = this.request.CurrentEditParty;
 			this.SetUnitIdToEmpty();
-			UnitListControllerV2.Response response2 = new UnitListControllerV2.Response(this.request);
-			response2.priv = Singleton<UnitListDataV2>.Instance.CurrentUnitData;
-			response2.change = this.changedata;
+			UnitListControllerV2.Response response = new UnitListControllerV2.Response(this.request);
+			response.priv = Singleton<UnitListDataV2>.Instance.CurrentUnitData;
+			response.change = this.changedata;
 			Singleton<GameSceneManager>.Instance.SetHeaderName(Singleton<UnitListControllerV2>.Instance.prevName);
 			if (this.request.ChangeCallback != null)
 			{
-				this.request.ChangeCallback(response2);
+				this.request.ChangeCallback(response);
 			}
 			Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 			MonoBehaviourCustom.Destroy(base.gameObject);

@@ -99,12 +99,12 @@ public class PartyView : MonoBehaviourCustom {
 	public void SetLeadericon(PartyData data)
 	{
 		// leaderIndex is 1-based, matching the slot numbers.
-		int num = 1;
+		int slot = 1;
 		foreach(PartyUnit a in Unit)
 		{
-			if(data.leaderIndex == num) a.SetPlayserIcon(true);
+			if(data.leaderIndex == slot) a.SetPlayserIcon(true);
 			else a.SetPlayserIcon(false);
-			num ++;
+			slot ++;
 		}
 	}
 		

@@ -258,15 +258,15 @@ public class SkillDetailListController : MonoBehaviourCustom
     // The material is copied so changes to this image do not carry over to other images that share
     // the original material.
     UnitImage.material = new Material(UnitImage.material);
-    UIAssetLoadController component1 = UnitImage.GetComponent<UIAssetLoadController>();
-    component1.LoadUIsize = LoadingController.LOAD_UI_SIZE.L64x64;
-    UnitAssetPath path1 = new UnitAssetPath((int) Singleton<UnitDetailDataV2>.Instance.Data.unit_id, 0);
-    component1.LoadWithAlpha(GMSingleton<GameManager>.Instance.IconLoader.GetUnitUpperBodyAssetPath(path1), GMSingleton<GameManager>.Instance.IconLoader.GetAlfaUnitUpperBodyAssetPath(path1));
-    string assetPath2 = $"/Image/icon/job_medium/jo{Singleton<UnitDetailDataV2>.Instance.Data.unitDM.job_id:D4}_medium_tex";
-    JobIcon.GetComponent<UIAssetLoadController>().Load(assetPath2, false, true);
+    UIAssetLoadController loader = UnitImage.GetComponent<UIAssetLoadController>();
+    loader.LoadUIsize = LoadingController.LOAD_UI_SIZE.L64x64;
+    UnitAssetPath unitPath = new UnitAssetPath((int) Singleton<UnitDetailDataV2>.Instance.Data.unit_id, 0);
+    loader.LoadWithAlpha(GMSingleton<GameManager>.Instance.IconLoader.GetUnitUpperBodyAssetPath(unitPath), GMSingleton<GameManager>.Instance.IconLoader.GetAlfaUnitUpperBodyAssetPath(unitPath));
+    string jobIconPath = $"/Image/icon/job_medium/jo{Singleton<UnitDetailDataV2>.Instance.Data.unitDM.job_id:D4}_medium_tex";
+    JobIcon.GetComponent<UIAssetLoadController>().Load(jobIconPath, false, true);
     TypeLogo.material = new Material(TypeLogo.material);
-    string assetPath3 = $"/Image/icon/job_logo/jo{Singleton<UnitDetailDataV2>.Instance.Data.unitDM.job_id:D4}_logo_tex";
-    TypeLogo.GetComponent<UIAssetLoadController>().Load(assetPath3, false, true);
+    string jobLogoPath = $"/Image/icon/job_logo/jo{Singleton<UnitDetailDataV2>.Instance.Data.unitDM.job_id:D4}_logo_tex";
+    TypeLogo.GetComponent<UIAssetLoadController>().Load(jobLogoPath, false, true);
     UnitNameText.text = Singleton<UnitDetailDataV2>.Instance.Data.unitDM.name;
   }
 
@@ -281,8 +281,7 @@ public class SkillDetailListController : MonoBehaviourCustom
       // incomplete-tutorial guide is shown instead of opening the upgrade screen.
       if (IsSkillUpGradeTutorial() && !Singleton<UnitDetailDataV2>.Instance.isSkillUpGradeTuto)
       {
-        TutorialGuideController component = Singleton<UnitDetailInstanceV2>.Instance.InstanceTutorialGuide().GetComponent<TutorialGuideController>();
-        component.Init(TutorialGuideController.GuideType.SKILL_INCOMPLETE, null);
+        Singleton<UnitDetailInstanceV2>.Instance.InstanceTutorialGuide().GetComponent<TutorialGuideController>().Init(TutorialGuideController.GuideType.SKILL_INCOMPLETE, null);
       }
       else
       {
@@ -542,9 +541,9 @@ public class SkillDetailListController : MonoBehaviourCustom
   {
     Skill jobSkill = JobSkillDataModel.GetJobSkill((Job) Singleton<UnitDetailDataV2>.Instance.Data.unitDM.job_id, Singleton<UnitDetailDataV2>.Instance.Data.unitDM.id);
     SkillNameText.text = jobSkill.Root.Name;
-    // Job id 8 takes its description from the trap skill table using trap_id. Every other job uses
-    // the job table's special_tips.
-    if (Singleton<UnitDetailDataV2>.Instance.Data.unitDM.job_id == 8)
+    // The Ranger (job id 8) takes its description from the trap skill table using trap_id. Every
+    // other job uses the job table's special_tips.
+    if (Singleton<UnitDetailDataV2>.Instance.Data.unitDM.job_id == (int)Job.Ranger)
     {
       SkillDetailText.text = CacheManager.TrapSkillMasterData[Singleton<UnitDetailDataV2>.Instance.Data.unitDM.trap_id.ToString()].tips;
     }
@@ -760,18 +759,18 @@ public class SkillDetailListController : MonoBehaviourCustom
     // At or above the max rank the button is hidden. Below it, the button is shown along with two
     // markers. ActiveObjMagia marks that isUpgradeEnable passes for this base id and rank.
     // ActiveObjLv marks that the unit level meets the level needed for the next rank.
-    bool flag = Singleton<SkillDetailMainController>.Instance.CurrentSkillRank >= Singleton<UnitDetailControllerV2>.Instance.GetSkillMaxRank(Singleton<SkillDetailMainController>.Instance.CurrentCommandId);
-    if (flag)
+    bool isMaxRank = Singleton<SkillDetailMainController>.Instance.CurrentSkillRank >= Singleton<UnitDetailControllerV2>.Instance.GetSkillMaxRank(Singleton<SkillDetailMainController>.Instance.CurrentCommandId);
+    if (isMaxRank)
     {
       UpGradeButton.gameObject.SetActive(false);
       return;
     }
     UpGradeButton.gameObject.SetActive(true);
-    UpGradeButton.interactable = !flag;
-    bool enble = !flag && Singleton<UnitDetailDataV2>.Instance.isUpgradeEnable(Singleton<SkillDetailMainController>.Instance.CurrentSkill.SkillBaseID, Singleton<SkillDetailMainController>.Instance.CurrentSkillRank);
-    bool flag2 = !flag && Singleton<UnitDetailDataV2>.Instance.GetNeedLevel(Singleton<SkillDetailMainController>.Instance.CurrentCommandId, Singleton<SkillDetailMainController>.Instance.CurrentSkillRank) <= Singleton<UnitDetailDataV2>.Instance.Data.level;
-    ActiveObjMagia.SetActive(enble && !flag);
-    ActiveObjLv.SetActive(flag2 && !flag);
+    UpGradeButton.interactable = !isMaxRank;
+    bool enble = !isMaxRank && Singleton<UnitDetailDataV2>.Instance.isUpgradeEnable(Singleton<SkillDetailMainController>.Instance.CurrentSkill.SkillBaseID, Singleton<SkillDetailMainController>.Instance.CurrentSkillRank);
+    bool levelReached = !isMaxRank && Singleton<UnitDetailDataV2>.Instance.GetNeedLevel(Singleton<SkillDetailMainController>.Instance.CurrentCommandId, Singleton<SkillDetailMainController>.Instance.CurrentSkillRank) <= Singleton<UnitDetailDataV2>.Instance.Data.level;
+    ActiveObjMagia.SetActive(enble && !isMaxRank);
+    ActiveObjLv.SetActive(levelReached && !isMaxRank);
   }
 
   /// <summary>
@@ -904,18 +903,17 @@ public class SkillDetailListController : MonoBehaviourCustom
   private void SetCommand(Skill skill, Dictionary<string, UnitCommandDataModel> commandMaster)
   {
     skill.Command = new List<Command>();
-    string[] array = null;
+    string[] commandArgs = null;
     foreach (UnitCommandDataModel value in commandMaster.Values)
     {
       if (value.skill_id == skill.SkillBaseID)
       {
-        array = value.command.GetArgs();
+        commandArgs = value.command.GetArgs();
         skill.Index = value.index;
         break;
       }
     }
-    string[] array2 = array;
-    foreach (string text in array2)
+    foreach (string text in commandArgs)
     {
       skill.Command.Add((Command) (text.ToInt32() + 1));
     }
@@ -1034,42 +1032,42 @@ public class SkillDetailListController : MonoBehaviourCustom
 
   private void InstanceSkillList()
   {
-    GameObject gameObject = InstanceSkillListBase(AreaUlt.transform);
-    SkillList.Add(gameObject);
-    SkillListBaseControllerV2 component = gameObject.GetComponent<SkillListBaseControllerV2>();
-    int[] array = component.SetUltData(Singleton<UnitDetailDataV2>.Instance.Data.unitDM.ougi_id);
+    GameObject ultObject = InstanceSkillListBase(AreaUlt.transform);
+    SkillList.Add(ultObject);
+    SkillListBaseControllerV2 ultList = ultObject.GetComponent<SkillListBaseControllerV2>();
+    int[] ultStatus = ultList.SetUltData(Singleton<UnitDetailDataV2>.Instance.Data.unitDM.ougi_id);
     // The returned array holds a kind in [0] and an icon number in [1]. Kind 1 loads a debuff icon
     // (id prefix) and kind 2 a buff icon (ib prefix); any other kind leaves the list entry without
     // a status icon.
-    if (array[0] == 1 || array[0] == 2)
+    if (ultStatus[0] == 1 || ultStatus[0] == 2)
     {
-      UIAssetLoadController uIAssetLoadController = component.StatusIcon.GetComponent<UIAssetLoadController>();
-      if (uIAssetLoadController == null)
+      UIAssetLoadController statusLoader = ultList.StatusIcon.GetComponent<UIAssetLoadController>();
+      if (statusLoader == null)
       {
-        uIAssetLoadController = component.StatusIcon.gameObject.AddComponent<UIAssetLoadController>();
+        statusLoader = ultList.StatusIcon.gameObject.AddComponent<UIAssetLoadController>();
       }
       // A loader is added when the icon has none, so SetStatusCoroutine can remove the loading
       // placeholder once the texture arrives.
-      uIAssetLoadController.MakeAssetLoadingObjDontDestroyAtNotActive(LoadingController.LOAD_UI_SIZE.L48x48, component.StatusIcon.transform, null);
-      StartCoroutine(SetStatusCoroutine(component, (array[0] == 1) ? ("/Image/icon/Status/id" + array[1].Complete(4) + "_tex") : ("/Image/icon/Status/ib" + array[1].Complete(4) + "_tex")));
+      statusLoader.MakeAssetLoadingObjDontDestroyAtNotActive(LoadingController.LOAD_UI_SIZE.L48x48, ultList.StatusIcon.transform, null);
+      StartCoroutine(SetStatusCoroutine(ultList, (ultStatus[0] == 1) ? ("/Image/icon/Status/id" + ultStatus[1].Complete(4) + "_tex") : ("/Image/icon/Status/ib" + ultStatus[1].Complete(4) + "_tex")));
     }
-    component.UltDetailEvent = SetUltData;
-    GameObject gameObject2 = InstanceSkillListBase(AreaJobSp.transform);
-    SkillList.Add(gameObject2);
-    SkillListBaseControllerV2 component2 = gameObject2.GetComponent<SkillListBaseControllerV2>();
+    ultList.UltDetailEvent = SetUltData;
+    GameObject jobActionObject = InstanceSkillListBase(AreaJobSp.transform);
+    SkillList.Add(jobActionObject);
+    SkillListBaseControllerV2 jobActionList = jobActionObject.GetComponent<SkillListBaseControllerV2>();
     Skill jobSkill = JobSkillDataModel.GetJobSkill((Job) Singleton<UnitDetailDataV2>.Instance.Data.unitDM.job_id, Singleton<UnitDetailDataV2>.Instance.Data.unitDM.id);
-    int[] array2 = component2.SetJobActionData(jobSkill);
-    if (array2[0] == 1 || array2[0] == 2)
+    int[] jobActionStatus = jobActionList.SetJobActionData(jobSkill);
+    if (jobActionStatus[0] == 1 || jobActionStatus[0] == 2)
     {
-      UIAssetLoadController uIAssetLoadController2 = component2.StatusIcon.GetComponent<UIAssetLoadController>();
-      if (uIAssetLoadController2 == null)
+      UIAssetLoadController statusLoader = jobActionList.StatusIcon.GetComponent<UIAssetLoadController>();
+      if (statusLoader == null)
       {
-        uIAssetLoadController2 = component2.StatusIcon.gameObject.AddComponent<UIAssetLoadController>();
+        statusLoader = jobActionList.StatusIcon.gameObject.AddComponent<UIAssetLoadController>();
       }
-      uIAssetLoadController2.MakeAssetLoadingObjDontDestroyAtNotActive(LoadingController.LOAD_UI_SIZE.L48x48, component2.StatusIcon.transform, null);
-      StartCoroutine(SetStatusCoroutine(component2, (array2[0] == 1) ? ("/Image/icon/Status/id" + array2[1].Complete(4) + "_tex") : ("/Image/icon/Status/ib" + array2[1].Complete(4) + "_tex")));
+      statusLoader.MakeAssetLoadingObjDontDestroyAtNotActive(LoadingController.LOAD_UI_SIZE.L48x48, jobActionList.StatusIcon.transform, null);
+      StartCoroutine(SetStatusCoroutine(jobActionList, (jobActionStatus[0] == 1) ? ("/Image/icon/Status/id" + jobActionStatus[1].Complete(4) + "_tex") : ("/Image/icon/Status/ib" + jobActionStatus[1].Complete(4) + "_tex")));
     }
-    component2.JobActionDetailEvent = SetJobActionData;
+    jobActionList.JobActionDetailEvent = SetJobActionData;
     Singleton<SkillDetailMainController>.Instance.BaloonCount = 0;
     if (Singleton<GameSceneManager>.Instance.nowSceneName != SCENE_NAME.Gacha && Singleton<UnitDetailDataV2>.Instance.IsMyUnit && Singleton<SkillDetailMainController>.Instance.BaloonCount != 0)
     {
@@ -1101,20 +1099,20 @@ public class SkillDetailListController : MonoBehaviourCustom
     SkillStatusInfoText[2].text = SkillUpGradeControllerV2.DrawStatus(skillUpgradeDataModel.upgrade_type3, skillUpgradeDataModel.upgrade_value3, attackFlag);
     SkillStatusInfoText[3].text = string.Empty;
     SkillStatusInfoText[4].text = string.Empty;
-    int num = 0;
+    int blankCount = 0;
     for (int i = 0; i < SkillStatusInfoText.Length; i++)
     {
       if (SkillStatusInfoText[i].text == string.Empty)
       {
         SkillStatusInfoText[i].gameObject.SetActive(false);
-        num++;
+        blankCount++;
       }
       else
       {
         SkillStatusInfoText[i].gameObject.SetActive(true);
       }
     }
-    if (num == SkillStatusInfoText.Length)
+    if (blankCount == SkillStatusInfoText.Length)
     {
       EmptyUpgradeText.SetActive(true);
     }
@@ -1184,7 +1182,7 @@ public class SkillDetailListController : MonoBehaviourCustom
         RawImage tex = ctr.StatusIcon;
         if (tex != null)
         {
-          tex.texture = ((object) response.AssetBundle as Texture2D);
+          tex.texture = response.AssetBundle as Texture2D;
         }
         ctr.StatusIcon.GetComponent<UIAssetLoadController>().DestroyAssetLoadParentObj();
       }

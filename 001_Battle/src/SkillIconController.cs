@@ -72,13 +72,11 @@ public class SkillIconController : MonoBehaviour
 			}
 			else if (Focus != null)
 			{
-				Image image = Focus.GetComponent<Image>();
-				SingletonMonoBehaviour<MemoryCleanManager>.Instance.SkillMat = new Material(image.material);
+				SingletonMonoBehaviour<MemoryCleanManager>.Instance.SkillMat = new Material(Focus.GetComponent<Image>().material);
 			}
 			else if (DisableIcon != null)
 			{
-				Image image2 = DisableIcon.GetComponent<Image>();
-				SingletonMonoBehaviour<MemoryCleanManager>.Instance.SkillMat = new Material(image2.material);
+				SingletonMonoBehaviour<MemoryCleanManager>.Instance.SkillMat = new Material(DisableIcon.GetComponent<Image>().material);
 			}
 		}
 		// These assignments always run, even when the shared material was already made by another
@@ -89,13 +87,11 @@ public class SkillIconController : MonoBehaviour
 		}
 		if (Focus != null)
 		{
-			Image image3 = Focus.GetComponent<Image>();
-			image3.material = SingletonMonoBehaviour<MemoryCleanManager>.Instance.SkillMat;
+			Focus.GetComponent<Image>().material = SingletonMonoBehaviour<MemoryCleanManager>.Instance.SkillMat;
 		}
 		if (DisableIcon != null)
 		{
-			Image image4 = DisableIcon.GetComponent<Image>();
-			image4.material = SingletonMonoBehaviour<MemoryCleanManager>.Instance.SkillMat;
+			DisableIcon.GetComponent<Image>().material = SingletonMonoBehaviour<MemoryCleanManager>.Instance.SkillMat;
 		}
 		if (LimitClick == null)
 		{
@@ -275,9 +271,9 @@ public class SkillIconController : MonoBehaviour
 		// isLv is true when the level is still too low, so it is negated before being passed as
 		// the level checkmark.
 		bool isLv = Singleton<SkillUpGradeControllerV3>.Instance.CtrlData.GetNeedLevel(CommandIndex, CurrentRank) > Singleton<SkillUpGradeControllerV3>.Instance.CtrlData.UnitData.level;
-		bool flag = MaxRank <= CurrentRank;
+		bool isMaxRank = MaxRank <= CurrentRank;
 		// At max rank the material check is skipped and the checkmark stays off.
-		bool isMat = (!flag && Singleton<SkillUpGradeControllerV3>.Instance.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[CurrentSkill.SkillID.ToString()].base_id, CurrentRank));
+		bool isMat = (!isMaxRank && Singleton<SkillUpGradeControllerV3>.Instance.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[CurrentSkill.SkillID.ToString()].base_id, CurrentRank));
 		SetNotOpenIcon(!isLv, isMat);
 	}
 }

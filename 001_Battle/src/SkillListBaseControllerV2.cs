@@ -102,9 +102,9 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		SetCommandData(skill);
 		if (skill.Details == null)
 		{
-			((Component)SkillTypeIcon).gameObject.SetActive(value: false);
-			((Component)TypeIcon).gameObject.SetActive(value: false);
-			((Component)StatusIcon).gameObject.SetActive(value: false);
+			SkillTypeIcon.gameObject.SetActive(value: false);
+			TypeIcon.gameObject.SetActive(value: false);
+			StatusIcon.gameObject.SetActive(value: false);
 			return;
 		}
 		AtkElement attackElement = AtkElement.Slash;
@@ -190,17 +190,17 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		}
 		// A debuff takes precedence over a buff. When a skill has both, only the debuff icon is
 		// loaded. The id is padded by Complete to four places before being put into the path.
-		if (statusAilment != 0)
+		if (statusAilment != StatusAilment.None)
 		{
-			((Component)StatusIcon).GetComponent<GetRawImageIcon>().LoadImageIcon("/Image/icon/Status/id" + ZalviNixExtensions.Complete((int)statusAilment, 4) + "_tex", LoadingController.LOAD_UI_SIZE.L32x32);
+			StatusIcon.GetComponent<GetRawImageIcon>().LoadImageIcon("/Image/icon/Status/id" + ZalviNixExtensions.Complete((int)statusAilment, 4) + "_tex", LoadingController.LOAD_UI_SIZE.L32x32);
 		}
-		else if (statusChanges != 0)
+		else if (statusChanges != StatusChanges.None)
 		{
-			((Component)StatusIcon).GetComponent<GetRawImageIcon>().LoadImageIcon("/Image/icon/Status/ib" + ZalviNixExtensions.Complete((int)statusChanges, 4) + "_tex", LoadingController.LOAD_UI_SIZE.L32x32);
+			StatusIcon.GetComponent<GetRawImageIcon>().LoadImageIcon("/Image/icon/Status/ib" + ZalviNixExtensions.Complete((int)statusChanges, 4) + "_tex", LoadingController.LOAD_UI_SIZE.L32x32);
 		}
 		else
 		{
-			((Component)StatusIcon).gameObject.SetActive(value: false);
+			StatusIcon.gameObject.SetActive(value: false);
 		}
 	}
 
@@ -210,7 +210,7 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 	/// </summary>
 	public int[] SetSkillData(Battle.Skill skill, int rank)
 	{
-		int[] array = new int[2];
+		int[] statusPair = new int[2];
 		MySkillData = skill;
 		_skillId = skill.SkillID;
 		_rank = rank;
@@ -237,12 +237,12 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		SetCommandData(skill);
 		if (skill.Details == null)
 		{
-			((Component)SkillTypeIcon).gameObject.SetActive(value: false);
-			((Component)TypeIcon).gameObject.SetActive(value: false);
-			((Component)StatusIcon).gameObject.SetActive(value: false);
+			SkillTypeIcon.gameObject.SetActive(value: false);
+			TypeIcon.gameObject.SetActive(value: false);
+			StatusIcon.gameObject.SetActive(value: false);
 			// With no details, [1] is left at its default of 0 and the three icons are hidden.
-			array[0] = 0;
-			return array;
+			statusPair[0] = 0;
+			return statusPair;
 		}
 		AtkElement attackElement = AtkElement.Slash;
 		Element element = Element.None;
@@ -318,22 +318,22 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		// The result is a pair: [0] is 0 for no status, 1 for a debuff or 2 for a buff, and [1] is
 		// that enum's int value. The status icon is not loaded here, so the caller has to use the
 		// pair to show it.
-		if (statusAilment != 0)
+		if (statusAilment != StatusAilment.None)
 		{
-			array[0] = 1;
-			array[1] = (int)statusAilment;
+			statusPair[0] = 1;
+			statusPair[1] = (int)statusAilment;
 		}
-		else if (statusChanges != 0)
+		else if (statusChanges != StatusChanges.None)
 		{
-			array[0] = 2;
-			array[1] = (int)statusChanges;
+			statusPair[0] = 2;
+			statusPair[1] = (int)statusChanges;
 		}
 		else
 		{
-			((Component)StatusIcon).gameObject.SetActive(value: false);
-			array[0] = 0;
+			StatusIcon.gameObject.SetActive(value: false);
+			statusPair[0] = 0;
 		}
-		return array;
+		return statusPair;
 	}
 
 	/// <summary>
@@ -357,9 +357,9 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		// they keep whatever was set earlier.
 		if (skill.Details == null)
 		{
-			((Component)SkillTypeIcon).gameObject.SetActive(value: false);
-			((Component)TypeIcon).gameObject.SetActive(value: false);
-			((Component)StatusIcon).gameObject.SetActive(value: false);
+			SkillTypeIcon.gameObject.SetActive(value: false);
+			TypeIcon.gameObject.SetActive(value: false);
+			StatusIcon.gameObject.SetActive(value: false);
 			return;
 		}
 		AtkElement atkElement = AtkElement.Slash;
@@ -433,17 +433,17 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		{
 			TypeIcon.sprite = Singleton<SkillUpGradeControllerV3>.Instance.CtrlUI.ElementSprite[5];
 		}
-		if (statusAilment != 0)
+		if (statusAilment != StatusAilment.None)
 		{
-			((Component)StatusIcon).GetComponent<GetRawImageIcon>().LoadImageIcon("/Image/icon/Status/id" + ZalviNixExtensions.Complete((int)statusAilment, 4) + "_tex", LoadingController.LOAD_UI_SIZE.L32x32);
+			StatusIcon.GetComponent<GetRawImageIcon>().LoadImageIcon("/Image/icon/Status/id" + ZalviNixExtensions.Complete((int)statusAilment, 4) + "_tex", LoadingController.LOAD_UI_SIZE.L32x32);
 		}
-		else if (statusChanges != 0)
+		else if (statusChanges != StatusChanges.None)
 		{
-			((Component)StatusIcon).GetComponent<GetRawImageIcon>().LoadImageIcon("/Image/icon/Status/ib" + ZalviNixExtensions.Complete((int)statusChanges, 4) + "_tex", LoadingController.LOAD_UI_SIZE.L32x32);
+			StatusIcon.GetComponent<GetRawImageIcon>().LoadImageIcon("/Image/icon/Status/ib" + ZalviNixExtensions.Complete((int)statusChanges, 4) + "_tex", LoadingController.LOAD_UI_SIZE.L32x32);
 		}
 		else
 		{
-			((Component)StatusIcon).gameObject.SetActive(value: false);
+			StatusIcon.gameObject.SetActive(value: false);
 		}
 	}
 
@@ -463,9 +463,9 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		if (!Singleton<UnitDetailDataV2>.Instance.isSkillUpGradeTuto && InfoBalloon != null)
 		{
 			// skillData must already be set by one of the setup methods, otherwise this throws.
-			bool flag = !isSkillRankMax && Singleton<UnitDetailDataV2>.Instance.isUpgradeEnable(skillData.base_id, rank);
+			bool canUpgrade = !isSkillRankMax && Singleton<UnitDetailDataV2>.Instance.isUpgradeEnable(skillData.base_id, rank);
 			bool isUnitSkill = Singleton<GameDataManager>.Instance.prefsData.BalloonPrefs.isUnitSkill;
-			InfoBalloon.SetActive(flag && !isLock && !isLevelLock && !isSkillRankMax && isUnitSkill && IsMyUnit);
+			InfoBalloon.SetActive(canUpgrade && !isLock && !isLevelLock && !isSkillRankMax && isUnitSkill && IsMyUnit);
 		}
 	}
 
@@ -475,7 +475,7 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 	/// </summary>
 	public int[] SetUltData(int ultId)
 	{
-		int[] array = new int[2];
+		int[] statusPair = new int[2];
 		Battle.Skill ult = new Battle.Skill();
 		ult.SkillID = ultId;
 		ult.Root = new BattleSkillParams(CacheManager.OugiMasterData[ult.SkillID.ToString()]);
@@ -501,7 +501,7 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		SetButtonEvent(DetailDataType.Ult);
 		if (Rank != null)
 		{
-			((Component)Rank).gameObject.SetActive(value: false);
+			Rank.gameObject.SetActive(value: false);
 		}
 		if (InfoBalloon != null)
 		{
@@ -509,11 +509,11 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		}
 		if (ult.Details == null)
 		{
-			((Component)SkillTypeIcon).gameObject.SetActive(value: false);
-			((Component)TypeIcon).gameObject.SetActive(value: false);
-			((Component)StatusIcon).gameObject.SetActive(value: false);
-			array[0] = 0;
-			return array;
+			SkillTypeIcon.gameObject.SetActive(value: false);
+			TypeIcon.gameObject.SetActive(value: false);
+			StatusIcon.gameObject.SetActive(value: false);
+			statusPair[0] = 0;
+			return statusPair;
 		}
 		AtkElement attackElement = AtkElement.Slash;
 		Element element = Element.None;
@@ -616,22 +616,22 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 			typeIcon6.sprite = elementSprite;
 			SkillNameBase.color = new Color32(187, 80, byte.MaxValue, byte.MaxValue);
 		}
-		if (statusAilment != 0)
+		if (statusAilment != StatusAilment.None)
 		{
-			array[0] = 1;
-			array[1] = (int)statusAilment;
+			statusPair[0] = 1;
+			statusPair[1] = (int)statusAilment;
 		}
-		else if (statusChanges != 0)
+		else if (statusChanges != StatusChanges.None)
 		{
-			array[0] = 2;
-			array[1] = (int)statusChanges;
+			statusPair[0] = 2;
+			statusPair[1] = (int)statusChanges;
 		}
 		else
 		{
-			((Component)StatusIcon).gameObject.SetActive(value: false);
-			array[0] = 0;
+			StatusIcon.gameObject.SetActive(value: false);
+			statusPair[0] = 0;
 		}
-		return array;
+		return statusPair;
 	}
 
 	/// <summary>
@@ -640,18 +640,18 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 	/// </summary>
 	public int[] SetJobActionData(Battle.Skill skills)
 	{
-		int[] array = new int[2];
+		int[] statusPair = new int[2];
 		NameText.text = skills.Root.Name;
 		LevelText.text = string.Empty;
 		if (DamageText != null)
 		{
-			((Component)((Component)DamageText).transform.parent).gameObject.SetActive(value: false);
+			DamageText.transform.parent.gameObject.SetActive(value: false);
 		}
 		CreateCommandIcon(3, CommandPrace[0].transform);
 		SetButtonEvent(DetailDataType.JobAction);
 		if (Rank != null)
 		{
-			((Component)Rank).gameObject.SetActive(value: false);
+			Rank.gameObject.SetActive(value: false);
 		}
 		if (InfoBalloon != null)
 		{
@@ -659,11 +659,11 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 		}
 		if (skills.Details == null)
 		{
-			((Component)SkillTypeIcon).gameObject.SetActive(value: false);
-			((Component)TypeIcon).gameObject.SetActive(value: false);
-			((Component)StatusIcon).gameObject.SetActive(value: false);
-			array[0] = 0;
-			return array;
+			SkillTypeIcon.gameObject.SetActive(value: false);
+			TypeIcon.gameObject.SetActive(value: false);
+			StatusIcon.gameObject.SetActive(value: false);
+			statusPair[0] = 0;
+			return statusPair;
 		}
 		AtkElement attackElement = AtkElement.Slash;
 		Element element = Element.None;
@@ -734,22 +734,22 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 			TypeIcon.sprite = Singleton<SkillUpGradeControllerV3>.Instance.CtrlUI.ElementSprite[5];
 			SkillNameBase.color = new Color32(187, 80, byte.MaxValue, byte.MaxValue);
 		}
-		if (statusAilment != 0)
+		if (statusAilment != StatusAilment.None)
 		{
-			array[0] = 1;
-			array[1] = (int)statusAilment;
+			statusPair[0] = 1;
+			statusPair[1] = (int)statusAilment;
 		}
-		else if (statusChanges != 0)
+		else if (statusChanges != StatusChanges.None)
 		{
-			array[0] = 2;
-			array[1] = (int)statusChanges;
+			statusPair[0] = 2;
+			statusPair[1] = (int)statusChanges;
 		}
 		else
 		{
-			((Component)StatusIcon).gameObject.SetActive(value: false);
-			array[0] = 0;
+			StatusIcon.gameObject.SetActive(value: false);
+			statusPair[0] = 0;
 		}
-		return array;
+		return statusPair;
 	}
 
 	/// <summary>
@@ -772,22 +772,22 @@ public class SkillListBaseControllerV2 : MonoBehaviourCustom
 	/// </summary>
 	private void SetCommandData(Battle.Skill skill)
 	{
-		int num = 0;
+		int slot = 0;
 		foreach (Command command in skill.Command)
 		{
-			if (num > 0)
+			if (slot > 0)
 			{
-				ArrawObjects[num - 1].SetActive(value: true);
+				ArrawObjects[slot - 1].SetActive(value: true);
 			}
 			if (command == Command.Attack)
 			{
-				CreateCommandIcon(0, CommandPrace[num].transform);
+				CreateCommandIcon(0, CommandPrace[slot].transform);
 			}
 			else if (command == Command.SpecialAttack)
 			{
-				CreateCommandIcon(1, CommandPrace[num].transform);
+				CreateCommandIcon(1, CommandPrace[slot].transform);
 			}
-			num++;
+			slot++;
 		}
 	}
 

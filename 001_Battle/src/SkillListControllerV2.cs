@@ -474,7 +474,7 @@ public class SkillListControllerV2 : MonoBehaviour
                 {
                     // The loaded asset is cast to Texture2D. If it is not a texture, the result is
                     // null.
-                    tex.texture = (object)response.AssetBundle as Texture2D;
+                    tex.texture = response.AssetBundle as Texture2D;
                 }
                 ctr.StatusIcon.GetComponent<UIAssetLoadController>().DestroyAssetLoadParentObj();
             }
@@ -791,9 +791,9 @@ public class SkillListControllerV2 : MonoBehaviour
 
         // リストのテキトー更新
         SkillNameText.text = jobSkill.Root.Name;
-        // Job 8 reads its description from the trap master data keyed by trap_id. Every other job
-        // uses the job's special_tips.
-        if (Data.unitDM.job_id == 8)
+        // The Ranger (job 8) reads its description from the trap master data keyed by trap_id.
+        // Every other job uses the job's special_tips.
+        if (Data.unitDM.job_id == (int)Job.Ranger)
         {
             SkillDetailText.text = CacheManager.TrapSkillMasterData[Data.unitDM.trap_id.ToString()].tips;
         }

@@ -54,44 +54,43 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		this.CtrlData.MapHeight = 1300f;
 		this.CtrlData.MapOutHeight = 1300f;
 		this.CtrlData.MapOutWidth = 2456f;
-		global::UnityEngine.Canvas component = base.GetComponent<UnityEngine.Canvas>();
+		global::UnityEngine.Canvas boardCanvas = base.GetComponent<UnityEngine.Canvas>();
 		UnityEngine.GameObject gameObject = this.CtrlInstance.InstanceSkillUpGradeBoard();
-		UnityEngine.GameObject gameObject2 = this.CtrlInstance.InstanceSkillUpGradeBgCanvas();
-		global::UnityEngine.Canvas component2 = gameObject2.GetComponent<UnityEngine.Canvas>();
-		this.CtrlObj.BackGround = gameObject2.transform.FindChild("Root/BackGround").gameObject;
+		UnityEngine.GameObject bgCanvasObject = this.CtrlInstance.InstanceSkillUpGradeBgCanvas();
+		global::UnityEngine.Canvas bgCanvas = bgCanvasObject.GetComponent<UnityEngine.Canvas>();
+		this.CtrlObj.BackGround = bgCanvasObject.transform.FindChild("Root/BackGround").gameObject;
 		UnityEngine.GameObject cam = this.CtrlInstance.InstanceSkillUpGradeCamera();
 		this.CtrlData.BoardCamera = cam.GetComponent<UnityEngine.Camera>();
 		// The board canvas renders through the board camera. The background and UI canvases each
 		// get their own camera. The relative depths keep the background behind the board and the
 		// board behind the UI.
-		component.worldCamera = this.CtrlData.BoardCamera;
-		UnityEngine.GameObject gameObject3 = this.CtrlInstance.InstanceSkillUpGradeBgCamera();
-		global::UnityEngine.Camera component3 = gameObject3.GetComponent<UnityEngine.Camera>();
-		component2.worldCamera = component3;
-		component3.depth = 76f;
-		global::UnityEngine.Canvas component5 = this.CtrlInstance.InstanceSkillUpGradeUICanvas().GetComponent<UnityEngine.Canvas>();
-		UnityEngine.Camera component4 = this.CtrlInstance.InstanceSkillUpGradeUICamera().GetComponent<UnityEngine.Camera>();
-		component5.worldCamera = component4;
-		component4.depth = 78f;
+		boardCanvas.worldCamera = this.CtrlData.BoardCamera;
+		global::UnityEngine.Camera bgCamera = this.CtrlInstance.InstanceSkillUpGradeBgCamera().GetComponent<UnityEngine.Camera>();
+		bgCanvas.worldCamera = bgCamera;
+		bgCamera.depth = 76f;
+		global::UnityEngine.Canvas uiCanvas = this.CtrlInstance.InstanceSkillUpGradeUICanvas().GetComponent<UnityEngine.Canvas>();
+		UnityEngine.Camera uiCamera = this.CtrlInstance.InstanceSkillUpGradeUICamera().GetComponent<UnityEngine.Camera>();
+		uiCanvas.worldCamera = uiCamera;
+		uiCamera.depth = 78f;
 		// Inside the Gacha and UnitV2 scenes the three cameras use the low depths 10/20/30.
 		// Elsewhere they use 76/77/78. In both cases the order is background < board < UI.
 		if (Singleton<GameSceneManager>.Instance.nowSceneName == SCENE_NAME.Gacha)
 		{
-			component3.depth = 10f;
+			bgCamera.depth = 10f;
 			this.CtrlData.BoardCamera.depth = 20f;
-			component4.depth = 30f;
+			uiCamera.depth = 30f;
 		}
 		else if (Singleton<GameSceneManager>.Instance.nowSceneName == SCENE_NAME.UnitV2)
 		{
-			component3.depth = 10f;
+			bgCamera.depth = 10f;
 			this.CtrlData.BoardCamera.depth = 20f;
-			component4.depth = 30f;
+			uiCamera.depth = 30f;
 		}
 		else
 		{
-			component3.depth = 76f;
+			bgCamera.depth = 76f;
 			this.CtrlData.BoardCamera.depth = 77f;
-			component4.depth = 78f;
+			uiCamera.depth = 78f;
 		}
 		// The UI content is instantiated before the frame yield below. The tutorial code later
 		// reads SkillListButton, so it must already be assigned by then.
@@ -99,7 +98,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		// One frame passes before the board canvas switches to world space and before the board
 		// nodes are scanned.
 		yield return 0;
-		component.renderMode = UnityEngine.RenderMode.WorldSpace;
+		boardCanvas.renderMode = UnityEngine.RenderMode.WorldSpace;
 		base.StartCoroutine("AssetLoadBg");
 		// The back handler starts a coroutine, so the closing animation and waits run after the
 		// handler returns.
@@ -200,7 +199,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			{
 				yield break;
 			}
-			global::UnityEngine.Texture2D texture = (global::UnityEngine.Texture2D)(object)nm.AssetBundle;
+			global::UnityEngine.Texture2D texture = (global::UnityEngine.Texture2D)nm.AssetBundle;
 			global::UnityEngine.UI.RawImage tex = this.CtrlObj.BackGround.GetComponent<global::UnityEngine.UI.RawImage>();
 			tex.texture = texture;
 			// The placeholder is removed only after a successful assignment.
@@ -243,40 +242,40 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform2 = componentsInChildren2[l];
-					if (transform2.name == "Disabled")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Disabled")
 					{
 						skillIconController.DisableLine = transform.gameObject;
-						skillIconController.SkillLineObjectList[1] = transform2.gameObject;
+						skillIconController.SkillLineObjectList[1] = child.gameObject;
 					}
-					else if (transform2.name == "Line01")
+					else if (child.name == "Line01")
 					{
-						skillIconController.SkillLineObjectList[0] = transform2.gameObject;
+						skillIconController.SkillLineObjectList[0] = child.gameObject;
 					}
 				}
 				this.SetSkillLineData(1, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "SkillLine02")
 			{
-				global::SkillIconController skillIconController2 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController2.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
 				{
 					null,
 					null
 				};
-				skillIconController2.isLine = true;
+				skillIconController.isLine = true;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform3 = componentsInChildren2[l];
-					if (transform3.name == "Disabled")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Disabled")
 					{
-						skillIconController2.DisableLine = transform.gameObject;
-						skillIconController2.SkillLineObjectList[1] = transform3.gameObject;
+						skillIconController.DisableLine = transform.gameObject;
+						skillIconController.SkillLineObjectList[1] = child.gameObject;
 					}
-					else if (transform3.name == "Line01")
+					else if (child.name == "Line01")
 					{
-						skillIconController2.SkillLineObjectList[0] = transform3.gameObject;
+						skillIconController.SkillLineObjectList[0] = child.gameObject;
 					}
 				}
 				this.SetSkillLineData(2, 0, 0, transform.gameObject);
@@ -286,114 +285,114 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				// Root links of commands 4–6 have four segments, Line01–Line04, stored at indices
 				// 0–3. For these links, DisableLine is the Disabled child rather than the link
 				// root.
-				global::SkillIconController skillIconController3 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController3.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
 				{
 					null,
 					null,
 					null,
 					null
 				};
-				skillIconController3.isLine = true;
+				skillIconController.isLine = true;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform4 = componentsInChildren2[l];
-					if (transform4.name == "Disabled")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Disabled")
 					{
-						skillIconController3.DisableLine = transform4.gameObject;
+						skillIconController.DisableLine = child.gameObject;
 					}
-					else if (transform4.name == "Line01")
+					else if (child.name == "Line01")
 					{
-						skillIconController3.SkillLineObjectList[0] = transform4.gameObject;
+						skillIconController.SkillLineObjectList[0] = child.gameObject;
 					}
-					else if (transform4.name == "Line02")
+					else if (child.name == "Line02")
 					{
-						skillIconController3.SkillLineObjectList[1] = transform4.gameObject;
+						skillIconController.SkillLineObjectList[1] = child.gameObject;
 					}
-					else if (transform4.name == "Line03")
+					else if (child.name == "Line03")
 					{
-						skillIconController3.SkillLineObjectList[2] = transform4.gameObject;
+						skillIconController.SkillLineObjectList[2] = child.gameObject;
 					}
-					else if (transform4.name == "Line04")
+					else if (child.name == "Line04")
 					{
-						skillIconController3.SkillLineObjectList[3] = transform4.gameObject;
+						skillIconController.SkillLineObjectList[3] = child.gameObject;
 					}
 				}
 				this.SetSkillLineData(4, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "SkillLine04")
 			{
-				global::SkillIconController skillIconController4 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController4.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
 				{
 					null,
 					null,
 					null,
 					null
 				};
-				skillIconController4.isLine = true;
+				skillIconController.isLine = true;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform5 = componentsInChildren2[l];
-					if (transform5.name == "Disabled")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Disabled")
 					{
-						skillIconController4.DisableLine = transform5.gameObject;
+						skillIconController.DisableLine = child.gameObject;
 					}
-					else if (transform5.name == "Line01")
+					else if (child.name == "Line01")
 					{
-						skillIconController4.SkillLineObjectList[0] = transform5.gameObject;
+						skillIconController.SkillLineObjectList[0] = child.gameObject;
 					}
-					else if (transform5.name == "Line02")
+					else if (child.name == "Line02")
 					{
-						skillIconController4.SkillLineObjectList[1] = transform5.gameObject;
+						skillIconController.SkillLineObjectList[1] = child.gameObject;
 					}
-					else if (transform5.name == "Line03")
+					else if (child.name == "Line03")
 					{
-						skillIconController4.SkillLineObjectList[2] = transform5.gameObject;
+						skillIconController.SkillLineObjectList[2] = child.gameObject;
 					}
-					else if (transform5.name == "Line04")
+					else if (child.name == "Line04")
 					{
-						skillIconController4.SkillLineObjectList[3] = transform5.gameObject;
+						skillIconController.SkillLineObjectList[3] = child.gameObject;
 					}
 				}
 				this.SetSkillLineData(5, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "SkillLine05")
 			{
-				global::SkillIconController skillIconController5 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController5.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
 				{
 					null,
 					null,
 					null,
 					null
 				};
-				skillIconController5.isLine = true;
+				skillIconController.isLine = true;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform6 = componentsInChildren2[l];
-					if (transform6.name == "Disabled")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Disabled")
 					{
-						skillIconController5.DisableLine = transform6.gameObject;
+						skillIconController.DisableLine = child.gameObject;
 					}
-					else if (transform6.name == "Line01")
+					else if (child.name == "Line01")
 					{
-						skillIconController5.SkillLineObjectList[0] = transform6.gameObject;
+						skillIconController.SkillLineObjectList[0] = child.gameObject;
 					}
-					else if (transform6.name == "Line02")
+					else if (child.name == "Line02")
 					{
-						skillIconController5.SkillLineObjectList[1] = transform6.gameObject;
+						skillIconController.SkillLineObjectList[1] = child.gameObject;
 					}
-					else if (transform6.name == "Line03")
+					else if (child.name == "Line03")
 					{
-						skillIconController5.SkillLineObjectList[2] = transform6.gameObject;
+						skillIconController.SkillLineObjectList[2] = child.gameObject;
 					}
-					else if (transform6.name == "Line04")
+					else if (child.name == "Line04")
 					{
-						skillIconController5.SkillLineObjectList[3] = transform6.gameObject;
+						skillIconController.SkillLineObjectList[3] = child.gameObject;
 					}
 				}
 				this.SetSkillLineData(6, 0, 0, transform.gameObject);
@@ -484,28 +483,28 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "SkillLine27")
 			{
-				global::SkillIconController skillIconController6 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController6.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
 				{
 					null,
 					null
 				};
-				skillIconController6.isLine = true;
+				skillIconController.isLine = true;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform7 = componentsInChildren2[l];
-					if (transform7.name == "Disabled")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Disabled")
 					{
-						skillIconController6.DisableLine = transform7.gameObject;
+						skillIconController.DisableLine = child.gameObject;
 					}
-					else if (transform7.name == "Line01")
+					else if (child.name == "Line01")
 					{
-						skillIconController6.SkillLineObjectList[0] = transform7.gameObject;
+						skillIconController.SkillLineObjectList[0] = child.gameObject;
 					}
-					else if (transform7.name == "Line02")
+					else if (child.name == "Line02")
 					{
-						skillIconController6.SkillLineObjectList[1] = transform7.gameObject;
+						skillIconController.SkillLineObjectList[1] = child.gameObject;
 					}
 				}
 				this.SetSkillLineData(3, 1, 0, transform.gameObject);
@@ -596,203 +595,203 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "001")
 			{
-				global::SkillIconController skillIconController7 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController7.SkillIconSpriteIndex = 9;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 9;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform8 = componentsInChildren2[l];
-					if (transform8.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController7.Focus = transform8.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform8.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController7.DisableIcon = transform8.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform8.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController7.LvText = transform8.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController7.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform8.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController7.SkillIcon = transform8.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController7.LimitClick = transform8.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(0, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "002")
 			{
-				global::SkillIconController skillIconController8 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController8.SkillIconSpriteIndex = 10;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 10;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform9 = componentsInChildren2[l];
-					if (transform9.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController8.Focus = transform9.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform9.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController8.DisableIcon = transform9.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform9.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController8.LvText = transform9.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController8.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform9.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController8.SkillIcon = transform9.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController8.LimitClick = transform9.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(1, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "003")
 			{
-				global::SkillIconController skillIconController9 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController9.SkillIconSpriteIndex = 11;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 11;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform10 = componentsInChildren2[l];
-					if (transform10.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController9.Focus = transform10.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform10.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController9.DisableIcon = transform10.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform10.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController9.LvText = transform10.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController9.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform10.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController9.SkillIcon = transform10.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController9.LimitClick = transform10.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(2, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "004")
 			{
-				global::SkillIconController skillIconController10 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController10.SkillIconSpriteIndex = 12;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 12;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform11 = componentsInChildren2[l];
-					if (transform11.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController10.Focus = transform11.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform11.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController10.DisableIcon = transform11.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform11.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController10.LvText = transform11.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController10.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform11.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController10.SkillIcon = transform11.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController10.LimitClick = transform11.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(3, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "005")
 			{
-				global::SkillIconController skillIconController11 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController11.SkillIconSpriteIndex = 13;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 13;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform12 = componentsInChildren2[l];
-					if (transform12.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController11.Focus = transform12.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform12.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController11.DisableIcon = transform12.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform12.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController11.LvText = transform12.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController11.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform12.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController11.SkillIcon = transform12.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController11.LimitClick = transform12.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(4, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "006")
 			{
-				global::SkillIconController skillIconController12 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController12.SkillIconSpriteIndex = 14;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 14;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform13 = componentsInChildren2[l];
-					if (transform13.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController12.Focus = transform13.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform13.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController12.DisableIcon = transform13.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform13.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController12.LvText = transform13.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController12.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform13.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController12.SkillIcon = transform13.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController12.LimitClick = transform13.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(5, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "007")
 			{
-				global::SkillIconController skillIconController13 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController13.SkillIconSpriteIndex = 15;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 15;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform14 = componentsInChildren2[l];
-					if (transform14.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController13.Focus = transform14.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform14.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController13.DisableIcon = transform14.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform14.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController13.LvText = transform14.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController13.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform14.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController13.SkillIcon = transform14.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController13.LimitClick = transform14.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(6, 0, 0, transform.gameObject);
@@ -805,10 +804,10 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				// at the focus position.
 				if (this.CtrlData.isTutorial)
 				{
-					global::UnityEngine.RectTransform component = Singleton<UnitMainV2Instance>.Instance.InstanceTutorialCursol(transform, 2).GetComponent<UnityEngine.RectTransform>();
-					component.anchoredPosition = new UnityEngine.Vector3(-80f, 70f, 0f);
-					component.localEulerAngles = new UnityEngine.Vector3(0f, 0f, 45f);
-					component.localScale = UnityEngine.Vector3.one;
+					global::UnityEngine.RectTransform cursorRect = Singleton<UnitMainV2Instance>.Instance.InstanceTutorialCursol(transform, 2).GetComponent<UnityEngine.RectTransform>();
+					cursorRect.anchoredPosition = new UnityEngine.Vector3(-80f, 70f, 0f);
+					cursorRect.localEulerAngles = new UnityEngine.Vector3(0f, 0f, 45f);
+					cursorRect.localScale = UnityEngine.Vector3.one;
 					this.CtrlData.PointPosition = transform.position;
 					this.MoveBoard();
 				}
@@ -895,116 +894,116 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "029")
 			{
-				global::SkillIconController skillIconController14 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController14.SkillIconSpriteIndex = 12;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 12;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform15 = componentsInChildren2[l];
-					if (transform15.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController14.Focus = transform15.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform15.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController14.DisableIcon = transform15.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform15.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController14.LvText = transform15.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController14.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform15.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController14.SkillIcon = transform15.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController14.LimitClick = transform15.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(3, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "030")
 			{
-				global::SkillIconController skillIconController15 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController15.SkillIconSpriteIndex = 13;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 13;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform16 = componentsInChildren2[l];
-					if (transform16.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController15.Focus = transform16.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform16.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController15.DisableIcon = transform16.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform16.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController15.LvText = transform16.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController15.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform16.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController15.SkillIcon = transform16.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController15.LimitClick = transform16.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(4, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "031")
 			{
-				global::SkillIconController skillIconController16 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController16.SkillIconSpriteIndex = 14;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 14;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform17 = componentsInChildren2[l];
-					if (transform17.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController16.Focus = transform17.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform17.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController16.DisableIcon = transform17.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform17.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController16.LvText = transform17.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController16.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform17.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController16.SkillIcon = transform17.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController16.LimitClick = transform17.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(5, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "032")
 			{
-				global::SkillIconController skillIconController17 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController17.SkillIconSpriteIndex = 15;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 15;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform18 = componentsInChildren2[l];
-					if (transform18.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController17.Focus = transform18.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform18.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController17.DisableIcon = transform18.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform18.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController17.LvText = transform18.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController17.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform18.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController17.SkillIcon = transform18.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController17.LimitClick = transform18.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(6, 1, 0, transform.gameObject);
@@ -1059,87 +1058,87 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "045")
 			{
-				global::SkillIconController skillIconController18 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController18.SkillIconSpriteIndex = 12;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 12;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform19 = componentsInChildren2[l];
-					if (transform19.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController18.Focus = transform19.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform19.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController18.DisableIcon = transform19.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform19.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController18.LvText = transform19.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController18.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform19.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController18.SkillIcon = transform19.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController18.LimitClick = transform19.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(0, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "046")
 			{
-				global::SkillIconController skillIconController19 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController19.SkillIconSpriteIndex = 13;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 13;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform20 = componentsInChildren2[l];
-					if (transform20.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController19.Focus = transform20.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform20.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController19.DisableIcon = transform20.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform20.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController19.LvText = transform20.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController19.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform20.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController19.SkillIcon = transform20.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController19.LimitClick = transform20.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(1, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "047")
 			{
-				global::SkillIconController skillIconController20 = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController20.SkillIconSpriteIndex = 14;
+				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				skillIconController.SkillIconSpriteIndex = 14;
 				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
 				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
 				{
-					UnityEngine.Transform transform21 = componentsInChildren2[l];
-					if (transform21.name == "Focus")
+					UnityEngine.Transform child = componentsInChildren2[l];
+					if (child.name == "Focus")
 					{
-						skillIconController20.Focus = transform21.gameObject;
+						skillIconController.Focus = child.gameObject;
 					}
-					else if (transform21.name == "Disabled")
+					else if (child.name == "Disabled")
 					{
-						skillIconController20.DisableIcon = transform21.gameObject;
+						skillIconController.DisableIcon = child.gameObject;
 					}
-					else if (transform21.name == "Text")
+					else if (child.name == "Text")
 					{
-						skillIconController20.LvText = transform21.GetComponent<global::UnityEngine.UI.Text>();
-						skillIconController20.LvText.font = this.CtrlObj.ChiaroB;
+						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
-					else if (transform21.name == "Icon")
+					else if (child.name == "Icon")
 					{
-						skillIconController20.SkillIcon = transform21.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController20.LimitClick = transform21.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(2, 1, 0, transform.gameObject);
@@ -1237,11 +1236,11 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			// The marker is active only when the other skill is unlocked (rank > 0), the unit
 			// meets the required level, the skill is below its max rank, and the upgrade is
 			// enabled. isUpgradeEnable is not called for a maxed skill.
-			bool flag = skill.SkillRank <= 0;
-			bool flag2 = this.CtrlData.GetNeedLevel(skill.Index, skill.SkillRank) > this.CtrlData.UnitData.level;
-			bool flag3 = this.CtrlData.GetSkillMaxRank(skill.Index) <= skill.SkillRank;
-			bool flag4 = !flag3 && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[skill.SkillID.ToString()].base_id, skill.SkillRank);
-			UnityEngine.GameObject gameObject = this.CtrlInstance.InstanceSkillChangeInfo(obj.transform, flag4 && !flag && !flag2 && !flag3);
+			bool isLocked = skill.SkillRank <= 0;
+			bool levelTooLow = this.CtrlData.GetNeedLevel(skill.Index, skill.SkillRank) > this.CtrlData.UnitData.level;
+			bool isMaxRank = this.CtrlData.GetSkillMaxRank(skill.Index) <= skill.SkillRank;
+			bool canUpgrade = !isMaxRank && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[skill.SkillID.ToString()].base_id, skill.SkillRank);
+			UnityEngine.GameObject gameObject = this.CtrlInstance.InstanceSkillChangeInfo(obj.transform, canUpgrade && !isLocked && !levelTooLow && !isMaxRank);
 			// ChangeData[command][branch] must be unique. A second root for the same pair would
 			// make Add throw.
 			if (this.ChangeData.ContainsKey(cIdx))
@@ -1358,50 +1357,50 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		{
 			while (enumerator.MoveNext())
 			{
-				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>> current = enumerator.Current;
-				global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>.Enumerator enumerator2 = current.Value.GetEnumerator();
+				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>> command = enumerator.Current;
+				global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>.Enumerator enumerator2 = command.Value.GetEnumerator();
 				
 				{
 					while (enumerator2.MoveNext())
 					{
-						global::System.Collections.Generic.KeyValuePair<global::System.Int32, Skill> current2 = enumerator2.Current;
-						global::System.Int32 skillRank = current2.Value.SkillRank;
-						global::System.Int32 skillMaxRank = this.CtrlData.GetSkillMaxRank(current.Key);
+						global::System.Collections.Generic.KeyValuePair<global::System.Int32, Skill> branch = enumerator2.Current;
+						global::System.Int32 skillRank = branch.Value.SkillRank;
+						global::System.Int32 skillMaxRank = this.CtrlData.GetSkillMaxRank(command.Key);
 						// The unlock level is looked up only for skills at rank 0 or below.
 						// SetDefaultIcon receives it there, and receives 0 otherwise.
-						bool flag = skillRank <= 0;
-						global::System.Int32 num = 0;
-						if (flag)
+						bool isLocked = skillRank <= 0;
+						global::System.Int32 needLevel = 0;
+						if (isLocked)
 						{
-							num = this.CtrlData.GetNeedLevel(current.Key, skillRank);
+							needLevel = this.CtrlData.GetNeedLevel(command.Key, skillRank);
 						}
-						bool flag2 = this.CtrlData.GetNeedLevel(current.Key, skillRank) > this.CtrlData.UnitData.level;
-						bool flag3 = skillMaxRank <= skillRank;
+						bool levelTooLow = this.CtrlData.GetNeedLevel(command.Key, skillRank) > this.CtrlData.UnitData.level;
+						bool isMaxRank = skillMaxRank <= skillRank;
 						// isUpgradeEnable is evaluated only when the skill is below max rank.
-						bool flag4 = !flag3 && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[current2.Value.SkillID.ToString()].base_id, skillRank);
+						bool canUpgrade = !isMaxRank && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[branch.Value.SkillID.ToString()].base_id, skillRank);
 						for (int i = 0; i < skillMaxRank; i = i + 1)
 						{
-							bool flag5 = !this.CtrlData.SkillLineDic.ContainsKey(current.Key) || !this.CtrlData.SkillLineDic[current.Key].ContainsKey(current2.Key) || !this.CtrlData.SkillLineDic[current.Key][current2.Key].ContainsKey(i);
-							bool flag6 = !this.CtrlData.SkillObjDic.ContainsKey(current.Key) || !this.CtrlData.SkillObjDic[current.Key].ContainsKey(current2.Key) || !this.CtrlData.SkillObjDic[current.Key][current2.Key].ContainsKey(i);
+							bool noLine = !this.CtrlData.SkillLineDic.ContainsKey(command.Key) || !this.CtrlData.SkillLineDic[command.Key].ContainsKey(branch.Key) || !this.CtrlData.SkillLineDic[command.Key][branch.Key].ContainsKey(i);
+							bool noIcon = !this.CtrlData.SkillObjDic.ContainsKey(command.Key) || !this.CtrlData.SkillObjDic[command.Key].ContainsKey(branch.Key) || !this.CtrlData.SkillObjDic[command.Key][branch.Key].ContainsKey(i);
 							global::SkillIconController skillIconController = null;
 							if (i == 0)
 							{
 								// Branch 1 has no rank-0 link of its own for most commands. It
 								// falls back to branch 0's root link, so that link is refreshed
 								// from both branches' ranks.
-								if (flag5 && current2.Key != 0)
+								if (noLine && branch.Key != 0)
 								{
-									flag5 = (!this.CtrlData.SkillLineDic.ContainsKey(current.Key) || !this.CtrlData.SkillLineDic[current.Key].ContainsKey(0) || !this.CtrlData.SkillLineDic[current.Key][0].ContainsKey(i));
+									noLine = (!this.CtrlData.SkillLineDic.ContainsKey(command.Key) || !this.CtrlData.SkillLineDic[command.Key].ContainsKey(0) || !this.CtrlData.SkillLineDic[command.Key][0].ContainsKey(i));
 								}
-								if (!flag5)
+								if (!noLine)
 								{
-									this.CtrlData.SkillLineDic[current.Key][0][i].GetComponent<SkillIconController>().SetDefaultLine(skillRank);
-									this.CtrlData.SkillLineDic[current.Key][0][i].SetActive(true);
+									this.CtrlData.SkillLineDic[command.Key][0][i].GetComponent<SkillIconController>().SetDefaultLine(skillRank);
+									this.CtrlData.SkillLineDic[command.Key][0][i].SetActive(true);
 								}
-								if (!flag6)
+								if (!noIcon)
 								{
-									skillIconController = this.CtrlData.SkillObjDic[current.Key][current2.Key][i].GetComponent<SkillIconController>();
-									skillIconController.SetDefaultIcon(skillRank, num);
+									skillIconController = this.CtrlData.SkillObjDic[command.Key][branch.Key][i].GetComponent<SkillIconController>();
+									skillIconController.SetDefaultIcon(skillRank, needLevel);
 								}
 							}
 							else
@@ -1410,26 +1409,26 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 								// 1-based. UpdateSkillBoard matches icons against the current rank
 								// by this value.
 								int commandIndexSkillRank = i + 1;
-								if (!flag5)
+								if (!noLine)
 								{
-									UnityEngine.Transform parent = this.CtrlData.SkillLineDic[current.Key][current2.Key][i].transform;
-									global::SkillIconController component = this.CtrlInstance.InstanceSkillLine(parent).GetComponent<global::SkillIconController>();
-									component.LineReleaseRank = commandIndexSkillRank;
-									component.SetAtkLine(skillRank, skillMaxRank, current2.Key);
-									this.AddLineDic(current.Key, current2.Key, commandIndexSkillRank, component.gameObject);
+									UnityEngine.Transform parent = this.CtrlData.SkillLineDic[command.Key][branch.Key][i].transform;
+									global::SkillIconController lineController = this.CtrlInstance.InstanceSkillLine(parent).GetComponent<global::SkillIconController>();
+									lineController.LineReleaseRank = commandIndexSkillRank;
+									lineController.SetAtkLine(skillRank, skillMaxRank, branch.Key);
+									this.AddLineDic(command.Key, branch.Key, commandIndexSkillRank, lineController.gameObject);
 									// Links of the branch that is not selected are hidden.
-									if (current2.Key != this.CtrlData.UnitData.commandIndexList[current.Key])
+									if (branch.Key != this.CtrlData.UnitData.commandIndexList[command.Key])
 									{
-										this.CtrlData.SkillLineDic[current.Key][current2.Key][i].SetActive(false);
+										this.CtrlData.SkillLineDic[command.Key][branch.Key][i].SetActive(false);
 									}
 									else
 									{
-										this.CtrlData.SkillLineDic[current.Key][current2.Key][i].SetActive(true);
+										this.CtrlData.SkillLineDic[command.Key][branch.Key][i].SetActive(true);
 									}
 								}
-								if (!flag6)
+								if (!noIcon)
 								{
-									UnityEngine.Transform parent2 = this.CtrlData.SkillObjDic[current.Key][current2.Key][i].transform;
+									UnityEngine.Transform parent2 = this.CtrlData.SkillObjDic[command.Key][branch.Key][i].transform;
 									// This is the next rank to buy. Only one slot per branch can
 									// match, because it requires slot rank = current rank + 1 and
 									// slot rank ≤ max. That keeps UpGradeData[command][branch]
@@ -1440,34 +1439,34 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 										// ranks 2–3.
 										if (i == 3)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN_LV4).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN_LV4).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
-											skillIconController.SetNotOpenIcon(!flag2, flag4);
-											if (this.UpGradeData.ContainsKey(current.Key))
+											skillIconController.SetNotOpenIcon(!levelTooLow, canUpgrade);
+											if (this.UpGradeData.ContainsKey(command.Key))
 											{
-												this.UpGradeData[current.Key].Add(current2.Key, skillIconController);
+												this.UpGradeData[command.Key].Add(branch.Key, skillIconController);
 											}
 											else
 											{
 												global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-												dictionary.Add(current2.Key, skillIconController);
-												this.UpGradeData.Add(current.Key, dictionary);
+												dictionary.Add(branch.Key, skillIconController);
+												this.UpGradeData.Add(command.Key, dictionary);
 											}
 										}
 										else
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
-											skillIconController.SetNotOpenIcon(!flag2, flag4);
-											if (this.UpGradeData.ContainsKey(current.Key))
+											skillIconController.SetNotOpenIcon(!levelTooLow, canUpgrade);
+											if (this.UpGradeData.ContainsKey(command.Key))
 											{
-												this.UpGradeData[current.Key].Add(current2.Key, skillIconController);
+												this.UpGradeData[command.Key].Add(branch.Key, skillIconController);
 											}
 											else
 											{
 												global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary2 = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-												dictionary2.Add(current2.Key, skillIconController);
-												this.UpGradeData.Add(current.Key, dictionary2);
+												dictionary2.Add(branch.Key, skillIconController);
+												this.UpGradeData.Add(command.Key, dictionary2);
 											}
 										}
 									}
@@ -1477,23 +1476,23 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 										// and 4 correspond to slots 1, 2 and 3.
 										if (i == 1)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV2).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV2).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (i == 2)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV3).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV3).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (i == 3)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV4).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV4).GetComponent<global::SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 									}
 									else
 									{
-										skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (current2.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_CANT_OPEN).GetComponent<global::SkillIconController>();
+										skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_CANT_OPEN).GetComponent<global::SkillIconController>();
 										skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 									}
 								}
@@ -1505,7 +1504,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 							{
 								continue;
 							}
-							if (current2.Key != this.CtrlData.UnitData.commandIndexList[current.Key])
+							if (branch.Key != this.CtrlData.UnitData.commandIndexList[command.Key])
 							{
 								skillIconController.gameObject.SetActive(false);
 							}
@@ -1514,13 +1513,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 								skillIconController.gameObject.SetActive(true);
 							}
 							skillIconController.MaxRank = skillMaxRank;
-							skillIconController.CommandIndex = current.Key;
-							skillIconController.SkillIndex = current2.Key;
+							skillIconController.CommandIndex = command.Key;
+							skillIconController.SkillIndex = branch.Key;
 							skillIconController.CurrentRank = skillRank;
-							skillIconController.CurrentSkill = current2.Value;
+							skillIconController.CurrentSkill = branch.Value;
 							// Board icons are keyed by slot + 1, so the keys run 1..maxRank and
 							// equal CommandIndexSkillRank for slots 1 and above.
-							this.AddIconDic(current.Key, current2.Key, i + 1, skillIconController.gameObject);
+							this.AddIconDic(command.Key, branch.Key, i + 1, skillIconController.gameObject);
 						}
 					}
 				}
@@ -1532,149 +1531,149 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		{
 			while (enumerator3.MoveNext())
 			{
-				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>> current3 = enumerator3.Current;
-				global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>.Enumerator enumerator4 = current3.Value.GetEnumerator();
+				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>> command = enumerator3.Current;
+				global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>.Enumerator enumerator4 = command.Value.GetEnumerator();
 				
 				{
 					while (enumerator4.MoveNext())
 					{
-						global::System.Collections.Generic.KeyValuePair<global::System.Int32, Skill> current4 = enumerator4.Current;
-						global::System.Int32 skillRank2 = current4.Value.SkillRank;
-						global::System.Int32 skillMaxRank2 = this.CtrlData.GetSkillMaxRank(current3.Key);
-						bool flag7 = skillRank2 <= 0;
-						global::System.Int32 num2 = 0;
-						if (flag7)
+						global::System.Collections.Generic.KeyValuePair<global::System.Int32, Skill> branch = enumerator4.Current;
+						global::System.Int32 skillRank = branch.Value.SkillRank;
+						global::System.Int32 skillMaxRank = this.CtrlData.GetSkillMaxRank(command.Key);
+						bool isLocked = skillRank <= 0;
+						global::System.Int32 needLevel = 0;
+						if (isLocked)
 						{
-							num2 = this.CtrlData.GetNeedLevel(current3.Key, skillRank2);
+							needLevel = this.CtrlData.GetNeedLevel(command.Key, skillRank);
 						}
-						bool flag8 = this.CtrlData.GetNeedLevel(current3.Key, skillRank2) > this.CtrlData.UnitData.level;
-						bool flag9 = skillMaxRank2 <= skillRank2;
-						bool flag10 = !flag9 && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[current4.Value.SkillID.ToString()].base_id, skillRank2);
-						for (int j = 0; j < skillMaxRank2; j = j + 1)
+						bool levelTooLow = this.CtrlData.GetNeedLevel(command.Key, skillRank) > this.CtrlData.UnitData.level;
+						bool isMaxRank = skillMaxRank <= skillRank;
+						bool canUpgrade = !isMaxRank && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[branch.Value.SkillID.ToString()].base_id, skillRank);
+						for (int j = 0; j < skillMaxRank; j = j + 1)
 						{
-							bool flag11 = !this.CtrlData.SkillLineDic.ContainsKey(current3.Key) || !this.CtrlData.SkillLineDic[current3.Key].ContainsKey(current4.Key) || !this.CtrlData.SkillLineDic[current3.Key][current4.Key].ContainsKey(j);
-							bool flag12 = !this.CtrlData.SkillObjDic.ContainsKey(current3.Key) || !this.CtrlData.SkillObjDic[current3.Key].ContainsKey(current4.Key) || !this.CtrlData.SkillObjDic[current3.Key][current4.Key].ContainsKey(j);
-							global::SkillIconController skillIconController2 = null;
+							bool noLine = !this.CtrlData.SkillLineDic.ContainsKey(command.Key) || !this.CtrlData.SkillLineDic[command.Key].ContainsKey(branch.Key) || !this.CtrlData.SkillLineDic[command.Key][branch.Key].ContainsKey(j);
+							bool noIcon = !this.CtrlData.SkillObjDic.ContainsKey(command.Key) || !this.CtrlData.SkillObjDic[command.Key].ContainsKey(branch.Key) || !this.CtrlData.SkillObjDic[command.Key][branch.Key].ContainsKey(j);
+							global::SkillIconController skillIconController = null;
 							if (j == 0)
 							{
-								int lineSIdx = current4.Key;
-								if (flag11 && current4.Key != 0)
+								int lineSIdx = branch.Key;
+								if (noLine && branch.Key != 0)
 								{
 									lineSIdx = 0;
-									flag11 = (!this.CtrlData.SkillLineDic.ContainsKey(current3.Key) || !this.CtrlData.SkillLineDic[current3.Key].ContainsKey(0) || !this.CtrlData.SkillLineDic[current3.Key][0].ContainsKey(j));
+									noLine = (!this.CtrlData.SkillLineDic.ContainsKey(command.Key) || !this.CtrlData.SkillLineDic[command.Key].ContainsKey(0) || !this.CtrlData.SkillLineDic[command.Key][0].ContainsKey(j));
 								}
-								if (!flag11)
+								if (!noLine)
 								{
-									this.CtrlData.SkillLineDic[current3.Key][lineSIdx][j].GetComponent<SkillIconController>().SetDefaultLine(skillRank2);
-									this.CtrlData.SkillLineDic[current3.Key][lineSIdx][j].SetActive(true);
+									this.CtrlData.SkillLineDic[command.Key][lineSIdx][j].GetComponent<SkillIconController>().SetDefaultLine(skillRank);
+									this.CtrlData.SkillLineDic[command.Key][lineSIdx][j].SetActive(true);
 								}
-								if (!flag12)
+								if (!noIcon)
 								{
-									skillIconController2 = this.CtrlData.SkillObjDic[current3.Key][current4.Key][j].GetComponent<SkillIconController>();
-									skillIconController2.SetDefaultIcon(skillRank2, num2);
+									skillIconController = this.CtrlData.SkillObjDic[command.Key][branch.Key][j].GetComponent<SkillIconController>();
+									skillIconController.SetDefaultIcon(skillRank, needLevel);
 								}
 							}
 							else
 							{
-								int commandIndexSkillRank2 = j + 1;
-								if (!flag11)
+								int commandIndexSkillRank = j + 1;
+								if (!noLine)
 								{
-									UnityEngine.Transform parent3 = this.CtrlData.SkillLineDic[current3.Key][current4.Key][j].transform;
-									global::SkillIconController component2 = this.CtrlInstance.InstanceSkillLine(parent3).GetComponent<global::SkillIconController>();
-									component2.LineReleaseRank = commandIndexSkillRank2;
-									component2.SetSpAtkLine(skillRank2, skillMaxRank2, current4.Key);
-									this.AddLineDic(current3.Key, current4.Key, commandIndexSkillRank2, component2.gameObject);
-									if (current4.Key != this.CtrlData.UnitData.commandIndexList[current3.Key])
+									UnityEngine.Transform parent = this.CtrlData.SkillLineDic[command.Key][branch.Key][j].transform;
+									global::SkillIconController lineController = this.CtrlInstance.InstanceSkillLine(parent).GetComponent<global::SkillIconController>();
+									lineController.LineReleaseRank = commandIndexSkillRank;
+									lineController.SetSpAtkLine(skillRank, skillMaxRank, branch.Key);
+									this.AddLineDic(command.Key, branch.Key, commandIndexSkillRank, lineController.gameObject);
+									if (branch.Key != this.CtrlData.UnitData.commandIndexList[command.Key])
 									{
-										this.CtrlData.SkillLineDic[current3.Key][current4.Key][j].SetActive(false);
+										this.CtrlData.SkillLineDic[command.Key][branch.Key][j].SetActive(false);
 									}
 									else
 									{
-										this.CtrlData.SkillLineDic[current3.Key][current4.Key][j].SetActive(true);
+										this.CtrlData.SkillLineDic[command.Key][branch.Key][j].SetActive(true);
 									}
 								}
-								if (!flag12)
+								if (!noIcon)
 								{
-									UnityEngine.Transform parent4 = this.CtrlData.SkillObjDic[current3.Key][current4.Key][j].transform;
-									if (commandIndexSkillRank2 == skillRank2 + 1 && skillMaxRank2 >= skillRank2 + 1)
+									UnityEngine.Transform parent2 = this.CtrlData.SkillObjDic[command.Key][branch.Key][j].transform;
+									if (commandIndexSkillRank == skillRank + 1 && skillMaxRank >= skillRank + 1)
 									{
 										if (j == 3)
 										{
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<global::SkillIconController>();
-											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
-											skillIconController2.SetNotOpenIcon(!flag8, flag10);
-											if (this.UpGradeData.ContainsKey(current3.Key))
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<global::SkillIconController>();
+											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
+											skillIconController.SetNotOpenIcon(!levelTooLow, canUpgrade);
+											if (this.UpGradeData.ContainsKey(command.Key))
 											{
-												this.UpGradeData[current3.Key].Add(current4.Key, skillIconController2);
+												this.UpGradeData[command.Key].Add(branch.Key, skillIconController);
 											}
 											else
 											{
 												global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary3 = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-												dictionary3.Add(current4.Key, skillIconController2);
-												this.UpGradeData.Add(current3.Key, dictionary3);
+												dictionary3.Add(branch.Key, skillIconController);
+												this.UpGradeData.Add(command.Key, dictionary3);
 											}
 										}
 										else
 										{
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN).GetComponent<global::SkillIconController>();
-											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
-											skillIconController2.SetNotOpenIcon(!flag8, flag10);
-											if (this.UpGradeData.ContainsKey(current3.Key))
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN).GetComponent<global::SkillIconController>();
+											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
+											skillIconController.SetNotOpenIcon(!levelTooLow, canUpgrade);
+											if (this.UpGradeData.ContainsKey(command.Key))
 											{
-												this.UpGradeData[current3.Key].Add(current4.Key, skillIconController2);
+												this.UpGradeData[command.Key].Add(branch.Key, skillIconController);
 											}
 											else
 											{
 												global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary4 = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-												dictionary4.Add(current4.Key, skillIconController2);
-												this.UpGradeData.Add(current3.Key, dictionary4);
+												dictionary4.Add(branch.Key, skillIconController);
+												this.UpGradeData.Add(command.Key, dictionary4);
 											}
 										}
 									}
-									else if (commandIndexSkillRank2 <= skillRank2)
+									else if (commandIndexSkillRank <= skillRank)
 									{
 										if (j == 1)
 										{
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV2).GetComponent<global::SkillIconController>();
-											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV2).GetComponent<global::SkillIconController>();
+											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (j == 2)
 										{
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV3).GetComponent<global::SkillIconController>();
-											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV3).GetComponent<global::SkillIconController>();
+											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (j == 3)
 										{
-											skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV4).GetComponent<global::SkillIconController>();
-											skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV4).GetComponent<global::SkillIconController>();
+											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 									}
 									else
 									{
-										skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent4, (current4.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_CANT_OPEN).GetComponent<global::SkillIconController>();
-										skillIconController2.CommandIndexSkillRank = commandIndexSkillRank2;
+										skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_CANT_OPEN).GetComponent<global::SkillIconController>();
+										skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 									}
 								}
 							}
 
-							if (skillIconController2 == null)
+							if (skillIconController == null)
 							{
 								continue;
 							}
-							if (current4.Key != this.CtrlData.UnitData.commandIndexList[current3.Key])
+							if (branch.Key != this.CtrlData.UnitData.commandIndexList[command.Key])
 							{
-								skillIconController2.gameObject.SetActive(false);
+								skillIconController.gameObject.SetActive(false);
 							}
 							else
 							{
-								skillIconController2.gameObject.SetActive(true);
+								skillIconController.gameObject.SetActive(true);
 							}
-							skillIconController2.MaxRank = skillMaxRank2;
-							skillIconController2.CommandIndex = current3.Key;
-							skillIconController2.SkillIndex = current4.Key;
-							skillIconController2.CurrentRank = skillRank2;
-							skillIconController2.CurrentSkill = current4.Value;
-							this.AddIconDic(current3.Key, current4.Key, j + 1, skillIconController2.gameObject);
+							skillIconController.MaxRank = skillMaxRank;
+							skillIconController.CommandIndex = command.Key;
+							skillIconController.SkillIndex = branch.Key;
+							skillIconController.CurrentRank = skillRank;
+							skillIconController.CurrentSkill = branch.Value;
+							this.AddIconDic(command.Key, branch.Key, j + 1, skillIconController.gameObject);
 						}
 					}
 				}
@@ -1758,18 +1757,18 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		// The keys are copied first, because entries are reassigned inside the loop. Reassigning a
 		// Dictionary value while enumerating its Keys would invalidate the enumerator.
 		List<int> list = new global::System.Collections.Generic.List<global::System.Int32>(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex].Keys);
-		foreach (int num in list)
+		foreach (int iconKey in list)
 		{
-			SkillIconController component = this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num].GetComponent<SkillIconController>();
-			if (component == null)
+			SkillIconController boardIcon = this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey].GetComponent<SkillIconController>();
+			if (boardIcon == null)
 			{
 				continue;
 			}
-			UnityEngine.Transform parent = this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num].transform.parent;
-			if (component.CommandIndexSkillRank == this.CtrlData.CurrentSkillRank)
+			UnityEngine.Transform parent = this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey].transform.parent;
+			if (boardIcon.CommandIndexSkillRank == this.CtrlData.CurrentSkillRank)
 			{
-				MonoBehaviourCustom.Destroy(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num]);
-				this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num] = null;
+				MonoBehaviourCustom.Destroy(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey]);
+				this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey] = null;
 				SkillIconController skillIconController = null;
 				// Only the new ranks 2–4 map to an acquired icon type. For any other rank, no
 				// replacement icon is created in this branch.
@@ -1824,41 +1823,41 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					// The open effect uses the normal style for attacks (true) and the
 					// special-attack style for commands 3 and above (false).
 					this.CtrlInstance.InstanceIconOpenEff(skillIconController.transform, (this.CtrlData.CurrentCommandId >= 3) ? false : true);
-					this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num] = skillIconController.gameObject;
+					this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey] = skillIconController.gameObject;
 				}
-				if (this.CtrlData.BoardSkillLineDic.ContainsKey(this.CtrlData.CurrentCommandId) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId].ContainsKey(this.CtrlData.CurrentSkillIndex) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex].ContainsKey(num))
+				if (this.CtrlData.BoardSkillLineDic.ContainsKey(this.CtrlData.CurrentCommandId) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId].ContainsKey(this.CtrlData.CurrentSkillIndex) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex].ContainsKey(iconKey))
 				{
-					SkillIconController component2 = this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num].GetComponent<SkillIconController>();
-					if (component2 != null)
+					SkillIconController lineController = this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey].GetComponent<SkillIconController>();
+					if (lineController != null)
 					{
 						if (this.CtrlData.CurrentCommandId >= 3)
 						{
-							component2.SetSpAtkLine(this.CtrlData.CurrentSkillRank, this.CtrlData.CurrentSkillMaxRank, this.CtrlData.CurrentSkillIndex);
+							lineController.SetSpAtkLine(this.CtrlData.CurrentSkillRank, this.CtrlData.CurrentSkillMaxRank, this.CtrlData.CurrentSkillIndex);
 						}
 						else
 						{
-							component2.SetAtkLine(this.CtrlData.CurrentSkillRank, this.CtrlData.CurrentSkillMaxRank, this.CtrlData.CurrentSkillIndex);
+							lineController.SetAtkLine(this.CtrlData.CurrentSkillRank, this.CtrlData.CurrentSkillMaxRank, this.CtrlData.CurrentSkillIndex);
 						}
-						this.CtrlInstance.InstanceLineOpenEff(component2.transform, (this.CtrlData.CurrentCommandId >= 3) ? false : true);
+						this.CtrlInstance.InstanceLineOpenEff(lineController.transform, (this.CtrlData.CurrentCommandId >= 3) ? false : true);
 					}
 				}
 			}
-			else if (component.CommandIndexSkillRank == this.CtrlData.CurrentSkillRank + 1 && this.CtrlData.CurrentSkillRank < this.CtrlData.CurrentSkillMaxRank)
+			else if (boardIcon.CommandIndexSkillRank == this.CtrlData.CurrentSkillRank + 1 && this.CtrlData.CurrentSkillRank < this.CtrlData.CurrentSkillMaxRank)
 			{
-				MonoBehaviourCustom.Destroy(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num]);
-				this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num] = null;
+				MonoBehaviourCustom.Destroy(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey]);
+				this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey] = null;
 				SkillIconController skillIconController2 = null;
 				if (this.CtrlData.CurrentCommandId >= 3)
 				{
 					// The next icon's state is computed the same way as in InitSkillUpGradeScreen:
 					// level requirement met, not maxed, and upgrade enabled.
-					bool flag = this.CtrlData.GetNeedLevel(this.CtrlData.CurrentCommandId, this.CtrlData.CurrentSkillRank) > this.CtrlData.UnitData.level;
-					bool flag2 = this.CtrlData.CurrentSkillMaxRank <= this.CtrlData.CurrentSkillRank;
-					bool flag3 = !flag2 && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[this.CtrlData.CurrentSkill.SkillID.ToString()].base_id, this.CtrlData.CurrentSkillRank);
+					bool levelTooLow = this.CtrlData.GetNeedLevel(this.CtrlData.CurrentCommandId, this.CtrlData.CurrentSkillRank) > this.CtrlData.UnitData.level;
+					bool isMaxRank = this.CtrlData.CurrentSkillMaxRank <= this.CtrlData.CurrentSkillRank;
+					bool canUpgrade = !isMaxRank && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[this.CtrlData.CurrentSkill.SkillID.ToString()].base_id, this.CtrlData.CurrentSkillRank);
 					if (this.CtrlData.CurrentSkillRank + 1 == 4)
 					{
 						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<SkillIconController>();
-						skillIconController2.SetNotOpenIcon(!flag, flag3);
+						skillIconController2.SetNotOpenIcon(!levelTooLow, canUpgrade);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
 							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
@@ -1873,7 +1872,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					else
 					{
 						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN).GetComponent<SkillIconController>();
-						skillIconController2.SetNotOpenIcon(!flag, flag3);
+						skillIconController2.SetNotOpenIcon(!levelTooLow, canUpgrade);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
 							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
@@ -1888,13 +1887,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				}
 				else
 				{
-					bool flag4 = this.CtrlData.GetNeedLevel(this.CtrlData.CurrentCommandId, this.CtrlData.CurrentSkillRank) > this.CtrlData.UnitData.level;
-					bool flag5 = this.CtrlData.CurrentSkillMaxRank <= this.CtrlData.CurrentSkillRank;
-					bool flag6 = !flag5 && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[this.CtrlData.CurrentSkill.SkillID.ToString()].base_id, this.CtrlData.CurrentSkillRank);
+					bool levelTooLow = this.CtrlData.GetNeedLevel(this.CtrlData.CurrentCommandId, this.CtrlData.CurrentSkillRank) > this.CtrlData.UnitData.level;
+					bool isMaxRank = this.CtrlData.CurrentSkillMaxRank <= this.CtrlData.CurrentSkillRank;
+					bool canUpgrade = !isMaxRank && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[this.CtrlData.CurrentSkill.SkillID.ToString()].base_id, this.CtrlData.CurrentSkillRank);
 					if (this.CtrlData.CurrentSkillRank + 1 == 4)
 					{
 						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN_LV4).GetComponent<SkillIconController>();
-						skillIconController2.SetNotOpenIcon(!flag4, flag6);
+						skillIconController2.SetNotOpenIcon(!levelTooLow, canUpgrade);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
 							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
@@ -1909,7 +1908,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					else
 					{
 						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN).GetComponent<SkillIconController>();
-						skillIconController2.SetNotOpenIcon(!flag4, flag6);
+						skillIconController2.SetNotOpenIcon(!levelTooLow, canUpgrade);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
 							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
@@ -1941,29 +1940,29 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					skillIconController2.CommandIndexSkillRank = this.CtrlData.CurrentSkillRank + 1;
 					skillIconController2.SkillIndex = this.CtrlData.CurrentSkillIndex;
 					this.CtrlInstance.InstanceNextIconOpenEff(skillIconController2.transform);
-					this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num] = skillIconController2.gameObject;
+					this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey] = skillIconController2.gameObject;
 				}
-				if (this.CtrlData.BoardSkillLineDic.ContainsKey(this.CtrlData.CurrentCommandId) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId].ContainsKey(this.CtrlData.CurrentSkillIndex) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex].ContainsKey(num))
+				if (this.CtrlData.BoardSkillLineDic.ContainsKey(this.CtrlData.CurrentCommandId) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId].ContainsKey(this.CtrlData.CurrentSkillIndex) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex].ContainsKey(iconKey))
 				{
-					SkillIconController component3 = this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][num].GetComponent<SkillIconController>();
-					if (component3 != null)
+					SkillIconController lineController = this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey].GetComponent<SkillIconController>();
+					if (lineController != null)
 					{
 						if (this.CtrlData.CurrentCommandId >= 3)
 						{
-							component3.SetSpAtkLine(this.CtrlData.CurrentSkillRank, this.CtrlData.CurrentSkillMaxRank, this.CtrlData.CurrentSkillIndex);
+							lineController.SetSpAtkLine(this.CtrlData.CurrentSkillRank, this.CtrlData.CurrentSkillMaxRank, this.CtrlData.CurrentSkillIndex);
 						}
 						else
 						{
-							component3.SetAtkLine(this.CtrlData.CurrentSkillRank, this.CtrlData.CurrentSkillMaxRank, this.CtrlData.CurrentSkillIndex);
+							lineController.SetAtkLine(this.CtrlData.CurrentSkillRank, this.CtrlData.CurrentSkillMaxRank, this.CtrlData.CurrentSkillIndex);
 						}
-						this.CtrlInstance.InstanceNextLineOpenEff(component3.transform, (this.CtrlData.CurrentCommandId >= 3) ? false : true);
+						this.CtrlInstance.InstanceNextLineOpenEff(lineController.transform, (this.CtrlData.CurrentCommandId >= 3) ? false : true);
 					}
 				}
 			}
 			else
 			{
-				component.CurrentRank = this.CtrlData.CurrentSkillRank;
-				component.CurrentSkill = this.CtrlData.CurrentSkill;
+				boardIcon.CurrentRank = this.CtrlData.CurrentSkillRank;
+				boardIcon.CurrentSkill = this.CtrlData.CurrentSkill;
 			}
 		}
 		// Every other branch's next-rank icon is re-evaluated. The upgraded branch was just
@@ -1973,18 +1972,18 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		{
 			while (enumerator.MoveNext())
 			{
-				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, global::SkillIconController>> current = enumerator.Current;
-				global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>.Enumerator enumerator2 = current.Value.GetEnumerator();
+				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, global::SkillIconController>> command = enumerator.Current;
+				global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>.Enumerator enumerator2 = command.Value.GetEnumerator();
 				
 				{
 					while (enumerator2.MoveNext())
 					{
-						global::System.Collections.Generic.KeyValuePair<global::System.Int32, SkillIconController> current2 = enumerator2.Current;
-						if (current.Key == this.CtrlData.CurrentCommandId && current2.Key == this.CtrlData.CurrentSkillIndex)
+						global::System.Collections.Generic.KeyValuePair<global::System.Int32, SkillIconController> branch = enumerator2.Current;
+						if (command.Key == this.CtrlData.CurrentCommandId && branch.Key == this.CtrlData.CurrentSkillIndex)
 						{
 							continue;
 						}
-						current2.Value.CheckSkillUpdate();
+						branch.Value.CheckSkillUpdate();
 					}
 				}
 			}
@@ -1994,34 +1993,34 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		{
 			while (enumerator3.MoveNext())
 			{
-				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>> current3 = enumerator3.Current;
-				global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>.Enumerator enumerator4 = current3.Value.GetEnumerator();
+				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>> command = enumerator3.Current;
+				global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>.Enumerator enumerator4 = command.Value.GetEnumerator();
 				
 				{
 					while (enumerator4.MoveNext())
 					{
-						global::System.Collections.Generic.KeyValuePair<global::System.Int32, UnityEngine.GameObject> current4 = enumerator4.Current;
+						global::System.Collections.Generic.KeyValuePair<global::System.Int32, UnityEngine.GameObject> branch = enumerator4.Current;
 						// As in SetSkillObjData, each marker checks the opposite branch's skill,
 						// and shows its balloon only when that skill is unlocked, level-eligible,
 						// below max and upgrade-enabled.
-						int skillIndex = (current4.Key != 0) ? 0 : 1;
-						global::System.Collections.Generic.Dictionary<global::System.Int32, Skill> dictionary5 = (current3.Key >= 3) ? this.CtrlData.SpAttackCommandDic[current3.Key] : this.CtrlData.AttackCommandDic[current3.Key];
+						int skillIndex = (branch.Key != 0) ? 0 : 1;
+						global::System.Collections.Generic.Dictionary<global::System.Int32, Skill> dictionary5 = (command.Key >= 3) ? this.CtrlData.SpAttackCommandDic[command.Key] : this.CtrlData.AttackCommandDic[command.Key];
 						if (!dictionary5.ContainsKey(skillIndex))
 						{
 							continue;
 						}
 						Skill skill = dictionary5[skillIndex];
-						bool flag7 = skill.SkillRank <= 0;
-						bool flag8 = this.CtrlData.GetNeedLevel(skill.Index, skill.SkillRank) > this.CtrlData.UnitData.level;
-						bool flag9 = this.CtrlData.GetSkillMaxRank(skill.Index) <= skill.SkillRank;
-						bool flag10 = !flag9 && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[skill.SkillID.ToString()].base_id, skill.SkillRank);
-						if (flag10 && !flag7 && !flag8 && !flag9)
+						bool isLocked = skill.SkillRank <= 0;
+						bool levelTooLow = this.CtrlData.GetNeedLevel(skill.Index, skill.SkillRank) > this.CtrlData.UnitData.level;
+						bool isMaxRank = this.CtrlData.GetSkillMaxRank(skill.Index) <= skill.SkillRank;
+						bool canUpgrade = !isMaxRank && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[skill.SkillID.ToString()].base_id, skill.SkillRank);
+						if (canUpgrade && !isLocked && !levelTooLow && !isMaxRank)
 						{
-							this.ChangeData[current3.Key][current4.Key].transform.FindChild("Root/Balloon").gameObject.SetActive(true);
+							this.ChangeData[command.Key][branch.Key].transform.FindChild("Root/Balloon").gameObject.SetActive(true);
 						}
 						else
 						{
-							this.ChangeData[current3.Key][current4.Key].transform.FindChild("Root/Balloon").gameObject.SetActive(false);
+							this.ChangeData[command.Key][branch.Key].transform.FindChild("Root/Balloon").gameObject.SetActive(false);
 						}
 					}
 				}
@@ -2182,7 +2181,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		obj.transform.localPosition += new Vector3(0f, 1f, -10f);
 		obj.transform.localScale = Vector3.one;
 		Transform[] children = obj.GetComponentsInChildren<Transform>(true);
-		for (int n = 0; n < (int)children.Length; n++)
+		for (int n = 0; n < children.Length; n++)
 		{
 			Transform child = children[n];
 			child.gameObject.layer = 27;
@@ -2219,7 +2218,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			anim.SetBool("UniqueEff_off", true);
 		}
 		Transform[] children2 = unitModel.GetComponentsInChildren<Transform>(true);
-		for (int n = 0; n < (int)children2.Length; n++)
+		for (int n = 0; n < children2.Length; n++)
 		{
 			Transform child = children2[n];
 			child.gameObject.layer = 27;
@@ -2343,33 +2342,33 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// </summary>
 	public float GetFloatInterpolation(float elapsedTime, float endTime, float A, float B, int easeType)
 	{
-		float num = elapsedTime / endTime;
-		if (num > 1f)
+		float t = elapsedTime / endTime;
+		if (t > 1f)
 		{
-			num = 1f;
+			t = 1f;
 		}
-		else if (num < 0f)
+		else if (t < 0f)
 		{
-			num = 0f;
+			t = 0f;
 		}
-		float num2;
+		float easedT;
 		if (easeType == 0)
 		{
-			num2 = num;
+			easedT = t;
 		}
 		else if (easeType == 1)
 		{
-			num2 = 2f * num - num * num;
+			easedT = 2f * t - t * t;
 		}
 		else if (easeType == 2)
 		{
-			num2 = num * num;
+			easedT = t * t;
 		}
 		else
 		{
-			num2 = num * num * (3f - 2f * num);
+			easedT = t * t * (3f - 2f * t);
 		}
-		return A * (1f - num2) + B * num2;
+		return A * (1f - easedT) + B * easedT;
 	}
 
 	/// <summary>
@@ -2472,7 +2471,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			this.loaded_count++;
 			// The loaded object comes back through the AssetBundle property and is cast to the
 			// prefab type. Every loader reads it this way.
-			this.CtrlObj.SkillUpGradeBoardPre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillUpGradeBoardPre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2489,7 +2488,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillLinePre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillLinePre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2506,7 +2505,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon01Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon01Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2523,7 +2522,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon02Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon02Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2540,7 +2539,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon03Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon03Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2557,7 +2556,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon04Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon04Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2574,7 +2573,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon05Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon05Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2591,7 +2590,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon06Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon06Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2608,7 +2607,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon07Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon07Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2625,7 +2624,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon08Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon08Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2642,7 +2641,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon09Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon09Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2659,7 +2658,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon10Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon10Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2676,7 +2675,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon11Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon11Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2693,7 +2692,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon12Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon12Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2710,7 +2709,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon13Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon13Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2727,7 +2726,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon14Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon14Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2744,7 +2743,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon15Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon15Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2761,7 +2760,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon16Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon16Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2778,7 +2777,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon17Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon17Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2795,7 +2794,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon18Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon18Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2812,7 +2811,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon19Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon19Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2829,7 +2828,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon20Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon20Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2846,7 +2845,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon21Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon21Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2863,7 +2862,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon22Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon22Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2880,7 +2879,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon23Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon23Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2897,7 +2896,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon24Pre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.SkillIcon24Pre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2914,7 +2913,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.IconOpenEffPre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.IconOpenEffPre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2931,7 +2930,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.LineOpenEffPre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.LineOpenEffPre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2948,7 +2947,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.NextIconOpenEffPre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.NextIconOpenEffPre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
@@ -2965,7 +2964,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.NextLineOpenEffPre = (UnityEngine.GameObject)(object)nm.AssetBundle;
+			this.CtrlObj.NextLineOpenEffPre = (UnityEngine.GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}

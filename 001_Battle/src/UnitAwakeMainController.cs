@@ -724,8 +724,7 @@ public class UnitAwakeMainController : MonoBehaviourCustom
                 // For each command whose skill is replaced (key 1 of unlockDataList), the light_lv
                 // of its current upgrade entry is summed into cnt. cnt is then taken off the
                 // forecast total.
-                int num = CacheManager.SkillUpgradeMasterData[unitData[commandIndex.ToString()].skill_id.ToString()][skillIndex.ToString()].light_lv;
-                cnt += num;
+                cnt += CacheManager.SkillUpgradeMasterData[unitData[commandIndex.ToString()].skill_id.ToString()][skillIndex.ToString()].light_lv;
             }
         }
         // This is the forecast total: current total plus the awakening's light gain, minus the

@@ -133,11 +133,10 @@ public class UnitChangeControllerV2 : Singleton<UnitChangeControllerV2> {
 				CursolRt.localPosition = new Vector3 (0, 100f, 0);
 
 
-				Button button = BattlStartButton;
 				// First().Repeat() takes one click per subscription and then subscribes again.
 				// Clicks are ignored during a scene change, with two or more touches, or while
 				// Escape is held.
-				button.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
+				BattlStartButton.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
 				_ => {
 					Singleton<SoloTutorialController>.Instance.Root.SetActive(false);
 
@@ -151,8 +150,7 @@ public class UnitChangeControllerV2 : Singleton<UnitChangeControllerV2> {
 			}
 			else
 			{
-				Button button = BattlStartButton;
-				button.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
+				BattlStartButton.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
 				_ => {
 					StartCoroutine(Singleton<UnitMainV2Controller>.Instance.ChangeQuestAction());
 
@@ -189,23 +187,20 @@ public class UnitChangeControllerV2 : Singleton<UnitChangeControllerV2> {
             }
 
 
-            Button button = BattlStartButton;
-            button.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
+            BattlStartButton.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
             _ => {
 				StartCoroutine(Singleton<UnitMainV2Controller>.Instance.ChangeQuestAction());
 			});
 		}
 		else if(Singleton<GameSceneManager>.Instance.nowSceneName == SCENE_NAME.UnitV2){
-            Button button = FormationBtn;
-            button.OnClickAsObservable().Where(_ => Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
+            FormationBtn.OnClickAsObservable().Where(_ => Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
                 _ => {
                     InitFormationMode();
                 });
 		}
         else if(Singleton<GameSceneManager>.Instance.nowSceneName == SCENE_NAME.GuildRaid)
         {
-            Button button = BattlStartButton;
-            button.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
+            BattlStartButton.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
                 _ => {
                     StartCoroutine(Singleton<UnitMainV2Controller>.Instance.ChangeQuestAction());
                 });
@@ -219,29 +214,25 @@ public class UnitChangeControllerV2 : Singleton<UnitChangeControllerV2> {
 
 		// プレイヤー変更ボタン
 		if(PlayerChangeButton!=null){
-			Button button = PlayerChangeButton;
-			button.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
+			PlayerChangeButton.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
 			_ => {
 				Singleton<UnitChangeV2Instance>.Instance.InstanceUnitPlayerChange().GetComponent<UnitPlayerChangeController>().Init();
 			});
 		}
 
 		// パーティ変更(右)
-		Button button2 = PartyRightButton;
-		button2.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
+		PartyRightButton.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
 			_ => SetChangeParty(true));
 
 
 		// パーティ変更(左)
-		Button button3 = PartyLeftButton;
-		button3.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
+		PartyLeftButton.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
 			_ => SetChangeParty(false));
 
 		// パーティ名変更
-		Button button4 = PartyNameChangeButton;
 		// Party name edits go through InputPartyName's end-edit handler below; this click handler
 		// does nothing.
-		button4.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
+		PartyNameChangeButton.OnClickAsObservable().Where(_ => !Singleton<GameSceneManager>.Instance.isChanging && Input.touchCount < 2  && !Input.GetKey(KeyCode.Escape)).First().Repeat().Subscribe(
 			_ => {
 			});
 

@@ -160,7 +160,7 @@ public class UnitChangeModelController : MonoBehaviourCustom {
     }
 
     private int UnitSort(float a,float b) {
-        return (int)((float)b - (float)a);
+        return (int)(b - a);
     }
 
     public void SetModelDragFlag(bool flag) {

@@ -242,55 +242,55 @@ public class UnitDetailDataV2 : Singleton<UnitDetailDataV2>
 		UnitUnlockDataModel r = null;
 		foreach (var item in unitunlockdata.Values)
 		{
-			var flag = false;
+			var capAboveRank = false;
 			switch (commandIndex)
 			{
 				case 0:
 					if (item.command01 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 1:
 					if (item.command02 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 2:
 					if (item.command03 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 3:
 					if (item.command04 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 4:
 					if (item.command05 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 5:
 					if (item.command06 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 6:
 					if (item.command07 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				default:
 					break;
 			}
-			if (flag)
+			if (capAboveRank)
 			{
 				r = item;
 				break;

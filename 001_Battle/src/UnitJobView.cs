@@ -34,7 +34,7 @@ public class UnitJobView : MonoBehaviourCustom
 
 
         // The four-digit padded job id forms part of each icon asset path.
-        string id = UnitStatusView.ConvertID((int)data.unitDM.job_id);
+        string id = UnitStatusView.ConvertID(data.unitDM.job_id);
 
         if (JobIconImage != null)
         {

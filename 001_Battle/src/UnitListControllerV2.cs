@@ -267,7 +267,7 @@ public class UnitListControllerV2 : Singleton<UnitListControllerV2>
             // If the bundle did not load, the slots are left empty and the rest of the list still
             // works.
             if (nm == null || nm.AssetBundle == null) yield break;
-            Singleton<UnitListObjectV2>.Instance.GimmickEffe = (GameObject)(object)nm.AssetBundle;
+            Singleton<UnitListObjectV2>.Instance.GimmickEffe = (GameObject)nm.AssetBundle;
 
             for (int i = 0; i < Singleton<UnitListObjectV2>.Instance.GimmickEffes.Length; i++)
             {
@@ -1312,7 +1312,7 @@ public class UnitListControllerV2 : Singleton<UnitListControllerV2>
         ////========================================================================
         //// チュートリアル用ユニット
         ////========================================================================
-        bool flag = false;
+        bool hasSupportUnit = false;
 
         // 現在の編成を確認
         List<PartyData> ListData = new List<PartyData>(Singleton<UnitMainV2Data>.Instance.CloneData);
@@ -1325,7 +1325,7 @@ public class UnitListControllerV2 : Singleton<UnitListControllerV2>
             // 現在の編成がサポート編成有り
             if (ListData[i].unit02_id != 0)
             {
-                flag = true;
+                hasSupportUnit = true;
             }
 
             // すでに編成に入っている場合無効にする
@@ -1348,7 +1348,7 @@ public class UnitListControllerV2 : Singleton<UnitListControllerV2>
         }
 
         // サポートユニットがいない場合、1体目を装着
-        if (!flag)
+        if (!hasSupportUnit)
         {
             // Only one arrow of each kind exists at a time. Later entries for the same tutorial
             // unit return false.

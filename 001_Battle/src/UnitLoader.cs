@@ -544,35 +544,35 @@ public class UnitLoader : Singleton<UnitLoader>
         {
             for (int j = 0; j < emotionIds.Count; j++)
             {
-                string text = string.Empty;
+                string genderPart = string.Empty;
                 // The gender letter becomes "c" for emotions shared by both genders; otherwise it
                 // comes from the unit's gender, and a gender other than 1 or 2 throws.
                 if (CommonGenderEmotionIDDictionary.ContainsKey(emotionIds[j] - 1000))
                 {
-                    text = CommonGenderEmotionIDDictionary[emotionIds[j] - 1000];
+                    genderPart = CommonGenderEmotionIDDictionary[emotionIds[j] - 1000];
                 }
                 else
                 {
-                    text = genderPathDictionary[unitDataModel.gender];
+                    genderPart = genderPathDictionary[unitDataModel.gender];
                 }
-                string text2 = string.Empty;
+                string jobPart = string.Empty;
                 // The job part becomes "00" for emotions shared by all jobs; otherwise it is the
                 // job's category as two digits. For example, emotion 1040 for a female unit of
                 // category 3 builds "ue0040f03_ani".
                 if (CommonJobEmotionIDDictionary.ContainsKey(emotionIds[j] - 1000))
                 {
-                    text2 = CommonJobEmotionIDDictionary[emotionIds[j] - 1000];
+                    jobPart = CommonJobEmotionIDDictionary[emotionIds[j] - 1000];
                 }
                 else
                 {
-                    text2 = CacheManager.JobMasterData[unitDataModel.job_id.ToString()].job_category_id.Complete(2);
+                    jobPart = CacheManager.JobMasterData[unitDataModel.job_id.ToString()].job_category_id.Complete(2);
                 }
-                StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Emotion/" + "ue" + (emotionIds[j] - 1000).Complete(4) + text + text2 + "_ani", (UnitAnimName)emotionIds[j], 0, isRetry));
+                StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Emotion/" + "ue" + (emotionIds[j] - 1000).Complete(4) + genderPart + jobPart + "_ani", (UnitAnimName)emotionIds[j], 0, isRetry));
                 // Only emotions listed in EmotionEffectDictionary have a matching effect bundle,
                 // and it is built from the same name with "_eff".
                 if (EmotionEffectDictionary.ContainsKey(emotionIds[j] - 1000))
                 {
-                    StartCoroutine(LoadEmotionEff(unitBundle, "/Character/C_Effect/Emotion/" + "ue" + (emotionIds[j] - 1000).Complete(4) + text + text2 + "_eff", (UnitAnimName)emotionIds[j], isRetry));
+                    StartCoroutine(LoadEmotionEff(unitBundle, "/Character/C_Effect/Emotion/" + "ue" + (emotionIds[j] - 1000).Complete(4) + genderPart + jobPart + "_eff", (UnitAnimName)emotionIds[j], isRetry));
                 }
             }
         }
@@ -598,29 +598,29 @@ public class UnitLoader : Singleton<UnitLoader>
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/idle/" + "un" + unitBundle.UnitID.Complete(4) + "_s" + unitBundle.SkinID.Complete(4) + "_idle_ani", UnitAnimName.Idle, 0, false, 3));
         }
-        string text = string.Empty;
+        string genderPart = string.Empty;
         // Emotion 4 is in neither shared table, so the name always uses the unit's own gender
         // letter and job category.
         if (CommonGenderEmotionIDDictionary.ContainsKey(4))
         {
-            text = CommonGenderEmotionIDDictionary[4];
+            genderPart = CommonGenderEmotionIDDictionary[4];
         }
         else
         {
-            text = genderPathDictionary[unitDataModel.gender];
+            genderPart = genderPathDictionary[unitDataModel.gender];
         }
-        string text2 = string.Empty;
+        string jobPart = string.Empty;
         if (CommonJobEmotionIDDictionary.ContainsKey(4))
         {
-            text2 = CommonJobEmotionIDDictionary[4];
+            jobPart = CommonJobEmotionIDDictionary[4];
         }
         else
         {
-            text2 = CacheManager.JobMasterData[unitDataModel.job_id.ToString()].job_category_id.Complete(2);
+            jobPart = CacheManager.JobMasterData[unitDataModel.job_id.ToString()].job_category_id.Complete(2);
         }
         // Unlike the other loads here, this clip passes no don't-destroy type, so it gets the
         // default of 0.
-        StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Emotion/" + "ue" + 4.Complete(4) + text + text2 + "_ani", UnitAnimName.GutsPose, 0, false));
+        StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Emotion/" + "ue" + 4.Complete(4) + genderPart + jobPart + "_ani", UnitAnimName.GutsPose, 0, false));
         foreach (int skillID in skillIDs)
         {
             if (skillID != 0)
@@ -663,12 +663,12 @@ public class UnitLoader : Singleton<UnitLoader>
                 // The branch count is the base data's branches plus the skill's button branches;
                 // branch files are "_01", "_02" and so on. The "_0" prefix only yields two digits
                 // while the count stays below 10.
-                int num = skillBaseMaster.skill_branch + skill.ButtonBranch;
+                int branchCount = skillBaseMaster.skill_branch + skill.ButtonBranch;
                 // skillBaseMaster is already dereferenced in the line above, so this null check
                 // cannot prevent an exception there.
-                if (skillBaseMaster != null && 1 <= num)
+                if (skillBaseMaster != null && 1 <= branchCount)
                 {
-                    for (int j = 1; j <= num; j++)
+                    for (int j = 1; j <= branchCount; j++)
                     {
                         StartCoroutine(LoadBranchAnimClip(unitBundle, "/Character/C_Animation/Attack/" + "ua" + skill.SkillID.Complete(4) + "_0" + j + skin.GetSkillPass(string.Empty, userunitId, skill.Index) + "_ani", skill.SkillID, j, isRetry, 3));
                     }
@@ -677,30 +677,30 @@ public class UnitLoader : Singleton<UnitLoader>
         }
         // Some jobs have several unique moves, stored as Action clips under fixed ids. Every other
         // job gets one unique move with id 10000 plus its job id, e.g. job 5 gives 10005.
-        if (unit.job_id == 7)
+        if (unit.job_id == (int)Job.Archer)
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique01_ani", UnitAnimName.Action, 10107, isRetry, 3));
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique02_ani", UnitAnimName.Action, 10108, isRetry, 3));
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique03_ani", UnitAnimName.Action, 10109, isRetry, 3));
         }
-        else if (unit.job_id == 3)
+        else if (unit.job_id == (int)Job.Warrior)
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique01_ani", UnitAnimName.Action, 10203, isRetry, 3));
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique02_ani", UnitAnimName.Action, 10204, isRetry, 3));
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique03_ani", UnitAnimName.Action, 10205, isRetry, 3));
         }
-        else if (unit.job_id == 2)
+        else if (unit.job_id == (int)Job.Thief)
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique01_ani", UnitAnimName.Action, 10302, isRetry, 3));
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique02_ani", UnitAnimName.Action, 10303, isRetry, 3));
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique03_ani", UnitAnimName.Action, 10304, isRetry, 3));
         }
-        else if (unit.job_id == 6)
+        else if (unit.job_id == (int)Job.Shielder)
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique01_ani", UnitAnimName.Action, 10406, isRetry, 3));
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique02_ani", UnitAnimName.Action, 10407, isRetry, 3));
         }
-        else if (unit.job_id == 8)
+        else if (unit.job_id == (int)Job.Ranger)
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique01_ani", UnitAnimName.Action, 10508, isRetry, 3));
             StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Unique/" + "jo" + unit.job_id.Complete(4) + "_unique02_ani", UnitAnimName.Action, 10509, isRetry, 3));
@@ -720,22 +720,22 @@ public class UnitLoader : Singleton<UnitLoader>
         if (weaponSkillID > 0)
         {
             WeaponMainSkillBaseDataModel weaponMainSkillBaseDataModel = null;
-            int num2 = 0;
+            int weaponCastAnim = 0;
             if (CacheManager.WeaponMainSkillBaseMasterData.ContainsKey(weaponSkillID.ToString()))
             {
                 weaponMainSkillBaseDataModel = CacheManager.WeaponMainSkillBaseMasterData[weaponSkillID.ToString()];
             }
             if (weaponMainSkillBaseDataModel != null)
             {
-                num2 = weaponMainSkillBaseDataModel.cast_anim_id;
+                weaponCastAnim = weaponMainSkillBaseDataModel.cast_anim_id;
             }
-            if (0 < num2 && !castAnimID.Contains(num2))
+            if (0 < weaponCastAnim && !castAnimID.Contains(weaponCastAnim))
             {
-                castAnimID.Add(num2);
+                castAnimID.Add(weaponCastAnim);
                 // Weapon cast files use the fixed suffixes "0001" and "0002" with no skin mapping,
                 // unlike the unit cast moves above.
-                StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Cast/" + "uc" + num2.Complete(4) + "0001_ani", UnitAnimName.CastIn, num2, isRetry, 3));
-                StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Cast/" + "uc" + num2.Complete(4) + "0002_ani", UnitAnimName.CastLoop, num2, isRetry, 3));
+                StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Cast/" + "uc" + weaponCastAnim.Complete(4) + "0001_ani", UnitAnimName.CastIn, weaponCastAnim, isRetry, 3));
+                StartCoroutine(LoadAnimClip(unitBundle, "/Character/C_Animation/Cast/" + "uc" + weaponCastAnim.Complete(4) + "0002_ani", UnitAnimName.CastLoop, weaponCastAnim, isRetry, 3));
             }
             StartCoroutine(LoadAnimClip(unitBundle, "/Weapon/W_Animation/Attack/" + "wa" + weaponSkillID.Complete(4) + "_ani", UnitAnimName.Action, weaponSkillID + 100000, isRetry, 3));
             if (weaponMainSkillBaseDataModel != null && 1 <= weaponMainSkillBaseDataModel.skill_branch)
@@ -938,12 +938,12 @@ public class UnitLoader : Singleton<UnitLoader>
     /// </summary>
     public void SetWeapon(GameObject Obj, int unit_id, int layer_id)
     {
-        int num = 0;
+        int weaponId = 0;
         if (Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unit_id) != null)
         {
-            num = ((Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unit_id).main_weapon_ids[0] != 0L) ? Singleton<GameDataManager>.Instance.userWeaponData.Data[Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unit_id).main_weapon_ids[0]].weapon_id : 0);
+            weaponId = ((Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unit_id).main_weapon_ids[0] != 0L) ? Singleton<GameDataManager>.Instance.userWeaponData.Data[Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unit_id).main_weapon_ids[0]].weapon_id : 0);
         }
-        StartCoroutine(SetWeaponModelCoroutine(Obj, unit_id, num, layer_id));
+        StartCoroutine(SetWeaponModelCoroutine(Obj, unit_id, weaponId, layer_id));
     }
 
     /// <summary>
@@ -964,8 +964,7 @@ public class UnitLoader : Singleton<UnitLoader>
             Transform[] componentsInChildren = Obj.transform.GetComponentsInChildren<Transform>(true);
             Transform def_main_weapon = null;
             Transform def_sub_weapon = null;
-            Transform[] array = componentsInChildren;
-            foreach (Transform transform in array)
+            foreach (Transform transform in componentsInChildren)
             {
                 if (transform.name == "weapon")
                 {
@@ -990,8 +989,7 @@ public class UnitLoader : Singleton<UnitLoader>
             componentsInChildren = weaponModel.transform.GetComponentsInChildren<Transform>(true);
             Transform sub_weapon = null;
             Transform main_Weapon = null;
-            Transform[] array2 = componentsInChildren;
-            foreach (Transform transform2 in array2)
+            foreach (Transform transform2 in componentsInChildren)
             {
                 transform2.gameObject.layer = layer_id;
                 if (transform2.name == "sub_weapon")
@@ -1108,8 +1106,7 @@ public class UnitLoader : Singleton<UnitLoader>
                 Transform[] componentsInChildren = model.transform.GetComponentsInChildren<Transform>(true);
                 Transform def_main_weapon = null;
                 Transform def_sub_weapon = null;
-                Transform[] array = componentsInChildren;
-                foreach (Transform transform in array)
+                foreach (Transform transform in componentsInChildren)
                 {
                     if (transform.name == "weapon")
                     {
@@ -1130,8 +1127,7 @@ public class UnitLoader : Singleton<UnitLoader>
                 componentsInChildren = weaponModel.transform.GetComponentsInChildren<Transform>(true);
                 Transform sub_weapon = null;
                 Transform main_Weapon = null;
-                Transform[] array2 = componentsInChildren;
-                foreach (Transform transform2 in array2)
+                foreach (Transform transform2 in componentsInChildren)
                 {
                     if (transform2.name == "sub_weapon")
                     {
@@ -1151,28 +1147,14 @@ public class UnitLoader : Singleton<UnitLoader>
                 {
                     foreach (Transform child in subChild3)
                     {
-                        Transform transform4 = child;
-                        float x = child.localScale.x;
-                        Vector3 localScale = model.transform.localScale;
-                        float x2 = x / localScale.x;
-                        Vector3 localScale2 = child.localScale;
-                        float y = localScale2.y;
-                        Vector3 localScale3 = model.transform.localScale;
-                        transform4.localScale = new Vector2(x2, y / localScale3.y);
+                        child.localScale = new Vector2(child.localScale.x / model.transform.localScale.x, child.localScale.y / model.transform.localScale.y);
                     }
                 }
                 foreach (Transform subChild in main_Weapon)
                 {
                     foreach (Transform child2 in subChild)
                     {
-                        Transform transform6 = child2;
-                        float x3 = child2.localScale.x;
-                        Vector3 localScale4 = model.transform.localScale;
-                        float x4 = x3 / localScale4.x;
-                        Vector3 localScale5 = child2.localScale;
-                        float y2 = localScale5.y;
-                        Vector3 localScale6 = model.transform.localScale;
-                        transform6.localScale = new Vector2(x4, y2 / localScale6.y);
+                        child2.localScale = new Vector2(child2.localScale.x / model.transform.localScale.x, child2.localScale.y / model.transform.localScale.y);
                     }
                 }
                 def_main_weapon.SetParent(model.transform.parent);

@@ -64,8 +64,7 @@ public class UnitModelV2 : MonoBehaviourCustom
 		GameObject obj = load.MakeAssetLoadingObj(load.LoadUIsize, base.transform);
 		obj.transform.localPosition += new Vector3(0f, 1f, 0f);
 		Transform[] children = obj.GetComponentsInChildren<Transform>(true);
-		Transform[] array = children;
-		foreach (Transform child in array)
+		foreach (Transform child in children)
 		{
 			child.gameObject.layer = layer;
 			SpriteRenderer sr = child.GetComponent<SpriteRenderer>();
@@ -102,7 +101,7 @@ public class UnitModelV2 : MonoBehaviourCustom
 			yield return 0;
 		}
 		List<int> list = new List<int>();
-		list.Add(2);
+		list.Add((int)UnitAnimName.Run);
 		UnitAssetPath unitAsset = new UnitAssetPath(Singleton<GameDataManager>.Instance.userUnitData.Data[id].unitDM.id, Singleton<GameDataManager>.Instance.userUnitData.Data[id].skin_id);
 		// A main weapon id of 0 means no weapon and passes weapon id 0; otherwise the user weapon
 		// record is looked up to get its weapon_id.
@@ -136,8 +135,7 @@ public class UnitModelV2 : MonoBehaviourCustom
 		Material PlayerMat = null;
 		Material WeaponMat = null;
 		Transform[] children2 = unitModel.GetComponentsInChildren<Transform>(true);
-		Transform[] array2 = children2;
-		foreach (Transform child2 in array2)
+		foreach (Transform child2 in children2)
 		{
 			child2.gameObject.layer = layer;
 			if (child2.name.HasString("UniqueEff"))

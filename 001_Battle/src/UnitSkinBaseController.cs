@@ -145,7 +145,7 @@ public class UnitSkinBaseController : MonoBehaviour
 				RawImage tex = UnitImage.GetComponent<RawImage>();
 				if (tex != null)
 				{
-					tex.texture = ((object)response.AssetBundle as Texture2D);
+					tex.texture = response.AssetBundle as Texture2D;
 				}
 			}
 		}

@@ -28,9 +28,9 @@ public class UnitSkinListController : MonoBehaviour
 			}
 		}
 		list.Sort();
-		foreach (int item2 in list)
+		foreach (int skinId in list)
 		{
-			InstanceSkinBase(item2);
+			InstanceSkinBase(skinId);
 		}
 		// Only the first valid tap is taken, ignoring multi-touch and taps while Escape is held,
 		// so the close animation cannot start twice.

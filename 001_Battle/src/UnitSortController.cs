@@ -165,10 +165,10 @@ public class UnitSortController : MonoBehaviourCustom {
 			
 			// Bit i set means job_id i + 1 is a priority job; bits at or beyond jobButton.Length
 			// are never read.
-			int num = 1 << i;
-			int jobflag = PriorityJobFlag & num;
+			int bit = 1 << i;
+			int jobflag = PriorityJobFlag & bit;
 
-			if(num == jobflag)
+			if(bit == jobflag)
 			{
 				// Priority units are pulled out job by job, then sorted together below, so job
 				// order does not survive the sort.

@@ -209,23 +209,23 @@ public class UnitSortV2
 	}
 
 	/// <summary>
-	/// Sorts by strength score, highest first, because the result is num2 - num. For example, a=480
-	/// and b=500 returns 20, so b comes first. Equal scores fall back to rarity high to low, then
-	/// level high to low, then JobUpper.
+	/// Sorts by strength score, highest first, because the result is pointB - pointA. For example,
+	/// a=480 and b=500 returns 20, so b comes first. Equal scores fall back to rarity high to low,
+	/// then level high to low, then JobUpper.
 	/// </summary>
 	public static int ComprehensiveUpper(UserUnitData a, UserUnitData b)
 	{
-		int num = 0;
-		int num2 = 0;
+		int pointA = 0;
+		int pointB = 0;
 		if (QuestComprehensionData == null)
 		{
-			num = a.GetPoint(ComprehensiveExtensions.PointOption.ALL);
-			num2 = b.GetPoint(ComprehensiveExtensions.PointOption.ALL);
+			pointA = a.GetPoint(ComprehensiveExtensions.PointOption.ALL);
+			pointB = b.GetPoint(ComprehensiveExtensions.PointOption.ALL);
 		}
 		else
 		{
-			num = a.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
-			num2 = b.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
+			pointA = a.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
+			pointB = b.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
 			// The element bonus is added only when the quest lists elements and the bonus is
 			// non-zero. For example, with a bonus of 50, a 460-point unit of a listed element
 			// scores 510 and moves ahead of a 500-point unit without it.
@@ -233,15 +233,15 @@ public class UnitSortV2
 			{
 				if (QuestComprehensionData.element_ids.Contains(a.unitDM.use_element))
 				{
-					num += QuestComprehensionData.bonus_value;
+					pointA += QuestComprehensionData.bonus_value;
 				}
 				if (QuestComprehensionData.element_ids.Contains(b.unitDM.use_element))
 				{
-					num2 += QuestComprehensionData.bonus_value;
+					pointB += QuestComprehensionData.bonus_value;
 				}
 			}
 		}
-		if (num == num2)
+		if (pointA == pointB)
 		{
 			if (a.unitDM.rarity == b.unitDM.rarity)
 			{
@@ -253,7 +253,7 @@ public class UnitSortV2
 			}
 			return b.unitDM.rarity - a.unitDM.rarity;
 		}
-		return num2 - num;
+		return pointB - pointA;
 	}
 
 	/// <summary>
@@ -262,32 +262,32 @@ public class UnitSortV2
 	/// </summary>
 	public static int RarityUpper(UserUnitData a, UserUnitData b)
 	{
-		int num = 0;
-		int num2 = 0;
+		int pointA = 0;
+		int pointB = 0;
 		if (QuestComprehensionData == null)
 		{
-			num = a.GetPoint(ComprehensiveExtensions.PointOption.ALL);
-			num2 = b.GetPoint(ComprehensiveExtensions.PointOption.ALL);
+			pointA = a.GetPoint(ComprehensiveExtensions.PointOption.ALL);
+			pointB = b.GetPoint(ComprehensiveExtensions.PointOption.ALL);
 		}
 		else
 		{
-			num = a.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
-			num2 = b.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
+			pointA = a.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
+			pointB = b.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
 			if (QuestComprehensionData.element_ids != null && QuestComprehensionData.bonus_value != 0)
 			{
 				if (QuestComprehensionData.element_ids.Contains(a.unitDM.use_element))
 				{
-					num += QuestComprehensionData.bonus_value;
+					pointA += QuestComprehensionData.bonus_value;
 				}
 				if (QuestComprehensionData.element_ids.Contains(b.unitDM.use_element))
 				{
-					num2 += QuestComprehensionData.bonus_value;
+					pointB += QuestComprehensionData.bonus_value;
 				}
 			}
 		}
 		if (a.unitDM.rarity == b.unitDM.rarity)
 		{
-			if (num == num2)
+			if (pointA == pointB)
 			{
 				if (a.level == b.level)
 				{
@@ -295,7 +295,7 @@ public class UnitSortV2
 				}
 				return b.level - a.level;
 			}
-			return num2 - num;
+			return pointB - pointA;
 		}
 		return b.unitDM.rarity - a.unitDM.rarity;
 	}
@@ -318,32 +318,32 @@ public class UnitSortV2
 	/// </summary>
 	public static int LevelUpper(UserUnitData a, UserUnitData b)
 	{
-		int num = 0;
-		int num2 = 0;
+		int pointA = 0;
+		int pointB = 0;
 		if (QuestComprehensionData == null)
 		{
-			num = a.GetPoint(ComprehensiveExtensions.PointOption.ALL);
-			num2 = b.GetPoint(ComprehensiveExtensions.PointOption.ALL);
+			pointA = a.GetPoint(ComprehensiveExtensions.PointOption.ALL);
+			pointB = b.GetPoint(ComprehensiveExtensions.PointOption.ALL);
 		}
 		else
 		{
-			num = a.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
-			num2 = b.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
+			pointA = a.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
+			pointB = b.GetPoint(QuestComprehensionData.quest_type, QuestComprehensionData.event_type, QuestComprehensionData.enchant_value_2, QuestComprehensionData.enchant_value_3, ComprehensiveExtensions.PointOption.ALL);
 			if (QuestComprehensionData.element_ids != null && QuestComprehensionData.bonus_value != 0)
 			{
 				if (QuestComprehensionData.element_ids.Contains(a.unitDM.use_element))
 				{
-					num += QuestComprehensionData.bonus_value;
+					pointA += QuestComprehensionData.bonus_value;
 				}
 				if (QuestComprehensionData.element_ids.Contains(b.unitDM.use_element))
 				{
-					num2 += QuestComprehensionData.bonus_value;
+					pointB += QuestComprehensionData.bonus_value;
 				}
 			}
 		}
 		if (a.level == b.level)
 		{
-			if (num == num2)
+			if (pointA == pointB)
 			{
 				if (a.unitDM.rarity == b.unitDM.rarity)
 				{
@@ -351,7 +351,7 @@ public class UnitSortV2
 				}
 				return b.unitDM.rarity - a.unitDM.rarity;
 			}
-			return num2 - num;
+			return pointB - pointA;
 		}
 		return b.level - a.level;
 	}

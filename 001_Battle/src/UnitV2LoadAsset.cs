@@ -26,7 +26,7 @@ public class UnitV2LoadAsset : Singleton<UnitV2LoadAsset>
             if(nm != null && nm.AssetBundle != null) {
                 // The download result is cast to Texture2D through object, so the bundle must hold
                 // a texture.
-                Texture2D tex = (Texture2D)(object)nm.AssetBundle;
+                Texture2D tex = (Texture2D)nm.AssetBundle;
                 // The sprite covers the whole texture with a centred pivot, for example a 1136 by
                 // 1136 rect for a 1136 pixel square image.
                 Singleton<UnitV2.UnitV2Data>.Instance.BackGround.sprite = Sprite.Create(tex, new Rect(0f,0f,(float)tex.width,(float)tex.height), new Vector2(0.5f, 0.5f));

@@ -98,7 +98,7 @@ public class UpStatusController : MonoBehaviourCustom
 
             if (nr.Error == null && nr.AssetBundle != null)
             {
-                BGImage.texture = (Texture2D)(object)nr.AssetBundle;
+                BGImage.texture = (Texture2D)nr.AssetBundle;
                 yield return 0;
             }
             else

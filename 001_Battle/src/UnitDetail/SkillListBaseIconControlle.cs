@@ -38,7 +38,7 @@ namespace UnitDetail
 			// Clears any indicator left by an earlier call before adding a new one, so repeated
 			// loads on the same object never stack spinners.
 			CtrlAsset.DestroyAssetLoadObj();
-			CtrlAsset.MakeAssetLoadingObj(LoadingController.LOAD_UI_SIZE.L32x32, ((Component)IconRawImage).gameObject.transform);
+			CtrlAsset.MakeAssetLoadingObj(LoadingController.LOAD_UI_SIZE.L32x32, IconRawImage.gameObject.transform);
 			// The id is passed through Complete(4) before the kind prefix is added, so one id maps
 			// to a different file for each of the three kinds.
 			string assetName = id.Complete(4);

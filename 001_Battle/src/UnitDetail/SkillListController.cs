@@ -177,19 +177,19 @@ namespace UnitDetail
 			List<Skill> skills = GetSkills(unitSkillController.userUnit.unitDM.id);
 			foreach (Skill item in skills)
 			{
-				bool flag = false;
+				bool isSpecialAttack = false;
 				// Only the last command of the input sequence decides the group; a skill whose
 				// sequence ends in SpecialAttack goes to the special attack area. An empty Command
 				// list would throw here.
 				if (item.Command[item.Command.Count - 1] == Command.SpecialAttack)
 				{
-					flag = true;
+					isSpecialAttack = true;
 				}
 				else
 				{
-					flag = false;
+					isSpecialAttack = false;
 				}
-				if (flag)
+				if (isSpecialAttack)
 				{
 					SpAttackCommand.Add(item);
 				}
@@ -208,52 +208,52 @@ namespace UnitDetail
 		{
             GameObject gameObject = CreateSkillListBase(AreaUltObject.transform);
             skillList.Add(gameObject);
-            SkillListBaseController component = gameObject.GetComponent<SkillListBaseController>();
-            component.SetUltData(unitSkillController.userUnit.unitDM.ougi_id);
-            component.UltDetailEvent = unitSkillController.SetUltDetaliData;
+            SkillListBaseController ultRow = gameObject.GetComponent<SkillListBaseController>();
+            ultRow.SetUltData(unitSkillController.userUnit.unitDM.ougi_id);
+            ultRow.UltDetailEvent = unitSkillController.SetUltDetaliData;
             gameObject = CreateSkillListBase(AreaJobSpObject.transform);
             skillList.Add(gameObject);
-            SkillListBaseController component2 = gameObject.GetComponent<SkillListBaseController>();
+            SkillListBaseController jobActionRow = gameObject.GetComponent<SkillListBaseController>();
             Skill jobSkill = JobSkillDataModel.GetJobSkill((Job)unitSkillController.userUnit.unitDM.job_id, 0);
-            component2.SetJobActionData(jobSkill.Root.Name);
-            component2.JobActionDetailEvent = unitSkillController.SetJobActionDetaliData;
+            jobActionRow.SetJobActionData(jobSkill.Root.Name);
+            jobActionRow.JobActionDetailEvent = unitSkillController.SetJobActionDetaliData;
             foreach (Skill item in AttackCommand)
             {
                 gameObject = CreateSkillListBase(AreaAtkObject.transform);
                 skillList.Add(gameObject);
-                SkillListBaseController component3 = gameObject.GetComponent<SkillListBaseController>();
+                SkillListBaseController skillRow = gameObject.GetComponent<SkillListBaseController>();
                 // Rank 0 or below marks a skill that is still locked, so its unlock level is
                 // shown.
-                bool flag = skillRankList[item.Index] <= 0;
-                if (flag)
+                bool isLocked = skillRankList[item.Index] <= 0;
+                if (isLocked)
                 {
-                    component3.SetUnlockLevel(unitSkillController.GetSkillUnlockLv(item.Index));
+                    skillRow.SetUnlockLevel(unitSkillController.GetSkillUnlockLv(item.Index));
                 }
-                component3.SetData(item, skillRankList[item.Index]);
+                skillRow.SetData(item, skillRankList[item.Index]);
                 // Locked for upgrade while the level needed to go beyond the current rank is above
                 // the unit's level; a need of 0 never locks.
                 bool lockType = GetNeedLevel(item.Index, skillRankList[item.Index]) > unitSkillController.userUnit.level;
                 bool maxType = unitSkillController.GetSkillMaxRank(item.Index) <= skillRankList[item.Index];
-                component3.SetBalloon(skillRankList[item.Index], flag, lockType, maxType, unitSkillController.GetIsMulti());
-                component3.SetSkillRank(unitSkillController.GetSkillMaxRank(item.Index), skillRankList[item.Index]);
-                component3.DetailEvent = unitSkillController.SetDetaliData;
+                skillRow.SetBalloon(skillRankList[item.Index], isLocked, lockType, maxType, unitSkillController.GetIsMulti());
+                skillRow.SetSkillRank(unitSkillController.GetSkillMaxRank(item.Index), skillRankList[item.Index]);
+                skillRow.DetailEvent = unitSkillController.SetDetaliData;
             }
             foreach (Skill item2 in SpAttackCommand)
             {
                 gameObject = CreateSkillListBase(AreaSpAtkObject.transform);
                 skillList.Add(gameObject);
-                SkillListBaseController component4 = gameObject.GetComponent<SkillListBaseController>();
-                bool flag2 = skillRankList[item2.Index] <= 0;
+                SkillListBaseController skillRow = gameObject.GetComponent<SkillListBaseController>();
+                bool isLocked = skillRankList[item2.Index] <= 0;
                 if (skillRankList[item2.Index] <= 0)
                 {
-                    component4.SetUnlockLevel(unitSkillController.GetSkillUnlockLv(item2.Index));
+                    skillRow.SetUnlockLevel(unitSkillController.GetSkillUnlockLv(item2.Index));
                 }
-                component4.SetData(item2, skillRankList[item2.Index]);
+                skillRow.SetData(item2, skillRankList[item2.Index]);
                 bool lockType2 = GetNeedLevel(item2.Index, skillRankList[item2.Index]) > unitSkillController.userUnit.level;
                 bool maxType2 = unitSkillController.GetSkillMaxRank(item2.Index) <= skillRankList[item2.Index];
-                component4.SetBalloon(skillRankList[item2.Index], flag2, lockType2, maxType2, unitSkillController.GetIsMulti());
-                component4.SetSkillRank(unitSkillController.GetSkillMaxRank(item2.Index), skillRankList[item2.Index]);
-                component4.DetailEvent = unitSkillController.SetDetaliData;
+                skillRow.SetBalloon(skillRankList[item2.Index], isLocked, lockType2, maxType2, unitSkillController.GetIsMulti());
+                skillRow.SetSkillRank(unitSkillController.GetSkillMaxRank(item2.Index), skillRankList[item2.Index]);
+                skillRow.DetailEvent = unitSkillController.SetDetaliData;
             }
         }
 
@@ -268,53 +268,53 @@ namespace UnitDetail
 			UnitUnlockDataModel unitUnlockDataModel = null;
 			foreach (UnitUnlockDataModel value in dictionary.Values)
 			{
-				bool flag = false;
+				bool capAboveRank = false;
 				switch (commandIndex)
 				{
 				case 0:
 					if (value.command01 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 1:
 					if (value.command02 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 2:
 					if (value.command03 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 3:
 					if (value.command04 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 4:
 					if (value.command05 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 5:
 					if (value.command06 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 6:
 					if (value.command07 > rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				}
-				if (flag)
+				if (capAboveRank)
 				{
 					unitUnlockDataModel = value;
 					break;
@@ -374,21 +374,20 @@ namespace UnitDetail
 		private void SetCommand(Skill skill, Dictionary<string, UnitCommandDataModel> commandMaster)
 		{
 			skill.Command = new List<Command>();
-			string[] array = null;
+			string[] commandArgs = null;
 			foreach (UnitCommandDataModel value in commandMaster.Values) {
                 if (value.skill_id == skill.SkillBaseID)
                 {
-                    array = value.command.GetArgs();
+                    commandArgs = value.command.GetArgs();
                     skill.Index = value.index;
                     break;
                 }
             }
-			string[] array2 = array;
-			foreach (string s in array2)
+			foreach (string s in commandArgs)
 			{
 				// Command enum values are one higher than the numbers stored in master data, e.g.
-				// "0" becomes (Command)1. If no command row matches the skill, array stays null
-				// and this loop throws.
+				// "0" becomes (Command)1. If no command row matches the skill, commandArgs stays
+				// null and this loop throws.
 				skill.Command.Add((Command)(s.ToInt32() + 1));
 			}
 		}

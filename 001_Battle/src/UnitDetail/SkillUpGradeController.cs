@@ -74,14 +74,14 @@ namespace UnitDetail
 			{
 				beforeDetail = unitSkillController.CreateUnitDetailObject(SUGOC.BeforeSkillDetail.transform);
 			}
-			SkillDetailObjectController component = beforeDetail.GetComponent<SkillDetailObjectController>();
+			SkillDetailObjectController beforeView = beforeDetail.GetComponent<SkillDetailObjectController>();
 			int skillMaxRank = unitSkillController.GetSkillMaxRank(_commandIndex);
-			component.SetData(_skillId, _rank, skillMaxRank);
+			beforeView.SetData(_skillId, _rank, skillMaxRank);
 			if (AfterDetail == null)
 			{
 				AfterDetail = unitSkillController.CreateUnitDetailObject(SUGOC.AfterSkillDetail.transform);
 			}
-			SkillDetailObjectController component2 = AfterDetail.GetComponent<SkillDetailObjectController>();
+			SkillDetailObjectController afterView = AfterDetail.GetComponent<SkillDetailObjectController>();
 			int needLevel = GetNeedLevel();
 			// With no level still required, the skill cannot be upgraded further: the id moves to
 			// this rank's evolved skill and the window closes by a simulated back press.
@@ -93,7 +93,7 @@ namespace UnitDetail
 				return;
 			}
 			nextUpGradeData = skillData.base_id.GetSkillUpgradeDataModel(_rank + 1);
-			component2.SetData(nextUpGradeData.skill_evolve, _rank + 1, skillMaxRank);
+			afterView.SetData(nextUpGradeData.skill_evolve, _rank + 1, skillMaxRank);
 			SUGOC.SetData(_skillId, _rank, needLevel, unitSkillController.userUnit.level);
 		}
 
@@ -105,24 +105,24 @@ namespace UnitDetail
 			{
 				resultPopupObject = UnityEngine.Object.Instantiate(unitSkillController.RuneUsePopupPrefab);
 				resultPopupObject.transform.SetParent(SingletonMonoBehaviour<HeaderController>.Instance.gameObject.transform.parent);
-				RectTransform component = resultPopupObject.GetComponent<RectTransform>();
-				component.localPosition = Vector3.zero;
-				component.localScale = Vector3.one;
-				component.sizeDelta = Vector2.zero;
-				PopupObjects component2 = resultPopupObject.GetComponent<PopupObjects>();
-				component2.detailText.text = "ルーンを消費してアップグレードしますか？";
+				RectTransform popupRect = resultPopupObject.GetComponent<RectTransform>();
+				popupRect.localPosition = Vector3.zero;
+				popupRect.localScale = Vector3.one;
+				popupRect.sizeDelta = Vector2.zero;
+				PopupObjects popup = resultPopupObject.GetComponent<PopupObjects>();
+				popup.detailText.text = "ルーンを消費してアップグレードしますか？";
 				// Registers NegativeAction as the back handler first, so the back key and the
 				// cancel button both close the popup the same way.
 				Singleton<BackButtonManager>.Instance.SetEvent(this, NegativeAction);
-				component2.positiveBtn.OnClickAsObservable().Subscribe(delegate
+				popup.positiveBtn.OnClickAsObservable().Subscribe(delegate
 				{
 					PositiveAction();
 				});
-				component2.negativeBtn.OnClickAsObservable().Subscribe(delegate
+				popup.negativeBtn.OnClickAsObservable().Subscribe(delegate
 				{
 					Singleton<BackButtonManager>.Instance.PushBackButton();
 				});
-				RuneUsePopupController component3 = resultPopupObject.GetComponent<RuneUsePopupController>();
+				RuneUsePopupController runeUsePopup = resultPopupObject.GetComponent<RuneUsePopupController>();
 				List<string> list = new List<string>();
 				// A rune id of 0 means that slot is unused, so only the runes actually needed get
 				// icons.
@@ -138,7 +138,7 @@ namespace UnitDetail
 				{
 					list.Add($"/Image/icon/Rune/ru{nextUpGradeData.upgrade_rune3:D4}_tex");
 				}
-				component3.SetDataSkillUpGrade(list, SUGOC.NeedNumTexts, SUGOC.HaveNumTexts, nextUpGradeData);
+				runeUsePopup.SetDataSkillUpGrade(list, SUGOC.NeedNumTexts, SUGOC.HaveNumTexts, nextUpGradeData);
 			}
 		}
 
@@ -168,53 +168,53 @@ namespace UnitDetail
 			UnitUnlockDataModel unitUnlockDataModel = null;
 			foreach (UnitUnlockDataModel value in dictionary.Values)
 			{
-				bool flag = false;
+				bool capAboveRank = false;
 				switch (_commandIndex)
 				{
 				case 0:
 					if (value.command01 > _rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 1:
 					if (value.command02 > _rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 2:
 					if (value.command03 > _rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 3:
 					if (value.command04 > _rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 4:
 					if (value.command05 > _rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 5:
 					if (value.command06 > _rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				case 6:
 					if (value.command07 > _rank)
 					{
-						flag = true;
+						capAboveRank = true;
 					}
 					break;
 				}
-				if (flag)
+				if (capAboveRank)
 				{
 					unitUnlockDataModel = value;
 					break;
