@@ -5,13 +5,13 @@ using UnityEngine.UI;
 
 public partial class LobbyQuestDetailController : MonoBehaviourCustom
 {
-	private sealed partial class dgy
+	private sealed partial class RoomCreateHandlers
 	{
-		internal LobbyQuestDetailController amxt;
+		internal LobbyQuestDetailController owner;
 
 		internal void CreateRoomWithUnit(long id)
 		{
-			this.amxt.select_unit_id = id;
+			this.owner.select_unit_id = id;
 			Singleton<LobbyManager>.Instance.IsRoomCreate = true;
 			// The transition sound handle is kept on LobbyObject.Playback so it can be accessed
 			// after this screen is gone.
@@ -23,14 +23,14 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			string text = string.Empty;
 			for (int i = 0; i < 3; i++)
 			{
-				text += this.amxt.roomSettingController.ColNum[i].Value.ToString();
+				text += this.owner.roomSettingController.ColNum[i].Value.ToString();
 			}
 			// Digits from the three columns are joined, so 0, 0, 7 gives "007" and a limit of 7.
 			// This is saved below as "007".
-			this.amxt.roomSetting.limitRank = Convert.ToInt32(text);
-			PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId().ToString() + "LimitRankDef", string.Format("{0:D3}", this.amxt.roomSetting.limitRank));
-			this.amxt.roomSetting.roomName = this.amxt.roomSettingController.roomNameInputField_Fix.text;
-			this.amxt.roomSetting.passward = this.amxt.roomSettingController.passwardInputField_Fix.text;
+			this.owner.roomSetting.limitRank = Convert.ToInt32(text);
+			PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId().ToString() + "LimitRankDef", string.Format("{0:D3}", this.owner.roomSetting.limitRank));
+			this.owner.roomSetting.roomName = this.owner.roomSettingController.roomNameInputField_Fix.text;
+			this.owner.roomSetting.passward = this.owner.roomSettingController.passwardInputField_Fix.text;
 			PhotonSingleton<PhotonManager>.Instance.Connect();
 		}
 
@@ -38,24 +38,22 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 		{
 			// Builds a fresh lobby top before destroying this screen, so the lobby is never left
 			// without a view.
-			GameObject gameObject = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
-			LobbyTopControllerV2 component = gameObject.GetComponent<LobbyTopControllerV2>();
+			GameObject lobbyTop = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
 			// Init is given three false flags, the same in every return-to-lobby-top method here.
-			component.Init(false, false, false);
-			MonoBehaviourCustom.Destroy(this.amxt.gameObject);
+			lobbyTop.GetComponent<LobbyTopControllerV2>().Init(false, false, false);
+			MonoBehaviourCustom.Destroy(this.owner.gameObject);
 		}
 
 		internal void ReturnToLobbyTopOnRaidEnd()
 		{
-			GameObject gameObject = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
-			LobbyTopControllerV2 component = gameObject.GetComponent<LobbyTopControllerV2>();
-			component.Init(false, false, false);
-			MonoBehaviourCustom.Destroy(this.amxt.gameObject);
+			GameObject lobbyTop = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
+			lobbyTop.GetComponent<LobbyTopControllerV2>().Init(false, false, false);
+			MonoBehaviourCustom.Destroy(this.owner.gameObject);
 		}
 
 		internal void CreateRaidRoomWithUnit(long id)
 		{
-			this.amxt.select_unit_id = id;
+			this.owner.select_unit_id = id;
 			Singleton<LobbyManager>.Instance.IsRoomCreate = true;
 			Singleton<LobbyObject>.Instance.Playback = Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundModel.SystemSE.MultiTransition);
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
@@ -63,18 +61,18 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			string text = string.Empty;
 			for (int i = 0; i < 3; i++)
 			{
-				text += this.amxt.roomSettingController.ColNum[i].Value.ToString();
+				text += this.owner.roomSettingController.ColNum[i].Value.ToString();
 			}
-			this.amxt.roomSetting.limitRank = Convert.ToInt32(text);
-			PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId().ToString() + "LimitRankDef", string.Format("{0:D3}", this.amxt.roomSetting.limitRank));
-			this.amxt.roomSetting.roomName = this.amxt.roomSettingController.roomNameInputField_Fix.text;
-			this.amxt.roomSetting.passward = this.amxt.roomSettingController.passwardInputField_Fix.text;
+			this.owner.roomSetting.limitRank = Convert.ToInt32(text);
+			PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId().ToString() + "LimitRankDef", string.Format("{0:D3}", this.owner.roomSetting.limitRank));
+			this.owner.roomSetting.roomName = this.owner.roomSettingController.roomNameInputField_Fix.text;
+			this.owner.roomSetting.passward = this.owner.roomSettingController.passwardInputField_Fix.text;
 			PhotonSingleton<PhotonManager>.Instance.Connect();
 		}
 
 		internal void CreateSmallRaidRoomWithUnit(long id)
 		{
-			this.amxt.select_unit_id = id;
+			this.owner.select_unit_id = id;
 			Singleton<LobbyManager>.Instance.IsRoomCreate = true;
 			Singleton<LobbyObject>.Instance.Playback = Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundModel.SystemSE.MultiTransition);
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
@@ -82,26 +80,25 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			string text = string.Empty;
 			for (int i = 0; i < 3; i++)
 			{
-				text += this.amxt.roomSettingController.ColNum[i].Value.ToString();
+				text += this.owner.roomSettingController.ColNum[i].Value.ToString();
 			}
-			this.amxt.roomSetting.limitRank = Convert.ToInt32(text);
-			PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId().ToString() + "LimitRankDef", string.Format("{0:D3}", this.amxt.roomSetting.limitRank));
-			this.amxt.roomSetting.roomName = this.amxt.roomSettingController.roomNameInputField_Fix.text;
-			this.amxt.roomSetting.passward = this.amxt.roomSettingController.passwardInputField_Fix.text;
+			this.owner.roomSetting.limitRank = Convert.ToInt32(text);
+			PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId().ToString() + "LimitRankDef", string.Format("{0:D3}", this.owner.roomSetting.limitRank));
+			this.owner.roomSetting.roomName = this.owner.roomSettingController.roomNameInputField_Fix.text;
+			this.owner.roomSetting.passward = this.owner.roomSettingController.passwardInputField_Fix.text;
 			PhotonSingleton<PhotonManager>.Instance.Connect();
 		}
 
 		internal void ReturnToLobbyTopOnSmallRaidEnd()
 		{
-			GameObject gameObject = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
-			LobbyTopControllerV2 component = gameObject.GetComponent<LobbyTopControllerV2>();
-			component.Init(false, false, false);
-			MonoBehaviourCustom.Destroy(this.amxt.gameObject);
+			GameObject lobbyTop = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
+			lobbyTop.GetComponent<LobbyTopControllerV2>().Init(false, false, false);
+			MonoBehaviourCustom.Destroy(this.owner.gameObject);
 		}
 
 		internal void CreateEventRoomWithUnit(long id)
 		{
-			this.amxt.select_unit_id = id;
+			this.owner.select_unit_id = id;
 			Singleton<LobbyManager>.Instance.IsRoomCreate = true;
 			Singleton<LobbyObject>.Instance.Playback = Singleton<CriSoundManager>.Instance.PlaySystemSE(CriSoundModel.SystemSE.MultiTransition);
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
@@ -109,12 +106,12 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			string text = string.Empty;
 			for (int i = 0; i < 3; i++)
 			{
-				text += this.amxt.roomSettingController.ColNum[i].Value.ToString();
+				text += this.owner.roomSettingController.ColNum[i].Value.ToString();
 			}
-			this.amxt.roomSetting.limitRank = Convert.ToInt32(text);
-			PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId().ToString() + "LimitRankDef", string.Format("{0:D3}", this.amxt.roomSetting.limitRank));
-			this.amxt.roomSetting.roomName = this.amxt.roomSettingController.roomNameInputField_Fix.text;
-			this.amxt.roomSetting.passward = this.amxt.roomSettingController.passwardInputField_Fix.text;
+			this.owner.roomSetting.limitRank = Convert.ToInt32(text);
+			PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId().ToString() + "LimitRankDef", string.Format("{0:D3}", this.owner.roomSetting.limitRank));
+			this.owner.roomSetting.roomName = this.owner.roomSettingController.roomNameInputField_Fix.text;
+			this.owner.roomSetting.passward = this.owner.roomSettingController.passwardInputField_Fix.text;
 			PhotonSingleton<PhotonManager>.Instance.Connect();
 		}
 	}
@@ -183,7 +180,7 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 		}
 	}
 
-	private sealed partial class dha
+	private sealed partial class DetailButtonHandlers
 	{
 		internal int questID;
 
@@ -208,14 +205,14 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			{
 				Singleton<LobbyButtonManager>.Instance.isDown = true;
 				Singleton<BackButtonManager>.Instance.SetEneble(false);
-				string text2 = string.Empty;
+				string limitRankText = string.Empty;
 				// The rank is built from the three digit columns the same way as in room creation,
 				// so "0","4","5" gives 45.
 				for (int i = 0; i < 3; i++)
 				{
-					text2 += this.owner.roomSettingController.ColNum[i].Value.ToString();
+					limitRankText += this.owner.roomSettingController.ColNum[i].Value.ToString();
 				}
-				this.owner.roomSetting.limitRank = Convert.ToInt32(text2);
+				this.owner.roomSetting.limitRank = Convert.ToInt32(limitRankText);
 				this.owner.roomSetting.roomName = this.owner.roomSettingController.roomNameInputField_Fix.text;
 				this.owner.roomSetting.passward = this.owner.roomSettingController.passwardInputField_Fix.text;
 				this.owner.PageChangeAnim.SetBool("SkipPageFlag", false);
@@ -554,17 +551,15 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 
 		internal void ReturnToLobbyTopOnEventEnd()
 		{
-			GameObject gameObject = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
-			LobbyTopControllerV2 component = gameObject.GetComponent<LobbyTopControllerV2>();
-			component.Init(false, false, false);
+			GameObject lobbyTop = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
+			lobbyTop.GetComponent<LobbyTopControllerV2>().Init(false, false, false);
 			MonoBehaviourCustom.Destroy(this.owner.gameObject);
 		}
 
 		internal void ReturnToLobbyTopOnRaidEnd()
 		{
-			GameObject gameObject = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
-			LobbyTopControllerV2 component = gameObject.GetComponent<LobbyTopControllerV2>();
-			component.Init(false, false, false);
+			GameObject lobbyTop = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
+			lobbyTop.GetComponent<LobbyTopControllerV2>().Init(false, false, false);
 			MonoBehaviourCustom.Destroy(this.owner.gameObject);
 		}
 
@@ -589,17 +584,15 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 
 		internal void ReturnToLobbyTopOnSmallRaidEventEnd()
 		{
-			GameObject gameObject = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
-			LobbyTopControllerV2 component = gameObject.GetComponent<LobbyTopControllerV2>();
-			component.Init(false, false, false);
+			GameObject lobbyTop = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
+			lobbyTop.GetComponent<LobbyTopControllerV2>().Init(false, false, false);
 			MonoBehaviourCustom.Destroy(this.owner.gameObject);
 		}
 
 		internal void ReturnToLobbyTopOnSmallRaidEnd()
 		{
-			GameObject gameObject = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
-			LobbyTopControllerV2 component = gameObject.GetComponent<LobbyTopControllerV2>();
-			component.Init(false, false, false);
+			GameObject lobbyTop = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
+			lobbyTop.GetComponent<LobbyTopControllerV2>().Init(false, false, false);
 			MonoBehaviourCustom.Destroy(this.owner.gameObject);
 		}
 
@@ -643,9 +636,8 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 
 		internal void ReturnToLobbyTopOnNormalEventEnd()
 		{
-			GameObject gameObject = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
-			LobbyTopControllerV2 component = gameObject.GetComponent<LobbyTopControllerV2>();
-			component.Init(false, false, false);
+			GameObject lobbyTop = Singleton<LobbyManager>.Instance.MakeSceneObject(Singleton<LobbyObject>.Instance.LobbyTopV2);
+			lobbyTop.GetComponent<LobbyTopControllerV2>().Init(false, false, false);
 			MonoBehaviourCustom.Destroy(this.owner.gameObject);
 		}
 	}

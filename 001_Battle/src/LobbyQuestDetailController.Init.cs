@@ -428,8 +428,8 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 				  .Subscribe( Handlers( questID, difficultyID, isEvent, questType ).OnBulletinBoardClick );
 	}
 
-	private dha Handlers( int questID, int difficultyID, bool isEvent, GameDataManager.QuestType questType ) {
-		return new dha { questID = questID, difficultyID = difficultyID, isEvent = isEvent, questType = questType, eventType = EventType, owner = this };
+	private DetailButtonHandlers Handlers( int questID, int difficultyID, bool isEvent, GameDataManager.QuestType questType ) {
+		return new DetailButtonHandlers { questID = questID, difficultyID = difficultyID, isEvent = isEvent, questType = questType, eventType = EventType, owner = this };
 	}
 
 	private void PressedMultiBtn( int questID, int difficultyID, bool isEvent, GameDataManager.QuestType questType ) {
@@ -445,7 +445,7 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 	}
 
 	private IEnumerator ClosePopup() {
-		closeAnim.WaitBooleanEndEvent( "PopupFlag", false, new dha { owner = this }.CloseDetail );
+		closeAnim.WaitBooleanEndEvent( "PopupFlag", false, new DetailButtonHandlers { owner = this }.CloseDetail );
 		yield break;
 	}
 }

@@ -70,46 +70,45 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 				int index = 0;
 				foreach (KeyValuePair<string, MultiQuestGimmickDataModel> item in CacheManager.MultiQuestGimmickMasterData[this.QuestId.ToString()])
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.GimmickIconPre);
-					gameObject.transform.SetParent(this.GimmickObj[index].transform);
-					Singleton<GameUIManager>.Instance.InitRectTransform(gameObject, Vector3.one);
-					GimmickIconController component = gameObject.GetComponent<GimmickIconController>();
-					component.GimmickLv = item.Value.gimmick_lv;
-					component.GimmickId = item.Value.gimmick_id;
-					component.Init();
+					GameObject iconObj = UnityEngine.Object.Instantiate<GameObject>(this.GimmickIconPre);
+					iconObj.transform.SetParent(this.GimmickObj[index].transform);
+					Singleton<GameUIManager>.Instance.InitRectTransform(iconObj, Vector3.one);
+					GimmickIconController icon = iconObj.GetComponent<GimmickIconController>();
+					icon.GimmickLv = item.Value.gimmick_lv;
+					icon.GimmickId = item.Value.gimmick_id;
+					icon.Init();
 					index++;
 				}
 			}
 			// A required light level of zero is shown as "-" rather than "0".
-			string text = (CacheManager.MultiQuestMasterData[this.DifficultyID.ToString()][this.QuestId.ToString()].required_light == 0) ? "-" : CacheManager.MultiQuestMasterData[this.DifficultyID.ToString()][this.QuestId.ToString()].required_light.ToString();
-			this.LightLvText.text = text;
+			this.LightLvText.text = (CacheManager.MultiQuestMasterData[this.DifficultyID.ToString()][this.QuestId.ToString()].required_light == 0) ? "-" : CacheManager.MultiQuestMasterData[this.DifficultyID.ToString()][this.QuestId.ToString()].required_light.ToString();
 			// The buff pair is computed from the quest's required light; entry 0 feeds the added
 			// damage text and entry 1 the reduced damage text.
 			float[] buff = ComprehensiveExtensions.GetBuff(CacheManager.MultiQuestMasterData[this.DifficultyID.ToString()][this.QuestId.ToString()].required_light, CacheManager.MultiQuestMasterData[this.DifficultyID.ToString()][this.QuestId.ToString()], 0.0);
 			// Rounded down to one decimal before display, so 12.37 shows as "+12.3%", -4.06 as
 			// "-4.1%" toward negative infinity if ToRoundDown floors, and an exact zero shows as
 			// "-%".
-			double num = ComprehensiveExtensions.ToRoundDown(buff[0], 1);
-			double num2 = ComprehensiveExtensions.ToRoundDown(buff[1], 1);
-			if (num > 0.0)
+			double addDmg = ComprehensiveExtensions.ToRoundDown(buff[0], 1);
+			double minusDmg = ComprehensiveExtensions.ToRoundDown(buff[1], 1);
+			if (addDmg > 0.0)
 			{
-				this.SynthesisAddDmgText.text = "+" + num.ToString() + "%";
+				this.SynthesisAddDmgText.text = "+" + addDmg.ToString() + "%";
 			}
-			else if (num < 0.0)
+			else if (addDmg < 0.0)
 			{
-				this.SynthesisAddDmgText.text = num.ToString() + "%";
+				this.SynthesisAddDmgText.text = addDmg.ToString() + "%";
 			}
 			else
 			{
 				this.SynthesisAddDmgText.text = "-%";
 			}
-			if (num2 > 0.0)
+			if (minusDmg > 0.0)
 			{
-				this.SynthesisMinusDmgText.text = "+" + num2.ToString() + "%";
+				this.SynthesisMinusDmgText.text = "+" + minusDmg.ToString() + "%";
 			}
-			else if (num2 < 0.0)
+			else if (minusDmg < 0.0)
 			{
-				this.SynthesisMinusDmgText.text = num2.ToString() + "%";
+				this.SynthesisMinusDmgText.text = minusDmg.ToString() + "%";
 			}
 			else
 			{
@@ -402,36 +401,36 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
 			// later passed to ChangeRoomSetting.
 			limitRank = CacheManager.MultiQuestMasterData[this.DifficultyID.ToString()][this.QuestId.ToString()].required_lv;
 			this.roomSetting.limitRank = limitRank;
-			int num3 = 0;
+			int achievementCount = 0;
 			// A null list means the user has no mission progress, and every check stays hidden.
-			List<int> data3 = Singleton<GameDataManager>.Instance.userMultiQuestMissionData.GetData(this.QuestId);
-			if (data3 != null)
+			List<int> missionState = Singleton<GameDataManager>.Instance.userMultiQuestMissionData.GetData(this.QuestId);
+			if (missionState != null)
 			{
-				for (int i = 0; i < data3.Count; i++)
+				for (int i = 0; i < missionState.Count; i++)
 				{
 					// A value of 1 marks a completed mission; MissionCheck is indexed by position,
 					// so the list must not be longer than the array.
-					if (data3[i] == 1)
+					if (missionState[i] == 1)
 					{
 						this.MissionCheck[i].SetActive(true);
-						num3++;
+						achievementCount++;
 					}
 				}
 				// The achievement mark needs three or more completed missions.
-				if (num3 >= 3)
+				if (achievementCount >= 3)
 				{
 					this.AchievementObj.SetActive(true);
 				}
 			}
-			int num4 = 0;
+			int missionIndex = 0;
 			if (CacheManager.MultiQuestMissionMasterData.ContainsKey(this.QuestId.ToString()))
 			{
 				// Mission names fill slots in dictionary order; more missions than missionNameText
 				// slots overruns the array.
 				foreach (KeyValuePair<string, MultiQuestMissionDataModel> missionData in CacheManager.MultiQuestMissionMasterData[this.QuestId.ToString()])
 				{
-					this.missionNameText[num4].text = missionData.Value.summery;
-					num4++;
+					this.missionNameText[missionIndex].text = missionData.Value.summery;
+					missionIndex++;
 				}
 			}
 			else

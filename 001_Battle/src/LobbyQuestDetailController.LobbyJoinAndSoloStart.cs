@@ -123,21 +123,21 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom {
         switch (quest_Type)
         {
             case GameDataManager.QuestType.MULTIQUEST:
-                url = "api/quest/multi/host/start";//ソロマルチクエスト
+                url = startMultiHostUrl;//ソロマルチクエスト
                 QueryParams.Add("qid", qId.ToString());
                 break;
             case GameDataManager.QuestType.EVENTMULTIQUEST:
                 switch (event_Type)
                 {
                     case GameDataManager.EventType.Raid:
-                        url = "api/quest/event/raid/host/start";
+                        url = startRaidEventHostUrl;
                         // Event and raid quests send the difficulty id as "qid" and add the event
                         // id as "eid".
                         QueryParams.Add("qid", dId.ToString());
                         QueryParams.Add("eid", eId.ToString());
                         break;
                     default:
-                        url = "api/quest/event/multi/host/start";//ソロマルチクエスト
+                        url = startEventHostUrl;//ソロマルチクエスト
                         QueryParams.Add("qid", dId.ToString());
                         QueryParams.Add("eid", eId.ToString());
                         break;

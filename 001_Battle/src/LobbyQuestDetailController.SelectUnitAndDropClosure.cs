@@ -5,15 +5,15 @@ using UniRx;
 
 public partial class LobbyQuestDetailController : MonoBehaviourCustom
 {
-    private sealed partial class dha
+    private sealed partial class DetailButtonHandlers
     {
-        private LobbyQuestDetailController amys { get { return this.owner; } }
+        private LobbyQuestDetailController controller { get { return this.owner; } }
 
         internal void OnSelectUnit(long id)
         {
             // The room settings are filled in before Connect, the last step, so they are already
             // set when the connection proceeds.
-            amys.select_unit_id = id;
+            controller.select_unit_id = id;
             Singleton<LobbyManager>.Instance.IsRoomCreate = true;
             Singleton<LobbyObject>.Instance.Playback = Singleton<CriSoundManager>
                 .Instance.PlaySystemSE(CriSoundModel.SystemSE.MultiTransition);
@@ -28,18 +28,18 @@ public partial class LobbyQuestDetailController : MonoBehaviourCustom
             // into the next place.
             var limitRank = string.Empty;
             for (int i = 0; i < 3; i++)
-                limitRank += amys.roomSettingController.ColNum[i].Value.ToString();
+                limitRank += controller.roomSettingController.ColNum[i].Value.ToString();
 
             // Convert.ToInt32 throws on text that is not a number or exceeds the int range, which
             // would stop the method before the password is stored and before connecting.
-            amys.roomSetting.limitRank = Convert.ToInt32(limitRank);
+            controller.roomSetting.limitRank = Convert.ToInt32(limitRank);
             // The key is prefixed with the login id so each account keeps its own default; D3 pads
             // to three digits, so 5 is saved as "005".
             PlayerPrefs.SetString(Singleton<GameDataManager>.Instance.GetLoginId() + "LimitRankDef",
-                string.Format("{0:D3}", amys.roomSetting.limitRank));
+                string.Format("{0:D3}", controller.roomSetting.limitRank));
 
-            amys.roomSetting.roomName = amys.roomSettingController.roomNameInputField_Fix.text;
-            amys.roomSetting.passward = amys.roomSettingController.passwardInputField_Fix.text;
+            controller.roomSetting.roomName = controller.roomSettingController.roomNameInputField_Fix.text;
+            controller.roomSetting.passward = controller.roomSettingController.passwardInputField_Fix.text;
             PhotonSingleton<PhotonManager>.Instance.Connect();
         }
 

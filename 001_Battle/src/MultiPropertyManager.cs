@@ -442,8 +442,7 @@ public partial class MultiPropertyManager : Singleton<MultiPropertyManager> {
 	/// </summary>
 	/// <returns>The room string.</returns>
 	public string[] SetRoomString() {
-		string[] names = this.lobbyStr.GetAllRoomPropaty();
-		return names;
+		return this.lobbyStr.GetAllRoomPropaty();
 	}
 	
 	/// <summary>

@@ -18,7 +18,7 @@ namespace Battle
 
 		private ReturnSoloBattleManager.ReturnSoloBattleWaveStartData waveStartData;
 
-		public void StartBattle(bool flag = false)
+		public void StartBattle(bool isReturnBattle = false)
 		{
 			// Clear everything saved by the previous fight first, so its wave and per-second
 			// records can never be resumed with this fight's settings.
@@ -26,7 +26,7 @@ namespace Battle
 			// This stays false until StartSoloBattle runs, so WaveClear saves nothing before then.
 			this.isSoloBattle = false;
 			ReturnSoloBattleManager.ReturnSoloBattleData battleData = this.GetInitReturnSoloBattleDataClass();
-			battleData.IsReturnBattle = flag;
+			battleData.IsReturnBattle = isReturnBattle;
 			// Room settings are saved only when a Photon room exists and the quest is not one of
 			// the listed types or events. Otherwise IsMultiQuest stays false and the room fields
 			// keep their empty defaults.

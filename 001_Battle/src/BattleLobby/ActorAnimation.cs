@@ -122,9 +122,9 @@ namespace BattleLobby
             }
             // Emotion sounds are indexed from animation value 1001: value 1001 maps to index 0,
             // 1005 to index 4; values outside the array's range play no sound.
-            if (CriSoundModel.EmotionSEName.Length > sAnimName - 1001 && sAnimName - 1001 >= 0)
+            if (CriSoundModel.EmotionSEName.Length > sAnimName - (int)UnitAnimName.Appeal && sAnimName - (int)UnitAnimName.Appeal >= 0)
             {
-                Singleton<CriSoundManager>.Instance.PlayEmotionSE(CriSoundModel.EmotionSEName[sAnimName - 1001], this.gameObject);
+                Singleton<CriSoundManager>.Instance.PlayEmotionSE(CriSoundModel.EmotionSEName[sAnimName - (int)UnitAnimName.Appeal], this.gameObject);
             }
         }
 

@@ -72,8 +72,8 @@ namespace BattleLobby
                 {
                     // Vertical speed scale is 0.0035 against 0.01 horizontally: with Agi 100 and
                     // both manager speeds 1, x speed is 1.0 and y speed 0.35.
-                    float speedX = this.actor.Status.Agi * 0.01f * PhotonSingleton<BattleLobbyManager>.Instance.moveSpeedX;
-                    float speedY = this.actor.Status.Agi * 0.0035f * PhotonSingleton<BattleLobbyManager>.Instance.moveSpeedY;
+                    float speedX = this.actor.Status.Agi * BattleLobbyManager.AgiToSpeedModulusX * PhotonSingleton<BattleLobbyManager>.Instance.moveSpeedX;
+                    float speedY = this.actor.Status.Agi * BattleLobbyManager.AgiToSpeedModulusY * PhotonSingleton<BattleLobbyManager>.Instance.moveSpeedY;
 
                     if (!isRunY)
                     {
@@ -104,8 +104,8 @@ namespace BattleLobby
             //描画順をY軸位置に依存させる
             while (isRunning)
             {
-                float speedX = this.actor.Status.Agi * 0.01f * PhotonSingleton<BattleLobbyManager>.Instance.moveSpeedX;
-                float speedY = this.actor.Status.Agi * 0.0035f * PhotonSingleton<BattleLobbyManager>.Instance.moveSpeedY;
+                float speedX = this.actor.Status.Agi * BattleLobbyManager.AgiToSpeedModulusX * PhotonSingleton<BattleLobbyManager>.Instance.moveSpeedX;
+                float speedY = this.actor.Status.Agi * BattleLobbyManager.AgiToSpeedModulusY * PhotonSingleton<BattleLobbyManager>.Instance.moveSpeedY;
 
                 if (!isRunY)
                 {
@@ -170,7 +170,7 @@ namespace BattleLobby
         {
             // Gravity grows with the square of GravityStack: with stack 100 and Gravity 100, scale
             // is 1 + 10000/100000 * 1 = 1.1; with stack 0 it stays 1.
-            GetComponent<Rigidbody2D>().gravityScale = 1 + this.actor.GravityStack * this.actor.GravityStack / 100000f * this.actor.Status.Gravity / 100.0f;
+            GetComponent<Rigidbody2D>().gravityScale = 1 + this.actor.GravityStack * this.actor.GravityStack / BattleLobbyManager.GravityModulus * this.actor.Status.Gravity / 100.0f;
         }
 
         private int GetX(int x, bool isAttackerFacingLeft)

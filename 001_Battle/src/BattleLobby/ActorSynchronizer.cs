@@ -40,7 +40,7 @@ namespace BattleLobby
             //キャラ位置にあわせてUIも移動させる
             if (Singleton<BattleLobbyDataManager>.Instance.UserUnitUIDictionary.ContainsKey(photonView.viewID))
             {
-                RectTransform myCanvasRTransform = ((RectTransform)Singleton<BattleLobbyObject>.Instance.UICanvas.GetComponent<RectTransform>());
+                RectTransform myCanvasRTransform = Singleton<BattleLobbyObject>.Instance.UICanvas.GetComponent<RectTransform>();
                 float canvasWidth = myCanvasRTransform.sizeDelta.x;
                 float canvasHight = myCanvasRTransform.sizeDelta.y;
                 Vector3 viewPortPoint = Singleton<BattleLobbyObject>.Instance.UnitCamera.WorldToViewportPoint(transform.position);

@@ -824,7 +824,7 @@ namespace BattleLobby
 			EmotionBtn[i].OnClick.AsObservable().First().Repeat().Subscribe(_ => {
 				// Button i maps to the anim value 1001 + i, so index 0 is 1001 and index 32 is
 				// 1033. This relies on the emotion values in UnitAnimName being consecutive.
-				Emotion((UnitAnimName)1001+i);	
+				Emotion(UnitAnimName.Appeal+i);	
 			}).AddTo(this);
 		}
 		/// <summary>

@@ -109,18 +109,18 @@ namespace BattleLobby
 					// Raid and SmallRaid read their thresholds from the raid point master. A
 					// reward record with status below 1 counts as claimable. With no record, the
 					// player's raid point total is compared with the entry's points.
-					KeyValuePair<string, RaidEventPointDataModel>[] array = Enumerable.ToArray(CacheManager.RaidEventPointMasterData[eventID.ToString()]);
-					for (int k = 0; k < array.Length; k++)
+					KeyValuePair<string, RaidEventPointDataModel>[] raidPoints = Enumerable.ToArray(CacheManager.RaidEventPointMasterData[eventID.ToString()]);
+					for (int k = 0; k < raidPoints.Length; k++)
 					{
-						KeyValuePair<string, RaidEventPointDataModel> keyValuePair2 = array[k];
-						if (Singleton<GameDataManager>.Instance.userRaidEventRewardData.Data.ContainsKey(keyValuePair2.Value.id))
+						KeyValuePair<string, RaidEventPointDataModel> raidPoint = raidPoints[k];
+						if (Singleton<GameDataManager>.Instance.userRaidEventRewardData.Data.ContainsKey(raidPoint.Value.id))
 						{
-							if (Singleton<GameDataManager>.Instance.userRaidEventRewardData.Data[keyValuePair2.Value.id].status < 1)
+							if (Singleton<GameDataManager>.Instance.userRaidEventRewardData.Data[raidPoint.Value.id].status < 1)
 							{
 								return true;
 							}
 						}
-						else if (Singleton<GameDataManager>.Instance.userRaidEventData.Data.ContainsKey(eventID.ToString()) && Singleton<GameDataManager>.Instance.userRaidEventData.Data[eventID.ToString()].point >= keyValuePair2.Value.points)
+						else if (Singleton<GameDataManager>.Instance.userRaidEventData.Data.ContainsKey(eventID.ToString()) && Singleton<GameDataManager>.Instance.userRaidEventData.Data[eventID.ToString()].point >= raidPoint.Value.points)
 						{
 							return true;
 						}
@@ -133,23 +133,23 @@ namespace BattleLobby
 			case GameDataManager.EventType.CollectionChange:
 			case GameDataManager.EventType.GlobalCollectionChange:
 			{
-				KeyValuePair<string, EventPointDataModel>[] array2 = Enumerable.ToArray(CacheManager.EventPointMasterData[eventID.ToString()]);
-				for (int l = 0; l < array2.Length; l++)
+				KeyValuePair<string, EventPointDataModel>[] eventPoints = Enumerable.ToArray(CacheManager.EventPointMasterData[eventID.ToString()]);
+				for (int l = 0; l < eventPoints.Length; l++)
 				{
-					KeyValuePair<string, EventPointDataModel> keyValuePair3 = array2[l];
-					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(keyValuePair3.Value.id))
+					KeyValuePair<string, EventPointDataModel> eventPoint = eventPoints[l];
+					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(eventPoint.Value.id))
 					{
 						// An exchange_limit of 0 means unlimited. Any existing record then makes
 						// the reward count as available, whatever the item count is.
-						if (keyValuePair3.Value.exchange_limit != 0)
+						if (eventPoint.Value.exchange_limit != 0)
 						{
 							// A limited entry counts only while its exchange count is under the
 							// limit and the held request item reaches the entry's points.
-							if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[keyValuePair3.Value.id].count < keyValuePair3.Value.exchange_limit && Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(keyValuePair3.Value.event_id))
+							if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[eventPoint.Value.id].count < eventPoint.Value.exchange_limit && Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(eventPoint.Value.event_id))
 							{
-								if (Singleton<GameDataManager>.Instance.userEventItemData.Data[keyValuePair3.Value.event_id].ContainsKey(keyValuePair3.Value.request_item_id))
+								if (Singleton<GameDataManager>.Instance.userEventItemData.Data[eventPoint.Value.event_id].ContainsKey(eventPoint.Value.request_item_id))
 								{
-									if (Singleton<GameDataManager>.Instance.userEventItemData.Data[keyValuePair3.Value.event_id][keyValuePair3.Value.request_item_id].num >= keyValuePair3.Value.points)
+									if (Singleton<GameDataManager>.Instance.userEventItemData.Data[eventPoint.Value.event_id][eventPoint.Value.request_item_id].num >= eventPoint.Value.points)
 									{
 										return true;
 									}
@@ -165,11 +165,11 @@ namespace BattleLobby
 							return true;
 						}
 					}
-					else if (Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(keyValuePair3.Value.event_id))
+					else if (Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(eventPoint.Value.event_id))
 					{
-						if (Singleton<GameDataManager>.Instance.userEventItemData.Data[keyValuePair3.Value.event_id].ContainsKey(keyValuePair3.Value.request_item_id))
+						if (Singleton<GameDataManager>.Instance.userEventItemData.Data[eventPoint.Value.event_id].ContainsKey(eventPoint.Value.request_item_id))
 						{
-							if (Singleton<GameDataManager>.Instance.userEventItemData.Data[keyValuePair3.Value.event_id][keyValuePair3.Value.request_item_id].num >= keyValuePair3.Value.points)
+							if (Singleton<GameDataManager>.Instance.userEventItemData.Data[eventPoint.Value.event_id][eventPoint.Value.request_item_id].num >= eventPoint.Value.points)
 							{
 								return true;
 							}
@@ -185,30 +185,30 @@ namespace BattleLobby
 			case GameDataManager.EventType.CollectionAchievement:
 			case GameDataManager.EventType.GlobalCollectionAchievement:
 			{
-				KeyValuePair<string, EventPointDataModel>[] array3 = Enumerable.ToArray(CacheManager.EventPointMasterData[eventID.ToString()]);
-				for (int j = 0; j < array3.Length; j++)
+				KeyValuePair<string, EventPointDataModel>[] eventPoints = Enumerable.ToArray(CacheManager.EventPointMasterData[eventID.ToString()]);
+				for (int j = 0; j < eventPoints.Length; j++)
 				{
-					KeyValuePair<string, EventPointDataModel> keyValuePair =  array3[j];
-					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(keyValuePair.Value.id))
+					KeyValuePair<string, EventPointDataModel> eventPoint =  eventPoints[j];
+					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(eventPoint.Value.id))
 					{
 						// An achievement that already has a record with count 0 has been reached
 						// but not yet claimed.
-						if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[keyValuePair.Value.id].count < 1)
+						if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[eventPoint.Value.id].count < 1)
 						{
 							return true;
 						}
 					}
 					else
 					{
-						if (!Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(keyValuePair.Value.event_id))
+						if (!Singleton<GameDataManager>.Instance.userEventItemData.Data.ContainsKey(eventPoint.Value.event_id))
 						{
 							return false;
 						}
-						if (!Singleton<GameDataManager>.Instance.userEventItemData.Data[keyValuePair.Value.event_id].ContainsKey(keyValuePair.Value.request_item_id))
+						if (!Singleton<GameDataManager>.Instance.userEventItemData.Data[eventPoint.Value.event_id].ContainsKey(eventPoint.Value.request_item_id))
 						{
 							return false;
 						}
-						if (Singleton<GameDataManager>.Instance.userEventItemData.Data[keyValuePair.Value.event_id][keyValuePair.Value.request_item_id].num >= keyValuePair.Value.points)
+						if (Singleton<GameDataManager>.Instance.userEventItemData.Data[eventPoint.Value.event_id][eventPoint.Value.request_item_id].num >= eventPoint.Value.points)
 						{
 							return true;
 						}
@@ -221,23 +221,23 @@ namespace BattleLobby
 			{
 				// Counts the quests of this event that the player has cleared, meaning status is 1
 				// or more.
-				int num = 0;
-				KeyValuePair<string, EventMultiQuestDataModel>[] array4 = Enumerable.ToArray(CacheManager.EventMultiQuestMasterData[eventID.ToString()]);
-				for (int i = 0; i < array4.Length; i++)
+				int clearedCount = 0;
+				KeyValuePair<string, EventMultiQuestDataModel>[] quests = Enumerable.ToArray(CacheManager.EventMultiQuestMasterData[eventID.ToString()]);
+				for (int i = 0; i < quests.Length; i++)
 				{
-					KeyValuePair<string, EventMultiQuestDataModel> keyValuePair4 = array4[i];
-					if (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data.ContainsKey(keyValuePair4.Value.id.ToString()) && Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data[keyValuePair4.Value.id.ToString()].status >= 1)
+					KeyValuePair<string, EventMultiQuestDataModel> quest = quests[i];
+					if (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data.ContainsKey(quest.Value.id.ToString()) && Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data[quest.Value.id.ToString()].status >= 1)
 					{
-						num++;
+						clearedCount++;
 					}
 				}
-				KeyValuePair<string, EventPointDataModel>[] array5 = Enumerable.ToArray(CacheManager.EventPointMasterData[eventID.ToString()]);
-				for (int m = 0; m < array5.Length; m++)
+				KeyValuePair<string, EventPointDataModel>[] eventPoints = Enumerable.ToArray(CacheManager.EventPointMasterData[eventID.ToString()]);
+				for (int m = 0; m < eventPoints.Length; m++)
 				{
-					KeyValuePair<string, EventPointDataModel> keyValuePair5 = array5[m];
-					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(keyValuePair5.Value.id))
+					KeyValuePair<string, EventPointDataModel> eventPoint = eventPoints[m];
+					if (Singleton<GameDataManager>.Instance.userEventRewardData.Data.ContainsKey(eventPoint.Value.id))
 					{
-						if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[keyValuePair5.Value.id].count < 1)
+						if (Singleton<GameDataManager>.Instance.userEventRewardData.Data[eventPoint.Value.id].count < 1)
 						{
 							return true;
 						}
@@ -247,8 +247,8 @@ namespace BattleLobby
 						// Clear progress as a percentage is compared with points. For example, 3
 						// cleared out of 12 quests gives 25, which meets any entry whose points
 						// are 25 or less.
-						float num2 = (float)num / (float)CacheManager.EventMultiQuestMasterData[eventID.ToString()].Count * 100f;
-						if (num2 >= keyValuePair5.Value.points)
+						float clearPercent = (float)clearedCount / (float)CacheManager.EventMultiQuestMasterData[eventID.ToString()].Count * 100f;
+						if (clearPercent >= eventPoint.Value.points)
 						{
 							return true;
 						}
@@ -289,22 +289,18 @@ namespace BattleLobby
 			// GetComponentsInChildren also returns the container itself, which is named "Content",
 			// so it is skipped and only its descendants are destroyed. Destroy runs at the end of
 			// the frame, so the old rows still exist while the new ones are added.
-			Transform[] componentsInChildren = controller.Content_v2.transform.GetComponentsInChildren<Transform>();
-			Transform[] array = componentsInChildren;
-			foreach (Transform transform in array)
+			foreach (Transform child in controller.Content_v2.transform.GetComponentsInChildren<Transform>())
 			{
-				if (transform.name != "Content")
+				if (child.name != "Content")
 				{
-					UnityEngine.Object.Destroy(transform.gameObject);
+					UnityEngine.Object.Destroy(child.gameObject);
 				}
 			}
-			Transform[] componentsInChildren2 = controller.EventChildScrollContent.transform.GetComponentsInChildren<Transform>();
-			Transform[] array2 = componentsInChildren2;
-			foreach (Transform transform2 in array2)
+			foreach (Transform child in controller.EventChildScrollContent.transform.GetComponentsInChildren<Transform>())
 			{
-				if (transform2.name != "Content")
+				if (child.name != "Content")
 				{
-					UnityEngine.Object.Destroy(transform2.gameObject);
+					UnityEngine.Object.Destroy(child.gameObject);
 				}
 			}
 			controller.EventParentScrollArea_v2.SetActive(false);
@@ -323,182 +319,182 @@ namespace BattleLobby
 					// Rows for raids the player's rank allows come first, and rows for locked
 					// raids come after them. Each group is in ascending priority. Raid rows are
 					// appended in that order, without SetSiblingIndex.
-					List<KeyValuePair<string, RaidQuestDataModel>> list = new List<KeyValuePair<string, RaidQuestDataModel>>();
-					List<KeyValuePair<string, RaidQuestDataModel>> list2 = new List<KeyValuePair<string, RaidQuestDataModel>>();
-					KeyValuePair<string, RaidQuestDataModel>[] array3 = Enumerable.ToArray(CacheManager.RaidQuestMasterData[eventID.ToString()]);
-					for (int k = 0; k < array3.Length; k++)
+					List<KeyValuePair<string, RaidQuestDataModel>> openRaids = new List<KeyValuePair<string, RaidQuestDataModel>>();
+					List<KeyValuePair<string, RaidQuestDataModel>> lockedRaids = new List<KeyValuePair<string, RaidQuestDataModel>>();
+					KeyValuePair<string, RaidQuestDataModel>[] raids = Enumerable.ToArray(CacheManager.RaidQuestMasterData[eventID.ToString()]);
+					for (int k = 0; k < raids.Length; k++)
 					{
-						KeyValuePair<string, RaidQuestDataModel> item = array3[k];
-						if (!CheckRaidRequiredLevel(item.Value.required_minrank, item.Value.required_maxrank))
+						KeyValuePair<string, RaidQuestDataModel> raid = raids[k];
+						if (!CheckRaidRequiredLevel(raid.Value.required_minrank, raid.Value.required_maxrank))
 						{
-							list2.Add(item);
+							lockedRaids.Add(raid);
 							continue;
 						}
-						list.Add(item);
+						openRaids.Add(raid);
 					}
-					list2.Sort(priorityRaidSort);
-					list.Sort(priorityRaidSort);
-					List<KeyValuePair<string, RaidQuestDataModel>> list3 = new List<KeyValuePair<string, RaidQuestDataModel>>();
-					foreach (KeyValuePair<string, RaidQuestDataModel> item2 in list)
+					lockedRaids.Sort(priorityRaidSort);
+					openRaids.Sort(priorityRaidSort);
+					List<KeyValuePair<string, RaidQuestDataModel>> sortedRaids = new List<KeyValuePair<string, RaidQuestDataModel>>();
+					foreach (KeyValuePair<string, RaidQuestDataModel> raid in openRaids)
 					{
-						list3.Add(item2);
+						sortedRaids.Add(raid);
 					}
-					foreach (KeyValuePair<string, RaidQuestDataModel> item3 in list2)
+					foreach (KeyValuePair<string, RaidQuestDataModel> raid in lockedRaids)
 					{
-						list3.Add(item3);
+						sortedRaids.Add(raid);
 					}
-					foreach (KeyValuePair<string, RaidQuestDataModel> item4 in list3)
+					foreach (KeyValuePair<string, RaidQuestDataModel> raid in sortedRaids)
 					{
-						GameObject gameObject = UnityEngine.Object.Instantiate(controller.EventMultiQuestListObject);
-						RectTransform component = gameObject.GetComponent<RectTransform>();
-						component.SetParent(controller.EventChildScrollContent.transform);
-						component.localPosition = Vector3.zero;
-						component.localScale = Vector3.one;
-						BattleLobbyEventMultiQuestListObjectController component2 = gameObject.GetComponent<BattleLobbyEventMultiQuestListObjectController>();
-						component2.Init(item4.Value.id, eventID, controller, eventType);
+						GameObject row = UnityEngine.Object.Instantiate(controller.EventMultiQuestListObject);
+						RectTransform rowRect = row.GetComponent<RectTransform>();
+						rowRect.SetParent(controller.EventChildScrollContent.transform);
+						rowRect.localPosition = Vector3.zero;
+						rowRect.localScale = Vector3.one;
+						BattleLobbyEventMultiQuestListObjectController rowController = row.GetComponent<BattleLobbyEventMultiQuestListObjectController>();
+						rowController.Init(raid.Value.id, eventID, controller, eventType);
 						// Locked raid rows cannot be pressed. The cover shows the rank range, and
 						// a bound of 0 is left out of the text. A locked row never gets a scene
 						// row.
-						if (!CheckRaidRequiredLevel(item4.Value.required_minrank, item4.Value.required_maxrank))
+						if (!CheckRaidRequiredLevel(raid.Value.required_minrank, raid.Value.required_maxrank))
 						{
-							component2.thisBtn.interactable = false;
+							rowController.thisBtn.interactable = false;
 							string coverText = string.Empty;
-							if (item4.Value.required_minrank == 0 && item4.Value.required_maxrank == 0)
+							if (raid.Value.required_minrank == 0 && raid.Value.required_maxrank == 0)
 							{
 								coverText = "必要MR0";
 							}
-							else if (item4.Value.required_minrank == 0)
+							else if (raid.Value.required_minrank == 0)
 							{
-								coverText = "必要MR" + item4.Value.required_maxrank;
+								coverText = "必要MR" + raid.Value.required_maxrank;
 							}
-							else if (item4.Value.required_maxrank == 0)
+							else if (raid.Value.required_maxrank == 0)
 							{
-								coverText = "必要MR" + item4.Value.required_minrank;
+								coverText = "必要MR" + raid.Value.required_minrank;
 							}
 							else
 							{
-								coverText = "必要MR" + item4.Value.required_minrank + "～" + item4.Value.required_maxrank;
+								coverText = "必要MR" + raid.Value.required_minrank + "～" + raid.Value.required_maxrank;
 							}
-							component2.CoverText.text = coverText;
-							component2.Cover.SetActive(true);
+							rowController.CoverText.text = coverText;
+							rowController.Cover.SetActive(true);
 							continue;
 						}
 						// A raid row gets only a before-scene row, which is added after the quest
 						// row.
-						if (!CheckEvenBeforeScenario(item4.Value.id, eventType))
+						if (!CheckEvenBeforeScenario(raid.Value.id, eventType))
 						{
 							continue;
 						}
-						GameObject gameObject2 = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
-						RectTransform component3 = gameObject2.GetComponent<RectTransform>();
-						component3.SetParent(controller.EventChildScrollContent.transform);
-						component3.localPosition = Vector3.zero;
-						component3.localScale = Vector3.one;
-						component3.sizeDelta = Vector3.zero;
-						BattleLobbyEventAdvController component4 = gameObject2.GetComponent<BattleLobbyEventAdvController>();
-						component4.Init(GetEventBeforeScenarioID(item4.Value.id, eventType), GetEventBeforeScenarioName(item4.Value.id, eventType), item4.Value.event_id, eventType, controller);
+						GameObject advRow = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
+						RectTransform advRect = advRow.GetComponent<RectTransform>();
+						advRect.SetParent(controller.EventChildScrollContent.transform);
+						advRect.localPosition = Vector3.zero;
+						advRect.localScale = Vector3.one;
+						advRect.sizeDelta = Vector3.zero;
+						BattleLobbyEventAdvController advController = advRow.GetComponent<BattleLobbyEventAdvController>();
+						advController.Init(GetEventBeforeScenarioID(raid.Value.id, eventType), GetEventBeforeScenarioName(raid.Value.id, eventType), raid.Value.event_id, eventType, controller);
 					}
 					break;
 				}
 			case GameDataManager.EventType.Challenge:
 			{
-				List<KeyValuePair<string, EventMultiQuestDataModel>> list4 = new List<KeyValuePair<string, EventMultiQuestDataModel>>();
-				KeyValuePair<string, EventMultiQuestDataModel>[] array4 = Enumerable.ToArray(CacheManager.EventMultiQuestMasterData[eventID.ToString()]);
-				for (int k = 0; k < array4.Length; k++)
+				List<KeyValuePair<string, EventMultiQuestDataModel>> sortedQuests = new List<KeyValuePair<string, EventMultiQuestDataModel>>();
+				KeyValuePair<string, EventMultiQuestDataModel>[] quests = Enumerable.ToArray(CacheManager.EventMultiQuestMasterData[eventID.ToString()]);
+				for (int k = 0; k < quests.Length; k++)
 				{
-					KeyValuePair<string, EventMultiQuestDataModel> item5 = array4[k];
-					list4.Add(item5);
+					KeyValuePair<string, EventMultiQuestDataModel> quest = quests[k];
+					sortedQuests.Add(quest);
 				}
 				// PrioritySort puts higher priority first and breaks ties by ascending event_id.
-				list4.Sort(PrioritySort);
+				sortedQuests.Sort(PrioritySort);
 				controller.SetEventChildBanner("/Image/Banner/be" + eventID.Complete(4) + "_mini_tex");
 				controller.SetEventChildLogo("/Image/Banner/be" + eventID.Complete(4) + "_logo2_tex");
 				EventTimeManager.SetTimeEventList(eventID, eventType, controller.EventChildBannerImage.gameObject, controller.RemainTimeText, controller.DateText);
 				// Holds one difficulty header per level. A header is created hidden and is shown
 				// only once a quest row is placed under it, so levels whose quests are all
 				// inactive stay hidden.
-				Dictionary<int, GameObject> dictionary = new Dictionary<int, GameObject>();
-				foreach (KeyValuePair<string, EventMultiQuestDataModel> item6 in list4)
+				Dictionary<int, GameObject> difficultyHeaders = new Dictionary<int, GameObject>();
+				foreach (KeyValuePair<string, EventMultiQuestDataModel> quest in sortedQuests)
 				{
-					if (!CheckQuestActive(item6.Value))
+					if (!CheckQuestActive(quest.Value))
 					{
 						continue;
 					}
-					if (!dictionary.ContainsKey(item6.Value.level))
+					if (!difficultyHeaders.ContainsKey(quest.Value.level))
 					{
-						GameObject gameObject3 = UnityEngine.Object.Instantiate(controller.EventQuestDifficulty);
-						RectTransform component5 = gameObject3.GetComponent<RectTransform>();
-						component5.SetParent(controller.EventChildScrollContent.transform);
-						component5.localScale = Vector3.one;
-						component5.localPosition = Vector3.zero;
-						component5.sizeDelta = Vector3.zero;
+						GameObject header = UnityEngine.Object.Instantiate(controller.EventQuestDifficulty);
+						RectTransform headerRect = header.GetComponent<RectTransform>();
+						headerRect.SetParent(controller.EventChildScrollContent.transform);
+						headerRect.localScale = Vector3.one;
+						headerRect.localPosition = Vector3.zero;
+						headerRect.sizeDelta = Vector3.zero;
 						// Each new object goes to sibling index 0, so the display order is the
 						// reverse of creation order. Within one quest, the after-scene appears
 						// above the quest row, and the before-scene appears below it.
-						component5.SetSiblingIndex(0);
-						EventQuestDifficultyObject component6 = gameObject3.GetComponent<EventQuestDifficultyObject>();
-						component6.DifficultyText.text = CacheManager.EventLevelMasterData[item6.Value.level.ToString()].name;
-						gameObject3.SetActive(false);
-						dictionary.Add(item6.Value.level, gameObject3);
+						headerRect.SetSiblingIndex(0);
+						EventQuestDifficultyObject headerObject = header.GetComponent<EventQuestDifficultyObject>();
+						headerObject.DifficultyText.text = CacheManager.EventLevelMasterData[quest.Value.level.ToString()].name;
+						header.SetActive(false);
+						difficultyHeaders.Add(quest.Value.level, header);
 					}
-					if (CheckEvenBeforeScenario(item6.Value.id, eventType))
+					if (CheckEvenBeforeScenario(quest.Value.id, eventType))
 					{
-						GameObject gameObject4 = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
-						RectTransform component7 = gameObject4.GetComponent<RectTransform>();
-						component7.SetParent(dictionary[item6.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
-						component7.localPosition = Vector3.zero;
-						component7.localScale = Vector3.one;
-						component7.sizeDelta = Vector3.zero;
-						component7.SetSiblingIndex(0);
-						BattleLobbyEventAdvController component8 = gameObject4.GetComponent<BattleLobbyEventAdvController>();
-						component8.Init(GetEventBeforeScenarioID(item6.Value.id, eventType), GetEventBeforeScenarioName(item6.Value.id, eventType), item6.Value.event_id, eventType, controller);
+						GameObject beforeAdvRow = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
+						RectTransform beforeAdvRect = beforeAdvRow.GetComponent<RectTransform>();
+						beforeAdvRect.SetParent(difficultyHeaders[quest.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
+						beforeAdvRect.localPosition = Vector3.zero;
+						beforeAdvRect.localScale = Vector3.one;
+						beforeAdvRect.sizeDelta = Vector3.zero;
+						beforeAdvRect.SetSiblingIndex(0);
+						BattleLobbyEventAdvController beforeAdvController = beforeAdvRow.GetComponent<BattleLobbyEventAdvController>();
+						beforeAdvController.Init(GetEventBeforeScenarioID(quest.Value.id, eventType), GetEventBeforeScenarioName(quest.Value.id, eventType), quest.Value.event_id, eventType, controller);
 					}
-					GameObject gameObject5 = UnityEngine.Object.Instantiate(controller.EventMultiQuestListObject);
-					RectTransform component9 = gameObject5.GetComponent<RectTransform>();
-					dictionary[item6.Value.level].SetActive(true);
-					component9.SetParent(dictionary[item6.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
-					component9.localPosition = Vector3.zero;
-					component9.localScale = Vector3.one;
-					BattleLobbyEventMultiQuestListObjectController component10 = gameObject5.GetComponent<BattleLobbyEventMultiQuestListObjectController>();
+					GameObject row = UnityEngine.Object.Instantiate(controller.EventMultiQuestListObject);
+					RectTransform rowRect = row.GetComponent<RectTransform>();
+					difficultyHeaders[quest.Value.level].SetActive(true);
+					rowRect.SetParent(difficultyHeaders[quest.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
+					rowRect.localPosition = Vector3.zero;
+					rowRect.localScale = Vector3.one;
+					BattleLobbyEventMultiQuestListObjectController rowController = row.GetComponent<BattleLobbyEventMultiQuestListObjectController>();
 					// priority is stored in the row as one less than the master value.
-					component10.Priority = item6.Value.priority - 1;
-					component10.Init(item6.Value.id, eventID, controller, GameDataManager.EventType.Challenge);
-					component9.SetSiblingIndex(0);
-					GameObject gameObject6 = CheckQuestStatus(component10, item6);
+					rowController.Priority = quest.Value.priority - 1;
+					rowController.Init(quest.Value.id, eventID, controller, GameDataManager.EventType.Challenge);
+					rowRect.SetSiblingIndex(0);
+					GameObject statusMark = CheckQuestStatus(rowController, quest);
 					// A rank-locked row is disabled and covered. The cover shows the required rank
 					// and, when there is one, the name of the quest that must be cleared first. In
 					// Challenge lists, the status mark and the after-scene are still added to
 					// locked rows.
-					if (!CheckRequiredLevel(item6.Value.required_lv))
+					if (!CheckRequiredLevel(quest.Value.required_lv))
 					{
-						component10.thisBtn.interactable = false;
-						if (item6.Value.unlock_quest_id != 0)
+						rowController.thisBtn.interactable = false;
+						if (quest.Value.unlock_quest_id != 0)
 						{
 							// unlock_quest_id must be a key in this event's quest master, or the
 							// indexer throws.
-							component10.CoverText.text = "必要MR:" + item6.Value.required_lv + "\n" + CacheManager.EventMultiQuestMasterData[eventID.ToString()][item6.Value.unlock_quest_id.ToString()].name + "をクリア";
+							rowController.CoverText.text = "必要MR:" + quest.Value.required_lv + "\n" + CacheManager.EventMultiQuestMasterData[eventID.ToString()][quest.Value.unlock_quest_id.ToString()].name + "をクリア";
 						}
 						else
 						{
-							component10.CoverText.text = "必要MR:" + item6.Value.required_lv;
+							rowController.CoverText.text = "必要MR:" + quest.Value.required_lv;
 						}
-						component10.Cover.SetActive(true);
+						rowController.Cover.SetActive(true);
 					}
-					if (gameObject6 != null)
+					if (statusMark != null)
 					{
-						gameObject6.SetActive(true);
+						statusMark.SetActive(true);
 					}
-					if (CheckEvenAfterScenario(item6.Value.id, eventType))
+					if (CheckEvenAfterScenario(quest.Value.id, eventType))
 					{
-						GameObject gameObject7 = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
-						RectTransform component11 = gameObject7.GetComponent<RectTransform>();
-						component11.SetParent(dictionary[item6.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
-						component11.localPosition = Vector3.zero;
-						component11.localScale = Vector3.one;
-						component11.sizeDelta = Vector3.zero;
-						component11.SetSiblingIndex(0);
-						BattleLobbyEventAdvController component12 = gameObject7.GetComponent<BattleLobbyEventAdvController>();
-						component12.Init(GetEventAfterScenarioID(item6.Value.id, eventType), GetEventAfterScenarioName(item6.Value.id, eventType), item6.Value.event_id, eventType, controller);
+						GameObject afterAdvRow = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
+						RectTransform afterAdvRect = afterAdvRow.GetComponent<RectTransform>();
+						afterAdvRect.SetParent(difficultyHeaders[quest.Value.level].GetComponent<EventQuestDifficultyObject>().QuestArea.transform);
+						afterAdvRect.localPosition = Vector3.zero;
+						afterAdvRect.localScale = Vector3.one;
+						afterAdvRect.sizeDelta = Vector3.zero;
+						afterAdvRect.SetSiblingIndex(0);
+						BattleLobbyEventAdvController afterAdvController = afterAdvRow.GetComponent<BattleLobbyEventAdvController>();
+						afterAdvController.Init(GetEventAfterScenarioID(quest.Value.id, eventType), GetEventAfterScenarioName(quest.Value.id, eventType), quest.Value.event_id, eventType, controller);
 					}
 				}
 				break;
@@ -512,77 +508,77 @@ namespace BattleLobby
 			case GameDataManager.EventType.MultiQuest:
 			default:
 			{
-				List<KeyValuePair<string, EventMultiQuestDataModel>> list5 = new List<KeyValuePair<string, EventMultiQuestDataModel>>();
-				KeyValuePair<string, EventMultiQuestDataModel>[] array5 = Enumerable.ToArray(CacheManager.EventMultiQuestMasterData[eventID.ToString()]);
-				for (int k = 0; k < array5.Length; k++)
+				List<KeyValuePair<string, EventMultiQuestDataModel>> sortedQuests = new List<KeyValuePair<string, EventMultiQuestDataModel>>();
+				KeyValuePair<string, EventMultiQuestDataModel>[] quests = Enumerable.ToArray(CacheManager.EventMultiQuestMasterData[eventID.ToString()]);
+				for (int k = 0; k < quests.Length; k++)
 				{
-					KeyValuePair<string, EventMultiQuestDataModel> item7 = array5[k];
-					list5.Add(item7);
+					KeyValuePair<string, EventMultiQuestDataModel> quest = quests[k];
+					sortedQuests.Add(quest);
 				}
-				list5.Sort(PrioritySort);
+				sortedQuests.Sort(PrioritySort);
 				controller.SetEventChildBanner("/Image/Banner/be" + eventID.Complete(4) + "_mini_tex");
 				controller.SetEventChildLogo("/Image/Banner/be" + eventID.Complete(4) + "_logo2_tex");
 				EventTimeManager.SetTimeEventList(eventID, eventType, controller.EventChildBannerImage.gameObject, controller.RemainTimeText, controller.DateText);
-				foreach (KeyValuePair<string, EventMultiQuestDataModel> item8 in list5)
+				foreach (KeyValuePair<string, EventMultiQuestDataModel> quest in sortedQuests)
 				{
-					if (!CheckQuestActive(item8.Value))
+					if (!CheckQuestActive(quest.Value))
 					{
 						continue;
 					}
-					if (CheckEvenBeforeScenario(item8.Value.id, eventType))
+					if (CheckEvenBeforeScenario(quest.Value.id, eventType))
 					{
-						GameObject gameObject8 = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
-						RectTransform component13 = gameObject8.GetComponent<RectTransform>();
-						component13.SetParent(controller.EventChildScrollContent.transform);
-						component13.localPosition = Vector3.zero;
-						component13.localScale = Vector3.one;
-						component13.sizeDelta = Vector3.zero;
-						component13.SetSiblingIndex(0);
-						BattleLobbyEventAdvController component14 = gameObject8.GetComponent<BattleLobbyEventAdvController>();
-						component14.Init(GetEventBeforeScenarioID(item8.Value.id, eventType), GetEventBeforeScenarioName(item8.Value.id, eventType), item8.Value.event_id, eventType, controller);
+						GameObject beforeAdvRow = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
+						RectTransform beforeAdvRect = beforeAdvRow.GetComponent<RectTransform>();
+						beforeAdvRect.SetParent(controller.EventChildScrollContent.transform);
+						beforeAdvRect.localPosition = Vector3.zero;
+						beforeAdvRect.localScale = Vector3.one;
+						beforeAdvRect.sizeDelta = Vector3.zero;
+						beforeAdvRect.SetSiblingIndex(0);
+						BattleLobbyEventAdvController beforeAdvController = beforeAdvRow.GetComponent<BattleLobbyEventAdvController>();
+						beforeAdvController.Init(GetEventBeforeScenarioID(quest.Value.id, eventType), GetEventBeforeScenarioName(quest.Value.id, eventType), quest.Value.event_id, eventType, controller);
 					}
-					GameObject gameObject9 = UnityEngine.Object.Instantiate(controller.EventMultiQuestListObject);
-					RectTransform component15 = gameObject9.GetComponent<RectTransform>();
-					component15.SetParent(controller.EventChildScrollContent.transform);
-					component15.localPosition = Vector3.zero;
-					component15.localScale = Vector3.one;
-					BattleLobbyEventMultiQuestListObjectController component16 = gameObject9.GetComponent<BattleLobbyEventMultiQuestListObjectController>();
-					component16.Priority = item8.Value.priority - 1;
-					component16.Init(item8.Value.id, eventID, controller, eventType);
-					component15.SetSiblingIndex(0);
-					GameObject gameObject10 = CheckQuestStatus(component16, item8);
+					GameObject row = UnityEngine.Object.Instantiate(controller.EventMultiQuestListObject);
+					RectTransform rowRect = row.GetComponent<RectTransform>();
+					rowRect.SetParent(controller.EventChildScrollContent.transform);
+					rowRect.localPosition = Vector3.zero;
+					rowRect.localScale = Vector3.one;
+					BattleLobbyEventMultiQuestListObjectController rowController = row.GetComponent<BattleLobbyEventMultiQuestListObjectController>();
+					rowController.Priority = quest.Value.priority - 1;
+					rowController.Init(quest.Value.id, eventID, controller, eventType);
+					rowRect.SetSiblingIndex(0);
+					GameObject statusMark = CheckQuestStatus(rowController, quest);
 					// Here, unlike in Challenge lists, a locked row gets no status mark and no
 					// after-scene.
-					if (!CheckRequiredLevel(item8.Value.required_lv))
+					if (!CheckRequiredLevel(quest.Value.required_lv))
 					{
-						component16.thisBtn.interactable = false;
-						if (item8.Value.unlock_quest_id != 0)
+						rowController.thisBtn.interactable = false;
+						if (quest.Value.unlock_quest_id != 0)
 						{
-							component16.CoverText.text = "必要MR:" + item8.Value.required_lv + "\n" + CacheManager.EventMultiQuestMasterData[eventID.ToString()][item8.Value.unlock_quest_id.ToString()].name + "をクリア";
+							rowController.CoverText.text = "必要MR:" + quest.Value.required_lv + "\n" + CacheManager.EventMultiQuestMasterData[eventID.ToString()][quest.Value.unlock_quest_id.ToString()].name + "をクリア";
 						}
 						else
 						{
-							component16.CoverText.text = "必要MR:" + item8.Value.required_lv;
+							rowController.CoverText.text = "必要MR:" + quest.Value.required_lv;
 						}
-						component16.Cover.SetActive(true);
+						rowController.Cover.SetActive(true);
 					}
 					else
 					{
-						if (gameObject10 != null)
+						if (statusMark != null)
 						{
-							gameObject10.SetActive(true);
+							statusMark.SetActive(true);
 						}
-						if (CheckEvenAfterScenario(item8.Value.id, eventType))
+						if (CheckEvenAfterScenario(quest.Value.id, eventType))
 						{
-							GameObject gameObject11 = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
-							RectTransform component17 = gameObject11.GetComponent<RectTransform>();
-							component17.SetParent(controller.EventChildScrollContent.transform);
-							component17.localPosition = Vector3.zero;
-							component17.localScale = Vector3.one;
-							component17.sizeDelta = Vector3.zero;
-							component17.SetSiblingIndex(0);
-							BattleLobbyEventAdvController component18 = gameObject11.GetComponent<BattleLobbyEventAdvController>();
-							component18.Init(GetEventAfterScenarioID(item8.Value.id, eventType), GetEventAfterScenarioName(item8.Value.id, eventType), item8.Value.event_id, eventType, controller);
+							GameObject afterAdvRow = UnityEngine.Object.Instantiate(Singleton<BattleLobbyObject>.Instance.AdvListObj);
+							RectTransform afterAdvRect = afterAdvRow.GetComponent<RectTransform>();
+							afterAdvRect.SetParent(controller.EventChildScrollContent.transform);
+							afterAdvRect.localPosition = Vector3.zero;
+							afterAdvRect.localScale = Vector3.one;
+							afterAdvRect.sizeDelta = Vector3.zero;
+							afterAdvRect.SetSiblingIndex(0);
+							BattleLobbyEventAdvController afterAdvController = afterAdvRow.GetComponent<BattleLobbyEventAdvController>();
+							afterAdvController.Init(GetEventAfterScenarioID(quest.Value.id, eventType), GetEventAfterScenarioName(quest.Value.id, eventType), quest.Value.event_id, eventType, controller);
 						}
 					}
 				}
@@ -623,20 +619,20 @@ namespace BattleLobby
 		{
 			if (CacheManager.EventAdventureMasterData.ContainsKey(event_quest_id.ToString()))
 			{
-				KeyValuePair<string, EventAdventureDataModel>[] array = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
-				for (int i = 0; i < array.Length; i++)
+				KeyValuePair<string, EventAdventureDataModel>[] adventures = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
+				for (int i = 0; i < adventures.Length; i++)
 				{
-					KeyValuePair<string, EventAdventureDataModel> keyValuePair =  array[i];
+					KeyValuePair<string, EventAdventureDataModel> adventure =  adventures[i];
 					switch (eventType)
 					{
 					case GameDataManager.EventType.Raid:
-						if (keyValuePair.Value.raid_flag == 1 && keyValuePair.Value.bef_aft == 0)
+						if (adventure.Value.raid_flag == 1 && adventure.Value.bef_aft == 0)
 						{
 							return true;
 						}
 						break;
 					default:
-						if (keyValuePair.Value.raid_flag == 0 && keyValuePair.Value.bef_aft == 0)
+						if (adventure.Value.raid_flag == 0 && adventure.Value.bef_aft == 0)
 						{
 							return true;
 						}
@@ -668,20 +664,20 @@ namespace BattleLobby
 		{
 			if (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data.ContainsKey(event_quest_id.ToString()) && Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data[event_quest_id.ToString()].status >= 1 && CacheManager.EventAdventureMasterData.ContainsKey(event_quest_id.ToString()))
 			{
-				KeyValuePair<string, EventAdventureDataModel>[] array = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
-				for (int i = 0; i < array.Length; i++)
+				KeyValuePair<string, EventAdventureDataModel>[] adventures = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
+				for (int i = 0; i < adventures.Length; i++)
 				{
-					KeyValuePair<string, EventAdventureDataModel> keyValuePair =  array[i];
+					KeyValuePair<string, EventAdventureDataModel> adventure =  adventures[i];
 					switch (eventType)
 					{
 					case GameDataManager.EventType.Raid:
-						if (keyValuePair.Value.raid_flag == 1 && keyValuePair.Value.bef_aft == 1)
+						if (adventure.Value.raid_flag == 1 && adventure.Value.bef_aft == 1)
 						{
 							return true;
 						}
 						break;
 					default:
-						if (keyValuePair.Value.raid_flag == 0 && keyValuePair.Value.bef_aft == 1)
+						if (adventure.Value.raid_flag == 0 && adventure.Value.bef_aft == 1)
 						{
 							return true;
 						}
@@ -699,22 +695,22 @@ namespace BattleLobby
 		/// </summary>
 		public int GetEventBeforeScenarioID(int event_quest_id, GameDataManager.EventType eventType)
 		{
-			KeyValuePair<string, EventAdventureDataModel>[] array = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
-			for (int i = 0; i < array.Length; i++)
+			KeyValuePair<string, EventAdventureDataModel>[] adventures = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
+			for (int i = 0; i < adventures.Length; i++)
 			{
-				KeyValuePair<string, EventAdventureDataModel> keyValuePair =  array[i];
+				KeyValuePair<string, EventAdventureDataModel> adventure =  adventures[i];
 				switch (eventType)
 				{
 				case GameDataManager.EventType.Raid:
-					if (keyValuePair.Value.raid_flag == 1 && keyValuePair.Value.bef_aft == 0)
+					if (adventure.Value.raid_flag == 1 && adventure.Value.bef_aft == 0)
 					{
-						return keyValuePair.Value.id;
+						return adventure.Value.id;
 					}
 					break;
 				default:
-					if (keyValuePair.Value.raid_flag == 0 && keyValuePair.Value.bef_aft == 0)
+					if (adventure.Value.raid_flag == 0 && adventure.Value.bef_aft == 0)
 					{
-						return keyValuePair.Value.id;
+						return adventure.Value.id;
 					}
 					break;
 				}
@@ -724,22 +720,22 @@ namespace BattleLobby
 
 		public int GetEventAfterScenarioID(int event_quest_id, GameDataManager.EventType eventType)
 		{
-			KeyValuePair<string, EventAdventureDataModel>[] array = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
-			for (int i = 0; i < array.Length; i++)
+			KeyValuePair<string, EventAdventureDataModel>[] adventures = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
+			for (int i = 0; i < adventures.Length; i++)
 			{
-				KeyValuePair<string, EventAdventureDataModel> keyValuePair =  array[i];
+				KeyValuePair<string, EventAdventureDataModel> adventure =  adventures[i];
 				switch (eventType)
 				{
 				case GameDataManager.EventType.Raid:
-					if (keyValuePair.Value.raid_flag == 1 && keyValuePair.Value.bef_aft == 1)
+					if (adventure.Value.raid_flag == 1 && adventure.Value.bef_aft == 1)
 					{
-						return keyValuePair.Value.id;
+						return adventure.Value.id;
 					}
 					break;
 				default:
-					if (keyValuePair.Value.raid_flag == 0 && keyValuePair.Value.bef_aft == 1)
+					if (adventure.Value.raid_flag == 0 && adventure.Value.bef_aft == 1)
 					{
-						return keyValuePair.Value.id;
+						return adventure.Value.id;
 					}
 					break;
 				}
@@ -749,22 +745,22 @@ namespace BattleLobby
 
 		public string GetEventBeforeScenarioName(int event_quest_id, GameDataManager.EventType eventType)
 		{
-			KeyValuePair<string, EventAdventureDataModel>[] array = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
-			for (int i = 0; i < array.Length; i++)
+			KeyValuePair<string, EventAdventureDataModel>[] adventures = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
+			for (int i = 0; i < adventures.Length; i++)
 			{
-				KeyValuePair<string, EventAdventureDataModel> keyValuePair =  array[i];
+				KeyValuePair<string, EventAdventureDataModel> adventure =  adventures[i];
 				switch (eventType)
 				{
 				case GameDataManager.EventType.Raid:
-					if (keyValuePair.Value.raid_flag == 1 && keyValuePair.Value.bef_aft == 0)
+					if (adventure.Value.raid_flag == 1 && adventure.Value.bef_aft == 0)
 					{
-						return keyValuePair.Value.name;
+						return adventure.Value.name;
 					}
 					break;
 				default:
-					if (keyValuePair.Value.raid_flag == 0 && keyValuePair.Value.bef_aft == 0)
+					if (adventure.Value.raid_flag == 0 && adventure.Value.bef_aft == 0)
 					{
-						return keyValuePair.Value.name;
+						return adventure.Value.name;
 					}
 					break;
 				}
@@ -774,22 +770,22 @@ namespace BattleLobby
 
 		public string GetEventAfterScenarioName(int event_quest_id, GameDataManager.EventType eventType)
 		{
-			KeyValuePair<string, EventAdventureDataModel>[] array = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
-			for (int i = 0; i < array.Length; i++)
+			KeyValuePair<string, EventAdventureDataModel>[] adventures = Enumerable.ToArray(CacheManager.EventAdventureMasterData[event_quest_id.ToString()]);
+			for (int i = 0; i < adventures.Length; i++)
 			{
-				KeyValuePair<string, EventAdventureDataModel> keyValuePair =  array[i];
+				KeyValuePair<string, EventAdventureDataModel> adventure =  adventures[i];
 				switch (eventType)
 				{
 				case GameDataManager.EventType.Raid:
-					if (keyValuePair.Value.raid_flag == 1 && keyValuePair.Value.bef_aft == 1)
+					if (adventure.Value.raid_flag == 1 && adventure.Value.bef_aft == 1)
 					{
-						return keyValuePair.Value.name;
+						return adventure.Value.name;
 					}
 					break;
 				default:
-					if (keyValuePair.Value.raid_flag == 0 && keyValuePair.Value.bef_aft == 1)
+					if (adventure.Value.raid_flag == 0 && adventure.Value.bef_aft == 1)
 					{
-						return keyValuePair.Value.name;
+						return adventure.Value.name;
 					}
 					break;
 				}
@@ -869,11 +865,11 @@ namespace BattleLobby
 		/// clear mark, status 2 gives the mission-complete mark, and any other status gives no
 		/// mark. The caller activates the mark.
 		/// </summary>
-		private GameObject CheckQuestStatus(BattleLobbyEventMultiQuestListObjectController com, KeyValuePair<string, EventMultiQuestDataModel> i)
+		private GameObject CheckQuestStatus(BattleLobbyEventMultiQuestListObjectController com, KeyValuePair<string, EventMultiQuestDataModel> quest)
 		{
-			if (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data.ContainsKey(i.Value.id.ToString()))
+			if (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data.ContainsKey(quest.Value.id.ToString()))
 			{
-				switch (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data[i.Value.id.ToString()].status)
+				switch (Singleton<GameDataManager>.Instance.userEventMultiQuestData.Data[quest.Value.id.ToString()].status)
 				{
 				case 0:
 					return null;
@@ -1006,11 +1002,11 @@ namespace BattleLobby
 			InfoPopupObj.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
 			Singleton<GameUIManager>.Instance.InitRectTransform(InfoPopupObj, Vector3.one);
 			InfoPopupObj.transform.localPosition = Vector3.zero;
-			UserPolicyManager component = InfoPopupObj.GetComponent<UserPolicyManager>();
-			if (component != null)
+			UserPolicyManager userPolicy = InfoPopupObj.GetComponent<UserPolicyManager>();
+			if (userPolicy != null)
 			{
-				UnityEngine.Object.Destroy(component);
-				component = null;
+				UnityEngine.Object.Destroy(userPolicy);
+				userPolicy = null;
 			}
 			// InitPopup runs up to its first yield immediately, so WebViewAreaRect and okButton
 			// are assigned before the sizes below are read.
@@ -1038,17 +1034,15 @@ namespace BattleLobby
 
 		private IEnumerator InitPopup(GameObject obj)
 		{
-			Transform[] componentsInChildren = obj.GetComponentsInChildren<Transform>(true);
-			Transform[] array = componentsInChildren;
-			foreach (Transform transform in array)
+			foreach (Transform child in obj.GetComponentsInChildren<Transform>(true))
 			{
-				if (transform.name == "CloseBtn")
+				if (child.name == "CloseBtn")
 				{
-					okButton = transform.GetComponent<Button>();
+					okButton = child.GetComponent<Button>();
 				}
-				else if (transform.name == "WebViewArea")
+				else if (child.name == "WebViewArea")
 				{
-					WebViewAreaRect = transform.GetComponent<RectTransform>();
+					WebViewAreaRect = child.GetComponent<RectTransform>();
 				}
 			}
 			// The back button is disabled for one second, so the popup cannot be closed while it

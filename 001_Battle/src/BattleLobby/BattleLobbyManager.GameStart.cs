@@ -38,8 +38,7 @@ namespace BattleLobby
 			{
 				ExitGames.Client.Photon.Hashtable hashtable = new ExitGames.Client.Photon.Hashtable();
 				hashtable.Add("P", Battle.PlayerPhase.None);
-				ExitGames.Client.Photon.Hashtable customProperties = hashtable;
-				PhotonNetwork.player.SetCustomProperties(customProperties);
+				PhotonNetwork.player.SetCustomProperties(hashtable);
 			}
 			if (PhotonNetwork.player.customProperties.ContainsKey("rP"))
 			{
@@ -53,8 +52,7 @@ namespace BattleLobby
 			}
 			IsBattleStart = true;
 			int cnt = 0;
-			PhotonPlayer[] otherPlayers = PhotonNetwork.otherPlayers;
-			foreach (PhotonPlayer p in otherPlayers)
+			foreach (PhotonPlayer p in PhotonNetwork.otherPlayers)
 			{
 				if (p.customProperties[lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.READY)] != null && p.customProperties[lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.READY)].ToString() == "1")
 				{
@@ -70,8 +68,7 @@ namespace BattleLobby
 				// This assigns into the local copy of the room properties; the broadcast
 				// StopGameStartRPC is what pushes STATUS = Lobby to the server with
 				// SetCustomProperties.
-				ExitGames.Client.Photon.Hashtable customProperties2 = PhotonNetwork.room.customProperties;
-				customProperties2[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.STATUS)] = RoomStatus.Lobby;
+				PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.STATUS)] = RoomStatus.Lobby;
 				isMovePlayer = false;
 				StopGameStart(true);
 				yield break;
@@ -96,7 +93,7 @@ namespace BattleLobby
 			int Remain = 4 - playerIds.Count;
 			// EVENT_TYPE 2000 rooms send no helpers; the host's stored helper data is cleared
 			// first so stale units are not shown or sent.
-			if ((int)PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)] == 2000)
+			if ((int)PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)] == (int)GameDataManager.EventType.GuildRaid)
 			{
 				ResetNPCData();
 			}
@@ -106,7 +103,7 @@ namespace BattleLobby
 			switch (Remain)
 			{
 			case 1:
-				if ((int)PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)] == 2000)
+				if ((int)PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)] == (int)GameDataManager.EventType.GuildRaid)
 				{
 					// For EVENT_TYPE 2000 an empty slot is sent as user id 0 with unit 0, not left
 					// out, so the server still gets four members.
@@ -122,7 +119,7 @@ namespace BattleLobby
 				}
 				break;
 			case 2:
-				if ((int)PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)] == 2000)
+				if ((int)PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)] == (int)GameDataManager.EventType.GuildRaid)
 				{
 					player[2] = 0L;
 					player[3] = 0L;
@@ -142,7 +139,7 @@ namespace BattleLobby
 				}
 				break;
 			case 3:
-				if ((int)PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)] == 2000)
+				if ((int)PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.EVENT_TYPE)] == (int)GameDataManager.EventType.GuildRaid)
 				{
 					player[1] = 0L;
 					player[2] = 0L;
@@ -298,17 +295,15 @@ namespace BattleLobby
 			{
 				if (Time.realtimeSinceStartup - startTime > timelimit)
 				{
-					ExitGames.Client.Photon.Hashtable customProperties3 = PhotonNetwork.room.customProperties;
-					customProperties3[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.STATUS)] = RoomStatus.Lobby;
+					PhotonNetwork.room.customProperties[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.STATUS)] = RoomStatus.Lobby;
 					isMovePlayer = false;
 					StopGameStart(true);
 					yield break;
 				}
 				cnt = 0;
-				PhotonPlayer[] otherPlayers2 = PhotonNetwork.otherPlayers;
-				foreach (PhotonPlayer p2 in otherPlayers2)
+				foreach (PhotonPlayer p in PhotonNetwork.otherPlayers)
 				{
-					if (p2.customProperties[lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.READY)] != null && p2.customProperties[lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.READY)].ToString() == "1")
+					if (p.customProperties[lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.READY)] != null && p.customProperties[lobbyStr.GetPlayerPropaty(LobbyString.PLAYER_PROPATY.READY)].ToString() == "1")
 					{
 						cnt++;
 					}
@@ -325,20 +320,20 @@ namespace BattleLobby
 			}
 			// The event id must follow the same table rule as the "eid" sent above for the default
 			// event path; other quest types send 0.
-			int useEventId2 = 0;
+			int useEventId = 0;
 			switch (lobbyStr.GetRoomQuestType(PhotonNetwork.room.customProperties))
 			{
 			case GameDataManager.QuestType.MULTIQUEST:
-				useEventId2 = 0;
+				useEventId = 0;
 				break;
 			case GameDataManager.QuestType.EVENTMULTIQUEST:
 				switch (lobbyStr.GetRoomEventType(PhotonNetwork.room.customProperties))
 				{
 				case GameDataManager.EventType.GuildRaid:
-					useEventId2 = 0;
+					useEventId = 0;
 					break;
 				case GameDataManager.EventType.Raid:
-					useEventId2 = 0;
+					useEventId = 0;
 					break;
 				case GameDataManager.EventType.Normal:
 				case GameDataManager.EventType.CollectionChange:
@@ -346,14 +341,14 @@ namespace BattleLobby
 				case GameDataManager.EventType.Challenge:
 				case GameDataManager.EventType.SmallRaid:
 				default:
-					useEventId2 = Singleton<GameDataManager>.Instance.eventData.collectEventData[Convert.ToInt32(lobbyStr.GetRoomQuestID(PhotonNetwork.room.customProperties).ToString())].id;
+					useEventId = Singleton<GameDataManager>.Instance.eventData.collectEventData[Convert.ToInt32(lobbyStr.GetRoomQuestID(PhotonNetwork.room.customProperties).ToString())].id;
 					break;
 				}
 				break;
 			}
 			// AllViaServer delivers the scene change to the host as well, in the same server order
 			// as every other client.
-			GetComponent<PhotonView>().RPC("SendSceneChange", PhotonTargets.AllViaServer, Singleton<BattleConnectData>.Instance.roomId, Singleton<BattleLobbyDataManager>.Instance.GetMyPlayerNum(PhotonNetwork.player.ID), Singleton<BattleConnectData>.Instance.TimeLimit, Singleton<BattleConnectData>.Instance.Shard_Index, useEventId2);
+			GetComponent<PhotonView>().RPC("SendSceneChange", PhotonTargets.AllViaServer, Singleton<BattleConnectData>.Instance.roomId, Singleton<BattleLobbyDataManager>.Instance.GetMyPlayerNum(PhotonNetwork.player.ID), Singleton<BattleConnectData>.Instance.TimeLimit, Singleton<BattleConnectData>.Instance.Shard_Index, useEventId);
 		}
 
 		/// <summary>

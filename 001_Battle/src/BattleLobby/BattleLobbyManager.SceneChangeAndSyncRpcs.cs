@@ -104,7 +104,7 @@ namespace BattleLobby
 			{
 				ResetNPCData();
 			}
-			int nop = (int)(4 - playerList.Count);
+			int nop = 4 - playerList.Count;
 			switch (nop)
 			{
 				case 1:
@@ -318,7 +318,7 @@ namespace BattleLobby
 			UserUnitData hasUnit = userUnitList.Find(x => x.unitDM.id == roomMasterUnitId);
 
 			int myUnitId = lobbyStr.GetRoomLeaderUnit(PhotonNetwork.player.customProperties);
-			int unitId = (hasUnit != null) ? (int)roomMasterUnitId : (int)myUnitId;
+			int unitId = (hasUnit != null) ? (int)roomMasterUnitId : myUnitId;
 			Singleton<CriSoundInstaller>.Instance.PlayBattleTransitionVoice(unitId);
 
 			yield return new WaitForFixedUpdate();

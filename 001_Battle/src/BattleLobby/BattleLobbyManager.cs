@@ -204,36 +204,36 @@ namespace BattleLobby
 				// it is never shrunk here when a player leaves.
 				if (lobbyStr.GetRoomJobs(PhotonNetwork.room.customProperties).Length < PhotonNetwork.playerList.Length)
 				{
-					List<int> list = Singleton<BattleLobbyDataManager>.Instance.AddPlayerID();
-					string text = string.Empty;
+					List<int> playerIds = Singleton<BattleLobbyDataManager>.Instance.AddPlayerID();
+					string jobs = string.Empty;
 					// Builds a comma-separated list of leader-unit job ids in AddPlayerID order,
 					// for example "3,1,2" for three players.
-					for (int i = 0; i < list.Count; i++)
+					for (int i = 0; i < playerIds.Count; i++)
 					{
-						if (!(Singleton<BattleLobbyDataManager>.Instance.GetPhotonPlayer(list[i]) == null))
+						if (!(Singleton<BattleLobbyDataManager>.Instance.GetPhotonPlayer(playerIds[i]) == null))
 						{
 							// The comma is chosen by index, so if the player at index 0 is
 							// missing, the next job gets a leading comma and the list is one entry
 							// short.
 							if (i == 0)
 							{
-								int unitid = (int)lobbyStr.GetPlayerLeaderUnit(Singleton<BattleLobbyDataManager>.Instance.GetPhotonPlayer(list[i]).customProperties);
+								int unitid = (int)lobbyStr.GetPlayerLeaderUnit(Singleton<BattleLobbyDataManager>.Instance.GetPhotonPlayer(playerIds[i]).customProperties);
 								// Throws if the leader unit id has no entry in UnitMasterData.
-								text = CacheManager.UnitMasterData[unitid.ToString()].job_id.ToString();
+								jobs = CacheManager.UnitMasterData[unitid.ToString()].job_id.ToString();
 							}
 							else
 							{
-								int unitid2 = (int)lobbyStr.GetPlayerLeaderUnit(Singleton<BattleLobbyDataManager>.Instance.GetPhotonPlayer(list[i]).customProperties);
-								text = text + "," + CacheManager.UnitMasterData[unitid2.ToString()].job_id.ToString();
+								int unitid = (int)lobbyStr.GetPlayerLeaderUnit(Singleton<BattleLobbyDataManager>.Instance.GetPhotonPlayer(playerIds[i]).customProperties);
+								jobs = jobs + "," + CacheManager.UnitMasterData[unitid.ToString()].job_id.ToString();
 							}
 						}
 					}
-					Hashtable propertiesToSet = Singleton<MultiPropertyManager>.Instance.SetRoomJobs(PhotonNetwork.room.customProperties, text);
+					Hashtable propertiesToSet = Singleton<MultiPropertyManager>.Instance.SetRoomJobs(PhotonNetwork.room.customProperties, jobs);
 					PhotonNetwork.room.SetCustomProperties(propertiesToSet);
 				}
 			}).AddTo(base.gameObject);
 			// The controller is created after the two per-frame subscriptions are set up. Those
-			// handlers use battleLobbyController and lobbyStr, and lobbyStr is set at line 168.
+			// handlers use battleLobbyController and lobbyStr, and lobbyStr is set at the start of Start.
 			battleLobbyController = MakeObject(Singleton<BattleLobbyObject>.Instance.Main, Singleton<BattleLobbyObject>.Instance.SceneObjectCanvas.transform).GetComponent<BattleLobbyController>();
 			battleLobbyController.SetQuestInfo();
 			battleLobbyController.SetRoomInfo();

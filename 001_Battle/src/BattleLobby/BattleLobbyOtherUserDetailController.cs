@@ -73,7 +73,7 @@ namespace BattleLobby
 			case PartyType.LeaderUnit:
 				unitID = (int)lobbyStr.GetPlayerLeaderUnit (player.customProperties);
 				unitUniqueId = lobbyStr.GetPlayerUnitUniqueID (player.customProperties);
-				skinID = (int)lobbyStr.GetPlayerUnitSkinID (player.customProperties);
+				skinID = lobbyStr.GetPlayerUnitSkinID (player.customProperties);
 				SendFriendBtn.gameObject.SetActive (true);
 				break;
 			case PartyType.NPC_A:
@@ -81,7 +81,7 @@ namespace BattleLobby
 			case PartyType.NPC_C:
 				unitID = (int)lobbyStr.GetPlayerNPCUnitID (player.customProperties, type);
 				unitUniqueId = lobbyStr.GetPlayerNPCUnitUniqueID (player.customProperties, type);
-				skinID = (int)lobbyStr.GetPlayerNPCSkinID (player.customProperties, type);
+				skinID = lobbyStr.GetPlayerNPCSkinID (player.customProperties, type);
 				SendFriendBtn.gameObject.SetActive (false);
 				break;
 			}

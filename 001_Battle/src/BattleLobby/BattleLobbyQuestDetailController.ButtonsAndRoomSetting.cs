@@ -435,31 +435,31 @@ namespace BattleLobby
                     // A code is accepted as typed when it has at least 4 characters, all digits;
                     // otherwise it is first converted to half-width and checked again.
                     int num;
-                    bool flag = true;
+                    bool isAllDigits = true;
                     for (int i = 0; i < pass.Length; i++)
                     {
                         if (!int.TryParse(pass[i].ToString(), out num))
                         {
-                            flag = false;
+                            isAllDigits = false;
                             break;
                         }
                     }
                     // Only a lower limit is checked, so codes longer than four digits pass.
-                    if (pass.Length < 4 || !flag)
+                    if (pass.Length < 4 || !isAllDigits)
                     {
                         //半角に変換
                         string convert = ZalviNixExtensions.ConvertToHankaku(pass);
-                        flag = true;
+                        isAllDigits = true;
                         for (int i = 0; i < convert.Length; i++)
                         {
                             if (!int.TryParse(convert[i].ToString(), out num))
                             {
-                                flag = false;
+                                isAllDigits = false;
                                 break;
                             }
                         }
                         //エラーメッセージ
-                        if (convert.Length < 4 || !flag)
+                        if (convert.Length < 4 || !isAllDigits)
                         {
                             // On failure an error popup is shown and the field is cleared, so an
                             // invalid code never reaches roomSetting.

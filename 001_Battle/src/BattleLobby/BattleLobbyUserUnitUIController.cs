@@ -295,8 +295,7 @@ public class BattleLobbyUserUnitUIController : MonoBehaviour
     {
         float nAspect = (float)Screen.width / (float)Screen.height;
         float fRate = 1.775f;
-        float temp = y * (fRate / nAspect);
-        return temp;
+        return y * (fRate / nAspect);
     }
     /// <summary>
     /// Converts the actor's world position to a screen point through the unit camera, then to local

@@ -59,7 +59,7 @@ namespace BattleLobby {
 
 			// A release within 0.17 s of the press is a step in the drag direction; a longer one
 			// ends running.
-			if (Time.time - touchTime < 0.17f) {
+			if (Time.time - touchTime < BattleLobbyManager.FlickTime) {
 				// ステップ
 				actor.Step(GetCommand());
 			} else {

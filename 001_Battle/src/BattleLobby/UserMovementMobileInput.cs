@@ -76,7 +76,7 @@ namespace BattleLobby {
 				return;
 			}
 
-			if (Time.time - touchTime < 0.17f) {
+			if (Time.time - touchTime < BattleLobbyManager.FlickTime) {
 				// ステップ
 				actor.Step(GetCommand());
 			} else {
