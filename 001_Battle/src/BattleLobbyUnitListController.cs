@@ -32,7 +32,7 @@ public class BattleLobbyUnitListController : MonoBehaviourCustom
     /// This is the running total of card shifts applied by PanelInit. It grows as cards are
     /// recycled forward and shrinks as they go back.
     /// </summary>
-    private int kaz;
+    private int totalShift;
     /// <summary>
     /// This is the card shift requested in the current frame. Positive recycles front cards to the
     /// back, negative the reverse. PanelInit resets it to 0 after each frame.
@@ -702,7 +702,7 @@ public class BattleLobbyUnitListController : MonoBehaviourCustom
             {
                 BannerScrollDown();
             }
-            kaz += MoveNumber;
+            totalShift += MoveNumber;
             MoveNumber = 0;
         }
 	}

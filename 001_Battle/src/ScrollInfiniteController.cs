@@ -41,9 +41,9 @@ public class ScrollInfiniteController : MonoBehaviour
 
 	private Vector2 MovePosition;
 
-	private int kaz;
+	private int totalShift;
 
-	private int maus;
+	private int pendingShift;
 
 	void Awake(){ 
 		initBanner();
@@ -136,11 +136,11 @@ public class ScrollInfiniteController : MonoBehaviour
 			if (itemPos > position) {
 				// Each tile past the edge adds one shift in the opposite direction; the axis
 				// checked follows the scroll direction.
-				maus--;
+				pendingShift--;
 			}
 			//プラス方向にドラッグされていた場合
 			if (itemPos < -(position)) {
-				maus++;
+				pendingShift++;
 			}
 
 		}
@@ -148,21 +148,21 @@ public class ScrollInfiniteController : MonoBehaviour
 	}
 
 	private void PanelInit(){
-		if (maus != 0){	
+		if (pendingShift != 0){	
 			//バナー全体をずらす
-			if (maus > 0) {
+			if (pendingShift > 0) {
 				BannerScrollUp ();
 			} else {
 				BannerScrollDown ();
 			}
-			// kaz keeps the running total of shifts.
-			kaz += maus;
-			maus = 0;
+			// totalShift keeps the running total of shifts.
+			totalShift += pendingShift;
+			pendingShift = 0;
 		}
 	}
 
 	void BannerScrollUp(){ 
-		for (int cnt = 1; maus >= cnt; cnt++) {
+		for (int cnt = 1; pendingShift >= cnt; cnt++) {
 			//先頭のバナーを末尾へ移動する
 			GameObject temp = Banner [0];
 			Banner.RemoveAt (0);
@@ -175,7 +175,7 @@ public class ScrollInfiniteController : MonoBehaviour
 	}
 
 	void BannerScrollDown(){ 
-		for (int cnt = -1; maus <= cnt; cnt--) {
+		for (int cnt = -1; pendingShift <= cnt; cnt--) {
 			GameObject temp = Banner [Banner.Count - 1];
 			Banner.RemoveAt (Banner.Count - 1);
 			Vector3 first = Banner[0].transform.localPosition;

@@ -285,7 +285,7 @@ public class ScrollVirtualObjLineUpBase : MonoBehaviourCustom
 
     protected void UpdateObjList()
     {
-        int maus = 0;
+        int pendingShift = 0;
 
         // Threshold is half the tile block height, taking MaxLineNum tiles per row; the PanelSize terms
         // cancel out.
@@ -298,41 +298,41 @@ public class ScrollVirtualObjLineUpBase : MonoBehaviourCustom
             if (itemPos > position)
             {
 
-                maus++;
+                pendingShift++;
             }
 
             if (itemPos < -(position))
             {
 
-                maus--;
+                pendingShift--;
             }
 
         }
 
-        PanelInit(maus);
+        PanelInit(pendingShift);
     }
 
-    protected void PanelInit(int maus)
+    protected void PanelInit(int pendingShift)
     {
         //バナー全体をずらす
-        if (maus != 0)
+        if (pendingShift != 0)
         {
 
-            if (maus > 0)
+            if (pendingShift > 0)
             {
-                BannerScrollUp(maus);
+                BannerScrollUp(pendingShift);
             }
             else
             {
-                BannerScrollDown(maus);
+                BannerScrollDown(pendingShift);
             }
         }
     }
 
-    protected void BannerScrollUp(int maus)
+    protected void BannerScrollUp(int pendingShift)
     {
 
-        for (int i = 1; maus >= i; i++)
+        for (int i = 1; pendingShift >= i; i++)
         {
 
             //個数が限界値に達したら抜ける
@@ -362,9 +362,9 @@ public class ScrollVirtualObjLineUpBase : MonoBehaviourCustom
         }
     }
 
-    protected void BannerScrollDown(int maus)
+    protected void BannerScrollDown(int pendingShift)
     {
-        for (int i = -1; maus <= i; i--)
+        for (int i = -1; pendingShift <= i; i--)
         {
 
             //最低値をこえたら抜ける

@@ -27,12 +27,12 @@ namespace BBS {
 		/// <summary>
 		/// Running total of the recycle steps applied so far; positive means items were moved up.
 		/// </summary>
-		private int kaz = 0;
+		private int totalShift = 0;
 		/// <summary>
 		/// Recycle steps wanted this frame; ButtonUpdate counts them and PanelInit applies them and
 		/// resets the value to 0.
 		/// </summary>
-		private int maus = 0;
+		private int pendingShift = 0;
 		private List<BBSBaseData> Data;
 		public bool UpdateFlag;
 		         
@@ -306,10 +306,10 @@ namespace BBS {
 				}
 				if (x > vec) {
 
-					maus--;
+					pendingShift--;
 				}
 				if (x < -vec) {
-					maus++;
+					pendingShift++;
 				}
 				num++;
 			}
@@ -317,15 +317,15 @@ namespace BBS {
 		}
 		
 		private void PanelInit () {
-			if ( maus != 0 ) {
-				if(maus > 0)
+			if ( pendingShift != 0 ) {
+				if(pendingShift > 0)
 				{
 					BannerScrollUp();
 				}else{
 					BannerScrollDown();
 				}
-				kaz += maus;
-				maus = 0;
+				totalShift += pendingShift;
+				pendingShift = 0;
 			}
 		}
 
@@ -333,7 +333,7 @@ namespace BBS {
 		/// ボタンリストを上に移動
 		/// </summary>
 		private void BannerScrollUp() {
-			for(int i = 1; maus >= i; i++)
+			for(int i = 1; pendingShift >= i; i++)
 			{
 				if(ScrollObj.horizontal)
 				{
@@ -370,7 +370,7 @@ namespace BBS {
 		}
 		
 		private void BannerScrollDown() {
-			for(int i = -1; maus <= i; i--)
+			for(int i = -1; pendingShift <= i; i--)
 			{
 				if (ScrollObj.horizontal) {
 					if (Banner [0].obj.transform.localPosition.x < -PanelRect.sizeDelta.x  && Movetype != ScrollRect.MovementType.Unrestricted) {
