@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Story3StageTests : Story2Test
+public class StoryStageTests : StoryServerTest
 {
 	AdventureManager manager;
 
@@ -105,7 +105,7 @@ public class Story3StageTests : Story2Test
 	}
 }
 
-public class Story3NameTests : Story2Test
+public class StoryNameTests : StoryServerTest
 {
 	// The tutorial story's name-entry popup as its prefab holds it, with the player's name typed in.
 	PopupObjects NamePopup()

@@ -1,4 +1,4 @@
-// Tests of the shop part's second half: gifts, unit and VIP shops, exchanges, banners, weapon and accessory work.
+// Tests of the shops and gear: gifts, unit and VIP shops, exchanges, banners, weapon and accessory work.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,12 +10,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Shop2Tests : GameTest
+public class ShopGearTests : GameTest
 {
 	readonly TestServer server = new TestServer();
 	readonly List<string> bodies = new List<string>();
 
-	public Shop2Tests()
+	public ShopGearTests()
 	{
 		GameManager gm = Program.BuildScene();
 		StepUntil(() => gm.IsStarted, 10);

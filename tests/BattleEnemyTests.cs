@@ -1,4 +1,4 @@
-// Tests of the battle, second part: boss hit parts, drops, the retire result, status ailments, hate, gimmicks, resume.
+// Tests of the battle against enemies: boss hit parts, drops, the retire result, status ailments, hate, gimmicks, resume.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -7,11 +7,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class Battle2Tests : BattleWorld
+public class BattleEnemyTests : BattleWorld
 {
 	const int Enemy1 = 9101, Unit = 111;
 
-	public Battle2Tests() : base(questStart: true) { }
+	public BattleEnemyTests() : base(questStart: true) { }
 
 	// An enemy of 5000 HP, weak to fire (-50); with part2 its model has a hit part "2" (a collider child; the model's
 	// Animator plays part breaks) taking 200% damage, with 10% of the HP as durability, broken by slash hits.

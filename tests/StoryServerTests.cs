@@ -10,14 +10,14 @@ using UnityEngine.UI;
 using Xunit;
 using Step = TutorialController.TutorialType;
 
-public abstract class Story2Test : StoryTest
+public abstract class StoryServerTest : StoryTest
 {
 	protected readonly TestServer server = new TestServer();
 	readonly List<string> sent = new List<string>();
 	protected readonly List<string> errors = new List<string>();
 	readonly List<Action> undo = new List<Action>();
 
-	protected Story2Test() { Application.logMessageReceived += Log; }
+	protected StoryServerTest() { Application.logMessageReceived += Log; }
 	public override void Dispose() { server.Dispose(); undo.ForEach(a => a()); Application.logMessageReceived -= Log; base.Dispose(); }
 	void Log(string m, string trace, LogType t) { if (t == LogType.Exception) errors.Add(m + "\n" + trace); }
 
@@ -73,7 +73,7 @@ public abstract class Story2Test : StoryTest
 	}
 }
 
-public class Story2TutorialTests : Story2Test
+public class TutorialRouteTests : StoryServerTest
 {
 	[Theory]
 	[InlineData(Step.DOWNLOAD, false, SCENE_NAME.Adventure, Step.TUTO_SCENARIO_1)]
@@ -124,7 +124,7 @@ public class Story2TutorialTests : Story2Test
 	}
 }
 
-public class Story2TitleTests : Story2Test
+public class TitleTests : StoryServerTest
 {
 	// The title scene: its objects, with the title screen built by TitleManager under the canvas's content layer.
 	static TitleController Title()
@@ -159,7 +159,7 @@ public class Story2TitleTests : Story2Test
 	}
 }
 
-public class Story2OptionTests : Story2Test
+public class OptionSettingTests : StoryServerTest
 {
 	// The option screen as its prefab holds it: seven buttons, the sound sliders and the voice switch.
 	static OptionController Option()
@@ -222,7 +222,7 @@ public class Story2OptionTests : Story2Test
 	}
 }
 
-public class Story2ScreenTests : Story2Test
+public class NoticeTests : StoryServerTest
 {
 	[Fact]
 	public void NoticeOpensTheWebViewOnItsPageForThePlayerAndClosesWithItsButton()
@@ -282,7 +282,7 @@ public class Story2ScreenTests : Story2Test
 	}
 }
 
-public class Story2PastStoryTests : Story2Test
+public class PastStoryTests : StoryServerTest
 {
 	// Chapter 1 holds past story 1 ("Prologue"): quest 401 with scene 11 before and scene 12 after the battle.
 	OtherPastStoryController PastStories(string records)
@@ -342,7 +342,7 @@ public class Story2PastStoryTests : Story2Test
 	}
 }
 
-public class Story2SoloTests : Story2Test
+public class SoloMapStartTests : StoryServerTest
 {
 	[Theory]
 	[InlineData(true, false, 2, 2, "api/user/experience_production/set", 1)]
@@ -378,7 +378,7 @@ public class Story2SoloTests : Story2Test
 	}
 }
 
-public class Story2HomeTests : Story2Test
+public class HomeLoadTests : StoryServerTest
 {
 	[Fact]
 	public void HomeLoadCountsGiftsKeepsTheBannersItCanShowAndPicksTheBackground()

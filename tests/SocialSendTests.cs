@@ -14,10 +14,10 @@ using Guild;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static Social2;
+using static SocialScreens;
 
 // A minimal Socket.IO 2 server (Engine.IO 3 over WebSocket) on 127.0.0.1: opens the namespace, answers pings, records events and sends them.
-public sealed class Social2ChatServer : IDisposable
+public sealed class ChatSocketServer : IDisposable
 {
 	readonly HttpListener listener = new HttpListener();
 	public readonly List<string> Received = new List<string>();
@@ -26,7 +26,7 @@ public sealed class Social2ChatServer : IDisposable
 	WebSocket ws;
 	string nsp;
 
-	public Social2ChatServer()
+	public ChatSocketServer()
 	{
 		Url = "http://127.0.0.1:" + TestServer.FreePort();
 		listener.Prefixes.Add(Url + "/");
@@ -67,7 +67,7 @@ public sealed class Social2ChatServer : IDisposable
 	public void Dispose() { listener.Stop(); }
 }
 
-static class Social2
+static class SocialScreens
 {
 	// A screen as its prefab holds it: a child object for each empty public or serialized object field.
 	internal static T Wired<T>(GameObject go = null) where T : Component
@@ -90,13 +90,13 @@ static class Social2
 	internal static Transform OnCanvas(string name) => Singleton<GameUIManager>.Instance.Canvas.transform.Find(name);
 }
 
-public class Social2ChatTests : GameTest
+public class ChatSendTests : GameTest
 {
-	readonly Social2ChatServer server = new Social2ChatServer();
+	readonly ChatSocketServer server = new ChatSocketServer();
 	readonly GameChatManager chat;
 	static ChatDataBase Db => Singleton<ChatDataBase>.Instance;
 
-	public Social2ChatTests()
+	public ChatSendTests()
 	{
 		GameManager gm = Program.BuildScene();
 		StepUntil(() => gm.IsStarted, 10);
@@ -263,13 +263,13 @@ public class Social2ChatTests : GameTest
 	}
 }
 
-public class Social2GuildTests : GameTest
+public class GuildScreenTests : GameTest
 {
 	readonly TestServer server = new TestServer();
 	readonly List<System.Collections.Specialized.NameValueCollection> posted = new List<System.Collections.Specialized.NameValueCollection>();
 	readonly GameManager gm;
 
-	public Social2GuildTests()
+	public GuildScreenTests()
 	{
 		gm = Program.BuildScene();
 		StepUntil(() => gm.IsStarted, 10);

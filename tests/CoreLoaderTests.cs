@@ -1,4 +1,4 @@
-// Tests of the core part's loaders and data: asset bundles, sound installs, the row queue, user data, the master registry, the back button,
+// Tests of the core's loaders and data: asset bundles, sound installs, the row queue, user data, the master registry, the back button,
 // the wait queue, the carousel, the job gift board and guild raid unlocks.
 using System;
 using System.Collections.Generic;
@@ -8,7 +8,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 
-public class Core2Tests : GameTest
+public class CoreLoaderTests : GameTest
 {
 	readonly TestServer server = new TestServer();
 
@@ -42,7 +42,7 @@ public class Core2Tests : GameTest
 	bool Sent(string path) { lock (server.Requests) return server.Requests.Any(r => r.EndsWith(path)); }
 
 	[Fact]
-	public void Core2AssetBundleIsDownloadedSavedAndCachedFromTheAssetServer()
+	public void AssetBundleIsDownloadedSavedAndCachedFromTheAssetServer()
 	{
 		GameManager gm = Build();
 		Paths(gm);
@@ -63,7 +63,7 @@ public class Core2Tests : GameTest
 	[InlineData("old", false, true)]
 	[InlineData("new", false, false)]
 	[InlineData("old", true, false)]
-	public void Core2AssetBundleIsDownloadedOnlyWhenMissingOrChanged(string stored, bool givenHash, bool download)
+	public void AssetBundleIsDownloadedOnlyWhenMissingOrChanged(string stored, bool givenHash, bool download)
 	{
 		GameManager gm = Build();
 		Paths(gm);
@@ -82,7 +82,7 @@ public class Core2Tests : GameTest
 	}
 
 	[Fact]
-	public void Core2JobIconIsLoadedFromTheAssetServerIntoItsImage()
+	public void JobIconIsLoadedFromTheAssetServerIntoItsImage()
 	{
 		GameManager gm = Build();
 		Paths(gm);
@@ -102,7 +102,7 @@ public class Core2Tests : GameTest
 	[InlineData(16, null)]
 	[InlineData(5000001, null)]
 	[InlineData(-1, "404")]
-	public void Core2SoundFileIsInstalledFromTheSoundServer(int size, string error)
+	public void SoundFileIsInstalledFromTheSoundServer(int size, string error)
 	{
 		GameManager gm = Build();
 		Paths(gm);
@@ -129,7 +129,7 @@ public class Core2Tests : GameTest
 	}
 
 	[Fact]
-	public void Core2MovieInstallThatFailsStoresNoVersion()
+	public void MovieInstallThatFailsStoresNoVersion()
 	{
 		GameManager gm = Build();
 		gm.GameData.SetServerPath(JsonMapper.ToObject("{\"api_url\":\"" + server.Url + "api/\",\"movie_url\":\"" + server.Url + "movie/\"}"));
@@ -143,7 +143,7 @@ public class Core2Tests : GameTest
 	}
 
 	[Fact]
-	public void Core2InstallQueueRunsItsRowsInTurnAndDropsCancelledRequests()
+	public void InstallQueueRunsItsRowsInTurnAndDropsCancelledRequests()
 	{
 		GameManager gm = Build();
 		Paths(gm);
@@ -168,7 +168,7 @@ public class Core2Tests : GameTest
 	}
 
 	[Fact]
-	public void Core2UserDataAnswerFillsItemsQuestsAndVip()
+	public void UserDataAnswerFillsItemsQuestsAndVip()
 	{
 		GameManager gm = Build();
 		Paths(gm);
@@ -193,7 +193,7 @@ public class Core2Tests : GameTest
 	[InlineData(new[] { "area" }, new[] { "area", "map" }, false)]
 	[InlineData(new string[0], new[] { "area" }, false)]
 	[InlineData(new string[0], new[] { "no_such_table" }, true)]
-	public void Core2MasterTablesCountAsLoadedOnlyWhenEveryNamedOneIs(string[] loaded, string[] asked, bool expected)
+	public void MasterTablesCountAsLoadedOnlyWhenEveryNamedOneIs(string[] loaded, string[] asked, bool expected)
 	{
 		CacheManager.Initialize();
 		foreach (string name in loaded) CacheManager.SetLoadState(name, CacheManager.LoadState.Loaded);
@@ -205,7 +205,7 @@ public class Core2Tests : GameTest
 	[Theory]
 	[InlineData(false, "top")]
 	[InlineData(true, "under")]
-	public void Core2BackButtonRunsTheTopMostLiveTarget(bool destroyTop, string expected)
+	public void BackButtonRunsTheTopMostLiveTarget(bool destroyTop, string expected)
 	{
 		Build();
 		BackButtonManager back = Singleton<BackButtonManager>.Instance;
@@ -222,7 +222,7 @@ public class Core2Tests : GameTest
 	}
 
 	[Fact]
-	public void Core2BackActionThatRemovesItsOwnEntryLeavesTheOneBelow()
+	public void BackActionThatRemovesItsOwnEntryLeavesTheOneBelow()
 	{
 		Build();
 		BackButtonManager back = Singleton<BackButtonManager>.Instance;
@@ -236,7 +236,7 @@ public class Core2Tests : GameTest
 	}
 
 	[Fact]
-	public void Core2MasterLoadGoesOnPastATableWhoseFileIsMissing()
+	public void MasterLoadGoesOnPastATableWhoseFileIsMissing()
 	{
 		Build();
 		CacheManager.Initialize();
@@ -255,7 +255,7 @@ public class Core2Tests : GameTest
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
-	public void Core2WaitQueueRunsTheNextActionAfterAStopOrAClear(bool clear)
+	public void WaitQueueRunsTheNextActionAfterAStopOrAClear(bool clear)
 	{
 		NameQueue queue = new GameObject("Queue").AddComponent<NameQueue>();
 		var ran = new List<string>();
@@ -270,7 +270,7 @@ public class Core2Tests : GameTest
 	}
 
 	[Fact]
-	public void Core2CarouselStepRefusedAtItsLastItemGivesInputBack()
+	public void CarouselStepRefusedAtItsLastItemGivesInputBack()
 	{
 		Build();
 		InputModule input = UnityEngine.EventSystems.EventSystem.current.gameObject.AddComponent<InputModule>();
@@ -296,7 +296,7 @@ public class Core2Tests : GameTest
 	[Theory]
 	[InlineData(5, true)]
 	[InlineData(4, false)]
-	public void Core2JobGiftNextToTheJobsStartNodeCanBeOpenedWithItsPoints(int points, bool expected)
+	public void JobGiftNextToTheJobsStartNodeCanBeOpenedWithItsPoints(int points, bool expected)
 	{
 		GameManager gm = Build();
 		CacheManager.GiftMasterData["1"] = new Dictionary<string, GiftDataModel> { { "1", new GiftDataModel { id = 101, index = 1 } }, { "2", new GiftDataModel { id = 102, index = 2, unlock_jp = 5 } } };
@@ -309,7 +309,7 @@ public class Core2Tests : GameTest
 	}
 
 	[Fact]
-	public void Core2HardRaidFloorStaysLockedUntilItsNormalFloorIsCleared()
+	public void HardRaidFloorStaysLockedUntilItsNormalFloorIsCleared()
 	{
 		GameManager gm = Build();
 		CacheManager.DimensionQuestMasterData["3"] = new Dictionary<string, DimensionQuestDataModel> {
