@@ -453,19 +453,19 @@ namespace Battle
             // Only Left and Right start a run. Any other command is ignored.
             if (command != Command.Left && command != Command.Right) return;
             if (!CanMove()) return;
-            bool flag = (command == Command.Left);
+            bool isRunLeft = (command == Command.Left);
 
             // Turns over the network only when the facing actually has to change.
-            if (flag && !IsFacingLeft())
+            if (isRunLeft && !IsFacingLeft())
             {
                 FaceLeft(true);
             }
-            else if (!flag && IsFacingLeft())
+            else if (!isRunLeft && IsFacingLeft())
             {
                 FaceRight(true);
             }
 
-            actorMovement.RunBegin(flag);
+            actorMovement.RunBegin(isRunLeft);
             actorAnimation.Run();
         }
         /// <summary>
@@ -846,8 +846,8 @@ namespace Battle
         {
             // Packs hitIndex and partsID into one value with BattleTools. Both must fit in a
             // short.
-            int num = BattleTools.MergeShortParams((short)hitIndex, (short)partsID);
-            this.photonView.RPC("SetDeriveRPC", PhotonTargets.All, (short)num, (short)anima, skillID, hitViewID, IsChargeComplete);
+            int packedParams = BattleTools.MergeShortParams((short)hitIndex, (short)partsID);
+            this.photonView.RPC("SetDeriveRPC", PhotonTargets.All, (short)packedParams, (short)anima, skillID, hitViewID, IsChargeComplete);
         }
 
         [PunRPC]
@@ -1697,7 +1697,7 @@ namespace Battle
         /// </summary>
         private float GetGravity(int gravityStack)
         {
-            float gravity = (gravityStack * 10) * 0.01f;
+            float gravity = (gravityStack * BattleModulus.GravityStackModulus) * 0.01f;
             return gravity < 0 ? 0 : gravity;
         }
 
@@ -1767,7 +1767,7 @@ namespace Battle
         protected IEnumerator HaritsukeCoroutine()
         {
             IsHaritsuke = true;
-            for (int i = 0; i < 150; ++i)
+            for (int i = 0; i < BattleModulus.HaritsukeTime; ++i)
             {
                 // 張り付け中にウルトに入ったら、ウルト演出中は経過時間を見ない
                 while (PhotonSingleton<BattleManager>.Instance.InUlt && Status.ActorType == ActorType.Ally)

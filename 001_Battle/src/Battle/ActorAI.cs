@@ -55,7 +55,7 @@ namespace Battle
         {
             // Unity's overloaded equality catches a destroyed component, which a plain null check
             // would miss.
-            if ((Object)this == (Object)null)
+            if (this == null)
                 return;
             // Any running loop is stopped first so two AIBehavior coroutines never run at once.
             this.StopAI();
@@ -79,7 +79,7 @@ namespace Battle
 
         protected virtual IEnumerator AIBehavior()
         {
-            yield return (object)0;
+            yield return 0;
         }
 
         protected virtual Actor GetTarget()
@@ -93,7 +93,7 @@ namespace Battle
 
         protected virtual IEnumerator Move(Actor target, Skill skill)
         {
-            yield return (object)0;
+            yield return 0;
         }
 
         protected virtual int GetInterval()
@@ -105,7 +105,7 @@ namespace Battle
 
         protected virtual IEnumerator Action(Skill skill)
         {
-            yield return (object)0;
+            yield return 0;
         }
 
         public virtual void Hit()
@@ -116,13 +116,13 @@ namespace Battle
             this.actor.HitCountInDefence += this.actor.AnimationEventController.DefenseCountStack;
             // The total is sent as a short, so every client, this one included, overwrites its
             // count with the same value.
-            this.photonView.RPC("DefenserHitRPC", PhotonTargets.All, (object)(short)this.actor.HitCountInDefence);
+            this.photonView.RPC("DefenserHitRPC", PhotonTargets.All, (short)this.actor.HitCountInDefence);
         }
 
         [PunRPC]
         protected virtual void DefenserHitRPC(short defenseHitCount)
         {
-            if ((Object)this.actor == (Object)null)
+            if (this.actor == null)
                 return;
             this.actor.HitCountInDefence = (int)defenseHitCount;
         }
@@ -131,7 +131,7 @@ namespace Battle
         {
             // Only a turret other than the current decoy is taken, and only once decoys are
             // enabled by ResetDecoyTarget.
-            if (!((Object)target != (Object)null) || !this.setDecoy || (this.decoyInstanceID == target.gameObject.GetInstanceID() || (Object)target.gameObject.GetComponent<TurretObjController>() == (Object)null))
+            if (!(target != null) || !this.setDecoy || (this.decoyInstanceID == target.gameObject.GetInstanceID() || target.gameObject.GetComponent<TurretObjController>() == null))
                 return;
             this.turret = target.gameObject.GetComponent<TurretObjController>();
             // With a decoy already set, a turret whose ID is lower than the current one is
@@ -147,7 +147,7 @@ namespace Battle
             if (this.isDecoyTarget)
                 return;
             this.isDecoyTarget = true;
-            this.photonView.RPC("SetDecoyTargetRPC", PhotonTargets.All, (object)this.isDecoyTarget);
+            this.photonView.RPC("SetDecoyTargetRPC", PhotonTargets.All, this.isDecoyTarget);
         }
 
         public virtual void ResetDecoyTarget()
@@ -160,7 +160,7 @@ namespace Battle
             this.actor.IsDecoyTarget = false;
             this.decoyInstanceID = 0;
             this.decoyID = 0;
-            this.photonView.RPC("SetDecoyTargetRPC", PhotonTargets.All, (object)this.isDecoyTarget);
+            this.photonView.RPC("SetDecoyTargetRPC", PhotonTargets.All, this.isDecoyTarget);
         }
 
         public virtual void ResetHitCount()

@@ -87,7 +87,7 @@ namespace Battle
                 // Weapon skill IDs are offset by 100000 so they fit in a short on the wire;
                 // PlayWeaponSkillRPC adds the offset back. Example: anim ID 100012 is sent as 12
                 // and restored to 100012.
-                this.photonView.RPC("PlayWeaponSkillRPC", PhotonTargets.All, (short)(anyAnimID - 100000));
+                this.photonView.RPC("PlayWeaponSkillRPC", PhotonTargets.All, (short)(anyAnimID - BattleModulus.WeaponSkillID));
             }
             else if (animName == UnitAnimName.CastIn)
             {
@@ -259,7 +259,7 @@ namespace Battle
             // Voice is skipped for non-allies, during ult, while aiming, and for the listed loop
             // or ending job animations, so held and repeated stances do not replay the job voice.
             if (this.actor.Status.ActorType != ActorType.Ally || PhotonSingleton<BattleManager>.Instance.InUlt || this.IsAiming ||
-                skillID == 10204 || skillID == 10205 || skillID == 10407 || skillID == 10511)
+                skillID == BattleModulus.WarriorJobSkillLoopAnimID || skillID == BattleModulus.WarriorJobSkillOutAnimID || skillID == BattleModulus.ShielderJobSkillOutAnimID || skillID == BattleModulus.RangerJobSkillInvokeAnimID)
             {
                 return;
             }
@@ -276,7 +276,7 @@ namespace Battle
                 return;
             }
 
-            int animNameID = skillID + 100000;
+            int animNameID = skillID + BattleModulus.WeaponSkillID;
             this.currentAnimName = UnitAnimName.WeaponSkill;
             this.PlayAction(animNameID);
 
@@ -397,7 +397,7 @@ namespace Battle
 
             if (this.IsAiming)
             {
-                this.Play(UnitAnimName.JobAction, 10108);
+                this.Play(UnitAnimName.JobAction, BattleModulus.ArcherJobSkillLoopAnimID);
             }
             else
             {
@@ -413,7 +413,7 @@ namespace Battle
             {
                 // Calls the RPC body directly on this client only and does not broadcast, unlike
                 // Play.
-                this.PlayJobActionRPC(10108);
+                this.PlayJobActionRPC(BattleModulus.ArcherJobSkillLoopAnimID);
             }
             else
             {
@@ -678,17 +678,17 @@ namespace Battle
             BattleSkillDetail detail = hitParams.Detail;
             int attackerViewID = skillParams.Attacker.photonView.viewID;
             if (detail.IsBoundAtk &&
-                (hitParams.SkillParams.Skill.SkillID > 100000 ? !this.actor.WeaponGroundBoundAttackerIDs.Contains(attackerViewID) : !this.actor.GroundBoundAttackerIDs.Contains(attackerViewID)))
+                (hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillID ? !this.actor.WeaponGroundBoundAttackerIDs.Contains(attackerViewID) : !this.actor.GroundBoundAttackerIDs.Contains(attackerViewID)))
             {
                 this.StartCoroutine("GroundBound");
             }
             else if (detail.IsKirimomiAtk &&
-                (hitParams.SkillParams.Skill.SkillID > 100000 ? !this.actor.WeaponSpinAttackerIDs.Contains(attackerViewID) : !this.actor.SpinAttackerIDs.Contains(attackerViewID)))
+                (hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillID ? !this.actor.WeaponSpinAttackerIDs.Contains(attackerViewID) : !this.actor.SpinAttackerIDs.Contains(attackerViewID)))
             {
                 this.StartCoroutine("Kirimomi");
             }
             else if (detail.IsDaisharinAtk &&
-                (hitParams.SkillParams.Skill.SkillID > 100000 ? !this.actor.WeaponSpinAttackerIDs.Contains(attackerViewID) : !this.actor.SpinAttackerIDs.Contains(attackerViewID)))
+                (hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillID ? !this.actor.WeaponSpinAttackerIDs.Contains(attackerViewID) : !this.actor.SpinAttackerIDs.Contains(attackerViewID)))
             {
                 this.StartCoroutine("Daisharin");
             }
@@ -1147,7 +1147,7 @@ namespace Battle
 
             // 10107 is the start-aiming clip; IsSwitchingAiming holds the action coroutine until
             // it ends. 10108 then loops while aiming.
-            Play(UnitAnimName.JobAction, 10107);
+            Play(UnitAnimName.JobAction, BattleModulus.ArcherJobSkillInAnimID);
 
             while (this.myAnimation.IsPlaying(this.CurrentSkillAnimName))
             {
@@ -1158,7 +1158,7 @@ namespace Battle
 
             this.photonView.RPC("StartAimingRPC", PhotonTargets.All);
 
-            Play(UnitAnimName.JobAction, 10108);
+            Play(UnitAnimName.JobAction, BattleModulus.ArcherJobSkillLoopAnimID);
         }
 
         public void CancelAiming()
@@ -1170,7 +1170,7 @@ namespace Battle
         {
             this.IsSwitchingAiming = true;
 
-            this.Play(UnitAnimName.JobAction, 10109);
+            this.Play(UnitAnimName.JobAction, BattleModulus.ArcherJobSkillOutAnimID);
 
             while (this.myAnimation.IsPlaying(this.CurrentSkillAnimName))
             {
@@ -1227,14 +1227,14 @@ namespace Battle
 
         private IEnumerator PlayTornadoCoroutine()
         {
-            Play(UnitAnimName.JobAction, 10203);
+            Play(UnitAnimName.JobAction, BattleModulus.WarriorJobSkillInAnimID);
 
             while (this.myAnimation.IsPlaying(this.CurrentSkillAnimName))
             {
                 yield return Waits.Wait;
             }
 
-            Play(UnitAnimName.JobAction, 10204);
+            Play(UnitAnimName.JobAction, BattleModulus.WarriorJobSkillLoopAnimID);
 
             // NPCs and auto mode never hold the charge button, so they get a fixed 5-second hold.
             if (this.actor.IsNPC ||
@@ -1254,7 +1254,7 @@ namespace Battle
 
             this.StopTornado();
 
-            Play(UnitAnimName.JobAction, 10205);
+            Play(UnitAnimName.JobAction, BattleModulus.WarriorJobSkillOutAnimID);
 
             this.StartCoroutine(this.PlayIdleAfterSkillAnimationFinished());
         }
@@ -1269,7 +1269,7 @@ namespace Battle
             this.shieldTime = 0;
             this.shieldSkill = skill;
 
-            Play(UnitAnimName.JobAction, 10406);
+            Play(UnitAnimName.JobAction, BattleModulus.ShielderJobSkillInAnimID);
 
             yield return new WaitForSeconds(1);
 
@@ -1277,7 +1277,7 @@ namespace Battle
             {
                 // NPC and auto mode always count as the maximum hold, so they always get the
                 // longest recast.
-                this.shieldTime = 180;
+                this.shieldTime = BattleModulus.ShieldMaxHoldTime;
                 yield return new WaitForSeconds(5);
             }
             else
@@ -1298,7 +1298,7 @@ namespace Battle
 
             this.RecastShield();
 
-            Play(UnitAnimName.JobAction, 10407);
+            Play(UnitAnimName.JobAction, BattleModulus.ShielderJobSkillOutAnimID);
 
             while (this.myAnimation.IsPlaying(this.CurrentSkillAnimName))
             {
@@ -1321,22 +1321,22 @@ namespace Battle
             }
 
             // 秒数に応じてクールタイム伸ばす
-            if (this.shieldTime < 30)
+            if (this.shieldTime < BattleModulus.ShieldMinHoldTime)
             {
                 // 0 ~ 0.5秒
-                this.shieldSkill.Root.RecastTime = 300;
+                this.shieldSkill.Root.RecastTime = BattleModulus.ShieldMinRecastTime;
             }
-            else if (180 <= this.shieldTime)
+            else if (BattleModulus.ShieldMaxHoldTime <= this.shieldTime)
             {
                 // 3秒以上
-                this.shieldSkill.Root.RecastTime = 900;
+                this.shieldSkill.Root.RecastTime = BattleModulus.ShieldMaxRecastTime;
             }
             else
             {
                 // Between 30 and 179 held frames the recast grows linearly from 300 to 1016.
                 // Example: 100 frames gives 300 + 4*100 = 700. The 150-frame cap on manual holding
                 // keeps player values at or below 900.
-                this.shieldSkill.Root.RecastTime = (int)(300 + 4 * this.shieldTime);
+                this.shieldSkill.Root.RecastTime = (int)(BattleModulus.ShieldMinRecastTime + 4 * this.shieldTime);
             }
 
             if (!Singleton<BattleConfig>.Instance.IgnoreRecast)
@@ -1371,16 +1371,16 @@ namespace Battle
                 {
                     // The clip depends on state: from a Step, with left or right input, or as
                     // NPC/auto, each uses a different placing clip.
-                    Play(UnitAnimName.JobAction, 10510);
+                    Play(UnitAnimName.JobAction, BattleModulus.RangerJobSkillStepThrowAnimID);
                 }
                 else if (this.actor.InputtingDirection == Command.Right || this.actor.InputtingDirection == Command.Left || this.actor.IsNPC || 
                     (!this.actor.IsNPC && PhotonSingleton<BattleManager>.Instance.IsAutoMode))
                 {
-                    Play(UnitAnimName.JobAction, 10509);
+                    Play(UnitAnimName.JobAction, BattleModulus.RangerJobSkillThrowAnimID);
                 }
                 else
                 {
-                    Play(UnitAnimName.JobAction, 10508);
+                    Play(UnitAnimName.JobAction, BattleModulus.RangerJobSkillPutAnimID);
                 }
 
                 while (this.myAnimation.IsPlaying(this.CurrentSkillAnimName))
@@ -1394,7 +1394,7 @@ namespace Battle
             {
                 this.actor.Skill.SetRangerStatus(ActorSkill.RangerJobStatus.Throw);
 
-                Play(UnitAnimName.JobAction, 10511);
+                Play(UnitAnimName.JobAction, BattleModulus.RangerJobSkillInvokeAnimID);
 
                 while (this.myAnimation.IsPlaying(this.CurrentSkillAnimName))
                 {
@@ -1421,14 +1421,14 @@ namespace Battle
             switch (animID)
             {
                 #region warrior
-                case 10203:
+                case BattleModulus.WarriorJobSkillInAnimID:
                     this.DestroyTornadoEffect();
 
                     // エフェクト
                     this.tornadoBackEffect = Singleton<BattleEffectManager>.Instance.PlayTornadoBackEffect(this.transform);
                     this.tornadoEffect = Singleton<BattleEffectManager>.Instance.PlayTornadoInEffect(this.transform, this.actor.IsFacingLeft());
                     break;
-                case 10204:
+                case BattleModulus.WarriorJobSkillLoopAnimID:
                     //旋風中
                     // とりあえずエフェクトを消す
                     if (this.tornadoEffect != null)
@@ -1436,7 +1436,7 @@ namespace Battle
                         Destroy(this.tornadoEffect);
                     }
                     break;
-                case 10205:
+                case BattleModulus.WarriorJobSkillOutAnimID:
                     if (this.tornadoEffect != null)
                     {
                         Destroy(this.tornadoEffect);
@@ -1448,7 +1448,7 @@ namespace Battle
                 #endregion
 
                 #region shielder
-                case 10407:
+                case BattleModulus.ShielderJobSkillOutAnimID:
                     if (this.actor.ShieldEffect != null)
                     {
                         Destroy(this.actor.ShieldEffect);
@@ -1459,13 +1459,13 @@ namespace Battle
                 #endregion
 
                 #region thief
-                case 10302:
+                case BattleModulus.ThiefJobSkillAnimID:
                     Singleton<BattleEffectManager>.Instance.PlayDodgeEffect(this.actor, 0);
                     break;
-                case 10303:
+                case BattleModulus.ThiefJobSkillStepAnimID:
                     Singleton<BattleEffectManager>.Instance.PlayDodgeEffect(this.actor, 1);
                     break;
-                case 10304:
+                case BattleModulus.ThiefJobSkillBackAnimID:
                     Singleton<BattleEffectManager>.Instance.PlayDodgeEffect(this.actor, 2);
                     break;
                     #endregion
@@ -1507,27 +1507,27 @@ namespace Battle
             {
                 if (this.actor.IsFacingLeft())
                 {
-                    Play(UnitAnimName.JobAction, 10303);
+                    Play(UnitAnimName.JobAction, BattleModulus.ThiefJobSkillStepAnimID);
                 }
                 else
                 {
-                    Play(UnitAnimName.JobAction, 10304);
+                    Play(UnitAnimName.JobAction, BattleModulus.ThiefJobSkillBackAnimID);
                 }
             }
             else if (this.actor.InputtingDirection == Command.Right)
             {
                 if (this.actor.IsFacingLeft())
                 {
-                    Play(UnitAnimName.JobAction, 10304);
+                    Play(UnitAnimName.JobAction, BattleModulus.ThiefJobSkillBackAnimID);
                 }
                 else
                 {
-                    Play(UnitAnimName.JobAction, 10303);
+                    Play(UnitAnimName.JobAction, BattleModulus.ThiefJobSkillStepAnimID);
                 }
             }
             else
             {
-                Play(UnitAnimName.JobAction, 10302);
+                Play(UnitAnimName.JobAction, BattleModulus.ThiefJobSkillAnimID);
             }
 
             this.StartCoroutine(this.PlayIdleAfterSkillAnimationFinished());
@@ -1703,14 +1703,14 @@ namespace Battle
             if (this.actor.Status.ActorType == ActorType.Ally)
             {
                 // Ally knockback shrinks with the square of GravityStack.
-                knockbackFrames = Mathf.CeilToInt(30 - this.actor.GravityStack * this.actor.GravityStack / 1200f);
+                knockbackFrames = Mathf.CeilToInt(30 - this.actor.GravityStack * this.actor.GravityStack / BattleModulus.KnockbackTimeModulus);
             }
             else
             {
                 // Enemies start from 50 frames and scale the stack penalty by their Gravity
                 // percentage; allies start from 30 with no scaling. Example: an ally with
                 // GravityStack 120 gets ceil(30 - 14400/1200) = ceil(18) = 18 frames.
-                knockbackFrames = Mathf.CeilToInt(50 - this.actor.GravityStack * this.actor.GravityStack / 1200f * (int)this.actor.Status.Gravity / 100f);
+                knockbackFrames = Mathf.CeilToInt(50 - this.actor.GravityStack * this.actor.GravityStack / BattleModulus.KnockbackTimeModulus * (int)this.actor.Status.Gravity / 100f);
             }
 
             // The result never drops below one frame, even when a large GravityStack would make it
@@ -1732,11 +1732,11 @@ namespace Battle
                 // The penalty grows with downCount, so repeated downs in a row shorten the time
                 // spent lying on the ground. Example: an ally with GravityStack 100 and downCount
                 // 3 gets ceil(30 - 10000/4000*3) = ceil(22.5) = 23 frames.
-                downFrames = Mathf.CeilToInt(30 - this.actor.GravityStack * this.actor.GravityStack / 4000f * this.downCount);
+                downFrames = Mathf.CeilToInt(BattleModulus.InitialFriendDownTime - this.actor.GravityStack * this.actor.GravityStack / BattleModulus.DownTimeModulus * this.downCount);
             }
             else
             {
-                downFrames = Mathf.CeilToInt(50 - (this.actor.GravityStack * this.actor.GravityStack / 4000f * (int)this.actor.Status.Gravity / 100f) * this.downCount);
+                downFrames = Mathf.CeilToInt(BattleModulus.InitialEnemyDownTime - (this.actor.GravityStack * this.actor.GravityStack / BattleModulus.DownTimeModulus * (int)this.actor.Status.Gravity / 100f) * this.downCount);
             }
             
 

@@ -309,7 +309,7 @@ namespace Battle
                 // Skill IDs above 100000 are checked against the weapon attacker lists, and the
                 // rest against the normal lists. A bound is only sent when the attacker is not
                 // already listed.
-                if (hitParams.SkillParams.Skill.SkillID > 100000 ? !actor.WeaponGroundBoundAttackerIDs.Contains(attackerViewID) : !actor.GroundBoundAttackerIDs.Contains(attackerViewID))
+                if (hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillID ? !actor.WeaponGroundBoundAttackerIDs.Contains(attackerViewID) : !actor.GroundBoundAttackerIDs.Contains(attackerViewID))
                 {
                     photonView.RPC("GroundBoundRPC", PhotonTargets.All, actor.Status.BurstNum);
                     return;
@@ -318,7 +318,7 @@ namespace Battle
 
             if (detail.IsKirimomiAtk)
             {
-                if (hitParams.SkillParams.Skill.SkillID > 100000 ? !actor.WeaponSpinAttackerIDs.Contains(attackerViewID) : !actor.SpinAttackerIDs.Contains(attackerViewID))
+                if (hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillID ? !actor.WeaponSpinAttackerIDs.Contains(attackerViewID) : !actor.SpinAttackerIDs.Contains(attackerViewID))
                 {
                     var powers = BattleTools.MergeParams(GetX(detail.PowerX, hitParams), detail.PowerY);
                     photonView.RPC("KirimomiRPC", PhotonTargets.All, powers, actor.Status.BurstNum);
@@ -328,7 +328,7 @@ namespace Battle
 
             if (detail.IsDaisharinAtk)
             {
-                if (hitParams.SkillParams.Skill.SkillID > 100000 ? !actor.WeaponSpinAttackerIDs.Contains(attackerViewID) : !actor.SpinAttackerIDs.Contains(attackerViewID))
+                if (hitParams.SkillParams.Skill.SkillID > BattleModulus.WeaponSkillID ? !actor.WeaponSpinAttackerIDs.Contains(attackerViewID) : !actor.SpinAttackerIDs.Contains(attackerViewID))
                 {
                     var powers = BattleTools.MergeParams(GetX(detail.PowerX, hitParams), detail.PowerY);
                     photonView.RPC("DaisharinRPC", PhotonTargets.All, powers, actor.Status.BurstNum);
@@ -723,7 +723,7 @@ namespace Battle
 		    if ((isRunning && actor.CanMove()) || isRunLeftTutorial)
 		    {
                 //移動速度
-                runSpeed = (int) actor.Status.Agi * 0.01f;
+                runSpeed = (int) actor.Status.Agi * BattleModulus.AgiToSpeedModulus;
 			    if (isRunLeft)
 				    runSpeed *= -1;
                 calcVec2.Set(actor.MyRigidBody2D.position.x + runSpeed * Time.fixedDeltaTime, actor.MyRigidBody2D.position.y);
@@ -816,7 +816,7 @@ namespace Battle
 
             // The added gravity grows with the square of the stack. Example: stack 100 and Gravity
             // 200 give 10000 / 100000 × 2 = 0.2 on top of the default.
-            actor.MyRigidBody2D.gravityScale = actor.MonsterAbilityClass.DefaultGravity() + (actor.GravityStack * actor.GravityStack / 100000f * (int)actor.Status.Gravity / 100f);
+            actor.MyRigidBody2D.gravityScale = actor.MonsterAbilityClass.DefaultGravity() + (actor.GravityStack * actor.GravityStack / BattleModulus.GravityModulus * (int)actor.Status.Gravity / 100f);
 			if (actor.Status.ActorType == ActorType.Ally)
 			{
                 // For allies only, Feather or GradeUpFeather halves the result, including the

@@ -128,7 +128,7 @@ namespace Battle
 				return;
 			}
 
-			if(skill.Root.ID < 10000 && this.actor.Status.HasStatusChange(StatusChanges.NoCoolDown)) {
+			if(skill.Root.ID < BattleModulus.JobSkillID && this.actor.Status.HasStatusChange(StatusChanges.NoCoolDown)) {
 				return;
 			}
 
@@ -143,7 +143,7 @@ namespace Battle
 
 			// Index 100 is the Ranger job skill, whose recast is started by RangerJobSkillRecast
 			// instead.
-			if(skill.Index == 100 && actor.Status.Job == Job.Ranger) {
+			if(skill.Index == BattleModulus.JobSkillIndex && actor.Status.Job == Job.Ranger) {
 				return;
 			}
 
@@ -330,9 +330,9 @@ namespace Battle
 				if(actor.Status.Job == Job.Ranger) {
 					skill	= Singleton<BattleMasterDataManager>.Instance.RangerJobSkillDictionary[this.actor.Status.TrapID];
 				} else {
-					skill = Singleton<BattleMasterDataManager>.Instance.JobSkillDictionary[10000 + (int)this.actor.Status.Job];
+					skill = Singleton<BattleMasterDataManager>.Instance.JobSkillDictionary[BattleModulus.JobSkillID + (int)this.actor.Status.Job];
 				}
-			} else if(commandIndex == 1000) {
+			} else if(commandIndex == BattleModulus.WeaponSkillIndex) {
 				skill = Singleton<BattleMasterDataManager>.Instance.WeaponSkillDictionary[this.actor.UserID][this.actor.Status.UnitID][(int)this.actor.Status.WeaponSkillID];
 			} else {
 				if(commandList.Count <= commandIndex) {
@@ -395,7 +395,7 @@ namespace Battle
 
 				// NoCoolDown applies only to IDs below 10000, matching the skip in Recast, and
 				// finishes a running recast on the next tick.
-				if(skillID < 10000 && this.actor.Status.HasStatusChange(StatusChanges.NoCoolDown)) {
+				if(skillID < BattleModulus.JobSkillID && this.actor.Status.HasStatusChange(StatusChanges.NoCoolDown)) {
 					recast.CurrentRecastTime = recast.RecastTime;
 				}
 				recast.CurrentRecastTime++;
@@ -437,7 +437,7 @@ namespace Battle
 		{
 			foreach(RecastModel recast in recastDictionary.Values) {
 				// Index 1000 is the weapon skill, which the all-skills reduction leaves out.
-				if(recast.Index != 1000) {
+				if(recast.Index != BattleModulus.WeaponSkillIndex) {
 					recast.HiddenRecast(value, isFrame);
 				}
 			}
@@ -450,7 +450,7 @@ namespace Battle
 			foreach(RecastModel recast in recastDictionary.Values) {
 				// Indexes 0, 100 and 1000 are left out, so only the other skill indexes are
 				// reduced.
-				if(recast.Index != 0 && recast.Index != 100 && recast.Index != 1000) {
+				if(recast.Index != 0 && recast.Index != BattleModulus.JobSkillIndex && recast.Index != BattleModulus.WeaponSkillIndex) {
 					recast.HiddenRecast(value, isFrame);
 				}
 			}
@@ -461,7 +461,7 @@ namespace Battle
 		protected void HiddenRecastJobSkillRPC(short value, bool isFrame)
 		{
 			foreach(RecastModel recast in recastDictionary.Values) {
-				if(recast.Index == 100) {
+				if(recast.Index == BattleModulus.JobSkillIndex) {
 					recast.HiddenRecast(value, isFrame);
 				}
 			}
@@ -599,7 +599,7 @@ namespace Battle
 			currentSkillEffect.name = "Tornado";
 
 			// ミーナ風魔法発動時は非表示
-			while(actor.GetCurrentSkillAnimName() == 10203.GetSkillAnimName())
+			while(actor.GetCurrentSkillAnimName() == BattleModulus.WarriorJobSkillInAnimID.GetSkillAnimName())
 			{
 				if(currentSkillEffect != null)
 				{
@@ -978,7 +978,7 @@ namespace Battle
 				switch(hissatsuIndex)
 				{
 				case 0:
-					if (recast.Index == 100)
+					if (recast.Index == BattleModulus.JobSkillIndex)
 					{
 						// For an allied Shielder the remaining time is returned; in every other
 						// case the time already passed is returned.
@@ -1023,7 +1023,7 @@ namespace Battle
 					break;
 
 				case 5:
-					if (recast.Index == 1000)
+					if (recast.Index == BattleModulus.WeaponSkillIndex)
 					{
 						return recast.CurrentRecastTime;
 					}

@@ -778,7 +778,7 @@ namespace Battle
 
 			// Dying is set at 30% or less of max HP unless the actor is in Rage. Nothing here sets
 			// the state back when HP rises.
-			if (this.State != Battle.State.Rage && this.HpRatio <= 30)
+			if (this.State != Battle.State.Rage && this.HpRatio <= BattleModulus.DyingHpPer)
 			{
 				state = Battle.State.Dying;
 			}
@@ -1202,7 +1202,7 @@ namespace Battle
 
 		protected virtual int GetDamage(HitParams hitParams)
 		{
-			return (int)1;
+			return 1;
 		}
 
 		protected void CalcComprehensive()
@@ -1386,7 +1386,7 @@ namespace Battle
 					// Enemy resist grows by 1.5x per trigger, scaled by BaseResist. With Count 2
 					// and BaseResist 20 it is ceil(1000 * 2.25 * 1.2) = 2700. Ally stacks keep the
 					// Resist they already hold.
-					stack.Resist = Mathf.CeilToInt(1000 * Mathf.Pow(1.5f, stack.Count) * ((100 + stack.BaseResist) * 0.01f));
+					stack.Resist = Mathf.CeilToInt(BattleModulus.BaseStatusAilmentResist * Mathf.Pow(1.5f, stack.Count) * ((100 + stack.BaseResist) * 0.01f));
 				}
 			}
 
@@ -1432,7 +1432,7 @@ namespace Battle
 						{
 							// This path truncates with an int cast, where the other two resist
 							// formulas round up with CeilToInt.
-							this.statusAilmentStacks[shortStatusAilment].Resist = (int)(1000 * Mathf.Pow(1.5f, ailmentCount) * ((100 + this.statusAilmentStacks[shortStatusAilment].BaseResist) * 0.01f));
+							this.statusAilmentStacks[shortStatusAilment].Resist = (int)(BattleModulus.BaseStatusAilmentResist * Mathf.Pow(1.5f, ailmentCount) * ((100 + this.statusAilmentStacks[shortStatusAilment].BaseResist) * 0.01f));
 						}
 					}
 				}
@@ -1470,7 +1470,7 @@ namespace Battle
 
 			// A stackValue of -12369874 forces the ailment to trigger at once, whatever the stack
 			// holds against Resist.
-			if (stackValue == -12369874 || ailmentStack.IsStackCharged)
+			if (stackValue == BattleModulus.ForceStatusAilmentValue || ailmentStack.IsStackCharged)
 			{
 				ailmentStack.Stack = 0;
 				++ailmentStack.Count;
@@ -1483,7 +1483,7 @@ namespace Battle
 				{
 					if (this.ActorType != ActorType.Ally)
 					{
-						ailmentStack.Resist = Mathf.CeilToInt(1000 * Mathf.Pow(1.5f, ailmentStack.Count) * ((100 + ailmentStack.BaseResist) * 0.01f));
+						ailmentStack.Resist = Mathf.CeilToInt(BattleModulus.BaseStatusAilmentResist * Mathf.Pow(1.5f, ailmentStack.Count) * ((100 + ailmentStack.BaseResist) * 0.01f));
 					}
 				}
 

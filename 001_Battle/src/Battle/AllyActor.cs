@@ -916,7 +916,7 @@ namespace Battle
 
                     return BattleMasterDataManager.Instance.AllySkillDictionary[UserID][Status.UnitID][skillId];
                 case Command.JobAction:
-                    skillId = (int)Status.Job + 10000;
+                    skillId = (int)Status.Job + BattleModulus.JobSkillID;
                     if (Status.Job == Job.Ranger)
                     {
                         if (!BattleMasterDataManager.Instance.RangerJobSkillDictionary.ContainsKey(Status.TrapID))
@@ -1435,13 +1435,13 @@ namespace Battle
                 {
                     if (!UltManager.Instance.GetInlistViewID(photonView.viewID))
                     {
-                        CurrentUltCharge += 50;
+                        CurrentUltCharge += BattleModulus.OrbUltChargeAmount;
                         photonView.RPC("GetOrbRPC", PhotonTargets.All, CurrentUltCharge);
                     }
                 }
                 else
                 {
-                    CurrentUltCharge += 50;
+                    CurrentUltCharge += BattleModulus.OrbUltChargeAmount;
                     photonView.RPC("GetOrbRPC", PhotonTargets.All, CurrentUltCharge);
                 }
             }

@@ -40,15 +40,15 @@ namespace Battle
                     // Resets the auxiliary weapon timer so its wait starts again once the AI can
                     // act.
                     this.weaponAuxiliarySkillTime = 0.0f;
-                    yield return (object)Waits.Wait;
+                    yield return Waits.Wait;
                 }
                 else if (!this.actor.IsNPC && PhotonSingleton<BattleManager>.Instance.IsAutoMode && !this.actor.CanAction())
                 {
-                    yield return (object)Waits.Wait;
+                    yield return Waits.Wait;
                 }
                 else
                 {
-                    yield return (object)Waits.Wait;
+                    yield return Waits.Wait;
                     // The config switch ends the loop for good; a new StartAI call is needed to
                     // resume.
                     if (Singleton<BattleConfig>.Instance.DisableFriendAI)
@@ -65,19 +65,19 @@ namespace Battle
                     }
                     // Waits one second before an idle turn or a non-healing special action.
                     if (skill == null || skill.ActionType == UnitAnimName.SpecialAction && skill.SubRole != Role.Healer)
-                        yield return (object)new WaitForSeconds(1f);
+                        yield return new WaitForSeconds(1f);
                     // While aiming and facing away from a target in bow range, the job skill is
                     // fired first.
-                    if (this.actor.IsAiming && (Object)target != (Object)null && (Object)target.transform != (Object)null && (this.actor.IsFacingLeft() && this.actor.transform.position.x < target.transform.position.x || !this.actor.IsFacingLeft() && target.transform.position.x < this.actor.transform.position.x))
+                    if (this.actor.IsAiming && target != null && target.transform != null && (this.actor.IsFacingLeft() && this.actor.transform.position.x < target.transform.position.x || !this.actor.IsFacingLeft() && target.transform.position.x < this.actor.transform.position.x))
                     {
                         float distance = Mathf.Abs(this.transform.position.x - target.transform.position.x);
                         // This cast assumes the component is an ArcherActorAI, which holds when
                         // IsAiming is set.
                         if (distance > ((ArcherActorAI)this).MinLength && ((ArcherActorAI)this).MaxLength > distance)
-                            yield return (object)this.StartCoroutine(this.Action(this.GetJobSkill()));
+                            yield return this.StartCoroutine(this.Action(this.GetJobSkill()));
                     }
-                    yield return (object)this.StartCoroutine(this.Move(target, skill));
-                    yield return (object)this.StartCoroutine(this.Action(skill));
+                    yield return this.StartCoroutine(this.Move(target, skill));
+                    yield return this.StartCoroutine(this.Action(skill));
                     this.actorSkill.ResetCommandHistory(false);
                 }
             }
@@ -89,7 +89,7 @@ namespace Battle
         /// </summary>
         protected override void SetFocusingViewID(Actor target)
         {
-            if ((Object)target == (Object)null)
+            if (target == null)
             {
                 if (this.actor.IsNPC)
                     this.actor.FocusingAllyViewID = 0;
@@ -120,7 +120,7 @@ namespace Battle
         /// </summary>
         protected override IEnumerator Move(Actor target, Skill skill)
         {
-            if ((Object)target == (Object)null)
+            if (target == null)
                 yield break;
             if (skill != null)
             {
@@ -175,13 +175,13 @@ namespace Battle
                     this.actor.Flip(true);
                 while (isMinUnder || isMaxOver)
                 {
-                    if (this.actor.CanMove() && !((Object)targetTransform == (Object)null) && !((this.actor.IsWalled || this.actor.Slider.IsWalledOverlappingActor) && isMinUnder))
+                    if (this.actor.CanMove() && !(targetTransform == null) && !((this.actor.IsWalled || this.actor.Slider.IsWalledOverlappingActor) && isMinUnder))
                     {
                         this.actor.Run();
                         int previousMoveTime = moveTime;
                         moveTime = previousMoveTime + 1;
                         // Gives up after 240 frames of running, except in the job skill tutorial.
-                        if (240 <= previousMoveTime && !Singleton<BattleTutorialManager>.Instance.IsBattle3JobSkillTutorial)
+                        if (BattleModulus.AllyMaxMoveTime <= previousMoveTime && !Singleton<BattleTutorialManager>.Instance.IsBattle3JobSkillTutorial)
                             break;
                         // Counts frames with no x change; more than 10 means the fighter is stuck.
                         if ((double)oldPosX == (double)this.transform.position.x)
@@ -199,14 +199,14 @@ namespace Battle
                             isMinUnder = (double)distance < (double)this.minRange;
                         if (isMaxOver)
                             isMaxOver = (double)this.maxRange < (double)distance;
-                        yield return (object)Waits.Wait;
+                        yield return Waits.Wait;
                     }
                     else
                         break;
                 }
             }
             // Always ends facing the target so the attack goes the right way.
-            if ((Object)targetTransform != (Object)null && ((double)targetTransform.position.x < (double)this.transform.position.x && !this.actor.IsFacingLeft() || (double)this.transform.position.x < (double)targetTransform.position.x && this.actor.IsFacingLeft()))
+            if (targetTransform != null && ((double)targetTransform.position.x < (double)this.transform.position.x && !this.actor.IsFacingLeft() || (double)this.transform.position.x < (double)targetTransform.position.x && this.actor.IsFacingLeft()))
                 this.actor.Flip(true);
         }
 
@@ -225,14 +225,14 @@ namespace Battle
                 int normalAtkCount = 0;
                 if (skill == null || skill.Index == 6)
                     normalAtkCount = 3;
-                else if (skill.Index == 3 || 10000 <= skill.SkillID)
+                else if (skill.Index == 3 || BattleModulus.JobSkillID <= skill.SkillID)
                     normalAtkCount = 0;
                 else if (skill.Index == 4)
                     normalAtkCount = 1;
                 else if (skill.Index == 5)
                     normalAtkCount = 2;
                 while (!this.actor.CanAction())
-                    yield return (object)Waits.Wait;
+                    yield return Waits.Wait;
                 for (int i = 0; i < normalAtkCount; ++i)
                 {
                     // Checked before every hit, so taking manual control or readying an ult stops
@@ -246,7 +246,7 @@ namespace Battle
                     {
                         this.actor.Action(Command.Attack);
                         while (!this.actor.CanAction())
-                            yield return (object)Waits.Wait;
+                            yield return Waits.Wait;
                     }
                 }
                 if (skill != null)
@@ -261,18 +261,18 @@ namespace Battle
                         this.actor.Action(Command.SpecialAttack);
                     // The switch into or out of aiming must finish before IsAiming is read.
                     while (this.actor.IsSwitchingAiming)
-                        yield return (object)Waits.Wait;
+                        yield return Waits.Wait;
                     // While aiming the fighter may never be able to move, so it waits on CanAction
                     // instead.
                     if (this.actor.IsAiming)
                     {
                         while (!this.actor.CanAction())
-                            yield return (object)Waits.Wait;
+                            yield return Waits.Wait;
                     }
                     else
                     {
                         while (!this.actor.CanMove())
-                            yield return (object)Waits.Wait;
+                            yield return Waits.Wait;
                     }
                 }
             }
@@ -306,12 +306,12 @@ namespace Battle
         protected bool CanCastJobSkill(List<int> skillIDs)
         {
             // Job skill IDs are 10000 plus the job number.
-            return skillIDs.Contains(10000 + (int)this.actor.Status.Job);
+            return skillIDs.Contains(BattleModulus.JobSkillID + (int)this.actor.Status.Job);
         }
 
         protected Skill GetJobSkill()
         {
-            return this.actor.Status.Job != Job.Ranger ? Singleton<BattleMasterDataManager>.Instance.JobSkillDictionary[10000 + (int)this.actor.Status.Job] : Singleton<BattleMasterDataManager>.Instance.RangerJobSkillDictionary[this.actor.Status.TrapID];
+            return this.actor.Status.Job != Job.Ranger ? Singleton<BattleMasterDataManager>.Instance.JobSkillDictionary[BattleModulus.JobSkillID + (int)this.actor.Status.Job] : Singleton<BattleMasterDataManager>.Instance.RangerJobSkillDictionary[this.actor.Status.TrapID];
         }
 
         protected Skill GetHealSkill()
@@ -337,7 +337,7 @@ namespace Battle
             for (index = 0; index < intList.Count; ++index)
             {
                 // Only the first ID at or above 10000 is removed.
-                if (10000 <= intList[index])
+                if (BattleModulus.JobSkillID <= intList[index])
                 {
                     jobSkillID = intList[index];
                     break;
@@ -406,7 +406,7 @@ namespace Battle
                 foreach (Actor enemy in PhotonSingleton<BattleSyncDataManager>.Instance.GetEnemiesInOrderOfDistance(this.transform.position.x))
                 {
                     Actor hateTop = PhotonSingleton<BattleSyncDataManager>.Instance.GetHateTop(enemy.photonView.viewID);
-                    if ((Object)this.actor != (Object)hateTop && hateTop.Status.Job != Job.Tanker)
+                    if (this.actor != hateTop && hateTop.Status.Job != Job.Tanker)
                     {
                         target = enemy;
                         skill = this.GetSkill(hateSkillID);
@@ -561,7 +561,7 @@ namespace Battle
             bool found = false;
             foreach (Actor ally in (IEnumerable<Actor>)actors)
             {
-                if (this.actor.Status.HasStatusAilment(StatusAilment.GradeUpBlind) && (Object)ally != (Object)this.actor)
+                if (this.actor.Status.HasStatusAilment(StatusAilment.GradeUpBlind) && ally != this.actor)
                     continue;
                 if (!ally.Status.IsAlive)
                     continue;
@@ -578,7 +578,7 @@ namespace Battle
                 if ((double)ally.Status.HpRatio <= 40.0)
                 {
                     found = true;
-                    if ((Object)lowestHpActor == (Object)null)
+                    if (lowestHpActor == null)
                         lowestHpActor = ally;
                     else if ((double)ally.Status.HpRatio < (double)lowestHpActor.Status.HpRatio)
                         lowestHpActor = ally;

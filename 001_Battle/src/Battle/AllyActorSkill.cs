@@ -33,17 +33,17 @@ namespace Battle
 				// With Role.ALL the result is every castable skill minus the healer, defender and
 				// buffer skills, which are only returned when asked for by role.
 				list = new List<int>(canCastList);
-				foreach (int item in SubRollSkillIDs[Role.Healer])
+				foreach (int skillID in SubRollSkillIDs[Role.Healer])
 				{
-					list.Remove(item);
+					list.Remove(skillID);
 				}
-				foreach (int item2 in SubRollSkillIDs[Role.Defender])
+				foreach (int skillID in SubRollSkillIDs[Role.Defender])
 				{
-					list.Remove(item2);
+					list.Remove(skillID);
 				}
-				foreach (int item3 in SubRollSkillIDs[Role.Buffer])
+				foreach (int skillID in SubRollSkillIDs[Role.Buffer])
 				{
-					list.Remove(item3);
+					list.Remove(skillID);
 				}
 			}
 			else
@@ -52,31 +52,31 @@ namespace Battle
 				// Roles other than Healer, Defender and Buffer yield an empty list here.
 				if (role == Role.Healer)
 				{
-					foreach (int item4 in SubRollSkillIDs[Role.Healer])
+					foreach (int skillID in SubRollSkillIDs[Role.Healer])
 					{
-						if (canCastList.Contains(item4))
+						if (canCastList.Contains(skillID))
 						{
-							list.Add(item4);
+							list.Add(skillID);
 						}
 					}
 				}
 				else if (role == Role.Defender)
 				{
-					foreach (int item5 in SubRollSkillIDs[Role.Defender])
+					foreach (int skillID in SubRollSkillIDs[Role.Defender])
 					{
-						if (canCastList.Contains(item5))
+						if (canCastList.Contains(skillID))
 						{
-							list.Add(item5);
+							list.Add(skillID);
 						}
 					}
 				}
 				else if (role == Role.Buffer)
 				{
-					foreach (int item6 in SubRollSkillIDs[Role.Buffer])
+					foreach (int skillID in SubRollSkillIDs[Role.Buffer])
 					{
-						if (canCastList.Contains(item6))
+						if (canCastList.Contains(skillID))
 						{
-							list.Add(item6);
+							list.Add(skillID);
 						}
 					}
 				}
@@ -95,17 +95,17 @@ namespace Battle
 			// ID bands pick the source table: 1000000 and up is a Ranger trap, 100000 and up a
 			// weapon skill, 10000 and up a job skill, below that a unit skill. Order matters,
 			// since a trap ID also passes the weaponskill test.
-			if (1000000 <= skillID && actor.Status.Job == Job.Ranger)
+			if (BattleModulus.TrapSkillID <= skillID && actor.Status.Job == Job.Ranger)
 			{
 				return BattleMasterDataManager.Instance.RangerJobSkillDictionary[actor.Status.TrapID];
 			}
-			if (100000 <= skillID)
+			if (BattleModulus.WeaponSkillID <= skillID)
 			{
 				return BattleMasterDataManager.Instance.WeaponSkillDictionary[actor.UserID][actor.Status.UnitID][skillID];
 			}
-			if (10000 <= skillID)
+			if (BattleModulus.JobSkillID <= skillID)
 			{
-				return BattleMasterDataManager.Instance.JobSkillDictionary[(int)(actor.Status.Job + 10000)];
+				return BattleMasterDataManager.Instance.JobSkillDictionary[(int)(actor.Status.Job + BattleModulus.JobSkillID)];
 			}
 			return BattleMasterDataManager.Instance.AllySkillDictionary[actor.UserID][actor.Status.UnitID][skillID];
 		}
@@ -170,13 +170,13 @@ namespace Battle
 			{
 				// Trap skills are encoded as TrapID + 1000000, so trap 5 becomes 1000005, which
 				// GetSkill maps back through TrapID.
-				canCastList.Add(actor.Status.TrapID + 1000000);
+				canCastList.Add(actor.Status.TrapID + BattleModulus.TrapSkillID);
 			}
 			else
 			{
 				// The job skill ID is the Job enum value plus 10000, matching the
 				// JobSkillDictionary key built in GetSkill.
-				canCastList.Add((int)(actor.Status.Job + 10000));
+				canCastList.Add((int)(actor.Status.Job + BattleModulus.JobSkillID));
 			}
 			if ((int)actor.Status.WeaponSkillID != 0)
 			{

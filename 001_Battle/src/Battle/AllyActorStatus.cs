@@ -405,7 +405,7 @@ namespace Battle
 			}
 			// Weapon skill IDs are stored offset by 100000, and the WeaponSkillDictionary lookup
 			// below uses that offset ID.
-			weaponSkillID += 100000;
+			weaponSkillID += BattleModulus.WeaponSkillID;
 			maxCanWeaponSkillNum = unitWeaponData.MainSkillAvailableNum;
 			// Debug override that makes the use count practically unlimited.
 			if (Singleton<BattleConfig>.Instance.MaxWeaponSkillCanUse)
@@ -433,10 +433,10 @@ namespace Battle
 			{
 				actor.Traits.SpecificTrait(hitParams.SkillParams.Attacker, specific, true);
 			}
-			int num = 0;
+			int damage = 0;
 			if (hitParams.Detail.SkillType == 0)
 			{
-				num = Damage(hitParams);
+				damage = Damage(hitParams);
 				// The low-HP voice check runs only after damage hits. Heals reset the latch in the
 				// next branch.
 				PlayDyingVoice();
@@ -448,7 +448,7 @@ namespace Battle
 			else if (hitParams.Detail.SkillType == 2)
 			{
 				Heal(hitParams);
-				if (30f < HpRatio)
+				if (BattleModulus.DyingHpPer < HpRatio)
 				{
 					isVoicedDying = false;
 				}
@@ -461,13 +461,13 @@ namespace Battle
 			}
 			StackStatusAilment(hitParams);
 			// Hits that deal no damage never drain the knockback gauge or cause knockback.
-			if (num <= 0)
+			if (damage <= 0)
 			{
 				return false;
 			}
 			// The knockback gauge is drained by the damage amount itself. With a gauge of 300, a
 			// 120 hit leaves 180, and a second 200 hit takes it below 0 and triggers knockback.
-			remainKnockbackResist -= num;
+			remainKnockbackResist -= damage;
 			return IsKnockback(hitParams);
 		}
 
@@ -697,7 +697,7 @@ namespace Battle
 			{
 				return (int)((float)HP * 0.2f);
 			}
-			float num = hitParams.SkillParams.TotalDmg;
+			float damage = hitParams.SkillParams.TotalDmg;
 			Actor attacker = hitParams.SkillParams.Attacker;
 			// A hit with no attacker deals 0, which then means no knockback in Hit.
 			if (attacker == null)
@@ -708,66 +708,66 @@ namespace Battle
 			// damage starts at 3x.
 			if (HasStatusChange(StatusChanges.NewBerserk))
 			{
-				num += hitParams.SkillParams.TotalDmg;
+				damage += hitParams.SkillParams.TotalDmg;
 			}
 			if (HasStatusAilment(StatusAilment.GradeUpParalysis))
 			{
-				num += hitParams.SkillParams.TotalDmg;
+				damage += hitParams.SkillParams.TotalDmg;
 			}
 			AtkElement atkElement = hitParams.Detail.AtkElement;
 			Element element = hitParams.Detail.Element;
-			num = specific.GetDamageCut((int)num);
+			damage = specific.GetDamageCut((int)damage);
 			// Attacker boosts add up as percentage points before being applied once. Rage adds 50.
 			// An AtkBoost of 120 adds 20. A FireBoost of 110 on a fire hit adds 10. Together that
 			// is +80%, so 1000 becomes 1800.
-			float num2 = 0f;
+			float boostPercent = 0f;
 			if (attacker.Status.State == Battle.State.Rage)
 			{
-				num2 += 50f;
+				boostPercent += BattleModulus.RageDmgModulus;
 			}
 			if (attacker.Status.HasStatusChange(StatusChanges.AtkBoost))
 			{
-				num2 += attacker.Status.GetBuffValue(StatusChanges.AtkBoost) - 100;
+				boostPercent += attacker.Status.GetBuffValue(StatusChanges.AtkBoost) - 100;
 			}
 			switch (element)
 			{
 			case Element.Fire:
 				if (attacker.Status.HasStatusChange(StatusChanges.FireBoost))
 				{
-					num2 += attacker.Status.GetBuffValue(StatusChanges.FireBoost) - 100;
+					boostPercent += attacker.Status.GetBuffValue(StatusChanges.FireBoost) - 100;
 				}
 				break;
 			case Element.Water:
 				if (attacker.Status.HasStatusChange(StatusChanges.WaterBoost))
 				{
-					num2 += attacker.Status.GetBuffValue(StatusChanges.WaterBoost) - 100;
+					boostPercent += attacker.Status.GetBuffValue(StatusChanges.WaterBoost) - 100;
 				}
 				break;
 			case Element.Earth:
 				if (attacker.Status.HasStatusChange(StatusChanges.EarthBoost))
 				{
-					num2 += attacker.Status.GetBuffValue(StatusChanges.EarthBoost) - 100;
+					boostPercent += attacker.Status.GetBuffValue(StatusChanges.EarthBoost) - 100;
 				}
 				break;
 			case Element.Light:
 				if (attacker.Status.HasStatusChange(StatusChanges.LightBoost))
 				{
-					num2 += attacker.Status.GetBuffValue(StatusChanges.LightBoost) - 100;
+					boostPercent += attacker.Status.GetBuffValue(StatusChanges.LightBoost) - 100;
 				}
 				break;
 			case Element.Dark:
 				if (attacker.Status.HasStatusChange(StatusChanges.DarkBoost))
 				{
-					num2 += attacker.Status.GetBuffValue(StatusChanges.DarkBoost) - 100;
+					boostPercent += attacker.Status.GetBuffValue(StatusChanges.DarkBoost) - 100;
 				}
 				break;
 			}
-			num += num * num2 / 100f;
+			damage += damage * boostPercent / 100f;
 			// Element 0 is the non-elemental value and gets no elemental attack trait. The trait
 			// is computed from the raw TotalDmg, not from the boosted amount.
 			if (element != 0)
 			{
-				num += attacker.Traits.GetElementAtk(element, hitParams.SkillParams.TotalDmg);
+				damage += attacker.Traits.GetElementAtk(element, hitParams.SkillParams.TotalDmg);
 			}
 			// Negative resistances are applied before positive ones. A physical resistance of -20
 			// followed by a fire resistance of -10 gives 1000 → 1200 → 1320.
@@ -776,25 +776,25 @@ namespace Battle
 			case AtkElement.Slash:
 				if (SlashResist < 0)
 				{
-					num += num * (-1 * SlashResist) / 100f;
+					damage += damage * (-1 * SlashResist) / 100f;
 				}
 				break;
 			case AtkElement.Smash:
 				if (SmashResist < 0)
 				{
-					num += num * (-1 * SmashResist) / 100f;
+					damage += damage * (-1 * SmashResist) / 100f;
 				}
 				break;
 			case AtkElement.Shot:
 				if (ShotResist < 0)
 				{
-					num += num * (-1 * ShotResist) / 100f;
+					damage += damage * (-1 * ShotResist) / 100f;
 				}
 				break;
 			case AtkElement.Magic:
 				if (MagicResist < 0)
 				{
-					num += num * (-1 * MagicResist) / 100f;
+					damage += damage * (-1 * MagicResist) / 100f;
 				}
 				break;
 			}
@@ -803,31 +803,31 @@ namespace Battle
 			case Element.Fire:
 				if (FireResist < 0)
 				{
-					num += num * (-1 * FireResist) / 100f;
+					damage += damage * (-1 * FireResist) / 100f;
 				}
 				break;
 			case Element.Water:
 				if (WaterResist < 0)
 				{
-					num += num * (-1 * WaterResist) / 100f;
+					damage += damage * (-1 * WaterResist) / 100f;
 				}
 				break;
 			case Element.Earth:
 				if (EarthResist < 0)
 				{
-					num += num * (-1 * EarthResist) / 100f;
+					damage += damage * (-1 * EarthResist) / 100f;
 				}
 				break;
 			case Element.Light:
 				if (LightResist < 0)
 				{
-					num += num * (-1 * LightResist) / 100f;
+					damage += damage * (-1 * LightResist) / 100f;
 				}
 				break;
 			case Element.Dark:
 				if (DarkResist < 0)
 				{
-					num += num * (-1 * DarkResist) / 100f;
+					damage += damage * (-1 * DarkResist) / 100f;
 				}
 				break;
 			}
@@ -838,25 +838,25 @@ namespace Battle
 			case AtkElement.Slash:
 				if (0 < SlashResist)
 				{
-					num = num * (100 - SlashResist) / 100f;
+					damage = damage * (100 - SlashResist) / 100f;
 				}
 				break;
 			case AtkElement.Smash:
 				if (0 < SmashResist)
 				{
-					num = num * (100 - SmashResist) / 100f;
+					damage = damage * (100 - SmashResist) / 100f;
 				}
 				break;
 			case AtkElement.Shot:
 				if (0 < ShotResist)
 				{
-					num = num * (100 - ShotResist) / 100f;
+					damage = damage * (100 - ShotResist) / 100f;
 				}
 				break;
 			case AtkElement.Magic:
 				if (0 < MagicResist)
 				{
-					num = num * (100 - MagicResist) / 100f;
+					damage = damage * (100 - MagicResist) / 100f;
 				}
 				break;
 			}
@@ -865,31 +865,31 @@ namespace Battle
 			case Element.Fire:
 				if (0 < FireResist)
 				{
-					num = num * (100 - FireResist) / 100f;
+					damage = damage * (100 - FireResist) / 100f;
 				}
 				break;
 			case Element.Water:
 				if (0 < WaterResist)
 				{
-					num = num * (100 - WaterResist) / 100f;
+					damage = damage * (100 - WaterResist) / 100f;
 				}
 				break;
 			case Element.Earth:
 				if (0 < EarthResist)
 				{
-					num = num * (100 - EarthResist) / 100f;
+					damage = damage * (100 - EarthResist) / 100f;
 				}
 				break;
 			case Element.Light:
 				if (0 < LightResist)
 				{
-					num = num * (100 - LightResist) / 100f;
+					damage = damage * (100 - LightResist) / 100f;
 				}
 				break;
 			case Element.Dark:
 				if (0 < DarkResist)
 				{
-					num = num * (100 - DarkResist) / 100f;
+					damage = damage * (100 - DarkResist) / 100f;
 				}
 				break;
 			}
@@ -897,7 +897,7 @@ namespace Battle
 			{
 				// CutDamage holds the share of damage that is kept. A value of 80 removes 20%, so
 				// 1000 becomes 800.
-				num -= num * (100f - GetBuffValue(StatusChanges.CutDamage)) * 0.01f;
+				damage -= damage * (100f - GetBuffValue(StatusChanges.CutDamage)) * 0.01f;
 			}
 			if (HasStatusChange(StatusChanges.Shield))
 			{
@@ -906,29 +906,29 @@ namespace Battle
 				// 1-50*1.2*0.01 = 0.4. A value of 0 falls back to a flat half.
 				if (buffValue != 0)
 				{
-					num *= 1f - 50f * (float)(buffValue * 0.01f + 1f) * 0.01f;
+					damage *= 1f - BattleModulus.ShieldDamageCutPer * (buffValue * 0.01f + 1f) * 0.01f;
 				}
 				else
 				{
-					num *= 0.5f;
+					damage *= 0.5f;
 				}
 			}
 			// The comprehensive defense rate applies only when a requirement is set and the unit
 			// is above it.
 			if (Singleton<BattleMasterDataManager>.Instance.ComprehensiveInfo != null && 0 < Singleton<BattleMasterDataManager>.Instance.ComprehensiveInfo.NeedPoint && 0 < overComprehensive)
 			{
-				num -= (float)ComprehensiveDefRate * num / 100f;
+				damage -= (float)ComprehensiveDefRate * damage / 100f;
 			}
 			// The skill's Damage and the hit's DamageValue multiply together over 100. For
 			// example, Damage 1 and DamageValue 150 give 1.5x.
-			num = num * hitParams.SkillParams.Skill.Root.Damage * hitParams.Detail.DamageValue / 100f;
+			damage = damage * hitParams.SkillParams.Skill.Root.Damage * hitParams.Detail.DamageValue / 100f;
 			// Each point of HitCountInDefence on the attacker adds 1% to the final damage.
 			if (0 < attacker.HitCountInDefence)
 			{
-				num += num * (float)attacker.HitCountInDefence / 100f;
+				damage += damage * (float)attacker.HitCountInDefence / 100f;
 			}
 			// The fraction is dropped, so anything under 1 becomes 0 damage.
-			return (int)num;
+			return (int)damage;
 		}
 
 		/// <summary>
@@ -956,7 +956,7 @@ namespace Battle
 		/// </summary>
 		protected override void PlayDyingVoice()
 		{
-			if (HpRatio <= 30f && !isVoicedDying)
+			if (HpRatio <= BattleModulus.DyingHpPer && !isVoicedDying)
 			{
 				isVoicedDying = true;
 				photonView.RPC("PlayDyingVoiceRPC", PhotonTargets.All);
@@ -969,29 +969,29 @@ namespace Battle
 			// Maps each living ally's UnitID to one viewID. With duplicate units the first actor
 			// found is kept. The sound manager receives this map together with the speaker's own
 			// view.
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
+			Dictionary<int, int> unitViewIDs = new Dictionary<int, int>();
 			foreach (Actor allyActor in PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors())
 			{
-				if (allyActor.Status.IsAlive && !dictionary.ContainsKey(allyActor.Status.UnitID))
+				if (allyActor.Status.IsAlive && !unitViewIDs.ContainsKey(allyActor.Status.UnitID))
 				{
-					dictionary.Add(allyActor.Status.UnitID, allyActor.photonView.viewID);
+					unitViewIDs.Add(allyActor.Status.UnitID, allyActor.photonView.viewID);
 				}
 			}
-			Singleton<CriSoundManager>.Instance.PlayBattleVoice(photonView.viewID, UnitID, CriSoundModel.BattleVoice.LifeCaution, dictionary);
+			Singleton<CriSoundManager>.Instance.PlayBattleVoice(photonView.viewID, UnitID, CriSoundModel.BattleVoice.LifeCaution, unitViewIDs);
 		}
 
 		[PunRPC]
 		protected override void PlayDeadVoiceRPC()
 		{
-			Dictionary<int, int> dictionary = new Dictionary<int, int>();
+			Dictionary<int, int> unitViewIDs = new Dictionary<int, int>();
 			foreach (Actor allyActor in PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors())
 			{
-				if (allyActor.Status.IsAlive && !dictionary.ContainsKey(allyActor.Status.UnitID))
+				if (allyActor.Status.IsAlive && !unitViewIDs.ContainsKey(allyActor.Status.UnitID))
 				{
-					dictionary.Add(allyActor.Status.UnitID, allyActor.photonView.viewID);
+					unitViewIDs.Add(allyActor.Status.UnitID, allyActor.photonView.viewID);
 				}
 			}
-			Singleton<CriSoundManager>.Instance.PlayBattleVoice(photonView.viewID, UnitID, CriSoundModel.BattleVoice.Dead, dictionary);
+			Singleton<CriSoundManager>.Instance.PlayBattleVoice(photonView.viewID, UnitID, CriSoundModel.BattleVoice.Dead, unitViewIDs);
 		}
 
 		/// <summary>
@@ -1011,18 +1011,18 @@ namespace Battle
 				return;
 			}
 			// Player numbers are 1 to 4 and pick the matching set of snapshot fields. The loops
-			// after the switch index Player[num - 1].
-			int num = PhotonSingleton<BattleSyncDataManager>.Instance.PlayerNumbers[photonView.viewID];
+			// after the switch index Player[playerNumber - 1].
+			int playerNumber = PhotonSingleton<BattleSyncDataManager>.Instance.PlayerNumbers[photonView.viewID];
 			ReturnSoloBattleManager.ReturnSoloBattleWaveStartData returnSoloBattleWaveStartData = PhotonSingleton<BattleManager>.Instance.ReturnSoloBattleWaveStartData;
-			switch (num)
+			switch (playerNumber)
 			{
 			case 1:
 				remainHP = returnSoloBattleEverySecondData.Player1HP;
 				actor.CurrentUltCharge = returnSoloBattleWaveStartData.UltGaugePlayer1;
-				((AllyActor)(object)actor).GetSoulCrystalNum = returnSoloBattleWaveStartData.SoulCrystalCount;
-				((AllyActor)(object)actor).GreenEngramNum = returnSoloBattleWaveStartData.Rarity1ItemCount;
-				((AllyActor)(object)actor).BlueEngramNum = returnSoloBattleWaveStartData.Rarity2ItemCount;
-				((AllyActor)(object)actor).GoldEngramNum = returnSoloBattleWaveStartData.Rarity3ItemCount;
+				((AllyActor)actor).GetSoulCrystalNum = returnSoloBattleWaveStartData.SoulCrystalCount;
+				((AllyActor)actor).GreenEngramNum = returnSoloBattleWaveStartData.Rarity1ItemCount;
+				((AllyActor)actor).BlueEngramNum = returnSoloBattleWaveStartData.Rarity2ItemCount;
+				((AllyActor)actor).GoldEngramNum = returnSoloBattleWaveStartData.Rarity3ItemCount;
 				// A recorded death overrides the saved HP with 0.
 				if (returnSoloBattleEverySecondData.IsPlayer1Dead)
 				{
@@ -1035,7 +1035,7 @@ namespace Battle
 				actor.Skill.RecastInReturnSoloBattle(5, returnSoloBattleWaveStartData.Hissatsu3RemainRecastTimePlayer1);
 				actor.Skill.RecastInReturnSoloBattle(6, returnSoloBattleWaveStartData.Hissatsu4RemainRecastTimePlayer1);
 				actor.Skill.RecastInReturnSoloBattle(-1, returnSoloBattleWaveStartData.JobSkillRemainRecastTimePlayer1);
-				actor.Skill.RecastInReturnSoloBattle(1000, returnSoloBattleWaveStartData.WeaponSkillRemainRecastTimePlayer1);
+				actor.Skill.RecastInReturnSoloBattle(BattleModulus.WeaponSkillIndex, returnSoloBattleWaveStartData.WeaponSkillRemainRecastTimePlayer1);
 				actor.Status.SetReturnSoloBattleWeaponSkillNum(returnSoloBattleWaveStartData.WeaponRemainNumPlayer1);
 				if (returnSoloBattleWaveStartData.HasAgiBoostPlayer1)
 				{
@@ -1210,10 +1210,10 @@ namespace Battle
 			case 2:
 				remainHP = returnSoloBattleEverySecondData.Player2HP;
 				actor.CurrentUltCharge = returnSoloBattleWaveStartData.UltGaugePlayer2;
-				((AllyActor)(object)actor).GetSoulCrystalNum = returnSoloBattleWaveStartData.SoulCrystalCount;
-				((AllyActor)(object)actor).GreenEngramNum = returnSoloBattleWaveStartData.Rarity1ItemCount;
-				((AllyActor)(object)actor).BlueEngramNum = returnSoloBattleWaveStartData.Rarity2ItemCount;
-				((AllyActor)(object)actor).GoldEngramNum = returnSoloBattleWaveStartData.Rarity3ItemCount;
+				((AllyActor)actor).GetSoulCrystalNum = returnSoloBattleWaveStartData.SoulCrystalCount;
+				((AllyActor)actor).GreenEngramNum = returnSoloBattleWaveStartData.Rarity1ItemCount;
+				((AllyActor)actor).BlueEngramNum = returnSoloBattleWaveStartData.Rarity2ItemCount;
+				((AllyActor)actor).GoldEngramNum = returnSoloBattleWaveStartData.Rarity3ItemCount;
 				if (returnSoloBattleEverySecondData.IsPlayer2Dead)
 				{
 					remainHP = 0;
@@ -1223,7 +1223,7 @@ namespace Battle
 				actor.Skill.RecastInReturnSoloBattle(5, returnSoloBattleWaveStartData.Hissatsu3RemainRecastTimePlayer2);
 				actor.Skill.RecastInReturnSoloBattle(6, returnSoloBattleWaveStartData.Hissatsu4RemainRecastTimePlayer2);
 				actor.Skill.RecastInReturnSoloBattle(-1, returnSoloBattleWaveStartData.JobSkillRemainRecastTimePlayer2);
-				actor.Skill.RecastInReturnSoloBattle(1000, returnSoloBattleWaveStartData.WeaponSkillRemainRecastTimePlayer2);
+				actor.Skill.RecastInReturnSoloBattle(BattleModulus.WeaponSkillIndex, returnSoloBattleWaveStartData.WeaponSkillRemainRecastTimePlayer2);
 				actor.Status.SetReturnSoloBattleWeaponSkillNum(returnSoloBattleWaveStartData.WeaponRemainNumPlayer2);
 				if (returnSoloBattleWaveStartData.HasAgiBoostPlayer2)
 				{
@@ -1396,10 +1396,10 @@ namespace Battle
 			case 3:
 				remainHP = returnSoloBattleEverySecondData.Player3HP;
 				actor.CurrentUltCharge = returnSoloBattleWaveStartData.UltGaugePlayer3;
-				((AllyActor)(object)actor).GetSoulCrystalNum = returnSoloBattleWaveStartData.SoulCrystalCount;
-				((AllyActor)(object)actor).GreenEngramNum = returnSoloBattleWaveStartData.Rarity1ItemCount;
-				((AllyActor)(object)actor).BlueEngramNum = returnSoloBattleWaveStartData.Rarity2ItemCount;
-				((AllyActor)(object)actor).GoldEngramNum = returnSoloBattleWaveStartData.Rarity3ItemCount;
+				((AllyActor)actor).GetSoulCrystalNum = returnSoloBattleWaveStartData.SoulCrystalCount;
+				((AllyActor)actor).GreenEngramNum = returnSoloBattleWaveStartData.Rarity1ItemCount;
+				((AllyActor)actor).BlueEngramNum = returnSoloBattleWaveStartData.Rarity2ItemCount;
+				((AllyActor)actor).GoldEngramNum = returnSoloBattleWaveStartData.Rarity3ItemCount;
 				if (returnSoloBattleEverySecondData.IsPlayer3Dead)
 				{
 					remainHP = 0;
@@ -1409,7 +1409,7 @@ namespace Battle
 				actor.Skill.RecastInReturnSoloBattle(5, returnSoloBattleWaveStartData.Hissatsu3RemainRecastTimePlayer3);
 				actor.Skill.RecastInReturnSoloBattle(6, returnSoloBattleWaveStartData.Hissatsu4RemainRecastTimePlayer3);
 				actor.Skill.RecastInReturnSoloBattle(-1, returnSoloBattleWaveStartData.JobSkillRemainRecastTimePlayer3);
-				actor.Skill.RecastInReturnSoloBattle(1000, returnSoloBattleWaveStartData.WeaponSkillRemainRecastTimePlayer3);
+				actor.Skill.RecastInReturnSoloBattle(BattleModulus.WeaponSkillIndex, returnSoloBattleWaveStartData.WeaponSkillRemainRecastTimePlayer3);
 				actor.Status.SetReturnSoloBattleWeaponSkillNum(returnSoloBattleWaveStartData.WeaponRemainNumPlayer3);
 				if (returnSoloBattleWaveStartData.HasAgiBoostPlayer3)
 				{
@@ -1582,10 +1582,10 @@ namespace Battle
 			case 4:
 				remainHP = returnSoloBattleEverySecondData.Player4HP;
 				actor.CurrentUltCharge = returnSoloBattleWaveStartData.UltGaugePlayer4;
-				((AllyActor)(object)actor).GetSoulCrystalNum = returnSoloBattleWaveStartData.SoulCrystalCount;
-				((AllyActor)(object)actor).GreenEngramNum = returnSoloBattleWaveStartData.Rarity1ItemCount;
-				((AllyActor)(object)actor).BlueEngramNum = returnSoloBattleWaveStartData.Rarity2ItemCount;
-				((AllyActor)(object)actor).GoldEngramNum = returnSoloBattleWaveStartData.Rarity3ItemCount;
+				((AllyActor)actor).GetSoulCrystalNum = returnSoloBattleWaveStartData.SoulCrystalCount;
+				((AllyActor)actor).GreenEngramNum = returnSoloBattleWaveStartData.Rarity1ItemCount;
+				((AllyActor)actor).BlueEngramNum = returnSoloBattleWaveStartData.Rarity2ItemCount;
+				((AllyActor)actor).GoldEngramNum = returnSoloBattleWaveStartData.Rarity3ItemCount;
 				if (returnSoloBattleEverySecondData.IsPlayer4Dead)
 				{
 					remainHP = 0;
@@ -1595,7 +1595,7 @@ namespace Battle
 				actor.Skill.RecastInReturnSoloBattle(5, returnSoloBattleWaveStartData.Hissatsu3RemainRecastTimePlayer4);
 				actor.Skill.RecastInReturnSoloBattle(6, returnSoloBattleWaveStartData.Hissatsu4RemainRecastTimePlayer4);
 				actor.Skill.RecastInReturnSoloBattle(-1, returnSoloBattleWaveStartData.JobSkillRemainRecastTimePlayer4);
-				actor.Skill.RecastInReturnSoloBattle(1000, returnSoloBattleWaveStartData.WeaponSkillRemainRecastTimePlayer4);
+				actor.Skill.RecastInReturnSoloBattle(BattleModulus.WeaponSkillIndex, returnSoloBattleWaveStartData.WeaponSkillRemainRecastTimePlayer4);
 				actor.Status.SetReturnSoloBattleWeaponSkillNum(returnSoloBattleWaveStartData.WeaponRemainNumPlayer4);
 				if (returnSoloBattleWaveStartData.HasAgiBoostPlayer4)
 				{
@@ -1771,8 +1771,8 @@ namespace Battle
 			// must match the array.
 			for (StatusAilment statusAilment = StatusAilment.Blind; (int)statusAilment <= 26; statusAilment = (StatusAilment)((int)statusAilment + 1))
 			{
-				ReturnSoloBattleManager.ReturnSoloBattleWaveStartData.ReturnSoloBattleAilmentData returnSoloBattleAilmentData = returnSoloBattleWaveStartData.Player[num - 1].Ailment[(int)statusAilment - 12];
-				if (returnSoloBattleWaveStartData.Player[num - 1].GetHasAilment(statusAilment))
+				ReturnSoloBattleManager.ReturnSoloBattleWaveStartData.ReturnSoloBattleAilmentData returnSoloBattleAilmentData = returnSoloBattleWaveStartData.Player[playerNumber - 1].Ailment[(int)statusAilment - 12];
+				if (returnSoloBattleWaveStartData.Player[playerNumber - 1].GetHasAilment(statusAilment))
 				{
 					SetStatusAilment(statusAilment, returnSoloBattleAilmentData.Time);
 				}
@@ -1783,8 +1783,8 @@ namespace Battle
 			// indexed by the enum value minus 38.
 			for (StatusChanges statusChanges = StatusChanges.ResistBlind; (int)statusChanges <= 41; statusChanges = (StatusChanges)((int)statusChanges + 1))
 			{
-				ReturnSoloBattleManager.ReturnSoloBattleWaveStartData.ReturnSoloBattleChangeData returnSoloBattleChangeData = returnSoloBattleWaveStartData.Player[num - 1].Change[(int)statusChanges - 38];
-				if (returnSoloBattleWaveStartData.Player[num - 1].GetHasChange(statusChanges))
+				ReturnSoloBattleManager.ReturnSoloBattleWaveStartData.ReturnSoloBattleChangeData returnSoloBattleChangeData = returnSoloBattleWaveStartData.Player[playerNumber - 1].Change[(int)statusChanges - 38];
+				if (returnSoloBattleWaveStartData.Player[playerNumber - 1].GetHasChange(statusChanges))
 				{
 					SetStatusChange(statusChanges, returnSoloBattleChangeData.Time, returnSoloBattleChangeData.Value);
 				}

@@ -3395,7 +3395,7 @@ namespace Battle
 
 			// スキルのパラメータがユニットに必要ならデータを流し込む.
 			// スキル情報を流し込む.
-			var skill = actor.Skill.GetRangerSkill(actor.Status.TrapID + 1000000); // 1,000,000足してるのは先読みで使われているIDに合わせるための措置
+			var skill = actor.Skill.GetRangerSkill(actor.Status.TrapID + BattleModulus.TrapSkillID); // 1,000,000足してるのは先読みで使われているIDに合わせるための措置
 			// 既にスキルパラメータが入っているならそれをそのまま使う.
 			var skillParams = effect.GetComponent<SkillParams>();
 			if (skillParams == null)

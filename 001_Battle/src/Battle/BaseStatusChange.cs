@@ -119,47 +119,47 @@ namespace Battle
             }
             if (Singleton<BattleEffectManager>.Instance.BuffInEffectQueue[actor].transform.Find("master") != null)
             {
-                Transform transform = Singleton<BattleEffectManager>.Instance.BuffInEffectQueue[actor].transform.Find("master/digit_01");
-                if (transform == null)
+                Transform onesDigit = Singleton<BattleEffectManager>.Instance.BuffInEffectQueue[actor].transform.Find("master/digit_01");
+                if (onesDigit == null)
                 {
                     return;
                 }
-                string s;
+                string onesText;
                 if (statusChangeType == StatusChanges.Haste || statusChangeType == StatusChanges.CutDamage)
                 {
-                    s = (100 - buffValue).ToString().End();
+                    onesText = (100 - buffValue).ToString().End();
                 }
                 else
                 {
-                    s = buffValue.ToString().End();
+                    onesText = buffValue.ToString().End();
                 }
-                int result = 0;
-                if (int.TryParse(s, out result))
+                int onesValue = 0;
+                if (int.TryParse(onesText, out onesValue))
                 {
-                    transform.GetComponent<SpriteRenderer>().sprite = Singleton<BattleEffectManager>.Instance.BuffDigits[result];
-                    transform.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.BuffDigitsColor);
-                    transform.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.BuffDigitsAlpha);
+                    onesDigit.GetComponent<SpriteRenderer>().sprite = Singleton<BattleEffectManager>.Instance.BuffDigits[onesValue];
+                    onesDigit.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.BuffDigitsColor);
+                    onesDigit.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.BuffDigitsAlpha);
                 }
-                string s2;
+                string leadingText;
                 if (statusChangeType == StatusChanges.Haste || statusChangeType == StatusChanges.CutDamage)
                 {
-                    s2 = (100 - buffValue).ToString().First();
+                    leadingText = (100 - buffValue).ToString().First();
                 }
                 else if (100 <= buffValue)
                 {
-                    s2 = (buffValue - 100).ToString().First();
+                    leadingText = (buffValue - 100).ToString().First();
                 }
                 else
                 {
-                    s2 = buffValue.ToString().First();
+                    leadingText = buffValue.ToString().First();
                 }
-                int result2 = 0;
-                if (int.TryParse(s2, out result2))
+                int leadingValue = 0;
+                if (int.TryParse(leadingText, out leadingValue))
                 {
-                    Transform transform2 = Singleton<BattleEffectManager>.Instance.BuffInEffectQueue[actor].transform.Find("master/digit_02");
-                    transform2.GetComponent<SpriteRenderer>().sprite = Singleton<BattleEffectManager>.Instance.BuffDigits[result2];
-                    transform2.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.BuffDigitsColor);
-                    transform2.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.BuffDigitsAlpha);
+                    Transform leadingDigit = Singleton<BattleEffectManager>.Instance.BuffInEffectQueue[actor].transform.Find("master/digit_02");
+                    leadingDigit.GetComponent<SpriteRenderer>().sprite = Singleton<BattleEffectManager>.Instance.BuffDigits[leadingValue];
+                    leadingDigit.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.BuffDigitsColor);
+                    leadingDigit.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.BuffDigitsAlpha);
                 }
             }
         }

@@ -1947,8 +1947,7 @@ namespace Battle
         {
             if(!CommonEffects.ContainsKey(CommonEffectID.Blind)) return null;
 
-            GameObject blind = (GameObject)Instantiate(CommonEffects[CommonEffectID.Blind]);
-            return blind;
+            return (GameObject)Instantiate(CommonEffects[CommonEffectID.Blind]);
         }
         /// <summary>
         /// 等級上げ付き暗闇共通エフェクトを表示する
@@ -1957,8 +1956,7 @@ namespace Battle
         {
             if (!CommonEffects.ContainsKey(CommonEffectID.GradUpBlind)) return null;
 
-            GameObject blind = (GameObject)Instantiate(CommonEffects[CommonEffectID.GradUpBlind]);
-            return blind;
+            return (GameObject)Instantiate(CommonEffects[CommonEffectID.GradUpBlind]);
         }
 
         #endregion
@@ -1980,22 +1978,22 @@ namespace Battle
                     // The crystal cases skip only tutorial battle 1, while the orb case skips
                     // every tutorial battle.
                     if (Singleton<BattleTutorialManager>.Instance.IsTutorialBattle1()) break;
-                    ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GetSoulCrystal(1 * num);
+                    ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GetSoulCrystal(BattleModulus.SmallSoulCrystalUnit * num);
                     SetSoulCrystalGetEvent(num, position, Instantiate(SoulCrystal_S));
                     break;
                 case DropItemType.MediumSoulCrystal:
                     if (Singleton<BattleTutorialManager>.Instance.IsTutorialBattle1()) break;
-                    ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GetSoulCrystal(30 * num);
+                    ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GetSoulCrystal(BattleModulus.MediumSoulCrystalUnit * num);
                     SetSoulCrystalGetEvent(num, position, Instantiate(SoulCrystal_M));
                     break;
                 case DropItemType.LargeSoulCrystal:
                     if (Singleton<BattleTutorialManager>.Instance.IsTutorialBattle1()) break;
-                    ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GetSoulCrystal(500 * num);
+                    ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GetSoulCrystal(BattleModulus.LargeSoulCrystalUnit * num);
                     SetSoulCrystalGetEvent(num, position, Instantiate(SoulCrystal_L));
                     break;
                 case DropItemType.ExtraLargeSoulCrystal:
                     if (Singleton<BattleTutorialManager>.Instance.IsTutorialBattle1()) break;
-                    ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GetSoulCrystal(8000 * num);
+                    ((AllyActor)PhotonSingleton<BattleManager>.Instance.MyActor).GetSoulCrystal(BattleModulus.ExtraLargeSoulCrystalUnit * num);
                     SetSoulCrystalGetEvent(num, position, Instantiate(SoulCrystal_XL));
                     break;
                 case DropItemType.Orb:

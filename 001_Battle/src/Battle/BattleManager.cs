@@ -1388,7 +1388,7 @@ namespace Battle
                     {
                         if (!IsBattleEnd && !Singleton<BattleUIController>.Instance.GetJobPopupList().Contains(MyActor.Status.Job))
                         {
-                            Singleton<BattleUIController>.Instance.JobTutorialMoviePOP((int)MyActor.photonView.viewID, (int)MyActor.photonView.viewID, false);
+                            Singleton<BattleUIController>.Instance.JobTutorialMoviePOP(MyActor.photonView.viewID, MyActor.photonView.viewID, false);
                         }
                     }
                 }
@@ -2450,9 +2450,9 @@ namespace Battle
 
                 if (phase == RoomStatus.Result)
                 {
-                    int num = ZalviNixExtensions.ToInt32(roomphasehash["QC"].ToString());
-                    num++;
-                    roomphasehash["QC"] = num.ToString();
+                    int questCount = ZalviNixExtensions.ToInt32(roomphasehash["QC"].ToString());
+                    questCount++;
+                    roomphasehash["QC"] = questCount.ToString();
                 }
                 PhotonNetwork.room.SetCustomProperties(roomphasehash);
             }

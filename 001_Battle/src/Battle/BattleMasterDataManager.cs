@@ -1476,12 +1476,12 @@ namespace Battle
 					{
 						// Job skills are keyed by 10000 plus the job, so one copy is loaded per
 						// job across all players.
-						if (!JobSkillDictionary.ContainsKey(10000 + (int)job))
+						if (!JobSkillDictionary.ContainsKey(BattleModulus.JobSkillID + (int)job))
 						{
 							Skill skll = JobSkillDataModel.GetJobSkill(job, unit.Value);
 							if (skll != null)
 							{
-								JobSkillDictionary.Add(10000 + (int)job, skll);
+								JobSkillDictionary.Add(BattleModulus.JobSkillID + (int)job, skll);
 							}
 						}
 					}
@@ -2790,10 +2790,10 @@ namespace Battle
 			}
 			// Weapon skill IDs carry an offset of 100000, which is removed for the sound lookup.
 			// Example: 100123 becomes 123.
-			yield return StartCoroutine(Singleton<CriSoundLoader>.Instance.InstallAndBindWeaponSkillSE(skillID - 100000
+			yield return StartCoroutine(Singleton<CriSoundLoader>.Instance.InstallAndBindWeaponSkillSE(skillID - BattleModulus.WeaponSkillID
 				, () =>
 				{
-					StartCoroutine(Singleton<CriSoundLoader>.Instance.LoadWeaponSkillSE(skillID - 100000, () =>
+					StartCoroutine(Singleton<CriSoundLoader>.Instance.LoadWeaponSkillSE(skillID - BattleModulus.WeaponSkillID, () =>
 					{
 						loadedCount++;
 						if (loadingSoundDic.ContainsKey(key))

@@ -674,13 +674,13 @@ namespace Battle
 		{
 			for (int i = 0; i < this.ListTabFrameObects.Length; i++)
 			{
-				bool flag = index == i;
-				this.ListAreaMainObjects[i].SetActive(flag);
-				this.ListTabFrameObects[i].SetActive(flag);
+				bool isSelected = index == i;
+				this.ListAreaMainObjects[i].SetActive(isSelected);
+				this.ListTabFrameObects[i].SetActive(isSelected);
 
 				if (i == 2 && i + 1 < this.ListAreaMainObjects.Length)
 				{
-					this.ListAreaMainObjects[i + 1].SetActive(flag);
+					this.ListAreaMainObjects[i + 1].SetActive(isSelected);
 				}
 			}
 		}
@@ -797,7 +797,7 @@ namespace Battle
 			// A job's skill ID is its Job value plus 10000. Example: Job value 3 gives 10003. A
 			// Ranger's skill is looked up by TrapID instead, and it falls back to the job ID when
 			// TrapID has no entry.
-			int Jobskill_id = (int)PhotonSingleton<BattleManager>.Instance.MyActor.Status.Job + 10000;
+			int Jobskill_id = (int)PhotonSingleton<BattleManager>.Instance.MyActor.Status.Job + BattleModulus.JobSkillID;
 			if (PhotonSingleton<BattleManager>.Instance.MyActor.Status.Job == Job.Ranger &&
 			   Singleton<BattleMasterDataManager>.Instance.RangerJobSkillDictionary.ContainsKey(PhotonSingleton<BattleManager>.Instance.MyActor.Status.TrapID))
 			{

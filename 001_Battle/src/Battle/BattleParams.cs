@@ -192,8 +192,7 @@ namespace Battle
 				{
 					value += dama;
 				}
-				string t = value.ToString("#,0");
-				DmgText.text = t;
+				DmgText.text = value.ToString("#,0");
 				time++;
 				yield return Waits.Wait; 
 			}

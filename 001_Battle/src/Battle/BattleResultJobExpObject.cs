@@ -116,8 +116,7 @@ namespace Battle
 		
 		
 		public GameObject MakeLvupEffect(){
-			GameObject effect = Instantiate(LvUpEff) as GameObject;
-			return effect;
+			return Instantiate(LvUpEff) as GameObject;
 		}
 		
 		/// <summary>

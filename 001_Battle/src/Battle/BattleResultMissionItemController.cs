@@ -1139,13 +1139,13 @@ namespace Battle
             }
 
             //ページの数
-            int num = total / MaxNum;
+            int pageCount = total / MaxNum;
             if (total % MaxNum > 0)
             {
-                num++;
+                pageCount++;
             }
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < pageCount; i++)
             {
                 MakeDropItem(i);
             }
@@ -1374,19 +1374,19 @@ namespace Battle
             }
 
             //NEXTの数
-            int num = 0;
+            int pageCount = 0;
             // Only drop and guild items count here, because the special reward types are revealed
             // later by their own bonus stages. With 23 of these and MaxNum 10, 3 pages are played.
             if ((dropCnt + Singleton<BattleResultDataController>.Instance.GuildRewardList.Count) % MaxNum > 0)
             {
-                num = (dropCnt + Singleton<BattleResultDataController>.Instance.GuildRewardList.Count) / MaxNum + 1;
+                pageCount = (dropCnt + Singleton<BattleResultDataController>.Instance.GuildRewardList.Count) / MaxNum + 1;
             }
             else
             {
-                num = (dropCnt + Singleton<BattleResultDataController>.Instance.GuildRewardList.Count) / MaxNum;
+                pageCount = (dropCnt + Singleton<BattleResultDataController>.Instance.GuildRewardList.Count) / MaxNum;
             }
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < pageCount; i++)
             {
                 IsOnceDropItemProductionEnd = false;
                 NowDropItemProduction = i;
@@ -1404,7 +1404,7 @@ namespace Battle
 
                 // No slide after the last page, so the list stays on the final page until a bonus
                 // stage slides it back.
-                if (i + 1 < num)
+                if (i + 1 < pageCount)
                 {
                     bool isSlideEnd = false;
                     SlideCroutine = null;
@@ -1714,7 +1714,7 @@ namespace Battle
             }
 
             //NEXTの数
-            int num = (dropCnt + Singleton<BattleResultDataController>.Instance.EventCollectSpecialRewardList.Count
+            int pageCount = (dropCnt + Singleton<BattleResultDataController>.Instance.EventCollectSpecialRewardList.Count
                         + Singleton<BattleResultDataController>.Instance.GuildRewardList.Count
                         + Singleton<BattleResultDataController>.Instance.WeaponSpecialRewardList.Count
                         + Singleton<BattleResultDataController>.Instance.SkinSpecialRewardList.Count) / MaxNum;
@@ -1723,7 +1723,7 @@ namespace Battle
                         + Singleton<BattleResultDataController>.Instance.WeaponSpecialRewardList.Count
                         + Singleton<BattleResultDataController>.Instance.SkinSpecialRewardList.Count) % MaxNum > 0)
             {
-                num++;
+                pageCount++;
             }
 
             //今ある生成済みのドロップ用ドロップアイテムリストコントローラーのオブジェクトの子供を全て消す
@@ -1744,7 +1744,7 @@ namespace Battle
             WeaponSpecialRewardCnt = 0;
             SkinSpecialRewardCnt = 0;
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < pageCount; i++)
             {
                 MakeDropAllItem(i);
             }

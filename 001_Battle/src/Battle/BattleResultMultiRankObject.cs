@@ -96,8 +96,7 @@ namespace Battle
 
         public GameObject MakeRankUpEffect()
         {
-            var rankUp = Instantiate(RankUpEffect);
-            return rankUp;
+            return Instantiate(RankUpEffect);
         }
 
         /// <summary>

@@ -396,13 +396,13 @@ namespace Battle
         /// </summary>
         float UpValueRate(float addExp)
         {
-            float num = 0f;
+            float step = 0f;
 
-            num = addExp / 30f / Application.targetFrameRate;
+            step = addExp / 30f / Application.targetFrameRate;
 
-            num = num < 1f ? 1f : Mathf.Floor(num);
+            step = step < 1f ? 1f : Mathf.Floor(step);
 
-            return num;
+            return step;
         }
 
         IEnumerator RareMonsterBonus()

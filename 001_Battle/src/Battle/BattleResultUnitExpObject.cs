@@ -53,8 +53,7 @@ namespace Battle
 			// a target x of 6.2 stays about 6.2; at 4:3 (1.333) it becomes 6.2 * 0.751 ≈ 4.66.
 			float horizontal = (float)Screen.width/(float)Screen.height;
 			float normalScale = 1.775f;
-			float retXposition = x*(horizontal/normalScale);
-			return retXposition;
+			return x*(horizontal/normalScale);
 		}
 
 		/// <summary>

@@ -384,7 +384,7 @@ namespace Battle
 		{
 			// Weapon main skill IDs are offset by 100000 to keep them apart from plain skill IDs.
 			// For example, weapon skill 25 becomes 100025.
-			this.SkillID = dm.skill_id + 100000;
+			this.SkillID = dm.skill_id + BattleModulus.WeaponSkillID;
 			this.HitIndex = dm.hit_num;
 			this.SkillType = dm.skill_type;
 			this.HitType = dm.hit_type;
@@ -430,7 +430,7 @@ namespace Battle
 		{
 			// Trap skill IDs are offset by 1000000, above the weapon range. For example, trap
 			// skill 25 becomes 1000025.
-			this.SkillID = dm.skill_id + 1000000;
+			this.SkillID = dm.skill_id + BattleModulus.TrapSkillID;
 			this.HitIndex = dm.hit_num;
 			this.SkillType = dm.skill_type;
 			this.HitType = dm.hit_type;

@@ -879,8 +879,7 @@ namespace Battle
 		{
 			// Range with int bounds excludes the maximum, so the result is 0..Count−1. An empty
 			// list gives 0, and GetEnemyActorByIndex returns null.
-			var count = UnityEngine.Random.Range(0, (int)this.enemyActors.Count);
-			return this.GetEnemyActorByIndex(count);
+			return this.GetEnemyActorByIndex(UnityEngine.Random.Range(0, this.enemyActors.Count));
 		}
 
 		/// <summary>
@@ -1175,7 +1174,7 @@ namespace Battle
 		public void BattleStart()
 		{
 			// 戦闘開始のヘイト値ランダム抽選
-			int ranBattleStartHate = UnityEngine.Random.Range(0, (int)this.allyActors.Count);
+			int ranBattleStartHate = UnityEngine.Random.Range(0, this.allyActors.Count);
 
 			int i = 0; // フォーイーチで使うためのカウンター
 

@@ -389,9 +389,9 @@ namespace Battle
 			}
 			// Each successful input moves the command display animator one step on through
 			// CmndFlag. ResetBattle1Command sets it back to 0.
-			int num = commandAnimator.GetInteger("CmndFlag");
-			num++;
-			commandAnimator.SetInteger("CmndFlag", num);
+			int commandStep = commandAnimator.GetInteger("CmndFlag");
+			commandStep++;
+			commandAnimator.SetInteger("CmndFlag", commandStep);
 		}
 
 		public void ResetBattle1Command()

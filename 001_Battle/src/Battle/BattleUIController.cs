@@ -841,28 +841,28 @@ namespace Battle
 		/// <param name="flag">切断しているか</param>
 		public void GetConnectPartyIndex(long userID, bool flag = true)
 		{
-			int num = 0;
+			int playerNumber = 0;
 			// The user ID is matched against the quest's four slots, giving player numbers 1 to 4.
 			// It stays 0 if none match, and in that case GetDisconnectViewID matches nothing
 			// unless some num is -1.
 			if (PhotonSingleton<BattleManager>.Instance.CurrentQuestData.player1 == userID)
 			{
-				num = 1;
+				playerNumber = 1;
 			}
 			if (PhotonSingleton<BattleManager>.Instance.CurrentQuestData.player2 == userID)
 			{
-				num = 2;
+				playerNumber = 2;
 			}
 			if (PhotonSingleton<BattleManager>.Instance.CurrentQuestData.player3 == userID)
 			{
-				num = 3;
+				playerNumber = 3;
 			}
 			if (PhotonSingleton<BattleManager>.Instance.CurrentQuestData.player4 == userID)
 			{
-				num = 4;
+				playerNumber = 4;
 			}
 			
-			GetDisconnectViewID(num, flag);
+			GetDisconnectViewID(playerNumber, flag);
 		}
 
 		/// <summary>
@@ -1870,8 +1870,7 @@ namespace Battle
         public Color32 GetChatLogColor(int id)
         {
             // Each player number 0 to 3 has its own colour. Anything else gets opaque black.
-            int num = GetPlayerNum(id);
-            switch (num)
+            switch (GetPlayerNum(id))
             {
                 case 0:
                     return new Color32(240, 25, 25, 255);

@@ -363,7 +363,7 @@ namespace Battle
             {
                 yield return Waits.Wait;
             }
-            if (HpRatio <= 30F)
+            if (HpRatio <= BattleModulus.DyingHpPer)
                 state = State.Dying;
             else
                 state = State.Normal;

@@ -85,7 +85,7 @@ namespace Battle
 			this.Initialize();
 
 			//もしかしたら需要ないかもしれないですが、objectが入らない時間を差し込まなくて済むので入れました
-			this.GetComponent<Camera>().orthographicSize = 3.8f;
+			this.GetComponent<Camera>().orthographicSize = BattleModulus.DefaultCameraOrthographicSize;
 		}
 
 		protected override void OnDestroy()
@@ -633,10 +633,10 @@ namespace Battle
 			// The random offset is added to the current position, so each shake builds on the
 			// camera position already set this step.
 			Vector2 randomVec = UnityEngine.Random.insideUnitCircle * this.shakePower;
-			Vector3 vector = this.myTransform.position;
-			vector.x += randomVec.x;
-			vector.y += randomVec.y;
-			myTransform.position = vector;
+			Vector3 position = this.myTransform.position;
+			position.x += randomVec.x;
+			position.y += randomVec.y;
+			myTransform.position = position;
 			this.shakePower -= Time.deltaTime * decreaseFactor;
 		}
 

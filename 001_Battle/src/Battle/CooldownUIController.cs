@@ -112,7 +112,7 @@ namespace Battle
 			
 			// Rangers key the job skill by trap ID plus 1000000, other jobs by job value plus
 			// 10000, so both ranges stay apart from normal skill IDs.
-			jobSkillID = PhotonSingleton<BattleManager>.Instance.MyActor.Status.Job == Job.Ranger ? (PhotonSingleton<BattleManager>.Instance.MyActor.Status.TrapID + 1000000) : (int)PhotonSingleton<BattleManager>.Instance.MyActor.Status.Job + 10000;
+			jobSkillID = PhotonSingleton<BattleManager>.Instance.MyActor.Status.Job == Job.Ranger ? (PhotonSingleton<BattleManager>.Instance.MyActor.Status.TrapID + BattleModulus.TrapSkillID) : (int)PhotonSingleton<BattleManager>.Instance.MyActor.Status.Job + BattleModulus.JobSkillID;
 			if(recastStruct.ContainsKey(jobSkillID))
 			{
 				PlayerRecast(jobSkillID, recastStruct[jobSkillID].time , recastStruct[jobSkillID].recastTime);

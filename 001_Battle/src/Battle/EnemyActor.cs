@@ -465,7 +465,7 @@ namespace Battle
 
 			// Skill IDs of 10000 or more come from the job skill table. Lower IDs are looked up
 			// per ally user and unit, so the attacker view must resolve to an ally.
-			if (10000 <= skillID) {
+			if (BattleModulus.JobSkillID <= skillID) {
 				return Singleton<BattleMasterDataManager>.Instance.JobSkillDictionary [skillID].Details [detailNum];
 			} else {
 				Actor attacker = PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActor (attackerViewID);
@@ -592,19 +592,19 @@ namespace Battle
 			}
 
 			if (0 < crystalValue) {
-				int extraLargeSoulCrystal = crystalValue / 8000;
+				int extraLargeSoulCrystal = crystalValue / BattleModulus.ExtraLargeSoulCrystalUnit;
 				if (0 < extraLargeSoulCrystal) {
-					crystalValue -= extraLargeSoulCrystal * 8000;
+					crystalValue -= extraLargeSoulCrystal * BattleModulus.ExtraLargeSoulCrystalUnit;
 				}
 
-				int largeSoulCrystal = crystalValue / 500;
+				int largeSoulCrystal = crystalValue / BattleModulus.LargeSoulCrystalUnit;
 				if (0 < largeSoulCrystal) {
-					crystalValue -= largeSoulCrystal * 500;
+					crystalValue -= largeSoulCrystal * BattleModulus.LargeSoulCrystalUnit;
 				}
 
-				int mediumSoulCrystal = crystalValue / 30;
+				int mediumSoulCrystal = crystalValue / BattleModulus.MediumSoulCrystalUnit;
 				if (0 < mediumSoulCrystal) {
-					crystalValue -= mediumSoulCrystal * 30;
+					crystalValue -= mediumSoulCrystal * BattleModulus.MediumSoulCrystalUnit;
 				}
 
 				int smallSoulCrystal = crystalValue;
@@ -612,23 +612,23 @@ namespace Battle
 				// At most 20 crystal objects are dropped in total. Overflow is trimmed from the
 				// smallest denominations upward, so the total value shown can be less than
 				// crystalValue.
-				if (20 < extraLargeSoulCrystal + largeSoulCrystal + mediumSoulCrystal + smallSoulCrystal) {
+				if (BattleModulus.MaxSoulCrystalDropNum < extraLargeSoulCrystal + largeSoulCrystal + mediumSoulCrystal + smallSoulCrystal) {
 					// Even the extra-large count alone is clamped to 20, and every smaller
 					// denomination is then dropped.
-					if (20 < extraLargeSoulCrystal) {
-						extraLargeSoulCrystal = 20;
+					if (BattleModulus.MaxSoulCrystalDropNum < extraLargeSoulCrystal) {
+						extraLargeSoulCrystal = BattleModulus.MaxSoulCrystalDropNum;
 						largeSoulCrystal = 0;
 						mediumSoulCrystal = 0;
 						smallSoulCrystal = 0;
-					} else if (20 < extraLargeSoulCrystal + largeSoulCrystal) {
-						largeSoulCrystal = 20 - extraLargeSoulCrystal;
+					} else if (BattleModulus.MaxSoulCrystalDropNum < extraLargeSoulCrystal + largeSoulCrystal) {
+						largeSoulCrystal = BattleModulus.MaxSoulCrystalDropNum - extraLargeSoulCrystal;
 						mediumSoulCrystal = 0;
 						smallSoulCrystal = 0;
-					} else if (20 < extraLargeSoulCrystal + largeSoulCrystal + mediumSoulCrystal) {
-						mediumSoulCrystal = 20 - (extraLargeSoulCrystal + largeSoulCrystal);
+					} else if (BattleModulus.MaxSoulCrystalDropNum < extraLargeSoulCrystal + largeSoulCrystal + mediumSoulCrystal) {
+						mediumSoulCrystal = BattleModulus.MaxSoulCrystalDropNum - (extraLargeSoulCrystal + largeSoulCrystal);
 						smallSoulCrystal = 0;
 					} else {
-						smallSoulCrystal = 20 - (extraLargeSoulCrystal + largeSoulCrystal + mediumSoulCrystal);
+						smallSoulCrystal = BattleModulus.MaxSoulCrystalDropNum - (extraLargeSoulCrystal + largeSoulCrystal + mediumSoulCrystal);
 					}
 				}
 

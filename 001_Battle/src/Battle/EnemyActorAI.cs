@@ -189,10 +189,8 @@ namespace Battle
             }
             else
             {
-                // `list` holds skill IDs, so `index` is an ID used as a dictionary key, not a
-                // position.
-                int index = list[UnityEngine.Random.Range(0, list.Count)];
-                return Singleton<BattleMasterDataManager>.Instance.EnemySkillDictionary[index];
+                int skillID = list[UnityEngine.Random.Range(0, list.Count)];
+                return Singleton<BattleMasterDataManager>.Instance.EnemySkillDictionary[skillID];
             }
         }
 

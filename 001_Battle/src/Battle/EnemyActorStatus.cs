@@ -1106,7 +1106,7 @@ namespace Battle
             {
                 // While rusted, break gains 50% of base, reduced by rust resist. With resist 40,
                 // 50*0.6 = 30%, so base 10 adds 3.
-                breakValue += Mathf.CeilToInt(baseBreak * ((50f * (1f + (int)RustResist * 0.01f * -1f) * 0.01f)));
+                breakValue += Mathf.CeilToInt(baseBreak * ((BattleModulus.RustyBreakModulus * (1f + (int)RustResist * 0.01f * -1f) * 0.01f)));
             }
 
             // ブレイク上昇系統バフ効果.

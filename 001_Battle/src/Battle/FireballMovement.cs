@@ -111,7 +111,7 @@ namespace Battle
 			if (isManualAim && this.allyActor.Status.Job == Job.Archer && fireballParams.faceTarget == 1)
 			{
 				Vector2 aimPosition = this.allyActor.AimingPosition;
-				Vector2 aimDir = aimPosition - new Vector2(batteryTrans.localPosition.x, (float)batteryTrans.localPosition.y);
+				Vector2 aimDir = aimPosition - new Vector2(batteryTrans.localPosition.x, batteryTrans.localPosition.y);
 				// Z rotation comes from the aim angle (atan2 in degrees). It is multiplied by an X
 				// rotation equal to the current Y euler angle, so a left-facing shot (Y 180) is
 				// flipped about X instead of being mirrored in Y.
@@ -171,7 +171,7 @@ namespace Battle
 						Vector2 dirVec = Vector2.zero;
 						if (batteryTrans != null)
 						{
-							dirVec = targetPos - new Vector2(batteryTrans.localPosition.x, (float)batteryTrans.localPosition.y);
+							dirVec = targetPos - new Vector2(batteryTrans.localPosition.x, batteryTrans.localPosition.y);
 							// Auto-aimed archer shots are clamped to LengthMax (8.75) from the
 							// battery. A target 10 units away along +x becomes battery.x + 8.75.
 							// The rotation below uses the unclamped dirVec, so only the distance
@@ -179,16 +179,16 @@ namespace Battle
 							if (dirVec.magnitude > this.LengthMax)
 							{
 								Vector2 newPosition = dirVec.normalized * this.LengthMax;
-								this.targetPosition = new Vector3(batteryTrans.localPosition.x + newPosition.x, (float)batteryTrans.localPosition.y + newPosition.y, this.targetPosition.z);
+								this.targetPosition = new Vector3(batteryTrans.localPosition.x + newPosition.x, batteryTrans.localPosition.y + newPosition.y, this.targetPosition.z);
 							}
 						}
 						else
 						{
-							dirVec = targetPos - new Vector2((float)this.allyActor.transform.position.x, (float)this.allyActor.transform.position.y);
+							dirVec = targetPos - new Vector2(this.allyActor.transform.position.x, this.allyActor.transform.position.y);
 							if (dirVec.magnitude > this.LengthMax)
 							{
 								Vector2 newPosition = dirVec.normalized * this.LengthMax;
-								this.targetPosition = new Vector3((float)this.allyActor.transform.position.x + newPosition.x, (float)this.allyActor.transform.position.y + newPosition.y, this.targetPosition.z);
+								this.targetPosition = new Vector3(this.allyActor.transform.position.x + newPosition.x, this.allyActor.transform.position.y + newPosition.y, this.targetPosition.z);
 							}
 						}
 						Quaternion aimRotation = Quaternion.Euler(new Vector3(0f, 0f, Mathf.Atan2(dirVec.y, dirVec.x) * 57.29578f)) * Quaternion.Euler(new Vector3(base.transform.rotation.eulerAngles.y, 0f, 0f));
@@ -203,11 +203,11 @@ namespace Battle
 					if (this.allyActor.IsNPC || PhotonSingleton<BattleManager>.Instance.IsAutoMode)
 					{
 						Vector2 targetPos = this.targetPosition;
-						Vector2 dirVec = targetPos - new Vector2(batteryTrans.localPosition.x, (float)batteryTrans.localPosition.y);
+						Vector2 dirVec = targetPos - new Vector2(batteryTrans.localPosition.x, batteryTrans.localPosition.y);
 						if (dirVec.magnitude > this.LengthMax)
 						{
 							Vector2 newPosition = dirVec.normalized * this.LengthMax;
-							this.targetPosition = new Vector3(batteryTrans.localPosition.x + newPosition.x, (float)batteryTrans.localPosition.y + newPosition.y, this.targetPosition.z);
+							this.targetPosition = new Vector3(batteryTrans.localPosition.x + newPosition.x, batteryTrans.localPosition.y + newPosition.y, this.targetPosition.z);
 						}
 					}
 					else
@@ -307,7 +307,7 @@ namespace Battle
 			{
 				Vector2 aimPos = this.decoyTarget ? this.decoyPostion : target.transform.position;
 				aimPos.y += 0.5f;
-				Vector2 aimDir = (aimPos - new Vector2(batteryTrans.localPosition.x, (float)batteryTrans.localPosition.y)).normalized;
+				Vector2 aimDir = (aimPos - new Vector2(batteryTrans.localPosition.x, batteryTrans.localPosition.y)).normalized;
 				// If the target is behind the way the archer faces, the aimed direction is dropped
 				// and the launch keeps the transform's facing.
 				if ((this.allyActor.IsFacingLeft() && aimDir.x > 0f) || (!this.allyActor.IsFacingLeft() && aimDir.x < 0f))
@@ -417,20 +417,20 @@ namespace Battle
 							Vector2 targetPos = this.targetPosition;
 							if (this.mybatteryTrans != null)
 							{
-								Vector2 dirVec = targetPos - new Vector2(this.mybatteryTrans.localPosition.x, (float)this.mybatteryTrans.localPosition.y);
+								Vector2 dirVec = targetPos - new Vector2(this.mybatteryTrans.localPosition.x, this.mybatteryTrans.localPosition.y);
 								if (dirVec.magnitude > this.LengthMax)
 								{
 									Vector2 newPosition = dirVec.normalized * this.LengthMax;
-									this.targetPosition = new Vector3(this.mybatteryTrans.localPosition.x + newPosition.x, (float)this.mybatteryTrans.localPosition.y + newPosition.y, this.targetPosition.z);
+									this.targetPosition = new Vector3(this.mybatteryTrans.localPosition.x + newPosition.x, this.mybatteryTrans.localPosition.y + newPosition.y, this.targetPosition.z);
 								}
 							}
 							else
 							{
-								Vector2 dirVec = targetPos - new Vector2((float)this.allyActor.transform.position.x, (float)this.allyActor.transform.position.y);
+								Vector2 dirVec = targetPos - new Vector2(this.allyActor.transform.position.x, this.allyActor.transform.position.y);
 								if (dirVec.magnitude > this.LengthMax)
 								{
 									Vector2 newPosition = dirVec.normalized * this.LengthMax;
-									this.targetPosition = new Vector3((float)this.allyActor.transform.position.x + newPosition.x, (float)this.allyActor.transform.position.y + newPosition.y, this.targetPosition.z);
+									this.targetPosition = new Vector3(this.allyActor.transform.position.x + newPosition.x, this.allyActor.transform.position.y + newPosition.y, this.targetPosition.z);
 								}
 							}
 						}

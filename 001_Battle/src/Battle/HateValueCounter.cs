@@ -29,38 +29,38 @@ namespace Battle
 		{
 			this.myAnim = base.GetComponent<Animation>();
 			this.master = base.transform.Find("master").gameObject;
-			Transform transform = base.transform.Find("master/digit_01");
-			this.digit1Renderer = transform.GetComponent<SpriteRenderer>();
+			Transform digit1 = base.transform.Find("master/digit_01");
+			this.digit1Renderer = digit1.GetComponent<SpriteRenderer>();
 			// Every digit renderer shares the digit colour and alpha textures from
 			// BattleEffectManager.
-			transform.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.CE28DigitsColor);
-			transform.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.CE28DigitsAlpha);
-			Transform transform2 = base.transform.Find("master/digit_02");
-			this.digit2Renderer = transform2.GetComponent<SpriteRenderer>();
-			transform2.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.CE28DigitsColor);
-			transform2.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.CE28DigitsAlpha);
-			Transform transform3 = base.transform.Find("master/digit_03");
-			this.digit3Renderer = transform3.GetComponent<SpriteRenderer>();
-			transform3.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.CE28DigitsColor);
-			transform3.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.CE28DigitsAlpha);
+			digit1.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.CE28DigitsColor);
+			digit1.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.CE28DigitsAlpha);
+			Transform digit2 = base.transform.Find("master/digit_02");
+			this.digit2Renderer = digit2.GetComponent<SpriteRenderer>();
+			digit2.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.CE28DigitsColor);
+			digit2.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.CE28DigitsAlpha);
+			Transform digit3 = base.transform.Find("master/digit_03");
+			this.digit3Renderer = digit3.GetComponent<SpriteRenderer>();
+			digit3.GetComponent<Renderer>().material.SetTexture("_MainTex", Singleton<BattleEffectManager>.Instance.CE28DigitsColor);
+			digit3.GetComponent<Renderer>().material.SetTexture("_AlphaTex", Singleton<BattleEffectManager>.Instance.CE28DigitsAlpha);
 			// A fourth digit is copied from digit_03 and placed further left at x = -1.2, so
 			// values up to 9999 fit.
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(transform3.gameObject);
-			gameObject.transform.parent = this.master.transform;
-			gameObject.name = "digit_04";
-			Vector3 localPosition = transform3.localPosition;
+			GameObject digit4 = UnityEngine.Object.Instantiate<GameObject>(digit3.gameObject);
+			digit4.transform.parent = this.master.transform;
+			digit4.name = "digit_04";
+			Vector3 localPosition = digit3.localPosition;
 			localPosition.x = -1.2f;
-			gameObject.transform.localPosition = localPosition;
-			this.digit4Renderer = gameObject.GetComponent<SpriteRenderer>();
+			digit4.transform.localPosition = localPosition;
+			this.digit4Renderer = digit4.GetComponent<SpriteRenderer>();
 			// The whole master row, with all four digits, is copied 0.4 units higher as topMaster;
 			// the top renderers are found only after this copy exists.
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.master);
-			gameObject2.transform.parent = this.master.transform.parent;
-			gameObject2.name = "topMaster";
+			GameObject topMaster = UnityEngine.Object.Instantiate<GameObject>(this.master);
+			topMaster.transform.parent = this.master.transform.parent;
+			topMaster.name = "topMaster";
 			localPosition = this.master.transform.localPosition;
 			localPosition.y += 0.4f;
-			gameObject2.transform.localPosition = localPosition;
-			gameObject2.transform.localScale = Vector3.one;
+			topMaster.transform.localPosition = localPosition;
+			topMaster.transform.localScale = Vector3.one;
 			this.topDigit1Renderer = base.transform.Find("topMaster/digit_01").GetComponent<SpriteRenderer>();
 			this.topDigit2Renderer = base.transform.Find("topMaster/digit_02").GetComponent<SpriteRenderer>();
 			this.topDigit3Renderer = base.transform.Find("topMaster/digit_03").GetComponent<SpriteRenderer>();

@@ -16,22 +16,22 @@ namespace Battle
             skill = null;
             List<int> list = this.actorSkill.GetCanCastSkillIDs(Role.None);
             ICollection<Actor> allyActors = PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors();
-            Actor actor = null;
+            Actor weakestAlly = null;
 
             // Starts at 100 with <=, so a living ally at full HP is still picked. The lowest ratio
             // wins, and on ties the later ally wins.
             float threshold = 100;
-            foreach (Actor current in allyActors)
+            foreach (Actor ally in allyActors)
             {
                 // Under GradeUpBlind the healer only considers itself.
-                if (this.actor.Status.HasStatusAilment(StatusAilment.GradeUpBlind) && current != this.actor)
+                if (this.actor.Status.HasStatusAilment(StatusAilment.GradeUpBlind) && ally != this.actor)
                 {
                     continue;
                 }
-                if (current.Status.IsAlive && current.Status.HpRatio <= threshold)
+                if (ally.Status.IsAlive && ally.Status.HpRatio <= threshold)
                 {
-                    actor = current;
-                    threshold = current.Status.HpRatio;
+                    weakestAlly = ally;
+                    threshold = ally.Status.HpRatio;
                 }
             }
             // With no ally found, threshold stays 100 and this branch is skipped.
@@ -39,7 +39,7 @@ namespace Battle
             {
                 if (this.CanCastJobSkill(list))
                 {
-                    target = actor;
+                    target = weakestAlly;
                     skill = this.GetJobSkill();
                     return;
                 }
@@ -48,7 +48,7 @@ namespace Battle
                 skill = this.GetHealSkill();
                 if (skill != null)
                 {
-                    target = actor;
+                    target = weakestAlly;
                     return;
                 }
             }

@@ -77,15 +77,15 @@ namespace Battle
 				}
 				this.GimmickHit[gimmick]++;
 			}
-			int num = 0;
-			foreach (KeyValuePair<int, int> current in this.GimmickHit)
+			int bonusPercent = 0;
+			foreach (KeyValuePair<int, int> entry in this.GimmickHit)
 			{
 				// Each gimmick key adds one percent for every full `key` hits. Example: key 3 with
 				// 7 hits adds 2, so DamageUpText = 102 and DamageBonus = 1.02. A key of 0 is
 				// skipped above, so there is no division by zero.
-				num += current.Value / current.Key;
+				bonusPercent += entry.Value / entry.Key;
 			}
-			this.DamageUpText = 100 + num;
+			this.DamageUpText = 100 + bonusPercent;
 			this.DamageBonus = (float)this.DamageUpText * 0.01f;
 		}
 
@@ -115,9 +115,9 @@ namespace Battle
 			this.GimmickHit.Clear();
 			this.allyActor.Clear();
 			ICollection<Actor> allyActors = PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors();
-			foreach (Actor current in allyActors)
+			foreach (Actor ally in allyActors)
 			{
-				current.Traits.CheckComboTraits();
+				ally.Traits.CheckComboTraits();
 			}
 			Singleton<BattleUIController>.Instance.ResetBattlePrams();
 		}

@@ -26,13 +26,13 @@ namespace Battle
 			// the unit's normal skills.
 			return new Skill
 			{
-				SkillID   = (int) job + 10000,
+				SkillID   = (int) job + BattleModulus.JobSkillID,
 				SkillBaseID = job == Job.Ranger ? CacheManager.UnitMasterData[unit_id.ToString()].trap_id : 0,
 				Command   = new List<Command> { Command.JobAction },
 				Root      = GetSkillRoot(job, unit_id),
 				Details   = GetSkillDetails(job, unit_id),
 				Job       = job,
-				Index     = 100
+				Index     = BattleModulus.JobSkillIndex
 			};
 		}
 
@@ -43,7 +43,7 @@ namespace Battle
 				case Job.Swordman:
 					return new BattleSkillParams
 					{
-						ID = (int) job + 10000,
+						ID = (int) job + BattleModulus.JobSkillID,
 						Name = "クリティカルアッパー",
 						RecastTime = 1800,
 						MinRange = 0f,
@@ -56,7 +56,7 @@ namespace Battle
 				case Job.Thief:
 					return new BattleSkillParams
 					{
-						ID = (int) job + 10000,
+						ID = (int) job + BattleModulus.JobSkillID,
 						Name       = "回避",
 						RecastTime = 600
 					};
@@ -64,7 +64,7 @@ namespace Battle
 				case Job.Warrior:
 					return new BattleSkillParams
 					{
-						ID = (int) job + 10000,
+						ID = (int) job + BattleModulus.JobSkillID,
 						Name = "トルネード",
 						RecastTime = 400,
 						MinRange = 0f,
@@ -75,7 +75,7 @@ namespace Battle
 				case Job.Berserker:
 					return new BattleSkillParams
 					{
-						ID         = (int) job + 10000,
+						ID         = (int) job + BattleModulus.JobSkillID,
 						Name       = "バーサーク",
 						RecastTime = 3600
 					};
@@ -83,7 +83,7 @@ namespace Battle
 				case Job.Tanker:
 					return new BattleSkillParams
 					{
-						ID = (int) job + 10000,
+						ID = (int) job + BattleModulus.JobSkillID,
 						Name = "タウント",
 						RecastTime = 600,
 						MinRange = 0f,
@@ -94,7 +94,7 @@ namespace Battle
 				case Job.Shielder:
 					return new BattleSkillParams
 					{
-						ID = (int) job + 10000,
+						ID = (int) job + BattleModulus.JobSkillID,
 						Name       = "エリアシールド",
 						RecastTime = 0
 					};
@@ -102,7 +102,7 @@ namespace Battle
 				case Job.Archer:
 					return new BattleSkillParams
 					{
-						ID = (int) job + 10000,
+						ID = (int) job + BattleModulus.JobSkillID,
 						Name       = "スナイプモード",
 						RecastTime = 0
 					};
@@ -115,7 +115,7 @@ namespace Battle
 				case Job.Magician:
 					return new BattleSkillParams
 					{
-						ID = (int) job + 10000,
+						ID = (int) job + BattleModulus.JobSkillID,
 						Name       = "コンセントレート",
 						RecastTime = 2700
 					};
@@ -123,7 +123,7 @@ namespace Battle
 				case Job.Healer:
 					return new BattleSkillParams
 					{
-						ID = (int) job + 10000,
+						ID = (int) job + BattleModulus.JobSkillID,
 						Name = "スポットヒール",
 						RecastTime = 1200,
 						Damage     = 1
@@ -143,7 +143,7 @@ namespace Battle
 					List<BattleSkillDetail> details7 = new List<BattleSkillDetail>();
 					details7.Add(new BattleSkillDetail
 					{
-						SkillID         = 10000 + (int) job,
+						SkillID         = BattleModulus.JobSkillID + (int) job,
 						Job             = job,
 						HitIndex        = 1,
 						SkillType       = 0,
@@ -171,7 +171,7 @@ namespace Battle
 					List<BattleSkillDetail> details0 = new List<BattleSkillDetail>();
 					details0.Add(new BattleSkillDetail
 					{
-						SkillID        = 10000 + (int) job,
+						SkillID        = BattleModulus.JobSkillID + (int) job,
 						Job            = job,
 						HitIndex       = 1,
 						SkillType      = 4,
@@ -190,7 +190,7 @@ namespace Battle
 					{
 						new BattleSkillDetail
 						{
-							SkillID      = 10000 + (int) job,
+							SkillID      = BattleModulus.JobSkillID + (int) job,
 							Job          = job,
 							HitIndex     = 1,
 							SkillType    = 1,
@@ -205,7 +205,7 @@ namespace Battle
 					List<BattleSkillDetail> details6 = new List<BattleSkillDetail>();
 					details6.Add(new BattleSkillDetail
 					{
-						SkillID        = 10000 + (int) job,
+						SkillID        = BattleModulus.JobSkillID + (int) job,
 						Job            = job,
 						HitIndex       = 1,
 						SkillType      = 0,
@@ -222,7 +222,7 @@ namespace Battle
 					{
 						new BattleSkillDetail
 						{
-							SkillID      = 10000 + (int) job,
+							SkillID      = BattleModulus.JobSkillID + (int) job,
 							Job          = job,
 							HitIndex     = 1,
 							SkillType    = 3,
@@ -253,7 +253,7 @@ namespace Battle
 					{
 						new BattleSkillDetail
 						{
-							SkillID      = 10000 + (int) job,
+							SkillID      = BattleModulus.JobSkillID + (int) job,
 							Job          = job,
 							HitIndex     = 1,
 							SkillType    = 1,
@@ -269,7 +269,7 @@ namespace Battle
 					{
 						new BattleSkillDetail
 						{
-							SkillID    = 10000 + (int) job,
+							SkillID    = BattleModulus.JobSkillID + (int) job,
 							Job        = job,
 							HitIndex   = 1,
 							SkillType  = 2,

@@ -40,8 +40,8 @@ namespace Battle
                 return null;
             }
 
-            int index = list[UnityEngine.Random.Range(0, list.Count)];
-            return Singleton<BattleMasterDataManager>.Instance.EnemySkillDictionary[index];
+            int skillID = list[UnityEngine.Random.Range(0, list.Count)];
+            return Singleton<BattleMasterDataManager>.Instance.EnemySkillDictionary[skillID];
         }
 
         public override void Hit()

@@ -75,13 +75,13 @@ namespace Battle
 		public void SetPercent(float parcent)
 		{
 			this.PercentSlider.value = parcent;
-			float num = parcent * 100f;
-			if (num >= 100f)
+			float percent = parcent * 100f;
+			if (percent >= 100f)
 			{
-				num = 100f;
+				percent = 100f;
 			}
 			// Example: 0.12345 is shown as "12.35％"; values above 1 are capped at 100.
-			this.PercentText.text = Math.Round((double)num, 2, MidpointRounding.ToEven).ToString("0.00") + "％";
+			this.PercentText.text = Math.Round((double)percent, 2, MidpointRounding.ToEven).ToString("0.00") + "％";
 		}
 
 		private void Pick()
@@ -100,11 +100,11 @@ namespace Battle
 		private void DownLoad()
 		{
 			int job_id = 0;
-			int num = 0;
+			int jobGroup = 0;
 			GameDataManager.QuestData questData = Singleton<GameDataManager>.Instance.GetQuestData();
-			int num2 = 0;
-			bool flag = false;
-			Dictionary<int, Dictionary<long, int>> dictionary = new Dictionary<int, Dictionary<long, int>>
+			int leaderUnitID = 0;
+			bool isMulti = false;
+			Dictionary<int, Dictionary<long, int>> partyUnits = new Dictionary<int, Dictionary<long, int>>
 			{
 				{
 					1,
@@ -149,56 +149,55 @@ namespace Battle
 			};
 			if (questData.leaderIndex != 0)
 			{
-				Dictionary<long, int> leaderUnit = dictionary[questData.leaderIndex];
-				foreach (int current in leaderUnit.Values)
+				Dictionary<long, int> leaderUnit = partyUnits[questData.leaderIndex];
+				foreach (int unitID in leaderUnit.Values)
 				{
-					num2 = current;
+					leaderUnitID = unitID;
 				}
-				UnitDataModel unitDataModel = CacheManager.UnitMasterData[num2.ToString()];
+				UnitDataModel unitDataModel = CacheManager.UnitMasterData[leaderUnitID.ToString()];
 				// Turns the leader's job_id into a tip job code with two steps for each pair of
-				// jobs: job 1 gives 2, 2 gives 3, 3 gives 5, 4 gives 6. The tips also match num,
+				// jobs: job 1 gives 2, 2 gives 3, 3 gives 5, 4 gives 6. The tips also match jobGroup,
 				// which is 1, 1, 4, 4.
-				num = (unitDataModel.job_id - 1) / 2;
-				num *= 3;
-				num++;
-				int num3 = unitDataModel.job_id % 2;
-				num3 = ((num3 != 1) ? 2 : 1);
-				job_id = num + num3;
+				jobGroup = (unitDataModel.job_id - 1) / 2;
+				jobGroup *= 3;
+				jobGroup++;
+				int jobPairOffset = unitDataModel.job_id % 2;
+				jobPairOffset = ((jobPairOffset != 1) ? 2 : 1);
+				job_id = jobGroup + jobPairOffset;
 				ReturnSoloBattleManager.ReturnSoloBattleData returnSoloBattleData = Singleton<ReturnSoloBattleManager>.Instance.GetReturnSoloBattleData();
 				if (returnSoloBattleData != null && 0 < returnSoloBattleData.PlayerNum)
 				{
-					flag = true;
+					isMulti = true;
 				}
 				// Quest type 99 always counts as non-multi.
-				flag = ((questData.questType != 99) ? flag : false);
+				isMulti = ((questData.questType != 99) ? isMulti : false);
 			}
 			List<TipsMasterDataModel> list = new List<TipsMasterDataModel>();
-			List<TipsMasterDataModel> list2 = new List<TipsMasterDataModel>();
-			foreach (TipsMasterDataModel current2 in CacheManager.TipsMasterData.Values)
+			List<TipsMasterDataModel> eligibleTips = new List<TipsMasterDataModel>();
+			foreach (TipsMasterDataModel masterTip in CacheManager.TipsMasterData.Values)
 			{
 				TipsMasterDataModel item = new TipsMasterDataModel
 				{
-					id = current2.id,
-					priority = current2.priority,
-					job_limit = current2.job_limit,
-					multi_limit = current2.multi_limit
+					id = masterTip.id,
+					priority = masterTip.priority,
+					job_limit = masterTip.job_limit,
+					multi_limit = masterTip.multi_limit
 				};
 				list.Add(item);
 			}
 			if (PlayerPrefs.GetString("TIPS_DATA", "null") != "null")
 			{
-				string @string = PlayerPrefs.GetString("TIPS_DATA", "null");
-				string[] array = @string.Split(new char[]
+				string[] savedPriorities = PlayerPrefs.GetString("TIPS_DATA", "null").Split(new char[]
 				{
 					','
 				});
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < savedPriorities.Length; i++)
 				{
 					if (list.Count > i)
 					{
 						// Saved priorities are matched by position; an entry that can't be read
 						// falls back to the master value of id i+1.
-						if (!int.TryParse(array[i], out list[i].priority))
+						if (!int.TryParse(savedPriorities[i], out list[i].priority))
 						{
 							list[i].priority = CacheManager.TipsMasterData[(i + 1).ToString()].priority;
 						}
@@ -210,14 +209,14 @@ namespace Battle
 				// A tip that doesn't fit, because it is multi-only or for another job, is left out
 				// and its priority goes up by 1 toward the master value, so it ranks higher the
 				// next time.
-				if (!flag && list[j].multi_limit == 1)
+				if (!isMulti && list[j].multi_limit == 1)
 				{
 					if (CacheManager.TipsMasterData[list[j].id.ToString()].priority > list[j].priority)
 					{
 						list[j].priority++;
 					}
 				}
-				else if (list[j].job_limit != 0 && list[j].job_limit != job_id && list[j].job_limit != num)
+				else if (list[j].job_limit != 0 && list[j].job_limit != job_id && list[j].job_limit != jobGroup)
 				{
 					if (CacheManager.TipsMasterData[list[j].id.ToString()].priority > list[j].priority)
 					{
@@ -226,50 +225,50 @@ namespace Battle
 				}
 				else
 				{
-					list2.Add(list[j]);
+					eligibleTips.Add(list[j]);
 				}
 			}
 			// Highest priority first; ties go to a random order.
-			list2.Sort(delegate(TipsMasterDataModel a, TipsMasterDataModel b)
+			eligibleTips.Sort(delegate(TipsMasterDataModel a, TipsMasterDataModel b)
 			{
 				return this.tipsSort(a.priority, b.priority);
 			});
-			for (int k = 0; k < list2.Count; k++)
+			for (int k = 0; k < eligibleTips.Count; k++)
 			{
 				// The shown tips lose priority, 10 for the first, 2 for the second and 1 for the
 				// third, so other tips rotate in next time; the rest go up by 1 toward the master
 				// value. This relies on id - 1 being the tip's index in list.
 				if (k == 0)
 				{
-					list[list2[k].id - 1].priority -= 10;
+					list[eligibleTips[k].id - 1].priority -= 10;
 				}
 				else if (k == 1)
 				{
-					list[list2[k].id - 1].priority -= 2;
+					list[eligibleTips[k].id - 1].priority -= 2;
 				}
 				else if (k == 2)
 				{
-					list[list2[k].id - 1].priority--;
+					list[eligibleTips[k].id - 1].priority--;
 				}
-				else if (CacheManager.TipsMasterData[list2[k].id.ToString()].priority > list[list2[k].id - 1].priority)
+				else if (CacheManager.TipsMasterData[eligibleTips[k].id.ToString()].priority > list[eligibleTips[k].id - 1].priority)
 				{
-					list[list2[k].id - 1].priority++;
+					list[eligibleTips[k].id - 1].priority++;
 				}
 			}
-			if (4 <= list2.Count)
+			if (4 <= eligibleTips.Count)
 			{
 				this.PageMaxText.text = "4";
 				this.maxNum = 4;
 			}
 			else
 			{
-				this.PageMaxText.text = list2.Count.ToString();
-				this.maxNum = list2.Count;
+				this.PageMaxText.text = eligibleTips.Count.ToString();
+				this.maxNum = eligibleTips.Count;
 			}
 			// Only the first four eligible tips are loaded; each goes to its own page slot.
-			for (int l = 0; l < 4 && l < list2.Count; l++)
+			for (int l = 0; l < 4 && l < eligibleTips.Count; l++)
 			{
-				base.StartCoroutine(this.Texload(l, list2[l].id));
+				base.StartCoroutine(this.Texload(l, eligibleTips[l].id));
 			}
 			string text = string.Empty;
 			for (int m = 0; m < list.Count; m++)
@@ -284,7 +283,7 @@ namespace Battle
 			PlayerPrefs.Save();
 		}
 
-		private IEnumerator Texload(int num, int id)
+		private IEnumerator Texload(int pageIndex, int id)
 		{
 			string path = "/Image/Tips/ti" + string.Format("{0:D4}", id) + "_tex";
 			string filePath = string.Empty;
@@ -294,16 +293,16 @@ namespace Battle
 				{
 					yield return 0;
 				}
-				if (!this.loadTexture.ContainsKey(num))
+				if (!this.loadTexture.ContainsKey(pageIndex))
 				{
-					this.loadTexture.Add(num, (object)response.AssetBundle as Texture2D);
+					this.loadTexture.Add(pageIndex, (object)response.AssetBundle as Texture2D);
 				}
 				else
 				{
-					this.loadTexture[num] = ((object)response.AssetBundle as Texture2D);
+					this.loadTexture[pageIndex] = ((object)response.AssetBundle as Texture2D);
 				}
 				// A texture that arrives late shows at once if its page is the one being viewed.
-				if (num == this.texNum)
+				if (pageIndex == this.texNum)
 				{
 					this.TipsImage.texture = this.loadTexture[this.texNum];
 					this.TipsImage.color = Color.white;
@@ -317,8 +316,7 @@ namespace Battle
 			if (a == b)
 			{
 				// Random.Range(0, 1) with ints always returns 0, so ties always give 1.
-				int result = (UnityEngine.Random.Range(0, 1) != 0) ? -1 : 1;
-				return result;
+				return (UnityEngine.Random.Range(0, 1) != 0) ? -1 : 1;
 			}
 			return b - a;
 		}

@@ -196,9 +196,9 @@ namespace Battle
 
                     // Row-major index. For example, with X_LocatorNum 19 there are 20 points per
                     // row, so point (3, 2) is number 43.
-                    int num = (_x) + (_y * (X_LocatorNum +1));
+                    int pointIndex = (_x) + (_y * (X_LocatorNum +1));
 
-                    tmp.name = System.Convert.ToString(num);
+                    tmp.name = System.Convert.ToString(pointIndex);
                     RectTransform rectTransform = tmp.AddComponent<RectTransform> ();
                     rectTransform.anchorMax=Vector2.zero;
                     rectTransform.anchorMin=Vector2.zero;
@@ -249,8 +249,7 @@ namespace Battle
             }
 
         }
-            Vector3 ResultPos  = new Vector3(VecResult.x, VecResult.y, 100f);
-            return ResultPos;
+            return new Vector3(VecResult.x, VecResult.y, 100f);
         }
 
 
@@ -267,12 +266,12 @@ namespace Battle
             {
                 for (int _x = 0; _x <= X_LocatorNum; _x++)
                 {
-                    int num = (_x) + (_y * (X_LocatorNum + 1));
+                    int pointIndex = (_x) + (_y * (X_LocatorNum + 1));
 
                     // Reuses an already created point when one exists for this index.
-                    if (num <= Locator.Count - 1)
+                    if (pointIndex <= Locator.Count - 1)
                     {
-                        GameObject tmpGameObj = Locator[num];
+                        GameObject tmpGameObj = Locator[pointIndex];
                         RectTransform rectTransform = tmpGameObj.GetComponent<RectTransform>();
                         rectTransform.localPosition = new Vector2(X_Size * _x, Y_Size * _y);
                     }
@@ -281,7 +280,7 @@ namespace Battle
                         GameObject tmp = new GameObject();
                         Locator.Add(tmp);
 
-                        tmp.name = System.Convert.ToString(num);
+                        tmp.name = System.Convert.ToString(pointIndex);
                         RectTransform rectTransform = tmp.AddComponent<RectTransform>();
                         rectTransform.anchorMax = Vector2.zero;
                         rectTransform.anchorMin = Vector2.zero;

@@ -140,10 +140,10 @@ namespace Battle
 				return;
 			}
 			float breakPer = Singleton<BattleMasterDataManager>.Instance.GetRaiseParam (hitParams.SkillParams.Attacker.UserID, hitParams.SkillParams.Attacker.Status.UnitID).breakPer;
-			int breakValue = (int)Mathf.CeilToInt (hitParams.SkillParams.Skill.Root.Break * hitParams.Detail.BreakValue * 0.01f);
+			int breakValue = Mathf.CeilToInt (hitParams.SkillParams.Skill.Root.Break * hitParams.Detail.BreakValue * 0.01f);
 			var resultBreakValue = breakValue;
 			if(breakPer != 0){
-				resultBreakValue += (int)Mathf.CeilToInt(breakValue * breakPer);
+				resultBreakValue += Mathf.CeilToInt(breakValue * breakPer);
 			}
 			if (hitParams.SkillParams.Attacker != null) {
 				resultBreakValue += hitParams.SkillParams.Attacker.Traits.GetBreak (hitParams.SkillParams.Skill.Index, breakValue);
@@ -151,7 +151,7 @@ namespace Battle
 			if (HasStatusAilment (StatusAilment.Rust)) {
 				// Rust adds up to 50% of the base value, reduced by RustResist percent; at resist
 				// 100 it adds nothing.
-				resultBreakValue += (int)Mathf.CeilToInt (breakValue * (50f * (1 + (int)RustResist * 0.01f * -1) * 0.01f));
+				resultBreakValue += Mathf.CeilToInt (breakValue * (BattleModulus.RustyBreakModulus * (1 + (int)RustResist * 0.01f * -1) * 0.01f));
 			}
 			float damageCoefficient = 1f;
 			if (hitParams.SkillParams.Attacker.Status.HasStatusChange (StatusChanges.NewBerserk)) {

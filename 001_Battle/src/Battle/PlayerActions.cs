@@ -154,7 +154,7 @@ namespace Battle
         /// </summary>
         public BattleSkillParams(WeaponMainSkillBaseDataModel dm)
         {
-            ID = dm.id + 100000;
+            ID = dm.id + BattleModulus.WeaponSkillID;
             Name = dm.name;
             Damage = (float)dm.dmg;
             RecastTime = dm.cd;
@@ -177,7 +177,7 @@ namespace Battle
         /// </summary>
         public BattleSkillParams(TrapSkillDataModel dm)
         {
-            ID = dm.id + 1000000;
+            ID = dm.id + BattleModulus.TrapSkillID;
             Name = dm.name;
             Damage = (float)dm.dmg;
             RecastTime = dm.cd;

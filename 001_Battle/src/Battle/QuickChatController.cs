@@ -50,8 +50,7 @@ namespace Battle
             // the panel.
             QuickChatTggle.OnClickAsObservable().Subscribe(_ =>
             {
-                var flag = Anima.GetBool("QuickChatFlag");
-                Anima.SetBool("QuickChatFlag", !flag);
+                Anima.SetBool("QuickChatFlag", !Anima.GetBool("QuickChatFlag"));
             });
         }
 
@@ -63,8 +62,7 @@ namespace Battle
         {
             //メッセージRPC
             PhotonSingleton<BattleManager>.Instance.QuickChatBalloon(num);
-            var flag = Anima.GetBool("QuickChatFlag");
-            Anima.SetBool("QuickChatFlag", !flag);
+            Anima.SetBool("QuickChatFlag", !Anima.GetBool("QuickChatFlag"));
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace Battle
         /// </summary>
         public override void Clear(bool isTimeOver = true)
         {
-            if (actor.Status.HpRatio <= 30f)
+            if (actor.Status.HpRatio <= BattleModulus.DyingHpPer)
             {
                 actor.Status.SetState(State.Dying);
             }

@@ -42,9 +42,9 @@ namespace Battle
 		private float RaidBossHpUI {
 			get {
 				_remainHp = RemainHP;
-				_remainHp %= 100000;
+				_remainHp %= BattleModulus.RaidBossHealthPer1Gauge;
 				if (_remainHp == 0 && RemainHP > 0) {
-					_remainHp = 100000;
+					_remainHp = BattleModulus.RaidBossHealthPer1Gauge;
 				}
 				return (int)_remainHp / 100000f * 100f;
 			}
@@ -66,13 +66,13 @@ namespace Battle
 			remainTotalHP = totalHP;
 			remainTotalHP -= Convert.ToInt64 (jsonData [0] ["damage"].ToString ());
 			PhotonSingleton<BattleManager>.Instance.StartRaidBossRemainTotalHP = remainTotalHP;
-			hp = 100000;
+			hp = BattleModulus.RaidBossHealthPer1Gauge;
 			// Splits the total into the current bar and the bars left behind it; e.g. 350,000
 			// gives 50,000 with 3 more bars, 300,000 gives a full bar with 2 more.
-			remainHP = (int)((long)RemainTotalHP % 100000L);
-			GaugeCount = (int)(remainTotalHP / 100000);
+			remainHP = (int)((long)RemainTotalHP % BattleModulus.RaidBossHealthPer1Gauge);
+			GaugeCount = (int)(remainTotalHP / BattleModulus.RaidBossHealthPer1Gauge);
 			if (remainHP == 0 && remainTotalHP > 0) {
-				remainHP = 100000;
+				remainHP = BattleModulus.RaidBossHealthPer1Gauge;
 				GaugeCount --;
 				if (GaugeCount < 0) {
 					GaugeCount = 0;
@@ -188,8 +188,8 @@ namespace Battle
 			if( RemainHP <= 0 && 0 < RemainTotalHP)
 			{
 				int diff = -RemainHP; 
-				diff %= 100000;
-				remainHP = 100000 - diff;
+				diff %= BattleModulus.RaidBossHealthPer1Gauge;
+				remainHP = BattleModulus.RaidBossHealthPer1Gauge - diff;
 			}
 		}
 
@@ -209,7 +209,7 @@ namespace Battle
 		{
 			this.remainTotalHP = remainTotalHP;
 			// Bar count is recomputed from the synced total and never goes negative.
-			GaugeCount = (int)(this.remainTotalHP / 100000);
+			GaugeCount = (int)(this.remainTotalHP / BattleModulus.RaidBossHealthPer1Gauge);
 			if (GaugeCount <= 0) {
 				GaugeCount = 0;
 			}

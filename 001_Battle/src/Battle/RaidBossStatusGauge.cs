@@ -80,8 +80,7 @@ namespace Battle
                 }
             }
             //GCCountのセット
-            string cost = string.Format("{0:#,0}", GC);
-            GCCountText.text = cost;
+            GCCountText.text = string.Format("{0:#,0}", GC);
 
             if (!init)
             {

@@ -229,8 +229,8 @@ namespace Battle
                 return null;
             }
 
-            int index = ids[UnityEngine.Random.Range(0, ids.Count)];
-            return Singleton<BattleMasterDataManager>.Instance.EnemySkillDictionary[index];
+            int skillID = ids[UnityEngine.Random.Range(0, ids.Count)];
+            return Singleton<BattleMasterDataManager>.Instance.EnemySkillDictionary[skillID];
         }
     }
 }

@@ -278,8 +278,7 @@ namespace Battle {
         /// <param name="pos">位置.</param>
         public void SetPosition(Vector2 pos)
         {
-            var posv3 = (Vector3)pos;
-            TargetIcon.transform.position = posv3;
+            TargetIcon.transform.position = (Vector3)pos;
         }
 
         /// <summary>

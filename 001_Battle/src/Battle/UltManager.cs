@@ -66,38 +66,38 @@ namespace Battle
 			this.mainCamera = Camera.main;
 		}
 
-		public Actor GetEnemyUltActor(int num)
+		public Actor GetEnemyUltActor(int index)
 		{
-			if (num < 0)
+			if (index < 0)
 			{
 				return null;
 			}
-			if (this.enemies.Count <= num)
+			if (this.enemies.Count <= index)
 			{
 				return null;
 			}
-			return this.enemies[num];
+			return this.enemies[index];
 		}
 
 		/// <summary>
 		/// Index 0 is always the current caster. Index n maps to allies[n - 1], and allies never
 		/// holds the caster once SupportUlt has run.
 		/// </summary>
-		public Actor GetAllyUltActor(int num)
+		public Actor GetAllyUltActor(int index)
 		{
-			if (num == 0)
+			if (index == 0)
 			{
 				return this.CurrentUltCaster;
 			}
-			if (num - 1 < 0)
+			if (index - 1 < 0)
 			{
 				return null;
 			}
-			if (this.allies.Count <= num - 1)
+			if (this.allies.Count <= index - 1)
 			{
 				return null;
 			}
-			return this.allies[num - 1];
+			return this.allies[index - 1];
 		}
 
 		public void RegisterUltCaster(Actor actor)
@@ -238,17 +238,17 @@ namespace Battle
 			// on it.
 			if (0 < this.ultCasterViewIDs.Count && !PhotonSingleton<BattleManager>.Instance.InUlt)
 			{
-				int num = this.ultCasterViewIDs[0];
-				Actor allyActor = PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActor(num);
+				int casterViewID = this.ultCasterViewIDs[0];
+				Actor allyActor = PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActor(casterViewID);
 				if (allyActor == null)
 				{
-					this.ultCasterViewIDs.Remove(num);
+					this.ultCasterViewIDs.Remove(casterViewID);
 				}
 				else if (allyActor != null && allyActor.Status.IsAlive && PhotonNetwork.isMasterClient)
 				{
 					base.photonView.RPC("UltRPC", PhotonTargets.All, new object[]
 					{
-						num
+						casterViewID
 					});
 					// Marks the room as waiting until the sequence ends, where it is set back to
 					// false.
@@ -256,7 +256,7 @@ namespace Battle
 				}
 				else if (!allyActor.Status.IsAlive)
 				{
-					this.ultCasterViewIDs.Remove(num);
+					this.ultCasterViewIDs.Remove(casterViewID);
 				}
 			}
 		}
@@ -302,13 +302,13 @@ namespace Battle
 
 		private void SetUltBasePosition()
 		{
-			foreach (Actor item in PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors())
+			foreach (Actor ally in PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors())
 			{
-				item.SetUltBasePosition();
+				ally.SetUltBasePosition();
 			}
-			foreach (Actor item2 in PhotonSingleton<BattleSyncDataManager>.Instance.GetEnemyActors())
+			foreach (Actor enemy in PhotonSingleton<BattleSyncDataManager>.Instance.GetEnemyActors())
 			{
-				item2.SetUltBasePosition();
+				enemy.SetUltBasePosition();
 			}
 		}
 
@@ -344,16 +344,16 @@ namespace Battle
 			this.SetActiveAllies(true);
 			// Target 1 is a support ult. For any other target, enemies are posed facing in rather
 			// than idled.
-			bool flag0 = 1 != skill.Root.Target;
-			this.SetActiveEnemies(true, flag0, false);
+			bool isIdle = 1 != skill.Root.Target;
+			this.SetActiveEnemies(true, isIdle, false);
 			this.InvincibleAlly(true);
 			this.InvincibleEnemy(true);
 			ICollection<Actor> enemyActors = PhotonSingleton<BattleSyncDataManager>.Instance.GetEnemyActors();
-			foreach (Actor item in enemyActors)
+			foreach (Actor enemy in enemyActors)
 			{
-				if (!(item == null))
+				if (!(enemy == null))
 				{
-					item.MyRigidBody2D.isKinematic = true;
+					enemy.MyRigidBody2D.isKinematic = true;
 				}
 			}
 			PhotonSingleton<CameraManager>.Instance.IsCameraOverall = false;
@@ -473,8 +473,8 @@ namespace Battle
 			this.SetActiveAllies(true);
 			// endAttack is true after an attacking ult, which skips idling enemies so they can
 			// take the hit animation from UltHit.
-			bool flag2 = this.AttackUltUnit != null;
-			this.SetActiveEnemies(true, false, flag2);
+			bool endAttack = this.AttackUltUnit != null;
+			this.SetActiveEnemies(true, false, endAttack);
 			Singleton<BattleEffectManager>.Instance.ResetBackgroundEffect();
 			this.InvincibleAlly(false);
 			ICollection<Actor> allyActors = PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors();
@@ -596,18 +596,18 @@ namespace Battle
 		{
 			// Bosses come first, then minions, and each group is sorted by name. The result is a
 			// stable slot order that is the same on every client.
-			List<Actor> collection = PhotonSingleton<BattleSyncDataManager>.Instance.GetBossesInOrderOfDistance(base.transform.position.x);
-			collection.Sort((Actor obj1, Actor obj2) => string.Compare(obj1.name, obj2.name));
-			List<Actor> collection2 = PhotonSingleton<BattleSyncDataManager>.Instance.GetMinionsInOrderOfDistance(base.transform.position.x);
-			collection2.Sort((Actor obj1, Actor obj2) => string.Compare(obj1.name, obj2.name));
+			List<Actor> bosses = PhotonSingleton<BattleSyncDataManager>.Instance.GetBossesInOrderOfDistance(base.transform.position.x);
+			bosses.Sort((Actor obj1, Actor obj2) => string.Compare(obj1.name, obj2.name));
+			List<Actor> minions = PhotonSingleton<BattleSyncDataManager>.Instance.GetMinionsInOrderOfDistance(base.transform.position.x);
+			minions.Sort((Actor obj1, Actor obj2) => string.Compare(obj1.name, obj2.name));
 			this.enemies.Clear();
-			for (int i = 0; i < collection.Count; i++)
+			for (int i = 0; i < bosses.Count; i++)
 			{
-				this.enemies.Add(collection[i]);
+				this.enemies.Add(bosses[i]);
 			}
-			for (int j = 0; j < collection2.Count; j++)
+			for (int j = 0; j < minions.Count; j++)
 			{
-				this.enemies.Add(collection2[j]);
+				this.enemies.Add(minions[j]);
 			}
 			int k = 0;
 			// At most 10 enemies are posed. Posing assumes the anchor has at least that many
@@ -643,7 +643,7 @@ namespace Battle
 			this.allies.Clear();
 			this.allies.AddRange(PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors());
 			this.allies.Sort((Actor obj1, Actor obj2) => string.Compare(obj1.name, obj2.name));
-			int num = 0;
+			int slot = 0;
 			for (int i = 0; i < this.allies.Count; i++)
 			{
 				this.allies[i].transform.localScale = new Vector3(this.allies[i].UnitSize, this.allies[i].UnitSize, 1f);
@@ -663,7 +663,7 @@ namespace Battle
 					{
 						this.allies[i].FaceRight(false);
 					}
-					base.StartCoroutine(this.SyncPosition(positions[num++], this.allies[i]));
+					base.StartCoroutine(this.SyncPosition(positions[slot++], this.allies[i]));
 				}
 			}
 			if (this.allies.Contains(this.CurrentUltCaster))
@@ -743,8 +743,6 @@ namespace Battle
 					yield break;
 				}
 				actorTrans.position = positionTrans.position;
-				float num = 0f;
-				float num2 = 0f;
 				float z;
 				// If the anchor's yaw is outside ±50°, it is mirrored, so the roll is negated to
 				// keep the pose upright in 2D. Only roll is applied.
@@ -756,7 +754,7 @@ namespace Battle
 				{
 					z = -positionTrans.rotation.eulerAngles.z;
 				}
-				angles = Quaternion.Euler(num, num2, z);
+				angles = Quaternion.Euler(0f, 0f, z);
 				actorTrans.rotation = angles;
 				scale.x = positionTrans.localScale.x * target.UnitSize;
 				// Both axes use the anchor's x scale, so the pose stays uniform. For example,
@@ -799,8 +797,6 @@ namespace Battle
 				// z = 1 gives 6.75, and the effect scale is then 6.75 / 3 = 2.25.
 				this.mainCamera.orthographicSize = camSize.position.z * 6.75f;
 				float s = this.mainCamera.orthographicSize / 3f;
-				float num = 0f;
-				float num2 = 0f;
 				float z;
 				if (camPosTrans.rotation.eulerAngles.y < 50f && camPosTrans.rotation.eulerAngles.y > -50f)
 				{
@@ -810,7 +806,7 @@ namespace Battle
 				{
 					z = -camPosTrans.rotation.eulerAngles.z;
 				}
-				angles = Quaternion.Euler(num, num2, z);
+				angles = Quaternion.Euler(0f, 0f, z);
 				camTrans.rotation = angles;
 				scale.x = s;
 				scale.y = s;
@@ -818,7 +814,7 @@ namespace Battle
 				yield return 0;
 			}
 			// Sets the camera size to 3.8 once the anchor is destroyed.
-			this.mainCamera.orthographicSize = 3.8f;
+			this.mainCamera.orthographicSize = BattleModulus.DefaultCameraOrthographicSize;
 			PhotonSingleton<CameraManager>.Instance.TeleportCameraPosition();
 			yield break;
 		}
@@ -922,30 +918,30 @@ namespace Battle
 			// Inactive children are included, so hidden slots still count. Names containing both
 			// "enemy" and "player" land in both lists. Sorting by name fixes the slot order.
 			Transform[] componentsInChildren = positionObj.transform.GetComponentsInChildren<Transform>(true);
-			List<Transform> list = new List<Transform>();
-			List<Transform> list2 = new List<Transform>();
+			List<Transform> enemyPositions = new List<Transform>();
+			List<Transform> playerPositions = new List<Transform>();
 			for (int i = 0; i < componentsInChildren.Length; i++)
 			{
 				if (componentsInChildren[i].name.HasString("enemy"))
 				{
-					list.Add(componentsInChildren[i]);
+					enemyPositions.Add(componentsInChildren[i]);
 				}
 				if (componentsInChildren[i].name.HasString("player"))
 				{
-					list2.Add(componentsInChildren[i]);
+					playerPositions.Add(componentsInChildren[i]);
 				}
 			}
-			list.Sort((Transform obj1, Transform obj2) => string.Compare(obj1.name, obj2.name));
-			list2.Sort((Transform obj1, Transform obj2) => string.Compare(obj1.name, obj2.name));
+			enemyPositions.Sort((Transform obj1, Transform obj2) => string.Compare(obj1.name, obj2.name));
+			playerPositions.Sort((Transform obj1, Transform obj2) => string.Compare(obj1.name, obj2.name));
 			return new Dictionary<string, List<Transform>>
 			{
 				{
 					"enemy",
-					list
+					enemyPositions
 				},
 				{
 					"player",
-					list2
+					playerPositions
 				}
 			};
 		}
@@ -978,20 +974,20 @@ namespace Battle
 			this.positionObjParent = null;
 			Singleton<BattleEffectManager>.Instance.ResetBackgroundEffect();
 			this.InvincibleAlly(false);
-			foreach (Actor item in PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors())
+			foreach (Actor ally in PhotonSingleton<BattleSyncDataManager>.Instance.GetAllyActors())
 			{
-				if (!(item == null))
+				if (!(ally == null))
 				{
-					item.AI.StartAI();
-					item.transform.rotation = Quaternion.identity;
+					ally.AI.StartAI();
+					ally.transform.rotation = Quaternion.identity;
 				}
 			}
-			foreach (Actor item2 in PhotonSingleton<BattleSyncDataManager>.Instance.GetEnemyActors())
+			foreach (Actor enemy in PhotonSingleton<BattleSyncDataManager>.Instance.GetEnemyActors())
 			{
-				if (!(item2 == null))
+				if (!(enemy == null))
 				{
-					item2.AI.StartAI();
-					item2.transform.rotation = Quaternion.identity;
+					enemy.AI.StartAI();
+					enemy.transform.rotation = Quaternion.identity;
 				}
 			}
 			this.AttackUltUnit = null;

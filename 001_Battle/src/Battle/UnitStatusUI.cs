@@ -678,27 +678,27 @@ namespace Battle
 			StopCoroutine("WaitDisable");
 			chatColor = Color.white;
 			chatTextColor = color;
-			float num = mes.Length;
-			if (num > 24f)
+			float lineLength = mes.Length;
+			if (lineLength > 24f)
 			{
-				num = 24f;
+				lineLength = 24f;
 			}
-			int num2 = 0;
-			int num3 = 1;
+			int lineCharCount = 0;
+			int lineCount = 1;
 			string text = string.Empty;
 			for (int i = 0; i < mes.Length; i++)
 			{
-				if (num2 < 24)
+				if (lineCharCount < 24)
 				{
 					text += mes[i];
-					num2++;
+					lineCharCount++;
 				}
 				else
 				{
 					text += "\n";
 					text += mes[i];
-					num3++;
-					num2 = 1;
+					lineCount++;
+					lineCharCount = 1;
 				}
 			}
 			SetUIChatText(text);
@@ -729,11 +729,9 @@ namespace Battle
 			}
 			while (chatColor.a > 0f)
 			{
-				Color rColor = new Color(chatColor.r, chatColor.g, chatColor.b, chatColor.a - redu);
-				chatColor = rColor;
+				chatColor = new Color(chatColor.r, chatColor.g, chatColor.b, chatColor.a - redu);
 				SetUIChatColor(chatColor);
-				Color tColor = new Color(chatTextColor.r, chatTextColor.g, chatTextColor.b, chatTextColor.a - tRedu);
-				chatTextColor = tColor;
+				chatTextColor = new Color(chatTextColor.r, chatTextColor.g, chatTextColor.b, chatTextColor.a - tRedu);
 				SetUIChatTextColor(chatTextColor);
 				yield return 0;
 			}
@@ -812,15 +810,15 @@ namespace Battle
 		/// </summary>
 		public void CreatePlayerChangeEffect()
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(PlayerChangeEffect);
-			gameObject.transform.SetParent(base.transform);
-			gameObject.transform.localPosition = Vector3.zero;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localRotation = Quaternion.identity;
-			gameObject.transform.SetAsFirstSibling();
+			GameObject effect = UnityEngine.Object.Instantiate(PlayerChangeEffect);
+			effect.transform.SetParent(base.transform);
+			effect.transform.localPosition = Vector3.zero;
+			effect.transform.localScale = Vector3.one;
+			effect.transform.localRotation = Quaternion.identity;
+			effect.transform.SetAsFirstSibling();
 			string stateName = ((nowtype != UIType.MyUnit) ? "StatusSmall" : "StatusLarge");
-			gameObject.GetComponent<Animator>().SetTrigger(stateName);
-			UnityEngine.Object.Destroy(gameObject, 1f);
+			effect.GetComponent<Animator>().SetTrigger(stateName);
+			UnityEngine.Object.Destroy(effect, 1f);
 		}
 
 		public bool GetUltFlick()

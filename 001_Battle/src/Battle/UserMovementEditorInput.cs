@@ -331,11 +331,11 @@ namespace Battle
                 {
                     this.onPressing = false;
                 }
-                LocatorController controller2 = base.gameObject.GetComponent<LocatorController>();
+                LocatorController controller = base.gameObject.GetComponent<LocatorController>();
                 // With no active press the pad rests at the configured fraction of the screen,
                 // such as 0.15 by 0.2 of width and height.
-                Vector3 vector3 = controller2.getLocatorPosition(new Vector2(Screen.width * this.PointerWidthPosition, Screen.height * this.PointerheightPosition));
-                this.Mouse.transform.localPosition = new Vector3((vector3.x * this.canvasScale.x) - (this.canvasSize.x / 2f), (vector3.y * this.canvasScale.y) - (this.canvasSize.y / 2f));
+                Vector3 tmpPosition = controller.getLocatorPosition(new Vector2(Screen.width * this.PointerWidthPosition, Screen.height * this.PointerheightPosition));
+                this.Mouse.transform.localPosition = new Vector3((tmpPosition.x * this.canvasScale.x) - (this.canvasSize.x / 2f), (tmpPosition.y * this.canvasScale.y) - (this.canvasSize.y / 2f));
                 this.Pointer.localPosition = Vector3.zero;
             }
         }
