@@ -19,11 +19,11 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 
 	public Action EndAction;
 
-	private List<global::System.Int32> SkillRankList = new global::System.Collections.Generic.List<global::System.Int32>();
+	private List<int> SkillRankList = new List<int>();
 
-	private global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>> UpGradeData = new global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>>();
+	private Dictionary<int, Dictionary<int, SkillIconController>> UpGradeData = new Dictionary<int, Dictionary<int, SkillIconController>>();
 
-	private global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>> ChangeData = new global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>>();
+	private Dictionary<int, Dictionary<int, GameObject>> ChangeData = new Dictionary<int, Dictionary<int, GameObject>>();
 
 	private string prevName;
 
@@ -54,22 +54,22 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		this.CtrlData.MapHeight = 1300f;
 		this.CtrlData.MapOutHeight = 1300f;
 		this.CtrlData.MapOutWidth = 2456f;
-		global::UnityEngine.Canvas boardCanvas = base.GetComponent<UnityEngine.Canvas>();
-		UnityEngine.GameObject gameObject = this.CtrlInstance.InstanceSkillUpGradeBoard();
-		UnityEngine.GameObject bgCanvasObject = this.CtrlInstance.InstanceSkillUpGradeBgCanvas();
-		global::UnityEngine.Canvas bgCanvas = bgCanvasObject.GetComponent<UnityEngine.Canvas>();
+		Canvas boardCanvas = base.GetComponent<Canvas>();
+		GameObject board = this.CtrlInstance.InstanceSkillUpGradeBoard();
+		GameObject bgCanvasObject = this.CtrlInstance.InstanceSkillUpGradeBgCanvas();
+		Canvas bgCanvas = bgCanvasObject.GetComponent<Canvas>();
 		this.CtrlObj.BackGround = bgCanvasObject.transform.FindChild("Root/BackGround").gameObject;
-		UnityEngine.GameObject cam = this.CtrlInstance.InstanceSkillUpGradeCamera();
-		this.CtrlData.BoardCamera = cam.GetComponent<UnityEngine.Camera>();
+		GameObject cam = this.CtrlInstance.InstanceSkillUpGradeCamera();
+		this.CtrlData.BoardCamera = cam.GetComponent<Camera>();
 		// The board canvas renders through the board camera. The background and UI canvases each
 		// get their own camera. The relative depths keep the background behind the board and the
 		// board behind the UI.
 		boardCanvas.worldCamera = this.CtrlData.BoardCamera;
-		global::UnityEngine.Camera bgCamera = this.CtrlInstance.InstanceSkillUpGradeBgCamera().GetComponent<UnityEngine.Camera>();
+		Camera bgCamera = this.CtrlInstance.InstanceSkillUpGradeBgCamera().GetComponent<Camera>();
 		bgCanvas.worldCamera = bgCamera;
 		bgCamera.depth = 76f;
-		global::UnityEngine.Canvas uiCanvas = this.CtrlInstance.InstanceSkillUpGradeUICanvas().GetComponent<UnityEngine.Canvas>();
-		UnityEngine.Camera uiCamera = this.CtrlInstance.InstanceSkillUpGradeUICamera().GetComponent<UnityEngine.Camera>();
+		Canvas uiCanvas = this.CtrlInstance.InstanceSkillUpGradeUICanvas().GetComponent<Canvas>();
+		Camera uiCamera = this.CtrlInstance.InstanceSkillUpGradeUICamera().GetComponent<Camera>();
 		uiCanvas.worldCamera = uiCamera;
 		uiCamera.depth = 78f;
 		// Inside the Gacha and UnitV2 scenes the three cameras use the low depths 10/20/30.
@@ -98,7 +98,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		// One frame passes before the board canvas switches to world space and before the board
 		// nodes are scanned.
 		yield return 0;
-		boardCanvas.renderMode = UnityEngine.RenderMode.WorldSpace;
+		boardCanvas.renderMode = RenderMode.WorldSpace;
 		base.StartCoroutine("AssetLoadBg");
 		// The back handler starts a coroutine, so the closing animation and waits run after the
 		// handler returns.
@@ -182,14 +182,14 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// Loads the background texture into the RawImage under Root/BackGround. A loading placeholder
 	/// is shown until the texture is assigned.
 	/// </summary>
-	private IEnumerator AssetLoadBg(){ global::UIAssetLoadController loader = this.CtrlObj.BackGround.GetComponent<global::UIAssetLoadController>();
+	private IEnumerator AssetLoadBg(){ UIAssetLoadController loader = this.CtrlObj.BackGround.GetComponent<UIAssetLoadController>();
 		// A loader component is added only if the object does not already have one.
 		if (loader == null)
 		{
-			loader = this.CtrlObj.BackGround.AddComponent<global::UIAssetLoadController>();
+			loader = this.CtrlObj.BackGround.AddComponent<UIAssetLoadController>();
 		}
 		loader.MakeAssetLoadingObj(LoadingController.LOAD_UI_SIZE.L128x128B1136x1136, this.CtrlObj.BackGround.transform, null);
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/Image/Ui_bg/bu0011_tex", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/Image/Ui_bg/bu0011_tex", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -199,9 +199,9 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			{
 				yield break;
 			}
-			global::UnityEngine.Texture2D texture = (global::UnityEngine.Texture2D)nm.AssetBundle;
-			global::UnityEngine.UI.RawImage tex = this.CtrlObj.BackGround.GetComponent<global::UnityEngine.UI.RawImage>();
-			tex.texture = texture;
+			Texture2D texture = (Texture2D)nm.AssetBundle;
+			RawImage bgImage = this.CtrlObj.BackGround.GetComponent<RawImage>();
+			bgImage.texture = texture;
 			// The placeholder is removed only after a successful assignment.
 			loader.DestroyAssetLoadParentObj();
 		}
@@ -219,30 +219,29 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// </summary>
 	private void SetBoardInitData()
 	{
-		UnityEngine.Transform[] componentsInChildren = this.CtrlObj.SkillUpGradeBoard.GetComponentsInChildren<UnityEngine.Transform>(true);
+		Transform[] boardTransforms = this.CtrlObj.SkillUpGradeBoard.GetComponentsInChildren<Transform>(true);
 		// Both dictionaries are cleared so a rebuild does not collide with earlier keys.
 		this.CtrlData.SkillLineDic.Clear();
 		this.CtrlData.SkillObjDic.Clear();
-		UnityEngine.Transform[] array = componentsInChildren;
-		for (int k = 0; k < array.Length; k = k + 1)
+		for (int k = 0; k < boardTransforms.Length; k = k + 1)
 		{
-			UnityEngine.Transform transform = array[k];
+			Transform transform = boardTransforms[k];
 			// Root links get their own SkillIconController with slots for their line segments.
 			// Index 0 is Line01. For SkillLine01 and SkillLine02, index 1 holds the Disabled
 			// child.
 			if (transform.name == "SkillLine01")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
+				skillIconController.SkillLineObjectList = new List<GameObject>
 				{
 					null,
 					null
 				};
 				skillIconController.isLine = true;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Disabled")
 					{
 						skillIconController.DisableLine = transform.gameObject;
@@ -257,17 +256,17 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "SkillLine02")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
+				skillIconController.SkillLineObjectList = new List<GameObject>
 				{
 					null,
 					null
 				};
 				skillIconController.isLine = true;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Disabled")
 					{
 						skillIconController.DisableLine = transform.gameObject;
@@ -285,8 +284,8 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				// Root links of commands 4–6 have four segments, Line01–Line04, stored at indices
 				// 0–3. For these links, DisableLine is the Disabled child rather than the link
 				// root.
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
+				skillIconController.SkillLineObjectList = new List<GameObject>
 				{
 					null,
 					null,
@@ -294,10 +293,10 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					null
 				};
 				skillIconController.isLine = true;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Disabled")
 					{
 						skillIconController.DisableLine = child.gameObject;
@@ -323,8 +322,8 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "SkillLine04")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
+				skillIconController.SkillLineObjectList = new List<GameObject>
 				{
 					null,
 					null,
@@ -332,10 +331,10 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					null
 				};
 				skillIconController.isLine = true;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Disabled")
 					{
 						skillIconController.DisableLine = child.gameObject;
@@ -361,8 +360,8 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "SkillLine05")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
+				skillIconController.SkillLineObjectList = new List<GameObject>
 				{
 					null,
 					null,
@@ -370,10 +369,10 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					null
 				};
 				skillIconController.isLine = true;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Disabled")
 					{
 						skillIconController.DisableLine = child.gameObject;
@@ -483,17 +482,17 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "SkillLine27")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
-				skillIconController.SkillLineObjectList = new global::System.Collections.Generic.List<UnityEngine.GameObject>
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
+				skillIconController.SkillLineObjectList = new List<GameObject>
 				{
 					null,
 					null
 				};
 				skillIconController.isLine = true;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Disabled")
 					{
 						skillIconController.DisableLine = child.gameObject;
@@ -595,12 +594,12 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "001")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 9;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -611,25 +610,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(0, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "002")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 10;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -640,25 +639,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(1, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "003")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 11;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -669,25 +668,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(2, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "004")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 12;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -698,25 +697,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(3, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "005")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 13;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -727,25 +726,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(4, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "006")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 14;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -756,25 +755,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(5, 0, 0, transform.gameObject);
 			}
 			else if (transform.name == "007")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 15;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -785,13 +784,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(6, 0, 0, transform.gameObject);
@@ -804,10 +803,10 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				// at the focus position.
 				if (this.CtrlData.isTutorial)
 				{
-					global::UnityEngine.RectTransform cursorRect = Singleton<UnitMainV2Instance>.Instance.InstanceTutorialCursol(transform, 2).GetComponent<UnityEngine.RectTransform>();
-					cursorRect.anchoredPosition = new UnityEngine.Vector3(-80f, 70f, 0f);
-					cursorRect.localEulerAngles = new UnityEngine.Vector3(0f, 0f, 45f);
-					cursorRect.localScale = UnityEngine.Vector3.one;
+					RectTransform cursorRect = Singleton<UnitMainV2Instance>.Instance.InstanceTutorialCursol(transform, 2).GetComponent<RectTransform>();
+					cursorRect.anchoredPosition = new Vector3(-80f, 70f, 0f);
+					cursorRect.localEulerAngles = new Vector3(0f, 0f, 45f);
+					cursorRect.localScale = Vector3.one;
 					this.CtrlData.PointPosition = transform.position;
 					this.MoveBoard();
 				}
@@ -894,12 +893,12 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "029")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 12;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -910,25 +909,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(3, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "030")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 13;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -939,25 +938,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(4, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "031")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 14;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -968,25 +967,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(5, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "032")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 15;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -997,13 +996,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(6, 1, 0, transform.gameObject);
@@ -1058,12 +1057,12 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "045")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 12;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -1074,25 +1073,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(0, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "046")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 13;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -1103,25 +1102,25 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(1, 1, 0, transform.gameObject);
 			}
 			else if (transform.name == "047")
 			{
-				global::SkillIconController skillIconController = transform.gameObject.AddComponent<global::SkillIconController>();
+				SkillIconController skillIconController = transform.gameObject.AddComponent<SkillIconController>();
 				skillIconController.SkillIconSpriteIndex = 14;
-				UnityEngine.Transform[] componentsInChildren2 = transform.gameObject.GetComponentsInChildren<UnityEngine.Transform>(true);
-				for (int l = 0; l < componentsInChildren2.Length; l = l + 1)
+				Transform[] nodeTransforms = transform.gameObject.GetComponentsInChildren<Transform>(true);
+				for (int l = 0; l < nodeTransforms.Length; l = l + 1)
 				{
-					UnityEngine.Transform child = componentsInChildren2[l];
+					Transform child = nodeTransforms[l];
 					if (child.name == "Focus")
 					{
 						skillIconController.Focus = child.gameObject;
@@ -1132,13 +1131,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					}
 					else if (child.name == "Text")
 					{
-						skillIconController.LvText = child.GetComponent<global::UnityEngine.UI.Text>();
+						skillIconController.LvText = child.GetComponent<Text>();
 						skillIconController.LvText.font = this.CtrlObj.ChiaroB;
 					}
 					else if (child.name == "Icon")
 					{
-						skillIconController.SkillIcon = child.GetComponent<global::UnityEngine.UI.Image>();
-						skillIconController.LimitClick = child.gameObject.AddComponent<global::LimitingDistanceClick>();
+						skillIconController.SkillIcon = child.GetComponent<Image>();
+						skillIconController.LimitClick = child.gameObject.AddComponent<LimitingDistanceClick>();
 					}
 				}
 				this.SetSkillObjData(2, 1, 0, transform.gameObject);
@@ -1186,7 +1185,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// Registers a node under [command][branch][rank], creating the inner dictionaries on first
 	/// use. The same node may also receive a branch-change marker.
 	/// </summary>
-	private void SetSkillObjData(global::System.Int32 cIdx, global::System.Int32 sIdx, global::System.Int32 rank, UnityEngine.GameObject obj)
+	private void SetSkillObjData(int cIdx, int sIdx, int rank, GameObject obj)
 	{
 		if (this.CtrlData.SkillObjDic.ContainsKey(cIdx))
 		{
@@ -1196,18 +1195,18 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else
 			{
-				global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject> dictionary = new global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>();
-				dictionary.Add(rank, obj);
-				this.CtrlData.SkillObjDic[cIdx].Add(sIdx, dictionary);
+				Dictionary<int, GameObject> rankObjects = new Dictionary<int, GameObject>();
+				rankObjects.Add(rank, obj);
+				this.CtrlData.SkillObjDic[cIdx].Add(sIdx, rankObjects);
 			}
 		}
 		else
 		{
-			global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject> dictionary2 = new global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>();
-			global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>> dictionary3 = new global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>>();
-			dictionary2.Add(rank, obj);
-			dictionary3.Add(sIdx, dictionary2);
-			this.CtrlData.SkillObjDic.Add(cIdx, dictionary3);
+			Dictionary<int, GameObject> rankObjects = new Dictionary<int, GameObject>();
+			Dictionary<int, Dictionary<int, GameObject>> branchObjects = new Dictionary<int, Dictionary<int, GameObject>>();
+			rankObjects.Add(rank, obj);
+			branchObjects.Add(sIdx, rankObjects);
+			this.CtrlData.SkillObjDic.Add(cIdx, branchObjects);
 		}
 		// Branch nodes (sIdx ≥ 1) are shown only when the command has more levels than the branch
 		// index. For example, with two levels, branch 1 is shown; with one level, it is hidden.
@@ -1227,12 +1226,12 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		int skillIndex = (sIdx != 0) ? 0 : 1;
 		// Commands 0–2 read from AttackCommandDic, and commands 3 and above read from
 		// SpAttackCommandDic. The same split is used everywhere below.
-		global::System.Collections.Generic.Dictionary<global::System.Int32, Skill> dictionary4 = (cIdx >= 3) ? this.CtrlData.SpAttackCommandDic[cIdx] : this.CtrlData.AttackCommandDic[cIdx];
+		Dictionary<int, Skill> commandSkills = (cIdx >= 3) ? this.CtrlData.SpAttackCommandDic[cIdx] : this.CtrlData.AttackCommandDic[cIdx];
 		// A change marker is created only on root nodes (rank 0) of commands with more than one
 		// level, and only if the other branch's skill exists.
-		if (rank == 0 && this.CtrlData.UnitData.GetCommandLvs(this.CtrlData.UnitData.commandRanks[cIdx]).Count > 1 && dictionary4.ContainsKey(skillIndex))
+		if (rank == 0 && this.CtrlData.UnitData.GetCommandLvs(this.CtrlData.UnitData.commandRanks[cIdx]).Count > 1 && commandSkills.ContainsKey(skillIndex))
 		{
-			Skill skill = dictionary4[skillIndex];
+			Skill skill = commandSkills[skillIndex];
 			// The marker is active only when the other skill is unlocked (rank > 0), the unit
 			// meets the required level, the skill is below its max rank, and the upgrade is
 			// enabled. isUpgradeEnable is not called for a maxed skill.
@@ -1240,18 +1239,18 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			bool levelTooLow = this.CtrlData.GetNeedLevel(skill.Index, skill.SkillRank) > this.CtrlData.UnitData.level;
 			bool isMaxRank = this.CtrlData.GetSkillMaxRank(skill.Index) <= skill.SkillRank;
 			bool canUpgrade = !isMaxRank && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[skill.SkillID.ToString()].base_id, skill.SkillRank);
-			UnityEngine.GameObject gameObject = this.CtrlInstance.InstanceSkillChangeInfo(obj.transform, canUpgrade && !isLocked && !levelTooLow && !isMaxRank);
+			GameObject changeMarker = this.CtrlInstance.InstanceSkillChangeInfo(obj.transform, canUpgrade && !isLocked && !levelTooLow && !isMaxRank);
 			// ChangeData[command][branch] must be unique. A second root for the same pair would
 			// make Add throw.
 			if (this.ChangeData.ContainsKey(cIdx))
 			{
-				this.ChangeData[cIdx].Add(sIdx, gameObject);
+				this.ChangeData[cIdx].Add(sIdx, changeMarker);
 			}
 			else
 			{
-				global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject> dictionary5 = new global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>();
-				dictionary5.Add(sIdx, gameObject);
-				this.ChangeData.Add(cIdx, dictionary5);
+				Dictionary<int, GameObject> changeMarkers = new Dictionary<int, GameObject>();
+				changeMarkers.Add(sIdx, changeMarker);
+				this.ChangeData.Add(cIdx, changeMarkers);
 			}
 		}
 	}
@@ -1260,7 +1259,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// Same nesting as SetSkillObjData, for links. It only registers the link and has no visibility
 	/// rules.
 	/// </summary>
-	private void SetSkillLineData(global::System.Int32 cIdx, global::System.Int32 sIdx, global::System.Int32 rank, UnityEngine.GameObject obj)
+	private void SetSkillLineData(int cIdx, int sIdx, int rank, GameObject obj)
 	{
 		if (this.CtrlData.SkillLineDic.ContainsKey(cIdx))
 		{
@@ -1270,18 +1269,18 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else
 			{
-				global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject> dictionary = new global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>();
-				dictionary.Add(rank, obj);
-				this.CtrlData.SkillLineDic[cIdx].Add(sIdx, dictionary);
+				Dictionary<int, GameObject> rankObjects = new Dictionary<int, GameObject>();
+				rankObjects.Add(rank, obj);
+				this.CtrlData.SkillLineDic[cIdx].Add(sIdx, rankObjects);
 			}
 		}
 		else
 		{
-			global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject> dictionary2 = new global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>();
-			global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>> dictionary3 = new global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>>();
-			dictionary2.Add(rank, obj);
-			dictionary3.Add(sIdx, dictionary2);
-			this.CtrlData.SkillLineDic.Add(cIdx, dictionary3);
+			Dictionary<int, GameObject> rankObjects = new Dictionary<int, GameObject>();
+			Dictionary<int, Dictionary<int, GameObject>> branchObjects = new Dictionary<int, Dictionary<int, GameObject>>();
+			rankObjects.Add(rank, obj);
+			branchObjects.Add(sIdx, rankObjects);
+			this.CtrlData.SkillLineDic.Add(cIdx, branchObjects);
 		}
 	}
 
@@ -1298,44 +1297,44 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// no such change exists, or the index is outside 0–6, it returns -1. The result depends on the
 	/// order in which the rarity's dictionary yields its values.
 	/// </summary>
-	private global::System.Int32 GetSkillUnlockLv(global::System.Int32 commandIndex)
+	private int GetSkillUnlockLv(int commandIndex)
 	{
-		global::System.Collections.Generic.Dictionary<global::System.String, UnitUnlockDataModel> dictionary = CacheManager.UnitUnlockMasterData[this.CtrlData.UnitData.unitDM.rarity.ToString()];
-		global::System.Collections.Generic.List<UnitUnlockDataModel> list = new global::System.Collections.Generic.List<UnitUnlockDataModel>(dictionary.Values);
-		for (int i = 0; i < list.Count; i = i + 1)
+		Dictionary<string, UnitUnlockDataModel> rarityUnlockData = CacheManager.UnitUnlockMasterData[this.CtrlData.UnitData.unitDM.rarity.ToString()];
+		List<UnitUnlockDataModel> unlockRows = new List<UnitUnlockDataModel>(rarityUnlockData.Values);
+		for (int i = 0; i < unlockRows.Count; i = i + 1)
 		{
 			// The last row has no following row to compare with, so reaching it returns -1.
-			if (i + 1 >= list.Count)
+			if (i + 1 >= unlockRows.Count)
 			{
 				return -1;
 			}
-			if (commandIndex == 0 && list[i].command01 == 0 && list[i + 1].command01 == 1)
+			if (commandIndex == 0 && unlockRows[i].command01 == 0 && unlockRows[i + 1].command01 == 1)
 			{
-				return list[i + 1].lv;
+				return unlockRows[i + 1].lv;
 			}
-			if (commandIndex == 1 && list[i].command02 == 0 && list[i + 1].command02 == 1)
+			if (commandIndex == 1 && unlockRows[i].command02 == 0 && unlockRows[i + 1].command02 == 1)
 			{
-				return list[i + 1].lv;
+				return unlockRows[i + 1].lv;
 			}
-			if (commandIndex == 2 && list[i].command03 == 0 && list[i + 1].command03 == 1)
+			if (commandIndex == 2 && unlockRows[i].command03 == 0 && unlockRows[i + 1].command03 == 1)
 			{
-				return list[i + 1].lv;
+				return unlockRows[i + 1].lv;
 			}
-			if (commandIndex == 3 && list[i].command04 == 0 && list[i + 1].command04 == 1)
+			if (commandIndex == 3 && unlockRows[i].command04 == 0 && unlockRows[i + 1].command04 == 1)
 			{
-				return list[i + 1].lv;
+				return unlockRows[i + 1].lv;
 			}
-			if (commandIndex == 4 && list[i].command05 == 0 && list[i + 1].command05 == 1)
+			if (commandIndex == 4 && unlockRows[i].command05 == 0 && unlockRows[i + 1].command05 == 1)
 			{
-				return list[i + 1].lv;
+				return unlockRows[i + 1].lv;
 			}
-			if (commandIndex == 5 && list[i].command06 == 0 && list[i + 1].command06 == 1)
+			if (commandIndex == 5 && unlockRows[i].command06 == 0 && unlockRows[i + 1].command06 == 1)
 			{
-				return list[i + 1].lv;
+				return unlockRows[i + 1].lv;
 			}
-			if (commandIndex == 6 && list[i].command07 == 0 && list[i + 1].command07 == 1)
+			if (commandIndex == 6 && unlockRows[i].command07 == 0 && unlockRows[i + 1].command07 == 1)
 			{
-				return list[i + 1].lv;
+				return unlockRows[i + 1].lv;
 			}
 		}
 		return -1;
@@ -1352,24 +1351,24 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// </summary>
 	public void InitSkillUpGradeScreen()
 	{
-		global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>>.Enumerator enumerator = this.CtrlData.AttackCommandDic.GetEnumerator();
+		Dictionary<int, Dictionary<int, Skill>>.Enumerator attackCommands = this.CtrlData.AttackCommandDic.GetEnumerator();
 		
 		{
-			while (enumerator.MoveNext())
+			while (attackCommands.MoveNext())
 			{
-				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>> command = enumerator.Current;
-				global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>.Enumerator enumerator2 = command.Value.GetEnumerator();
+				KeyValuePair<int, Dictionary<int, Skill>> command = attackCommands.Current;
+				Dictionary<int, Skill>.Enumerator attackBranches = command.Value.GetEnumerator();
 				
 				{
-					while (enumerator2.MoveNext())
+					while (attackBranches.MoveNext())
 					{
-						global::System.Collections.Generic.KeyValuePair<global::System.Int32, Skill> branch = enumerator2.Current;
-						global::System.Int32 skillRank = branch.Value.SkillRank;
-						global::System.Int32 skillMaxRank = this.CtrlData.GetSkillMaxRank(command.Key);
+						KeyValuePair<int, Skill> branch = attackBranches.Current;
+						int skillRank = branch.Value.SkillRank;
+						int skillMaxRank = this.CtrlData.GetSkillMaxRank(command.Key);
 						// The unlock level is looked up only for skills at rank 0 or below.
 						// SetDefaultIcon receives it there, and receives 0 otherwise.
 						bool isLocked = skillRank <= 0;
-						global::System.Int32 needLevel = 0;
+						int needLevel = 0;
 						if (isLocked)
 						{
 							needLevel = this.CtrlData.GetNeedLevel(command.Key, skillRank);
@@ -1382,7 +1381,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 						{
 							bool noLine = !this.CtrlData.SkillLineDic.ContainsKey(command.Key) || !this.CtrlData.SkillLineDic[command.Key].ContainsKey(branch.Key) || !this.CtrlData.SkillLineDic[command.Key][branch.Key].ContainsKey(i);
 							bool noIcon = !this.CtrlData.SkillObjDic.ContainsKey(command.Key) || !this.CtrlData.SkillObjDic[command.Key].ContainsKey(branch.Key) || !this.CtrlData.SkillObjDic[command.Key][branch.Key].ContainsKey(i);
-							global::SkillIconController skillIconController = null;
+							SkillIconController skillIconController = null;
 							if (i == 0)
 							{
 								// Branch 1 has no rank-0 link of its own for most commands. It
@@ -1411,8 +1410,8 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 								int commandIndexSkillRank = i + 1;
 								if (!noLine)
 								{
-									UnityEngine.Transform parent = this.CtrlData.SkillLineDic[command.Key][branch.Key][i].transform;
-									global::SkillIconController lineController = this.CtrlInstance.InstanceSkillLine(parent).GetComponent<global::SkillIconController>();
+									Transform lineParent = this.CtrlData.SkillLineDic[command.Key][branch.Key][i].transform;
+									SkillIconController lineController = this.CtrlInstance.InstanceSkillLine(lineParent).GetComponent<SkillIconController>();
 									lineController.LineReleaseRank = commandIndexSkillRank;
 									lineController.SetAtkLine(skillRank, skillMaxRank, branch.Key);
 									this.AddLineDic(command.Key, branch.Key, commandIndexSkillRank, lineController.gameObject);
@@ -1428,7 +1427,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 								}
 								if (!noIcon)
 								{
-									UnityEngine.Transform parent2 = this.CtrlData.SkillObjDic[command.Key][branch.Key][i].transform;
+									Transform iconParent = this.CtrlData.SkillObjDic[command.Key][branch.Key][i].transform;
 									// This is the next rank to buy. Only one slot per branch can
 									// match, because it requires slot rank = current rank + 1 and
 									// slot rank ≤ max. That keeps UpGradeData[command][branch]
@@ -1439,7 +1438,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 										// ranks 2–3.
 										if (i == 3)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN_LV4).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN_LV4).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 											skillIconController.SetNotOpenIcon(!levelTooLow, canUpgrade);
 											if (this.UpGradeData.ContainsKey(command.Key))
@@ -1448,14 +1447,14 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 											}
 											else
 											{
-												global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-												dictionary.Add(branch.Key, skillIconController);
-												this.UpGradeData.Add(command.Key, dictionary);
+												Dictionary<int, SkillIconController> branchIcons = new Dictionary<int, SkillIconController>();
+												branchIcons.Add(branch.Key, skillIconController);
+												this.UpGradeData.Add(command.Key, branchIcons);
 											}
 										}
 										else
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 											skillIconController.SetNotOpenIcon(!levelTooLow, canUpgrade);
 											if (this.UpGradeData.ContainsKey(command.Key))
@@ -1464,9 +1463,9 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 											}
 											else
 											{
-												global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary2 = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-												dictionary2.Add(branch.Key, skillIconController);
-												this.UpGradeData.Add(command.Key, dictionary2);
+												Dictionary<int, SkillIconController> branchIcons = new Dictionary<int, SkillIconController>();
+												branchIcons.Add(branch.Key, skillIconController);
+												this.UpGradeData.Add(command.Key, branchIcons);
 											}
 										}
 									}
@@ -1476,23 +1475,23 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 										// and 4 correspond to slots 1, 2 and 3.
 										if (i == 1)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV2).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV2).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (i == 2)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV3).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV3).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (i == 3)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV4).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_FREED_LV4).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 									}
 									else
 									{
-										skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_CANT_OPEN).GetComponent<global::SkillIconController>();
+										skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_CANT_OPEN).GetComponent<SkillIconController>();
 										skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 									}
 								}
@@ -1526,22 +1525,22 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 		}
 		// Special attacks repeat the same construction with the SA_ icon types and SetSpAtkLine.
-		global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>>.Enumerator enumerator3 = this.CtrlData.SpAttackCommandDic.GetEnumerator();
+		Dictionary<int, Dictionary<int, Skill>>.Enumerator spAttackCommands = this.CtrlData.SpAttackCommandDic.GetEnumerator();
 		
 		{
-			while (enumerator3.MoveNext())
+			while (spAttackCommands.MoveNext())
 			{
-				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>> command = enumerator3.Current;
-				global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>.Enumerator enumerator4 = command.Value.GetEnumerator();
+				KeyValuePair<int, Dictionary<int, Skill>> command = spAttackCommands.Current;
+				Dictionary<int, Skill>.Enumerator spAttackBranches = command.Value.GetEnumerator();
 				
 				{
-					while (enumerator4.MoveNext())
+					while (spAttackBranches.MoveNext())
 					{
-						global::System.Collections.Generic.KeyValuePair<global::System.Int32, Skill> branch = enumerator4.Current;
-						global::System.Int32 skillRank = branch.Value.SkillRank;
-						global::System.Int32 skillMaxRank = this.CtrlData.GetSkillMaxRank(command.Key);
+						KeyValuePair<int, Skill> branch = spAttackBranches.Current;
+						int skillRank = branch.Value.SkillRank;
+						int skillMaxRank = this.CtrlData.GetSkillMaxRank(command.Key);
 						bool isLocked = skillRank <= 0;
-						global::System.Int32 needLevel = 0;
+						int needLevel = 0;
 						if (isLocked)
 						{
 							needLevel = this.CtrlData.GetNeedLevel(command.Key, skillRank);
@@ -1553,7 +1552,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 						{
 							bool noLine = !this.CtrlData.SkillLineDic.ContainsKey(command.Key) || !this.CtrlData.SkillLineDic[command.Key].ContainsKey(branch.Key) || !this.CtrlData.SkillLineDic[command.Key][branch.Key].ContainsKey(j);
 							bool noIcon = !this.CtrlData.SkillObjDic.ContainsKey(command.Key) || !this.CtrlData.SkillObjDic[command.Key].ContainsKey(branch.Key) || !this.CtrlData.SkillObjDic[command.Key][branch.Key].ContainsKey(j);
-							global::SkillIconController skillIconController = null;
+							SkillIconController skillIconController = null;
 							if (j == 0)
 							{
 								int lineSIdx = branch.Key;
@@ -1578,8 +1577,8 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 								int commandIndexSkillRank = j + 1;
 								if (!noLine)
 								{
-									UnityEngine.Transform parent = this.CtrlData.SkillLineDic[command.Key][branch.Key][j].transform;
-									global::SkillIconController lineController = this.CtrlInstance.InstanceSkillLine(parent).GetComponent<global::SkillIconController>();
+									Transform lineParent = this.CtrlData.SkillLineDic[command.Key][branch.Key][j].transform;
+									SkillIconController lineController = this.CtrlInstance.InstanceSkillLine(lineParent).GetComponent<SkillIconController>();
 									lineController.LineReleaseRank = commandIndexSkillRank;
 									lineController.SetSpAtkLine(skillRank, skillMaxRank, branch.Key);
 									this.AddLineDic(command.Key, branch.Key, commandIndexSkillRank, lineController.gameObject);
@@ -1594,12 +1593,12 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 								}
 								if (!noIcon)
 								{
-									UnityEngine.Transform parent2 = this.CtrlData.SkillObjDic[command.Key][branch.Key][j].transform;
+									Transform iconParent = this.CtrlData.SkillObjDic[command.Key][branch.Key][j].transform;
 									if (commandIndexSkillRank == skillRank + 1 && skillMaxRank >= skillRank + 1)
 									{
 										if (j == 3)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 											skillIconController.SetNotOpenIcon(!levelTooLow, canUpgrade);
 											if (this.UpGradeData.ContainsKey(command.Key))
@@ -1608,14 +1607,14 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 											}
 											else
 											{
-												global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary3 = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-												dictionary3.Add(branch.Key, skillIconController);
-												this.UpGradeData.Add(command.Key, dictionary3);
+												Dictionary<int, SkillIconController> branchIcons = new Dictionary<int, SkillIconController>();
+												branchIcons.Add(branch.Key, skillIconController);
+												this.UpGradeData.Add(command.Key, branchIcons);
 											}
 										}
 										else
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 											skillIconController.SetNotOpenIcon(!levelTooLow, canUpgrade);
 											if (this.UpGradeData.ContainsKey(command.Key))
@@ -1624,9 +1623,9 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 											}
 											else
 											{
-												global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary4 = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-												dictionary4.Add(branch.Key, skillIconController);
-												this.UpGradeData.Add(command.Key, dictionary4);
+												Dictionary<int, SkillIconController> branchIcons = new Dictionary<int, SkillIconController>();
+												branchIcons.Add(branch.Key, skillIconController);
+												this.UpGradeData.Add(command.Key, branchIcons);
 											}
 										}
 									}
@@ -1634,23 +1633,23 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 									{
 										if (j == 1)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV2).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV2 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV2).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (j == 2)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV3).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV3 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV3).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 										else if (j == 3)
 										{
-											skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV4).GetComponent<global::SkillIconController>();
+											skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_FREED_LV4 : SkillUpGradeDataV3.SkillIconType.SP_FREED_LV4).GetComponent<SkillIconController>();
 											skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 										}
 									}
 									else
 									{
-										skillIconController = this.CtrlInstance.InstanceSkillIcon(parent2, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_CANT_OPEN).GetComponent<global::SkillIconController>();
+										skillIconController = this.CtrlInstance.InstanceSkillIcon(iconParent, (branch.Key != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_CANT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_CANT_OPEN).GetComponent<SkillIconController>();
 										skillIconController.CommandIndexSkillRank = commandIndexSkillRank;
 									}
 								}
@@ -1685,7 +1684,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// Records instantiated lines in BoardSkillLineDic under [command][branch][rank]. The rank key
 	/// is 1-based, so a repeated key throws.
 	/// </summary>
-	public void AddLineDic(global::System.Int32 cIdx, global::System.Int32 sIdx, global::System.Int32 rank, UnityEngine.GameObject obj)
+	public void AddLineDic(int cIdx, int sIdx, int rank, GameObject obj)
 	{
 		if (this.CtrlData.BoardSkillLineDic.ContainsKey(cIdx))
 		{
@@ -1695,18 +1694,18 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else
 			{
-				global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject> dictionary = new global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>();
-				dictionary.Add(rank, obj);
-				this.CtrlData.BoardSkillLineDic[cIdx].Add(sIdx, dictionary);
+				Dictionary<int, GameObject> rankObjects = new Dictionary<int, GameObject>();
+				rankObjects.Add(rank, obj);
+				this.CtrlData.BoardSkillLineDic[cIdx].Add(sIdx, rankObjects);
 			}
 		}
 		else
 		{
-			global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject> dictionary2 = new global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>();
-			global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>> dictionary3 = new global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>>();
-			dictionary2.Add(rank, obj);
-			dictionary3.Add(sIdx, dictionary2);
-			this.CtrlData.BoardSkillLineDic.Add(cIdx, dictionary3);
+			Dictionary<int, GameObject> rankObjects = new Dictionary<int, GameObject>();
+			Dictionary<int, Dictionary<int, GameObject>> branchObjects = new Dictionary<int, Dictionary<int, GameObject>>();
+			rankObjects.Add(rank, obj);
+			branchObjects.Add(sIdx, rankObjects);
+			this.CtrlData.BoardSkillLineDic.Add(cIdx, branchObjects);
 		}
 	}
 
@@ -1714,7 +1713,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// Records board icons in BoardSkillObjDic under [command][branch][rank]. UpdateSkillBoard
 	/// replaces entries in place using these keys.
 	/// </summary>
-	public void AddIconDic(global::System.Int32 cIdx, global::System.Int32 sIdx, global::System.Int32 rank, UnityEngine.GameObject obj)
+	public void AddIconDic(int cIdx, int sIdx, int rank, GameObject obj)
 	{
 		if (this.CtrlData.BoardSkillObjDic.ContainsKey(cIdx))
 		{
@@ -1724,18 +1723,18 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else
 			{
-				global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject> dictionary = new global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>();
-				dictionary.Add(rank, obj);
-				this.CtrlData.BoardSkillObjDic[cIdx].Add(sIdx, dictionary);
+				Dictionary<int, GameObject> rankObjects = new Dictionary<int, GameObject>();
+				rankObjects.Add(rank, obj);
+				this.CtrlData.BoardSkillObjDic[cIdx].Add(sIdx, rankObjects);
 			}
 		}
 		else
 		{
-			global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject> dictionary2 = new global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>();
-			global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>> dictionary3 = new global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>>();
-			dictionary2.Add(rank, obj);
-			dictionary3.Add(sIdx, dictionary2);
-			this.CtrlData.BoardSkillObjDic.Add(cIdx, dictionary3);
+			Dictionary<int, GameObject> rankObjects = new Dictionary<int, GameObject>();
+			Dictionary<int, Dictionary<int, GameObject>> branchObjects = new Dictionary<int, Dictionary<int, GameObject>>();
+			rankObjects.Add(rank, obj);
+			branchObjects.Add(sIdx, rankObjects);
+			this.CtrlData.BoardSkillObjDic.Add(cIdx, branchObjects);
 		}
 	}
 
@@ -1756,15 +1755,15 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		}
 		// The keys are copied first, because entries are reassigned inside the loop. Reassigning a
 		// Dictionary value while enumerating its Keys would invalidate the enumerator.
-		List<int> list = new global::System.Collections.Generic.List<global::System.Int32>(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex].Keys);
-		foreach (int iconKey in list)
+		List<int> iconKeys = new List<int>(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex].Keys);
+		foreach (int iconKey in iconKeys)
 		{
 			SkillIconController boardIcon = this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey].GetComponent<SkillIconController>();
 			if (boardIcon == null)
 			{
 				continue;
 			}
-			UnityEngine.Transform parent = this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey].transform.parent;
+			Transform parent = this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey].transform.parent;
 			if (boardIcon.CommandIndexSkillRank == this.CtrlData.CurrentSkillRank)
 			{
 				MonoBehaviourCustom.Destroy(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey]);
@@ -1846,7 +1845,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			{
 				MonoBehaviourCustom.Destroy(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey]);
 				this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey] = null;
-				SkillIconController skillIconController2 = null;
+				SkillIconController nextIcon = null;
 				if (this.CtrlData.CurrentCommandId >= 3)
 				{
 					// The next icon's state is computed the same way as in InitSkillUpGradeScreen:
@@ -1856,32 +1855,32 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					bool canUpgrade = !isMaxRank && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[this.CtrlData.CurrentSkill.SkillID.ToString()].base_id, this.CtrlData.CurrentSkillRank);
 					if (this.CtrlData.CurrentSkillRank + 1 == 4)
 					{
-						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<SkillIconController>();
-						skillIconController2.SetNotOpenIcon(!levelTooLow, canUpgrade);
+						nextIcon = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN_LV4).GetComponent<SkillIconController>();
+						nextIcon.SetNotOpenIcon(!levelTooLow, canUpgrade);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
-							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
+							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, nextIcon);
 						}
 						else
 						{
-							global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-							dictionary.Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
-							this.UpGradeData.Add(this.CtrlData.CurrentCommandId, dictionary);
+							Dictionary<int, SkillIconController> branchIcons = new Dictionary<int, SkillIconController>();
+							branchIcons.Add(this.CtrlData.CurrentSkillIndex, nextIcon);
+							this.UpGradeData.Add(this.CtrlData.CurrentCommandId, branchIcons);
 						}
 					}
 					else
 					{
-						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN).GetComponent<SkillIconController>();
-						skillIconController2.SetNotOpenIcon(!levelTooLow, canUpgrade);
+						nextIcon = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_SP_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.SP_NOT_OPEN).GetComponent<SkillIconController>();
+						nextIcon.SetNotOpenIcon(!levelTooLow, canUpgrade);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
-							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
+							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, nextIcon);
 						}
 						else
 						{
-							global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary2 = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-							dictionary2.Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
-							this.UpGradeData.Add(this.CtrlData.CurrentCommandId, dictionary2);
+							Dictionary<int, SkillIconController> branchIcons = new Dictionary<int, SkillIconController>();
+							branchIcons.Add(this.CtrlData.CurrentSkillIndex, nextIcon);
+							this.UpGradeData.Add(this.CtrlData.CurrentCommandId, branchIcons);
 						}
 					}
 				}
@@ -1892,55 +1891,55 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 					bool canUpgrade = !isMaxRank && this.CtrlData.isUpgradeEnable(CacheManager.SkillMasterData[this.CtrlData.CurrentSkill.SkillID.ToString()].base_id, this.CtrlData.CurrentSkillRank);
 					if (this.CtrlData.CurrentSkillRank + 1 == 4)
 					{
-						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN_LV4).GetComponent<SkillIconController>();
-						skillIconController2.SetNotOpenIcon(!levelTooLow, canUpgrade);
+						nextIcon = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN_LV4 : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN_LV4).GetComponent<SkillIconController>();
+						nextIcon.SetNotOpenIcon(!levelTooLow, canUpgrade);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
-							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
+							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, nextIcon);
 						}
 						else
 						{
-							global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary3 = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-							dictionary3.Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
-							this.UpGradeData.Add(this.CtrlData.CurrentCommandId, dictionary3);
+							Dictionary<int, SkillIconController> branchIcons = new Dictionary<int, SkillIconController>();
+							branchIcons.Add(this.CtrlData.CurrentSkillIndex, nextIcon);
+							this.UpGradeData.Add(this.CtrlData.CurrentCommandId, branchIcons);
 						}
 					}
 					else
 					{
-						skillIconController2 = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN).GetComponent<SkillIconController>();
-						skillIconController2.SetNotOpenIcon(!levelTooLow, canUpgrade);
+						nextIcon = this.CtrlInstance.InstanceSkillIcon(parent, (this.CtrlData.CurrentSkillIndex != 0) ? SkillUpGradeDataV3.SkillIconType.NEW_ATK_NOT_OPEN : SkillUpGradeDataV3.SkillIconType.ATK_NOT_OPEN).GetComponent<SkillIconController>();
+						nextIcon.SetNotOpenIcon(!levelTooLow, canUpgrade);
 						if (this.UpGradeData.ContainsKey(this.CtrlData.CurrentCommandId))
 						{
-							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
+							this.UpGradeData[this.CtrlData.CurrentCommandId].Add(this.CtrlData.CurrentSkillIndex, nextIcon);
 						}
 						else
 						{
-							global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController> dictionary4 = new global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>();
-							dictionary4.Add(this.CtrlData.CurrentSkillIndex, skillIconController2);
-							this.UpGradeData.Add(this.CtrlData.CurrentCommandId, dictionary4);
+							Dictionary<int, SkillIconController> branchIcons = new Dictionary<int, SkillIconController>();
+							branchIcons.Add(this.CtrlData.CurrentSkillIndex, nextIcon);
+							this.UpGradeData.Add(this.CtrlData.CurrentCommandId, branchIcons);
 						}
 					}
 				}
-				if (skillIconController2 != null)
+				if (nextIcon != null)
 				{
 					if (this.CtrlData.CurrentSkillIndex != this.CtrlData.UnitData.commandIndexList[this.CtrlData.CurrentCommandId])
 					{
-						skillIconController2.gameObject.SetActive(false);
+						nextIcon.gameObject.SetActive(false);
 					}
 					else
 					{
-						skillIconController2.gameObject.SetActive(true);
+						nextIcon.gameObject.SetActive(true);
 					}
-					skillIconController2.MaxRank = this.CtrlData.CurrentSkillMaxRank;
-					skillIconController2.CommandIndex = this.CtrlData.CurrentCommandId;
-					skillIconController2.CurrentRank = this.CtrlData.CurrentSkillRank;
-					skillIconController2.CurrentSkill = this.CtrlData.CurrentSkill;
+					nextIcon.MaxRank = this.CtrlData.CurrentSkillMaxRank;
+					nextIcon.CommandIndex = this.CtrlData.CurrentCommandId;
+					nextIcon.CurrentRank = this.CtrlData.CurrentSkillRank;
+					nextIcon.CurrentSkill = this.CtrlData.CurrentSkill;
 					// The replacement icon represents rank + 1, so it keeps the same key as the
 					// destroyed icon.
-					skillIconController2.CommandIndexSkillRank = this.CtrlData.CurrentSkillRank + 1;
-					skillIconController2.SkillIndex = this.CtrlData.CurrentSkillIndex;
-					this.CtrlInstance.InstanceNextIconOpenEff(skillIconController2.transform);
-					this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey] = skillIconController2.gameObject;
+					nextIcon.CommandIndexSkillRank = this.CtrlData.CurrentSkillRank + 1;
+					nextIcon.SkillIndex = this.CtrlData.CurrentSkillIndex;
+					this.CtrlInstance.InstanceNextIconOpenEff(nextIcon.transform);
+					this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex][iconKey] = nextIcon.gameObject;
 				}
 				if (this.CtrlData.BoardSkillLineDic.ContainsKey(this.CtrlData.CurrentCommandId) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId].ContainsKey(this.CtrlData.CurrentSkillIndex) && this.CtrlData.BoardSkillLineDic[this.CtrlData.CurrentCommandId][this.CtrlData.CurrentSkillIndex].ContainsKey(iconKey))
 				{
@@ -1967,18 +1966,18 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		}
 		// Every other branch's next-rank icon is re-evaluated. The upgraded branch was just
 		// rebuilt and is skipped.
-		global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, global::SkillIconController>>.Enumerator enumerator = this.UpGradeData.GetEnumerator();
+		Dictionary<int, Dictionary<int, SkillIconController>>.Enumerator upgradeCommands = this.UpGradeData.GetEnumerator();
 		
 		{
-			while (enumerator.MoveNext())
+			while (upgradeCommands.MoveNext())
 			{
-				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, global::SkillIconController>> command = enumerator.Current;
-				global::System.Collections.Generic.Dictionary<global::System.Int32, SkillIconController>.Enumerator enumerator2 = command.Value.GetEnumerator();
+				KeyValuePair<int, Dictionary<int, SkillIconController>> command = upgradeCommands.Current;
+				Dictionary<int, SkillIconController>.Enumerator upgradeBranches = command.Value.GetEnumerator();
 				
 				{
-					while (enumerator2.MoveNext())
+					while (upgradeBranches.MoveNext())
 					{
-						global::System.Collections.Generic.KeyValuePair<global::System.Int32, SkillIconController> branch = enumerator2.Current;
+						KeyValuePair<int, SkillIconController> branch = upgradeBranches.Current;
 						if (command.Key == this.CtrlData.CurrentCommandId && branch.Key == this.CtrlData.CurrentSkillIndex)
 						{
 							continue;
@@ -1988,28 +1987,28 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				}
 			}
 		}
-		global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>>.Enumerator enumerator3 = this.ChangeData.GetEnumerator();
+		Dictionary<int, Dictionary<int, GameObject>>.Enumerator changeCommands = this.ChangeData.GetEnumerator();
 		
 		{
-			while (enumerator3.MoveNext())
+			while (changeCommands.MoveNext())
 			{
-				global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>> command = enumerator3.Current;
-				global::System.Collections.Generic.Dictionary<global::System.Int32, UnityEngine.GameObject>.Enumerator enumerator4 = command.Value.GetEnumerator();
+				KeyValuePair<int, Dictionary<int, GameObject>> command = changeCommands.Current;
+				Dictionary<int, GameObject>.Enumerator changeBranches = command.Value.GetEnumerator();
 				
 				{
-					while (enumerator4.MoveNext())
+					while (changeBranches.MoveNext())
 					{
-						global::System.Collections.Generic.KeyValuePair<global::System.Int32, UnityEngine.GameObject> branch = enumerator4.Current;
+						KeyValuePair<int, GameObject> branch = changeBranches.Current;
 						// As in SetSkillObjData, each marker checks the opposite branch's skill,
 						// and shows its balloon only when that skill is unlocked, level-eligible,
 						// below max and upgrade-enabled.
 						int skillIndex = (branch.Key != 0) ? 0 : 1;
-						global::System.Collections.Generic.Dictionary<global::System.Int32, Skill> dictionary5 = (command.Key >= 3) ? this.CtrlData.SpAttackCommandDic[command.Key] : this.CtrlData.AttackCommandDic[command.Key];
-						if (!dictionary5.ContainsKey(skillIndex))
+						Dictionary<int, Skill> commandSkills = (command.Key >= 3) ? this.CtrlData.SpAttackCommandDic[command.Key] : this.CtrlData.AttackCommandDic[command.Key];
+						if (!commandSkills.ContainsKey(skillIndex))
 						{
 							continue;
 						}
-						Skill skill = dictionary5[skillIndex];
+						Skill skill = commandSkills[skillIndex];
 						bool isLocked = skill.SkillRank <= 0;
 						bool levelTooLow = this.CtrlData.GetNeedLevel(skill.Index, skill.SkillRank) > this.CtrlData.UnitData.level;
 						bool isMaxRank = this.CtrlData.GetSkillMaxRank(skill.Index) <= skill.SkillRank;
@@ -2037,48 +2036,48 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// </summary>
 	public void UpdateChangeSkillBoard()
 	{
-		global::System.Collections.Generic.Dictionary<global::System.Int32, Skill> dictionary = (this.CtrlData.CurrentCommandId >= 3) ? this.CtrlData.SpAttackCommandDic[this.CtrlData.CurrentCommandId] : this.CtrlData.AttackCommandDic[this.CtrlData.CurrentCommandId];
-		global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>.Enumerator enumerator = dictionary.GetEnumerator();
+		Dictionary<int, Skill> commandSkills = (this.CtrlData.CurrentCommandId >= 3) ? this.CtrlData.SpAttackCommandDic[this.CtrlData.CurrentCommandId] : this.CtrlData.AttackCommandDic[this.CtrlData.CurrentCommandId];
+		Dictionary<int, Skill>.Enumerator branches = commandSkills.GetEnumerator();
 		
 		{
-			while (enumerator.MoveNext())
+			while (branches.MoveNext())
 			{
-				global::System.Collections.Generic.KeyValuePair<global::System.Int32, Skill> current = enumerator.Current;
-				List<int> list = new global::System.Collections.Generic.List<global::System.Int32>(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][current.Key].Keys);
-				foreach (int key in list)
+				KeyValuePair<int, Skill> branch = branches.Current;
+				List<int> iconKeys = new List<int>(this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][branch.Key].Keys);
+				foreach (int key in iconKeys)
 				{
-					if (!this.CtrlData.BoardSkillObjDic.ContainsKey(this.CtrlData.CurrentCommandId) || !this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId].ContainsKey(current.Key) || !this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][current.Key].ContainsKey(key))
+					if (!this.CtrlData.BoardSkillObjDic.ContainsKey(this.CtrlData.CurrentCommandId) || !this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId].ContainsKey(branch.Key) || !this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][branch.Key].ContainsKey(key))
 					{
 						continue;
 					}
-					if (current.Key == this.CtrlData.CurrentSkillIndex)
+					if (branch.Key == this.CtrlData.CurrentSkillIndex)
 					{
-						this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][current.Key][key].SetActive(true);
+						this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][branch.Key][key].SetActive(true);
 					}
 					else
 					{
-						this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][current.Key][key].SetActive(false);
+						this.CtrlData.BoardSkillObjDic[this.CtrlData.CurrentCommandId][branch.Key][key].SetActive(false);
 					}
 					// Link visibility follows the icons by the same rank key. Keys missing from
 					// SkillLineDic are skipped.
-					if (!this.CtrlData.SkillLineDic.ContainsKey(this.CtrlData.CurrentCommandId) || !this.CtrlData.SkillLineDic[this.CtrlData.CurrentCommandId].ContainsKey(current.Key) || !this.CtrlData.SkillLineDic[this.CtrlData.CurrentCommandId][current.Key].ContainsKey(key))
+					if (!this.CtrlData.SkillLineDic.ContainsKey(this.CtrlData.CurrentCommandId) || !this.CtrlData.SkillLineDic[this.CtrlData.CurrentCommandId].ContainsKey(branch.Key) || !this.CtrlData.SkillLineDic[this.CtrlData.CurrentCommandId][branch.Key].ContainsKey(key))
 					{
 						continue;
 					}
-					if (current.Key == this.CtrlData.CurrentSkillIndex)
+					if (branch.Key == this.CtrlData.CurrentSkillIndex)
 					{
-						this.CtrlData.SkillLineDic[this.CtrlData.CurrentCommandId][current.Key][key].SetActive(true);
+						this.CtrlData.SkillLineDic[this.CtrlData.CurrentCommandId][branch.Key][key].SetActive(true);
 					}
 					else
 					{
-						this.CtrlData.SkillLineDic[this.CtrlData.CurrentCommandId][current.Key][key].SetActive(false);
+						this.CtrlData.SkillLineDic[this.CtrlData.CurrentCommandId][branch.Key][key].SetActive(false);
 					}
 				}
 			}
 		}
 	}
 
-	public void SetSkillRank(global::System.Int32 currentRank, global::System.Int32 maxRank)
+	public void SetSkillRank(int currentRank, int maxRank)
 	{
 	}
 
@@ -2087,76 +2086,75 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// </summary>
 	private void SetSkillUIContent()
 	{
-		UnityEngine.Transform[] componentsInChildren = this.CtrlInstance.InstanceSkillUpgradeUI().GetComponentsInChildren<UnityEngine.Transform>(true);
-		UnityEngine.Transform[] array = componentsInChildren;
-		for (int k = 0; k < array.Length; k = k + 1)
+		Transform[] uiTransforms = this.CtrlInstance.InstanceSkillUpgradeUI().GetComponentsInChildren<Transform>(true);
+		for (int k = 0; k < uiTransforms.Length; k = k + 1)
 		{
-			UnityEngine.Transform transform = array[k];
+			Transform transform = uiTransforms[k];
 			if (transform.name == "SkillListBtn")
 			{
-				this.CtrlObj.SkillListButton = transform.GetComponent<global::UnityEngine.UI.Button>();
+				this.CtrlObj.SkillListButton = transform.GetComponent<Button>();
 				// Clicks are ignored while two or more touches are down or Escape is held.
 				// First().Repeat() resubscribes after each accepted click, so the handler runs
 				// once per accepted click.
-				this.CtrlObj.SkillListButton.OnClickAsObservable().Where(delegate (UniRx.Unit _)
+				this.CtrlObj.SkillListButton.OnClickAsObservable().Where(delegate (Unit _)
 				{
 					if (Input.touchCount < 2)
 					{
 						return !Input.GetKey(KeyCode.Escape);
 					}
 					return false;
-				}).First<UniRx.Unit>().Repeat<UniRx.Unit>().Subscribe(delegate
+				}).First<Unit>().Repeat<Unit>().Subscribe(delegate
 				{
-					SkillListControllerV2 component = this.CtrlInstance.InstanceSkillList().GetComponent<global::SkillListControllerV2>();
-					global::System.Collections.Generic.Dictionary<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Battle.Skill>>.Enumerator enumerator = this.CtrlData.AttackCommandDic.GetEnumerator();
+					SkillListControllerV2 skillList = this.CtrlInstance.InstanceSkillList().GetComponent<SkillListControllerV2>();
+					Dictionary<int, Dictionary<int, Skill>>.Enumerator commands = this.CtrlData.AttackCommandDic.GetEnumerator();
 					
 					{
-						while (enumerator.MoveNext())
+						while (commands.MoveNext())
 						{
-							global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>> current = enumerator.Current;
+							KeyValuePair<int, Dictionary<int, Skill>> command = commands.Current;
 							// The skill list receives only the selected branch's skill for each
 							// command, sorted by ascending Index.
-							component.AttackCommand.Add(current.Value[this.CtrlData.UnitData.commandIndexList[current.Key]]);
+							skillList.AttackCommand.Add(command.Value[this.CtrlData.UnitData.commandIndexList[command.Key]]);
 						}
 					}
-					enumerator = this.CtrlData.SpAttackCommandDic.GetEnumerator();
+					commands = this.CtrlData.SpAttackCommandDic.GetEnumerator();
 					
 					{
-						while (enumerator.MoveNext())
+						while (commands.MoveNext())
 						{
-							global::System.Collections.Generic.KeyValuePair<global::System.Int32, global::System.Collections.Generic.Dictionary<global::System.Int32, Skill>> current2 = enumerator.Current;
-							component.SpAttackCommand.Add(current2.Value[this.CtrlData.UnitData.commandIndexList[current2.Key]]);
+							KeyValuePair<int, Dictionary<int, Skill>> command = commands.Current;
+							skillList.SpAttackCommand.Add(command.Value[this.CtrlData.UnitData.commandIndexList[command.Key]]);
 						}
 					}
-					component.AttackCommand.Sort(delegate (Skill s1, Skill s2)
+					skillList.AttackCommand.Sort(delegate (Skill s1, Skill s2)
 					{
 						return s1.Index - s2.Index;
 					});
-					component.SpAttackCommand.Sort(delegate (Skill s1, Skill s2)
+					skillList.SpAttackCommand.Sort(delegate (Skill s1, Skill s2)
 					{
 						return s1.Index - s2.Index;
 					});
-					component.Data = this.CtrlData.UnitData;
-					component.InstanceSkillList();
+					skillList.Data = this.CtrlData.UnitData;
+					skillList.InstanceSkillList();
 					// Swiping stays off while the skill list is open.
 					Singleton<GameUIManager>.Instance.isCanSwipe = false;
 				});
 			}
 			else if (transform.name == "NameText")
 			{
-				transform.GetComponent<global::UnityEngine.UI.Text>().text = this.CtrlData.UnitData.unitDM.name;
+				transform.GetComponent<Text>().text = this.CtrlData.UnitData.unitDM.name;
 			}
 			else if (transform.name == "LevelText")
 			{
-				transform.GetComponent<global::UnityEngine.UI.Text>().text = this.CtrlData.UnitData.level.ToString();
+				transform.GetComponent<Text>().text = this.CtrlData.UnitData.level.ToString();
 			}
 			else if (transform.name == "MaxLevelText")
 			{
-				transform.GetComponent<global::UnityEngine.UI.Text>().text = this.CtrlData.UnitData.max_lv.ToString();
+				transform.GetComponent<Text>().text = this.CtrlData.UnitData.max_lv.ToString();
 			}
 			else if (transform.name == "TotalValueText")
 			{
-				this.CtrlObj.TotalValueText = transform.GetComponent<global::UnityEngine.UI.Text>();
+				this.CtrlObj.TotalValueText = transform.GetComponent<Text>();
 				// The total is computed from the full unit point, and the added value starts at
 				// "0".
 				this.CtrlData.AllSynthesisSkillPower = this.CtrlData.UnitData.GetUnitPoint(ComprehensiveExtensions.UnitPointOption.ALL);
@@ -2164,7 +2162,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			else if (transform.name == "AddValueText")
 			{
-				this.CtrlObj.AddValueText = transform.GetComponent<global::UnityEngine.UI.Text>();
+				this.CtrlObj.AddValueText = transform.GetComponent<Text>();
 				this.CtrlObj.AddValueText.text = "0";
 			}
 		}
@@ -2175,15 +2173,15 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// main weapon is equipped. The model and its placeholder are put on layer 27, which the UI
 	/// model camera renders.
 	/// </summary>
-	private IEnumerator SetUnitModel(){ global::UIAssetLoadController load = this.CtrlUI.UnitModel.AddComponent<global::UIAssetLoadController>();
+	private IEnumerator SetUnitModel(){ UIAssetLoadController load = this.CtrlUI.UnitModel.AddComponent<UIAssetLoadController>();
 		load.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48BC;
-		UnityEngine.GameObject obj = load.MakeAssetLoadingObj(load.LoadUIsize, this.CtrlUI.UnitModel.transform, null);
-		obj.transform.localPosition += new Vector3(0f, 1f, -10f);
-		obj.transform.localScale = Vector3.one;
-		Transform[] children = obj.GetComponentsInChildren<Transform>(true);
-		for (int n = 0; n < children.Length; n++)
+		GameObject placeholder = load.MakeAssetLoadingObj(load.LoadUIsize, this.CtrlUI.UnitModel.transform, null);
+		placeholder.transform.localPosition += new Vector3(0f, 1f, -10f);
+		placeholder.transform.localScale = Vector3.one;
+		Transform[] placeholderChildren = placeholder.GetComponentsInChildren<Transform>(true);
+		for (int n = 0; n < placeholderChildren.Length; n++)
 		{
-			Transform child = children[n];
+			Transform child = placeholderChildren[n];
 			child.gameObject.layer = 27;
 		}
 		List<int> emotionIds = new List<int>()
@@ -2217,10 +2215,10 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			anim.SetBool("WorldSpaceEffect", false);
 			anim.SetBool("UniqueEff_off", true);
 		}
-		Transform[] children2 = unitModel.GetComponentsInChildren<Transform>(true);
-		for (int n = 0; n < children2.Length; n++)
+		Transform[] modelChildren = unitModel.GetComponentsInChildren<Transform>(true);
+		for (int n = 0; n < modelChildren.Length; n++)
 		{
-			Transform child = children2[n];
+			Transform child = modelChildren[n];
 			child.gameObject.layer = 27;
 		}
 		yield return 0;
@@ -2260,7 +2258,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		// The half-map minus half the visible span gives the pan limit, where the view spans
 		// DispWidth × 640 units at orthographic size 5. For example, at size 5, the height limit
 		// is 1300/2 - 640/2 = 330.
-		float max_width = this.CtrlData.MapWidth / 2f - (float)this.CtrlData.DispWidth * cameraOrthographicSize / 5f / 2f;
+		float max_width = this.CtrlData.MapWidth / 2f - this.CtrlData.DispWidth * cameraOrthographicSize / 5f / 2f;
 		float max_height = this.CtrlData.MapHeight / 2f - 640f * cameraOrthographicSize / 5f / 2f;
 		Vector3 prev_pos = this.CtrlObj.SkillUpGradeBoard.transform.position;
 		Vector3 curr_pos = this.CtrlObj.SkillUpGradeBoard.transform.localPosition;
@@ -2392,9 +2390,9 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 		{
 			return;
 		}
-		this.CtrlData.WidthLimit = this.CtrlData.MapWidth / 2f - (float)this.CtrlData.DispWidth * this.CtrlData.BoardCamera.orthographicSize / 5f / 2f;
+		this.CtrlData.WidthLimit = this.CtrlData.MapWidth / 2f - this.CtrlData.DispWidth * this.CtrlData.BoardCamera.orthographicSize / 5f / 2f;
 		this.CtrlData.HeightLimit = this.CtrlData.MapHeight / 2f - 640f * this.CtrlData.BoardCamera.orthographicSize / 5f / 2f;
-		this.CtrlData.WidthMaxLimit = this.CtrlData.MapOutWidth / 2f - (float)this.CtrlData.DispWidth * this.CtrlData.BoardCamera.orthographicSize / 5f / 2f;
+		this.CtrlData.WidthMaxLimit = this.CtrlData.MapOutWidth / 2f - this.CtrlData.DispWidth * this.CtrlData.BoardCamera.orthographicSize / 5f / 2f;
 		this.CtrlData.HeightMaxLimit = this.CtrlData.MapOutHeight / 2f - 640f * this.CtrlData.BoardCamera.orthographicSize / 5f / 2f;
 	}
 
@@ -2457,7 +2455,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 	/// too early and finish before this asset arrives.
 	/// </summary>
 	private IEnumerator AssetLoadBoard(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/su0001_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/su0001_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2471,13 +2469,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			this.loaded_count++;
 			// The loaded object comes back through the AssetBundle property and is cast to the
 			// prefab type. Every loader reads it this way.
-			this.CtrlObj.SkillUpGradeBoardPre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillUpGradeBoardPre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadLine(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Line/su0001_line_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Line/su0001_line_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2488,13 +2486,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillLinePre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillLinePre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon01(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0001_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0001_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2505,13 +2503,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon01Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon01Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon02(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0002_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0002_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2522,13 +2520,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon02Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon02Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon03(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0003_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0003_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2539,13 +2537,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon03Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon03Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon04(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0004_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0004_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2556,13 +2554,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon04Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon04Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon05(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0005_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0005_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2573,13 +2571,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon05Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon05Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon06(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0006_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0006_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2590,13 +2588,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon06Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon06Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon07(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0007_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0007_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2607,13 +2605,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon07Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon07Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon08(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0008_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0008_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2624,13 +2622,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon08Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon08Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon09(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0009_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0009_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2641,13 +2639,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon09Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon09Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon10(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0010_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0010_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2658,13 +2656,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon10Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon10Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon11(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0011_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0011_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2675,13 +2673,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon11Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon11Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon12(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0012_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0012_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2692,13 +2690,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon12Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon12Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon13(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0013_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0013_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2709,13 +2707,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon13Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon13Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon14(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0014_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0014_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2726,13 +2724,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon14Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon14Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon15(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0015_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0015_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2743,13 +2741,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon15Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon15Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon16(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0016_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0016_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2760,13 +2758,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon16Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon16Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon17(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0017_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0017_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2777,13 +2775,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon17Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon17Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon18(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0018_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0018_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2794,13 +2792,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon18Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon18Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon19(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0019_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0019_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2811,13 +2809,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon19Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon19Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon20(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0020_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0020_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2828,13 +2826,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon20Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon20Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon21(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0021_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0021_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2845,13 +2843,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon21Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon21Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon22(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0022_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0022_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2862,13 +2860,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon22Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon22Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon23(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0023_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0023_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2879,13 +2877,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon23Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon23Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIcon24(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0024_icon_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0024_icon_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2896,13 +2894,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.SkillIcon24Pre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.SkillIcon24Pre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadIconOpenEff(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0001_eff_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0001_eff_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2913,13 +2911,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.IconOpenEffPre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.IconOpenEffPre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadLineOpenEff(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0002_eff_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0002_eff_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2930,13 +2928,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.LineOpenEffPre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.LineOpenEffPre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadNextIconOpenEff(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0003_eff_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0003_eff_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2947,13 +2945,13 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.NextIconOpenEffPre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.NextIconOpenEffPre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
 
 	private IEnumerator AssetLoadNextLineOpenEff(){ this.loading_count++;
-		using (global::NetworkManager.NetworkResponse nm = Singleton<global::NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0004_eff_pre", false, false, 0, string.Empty))
+		using (NetworkManager.NetworkResponse nm = Singleton<NetworkManager>.Instance.LoadAssetBundle("/SkillUpgrade/Icon/su0004_eff_pre", false, false, 0, string.Empty))
 		{
 			while (!nm.IsDone)
 			{
@@ -2964,7 +2962,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 				yield break;
 			}
 			this.loaded_count++;
-			this.CtrlObj.NextLineOpenEffPre = (UnityEngine.GameObject)nm.AssetBundle;
+			this.CtrlObj.NextLineOpenEffPre = (GameObject)nm.AssetBundle;
 		}
 		yield break; 
 	}
