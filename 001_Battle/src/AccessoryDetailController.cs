@@ -398,17 +398,17 @@ public class AccessoryDetailController : MonoBehaviourCustom
     /// </summary>
     Dictionary<string, string> SetfavoritePass(bool favorite)
     {
-        Dictionary<string, string> dictionary = new Dictionary<string, string>();
-        dictionary.Add("uaid", data.id.ToString());
+        Dictionary<string, string> queryParams = new Dictionary<string, string>();
+        queryParams.Add("uaid", data.id.ToString());
         if (favorite)
         {
-            dictionary.Add("val", "1");
+            queryParams.Add("val", "1");
         }
         else
         {
-            dictionary.Add("val", "0");
+            queryParams.Add("val", "0");
         }
-        return dictionary;
+        return queryParams;
     }
     public long GetAccessoryID()
     {

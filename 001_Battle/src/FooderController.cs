@@ -224,7 +224,7 @@ public class FooderController : SingletonMonoBehaviour<FooderController>
 		this.homeDispose = CtrlButton(this.homeButton, SCENE_NAME.Mypage);
 		this.storyDispose = CtrlButton(this.storyButton, SCENE_NAME.Solo);
 		this.multiDispose = CtrlButton(this.multiButton, SCENE_NAME.MultiLoby);
-		this.unitDispose = CtrlButton(this.unitButton, global::SCENE_NAME.UnitV2);
+		this.unitDispose = CtrlButton(this.unitButton, SCENE_NAME.UnitV2);
 		this.gachaDispose = CtrlButton(this.gachaButton, SCENE_NAME.Gacha);
 		this.otherDispose = CtrlButton(this.otherButton, SCENE_NAME.Other);
 		this.guildDispose = CtrlButton(this.guildButton,SCENE_NAME.Guild);

@@ -72,8 +72,8 @@ public class LogfeedController : ChatControllerBase
                 {
                     // "badge" and "push" are read only when "id" exists. An entry with an id but
                     // without them throws and aborts the rest of the initial sync.
-                    int num = Convert.ToInt32(dic["badge"].ToString());
-                    Singleton<ChatDataBase>.Instance.SetInitialFriendBalloonNum(dic["id"].ToString(), num, dic["push"].ToString());
+                    int badge = Convert.ToInt32(dic["badge"].ToString());
+                    Singleton<ChatDataBase>.Instance.SetInitialFriendBalloonNum(dic["id"].ToString(), badge, dic["push"].ToString());
                 }
                 // フレンド情報更新
                 Singleton<ChatDataBase>.Instance.UpdateFriendData(dic, true);
@@ -99,10 +99,10 @@ public class LogfeedController : ChatControllerBase
                 var dic = d as Dictionary<string, object>;
                 if (dic.ContainsKey("id"))
                 {
-                    int num = Convert.ToInt32(dic["badge"].ToString());
-                    Singleton<ChatDataBase>.Instance.SetInitialGroupBalloonNum(dic["id"].ToString(), num, CHAT_TYPE.GROUP);
-                    int num2 = Convert.ToInt32(dic["badge_invite"].ToString());
-                    Singleton<ChatDataBase>.Instance.SetInitialGroupBalloonNum(dic["id"].ToString(), num2, CHAT_TYPE.GROUP_BATTLE_INVITE);
+                    int badge = Convert.ToInt32(dic["badge"].ToString());
+                    Singleton<ChatDataBase>.Instance.SetInitialGroupBalloonNum(dic["id"].ToString(), badge, CHAT_TYPE.GROUP);
+                    int inviteBadge = Convert.ToInt32(dic["badge_invite"].ToString());
+                    Singleton<ChatDataBase>.Instance.SetInitialGroupBalloonNum(dic["id"].ToString(), inviteBadge, CHAT_TYPE.GROUP_BATTLE_INVITE);
                 }
                 Singleton<ChatDataBase>.Instance.UpdateGroupData(dic, (string groupid) => {
                     Singleton<GameChatManager>.Instance.ctrlGroup.GetMenber(groupid);
@@ -130,14 +130,14 @@ public class LogfeedController : ChatControllerBase
             }
             if (sys.ContainsKey("badge"))
             {
-                int num = Convert.ToInt32(sys["badge"].ToString());
+                int badge = Convert.ToInt32(sys["badge"].ToString());
                 // A negative system badge from the server is clamped to 0. The other badges are
                 // passed through unclamped.
-                if (num < 0)
+                if (badge < 0)
                 {
-                    num = 0;
+                    badge = 0;
                 }
-                Singleton<ChatDataBase>.Instance.SetInitialTimelineBalloonNum(num);
+                Singleton<ChatDataBase>.Instance.SetInitialTimelineBalloonNum(badge);
             }
         }
 
@@ -156,8 +156,8 @@ public class LogfeedController : ChatControllerBase
             }
             if (evnts.ContainsKey("badge"))
             {
-                int num = Convert.ToInt32(evnts["badge"].ToString());
-                Singleton<ChatDataBase>.Instance.SetInitialInviteBalloonNum(num);
+                int badge = Convert.ToInt32(evnts["badge"].ToString());
+                Singleton<ChatDataBase>.Instance.SetInitialInviteBalloonNum(badge);
             }
         }
 
@@ -168,17 +168,17 @@ public class LogfeedController : ChatControllerBase
             // local guild data is removed.
             if(guildData != null){
                 if(guildData.ContainsKey("badge")){
-                    int num = Convert.ToInt32(guildData["badge"].ToString());
+                    int badge = Convert.ToInt32(guildData["badge"].ToString());
                     // Guild badges carry no id because the user belongs to at most one guild.
-                    Singleton<ChatDataBase>.Instance.SetInitialGuildBalloonNum(null, num, CHAT_TYPE.GUILD);
+                    Singleton<ChatDataBase>.Instance.SetInitialGuildBalloonNum(null, badge, CHAT_TYPE.GUILD);
                 }
                 if(guildData.ContainsKey("badge_invite")){
-                    int num = Convert.ToInt32(guildData["badge_invite"].ToString());
-                    Singleton<ChatDataBase>.Instance.SetInitialGuildBalloonNum(null, num, CHAT_TYPE.GUILD_BATTLE_INVITE);
+                    int badge = Convert.ToInt32(guildData["badge_invite"].ToString());
+                    Singleton<ChatDataBase>.Instance.SetInitialGuildBalloonNum(null, badge, CHAT_TYPE.GUILD_BATTLE_INVITE);
                 }
                 if(guildData.ContainsKey("badge_system_log")){
-                    int num = Convert.ToInt32(guildData["badge_system_log"].ToString());
-                    Singleton<ChatDataBase>.Instance.SetInitialGuildBalloonNum(null, num, CHAT_TYPE.GUILD_SYSTEM);
+                    int badge = Convert.ToInt32(guildData["badge_system_log"].ToString());
+                    Singleton<ChatDataBase>.Instance.SetInitialGuildBalloonNum(null, badge, CHAT_TYPE.GUILD_SYSTEM);
                 }
                 Singleton<ChatDataBase>.Instance.UpdateGuildData(guildData, (string guildId) => {
                     Singleton<GameChatManager>.Instance.ctrlGuild.GetMenber(guildId);
@@ -194,8 +194,8 @@ public class LogfeedController : ChatControllerBase
                     if (!dic.ContainsKey("id")) continue;
                     if (Singleton<ChatDataBase>.Instance.FriendDic.ContainsKey(dic["id"].ToString())) continue;
                     
-                    int num = Convert.ToInt32(dic["badge"].ToString());
-                    Singleton<ChatDataBase>.Instance.SetInitialFriendBalloonNum(dic["id"].ToString(), num, string.Empty);
+                    int badge = Convert.ToInt32(dic["badge"].ToString());
+                    Singleton<ChatDataBase>.Instance.SetInitialFriendBalloonNum(dic["id"].ToString(), badge, string.Empty);
 
                     // フレンド情報更新
                     if(Singleton<ChatDataBase>.Instance.MyGuild != null){

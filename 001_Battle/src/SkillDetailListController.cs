@@ -376,8 +376,8 @@ public class SkillDetailListController : MonoBehaviourCustom
     Singleton<BackButtonManager>.Instance.SetEneble(false);
     SceneAnime.SetInteger("DetailSceneFlag", 3);
     yield return new WaitForSeconds(AnimTime / 2f);
-    GameObject obj = Singleton<SkillDetailMainController>.Instance.InstanceSkillUpgrade();
-    SkillUpGradeControllerV2 grade = obj.GetComponentInChildren<SkillUpGradeControllerV2>();
+    GameObject skillUpgrade = Singleton<SkillDetailMainController>.Instance.InstanceSkillUpgrade();
+    SkillUpGradeControllerV2 grade = skillUpgrade.GetComponentInChildren<SkillUpGradeControllerV2>();
     grade.SetUpGradeData();
     grade.CreateUpGradeWindow();
     grade.SceneAnim.SetBool("SceneAnimFlag", value: true);
@@ -442,8 +442,8 @@ public class SkillDetailListController : MonoBehaviourCustom
     skill.SkillID = ultID;
     skill.Root = new BattleSkillParams(CacheManager.OugiMasterData[skill.SkillID.ToString()]);
     skill.Details = new List<BattleSkillDetail>();
-    Dictionary<string, OugiAtkDataModel> dictionary = CacheManager.OugiAtkMasterData[skill.SkillID.ToString()];
-    foreach (OugiAtkDataModel value in dictionary.Values)
+    Dictionary<string, OugiAtkDataModel> details = CacheManager.OugiAtkMasterData[skill.SkillID.ToString()];
+    foreach (OugiAtkDataModel value in details.Values)
     {
       skill.Details.Add(new BattleSkillDetail(value));
     }
@@ -926,21 +926,21 @@ public class SkillDetailListController : MonoBehaviourCustom
   /// </summary>
   private List<int> GetSkillIDList(int unitID)
   {
-    List<int> list = new List<int>();
-    Dictionary<string, UnitCommandDataModel> dictionary = CacheManager.UnitCommandMasterData[unitID.ToString()];
+    List<int> skillIDs = new List<int>();
+    Dictionary<string, UnitCommandDataModel> commandMaster = CacheManager.UnitCommandMasterData[unitID.ToString()];
     List<int> commandList = Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unitID).commandList;
-    for (int i = 0; i < dictionary.Count; i++)
+    for (int i = 0; i < commandMaster.Count; i++)
     {
       if (commandList[i] == 0)
       {
-        list.Add(CacheManager.SkillUpgradeMasterData[dictionary[i.ToString()].skill_id.ToString()][1.ToString()].skill_evolve);
+        skillIDs.Add(CacheManager.SkillUpgradeMasterData[commandMaster[i.ToString()].skill_id.ToString()][1.ToString()].skill_evolve);
       }
       else
       {
-        list.Add(CacheManager.SkillUpgradeMasterData[dictionary[i.ToString()].skill_id.ToString()][commandList[i].ToString()].skill_evolve);
+        skillIDs.Add(CacheManager.SkillUpgradeMasterData[commandMaster[i.ToString()].skill_id.ToString()][commandList[i].ToString()].skill_evolve);
       }
     }
-    return list;
+    return skillIDs;
   }
 
   /// <summary>
@@ -951,41 +951,41 @@ public class SkillDetailListController : MonoBehaviourCustom
   /// </summary>
   private int GetSkillUnlockLv(int commandIndex)
   {
-    Dictionary<string, UnitUnlockDataModel> dictionary = CacheManager.UnitUnlockMasterData[Singleton<UnitDetailDataV2>.Instance.Data.unitDM.rarity.ToString()];
-    List<UnitUnlockDataModel> list = new List<UnitUnlockDataModel>(dictionary.Values);
-    for (int i = 0; i < list.Count; i++)
+    Dictionary<string, UnitUnlockDataModel> unitUnlockDictionary = CacheManager.UnitUnlockMasterData[Singleton<UnitDetailDataV2>.Instance.Data.unitDM.rarity.ToString()];
+    List<UnitUnlockDataModel> unlockRows = new List<UnitUnlockDataModel>(unitUnlockDictionary.Values);
+    for (int i = 0; i < unlockRows.Count; i++)
     {
-      if (i + 1 >= list.Count)
+      if (i + 1 >= unlockRows.Count)
       {
         return -1;
       }
-      if (commandIndex == 0 && list[i].command01 == 0 && list[i + 1].command01 == 1)
+      if (commandIndex == 0 && unlockRows[i].command01 == 0 && unlockRows[i + 1].command01 == 1)
       {
-        return list[i + 1].lv;
+        return unlockRows[i + 1].lv;
       }
-      if (commandIndex == 1 && list[i].command02 == 0 && list[i + 1].command02 == 1)
+      if (commandIndex == 1 && unlockRows[i].command02 == 0 && unlockRows[i + 1].command02 == 1)
       {
-        return list[i + 1].lv;
+        return unlockRows[i + 1].lv;
       }
-      if (commandIndex == 2 && list[i].command03 == 0 && list[i + 1].command03 == 1)
+      if (commandIndex == 2 && unlockRows[i].command03 == 0 && unlockRows[i + 1].command03 == 1)
       {
-        return list[i + 1].lv;
+        return unlockRows[i + 1].lv;
       }
-      if (commandIndex == 3 && list[i].command04 == 0 && list[i + 1].command04 == 1)
+      if (commandIndex == 3 && unlockRows[i].command04 == 0 && unlockRows[i + 1].command04 == 1)
       {
-        return list[i + 1].lv;
+        return unlockRows[i + 1].lv;
       }
-      if (commandIndex == 4 && list[i].command05 == 0 && list[i + 1].command05 == 1)
+      if (commandIndex == 4 && unlockRows[i].command05 == 0 && unlockRows[i + 1].command05 == 1)
       {
-        return list[i + 1].lv;
+        return unlockRows[i + 1].lv;
       }
-      if (commandIndex == 5 && list[i].command06 == 0 && list[i + 1].command06 == 1)
+      if (commandIndex == 5 && unlockRows[i].command06 == 0 && unlockRows[i + 1].command06 == 1)
       {
-        return list[i + 1].lv;
+        return unlockRows[i + 1].lv;
       }
-      if (commandIndex == 6 && list[i].command07 == 0 && list[i + 1].command07 == 1)
+      if (commandIndex == 6 && unlockRows[i].command07 == 0 && unlockRows[i + 1].command07 == 1)
       {
-        return list[i + 1].lv;
+        return unlockRows[i + 1].lv;
       }
     }
     return -1;

@@ -103,11 +103,11 @@ public class SkillListControllerV2 : MonoBehaviour
         }
         jsCtr.JobActionDetailEvent = SetJobActionData;
 
-        using (var enumerator = this.AttackCommand.GetEnumerator())
+        using (var attackCommands = this.AttackCommand.GetEnumerator())
         {
-            while (enumerator.MoveNext())
+            while (attackCommands.MoveNext())
             {
-                var command = enumerator.Current;
+                var command = attackCommands.Current;
                 GameObject ctrl3 = InstanceSkillListBase(Atk.transform);
                 SkillListBaseControllerV2 atkCtr = ctrl3.GetComponent<SkillListBaseControllerV2>();
                 atkCtr.UnitData = this.Data;
@@ -144,11 +144,11 @@ public class SkillListControllerV2 : MonoBehaviour
                 }
             }
         }
-        using (var enumerator = this.SpAttackCommand.GetEnumerator())
+        using (var spAttackCommands = this.SpAttackCommand.GetEnumerator())
         {
-            while (enumerator.MoveNext())
+            while (spAttackCommands.MoveNext())
             {
-                var command = enumerator.Current;
+                var command = spAttackCommands.Current;
                 GameObject ctrl4 = InstanceSkillListBase(SpAtk.transform);
                 SkillListBaseControllerV2 spAtkCtr = ctrl4.GetComponent<SkillListBaseControllerV2>();
                 spAtkCtr.UnitData = this.Data;
@@ -565,13 +565,13 @@ public class SkillListControllerV2 : MonoBehaviour
         // 1 compared with the row before it.
         var unitUnlockDictionary = CacheManager.UnitUnlockMasterData[Data.unitDM.rarity.ToString()];
 
-        var list = new List<UnitUnlockDataModel>(unitUnlockDictionary.Values);
+        var unlockRows = new List<UnitUnlockDataModel>(unitUnlockDictionary.Values);
 
-        for (int i = 0; i < list.Count; i++)
+        for (int i = 0; i < unlockRows.Count; i++)
         {
-            // This stops before reading list[i + 1] past the end. Reaching the last row without
-            // finding the 0→1 step returns -1.
-            if (i + 1 >= list.Count)
+            // This stops before reading unlockRows[i + 1] past the end. Reaching the last row
+            // without finding the 0→1 step returns -1.
+            if (i + 1 >= unlockRows.Count)
                 return -1;
 
             switch (commandIndex)
@@ -579,32 +579,32 @@ public class SkillListControllerV2 : MonoBehaviour
                 case 0:
                     // For example, rows (lv 1, 0) then (lv 5, 1) return 5. A jump from 0 straight
                     // to 2 is not matched.
-                    if (list[i].command01 == 0 && list[i + 1].command01 == 1)
-                        return list[i + 1].lv;
+                    if (unlockRows[i].command01 == 0 && unlockRows[i + 1].command01 == 1)
+                        return unlockRows[i + 1].lv;
                     break;
                 case 1:
-                    if (list[i].command02 == 0 && list[i + 1].command02 == 1)
-                        return list[i + 1].lv;
+                    if (unlockRows[i].command02 == 0 && unlockRows[i + 1].command02 == 1)
+                        return unlockRows[i + 1].lv;
                     break;
                 case 2:
-                    if (list[i].command03 == 0 && list[i + 1].command03 == 1)
-                        return list[i + 1].lv;
+                    if (unlockRows[i].command03 == 0 && unlockRows[i + 1].command03 == 1)
+                        return unlockRows[i + 1].lv;
                     break;
                 case 3:
-                    if (list[i].command04 == 0 && list[i + 1].command04 == 1)
-                        return list[i + 1].lv;
+                    if (unlockRows[i].command04 == 0 && unlockRows[i + 1].command04 == 1)
+                        return unlockRows[i + 1].lv;
                     break;
                 case 4:
-                    if (list[i].command05 == 0 && list[i + 1].command05 == 1)
-                        return list[i + 1].lv;
+                    if (unlockRows[i].command05 == 0 && unlockRows[i + 1].command05 == 1)
+                        return unlockRows[i + 1].lv;
                     break;
                 case 5:
-                    if (list[i].command06 == 0 && list[i + 1].command06 == 1)
-                        return list[i + 1].lv;
+                    if (unlockRows[i].command06 == 0 && unlockRows[i + 1].command06 == 1)
+                        return unlockRows[i + 1].lv;
                     break;
                 case 6:
-                    if (list[i].command07 == 0 && list[i + 1].command07 == 1)
-                        return list[i + 1].lv;
+                    if (unlockRows[i].command07 == 0 && unlockRows[i + 1].command07 == 1)
+                        return unlockRows[i + 1].lv;
                     break;
                 default:
                     break;
@@ -626,8 +626,8 @@ public class SkillListControllerV2 : MonoBehaviour
 
         var unitUnlockDictionary = CacheManager.UnitUnlockMasterData[Data.unitDM.rarity.ToString()];
 
-        var list = new List<UnitUnlockDataModel>(unitUnlockDictionary.Values);
-        if (list.Count > 0)
+        var unlockRows = new List<UnitUnlockDataModel>(unitUnlockDictionary.Values);
+        if (unlockRows.Count > 0)
         {
             // とりあえずすべてのスキルの最大を入れてみて
             switch (commandIndex)
@@ -635,25 +635,25 @@ public class SkillListControllerV2 : MonoBehaviour
                 case 0:
                     // The maximum rank is taken from the last row. This assumes the rows are
                     // ordered with the highest level last.
-                    rank = list[list.Count - 1].command01;
+                    rank = unlockRows[unlockRows.Count - 1].command01;
                     break;
                 case 1:
-                    rank = list[list.Count - 1].command02;
+                    rank = unlockRows[unlockRows.Count - 1].command02;
                     break;
                 case 2:
-                    rank = list[list.Count - 1].command03;
+                    rank = unlockRows[unlockRows.Count - 1].command03;
                     break;
                 case 3:
-                    rank = list[list.Count - 1].command04;
+                    rank = unlockRows[unlockRows.Count - 1].command04;
                     break;
                 case 4:
-                    rank = list[list.Count - 1].command05;
+                    rank = unlockRows[unlockRows.Count - 1].command05;
                     break;
                 case 5:
-                    rank = list[list.Count - 1].command06;
+                    rank = unlockRows[unlockRows.Count - 1].command06;
                     break;
                 case 6:
-                    rank = list[list.Count - 1].command07;
+                    rank = unlockRows[unlockRows.Count - 1].command07;
                     break;
                 default:
                     break;
@@ -670,7 +670,7 @@ public class SkillListControllerV2 : MonoBehaviour
     {
         // Building the detail first rebinds every UI field below to the new clone.
         InstanceSkillListDetailPre();
-        var ultSkill = new global::Battle.Skill();
+        var ultSkill = new Battle.Skill();
         ultSkill.SkillID = ultID;
         // The ultimate is assembled from master data instead of from a command, so it has no rank.
         ultSkill.Root = new BattleSkillParams(CacheManager.OugiMasterData[ultSkill.SkillID.ToString()]);

@@ -158,9 +158,9 @@ public class UnitDetailDataV2 : Singleton<UnitDetailDataV2>
 		// returns there and does not check special skills.
 		foreach (var item in AttackCommand)
 		{
-			foreach (var item2 in item.Value)
+			foreach (var command in item.Value)
 			{
-				var isComp = GetSkillMaxRank(item2.Value.Index, Data) > item2.Value.SkillRank;
+				var isComp = GetSkillMaxRank(command.Value.Index, Data) > command.Value.SkillRank;
 				if (isComp)
 				{
 					isSkillMax = false;
@@ -171,9 +171,9 @@ public class UnitDetailDataV2 : Singleton<UnitDetailDataV2>
 		}
 		foreach (var item in SpAttackCommand)
 		{
-			foreach (var item2 in item.Value)
+			foreach (var command in item.Value)
 			{
-				var isComp = GetSkillMaxRank(item2.Value.Index, Data) > item2.Value.SkillRank;
+				var isComp = GetSkillMaxRank(command.Value.Index, Data) > command.Value.SkillRank;
 				if (isComp)
 				{
 					isSkillMax = false;

@@ -758,7 +758,7 @@ public class UnitLoader : Singleton<UnitLoader>
         UnitBundle unitBundle = new UnitBundle();
         unitBundle.UnitID = id;
         unitBundle.UnitBaseID = CacheManager.MonsterMasterData[id.ToString()].base_id;
-        Dictionary<string, MonsterCommandDataModel> dictionary = CacheManager.MonsterCommandMasterData[unitBundle.UnitID.ToString()];
+        Dictionary<string, MonsterCommandDataModel> monsterCommands = CacheManager.MonsterCommandMasterData[unitBundle.UnitID.ToString()];
         StartCoroutine(LoadMonsterUnitAsset(unitBundle, isRetry));
         StartCoroutine(LoadAnimClip(unitBundle, "/Monster/M_Animation/Base/" + unitBundle.UnitBaseID.Complete(4) + "/mo" + unitBundle.UnitBaseID.Complete(4) + "_idle_ani", UnitAnimName.Idle, 0, isRetry));
         for (int i = 1; i <= 20; i++)
@@ -772,7 +772,7 @@ public class UnitLoader : Singleton<UnitLoader>
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Monster/M_Animation/Base/" + unitBundle.UnitBaseID.Complete(4) + "/mo" + unitBundle.UnitBaseID.Complete(4) + "_ba" + 19.Complete(4) + "_ani", UnitAnimName.Summoned, 0, isRetry));
         }
-        foreach (MonsterCommandDataModel value in dictionary.Values)
+        foreach (MonsterCommandDataModel value in monsterCommands.Values)
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Monster/M_Animation/Attack/" + "ma" + unitBundle.UnitBaseID.Complete(4) + value.skill_id.Complete(4) + "_ani", UnitAnimName.Action, value.skill_id, isRetry));
             MonsterSkillDataModel monsterSkillDataModel = CacheManager.MonsterSkillMasterData[value.skill_id.ToString()];
@@ -795,9 +795,9 @@ public class UnitLoader : Singleton<UnitLoader>
         UnitBundle unitBundle = new UnitBundle();
         unitBundle.UnitID = id;
         unitBundle.UnitBaseID = CacheManager.MonsterMasterData[id.ToString()].base_id;
-        Dictionary<string, MonsterCommandDataModel> dictionary = CacheManager.MonsterCommandMasterData[unitBundle.UnitID.ToString()];
+        Dictionary<string, MonsterCommandDataModel> monsterCommands = CacheManager.MonsterCommandMasterData[unitBundle.UnitID.ToString()];
         StartCoroutine(LoadMonsterUnitAsset2(unitBundle, isRetry));
-        foreach (MonsterCommandDataModel value in dictionary.Values)
+        foreach (MonsterCommandDataModel value in monsterCommands.Values)
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Monster/M_Animation/Attack/" + "ma" + unitBundle.UnitBaseID.Complete(4) + value.skill_id.Complete(4) + "_ani", UnitAnimName.Action, value.skill_id, isRetry));
             MonsterSkillDataModel monsterSkillDataModel = CacheManager.MonsterSkillMasterData[value.skill_id.ToString()];
@@ -830,7 +830,7 @@ public class UnitLoader : Singleton<UnitLoader>
         UnitBundle unitBundle = new UnitBundle();
         unitBundle.UnitID = id;
         unitBundle.UnitBaseID = CacheManager.MonsterMasterData[id.ToString()].base_id;
-        Dictionary<string, MonsterCommandDataModel> dictionary = CacheManager.MonsterCommandMasterData[unitBundle.UnitID.ToString()];
+        Dictionary<string, MonsterCommandDataModel> monsterCommands = CacheManager.MonsterCommandMasterData[unitBundle.UnitID.ToString()];
         StartCoroutine(LoadMonsterUnitAsset(unitBundle, isRetry));
         StartCoroutine(LoadAnimClip(unitBundle, "/Monster/M_Animation/Base/" + unitBundle.UnitBaseID.Complete(4) + "/mo" + unitBundle.UnitBaseID.Complete(4) + "_idle_ani", UnitAnimName.Idle, 0, isRetry));
         for (int i = 1; i <= 20; i++)
@@ -840,7 +840,7 @@ public class UnitLoader : Singleton<UnitLoader>
                 StartCoroutine(LoadAnimClip(unitBundle, "/Monster/M_Animation/Base/" + unitBundle.UnitBaseID.Complete(4) + "/mo" + unitBundle.UnitBaseID.Complete(4) + "_ba" + i.Complete(4) + "_ani", (UnitAnimName)i, 0, isRetry));
             }
         }
-        foreach (MonsterCommandDataModel value in dictionary.Values)
+        foreach (MonsterCommandDataModel value in monsterCommands.Values)
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Monster/M_Animation/Attack/" + "ma" + unitBundle.UnitBaseID.Complete(4) + value.skill_id.Complete(4) + "_ani", UnitAnimName.Action, value.skill_id, isRetry));
         }
@@ -856,9 +856,9 @@ public class UnitLoader : Singleton<UnitLoader>
         UnitBundle unitBundle = new UnitBundle();
         unitBundle.UnitID = id;
         unitBundle.UnitBaseID = CacheManager.MonsterMasterData[id.ToString()].base_id;
-        Dictionary<string, MonsterCommandDataModel> dictionary = CacheManager.MonsterCommandMasterData[unitBundle.UnitID.ToString()];
+        Dictionary<string, MonsterCommandDataModel> monsterCommands = CacheManager.MonsterCommandMasterData[unitBundle.UnitID.ToString()];
         StartCoroutine(LoadMonsterUnitAsset2(unitBundle, isRetry));
-        foreach (MonsterCommandDataModel value in dictionary.Values)
+        foreach (MonsterCommandDataModel value in monsterCommands.Values)
         {
             StartCoroutine(LoadAnimClip(unitBundle, "/Monster/M_Animation/Attack/" + "ma" + unitBundle.UnitBaseID.Complete(4) + value.skill_id.Complete(4) + "_ani", UnitAnimName.Action, value.skill_id, isRetry));
         }
@@ -989,34 +989,34 @@ public class UnitLoader : Singleton<UnitLoader>
             componentsInChildren = weaponModel.transform.GetComponentsInChildren<Transform>(true);
             Transform sub_weapon = null;
             Transform main_Weapon = null;
-            foreach (Transform transform2 in componentsInChildren)
+            foreach (Transform weaponPart in componentsInChildren)
             {
-                transform2.gameObject.layer = layer_id;
-                if (transform2.name == "sub_weapon")
+                weaponPart.gameObject.layer = layer_id;
+                if (weaponPart.name == "sub_weapon")
                 {
-                    sub_weapon = transform2;
+                    sub_weapon = weaponPart;
                 }
-                if (transform2.name == "weapon")
+                if (weaponPart.name == "weapon")
                 {
-                    main_Weapon = transform2;
+                    main_Weapon = weaponPart;
                 }
             }
             sub_weapon.SetParent(Obj.transform);
             main_Weapon.SetParent(Obj.transform);
             MeshRenderer[] childs = sub_weapon.GetComponentsInChildren<MeshRenderer>(true);
             MeshRenderer[] childs2 = main_Weapon.GetComponentsInChildren<MeshRenderer>(true);
-            MeshRenderer[] array3 = childs;
-            for (int j = 0; j < array3.Length; j++)
+            MeshRenderer[] subWeaponRenderers = childs;
+            for (int j = 0; j < subWeaponRenderers.Length; j++)
             {
                 // Dividing by the unit's size cancels the model's scaling, so the weapon keeps the
                 // same on-screen size on every unit: with size 2, a scale of 1 becomes 0.5. A size
                 // of 0 would give infinite scale. Assigning a Vector2 sets z to 0.
-                array3[j].transform.localScale = new Vector2(array3[j].transform.localScale.x / (float)CacheManager.UnitMasterData[unit_id.ToString()].size, array3[j].transform.localScale.y / (float)CacheManager.UnitMasterData[unit_id.ToString()].size);
+                subWeaponRenderers[j].transform.localScale = new Vector2(subWeaponRenderers[j].transform.localScale.x / (float)CacheManager.UnitMasterData[unit_id.ToString()].size, subWeaponRenderers[j].transform.localScale.y / (float)CacheManager.UnitMasterData[unit_id.ToString()].size);
             }
-            MeshRenderer[] array4 = childs2;
-            for (int j = 0; j < array4.Length; j++)
+            MeshRenderer[] mainWeaponRenderers = childs2;
+            for (int j = 0; j < mainWeaponRenderers.Length; j++)
             {
-                array4[j].transform.localScale = new Vector2(array4[j].transform.localScale.x / (float)CacheManager.UnitMasterData[unit_id.ToString()].size, array4[j].transform.localScale.y / (float)CacheManager.UnitMasterData[unit_id.ToString()].size);
+                mainWeaponRenderers[j].transform.localScale = new Vector2(mainWeaponRenderers[j].transform.localScale.x / (float)CacheManager.UnitMasterData[unit_id.ToString()].size, mainWeaponRenderers[j].transform.localScale.y / (float)CacheManager.UnitMasterData[unit_id.ToString()].size);
             }
             // The defaults are reparented before Destroy; Unity destroys objects at the end of the
             // frame, so moving them off first stops them appearing among the model's children in
@@ -1127,15 +1127,15 @@ public class UnitLoader : Singleton<UnitLoader>
                 componentsInChildren = weaponModel.transform.GetComponentsInChildren<Transform>(true);
                 Transform sub_weapon = null;
                 Transform main_Weapon = null;
-                foreach (Transform transform2 in componentsInChildren)
+                foreach (Transform weaponPart in componentsInChildren)
                 {
-                    if (transform2.name == "sub_weapon")
+                    if (weaponPart.name == "sub_weapon")
                     {
-                        sub_weapon = transform2;
+                        sub_weapon = weaponPart;
                     }
-                    if (transform2.name == "weapon")
+                    if (weaponPart.name == "weapon")
                     {
-                        main_Weapon = transform2;
+                        main_Weapon = weaponPart;
                     }
                 }
                 sub_weapon.SetParent(model.transform);
@@ -1143,18 +1143,18 @@ public class UnitLoader : Singleton<UnitLoader>
                 // Only grandchildren of each weapon part are rescaled, one level deeper than in
                 // SetWeaponModelCoroutine, which rescales every MeshRenderer. The divisor is the
                 // model's scale, which here equals the unit's size.
-                foreach (Transform subChild3 in sub_weapon)
+                foreach (Transform subChild in sub_weapon)
                 {
-                    foreach (Transform child in subChild3)
+                    foreach (Transform child in subChild)
                     {
                         child.localScale = new Vector2(child.localScale.x / model.transform.localScale.x, child.localScale.y / model.transform.localScale.y);
                     }
                 }
                 foreach (Transform subChild in main_Weapon)
                 {
-                    foreach (Transform child2 in subChild)
+                    foreach (Transform child in subChild)
                     {
-                        child2.localScale = new Vector2(child2.localScale.x / model.transform.localScale.x, child2.localScale.y / model.transform.localScale.y);
+                        child.localScale = new Vector2(child.localScale.x / model.transform.localScale.x, child.localScale.y / model.transform.localScale.y);
                     }
                 }
                 def_main_weapon.SetParent(model.transform.parent);
@@ -1400,12 +1400,12 @@ public class UnitLoader : Singleton<UnitLoader>
 
     public void ClearCache()
     {
-        List<string> list = new List<string>();
+        List<string> keys = new List<string>();
         foreach (string key in UnitAnimEffects.Keys)
         {
-            list.Add(key);
+            keys.Add(key);
         }
-        foreach (string item in list)
+        foreach (string item in keys)
         {
             UnitAnimEffects[item] = null;
         }

@@ -61,9 +61,9 @@ public class UnitModelV2 : MonoBehaviourCustom
 			load = base.gameObject.AddComponent<UIAssetLoadController>();
 		}
 		load.LoadUIsize = LoadingController.LOAD_UI_SIZE.L48x48BC;
-		GameObject obj = load.MakeAssetLoadingObj(load.LoadUIsize, base.transform);
-		obj.transform.localPosition += new Vector3(0f, 1f, 0f);
-		Transform[] children = obj.GetComponentsInChildren<Transform>(true);
+		GameObject loadingIcon = load.MakeAssetLoadingObj(load.LoadUIsize, base.transform);
+		loadingIcon.transform.localPosition += new Vector3(0f, 1f, 0f);
+		Transform[] children = loadingIcon.GetComponentsInChildren<Transform>(true);
 		foreach (Transform child in children)
 		{
 			child.gameObject.layer = layer;
@@ -100,12 +100,12 @@ public class UnitModelV2 : MonoBehaviourCustom
 			yield return 0;
 			yield return 0;
 		}
-		List<int> list = new List<int>();
-		list.Add((int)UnitAnimName.Run);
+		List<int> basicIds = new List<int>();
+		basicIds.Add((int)UnitAnimName.Run);
 		UnitAssetPath unitAsset = new UnitAssetPath(Singleton<GameDataManager>.Instance.userUnitData.Data[id].unitDM.id, Singleton<GameDataManager>.Instance.userUnitData.Data[id].skin_id);
 		// A main weapon id of 0 means no weapon and passes weapon id 0; otherwise the user weapon
 		// record is looked up to get its weapon_id.
-		UnitAndWeapon unit = Singleton<UnitLoader>.Instance.LoadUnitSpecificAnimAndWeapon(unitAsset, (Singleton<GameDataManager>.Instance.userUnitData.Data[id].main_weapon_ids[0] != 0) ? Singleton<GameDataManager>.Instance.userWeaponData.Data[Singleton<GameDataManager>.Instance.userUnitData.Data[id].main_weapon_ids[0]].weapon_id : 0, list, true, true, base.gameObject);
+		UnitAndWeapon unit = Singleton<UnitLoader>.Instance.LoadUnitSpecificAnimAndWeapon(unitAsset, (Singleton<GameDataManager>.Instance.userUnitData.Data[id].main_weapon_ids[0] != 0) ? Singleton<GameDataManager>.Instance.userWeaponData.Data[Singleton<GameDataManager>.Instance.userUnitData.Data[id].main_weapon_ids[0]].weapon_id : 0, basicIds, true, true, base.gameObject);
 		while (!unit.IsDone)
 		{
 			yield return 0;
@@ -134,17 +134,17 @@ public class UnitModelV2 : MonoBehaviourCustom
 		}
 		Material PlayerMat = null;
 		Material WeaponMat = null;
-		Transform[] children2 = unitModel.GetComponentsInChildren<Transform>(true);
-		foreach (Transform child2 in children2)
+		Transform[] modelChildren = unitModel.GetComponentsInChildren<Transform>(true);
+		foreach (Transform modelChild in modelChildren)
 		{
-			child2.gameObject.layer = layer;
-			if (child2.name.HasString("UniqueEff"))
+			modelChild.gameObject.layer = layer;
+			if (modelChild.name.HasString("UniqueEff"))
 			{
-				ParticleSystem ps = child2.GetComponent<ParticleSystem>();
+				ParticleSystem ps = modelChild.GetComponent<ParticleSystem>();
 				SpriteRenderer sr = null;
 				if (ps == null)
 				{
-					sr = child2.GetComponent<SpriteRenderer>();
+					sr = modelChild.GetComponent<SpriteRenderer>();
 				}
 				// Effect children with neither a ParticleSystem nor a SpriteRenderer are left out
 				// of the fade.
@@ -155,33 +155,33 @@ public class UnitModelV2 : MonoBehaviourCustom
 					ParticleMaterial.Add(mat);
 				}
 			}
-			else if (child2.name.HasString("weapon") && WeaponMaterial != null && child2.GetComponent<Renderer>() != null && child2.GetComponent<Renderer>().material != null)
+			else if (modelChild.name.HasString("weapon") && WeaponMaterial != null && modelChild.GetComponent<Renderer>() != null && modelChild.GetComponent<Renderer>().material != null)
 			{
 				// All weapon renderers share the first weapon material, so one colour change fades
 				// the whole weapon; the list gets one entry per renderer, all the same material.
 				if (WeaponMat == null)
 				{
-					WeaponMat = child2.GetComponent<Renderer>().material;
+					WeaponMat = modelChild.GetComponent<Renderer>().material;
 					WeaponMat.color = new Color(0.5f, 0.5f, 0.5f, CurrentAlpha);
 				}
 				else
 				{
-					child2.GetComponent<Renderer>().material = WeaponMat;
+					modelChild.GetComponent<Renderer>().material = WeaponMat;
 				}
 				WeaponMaterial.Add(WeaponMat);
 			}
-			else if (UnitMaterial != null && child2.GetComponent<Renderer>() != null && child2.GetComponent<Renderer>().material != null)
+			else if (UnitMaterial != null && modelChild.GetComponent<Renderer>() != null && modelChild.GetComponent<Renderer>().material != null)
 			{
 				// Same sharing for body renderers: the first found material is reused for every
 				// other non-weapon, non-effect renderer.
 				if (PlayerMat == null)
 				{
-					PlayerMat = child2.GetComponent<Renderer>().material;
+					PlayerMat = modelChild.GetComponent<Renderer>().material;
 					PlayerMat.color = new Color(0.5f, 0.5f, 0.5f, CurrentAlpha);
 				}
 				else
 				{
-					child2.GetComponent<Renderer>().material = PlayerMat;
+					modelChild.GetComponent<Renderer>().material = PlayerMat;
 				}
 				UnitMaterial.Add(PlayerMat);
 			}

@@ -167,13 +167,13 @@ public class UpStatusController : MonoBehaviourCustom
 
         foreach (int key in Singleton<GameDataManager>.Instance.jobcraftData.Data.Keys)
         {
-            List<int> list = new List<int>();
+            List<int> giftIds = new List<int>();
             for (int i = 0; i < Singleton<GameDataManager>.Instance.jobcraftData.Data[key].Count; i++)
             {                
-                list.Add(Singleton<GameDataManager>.Instance.jobcraftData.Data[key][i].id);
+                giftIds.Add(Singleton<GameDataManager>.Instance.jobcraftData.Data[key][i].id);
             }
 
-            DataList.Add(key, list);
+            DataList.Add(key, giftIds);
         }
         
         return DataList;
@@ -279,46 +279,46 @@ public class UpStatusController : MonoBehaviourCustom
 
         keyList.Sort();
 
-        var dictionary = new Dictionary<int, Dictionary<int, int>>();
+        var sorted = new Dictionary<int, Dictionary<int, int>>();
         for (int i = 0; i < keyList.Count; i++)
         {
             foreach (int key in dic.Keys)
             {
                 if (keyList[i] == key)
                 {
-                    dictionary.Add(key, dic[key]);
+                    sorted.Add(key, dic[key]);
                     break;
                 }
             }
         }
 
-        return dictionary;
+        return sorted;
     }
 
     Dictionary<int, int> SortDic2(Dictionary<int, int> dic)
     {
-        List<int> keyList2 = new List<int>();
+        List<int> keyList = new List<int>();
         foreach (int key in dic.Keys)
         {
-            keyList2.Add(key);
+            keyList.Add(key);
         }
 
-        keyList2.Sort();
+        keyList.Sort();
 
-        var dictionary = new Dictionary<int, int>();
-        for (int i = 0; i < keyList2.Count; i++)
+        var sorted = new Dictionary<int, int>();
+        for (int i = 0; i < keyList.Count; i++)
         {
             foreach (int key in dic.Keys)
             {
-                if (keyList2[i] == key)
+                if (keyList[i] == key)
                 {
-                    dictionary.Add(key, dic[key]);
+                    sorted.Add(key, dic[key]);
                     break;
                 }
             }
         }
 
-        return dictionary;
+        return sorted;
     }
 
     /// <summary>

@@ -59,16 +59,16 @@ public class WeaponEquipAlertController : MonoBehaviour {
         {
             Singleton<BackButtonManager>.Instance.DeleteLastEvent();
 
-            Dictionary<string, string> dictionary = new Dictionary<string, string>();
+            Dictionary<string, string> queryParams = new Dictionary<string, string>();
             // The request targets muuData's unit id, while icon, job and name shown come from
             // uuData.
-            dictionary.Add("user_unit_id", muuData.id.ToString());
-            dictionary.Add("uwid", uwData.id.ToString());
-            dictionary.Add("slot", ((int)now_slot).ToString());
+            queryParams.Add("user_unit_id", muuData.id.ToString());
+            queryParams.Add("uwid", uwData.id.ToString());
+            queryParams.Add("slot", ((int)now_slot).ToString());
 
             // Callbacks run only after EquipWeapon completes, in order: multi, equip, end; the
             // popup closes last.
-            StartCoroutine(Singleton<WeaponNetworkController>.Instance.EquipWeapon(dictionary, () =>
+            StartCoroutine(Singleton<WeaponNetworkController>.Instance.EquipWeapon(queryParams, () =>
             {
 				if(multi_action != null) {
 					multi_action();

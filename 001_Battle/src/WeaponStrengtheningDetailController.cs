@@ -206,19 +206,19 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 			// The back button stays disabled while the request and the effect run, so the screen
 			// cannot be closed midway.
 			Singleton<BackButtonManager>.Instance.SetEneble(false);
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			Dictionary<string, string> queryParams = new Dictionary<string, string>();
 			UserWeaponData uWeaponData = uwData;
 			// Form fields are base_uwid plus material_uwids[0..n-1], indexed in list enumeration
 			// order.
-			dictionary.Add("base_uwid", uWeaponData.id.ToString());
+			queryParams.Add("base_uwid", uWeaponData.id.ToString());
 			int materialIndex = 0;
 			foreach (KeyValuePair<long, UserWeaponData> material in controller.StrengtheningList)
 			{
-				dictionary.Add("material_uwids[" + materialIndex + "]", material.Value.id.ToString());
+				queryParams.Add("material_uwids[" + materialIndex + "]", material.Value.id.ToString());
 				materialIndex++;
 			}
 			// The effect starts only from the response callback.
-			StartCoroutine(Singleton<WeaponNetworkController>.Instance.StrengtheningWeapon(dictionary, delegate(JsonData json)
+			StartCoroutine(Singleton<WeaponNetworkController>.Instance.StrengtheningWeapon(queryParams, delegate(JsonData json)
 			{
 				StartCoroutine(InstanceProduction(uwData, controller, multiAction, json));
 			}));
@@ -269,12 +269,12 @@ public class WeaponStrengtheningDetailController : MonoBehaviour
 		}
 		Singleton<GameDataManager>.Instance.isConnect = false;
 		Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow();
-		GameObject obj = UnityEngine.Object.Instantiate(WeaponStrengtheningProduction);
-		RectTransform rt = obj.GetComponent<RectTransform>();
+		GameObject productionObj = UnityEngine.Object.Instantiate(WeaponStrengtheningProduction);
+		RectTransform rt = productionObj.GetComponent<RectTransform>();
 		rt.localPosition = Vector3.zero;
 		rt.localScale = Vector3.one;
 		rt.sizeDelta = Vector2.zero;
-		WeaponStrengtheningProductionController com = obj.GetComponent<WeaponStrengtheningProductionController>();
+		WeaponStrengtheningProductionController com = productionObj.GetComponent<WeaponStrengtheningProductionController>();
 		StartCoroutine(com.Init(uwData, Singleton<GameDataManager>.Instance.userWeaponData.Data[uwData.id], base.gameObject, json));
 	}
 

@@ -241,10 +241,10 @@ namespace Battle
 								// SubWeaponLevels and SubWeaponAwakenings are read at the same
 								// index as SubWeaponIDs, so the three arrays must be the same
 								// length. Sub weapons add only their sub_parameters.
-								WeaponParameter weaponParameter2 = unitWeaponData.SubWeaponIDs[j].GetWeaponParameter(unitWeaponData.SubWeaponLevels[j], unitWeaponData.SubWeaponAwakenings[j]);
-								hp += weaponParameter2.sub_parameters.HP;
-								atk += weaponParameter2.sub_parameters.Atk;
-								agi += weaponParameter2.sub_parameters.Agi;
+								WeaponParameter subWeaponParameter = unitWeaponData.SubWeaponIDs[j].GetWeaponParameter(unitWeaponData.SubWeaponLevels[j], unitWeaponData.SubWeaponAwakenings[j]);
+								hp += subWeaponParameter.sub_parameters.HP;
+								atk += subWeaponParameter.sub_parameters.Atk;
+								agi += subWeaponParameter.sub_parameters.Agi;
 							}
 						}
 					}
@@ -303,7 +303,7 @@ namespace Battle
 			remainKnockbackResist = knockbackResist;
 			// In the second tutorial battle a Swordman starts with a knockback gauge of 1, so the
 			// first damaging hit knocks him back.
-			if (Singleton<BattleTutorialManager>.Instance.IsTutorialBattle2() && job == global::Job.Swordman)
+			if (Singleton<BattleTutorialManager>.Instance.IsTutorialBattle2() && job == Job.Swordman)
 			{
 				remainKnockbackResist = 1;
 			}

@@ -441,13 +441,13 @@ namespace BattleLobby
                     continue;
                 }
 
-                var list1 = Instantiate(MultiQuestListObject);
-                var rectTransform = list1.GetComponent<RectTransform>();
+                var row = Instantiate(MultiQuestListObject);
+                var rectTransform = row.GetComponent<RectTransform>();
                 rectTransform.SetParent(Content.transform);
                 rectTransform.localPosition = Vector3.zero;
                 rectTransform.localScale = Vector3.one;
 
-                var con = list1.GetComponent<BattleLobbyMultiQuestListObjectController>();
+                var con = row.GetComponent<BattleLobbyMultiQuestListObjectController>();
                 con.Init(i.Value.id, rank);
 
                 // Each new row is moved to index 0, so the rows appear in the reverse of the
@@ -622,13 +622,13 @@ namespace BattleLobby
                     continue;
                 }
 
-                var list1 = Instantiate(DimensionQuestListObject);
-                var rectTransform = list1.GetComponent<RectTransform>();
+                var row = Instantiate(DimensionQuestListObject);
+                var rectTransform = row.GetComponent<RectTransform>();
                 rectTransform.SetParent(Content_v2.transform);
                 rectTransform.localPosition = Vector3.zero;
                 rectTransform.localScale = Vector3.one;
 
-                var con = list1.GetComponent<BattleLobbyGuildRaidQuestListObjectController>();
+                var con = row.GetComponent<BattleLobbyGuildRaidQuestListObjectController>();
                 con.Init(quest.Value, this);
             }
         }
@@ -677,25 +677,25 @@ namespace BattleLobby
 
             for (int i = 0; i < li.Count(); i++)
             {
-                var list1 = Instantiate(EventBase);
-                var rectTransform = list1.GetComponent<RectTransform>();
+                var row = Instantiate(EventBase);
+                var rectTransform = row.GetComponent<RectTransform>();
                 rectTransform.SetParent(Content_v2.transform);
                 rectTransform.localPosition = Vector3.zero;
                 rectTransform.localScale = Vector3.one;
 
-                var com = list1.GetComponent<BattleLobbyEventBaseController>();
+                var com = row.GetComponent<BattleLobbyEventBaseController>();
                 com.Init(li[i].Value.event_id, (GameDataManager.EventType)li[i].Value.event_type, this);
             }
 
             for (int i = 0; i < smallRaidList.Count; i++)
             {
-                var list1 = Instantiate(EventBase);
-                var rectTransform = list1.GetComponent<RectTransform>();
+                var row = Instantiate(EventBase);
+                var rectTransform = row.GetComponent<RectTransform>();
                 rectTransform.SetParent(Content_v2.transform);
                 rectTransform.localPosition = Vector3.zero;
                 rectTransform.localScale = Vector3.one;
 
-                var com = list1.GetComponent<BattleLobbyEventBaseController>();
+                var com = row.GetComponent<BattleLobbyEventBaseController>();
                 com.Init(smallRaidList[i].Value.event_id, (GameDataManager.EventType)smallRaidList[i].Value.event_type, this);
 
                 // A small raid is moved to the top only when both time checks pass.
@@ -710,13 +710,13 @@ namespace BattleLobby
 
             foreach (var raid in Singleton<GameDataManager>.Instance.eventData.raidEventData)
             {
-                var list1 = Instantiate(EventBase);
-                var rectTransform = list1.GetComponent<RectTransform>();
+                var row = Instantiate(EventBase);
+                var rectTransform = row.GetComponent<RectTransform>();
                 rectTransform.SetParent(Content_v2.transform);
                 rectTransform.localPosition = Vector3.zero;
                 rectTransform.localScale = Vector3.one;
 
-                var com = list1.GetComponent<BattleLobbyEventBaseController>();
+                var com = row.GetComponent<BattleLobbyEventBaseController>();
                 com.Init(raid.Value.id, GameDataManager.EventType.Raid, this);
 
                 if (EventTimeManager.CheckRaidEventTime(raid.Value.id, GameDataManager.EventType.Raid) &&

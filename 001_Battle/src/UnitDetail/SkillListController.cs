@@ -148,9 +148,9 @@ namespace UnitDetail
 
 		private void CreateDetailPopup()
 		{
-			GameObject obj = UnityEngine.Object.Instantiate(unitSkillController.SkillDetailPopupPrefab);
-			obj.transform.SetParent(SingletonMonoBehaviour<HeaderController>.Instance.gameObject.transform.parent);
-			RectTransform component = obj.GetComponent<RectTransform>();
+			GameObject detailPopup = UnityEngine.Object.Instantiate(unitSkillController.SkillDetailPopupPrefab);
+			detailPopup.transform.SetParent(SingletonMonoBehaviour<HeaderController>.Instance.gameObject.transform.parent);
+			RectTransform component = detailPopup.GetComponent<RectTransform>();
 			component.localPosition = Vector3.zero;
 			component.localScale = Vector3.one;
 		}
@@ -238,21 +238,21 @@ namespace UnitDetail
                 skillRow.SetSkillRank(unitSkillController.GetSkillMaxRank(item.Index), skillRankList[item.Index]);
                 skillRow.DetailEvent = unitSkillController.SetDetaliData;
             }
-            foreach (Skill item2 in SpAttackCommand)
+            foreach (Skill spSkill in SpAttackCommand)
             {
                 gameObject = CreateSkillListBase(AreaSpAtkObject.transform);
                 skillList.Add(gameObject);
                 SkillListBaseController skillRow = gameObject.GetComponent<SkillListBaseController>();
-                bool isLocked = skillRankList[item2.Index] <= 0;
-                if (skillRankList[item2.Index] <= 0)
+                bool isLocked = skillRankList[spSkill.Index] <= 0;
+                if (skillRankList[spSkill.Index] <= 0)
                 {
-                    skillRow.SetUnlockLevel(unitSkillController.GetSkillUnlockLv(item2.Index));
+                    skillRow.SetUnlockLevel(unitSkillController.GetSkillUnlockLv(spSkill.Index));
                 }
-                skillRow.SetData(item2, skillRankList[item2.Index]);
-                bool lockType2 = GetNeedLevel(item2.Index, skillRankList[item2.Index]) > unitSkillController.userUnit.level;
-                bool maxType2 = unitSkillController.GetSkillMaxRank(item2.Index) <= skillRankList[item2.Index];
-                skillRow.SetBalloon(skillRankList[item2.Index], isLocked, lockType2, maxType2, unitSkillController.GetIsMulti());
-                skillRow.SetSkillRank(unitSkillController.GetSkillMaxRank(item2.Index), skillRankList[item2.Index]);
+                skillRow.SetData(spSkill, skillRankList[spSkill.Index]);
+                bool lockType = GetNeedLevel(spSkill.Index, skillRankList[spSkill.Index]) > unitSkillController.userUnit.level;
+                bool maxType = unitSkillController.GetSkillMaxRank(spSkill.Index) <= skillRankList[spSkill.Index];
+                skillRow.SetBalloon(skillRankList[spSkill.Index], isLocked, lockType, maxType, unitSkillController.GetIsMulti());
+                skillRow.SetSkillRank(unitSkillController.GetSkillMaxRank(spSkill.Index), skillRankList[spSkill.Index]);
                 skillRow.DetailEvent = unitSkillController.SetDetaliData;
             }
         }
@@ -264,9 +264,9 @@ namespace UnitDetail
 		/// </summary>
 		private int GetNeedLevel(int commandIndex, int rank)
 		{
-			Dictionary<string, UnitUnlockDataModel> dictionary = CacheManager.UnitUnlockMasterData[unitSkillController.userUnit.unitDM.rarity.ToString()];
+			Dictionary<string, UnitUnlockDataModel> unlockRows = CacheManager.UnitUnlockMasterData[unitSkillController.userUnit.unitDM.rarity.ToString()];
 			UnitUnlockDataModel unitUnlockDataModel = null;
-			foreach (UnitUnlockDataModel value in dictionary.Values)
+			foreach (UnitUnlockDataModel value in unlockRows.Values)
 			{
 				bool capAboveRank = false;
 				switch (commandIndex)
@@ -329,18 +329,18 @@ namespace UnitDetail
 
 		private GameObject CreateSkillListBase(Transform parent)
 		{
-			GameObject obj = UnityEngine.Object.Instantiate(unitSkillController.skillListBasePrefab);
-			obj.transform.SetParent(parent);
-			RectTransform component = obj.GetComponent<RectTransform>();
+			GameObject skillListBase = UnityEngine.Object.Instantiate(unitSkillController.skillListBasePrefab);
+			skillListBase.transform.SetParent(parent);
+			RectTransform component = skillListBase.GetComponent<RectTransform>();
 			component.localPosition = Vector3.zero;
 			component.localScale = Vector3.one;
-			return obj;
+			return skillListBase;
 		}
 
 		private List<Skill> GetSkills(int unitID)
 		{
-			List<Skill> list = new List<Skill>();
-			Dictionary<string, UnitCommandDataModel> dictionary = CacheManager.UnitCommandMasterData[unitID.ToString()];
+			List<Skill> skills = new List<Skill>();
+			Dictionary<string, UnitCommandDataModel> commandMaster = CacheManager.UnitCommandMasterData[unitID.ToString()];
 			foreach (int skillID in GetSkillIDList(unitID))
 			{
 				// An id of 0 means the slot has no skill and is left out.
@@ -355,20 +355,20 @@ namespace UnitDetail
 				skill.Details = new List<BattleSkillDetail>();
 				if (CacheManager.SkillAtkMasterData.ContainsKey(skillID.ToString()))
 				{
-					Dictionary<string, SkillAtkDataModel> dictionary2 = CacheManager.SkillAtkMasterData[skillID.ToString()];
-					foreach (SkillAtkDataModel value in dictionary2.Values)
+					Dictionary<string, SkillAtkDataModel> skillAtkRows = CacheManager.SkillAtkMasterData[skillID.ToString()];
+					foreach (SkillAtkDataModel value in skillAtkRows.Values)
 					{
 						skill.Details.Add(new BattleSkillDetail(value));
 					}
 				}
-				SetCommand(skill, dictionary);
+				SetCommand(skill, commandMaster);
 				skill.SkillRank = unitID.GetSkillRank(skill.SkillBaseID);
 				skill.SubRole = skill.Root.SubRole;
-				list.Add(skill);
+				skills.Add(skill);
 			}
 			// Sorted by command slot so rows follow slot order whatever order the ids arrived in.
-			list.Sort((Skill s1, Skill s2) => s1.Index - s2.Index);
-			return list;
+			skills.Sort((Skill s1, Skill s2) => s1.Index - s2.Index);
+			return skills;
 		}
 
 		private void SetCommand(Skill skill, Dictionary<string, UnitCommandDataModel> commandMaster)
@@ -399,21 +399,21 @@ namespace UnitDetail
 		/// </summary>
 		public List<int> GetSkillIDList(int unitID)
 		{
-			List<int> list = new List<int>();
-			Dictionary<string, UnitCommandDataModel> dictionary = CacheManager.UnitCommandMasterData[unitID.ToString()];
+			List<int> skillIDs = new List<int>();
+			Dictionary<string, UnitCommandDataModel> commandMaster = CacheManager.UnitCommandMasterData[unitID.ToString()];
 			List<int> commandList = Singleton<GameDataManager>.Instance.userUnitData.GetUnitData(unitID).commandList;
-			for (int i = 0; i < dictionary.Count; i++)
+			for (int i = 0; i < commandMaster.Count; i++)
 			{
 				if (commandList[i] == 0)
 				{
-					list.Add(CacheManager.SkillUpgradeMasterData[dictionary[i.ToString()].skill_id.ToString()][1.ToString()].skill_evolve);
+					skillIDs.Add(CacheManager.SkillUpgradeMasterData[commandMaster[i.ToString()].skill_id.ToString()][1.ToString()].skill_evolve);
 				}
 				else
 				{
-					list.Add(CacheManager.SkillUpgradeMasterData[dictionary[i.ToString()].skill_id.ToString()][commandList[i].ToString()].skill_evolve);
+					skillIDs.Add(CacheManager.SkillUpgradeMasterData[commandMaster[i.ToString()].skill_id.ToString()][commandList[i].ToString()].skill_evolve);
 				}
 			}
-			return list;
+			return skillIDs;
 		}
 	}
 }
