@@ -1,4 +1,4 @@
 public enum TutorialMilestone
 {
-	Tutorial18 = 18
+	Tutorial18 = (int)TutorialController.TutorialType.MYPAGE_2
 }
