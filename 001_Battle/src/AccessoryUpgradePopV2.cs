@@ -217,10 +217,10 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
                 // The back button stays blocked until the upgrade flow ends, and the popup's back
                 // event is removed before the request starts.
                 Singleton<BackButtonManager>.Instance.SetEneble(false);
+                com.negativeBtn.enabled = false;
 
                 com.closeAnim.WaitBooleanEndEvent("PopupFlag", false, () =>
                     {
-                        com.negativeBtn.enabled = false;
                         Singleton<BackButtonManager>.Instance.DeleteLastEvent();
                         Destroy(m_RunePopup);
                         StartCoroutine(SetUpGradeCoroutine());
@@ -231,10 +231,10 @@ public class AccessoryUpgradePopV2 : MonoBehaviourCustom
         com.negativeBtn.onClick.AsObservable().Where(_ => Input.touchCount < 2 && !Input.GetKey(KeyCode.Escape)).First().Subscribe(_ =>
             {
                 Singleton<BackButtonManager>.Instance.SetEneble(false);
+                com.positiveBtn.enabled = false;
 
                 com.closeAnim.WaitBooleanEndEvent("PopupFlag", false, () =>
                     {
-                        com.positiveBtn.enabled = false;
                         Singleton<BackButtonManager>.Instance.SetEneble(true);
                         Destroy(m_RunePopup);
                         status = Status.SET;
