@@ -567,7 +567,7 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
     protected override int GetDataCount()
     {
         // 全アイテムを返す
-        return WeaponData[NowPageNum].Count;
+        return NowPageNum < WeaponData.Count ? WeaponData[NowPageNum].Count : 0;
     }
 
     /// <summary>
@@ -599,9 +599,9 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
         var FocusController = obj.AddComponent<WeaponIconFocusController>();
         FocusController.CheckFocus(this);
 
-        // isLimitList is indexed by the in-page index num, but it is built for the whole sorted
-        // list.
-        weaponIconController.UpdateColor(null, isLimitList[num]);
+        // isLimitList is built for the whole sorted list, so the in-page index num is offset by
+        // the pages before this one.
+        weaponIconController.UpdateColor(null, isLimitList[NowPageNum * WeaponMaxPageNum + num]);
     }
     #endregion
 
