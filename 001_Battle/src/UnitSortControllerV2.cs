@@ -104,6 +104,13 @@ public class UnitSortControllerV2 : MonoBehaviourCustom
 	public void SetSortType(UnitSortV2.SortType type)
 	{
 		SortFlag = type;
+
+		// The other sort buttons are switched off, so only the chosen one stays lit and locked.
+		foreach(UnitSortButtonV2 button in GetComponentsInChildren<UnitSortButtonV2>(true))
+		{
+			if(button.type != SortFlag)
+				button.Off();
+		}
 	}
 
 	/// <summary>
