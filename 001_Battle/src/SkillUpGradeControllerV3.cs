@@ -2461,9 +2461,11 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			{
 				yield return 0;
 			}
-			// On a failed download this returns without touching loaded_count or the prefab field.
+			// On a failed download the asset error popup (back to the title) is shown, and this returns
+			// without touching loaded_count or the prefab field.
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2483,6 +2485,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2500,6 +2503,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2517,6 +2521,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2534,6 +2539,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2551,6 +2557,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2568,6 +2575,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2585,6 +2593,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2602,6 +2611,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2619,6 +2629,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2636,6 +2647,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2653,6 +2665,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2670,6 +2683,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2687,6 +2701,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2704,6 +2719,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2721,6 +2737,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2738,6 +2755,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2755,6 +2773,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2772,6 +2791,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2789,6 +2809,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2806,6 +2827,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2823,6 +2845,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2840,6 +2863,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2857,6 +2881,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2874,6 +2899,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2891,6 +2917,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2908,6 +2935,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2925,6 +2953,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2942,6 +2971,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
@@ -2959,6 +2989,7 @@ public class SkillUpGradeControllerV3 : Singleton<SkillUpGradeControllerV3>
 			}
 			if (nm == null || nm.AssetBundle == null)
 			{
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 			this.loaded_count++;
