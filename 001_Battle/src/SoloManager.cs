@@ -236,8 +236,7 @@ public class SoloManager : Singleton<SoloManager>
         Singleton<SoloData>.Instance.LoadExpHintData();
 
         // LoadUnitBg sets isUnitBgLoad to true before its first yield, so this wait loop sees the
-        // flag set. It clears the flag only when a texture arrives, so a null texture leaves this
-        // loop waiting.
+        // flag set. It clears the flag when the load hands back its result, texture or not.
         StartCoroutine(LoadUnitBg());
         while (Singleton<SoloData>.Instance.isUnitBgLoad)
         {
@@ -491,13 +490,12 @@ public class SoloManager : Singleton<SoloManager>
         yield return StartCoroutine(Singleton<SoloAssetBundleController>.Instance.AssetLoadBgUnit((go) =>
         {
             tex = go;
+            Singleton<SoloData>.Instance.isUnitBgLoad = false;
 
             if (tex == null)
             {
                 return;
             }
-
-            Singleton<SoloData>.Instance.isUnitBgLoad = false;
 
             //スプライトに変換
             Singleton<SoloData>.Instance.UnitBgSprite = Sprite.Create(tex, new Rect(0, 0, (float)tex.width, (float)tex.height), new Vector2(0.5f, 0.5f));
