@@ -2622,7 +2622,6 @@ namespace Adventure {
 			}
 
 			TurretType turretType = TurretType.Trap;
-			// The resolved turretType is not passed on. Init always receives Decoy.
 			switch (this.CtrlChara.GetTrapId()) {
 				case 0:
 					// デフォルト
@@ -2642,7 +2641,7 @@ namespace Adventure {
 
 			// Both callbacks destroy the job skill effect and clear the reference. The second one
 			// checks for null first.
-			trap.Init(0, ActorType.None, TurretActionType.Remote, TurretType.Decoy, () => {
+			trap.Init(0, ActorType.None, TurretActionType.Remote, turretType, () => {
 				MonoBehaviourCustom.Destroy(this.CtrlChara.CurrentJobSkillEffect);
 				this.CtrlChara.CurrentJobSkillEffect = null;
 			}, () => {
