@@ -28,7 +28,7 @@ public class ShopGearTests : GameTest
 	{
 		server.Dispose();
 		foreach (IDictionary d in new IDictionary[] { CacheManager.WeaponMasterData, CacheManager.WeaponRarityMasterData, CacheManager.WeapnLightLvMasterData, CacheManager.UnitMasterData,
-			CacheManager.AccessoryMasterData, CacheManager.AccessoryUpgradeMasterData, CacheManager.RuneMasterData })
+			CacheManager.AccessoryMasterData, CacheManager.AccessoryUpgradeMasterData, CacheManager.RuneMasterData, CacheManager.JobMasterData })
 			d.Clear();
 		base.Dispose();
 	}
@@ -382,6 +382,36 @@ public class ShopGearTests : GameTest
 		Assert.True(Sent("api/weapon/exchange", new[] { "get_wid=1002" }.Concat(Enumerable.Range(0, 5).Select(i => "uwids[" + i + "]=" + (21 + i))).ToArray()));
 	}
 
+	// The screen listing the weapons that can be had by exchange, with a grid of ten icons, five a line.
+	static WeaponExchangeController ExchangeList() => Make<WeaponExchangeController>(c => { c.DetailBase = DetailPanel(); c.ImagePre = Prefab<WeaponIconController>().gameObject; c.MaxLineNum = 5; c.maxImageNum = 10; c.ImageSize = new Vector2(10, 10); c.PanelSize.sizeDelta = new Vector2(50, 40); c.Scroll.content = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform; });
+
+	[Fact]
+	public void WeaponExchangeList_WithNoWeaponOnOfferShowsTheEmptyPage()
+	{
+		Weapons("21:1001:1:0");
+		WeaponExchangeController exchange = ExchangeList();
+		exchange.Init();
+		for (int i = 0; i < 10; i++) Host.Step();
+		Assert.True(exchange.EmptyObj.activeSelf);
+		Assert.Equal(new Vector2(50, 40), exchange.Scroll.content.sizeDelta);
+	}
+
+	[Fact]
+	public void WeaponExchangeList_GreysTheHiddenJobsWeaponsOnTheSecondPage()
+	{
+		Weapons();
+		// 52 weapons on offer: 50 for every job, then two magician weapons, a job the saved filter hides.
+		for (int id = 3001; id <= 3052; id++) CacheManager.WeaponMasterData[id.ToString()] = new WeaponDataModel { id = id, rarity = 3, name = "E", exchange_flag = 1, job = id > 3050 ? (int)WeaponJob.Magician : 0 };
+		CacheManager.JobMasterData["9"] = new JobDataModel { id = 9, active = 1 };
+		PlayerPrefs.SetString("WeaponExchangeJobSort", string.Join(",", Enum.GetValues(typeof(WeaponJob)).Cast<WeaponJob>().Select(j => j != WeaponJob.Magician)));
+		WeaponExchangeController exchange = ExchangeList();
+		exchange.Init();
+		for (int i = 0; i < 30; i++) Host.Step();
+		exchange.RightArrowBtn.onClick.Invoke();
+		for (int i = 0; i < 10; i++) Host.Step();
+		Assert.Equal(new[] { "3051:gray", "3052:gray" }, exchange.Scroll.content.GetComponentsInChildren<WeaponIconController>().Select(w => w.my_data_model.id + ":" + (w.WeaponIcon.color == Color.gray ? "gray" : "white")).OrderBy(x => x));
+	}
+
 	[Fact]
 	public void WeaponSellConfirm_DoubleTapSendsOneSale()
 	{
@@ -584,6 +614,33 @@ public class ShopGearTests : GameTest
 		for (int i = 0; i < 30; i++) Host.Step();
 		Assert.Equal(1, Accessory(5).rank);
 		Assert.Null(acce.AcceProductionCanvas);
+	}
+
+	[Fact]
+	public void AccessoryUpgradeConfirm_CancelTappedWhileItClosesAfterOkIsIgnored()
+	{
+		Accessories("5:1:1");
+		CacheManager.RuneMasterData["7"] = new RuneDataModel { id = 7, name = "Rune" };
+		On("api/accessory/upgrade", UserAccessories("5:1:2"));
+		Make<AccessoryControllerV2>();
+		AccessoryDetailControllerV2 detail = Prefab<AccessoryDetailControllerV2>();
+		detail.View = Make<AccessoryViewV2>(v => v.Magic = Make<AccessoryMagicView>(m => m.MagicObjects = Enumerable.Range(0, 3).Select(i => new AccessoryMagicView.MagicObj { MagicText = new GameObject().AddComponent<Text>(), KeyLocks = new GameObject() }).ToList()));
+		detail.View.transform.SetParent(detail.transform);
+		RuneUsePopupController runes = Prefab<RuneUsePopupController>();
+		Wire(runes.gameObject.AddComponent<PopupObjects>());
+		AccessoryUpgradePopV2 upgrade = Make<AccessoryUpgradePopV2>(u => { u.AccessorDetailPrefab = detail.gameObject; u.RunePrefab = runes.gameObject; });
+		Answer("{'user_data':{'user_rune':[{'rune_id':7,'num':5}]}}");
+		upgrade.SetAccessory(5);
+		Func<int> backEvents = () => ((IList)Get(Singleton<BackButtonManager>.Instance, "backButtonEventList")).Count;
+		int before = backEvents();
+		upgrade.UpGrade.onClick.Invoke();
+		PopupObjects confirm = Find<RuneUsePopupController>().GetComponent<PopupObjects>();
+		Tap(confirm.positiveBtn);
+		Host.Step();
+		Tap(confirm.negativeBtn);
+		Wait(() => Accessory(5).rank == 2);
+		for (int i = 0; i < 30; i++) Host.Step();
+		Assert.Equal(before, backEvents());
 	}
 
 	[Fact]

@@ -268,6 +268,29 @@ public class ShopTests : GameTest
 		Assert.Equal("/Image/Gachabase/Step/gx0007_0002_tex", gacha.getPickupTexPath(new PickupDataModel { id = 1 }));
 	}
 
+	[Fact]
+	public void TutorialGachaHomeButton_MovesTheTutorialOnToTheHomeScreensLastStep()
+	{
+		GameObject footer = new GameObject("Footer", typeof(RectTransform));
+		footer.transform.SetParent(Singleton<GameUIManager>.Instance.Canvas.transform);
+		Fill(footer.AddComponent<FooderController>());
+		GachaObject gachaObject = new GameObject("GachaObject").AddComponent<GachaObject>();
+		gachaObject.TutorialCollider = new GameObject("TutorialCollider", typeof(RectTransform));
+		gachaObject.TutorialCursol = new GameObject("TutorialCursol", typeof(RectTransform), typeof(Animator));
+		Singleton<GameDataManager>.Instance.userData.SetTutorial((int)TutorialController.TutorialType.GACHA);
+
+		// The draw is over: the tutorial points at a copy of the footer's home button, which the player taps.
+		new GameObject("Gacha").AddComponent<TutoGachaController>().StartCoroutine("TutorialFocusMypage");
+		Button home = null;
+		StepUntil(() => (home = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.transform.parent != null && b.transform.parent.name.StartsWith("TutorialCollider"))) != null, 120);
+		home.onClick.Invoke();
+		StepUntil(() => Singleton<GameDataManager>.Instance.userData.Tutorial != (int)TutorialController.TutorialType.GACHA, 60);
+
+		Assert.Equal((int)TutorialController.TutorialType.MYPAGE_2, Singleton<GameDataManager>.Instance.userData.Tutorial);
+		// The home screen takes it as its own tutorial step (the one that ends the tutorial).
+		Assert.True((bool)typeof(MypageManager).GetMethod("IsMypageTutorial", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new GameObject("Mypage").AddComponent<MypageManager>(), null));
+	}
+
 	// --- missions ---
 
 	static string Mission(int id, int type, int status) => "{\"id\":" + id + ",\"title\":\"m\",\"comment\":\"c\",\"progress\":1,\"progress_max\":1,\"status\":" + status + ",\"schedule_type\":" + type + ",\"expire_time\":\"2030-01-01 00:00:00\"}";

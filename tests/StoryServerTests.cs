@@ -376,6 +376,35 @@ public class SoloMapStartTests : StoryServerTest
 		Assert.Equal(report, string.Join(" ", Array.FindAll(reports, p => Sent(p))));
 		Assert.True(report == "" || Sent(report, "val=" + val));
 	}
+
+	// The unit background bundle holds no texture: the map still goes on to set up its area and buttons, with no background sprite.
+	[Fact]
+	public void SoloMapGoesOnWhenTheUnitBackgroundBundleHoldsNoTexture()
+	{
+		On("api/event/solo/list");
+		On("api/user/area_production/set");
+		Build();
+		Master(CacheManager.FacilityMasterData, "1", new FacilityDataModel { id = 931 });
+		Master(CacheManager.StoryMasterData, "931", new StoryDataModel { id = 940, type = 1 });
+		Master(CacheManager.QuestMasterData, "940", new QuestDataModel { id = 401 }, new QuestDataModel { id = 402 });
+		Cached("bu0002_tex.cpk", new GameObject("NotATexture"));
+		UserDataController user = Singleton<UserDataController>.Instance;
+		Set(user, "lastWorldId", 1);
+		Set(user, "currentWorldId", 1);
+		Solo.SoloData solo = Singleton<Solo.SoloData>.Instance;
+		solo.BgCamera = new GameObject("BgCamera").AddComponent<Camera>();
+		solo.ctrlButton = Fill(new GameObject("SoloButtons", typeof(RectTransform)).AddComponent<SoloButtonController>());
+		SoloContentObject content = Prefab<SoloContentObject>();
+		Fill(content.CtrlBanner);
+		Singleton<SoloObject>.Instance.SoloPre = content.gameObject;
+		Singleton<SoloObject>.Instance.SoloUICanvas = new GameObject("SoloUICanvas", typeof(RectTransform));
+
+		new GameObject("SoloManager").AddComponent<SoloManager>();
+		Wait(() => solo.CurrentLastMainQuestId == 402);
+
+		Assert.False(solo.isUnitBgLoad);
+		Assert.Null(solo.UnitBgSprite);
+	}
 }
 
 public class HomeLoadTests : StoryServerTest

@@ -156,3 +156,40 @@ public class StoryNameTests : StoryServerTest
 		Assert.Null(LoadingWindow);
 	}
 }
+
+public class StoryRangerTrapTests : StoryTest
+{
+	public override void Dispose() { CacheManager.UnitMasterData.Remove("9002"); base.Dispose(); }
+
+	// A ranger mini character (unit 9002) on stage holding its trap effect; the animation event places the trap, which goes off on the next frames.
+	// A trap (trap id 1 to 4) is gone once its action clip ends; a decoy (trap id 5) stays after it.
+	[Theory]
+	[InlineData(1, true)]
+	[InlineData(4, true)]
+	[InlineData(5, false)]
+	public void PlacedRangerTrapGoesOffAndIsGoneWhileADecoyStays(int trapId, bool gone)
+	{
+		Root();
+		CacheManager.UnitMasterData["9002"] = new UnitDataModel { id = 9002, job_id = (int)Job.RANGER, trap_id = trapId };
+		Singleton<AdventureController>.Instance.ctrlData.SaveMiniChara[1] = new AdventureData.MiniCharaData { miniCharaId = 9002 };
+		GameObject chara = new GameObject("MiniChara");
+		new GameObject("Model").transform.SetParent(chara.transform);
+		AdventureMiniCharaController mini = chara.AddComponent<AdventureMiniCharaController>();
+		mini.chara_type = AdventureData.LoadType.MINI_CHARA;
+		mini.id = 1;
+		GameObject holder = new GameObject("Holder");
+		GameObject trap = new GameObject("trap");
+		trap.transform.SetParent(holder.transform);
+		Animation clips = trap.AddComponent<Animation>();
+		foreach (string name in new[] { "awake", "idle", "pre", "action", "after", "damage", "death", "afterDeath" }) clips.AddClip(new AnimationClip(), name);
+		mini.CurrentJobSkillEffect = holder;
+
+		mini.CtrlAnimEvent.Effect_Setti_RangerJobSkill();
+		Host.Step(10);
+		Assert.True(trap != null && trap.GetComponent<Animation>().IsPlaying("action"));
+		StepUntil(() => trap == null || !trap.GetComponent<Animation>().IsPlaying("action"), 200);
+		Host.Step();
+
+		Assert.Equal(gone, trap == null);
+	}
+}

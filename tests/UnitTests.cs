@@ -239,6 +239,34 @@ public class UnitJobTests : UnitWorld
 		Assert.Equal(new long[] { 13, 11, 12 }, units.Select(u => u.id));
 		Assert.Equal(new[] { false, false, true }, units.Select(u => u.isOutUnit));
 	}
+
+	[Fact]
+	public void SortPickedEarlierInTheSortPopupCanBePickedAgain()
+	{
+		GameObject pop = new GameObject("UnitSortPop", typeof(RectTransform));
+		pop.SetActive(false);
+		UnitSortControllerV2 sort = pop.AddComponent<UnitSortControllerV2>();
+		sort.jobButton = sort.ElementButton = new GameObject[0];
+		sort.ONcolor = Color.red;
+		sort.OFFcolor = Color.gray;
+		pop.SetActive(true);
+		var buttons = new[] { UnitSortV2.SortType.RANK, UnitSortV2.SortType.LEVEL }.ToDictionary(t => t, t =>
+		{
+			GameObject go = new GameObject(t.ToString(), typeof(RectTransform), typeof(UnityEngine.UI.Toggle));
+			go.transform.SetParent(pop.transform);
+			UnitSortButtonV2 b = go.AddComponent<UnitSortButtonV2>();
+			b.type = t;
+			b.Controller = sort;
+			b.Init();
+			return go.GetComponent<UnityEngine.UI.Toggle>();
+		});
+		foreach (UnitSortV2.SortType t in new[] { UnitSortV2.SortType.RANK, UnitSortV2.SortType.LEVEL, UnitSortV2.SortType.RANK })
+			buttons[t].OnPointerClick(null);
+		Assert.Equal(UnitSortV2.SortType.RANK, Get(sort, "SortFlag"));
+		Assert.True(buttons[UnitSortV2.SortType.LEVEL].interactable);
+		Assert.Equal(Color.gray, buttons[UnitSortV2.SortType.LEVEL].colors.normalColor);
+		Assert.False(buttons[UnitSortV2.SortType.RANK].interactable);
+	}
 }
 
 public class UnitRuleTests : UnitWorld
