@@ -989,8 +989,8 @@ namespace Battle
             float prevY = float.MinValue;
             while (prevY < this.transform.position.y || PhotonSingleton<BattleManager>.Instance.InUlt)
             {
-                yield return Waits.Wait;
                 prevY = this.transform.position.y;
+                yield return Waits.Wait;
             }
 
             this.Play(UnitAnimName.AirDamageJoint);
@@ -1046,8 +1046,8 @@ namespace Battle
             float prevY = float.MinValue;
             while (prevY < this.transform.position.y)
             {
-                yield return Waits.Wait;
                 prevY = this.transform.position.y;
+                yield return Waits.Wait;
             }
 
             this.CheckRideOnUnit();
@@ -1069,8 +1069,8 @@ namespace Battle
             float prevY = float.MinValue;
             while (prevY < this.transform.position.y)
             {
-                yield return Waits.Wait;
                 prevY = this.transform.position.y;
+                yield return Waits.Wait;
             }
 
             this.CheckRideOnUnit();
