@@ -39,7 +39,7 @@ namespace Battle
 		{
 			// Resist is a percent cut: 450 frames with resist 20 gives 450 * 0.8 = 360; resist 100
 			// or more gives zero or less.
-			return (int)(450.0f * (1.0f + (int)status.ParalysisResist * 0.01f * -1));
+			return (int)(450.0f * (1.0f + (int)status.BlindResist * 0.01f * -1));
 		}
 
 		/// <summary>状態異常を反映するコルチーン.</summary>
