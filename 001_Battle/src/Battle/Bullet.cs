@@ -44,9 +44,6 @@ namespace Battle
             }
             else if (CanRepel && col.gameObject.layer == (int)LayerType.SkillCollider) // 武器判定
             {
-                // Set before the checks below, so even a contact with no effect disables this
-                // bullet.
-                isDestroying = true;
                 sc = col.transform.parent.GetComponent<SkillColliderParams>();
                 if (sc == null || sc.SkillParams == null || sc.SkillParams.Attacker == null)
                 {
@@ -61,6 +58,7 @@ namespace Battle
                 if (IsAllySkill && sc.SkillParams.Attacker.Status.ActorType != ActorType.Ally
                     || !IsAllySkill && sc.SkillParams.Attacker.Status.ActorType == ActorType.Ally)
                 {
+                    isDestroying = true;
                     fireballMovement.DestroyEffectOnHitGround();
                 }
             }
