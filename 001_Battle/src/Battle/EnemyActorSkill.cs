@@ -272,17 +272,8 @@ namespace Battle
                         this.RemoveSkill(this.commandList[i].SkillID, 0);
                         i--;
                     }
-                    else
-                    {
-                        var skill = this.GetSkill(this.commandList[i].SkillID);
-                        if (skill != null)
-                        {
-                            // ChangeDamage is a percentage: with Damage 200 and ChangeDamage 50,
-                            // Damage becomes 100. The master record is scaled in place, so every
-                            // break compounds the factor.
-                            skill.Root.Damage *= skill.Root.ChangeDamage * 0.01f;
-                        }
-                    }
+                    // With no change ID the skill stays; its ChangeDamage is applied to this actor
+                    // alone by EnemyActorStatus.GetBaseTotalDamage, not to the shared master record.
                 }
             }
 
@@ -418,8 +409,7 @@ namespace Battle
 
         protected override Skill GetSkill(int skillID)
         {
-            // The dictionary indexer throws KeyNotFoundException for an unknown skill ID, so the
-            // null check in PartsBreak never catches a missing ID.
+            // The dictionary indexer throws KeyNotFoundException for an unknown skill ID.
             return Singleton<BattleMasterDataManager>.Instance.EnemySkillDictionary[skillID];
         }
 
