@@ -123,7 +123,8 @@ public class ChatControllerBase : MonoBehaviourCustom
 
 	protected void MakeInviteUI(LOGFEED_TYPE _type, string title, ChatDataModelBase _data = null)
 	{
-		var data = new ChatEventData { };
+		// Ids come from the same static counter as timeline entries, so each invite gets its own.
+		var data = new ChatEventData { id = (timelineCount++ + 10000).ToString(), type = _type, message = title, createTime = Singleton<GameDataManager>.Instance.GetCurrentDateTime(), actionUserData = _data as FriendData, battleInviteValue = _data as BattleInviteData };
 
 		// Dictionary.Add throws if an entry with the same id is already stored.
 		Singleton<ChatDataBase>.Instance.eventData.Add(data.id, data);
