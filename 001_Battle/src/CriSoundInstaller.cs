@@ -107,12 +107,13 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
         {
             // A null entry marks a bind that another caller has queued but not finished; wait here
             // until its callback stores the response rather than queueing the same archive twice.
-            while (BindUnitDic[unitId] == null)
+            while (BindUnitDic.ContainsKey(unitId) && BindUnitDic[unitId] == null)
             {
                 yield return null;
             }
-            // The entry may have been removed while waiting (for example by AllUnbindUnitVoice on
-            // a scene change), so the key is checked again before reading it.
+            // The entry may have been removed while waiting (by AllUnbindUnitVoice on a scene
+            // change, or because the pending bind failed), so the key is checked again before
+            // reading it; with no entry left this call binds the archive itself below.
             if (BindUnitDic.ContainsKey(unitId) && Singleton<BindManager>.Instance.ContainsBindIds(BindUnitDic[unitId].BindId))
             {
                 if (callback != null)
@@ -121,7 +122,7 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
                     yield break;
                 }
             }
-            else
+            else if (BindUnitDic.ContainsKey(unitId))
             {
                 // The cached bind is no longer known to BindManager, so the stale entry is
                 // dropped; this call then ends without binding again or calling back, and the next
@@ -137,6 +138,8 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
         {
             if (response.bindResponse.IsError)
             {
+                // The reservation goes with the failed bind, so a later call binds again.
+                BindUnitDic.Remove(unitId);
                 callback(response.bindResponse.ErrorMessage);
                 return;
             }
@@ -256,8 +259,9 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
         if (BindEnemyDic.ContainsKey(monsterBaseId))
         {
             // Same pending-bind wait as for unit voices: a null value means another caller's
-            // queued bind has not completed yet.
-            while (BindEnemyDic[monsterBaseId] == null)
+            // queued bind has not completed yet, and a removed entry means it failed or was
+            // unbound, so this call binds the archive itself below.
+            while (BindEnemyDic.ContainsKey(monsterBaseId) && BindEnemyDic[monsterBaseId] == null)
             {
                 yield return null;
             }
@@ -269,7 +273,7 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
                     yield break;
                 }
             }
-            else
+            else if (BindEnemyDic.ContainsKey(monsterBaseId))
             {
                 // The cached bind is gone from BindManager; drop the entry and stop without
                 // calling back, so a later call rebinds.
@@ -284,6 +288,8 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
         {
             if (response.bindResponse.IsError)
             {
+                // The reservation goes with the failed bind, so a later call binds again.
+                BindEnemyDic.Remove(monsterBaseId);
                 callback(response.bindResponse.ErrorMessage);
                 return;
             }
@@ -397,7 +403,7 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
             string fileName = Singleton<GameDataManager>.Instance.GetPersistentDataPath() + "/Sound/" + buf + ".cpk";
             yield return StartCoroutine(Singleton<BindManager>.Instance.Bind(new BindManager.BindRequest(fileName, response =>
             {
-                if (!SceneBindList.Contains(response))
+                if (!response.IsError && !SceneBindList.Contains(response))
                     SceneBindList.Add(response);
             })));
         }
@@ -418,7 +424,7 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
         string fileName = Singleton<GameDataManager>.Instance.GetPersistentDataPath() + "/Sound/" + "GachaW.cpk";
         yield return StartCoroutine(Singleton<BindManager>.Instance.Bind(new BindManager.BindRequest(fileName, response =>
         {
-            if (!SceneBindList.Contains(response))
+            if (!response.IsError && !SceneBindList.Contains(response))
                 SceneBindList.Add(response);
         })));
         //コールバック
@@ -638,7 +644,7 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
         Singleton<CriBindQueue>.Instance.Enqueue(new CriBindQueue.Request(fileName + ".cpk", response =>
         {
             // バインドに失敗
-            if (response.bindResponse.IsError && response.IsError) { callback(); return; }
+            if (response.bindResponse.IsError) { callback(); return; }
 
             if (!SceneBindList.Contains(response.bindResponse))
                 SceneBindList.Add(response.bindResponse);
@@ -1003,8 +1009,9 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
         // ロード済みであれば何もしない
         if (BindEmotionDic.ContainsKey(fileName))
         {
-            // Wait while another caller's bind of this file is still pending (value null).
-            while (BindEmotionDic[fileName] == null)
+            // Wait while another caller's bind of this file is still pending (value null); an entry
+            // removed meanwhile (a failed bind, or AllUnbindSceneSound) ends the wait.
+            while (BindEmotionDic.ContainsKey(fileName) && BindEmotionDic[fileName] == null)
             {
                 yield return null;
             }
@@ -1023,6 +1030,8 @@ public class CriSoundInstaller : Singleton<CriSoundInstaller>
         {
             if (response.IsError)
             {
+                // The reservation goes with the failed bind, so a later call binds again.
+                BindEmotionDic.Remove(fileName);
                 callback("emotion se bind error : " + response.ErrorMessage + "  path : " + path, emotionId, fileName);
             }
             else
