@@ -135,7 +135,16 @@ namespace Guild
 				this.ListBaseCtrl.actionPopCtrl.MakeList(GuildMemberListType.Appointment);
 
 				//完了ポップ作成
-				this.MakeEndPopup("役職任命完了", string.Empty);
+				// Only a request without error gets the completion popup; on error this popup,
+				// whose back handler is already removed, closes with no message.
+				if (nr.Error == null)
+				{
+					this.MakeEndPopup("役職任命完了", string.Empty);
+				}
+				else
+				{
+					Destroy(this.gameObject);
+				}
 
 				//ボタンを押させるようにする
 				Singleton<BackButtonManager>.Instance.SetEneble(true);

@@ -180,8 +180,8 @@ namespace Guild
 		}
 
 		/// <summary>
-		/// Sends the create request and then refreshes the guild top screen, if one is open, before
-		/// closing the request popup.
+		/// Sends the create request and, once it succeeds, refreshes the guild top screen, if one is
+		/// open, before closing the request popup.
 		/// </summary>
 		private IEnumerator CreateGuild(GameObject pop)
 		{
@@ -198,19 +198,22 @@ namespace Guild
 			Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow(LoadingController.LoadType.Connect);
 			using (NetworkManager.NetworkResponse nr = Singleton<NetworkManager>.Instance.Download(Singleton<GameDataManager>.Instance.GetServerProgramPath() + GuildCreateUrl, QueryParams))
 			{
-				// Checks once per frame until the download finishes; the response is not inspected
-				// before the UI refreshes.
+				// Checks once per frame until the download finishes; the UI refreshes and the form
+				// closes only when the request succeeded.
 				while (!nr.IsDone)
 				{
 					yield return 0;
 				}
 
-				if(Singleton<GuildObjects>.Instance.GuildTopObj != null)
+				if(nr.Error == null)
 				{
-					Singleton<GuildObjects>.Instance.GuildTopObj.GetComponent<GuildTopController> ().Init ();
-				}
+					if(Singleton<GuildObjects>.Instance.GuildTopObj != null)
+					{
+						Singleton<GuildObjects>.Instance.GuildTopObj.GetComponent<GuildTopController> ().Init ();
+					}
 
-				StartCoroutine(CtrlPopup.WaitDestroy(this.gameObject));
+					StartCoroutine(CtrlPopup.WaitDestroy(this.gameObject));
+				}
 				// The loading window is closed inside the using block, after the close is
 				// scheduled, so it covers the whole request.
 				Singleton<GameUIManager>.Instance.ctrlLoading.DestroyLoadingWindow(); 

@@ -63,14 +63,17 @@ namespace Guild
             BackButtonManager.Instance.DeleteLastEvent();
             Singleton<GameUIManager>.Instance.ctrlLoading.MakeSmallLoadingWindow(LoadingController.LoadType.Load);
             using (var nr = Singleton<NetworkManager>.Instance.Download(Singleton<GameDataManager>.Instance.GetServerProgramPath() + "")) {
-                // Polls every frame until the request finishes; the response is not inspected, so
-                // the list refresh and completion popup follow whatever the outcome.
+                // Polls every frame until the request finishes; the list refresh follows whatever
+                // the outcome, the completion popup only a request without error.
                 while (!nr.IsDone)
                     yield return 0;
                 // Rebuilds the member list as the expulsion type so the removed member drops out
                 // before the result is shown.
                 ListBaseCtrl.actionPopCtrl.MakeList(GuildMemberListType.Expulsion);
-                MakeEndPopup("除名完了", string.Empty);
+                if (nr.Error == null)
+                    MakeEndPopup("除名完了", string.Empty);
+                else
+                    Destroy(this.gameObject);
                 // Back button is re-enabled only here, after the completion popup has registered
                 // its own back event.
                 BackButtonManager.Instance.SetEneble(true);
