@@ -79,9 +79,9 @@ namespace Guild
                 if (t.name == "Grid") continue;
                 Destroy(t.gameObject);
             }
-            // Rows are built from the activity master data and each one's id is matched against
+            // Rows are built from the policy master data and each one's id is matched against
             // now_id.
-            foreach (var target in CacheManager.GuildActivityMasterData)
+            foreach (var target in CacheManager.GuildPolicyMasterData)
             {
                 var obj = (GameObject)Instantiate(ListBase);
                 obj.transform.SetParent(Content.transform);
