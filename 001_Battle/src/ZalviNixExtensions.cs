@@ -86,12 +86,12 @@ public static class ZalviNixExtensions
         System.Text.Encoding enc = System.Text.Encoding.GetEncoding("utf-8");
         var bytes = enc.GetBytes(self);
 
-        // Start and size count bytes, not characters, so a cut through a multi-byte character
-        // gives a replacement character. If byteSize is larger than the whole encoding, the
-        // original string comes back.
-        if (byteSize <= bytes.Length)
+        // Start (from 0) and size count bytes, not characters, so a cut through a multi-byte
+        // character gives a replacement character. A size running past the end is clipped to the
+        // tail, and a start past the end gives an empty string, as in Mid.
+        if (iStart + byteSize <= bytes.Length)
             return enc.GetString(bytes, iStart, byteSize);
-        else return self;
+        else return iStart < bytes.Length ? enc.GetString(bytes, iStart, bytes.Length - iStart) : string.Empty;
 }
 
     /// <summary>
