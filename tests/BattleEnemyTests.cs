@@ -1,4 +1,4 @@
-// Tests of the battle against enemies: boss hit parts, drops, the retire result, status ailments, hate, gimmicks, resume.
+// Tests of the battle against enemies: boss hit parts and the skills tied to them, drops, the retire result, status ailments, hate, gimmicks, resume.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -80,6 +80,33 @@ public class BattleEnemyTests : BattleWorld
 		Strike(Ally(skill), boss.ModelTransform.Find("2").GetComponent<PartsColliderObserver>(), skill);
 		Assert.True(boss.Effects.IsPartsBroken(2));
 		Assert.Empty(boss.Skill.GetCanCastSkillIDs());
+	}
+
+	// A skill of the boss goes with its part 2 and has no change ID: once the part breaks, that boss's hits with it deal
+	// the skill's change damage (50%); the same skill of another boss keeps its full damage.
+	[Fact]
+	public void BrokenPartHalvesItsSkillForThatBossAlone()
+	{
+		EnemyActor broken = Enemy(typeof(MidBossActorStatus), part2: true), whole = Enemy(typeof(MidBossActorStatus), part2: true);
+		Skill bossSkill = Skill();
+		bossSkill.Root.BreakParts = 2;
+		bossSkill.Root.ChangeDamage = 50;
+		BattleMasterDataManager.Instance.EnemySkillDictionary[bossSkill.SkillID] = bossSkill;
+		BattleMasterDataManager.Instance.EnemySkillIDs[Enemy1] = new List<int> { bossSkill.SkillID };
+		broken.Skill.SetSkills(Enemy1);
+		whole.Skill.SetSkills(Enemy1);
+		Skill skill = Skill();
+		AllyActor ally = Ally(skill);
+		int Loss(EnemyActor boss)  // the HP a fresh unit loses to one hit of the boss's skill
+		{
+			AllyActor target = Ally(skill, 2);
+			Strike(boss, target, bossSkill);
+			return 3000 - (int)target.Status.RemainHP;
+		}
+		Assert.Equal(100, Loss(whole));
+		Strike(ally, broken.ModelTransform.Find("2").GetComponent<PartsColliderObserver>(), skill);
+		Assert.True(broken.Effects.IsPartsBroken(2));
+		Assert.Equal(new[] { 50, 100, 50 }, new[] { Loss(broken), Loss(whole), Loss(broken) });
 	}
 
 	// The drop prefabs (particle emitters) and the HUD counters that drops fly to; the local player's unit.

@@ -1,4 +1,4 @@
-// Tests of the battle: skill hits and damage, ailments, buffs from traits, cooldowns, the first tutorial battle and solo-battle resume.
+// Tests of the battle: skill hits and damage, air hits, bullets, ailments, buffs from traits, cooldowns, the first tutorial battle and solo-battle resume.
 using System;
 using System.Collections.Generic;
 using Battle;
@@ -102,6 +102,18 @@ public class BattleTests : BattleWorld
 		Assert.True(enemy.Status.CanMove() && enemy.Status.CanAttack());
 	}
 
+	// Blind lasts 450 frames, cut by the unit's own blind resist (given here by a trait).
+	[Fact]
+	public void BlindOnAUnitIsShortenedByItsBlindResist()
+	{
+		var resist = new EnchantMasterDataModel { id = 73, requirement_id = (int)TraitTrigger.Always, enchant_target_id = (int)TraitTarget.Me,
+			enchant_id = (int)Battle.TraitType.AffectingStatusAilmentResist, enchant_value1 = (int)StatusAilment.Blind, enchant_value3 = 20 };
+		AllyActor ally = Ally(Skill(), resist);
+		ally.Status.SetStatusAilment(StatusAilment.Blind, 0);
+		Host.Step(2);
+		Assert.InRange(ally.Status.GetRemainDebuffTime(StatusAilment.Blind), 358, 360);
+	}
+
 	[Fact]
 	public void WaveStartTraitBuffsAttackUntilItsTimeRunsOut()
 	{
@@ -115,6 +127,24 @@ public class BattleTests : BattleWorld
 		Strike(ally, enemy, skill);
 		Assert.Equal(5000 - 900, (int)enemy.Status.RemainHP);  // 400 x 1.5 boost x 1.5 weakness
 		StepUntil(() => !ally.Status.HasStatusChange(StatusChanges.AtkBoost), 120);
+	}
+
+	// A bullet (alive 600 frames) that grazes a weapon of its own side flies on, and the ground still stops it.
+	[Fact]
+	public void BulletPastItsOwnSidesWeaponStillStopsOnTheGround()
+	{
+		Skill skill = Skill();
+		AllyActor ally = Ally(skill);
+		ally.Action(skill);
+		var weapon = ally.Skill.CurrentSkillEffect.transform.Find("A").GetComponent<SkillColliderParams>();
+		weapon.CopySkillParams(ally.Skill.CurrentSkillEffect.GetComponent<SkillParams>());
+		var bullet = new GameObject("Bullet", typeof(Rigidbody2D), typeof(Animation), typeof(Bullet)).AddComponent<FireballMovement>();
+		bullet.Fire(new FireballParams { groundHit = 1, canRepel = 1, speed = 1, time = 600 }, weapon, ally.transform);
+		var ground = new GameObject("Ground", typeof(BoxCollider2D)) { layer = (int)LayerType.Ground };
+		foreach (Collider2D touched in new[] { weapon.transform.Find("hit").GetComponent<Collider2D>(), ground.GetComponent<Collider2D>() })
+			typeof(Bullet).GetMethod("OnTriggerEnter2D", Any).Invoke(bullet.GetComponent<Bullet>(), new object[] { touched });
+		Host.Step(2);
+		Assert.True(bullet == null);
 	}
 
 	static int FramesUntilCastable(Actor actor, Skill skill)
@@ -209,5 +239,26 @@ public class BattleTests : BattleWorld
 		typeof(BattleManager).GetMethod("SearchDisconnectUser", Any).Invoke(bm, null);
 
 		Assert.Equal(new[] { "Bardさんの通信が切断されました" }, ((Queue<string>)Get(telop, "telopInfo")).ToArray());
+	}
+
+	// The launch the physics engine gives a body hit into the air: it rises for the given frames, then stops.
+	class Launch : MonoBehaviour
+	{
+		public int Frames;
+		void Update() { if (0 < Frames--) transform.position += Vector3.up * 0.1f; }
+	}
+
+	[Fact]
+	public void AirHitHoldsTheRisingPoseUntilTheTopOfTheArc()
+	{
+		EnemyActor enemy = Enemy();
+		Skill skill = Skill();
+		skill.Details[0].IsAirAtk = true;
+		enemy.gameObject.AddComponent<Launch>().Frames = 20;
+		Strike(Ally(skill), enemy, skill);
+		var anim = (ActorAnimation)Get(enemy, "actorAnimation");
+		Host.Step(10);
+		Assert.Equal(UnitAnimName.AirDamageIn, anim.CurrentAnimName);
+		StepUntil(() => anim.CurrentAnimName == UnitAnimName.AirDamageJoint, 12);
 	}
 }

@@ -181,6 +181,65 @@ public class CoreTests : GameTest
 		Assert.Equal("max bind", error);
 	}
 
+	// Unit voice, monster voice and emotion SE binds refused at the bind limit: two calls at once both hear of it, and a call once binds are freed binds.
+	[Fact]
+	public void CoreVoiceBindRefusedAtTheBindLimitIsBoundByTheNextCall()
+	{
+		GameManager gm = Build();
+		string sound = gm.GameData.GetPersistentDataPath() + "/Sound/";
+		Directory.CreateDirectory(sound);
+		foreach (string file in new[] { "0012CharacterVoice.cpk", "mv0005.cpk", "se_joy.cpk" }) File.WriteAllBytes(sound + file, new byte[16]);
+		CriSoundInstaller installer = Singleton<CriSoundInstaller>.Instance;
+		var calls = new Func<UnityEngine.Events.UnityAction<string>, System.Collections.IEnumerator>[] {
+			c => installer.BindAndLoad(12, c), c => installer.MonsterBindAndLoad(5, c), c => installer.BindUnitEmotion(1, "se_joy", (e, id, f) => c(e)) };
+		List<BindManager.BindResponse> binds = Singleton<BindManager>.Instance.cacheBindList;
+		binds.AddRange(Enumerable.Range(0, 200).Select(i => new BindManager.BindResponse()));
+
+		foreach (var call in calls)
+		{
+			var results = new List<string>();
+			gm.StartCoroutine(call(e => results.Add(e)));
+			gm.StartCoroutine(call(e => results.Add(e)));
+			StepUntil(() => results.Count == 2, 60);
+			Assert.All(results, e => Assert.Contains("max bind", e));
+		}
+		binds.Clear();
+		foreach (var call in calls)
+		{
+			string error = "none";
+			gm.StartCoroutine(call(e => error = e));
+			StepUntil(() => error != "none", 60);
+			Assert.Null(error);
+		}
+		Assert.True(Singleton<BindManager>.Instance.ContainsBindIds(installer.BindUnitDic[12].BindId));
+		Assert.True(Singleton<BindManager>.Instance.ContainsBindIds(installer.BindEnemyDic[5].BindId));
+		Assert.True(Singleton<BindManager>.Instance.ContainsBindIds(installer.BindEmotionDic["se_joy"].BindId));
+	}
+
+	// Ult and gacha SE binds refused at the bind limit are not kept as scene binds, so the next skill SE bind still binds.
+	[Fact]
+	public void CoreSceneSeBindRefusedAtTheBindLimitLeavesLaterBindsWorking()
+	{
+		GameManager gm = Build();
+		string sound = gm.GameData.GetPersistentDataPath() + "/Sound/";
+		Directory.CreateDirectory(sound);
+		foreach (string file in new[] { "uu0007_se.cpk", "Gacha1.cpk", "Gacha10.cpk", "GachaW.cpk", "ua0003_se.cpk" }) File.WriteAllBytes(sound + file, new byte[16]);
+		CriSoundInstaller installer = Singleton<CriSoundInstaller>.Instance;
+		List<BindManager.BindResponse> binds = Singleton<BindManager>.Instance.cacheBindList;
+		binds.AddRange(Enumerable.Range(0, 200).Select(i => new BindManager.BindResponse()));
+		int done = 0;
+		gm.StartCoroutine(installer.BindUltSE(7, () => done++));
+		gm.StartCoroutine(installer.BindGachaSE(() => done++));
+		gm.StartCoroutine(installer.BindWeaponGachaSE(() => done++));
+		StepUntil(() => done == 3, 60);
+		Assert.Empty(installer.SceneBindList);
+
+		binds.Clear();
+		gm.StartCoroutine(installer.BindAllySkillSE(3, () => done++));
+		StepUntil(() => done == 4, 60);
+		Assert.Contains(installer.SceneBindList, b => b.request.Path == sound + "ua0003_se.cpk");
+	}
+
 	[Fact]
 	public void CorePushRegistersTheDeviceAfterTheUserData()
 	{
@@ -327,4 +386,13 @@ public class CoreTests : GameTest
 	[InlineData("Ａ０９", "Ａ09")]
 	[InlineData("", "")]
 	public void CoreHankakuConvertsOnlyFullWidthDigits(string text, string expected) => Assert.Equal(expected, text.ConvertToHankaku());
+
+	[Theory]
+	[InlineData("abcdef", 1, 2, "bc")]
+	[InlineData("abcdef", 2, 10, "cdef")]
+	[InlineData("abcdef", 4, 3, "ef")]
+	[InlineData("abcdef", 0, 10, "abcdef")]
+	[InlineData("abc", 5, 1, "")]
+	[InlineData("あいう", 3, 6, "いう")]
+	public void CoreMidUtf8ByteClipsARangeRunningPastTheEnd(string text, int start, int size, string expected) => Assert.Equal(expected, text.MidUtf8Byte(start, size));
 }

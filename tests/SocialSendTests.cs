@@ -354,6 +354,21 @@ public class GuildScreenTests : GameTest
 		Assert.Equal(new[] { "Dawn", "Friendly folk", "1", "1", "1", "1" }, Posted("name", "introduction", "policy", "active_time", "approve", "icon"));
 	}
 
+	[Fact]
+	public void RefusedGuildCreateKeepsTheFormAndTheRequestScreenOpen()
+	{
+		var requests = Wired<GuildRequestPopupController>();
+		var form = Wired<GuildCreatePopupController>();
+		form.Init(requests);
+		form.GuildIntroductionInput.textComponent = form.GuildIntroductionText;
+		form.GuildNameInput.text = "Dawn";
+		On("api/guild/create", "12", "{'error':'name taken'}");
+		form.GuildCreateBtn.onClick.Invoke();
+		Wait(() => posted.Count > 0 && Get<GameObject>(Singleton<GameUIManager>.Instance.ctrlLoading, "LoadingWindow") == null);
+		Host.Step(60);
+		Assert.True(form != null && requests != null);
+	}
+
 	[Theory]
 	[InlineData("Dawn", "1")]
 	[InlineData("", "-1")]
@@ -412,6 +427,54 @@ public class GuildScreenTests : GameTest
 		check.OKBtn.onClick.Invoke();
 		Wait(() => posted.Count > 0);
 		Assert.Equal(new[] { "5", "0" }, Posted("set_user_id", "role"));  // a plain member is role 0, as the guild's other screens read it
+	}
+
+	// The first row (Aki) of the member action popup in appointment or expulsion mode.
+	static GuildMemberListBaseController ActionRow(GuildMemberListType type)
+	{
+		Top();
+		var action = Wired<GuildMemberActionPopupController>();
+		action.ListBase = Row<GuildMemberListBaseController>();
+		var board = Wired<GuildMemberPopupController>();
+		board.ListBase = Row<GuildMemberListBaseController>();
+		action.Init(board, type);
+		return action.Content.GetComponentsInChildren<GuildMemberListBaseController>()[0];
+	}
+
+	// Both confirmation popups send to the server's root and then rebuild the action list.
+	[Theory]
+	[InlineData(GuildMemberListType.Appointment)]
+	[InlineData(GuildMemberListType.Expulsion)]
+	public void FailedMemberActionShowsNoCompletionPopup(GuildMemberListType type)
+	{
+		GuildMemberListBaseController row = ActionRow(type);
+		MonoBehaviourCustom confirm;
+		if (type == GuildMemberListType.Appointment) { var p = Wired<GuildAppointmentPopupController>(); p.Init(row); confirm = p; }
+		else { var p = Wired<GuildExplusionPopupController>(); p.Init(row); confirm = p; }
+		On("", "12", "{'error':'not allowed'}");
+		confirm.StartCoroutine(Private(confirm, type.ToString()));
+		Wait(() => GameObject.Find("Popup01Midium(Clone)") != null || confirm == null);
+		Assert.Null(GameObject.Find("Popup01Midium(Clone)"));
+		Assert.Equal(new[] { "" }, server.Requests);
+	}
+
+	[Fact]
+	public void PolicyChangeDialogListsThePolicies()
+	{
+		CacheManager.GuildPolicyMasterData["2"] = new GuildPolicyDataModel { id = 2, name = "Hardcore" };
+		try
+		{
+			var dialog = Wired<GuildChangePolicyController>();
+			dialog.Content.name = "Grid";
+			var row = Wired<GuildCreatePolicySettingListBaseController>();
+			row.thisToggle.gameObject.AddComponent<CriButtonSoundPlayer>();
+			dialog.ListBase = row.gameObject;
+			dialog.Init(id => { });
+			var rows = dialog.Content.GetComponentsInChildren<GuildCreatePolicySettingListBaseController>();
+			Assert.Equal(new[] { "Casual", "Hardcore" }, rows.Select(r => r.thisText.text));
+			Assert.Equal(new[] { true, false }, rows.Select(r => r.thisToggle.isOn));
+		}
+		finally { CacheManager.GuildPolicyMasterData.Remove("2"); }
 	}
 
 	[Fact]

@@ -255,6 +255,21 @@ public class SocialChatTests : GameTest
 	}
 
 	[Fact]
+	public void InvitesAreStoredEachUnderItsOwnIdWithTheirKindAndTitle()
+	{
+		var shown = new List<ChatEventData>();
+		chat.ctrlFriend.makeInvite = d => shown.Add(d);
+		MethodInfo invite = typeof(ChatControllerBase).GetMethod("MakeInviteUI", BindingFlags.NonPublic | BindingFlags.Instance);
+		invite.Invoke(chat.ctrlFriend, new object[] { LOGFEED_TYPE.FRIEND_INVITE, "Aki sent a friend request", new FriendData { id = 5 } });
+		invite.Invoke(chat.ctrlFriend, new object[] { LOGFEED_TYPE.GROUP_INVITE, "Ben invited you to Raiders", null });
+
+		Assert.Equal(new[] { LOGFEED_TYPE.FRIEND_INVITE, LOGFEED_TYPE.GROUP_INVITE }, shown.Select(d => d.type));
+		Assert.Equal(new[] { "Aki sent a friend request", "Ben invited you to Raiders" }, shown.Select(d => d.message));
+		Assert.Equal(5, shown[0].actionUserData.id);
+		Assert.Equal(shown.Select(d => d.id).OrderBy(k => k), Db.eventData.Keys.OrderBy(k => k));
+	}
+
+	[Fact]
 	public void FriendLeftInBattleTooLongCountsAsOffline()
 	{
 		Singleton<GameDataManager>.Instance.SetServerTimeStamp(1700000000);
