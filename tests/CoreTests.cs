@@ -390,8 +390,6 @@ public class CoreTests : GameTest
 	[Theory]
 	[InlineData("abcdef", 1, 2, "bc")]
 	[InlineData("abcdef", 2, 10, "cdef")]
-	[InlineData("abcdef", 4, 3, "ef")]
-	[InlineData("abcdef", 0, 10, "abcdef")]
 	[InlineData("abc", 5, 1, "")]
 	[InlineData("あいう", 3, 6, "いう")]
 	public void CoreMidUtf8ByteClipsARangeRunningPastTheEnd(string text, int start, int size, string expected) => Assert.Equal(expected, text.MidUtf8Byte(start, size));

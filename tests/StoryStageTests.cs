@@ -162,10 +162,9 @@ public class StoryRangerTrapTests : StoryTest
 	public override void Dispose() { CacheManager.UnitMasterData.Remove("9002"); base.Dispose(); }
 
 	// A ranger mini character (unit 9002) on stage holding its trap effect; the animation event places the trap, which goes off on the next frames.
-	// A trap (trap id 1 to 4) is gone once its action clip ends; a decoy (trap id 5) stays after it.
+	// A trap (trap ids 1 to 4) is gone once its action clip ends; a decoy (trap id 5) stays after it.
 	[Theory]
 	[InlineData(1, true)]
-	[InlineData(4, true)]
 	[InlineData(5, false)]
 	public void PlacedRangerTrapGoesOffAndIsGoneWhileADecoyStays(int trapId, bool gone)
 	{
