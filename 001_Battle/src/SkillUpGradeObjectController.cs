@@ -38,15 +38,15 @@ public class SkillUpGradeObjectController : MonoBehaviourCustom
         {
           // nextUpGradeData is read at tap time, so SetData must have run before any rune button
           // is tapped.
-          RuneExtension.OpenRunePopup(RunePopup, Singleton<GameDataManager>.Instance.runeData.Data[nextUpGradeData.upgrade_rune1]);
+          RuneExtension.OpenRunePopup(RunePopup, CacheManager.RuneMasterData[nextUpGradeData.upgrade_rune1.ToString()]);
         });
         RuneButton[1].OnClickAsObservable().Subscribe(_ => 
         {
-          RuneExtension.OpenRunePopup(RunePopup, Singleton<GameDataManager>.Instance.runeData.Data[nextUpGradeData.upgrade_rune2]);
+          RuneExtension.OpenRunePopup(RunePopup, CacheManager.RuneMasterData[nextUpGradeData.upgrade_rune2.ToString()]);
         });
         RuneButton[2].OnClickAsObservable().Subscribe(_ => 
         {
-          RuneExtension.OpenRunePopup(RunePopup, Singleton<GameDataManager>.Instance.runeData.Data[nextUpGradeData.upgrade_rune3]);
+          RuneExtension.OpenRunePopup(RunePopup, CacheManager.RuneMasterData[nextUpGradeData.upgrade_rune3.ToString()]);
         });
       }
 
