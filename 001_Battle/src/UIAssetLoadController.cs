@@ -232,8 +232,8 @@ public class UIAssetLoadController : MonoBehaviourCustom
 	}
 
 	/// <summary>
-	/// On failure this restarts itself with the same callback and waits for it, so it keeps retrying
-	/// until a load succeeds. endAction gets the result of the retry that ends the chain.
+	/// On failure this shows the asset error popup (back to the title) and ends without calling
+	/// endAction, as AssetBundleManager does for a missing hash.
 	/// </summary>
 	IEnumerator LoadCoroutine(string filePath, bool isAlpha, System.Action<bool> endAction)
 	{
@@ -249,8 +249,8 @@ public class UIAssetLoadController : MonoBehaviourCustom
 				SetTex( nr.AssetBundle, isAlpha );
 				yield return 0;		//危ないので一呼吸おく
 			} else {
-				// 失敗した場合はリトライ
-				yield return StartCoroutine(LoadCoroutine(filePath, isAlpha,endAction));
+				// 失敗した場合はエラーポップアップ（タイトルへ戻る）
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 
@@ -260,8 +260,7 @@ public class UIAssetLoadController : MonoBehaviourCustom
 	}
 
 	/// <summary>
-	/// Same as the overload above but passes hash to the download. Retries use the overload without
-	/// the hash.
+	/// Same as the overload above but passes hash to the download.
 	/// </summary>
 	IEnumerator LoadCoroutine(string filePath, bool isAlpha, System.Action<bool> endAction, string hash )
 	{
@@ -277,8 +276,8 @@ public class UIAssetLoadController : MonoBehaviourCustom
 				SetTex( nr.AssetBundle, isAlpha );
 				yield return 0;		//危ないので一呼吸おく
 			} else {
-				// 失敗した場合はリトライ
-				yield return StartCoroutine(LoadCoroutine(filePath, isAlpha,endAction));
+				// 失敗した場合はエラーポップアップ（タイトルへ戻る）
+				Singleton<GameUIManager>.Instance.ctrlPopup.MakeForcedBackTitleErrorAsset();
 				yield break;
 			}
 
