@@ -979,7 +979,7 @@ public class UserDataController : Singleton<UserDataController> {
         // ダミーデータ
         int[] clearGrade = new int[3];
         for (int i = 0; i < 3; i++) clearGrade[i] = 0;
-        Singleton<GameDataManager>.Instance.SetQuestData(9999, 0, 1, 99, CacheManager.TrainingZoneMasterData[1.ToString()][0.ToString()].bg_id, string.Empty, userIds, unitIds, userUnitIds, 0, 0, (int)partyData.leaderIndex, helperIds, (int)CacheManager.TutorialZoneMasterData[1.ToString()][0.ToString()].timelimit, GameDataManager.EventType.None, clearGrade, string.Empty, 0, 0, null, 0, 0, 0, 0, 0, 0, 0);
+        Singleton<GameDataManager>.Instance.SetQuestData(9999, 0, 1, 99, CacheManager.TrainingZoneMasterData[1.ToString()][0.ToString()].bg_id, string.Empty, userIds, unitIds, userUnitIds, 0, 0, (int)partyData.leaderIndex, helperIds, (int)CacheManager.TrainingZoneMasterData[1.ToString()][0.ToString()].timelimit, GameDataManager.EventType.None, clearGrade, string.Empty, 0, 0, null, 0, 0, 0, 0, 0, 0, 0);
     }
     /// <summary>
     /// Builds the battle for the current tutorial step. Only steps 4, 20 and 29 set quest data, and
