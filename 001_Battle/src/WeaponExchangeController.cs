@@ -667,11 +667,11 @@ public class WeaponExchangeController: ScrollVirtualObjLineUpBase
         }
     }
     /// <summary>
-    /// The page argument is not used, and NowPageNum is not reset, so a re-sort stays on the
-    /// current page index.
+    /// A new sort result always reopens the list at page 1 unless another page is given.
     /// </summary>
     void SortUpdate(List<WeaponSort.Result> sortResult, int page = 1)
     {
+        NowPageNum = page - 1;
         List<WeaponDataModel> result_X = WeaponSort.returnWeaponDataSortDataList(sortResult);//positionlistでできたデータをもとに変換したリスト
         isLimitList = WeaponSort.returnRefineDisabled(sortResult);
         InitWeaponDataList(result_X);
