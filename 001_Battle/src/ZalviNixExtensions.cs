@@ -307,8 +307,8 @@ public static class ZalviNixExtensions
 		List<string> list  = new List<string>();
 
 		string str = string.Empty;
-		// Only text ending in a newline is added to the list, so the last line, when it has no
-		// trailing newline, is never length-checked.
+		// Each line is added to the list, the last one too when it has no trailing newline, so
+		// every line is length-checked.
 		for( int i = 0 ; i < text.Length ; ++i )
 		{
 			str += text[i];
@@ -318,6 +318,7 @@ public static class ZalviNixExtensions
 				str = string.Empty;
 			}
 		}
+		list.Add(str);
 		
 		for( int i = 0 ; i < list.Count ; ++i )
 		{
