@@ -33,9 +33,10 @@ public class AgeCheckSwipe : MonoBehaviourCustom, IDragHandler, IEndDragHandler,
     /// <param name="obj">判定対象オブジェクト</param>
     private void CheckObjPos(GameObject obj)
     {
-        // Entries more than 500 units above or below the list origin are hidden to skip drawing
-        // off-screen rows.
-        if (obj.transform.localPosition.y < -500 || obj.transform.localPosition.y > 500)
+        // Entries more than 500 units above or below the canvas centre are hidden to skip drawing
+        // off-screen rows; the check runs again each time the list moves.
+        float posY = GameUIManager.Instance.Canvas.transform.InverseTransformPoint(obj.transform.position).y;
+        if (posY < -500 || posY > 500)
         {
             obj.SetActive(false);
         }
@@ -300,6 +301,7 @@ public class AgeCheckSwipe : MonoBehaviourCustom, IDragHandler, IEndDragHandler,
         while (true)
         {
             this.rt.position = new Vector3(this.rt.position.x, this.rt.position.y - dltX, this.rt.position.z);
+            this.objList.ForEach(this.CheckObjPos);
             // The step grows each frame, so the loop ends as soon as the edge item crosses
             // basePosY.
             dltX *= this.slipAmount;
@@ -356,6 +358,7 @@ public class AgeCheckSwipe : MonoBehaviourCustom, IDragHandler, IEndDragHandler,
         }
 
         this.rt.position -= (Vector3)difAdd + (Vector3)add;
+        this.objList.ForEach(this.CheckObjPos);
         // This always returns false, so callers that stop on its result never stop because of it.
         return tmp;
     }
