@@ -287,9 +287,9 @@ namespace Guild
                 return false;
             }
             else {
-                // Despite its name, id holds the QUEST_TYPE value. It and difficulty are used as
+                // id holds the QUEST_ID value. It and difficulty are used as
                 // string keys into the master tables.
-                var id = (hash[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.QUEST_TYPE)]).ToString();
+                var id = (hash[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.QUEST_ID)]).ToString();
                 var difficulty = (hash[lobbyStr.GetRoomPropaty(LobbyString.ROOM_PROPATY.DIFFICULTY_ID)]).ToString();
 
                 // Normal multi quests need MultiRankId at least required_lv. MultiQuestMasterData
