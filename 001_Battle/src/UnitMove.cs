@@ -137,7 +137,7 @@ public class UnitMove : MonoBehaviour, IPointerExitHandler, IPointerDownHandler,
 	
 	public void OnDrag(PointerEventData eventData){
 
-		if(current != this)
+		if(current != this || pointer_Id != eventData.pointerId)
 			return;
 		
 		StopCoroutine("PressCoroutine");
