@@ -1009,8 +1009,8 @@ public class UnitListControllerV2 : Singleton<UnitListControllerV2>
         var obj = Singleton<UnitListInstanceV2>.Instance.InstanceSortDramRoll();
         var ctrlDram = obj.GetComponent<ScrollDramRollController>();
 
-        // The first argument gives the number of picker rows and the second the step size. Each
-        // row's SortType is its index, so the rows must follow the SortType order.
+        // The arguments are the fling stop speed and the snap time; the rows are the prefab's
+        // ContentsList. Each row's SortType is its index, so the rows must follow the SortType order.
         ctrlDram.Init(20, 0.175f);
         for (int i = 0; i < ctrlDram.ContentsList.Count; i++)
         {
