@@ -1,5 +1,5 @@
 // Tests of the core's loaders and data: asset bundles, sound installs, the row queue, user data, the master registry, the back button,
-// the wait queue, the carousel, the job gift board and guild raid unlocks.
+// the wait queue, the carousel, the age list, the job gift board and guild raid unlocks.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -79,6 +79,27 @@ public class CoreLoaderTests : GameTest
 		Assert.Equal(download, Sent("unit_0013.cpk"));
 		Assert.Equal(download ? "new" : stored, File.ReadAllText(dir + "unit_0013.cpk"));
 		Assert.NotNull(res.AssetBundle);
+	}
+
+	[Fact]
+	public void AssetImageWhoseLoadEndsWithoutABundleShowsTheAssetErrorPopup()
+	{
+		GameManager gm = Build();
+		Paths(gm);
+		CacheManager.AssetHashData["banner_01.cpk"] = "hb";
+		// The queue starts no row, so the test ends the download itself, without a bundle.
+		AssetBundleQueue queue = Singleton<AssetBundleQueue>.Instance;
+		queue.RowCount = 0;
+		GameObject banner = new GameObject("Banner", typeof(RectTransform), typeof(UnityEngine.UI.RawImage));
+		banner.transform.SetParent(gm.GameUI.Canvas.transform);
+		banner.AddComponent<UIAssetLoadController>().Load("banner/banner_01");
+		var waiting = (Queue<AssetBundleQueue.Request>)Get(queue, "waitingRequestQueue");
+		StepUntil(() => waiting.Count == 1, 10);
+		waiting.Peek().networkRequest.GetResponse().IsDone = true;
+		for (int i = 0; i < 10; i++) Host.Step();
+
+		Assert.True(GameObject.Find("Popup01Medium(Clone)") != null);
+		Assert.Equal(1, Singleton<AssetBundleManager>.Instance.QueueCount);
 	}
 
 	[Fact]
@@ -291,6 +312,38 @@ public class CoreLoaderTests : GameTest
 
 		Assert.Equal(2, carousel.ObjNum);
 		Assert.True(input.enabled);
+	}
+
+	[Fact]
+	public void AgeListRowPlacedOffScreenShowsWhenTheListIsDraggedToIt()
+	{
+		GameManager gm = Build();
+		GameObject frame = new GameObject("AgeList", typeof(RectTransform));
+		frame.transform.SetParent(gm.GameUI.Canvas.transform);
+		AgeCheckSwipe swipe = frame.AddComponent<AgeCheckSwipe>();
+		swipe.ctrlAgeCheck = UnityEngine.Object.FindObjectOfType<AgeCheckController>();
+		swipe.SwipeTarget = new GameObject("Content", typeof(RectTransform));
+		swipe.SwipeTarget.transform.SetParent(frame.transform);
+		GameObject[] rows = new GameObject[2];
+		for (int i = 0; i < 2; i++)
+		{
+			rows[i] = new GameObject("Row" + i, typeof(RectTransform));
+			rows[i].transform.SetParent(swipe.SwipeTarget.transform);
+			rows[i].transform.localPosition = new Vector3(0, -600 * i, 0);
+			swipe.SetObj(rows[i]);
+		}
+		swipe.topObj = rows[0];
+		swipe.bottomObj = rows[1];
+		Host.Step();
+		Assert.False(rows[1].activeSelf);
+
+		var ped = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { pointerId = 0 };
+		swipe.OnBeginDrag(ped);
+		ped.position = new Vector2(0, 600);
+		swipe.OnDrag(ped);
+
+		Assert.True(rows[1].activeSelf);
+		Assert.False(rows[0].activeSelf);
 	}
 
 	[Theory]

@@ -393,4 +393,7 @@ public class CoreTests : GameTest
 	[InlineData("abc", 5, 1, "")]
 	[InlineData("あいう", 3, 6, "いう")]
 	public void CoreMidUtf8ByteClipsARangeRunningPastTheEnd(string text, int start, int size, string expected) => Assert.Equal(expected, text.MidUtf8Byte(start, size));
+
+	[Fact]
+	public void CoreOneLineTextCheckRefusesAnOverLongLastLine() => Assert.False(ZalviNixExtensions.IsTextConfigOneLine("ab\nabcd", 3, 0));
 }

@@ -1,4 +1,4 @@
-// Tests of multiplayer: creating and joining rooms, room lists and search options, a room's party list, the battle lobby's guild raid and rejoin rules, rankings, the home raid button and the battle tower.
+// Tests of multiplayer: creating and joining rooms, room lists (the union's too) and search options, a room's party list, the battle lobby's guild raid and rejoin rules, rankings, the home raid button, the battle tower and the training quest.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,6 +39,8 @@ public class MultiTests : GameTest
 		CacheManager.RaidQuestMasterData.Clear();
 		CacheManager.EventMasterData.Clear();
 		CacheManager.DimensionQuestMasterData.Clear();
+		CacheManager.TrainingZoneMasterData.Remove("1");
+		CacheManager.TutorialZoneMasterData.Remove("1");
 	}
 
 	static JsonData J(string json) => JsonMapper.ToObject(json.Replace('\'', '"'));
@@ -182,6 +184,19 @@ public class MultiTests : GameTest
 		Set(list, "lobbyStr", Str);
 
 		var rooms = (List<RoomInfo>)typeof(LobbySearchRoomController).GetMethod("GetDefaultRoomList", Any).Invoke(list, new object[] { false });
+		Assert.Equal(listed ? new[] { "Open" } : new string[0], rooms.Select(r => r.name));
+	}
+
+	[Theory]
+	[InlineData(1, true)]   // free quest 30 asks for multi rank 1, the player has 5
+	[InlineData(6, false)]  // ...asks for multi rank 6
+	public void UnionRoomListChecksTheRankTheRoomsQuestAsksFor(int requiredRank, bool listed)
+	{
+		CacheManager.MultiQuestMasterData["1"] = new Dictionary<string, MultiQuestDataModel> { { "30", new MultiQuestDataModel { id = 30, mrcate_id = 1, required_lv = requiredRank } } };
+		Listed("Open", RoomHash("Open", 30));
+		var list = new GameObject("RoomList").AddComponent<Guild.GuildSearchRoomController>();
+
+		var rooms = (List<RoomInfo>)typeof(Guild.GuildSearchRoomController).GetMethod("GetRoomList", Any).Invoke(list, null);
 		Assert.Equal(listed ? new[] { "Open" } : new string[0], rooms.Select(r => r.name));
 	}
 
@@ -390,6 +405,18 @@ public class MultiTests : GameTest
 		var pages = roll.GetComponent<ScrollDramRollController>().ContentsList;
 		Assert.Equal(5, pages.Count);
 		Assert.Equal("401位-500位", pages[4].GetComponentInChildren<Text>().text);
+	}
+
+	[Fact]
+	public void TrainingQuestRunsOnTheTrainingZonesTimeLimit()
+	{
+		CacheManager.TrainingZoneMasterData["1"] = new Dictionary<string, TrainingZoneDataModel> { { "0", new TrainingZoneDataModel { bg_id = 4, timelimit = 300 } } };
+		CacheManager.TutorialZoneMasterData["1"] = new Dictionary<string, TutorialZoneDataModel> { { "0", new TutorialZoneDataModel { bg_id = 2, timelimit = 90 } } };
+
+		UserDataController.Instance.SetTrainingQuestData();
+
+		GameDataManager.QuestData quest = GameDataManager.Instance.GetQuestData();
+		Assert.Equal(new[] { 4, 300 }, new[] { quest.bgId, quest.timeLimit });
 	}
 
 	[Fact]

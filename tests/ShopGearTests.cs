@@ -413,6 +413,25 @@ public class ShopGearTests : GameTest
 	}
 
 	[Fact]
+	public void WeaponExchangeList_FilteredFromTheSecondPageReopensAtTheFirst()
+	{
+		Weapons();
+		for (int id = 3001; id <= 3052; id++) CacheManager.WeaponMasterData[id.ToString()] = new WeaponDataModel { id = id, rarity = 3, name = "E", exchange_flag = 1 };
+		WeaponExchangeController exchange = ExchangeList();
+		exchange.refinePrefab = Prefab<WeaponRefineController>().gameObject;
+		exchange.refinePrefab.GetComponent<WeaponRefineController>().ClassObjects = new List<WeaponRefineController.JobObject>();
+		exchange.refinePrefab.GetComponent<WeaponRefineController>().JobObjects = new List<WeaponRefineController.JobObject>();
+		exchange.Init();
+		for (int i = 0; i < 30; i++) Host.Step();
+		exchange.RightArrowBtn.onClick.Invoke();
+		exchange.RefineBtn.onClick.Invoke();
+		Find<WeaponRefineController>().SortButton.onClick.Invoke();
+		StepUntil(() => Find<WeaponRefineController>() == null, 60);
+		for (int i = 0; i < 30; i++) Host.Step();
+		Assert.Equal("1:10", exchange.NowPageText.text + ":" + exchange.Scroll.content.GetComponentsInChildren<WeaponIconController>().Length);
+	}
+
+	[Fact]
 	public void WeaponSellConfirm_DoubleTapSendsOneSale()
 	{
 		Weapons("21:1001:1:0", "22:1002:1:0");

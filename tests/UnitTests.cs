@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using LitJson;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public abstract class UnitWorld : GameTest
@@ -378,6 +379,33 @@ public class UnitScreenTests : UnitWorld
 		lvup.CalcLvUp();
 		Assert.Equal(50, lvup.lvUpItemChoiser.ChoiseNum.Value);
 		Assert.Equal(new[] { "6", "60" }, new[] { lvup.ExpectationLvText.text, lvup.ExpectationExpText.text });
+	}
+
+	[Fact]
+	public void ASecondFingerDraggingAHeldUnitDoesNotLockOutTheOtherUnits()
+	{
+		Camera cam = new GameObject("SubCamera").AddComponent<Camera>();
+		List<string> clicked = new List<string>();
+		UnitMove[] handles = new[] { "A", "B" }.Select(n =>
+		{
+			UnitMove m = new GameObject(n, typeof(RectTransform)).AddComponent<UnitMove>();
+			Set(m, "_tapCallFrameCount", 30);
+			m.Drag = new UnitMove.DragEvent(); m.Drop = new UnitMove.DropEvent(); m.Click = new UnitMove.ClickEvent(); m.Press = new UnitMove.PressEvent();
+			m.Click.AddListener(() => clicked.Add(n));
+			m.target = new GameObject(n + "Model");
+			m.Subcamera = cam;
+			m.Interactable = m.DragTriger = true;
+			return m;
+		}).ToArray();
+		Func<int, PointerEventData> finger = id => new PointerEventData(EventSystem.current) { pointerId = id };
+		handles[0].OnPointerDown(finger(0));
+		handles[0].OnDrag(finger(1));
+		handles[0].OnEndDrag(finger(1));
+		handles[0].OnPointerUp(finger(1));
+		handles[0].OnPointerUp(finger(0));
+		handles[1].OnPointerDown(finger(0));
+		handles[1].OnPointerUp(finger(0));
+		Assert.Contains("B", clicked);
 	}
 
 	[Fact]
